@@ -1,0 +1,105 @@
+using System;
+using LitJson;
+using UnityEngine;
+
+/// <summary>
+/// Reward list: rank-range rewards first, then zone rewards from the highest zone down.
+/// </summary>
+public class ArenakingRankAwards : UIWindow
+{
+	public DynamisObj m_DynamisObj;
+
+	public GameObject m_objAwardElement;
+
+	public UIGrid m_Rankparent;
+
+	protected override void OnLoad(UISystem.Navigation op)
+	{
+		op.startLoading = true;
+		m_DynamisObj.m_CreateObjCallback = AddObjCallBack;
+		NetSGetRankAwards();
+	}
+
+	private void NetSGetRankAwards()
+	{
+		UISystem.Instance.StartLoading(base.gameObject);
+		WWWForm wWWForm = new WWWForm();
+		wWWForm.AddField("Amount", 10);
+		GameServer.Instance.Request("arenaking.php?do=WarZoneReward", wWWForm, NetRWarZoneReward);
+	}
+
+	private void NetRGetRankAwards(GameServer.Response ret)
+	{
+		UISystem.Instance.OnLoadOK(base.gameObject);
+	}
+
+	private void NetRWarZoneReward(GameServer.Response ret)
+	{
+		if (ret.Success)
+		{
+			UISystem.Instance.OnLoadOK(base.gameObject);
+			// Old rows are detached from the grid but not destroyed.
+			m_Rankparent.transform.DetachChildren();
+			m_Rankparent.gameObject.transform.DetachChildren();
+			int num = 0;
+			if (ret.Data.Contains("RankReward") && ret.Data["RankReward"].IsArray)
+			{
+				for (int i = 0; i < ret.Data["RankReward"].Count; i++)
+				{
+					GameObject gameObject = UnityEngine.Object.Instantiate(m_objAwardElement);
+					// Names are zero-padded ("000", "001") so the grid's name-sorted layout keeps
+					// the order in which rows were added.
+					gameObject.name = num.ToString("000");
+					num++;
+					gameObject.transform.parent = m_Rankparent.transform;
+					gameObject.transform.localScale = Vector3.one;
+					gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
+					ArenakingRankAwardsItem component = gameObject.GetComponent<ArenakingRankAwardsItem>();
+					// Rank-range rows show "min~max" and pass zone 6, but the row hides the zone
+					// art because the text is not empty.
+					string numTxt = ret.Data["RankReward"][i]["min"].ToString() + "~" + ret.Data["RankReward"][i]["max"].ToString();
+					component.Init(6, numTxt, ret.Data["RankReward"][i]["award"]);
+				}
+			}
+			if (ret.Data.Contains("WarZoneReward") && ret.Data["WarZoneReward"].IsArray)
+			{
+				// WarZoneReward is indexed by zone number strings "1" to Count, and is walked from
+				// the highest down.
+				for (int num2 = ret.Data["WarZoneReward"].Count; num2 > 0; num2--)
+				{
+					for (int j = 0; j < ret.Data["WarZoneReward"][num2.ToString()].Count; j++)
+					{
+						GameObject gameObject2 = UnityEngine.Object.Instantiate(m_objAwardElement);
+						gameObject2.name = num.ToString("000");
+						num++;
+						gameObject2.transform.parent = m_Rankparent.transform;
+						gameObject2.transform.localScale = Vector3.one;
+						gameObject2.transform.localPosition = new Vector3(0f, 0f, 0f);
+						ArenakingRankAwardsItem component2 = gameObject2.GetComponent<ArenakingRankAwardsItem>();
+						// The counter skips from 17 to 18, so the name after "016" is "018".
+						if (num == 17)
+						{
+							num = 18;
+						}
+						component2.Init(num2, "", ret.Data["WarZoneReward"][num2.ToString()][j]);
+					}
+				}
+			}
+			m_Rankparent.Reposition();
+		}
+		else
+		{
+			UISystem.Instance.OnWindowLoadFailedAndBackward(this);
+		}
+	}
+
+	private void AddObjCallBack(GameObject obj, JsonData data)
+	{
+		obj.GetComponent<ArenakingRankAwardsItem>();
+	}
+
+	private void OnReturn()
+	{
+		UISystem.Instance.Backward(base.gameObject);
+	}
+}

@@ -1,0 +1,32 @@
+using DG.Tweening;
+using UnityEngine;
+
+public class BattleGroundCastEffectHero : BattleGroundCastEffect
+{
+	public bool up;
+
+	public override void Play()
+	{
+		Transform transform = base.transform.Find("trans-root");
+		transform.localPosition = new Vector3(-250f, 0f, 0f);
+
+		spriteBackground.alpha = 1f;
+		DG.Tweening.Core.DOGetter<float> p1 = () => spriteBackground.alpha;
+		DG.Tweening.Core.DOSetter<float> p2 = delegate (float value) { spriteBackground.alpha = value; };
+
+		labelSpellName.alpha = 1f;
+		DG.Tweening.Core.DOGetter<float> p3 = () => labelSpellName.alpha;
+		DG.Tweening.Core.DOSetter<float> p4 = delegate (float value) { labelSpellName.alpha = value; };
+
+		Sequence sequence = DOTween.Sequence();
+		sequence.Append(transform.DOLocalMoveX(0f, 0.35f));
+		// Drift and both fades start together at 1.25s, after the 0.35s slide-in, so the banner
+		// holds still for about 0.9s; up picks -40, otherwise +40.
+		sequence.Insert(1.25f, transform.DOLocalMoveY(up ? -40 : 40, 0.75f));
+		sequence.Insert(1.25f, DOTween.To(p1, p2, 0f, 0.75f));
+		sequence.Insert(1.25f, DOTween.To(p3, p4, 0f, 0.75f));
+		// Appended after the last insert, so finish runs at 2.0s (1.25 + 0.75).
+		sequence.AppendCallback(finish);
+		sequence.Play();
+	}
+}

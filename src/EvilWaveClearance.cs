@@ -1,0 +1,33 @@
+using Attribute;
+using UnityEngine;
+using System.Wuxia;
+using LitJson;
+using PathologicalGames;
+using Common = Utility.Common;
+
+public class EvilWaveClearance : UIMessageBox
+{
+    public void Init(JsonData jsonData)
+    {
+
+    }
+
+    void OnCloseSelf()
+    {
+        UISystem.Instance.StartLoading(gameObject);
+        GameServer.Instance.Request("evilWave.php?do=Reset", null, OnPlayerReset);
+    }
+
+    /// <summary>
+    /// Closes only after the server reset succeeds. It then goes back to the main event screen and
+    /// has it reload its data.
+    /// </summary>
+    void OnPlayerReset(GameServer.Response res)
+    {
+        if (!res.Success)
+            return;
+        Confirm();
+        UISystem.Instance.OnLoadOK(gameObject);
+        (UISystem.Instance.BackwardTo("GUI/EvilWave/EvilWave") as EvilWave).RequestData(false);
+    }
+}

@@ -1,0 +1,18 @@
+using LitJson;
+using DataCenter;
+using UnityEngine;
+
+using Database;
+
+/// <summary>
+/// Wrapper around one wall sprite of the maze.
+/// </summary>
+public class MazeWall : MonoBehaviour
+{
+    public UISprite m_pobjSprite;
+
+    private void Show (bool show)
+    {
+        m_pobjSprite.gameObject.SetActive(show);
+    }
+}

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Lets the player pick which relics to carry, up to TakeHolyNumMax, from the current relics whose
+/// keywords pass the keyword filter.
+/// </summary>
+public class PanelChooseShengwu : MonoBehaviour
+{
+    public GameObject shengwuPre;
+    public GameObject keywordPanelPre;
+    public UIGrid mGird;
+    public UILabel mLabNum;
+    public UILabel mLabStar;
+
+    private Dictionary<string, ShengwuItem1> shengwuDic = new Dictionary<string, ShengwuItem1>();
+
+    private List<string> selList;
+    private List<string> curHolyList;
+    private Dictionary<string, Dictionary<string, int>> keywordDic;
+    private Vector3 startPos;
+    private Vector4 clipPos;
+
+    public void Init()
+    {
+        // The scroll position and clip are saved once so InitItems can reset them each time the
+        // list is rebuilt after filtering.
+        startPos = mGird.transform.parent.GetComponent<UIPanel>().transform.localPosition;
+        clipPos = mGird.transform.parent.GetComponent<UIPanel>().clipRange;
+        curHolyList = Singleton<EndlessPalaceData>.Instance.curHolyList;
+        List<string> list = new List<string>();
+        for (int i = 0; i < curHolyList.Count; i++)
+        {
+            HolyModel holyModelData = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(curHolyList[i]);
+            for (int j = 0; j < holyModelData.KeyWords.Count; j++)
+            {
+                if (!list.Contains(holyModelData.KeyWords[j]))
+                {
+                    list.Add(holyModelData.KeyWords[j]);
+                }
+            }
+        }
+        // Keyword states: 0 means no current relic has the keyword, 2 means shown, 1 (set by the
+        // keyword panel) means filtered out. Every keyword found among current relics starts as 2.
+        keywordDic = new Dictionary<string, Dictionary<string, int>>();
+        foreach (KeyValuePair<string, string[]> holyType in Singleton<EndlessPalaceData>.Instance.HolyTypeDic)
+        {
+            string key = holyType.Key;
+            Dictionary<string, int> dictionary = new Dictionary<string, int>();
+            for (int k = 0; k < holyType.Value.Length; k++)
+            {
+                string text = holyType.Value[k];
+                int value = 0;
+                if (list.Contains(text))
+                {
+                    value = 2;
+                }
+                dictionary.Add(text, value);
+            }
+            keywordDic.Add(key, dictionary);
+        }
+        // A copy, so choices made here don't change the stored selection until the server
+        // confirms.
+        selList = new List<string>();
+        for (int l = 0; l < Singleton<EndlessPalaceData>.Instance.selHolyList.Count; l++)
+        {
+            selList.Add(Singleton<EndlessPalaceData>.Instance.selHolyList[l]);
+        }
+        InitItems();
+        UpdateNum();
+    }
+
+    public void InitItems()
+    {
+        if (shengwuDic != null && shengwuDic.Count != 0)
+        {
+            foreach (KeyValuePair<string, ShengwuItem1> item in shengwuDic)
+            {
+                UnityEngine.Object.Destroy(item.Value.gameObject);
+            }
+            // Detaching matters because Destroy is deferred to the end of the frame; without it
+            // the grid would still lay out the old items on this reposition.
+            mGird.transform.DetachChildren();
+            shengwuDic.Clear();
+        }
+        List<string> list = new List<string>();
+        foreach (KeyValuePair<string, Dictionary<string, int>> item2 in keywordDic)
+        {
+            foreach (KeyValuePair<string, int> item3 in item2.Value)
+            {
+                if (item3.Value == 2 && !list.Contains(item3.Key))
+                {
+                    list.Add(item3.Key);
+                }
+            }
+        }
+        List<HolyModel> list2 = new List<HolyModel>();
+        // A relic is listed if any one of its keywords is set to 2.
+        for (int i = 0; i < curHolyList.Count; i++)
+        {
+            HolyModel holyModelData = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(curHolyList[i]);
+            for (int j = 0; j < holyModelData.KeyWords.Count; j++)
+            {
+                if (list.Contains(holyModelData.KeyWords[j]))
+                {
+                    list2.Add(holyModelData);
+                    break;
+                }
+            }
+        }
+        for (int k = 0; k < list2.Count; k++)
+        {
+            string propId = list2[k].PropId;
+            HolyModel holyModelData2 = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(propId);
+            if (holyModelData2 != null)
+            {
+                ShengwuItem1 component = UnityEngine.Object.Instantiate(shengwuPre, mGird.transform).GetComponent<ShengwuItem1>();
+                // Selections survive refiltering: selList is kept, so relics hidden by the filter
+                // stay selected and reappear marked.
+                bool selObj = selList.Contains(propId);
+                component.Init(0, propId, holyModelData2, selObj, OnItemClicked);
+                shengwuDic.Add(propId, component);
+            }
+        }
+        mGird.transform.parent.GetComponent<UIPanel>().clipRange = clipPos;
+        mGird.transform.parent.transform.localPosition = startPos;
+        mGird.repositionNow = true;
+    }
+
+    public void UpdateNum()
+    {
+        string text = string.Format("({0}/{1})", selList.Count, Singleton<EndlessPalaceData>.Instance.TakeHolyNumMax.ToString());
+        mLabNum.text = text;
+    }
+
+    public void OnClickedSave()
+    {
+        string leftbtn = LanguageSystem.Instance.IDTable.GetUIString("cancel");
+        string rightbtn = LanguageSystem.Instance.IDTable.GetUIString("agree");
+        // Asks to confirm before sending; the count in the text includes relics currently filtered
+        // out.
+        string info = string.Format(LanguageSystem.Instance.IDTable.GetUIString("Palace_ChooseHolyTip"), selList.Count);
+        Singleton<EndlessPalaceControl>.Instance.ShowTipWindow(null, info, leftbtn, rightbtn, delegate (int res)
+        {
+            if (res == 1)
+            {
+                UISystem.Instance.StartLoading(base.gameObject);
+                Singleton<EndlessPalaceControl>.Instance.OnClickedHolyChooseConfirm(selList, delegate (int res2)
+                {
+                    // A result of 1 reopens the confirmation instead of closing; any other result
+                    // closes the panel.
+                    if (res2 == 1)
+                    {
+                        UISystem.Instance.OnLoadOK(base.gameObject);
+                        OnClickedSave();
+                    }
+                    else
+                    {
+                        UISystem.Instance.OnLoadOK(base.gameObject);
+                        UnityEngine.Object.Destroy(base.gameObject);
+                    }
+                });
+            }
+        });
+    }
+
+    public void OnClickedClose()
+    {
+        UnityEngine.Object.Destroy(base.gameObject);
+    }
+
+    public void OnClickedKeyword()
+    {
+        UISystem.Instance.CreateMessageBox("GUI/EndlessPalace/KeywordPanel", delegate (UIMessageBox box)
+        {
+            box.GetComponent<PanelKeyword>().Init(keywordDic, OnKeywordPanelConfirm);
+        });
+    }
+
+    /// <summary>
+    /// The keyword panel edits the same dictionary instance, so the states are already changed even
+    /// before this assignment.
+    /// </summary>
+    private void OnKeywordPanelConfirm(Dictionary<string, Dictionary<string, int>> _keys)
+    {
+        keywordDic = _keys;
+        InitItems();
+    }
+
+    /// <summary>
+    /// Adding is blocked at TakeHolyNumMax; removing always works.
+    /// </summary>
+    public void OnItemClicked(string _id)
+    {
+        if (selList.Contains(_id))
+        {
+            selList.Remove(_id);
+            shengwuDic[_id].SetSelStatus(false);
+        }
+        else
+        {
+            if (selList.Count >= Singleton<EndlessPalaceData>.Instance.TakeHolyNumMax)
+            {
+                Singleton<EndlessPalaceControl>.Instance.ShowMsgBox(LanguageSystem.Instance.IDTable.GetUIString("Palace_ChooseHolyMax"));
+                return;
+            }
+            selList.Add(_id);
+            shengwuDic[_id].SetSelStatus(true);
+        }
+        UpdateNum();
+    }
+}

@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Keyword filter box. It edits the caller's dictionary in place, so closing without confirming
+/// still keeps the changes, just without rebuilding the list.
+/// </summary>
+public class PanelKeyword :  UIMessageBox
+{
+    public Transform mGirdParent;
+    public GameObject mSelAllObj;
+    public GameObject mConditionPre;
+    private Action<Dictionary<string, Dictionary<string, int>>> ConfirmCallBack;
+    private Dictionary<string, Dictionary<string, int>> KeywordStatusDic;
+    private Dictionary<string, ConditionItem> AllKeywords;
+    private bool isAllSel = true;
+
+    public void Init(Dictionary<string, Dictionary<string, int>> keys, Action<Dictionary<string, Dictionary<string, int>>> confirmCallBack)
+    {
+        KeywordStatusDic = keys;
+        ConfirmCallBack = confirmCallBack;
+        AllKeywords = new Dictionary<string, ConditionItem>();
+        float num = 0f;
+        if (KeywordStatusDic != null)
+        {
+            foreach (KeyValuePair<string, Dictionary<string, int>> item in KeywordStatusDic)
+            {
+                ConditionItem component = UnityEngine.Object.Instantiate(mConditionPre, mGirdParent).GetComponent<ConditionItem>();
+                // Groups are stacked downward by the height each ConditionItem.Init returns, e.g.
+                // heights 80 and 120 put the third group 200 below the first.
+                component.transform.localPosition += new Vector3(0f, 0f - num, 0f);
+                float num2 = component.Init(item.Key, item.Value, OnKeywordClicked);
+                AllKeywords.Add(item.Key, component);
+                num += num2;
+            }
+            UpdateAllSelStatus();
+        }
+    }
+
+    public void OnClikedSelAll()
+    {
+        if (AllKeywords == null)
+        {
+            return;
+        }
+        isAllSel = !isAllSel;
+        if (isAllSel)
+        {
+            mSelAllObj.gameObject.SetActive(true);
+        }
+        else
+        {
+            mSelAllObj.gameObject.SetActive(false);
+        }
+        // Keys are copied into arrays because assigning dictionary values while enumerating the
+        // dictionary would throw.
+        string[] array = new string[KeywordStatusDic.Keys.Count];
+        KeywordStatusDic.Keys.CopyTo(array, 0);
+        for (int i = 0; i < array.Length; i++)
+        {
+            string text = array[i];
+            string[] array2 = new string[KeywordStatusDic[text].Keys.Count];
+            KeywordStatusDic[text].Keys.CopyTo(array2, 0);
+            for (int j = 0; j < array2.Length; j++)
+            {
+                string text2 = array2[j];
+                // Keywords in state 0 (no current relic) are never toggled by select-all.
+                if (KeywordStatusDic[text][text2] != 0)
+                {
+                    if (isAllSel)
+                    {
+                        KeywordStatusDic[text][text2] = 2;
+                    }
+                    else
+                    {
+                        KeywordStatusDic[text][text2] = 1;
+                    }
+                }
+            }
+            AllKeywords[text].SetAllkeywordStatus(KeywordStatusDic[text]);
+        }
+    }
+
+    private void OnKeywordClicked(string type, string id)
+    {
+        if (KeywordStatusDic.ContainsKey(type) && KeywordStatusDic[type].ContainsKey(id))
+        {
+            // Toggles only between 1 and 2; a 0 keyword becomes 2 if clicked.
+            int num = KeywordStatusDic[type][id] == 2 ? 1 : 2;
+            KeywordStatusDic[type][id] = num;
+            AllKeywords[type].SetKeywordStatus(id, num);
+            UpdateAllSelStatus();
+        }
+    }
+
+    /// <summary>
+    /// Select-all shows as on only when no keyword is in state 1; an empty dictionary counts as all
+    /// selected.
+    /// </summary>
+    private void UpdateAllSelStatus()
+    {
+        isAllSel = true;
+        foreach (KeyValuePair<string, Dictionary<string, int>> keywordStatus in KeywordStatusDic)
+        {
+            if (!isAllSel)
+            {
+                continue;
+            }
+            foreach (KeyValuePair<string, int> item in keywordStatus.Value)
+            {
+                if (item.Value == 1)
+                {
+                    isAllSel = false;
+                    break;
+                }
+            }
+        }
+        if (isAllSel)
+        {
+            mSelAllObj.gameObject.SetActive(true);
+        }
+        else
+        {
+            mSelAllObj.gameObject.SetActive(false);
+        }
+    }
+
+    public void OnClickedClose()
+    {
+        Confirm();
+    }
+
+    public void OnClickedConfirm()
+    {
+        if (ConfirmCallBack != null)
+        {
+            ConfirmCallBack(KeywordStatusDic);
+        }
+        Confirm();
+    }
+}

@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using LitJson;
+using UnityEngine;
+
+public class WarehouseInterface : MonoBehaviour
+{
+	public GameObject m_prefabTab;
+
+	public GameObject m_prefabItem;
+
+	public UIGrid m_gridTabs;
+
+	public UIGrid m_gridItem;
+
+	public UIDraggablePanel m_drgpanelItems;
+
+	private bool m_bInited;
+
+	private bool isInitItem;
+
+	private WarehouseTab m_curTab;
+
+	private Dictionary<int, List<JsonData>> propsDic = new Dictionary<int, List<JsonData>>();
+
+	private bool isRefresh;
+
+	/// <summary>
+	/// Builds one list per type tab from the album data, in insertion order: 200 first, then 100,
+	/// then every other type above 4 except 12 and 99. Types 0 to 4, 12 and 99 never get a tab.
+	/// Dictionary.Add throws if a key is already present, so propsDic must be empty before this
+	/// runs.
+	/// </summary>
+	public void InitPanelData()
+	{
+		Dictionary<int, List<string>> dictionary = Singleton<AlbumData>.Instance.FindAddType();
+		if (dictionary.Count == 0)
+		{
+			return;
+		}
+		if (dictionary.ContainsKey(200))
+		{
+			List<string> list = dictionary[200];
+			if (list.Count > 0)
+			{
+				// The key is added only when the list has ids. A non-empty id list whose props all
+				// fail to resolve still leaves an empty tab.
+				propsDic.Add(200, new List<JsonData>());
+			}
+			for (int i = 0; i < list.Count; i++)
+			{
+				JsonData jsonData = Singleton<AlbumData>.Instance.FindPropDataByIdInAll(list[i]);
+				if (jsonData != null)
+				{
+					propsDic[200].Add(jsonData);
+				}
+			}
+		}
+		if (dictionary.ContainsKey(100))
+		{
+			List<string> list2 = dictionary[100];
+			if (list2.Count > 0)
+			{
+				propsDic.Add(100, new List<JsonData>());
+			}
+			for (int j = 0; j < list2.Count; j++)
+			{
+				JsonData jsonData2 = Singleton<AlbumData>.Instance.FindPropDataByIdInAll(list2[j]);
+				if (jsonData2 != null)
+				{
+					propsDic[100].Add(jsonData2);
+				}
+			}
+		}
+		foreach (KeyValuePair<int, List<string>> item in dictionary)
+		{
+			// Skips 200 and 100 because they were already added above; adding them again would
+			// throw a duplicate-key exception.
+			if (item.Key > 4 && item.Key != 12 && item.Key != 99 && item.Key != 200 && item.Key != 100)
+			{
+				List<string> value = item.Value;
+				if (value.Count != 0)
+				{
+					propsDic.Add(item.Key, new List<JsonData>());
+					for (int k = 0; k < value.Count; k++)
+					{
+						JsonData jsonData3 = Singleton<AlbumData>.Instance.FindPropDataByIdInAll(value[k]);
+						if (jsonData3 != null)
+						{
+							propsDic[item.Key].Add(jsonData3);
+						}
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Creates one tab per propsDic entry. Until the first selection sets isInitItem, every tab
+	/// clicks itself, so the last tab created ends up selected.
+	/// </summary>
+	private void InitTabList()
+	{
+		if (propsDic.Count == 0)
+		{
+			return;
+		}
+		foreach (KeyValuePair<int, List<JsonData>> item in propsDic)
+		{
+			int key = item.Key;
+			GameObject gameObject = UnityEngine.Object.Instantiate(m_prefabTab);
+			gameObject.transform.parent = m_gridTabs.transform;
+			gameObject.transform.localScale = UnityEngine.Vector3.one;
+			gameObject.transform.localPosition = new UnityEngine.Vector3(0f, 0f, 0f);
+			gameObject.name = key.ToString();
+			gameObject.GetComponent<WarehouseTab>().Init(key, base.gameObject);
+			if (!isInitItem)
+			{
+				gameObject.GetComponent<WarehouseTab>().OnClickTab();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Reselecting the current tab is a no-op, except during a refresh, when the same tab must
+	/// rebuild its items.
+	/// </summary>
+	public void OnSelectTab(WarehouseTab tab)
+	{
+		if (!isInitItem)
+		{
+			isInitItem = true;
+		}
+		if ((bool)m_curTab)
+		{
+			if (m_curTab.ID == tab.ID && !isRefresh)
+			{
+				return;
+			}
+			m_curTab.OnSelectTab(select: false);
+		}
+		m_curTab = tab;
+		m_curTab.OnSelectTab(select: true);
+		// The item list is rebuilt only after the panel fades to 0 alpha, so old items are never
+		// visible while being reused.
+		TweenAlpha.Begin(m_drgpanelItems.gameObject, 0.1f, 0f).onFinished = delegate
+		{
+			Transform transform = m_gridItem.transform;
+			List<JsonData> list = propsDic[m_curTab.ID];
+			int count = list.Count;
+			// Item rows are pooled. For example, 3 children and 5 props add 2 rows, and 7 children
+			// and 5 props hide the last 2.
+			if (count > transform.childCount)
+			{
+				int num = count - transform.childCount;
+				for (int j = 0; j < num; j++)
+				{
+					NewItem();
+				}
+			}
+			if (count < transform.childCount)
+			{
+				int num2 = transform.childCount - count;
+				for (int k = 0; k < num2; k++)
+				{
+					transform.GetChild(transform.childCount - k - 1).gameObject.SetActive(false);
+				}
+			}
+			for (int l = 0; l < count; l++)
+			{
+				// A gift-bag (type 200) row is hidden when the user owns none of it. Other types
+				// still show with a count of 0.
+				if (list[l]["Type"].ToString() == "200" && Singleton<AlbumData>.Instance.FindPropDataByIdInUser(list[l]["PropId"].ToString()) == null)
+				{
+					transform.GetChild(l).gameObject.SetActive(false);
+					continue;
+				}
+				transform.GetChild(l).gameObject.SetActive(true);
+				transform.GetChild(l).GetComponent<WarehouseItem>().Init(list[l], Singleton<AlbumData>.Instance.FindPropDataByIdInUser(list[l]["PropId"].ToString()), Refresh);
+			}
+			m_gridItem.Reposition();
+			m_drgpanelItems.ResetPosition();
+			TweenAlpha.Begin(m_drgpanelItems.gameObject, 0.1f, 1f);
+		};
+	}
+
+	private WarehouseItem NewItem()
+	{
+		Transform transform = UnityEngine.Object.Instantiate(m_prefabItem, m_gridItem.transform).transform;
+		// The name is the child count after instantiation, zero-padded, for example "004". This
+		// keeps children ordered by name.
+		transform.name = m_gridItem.transform.childCount.ToString("000");
+		transform.localScale = UnityEngine.Vector3.one;
+		transform.localPosition = UnityEngine.Vector3.zero;
+		transform.localRotation = UnityEngine.Quaternion.identity;
+		return transform.GetComponent<WarehouseItem>();
+	}
+
+	/// <summary>
+	/// State 1 from an item popup clears propsDic and reloads all props, then the user's props.
+	/// InitPanelData runs before ResetUserPropData inside the nested callback.
+	/// </summary>
+	private void Refresh(int state)
+	{
+		UnityEngine.Debug.LogWarning("state" + state);
+		if (state == 1)
+		{
+			propsDic.Clear();
+			isRefresh = true;
+			GameServer.Instance.Request("prop.php?do=GetAllProp", null, delegate(GameServer.Response res)
+			{
+				if (res.Success)
+				{
+					GameServer.Instance.Request("prop.php?do=GetUserProps", null, delegate(GameServer.Response res2)
+					{
+						if (res2.Success)
+						{
+							InitPanelData();
+							Singleton<AlbumData>.Instance.ResetUserPropData(res2.Body);
+						}
+					});
+					Singleton<AlbumData>.Instance.ResetAllPropData(res.Body);
+				}
+			});
+			// This runs right after the request is sent, not when it completes, while propsDic may
+			// still be empty.
+			OnSelectTab(m_curTab);
+			isRefresh = false;
+		}
+	}
+
+	private void OnClickClose()
+	{
+		UISystem.Instance.Backward(base.gameObject, null);
+	}
+
+	/// <summary>
+	/// Tabs are built only on the first show; later shows just toggle visibility.
+	/// </summary>
+	public void Show(bool show)
+	{
+		base.gameObject.SetActive(show);
+		if (show && !m_bInited)
+		{
+			m_bInited = true;
+			InitTabList();
+		}
+	}
+}
