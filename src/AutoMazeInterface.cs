@@ -2,6 +2,7 @@ using LitJson;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using static UISystem;
 
 
 public class AutoMazeInterface : UIWindow

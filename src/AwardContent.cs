@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GameServer;
+using static GameServer;
 using LitJson;
-using Utilities;
 
 public class AwardContent : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
-using ZalvaLor.Framework;
-using UISystem;
+using static UISystem;
 
 public class BattleGroundWindow : BattleGroundBase
 {

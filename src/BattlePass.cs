@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using DragonU3DSDK.Network.API.ILProtocol;
-using SDK;
 using UnityEngine;
 using UnityEngine.UI;
 

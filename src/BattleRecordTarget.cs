@@ -1,5 +1,5 @@
 using UnityEngine;
-using UISystem;
+using static UISystem;
 using LitJson;
 using StorageData;
 
@@ -78,7 +78,7 @@ public class BattleRecordTarget : MonoBehaviour {
     void OnClickPlay()
     {
         OnClickRecord();
-        UISystem.UISystem.Instance.CreateWindow("GUI/Battle/BattleGround", (UIWindow layer) =>
+        UISystem.Instance.CreateWindow("GUI/Battle/BattleGround", (UIWindow layer) =>
         {
             layer.GetComponent<BattleGroundBase>().StartStageRecord(m_JsData["Url"].ToString(), OnBattleResult);
         });

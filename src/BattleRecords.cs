@@ -1,5 +1,5 @@
 using UnityEngine;
-using UISystem;
+using static UISystem;
 using LitJson;
 
 public class BattleRecords : UIWindow {
@@ -32,10 +32,10 @@ public class BattleRecords : UIWindow {
 
     void OnAckGetRecords(GameServer.Response res)
     {
-        UISystem.UISystem.Instance.OnLoadOK(gameObject);
+        UISystem.Instance.OnLoadOK(gameObject);
         if (res.NetError || !res.Success)
         {
-            UISystem.UISystem.Instance.Backward(gameObject);
+            UISystem.Instance.Backward(gameObject);
             return;
         }
         // Row names are zero-padded (000, 001, ...), so ordering by name keeps the server order.
@@ -78,6 +78,6 @@ public class BattleRecords : UIWindow {
 
     void OnClickBack()
     {
-        UISystem.UISystem.Instance.Backward(gameObject);
+        UISystem.Instance.Backward(gameObject);
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using lua;
 using System.Collections.Generic;
 using LitJson;
 

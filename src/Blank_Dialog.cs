@@ -1,6 +1,6 @@
 #pragma warning disable 0219
 using UnityEngine;
-using GameServer;
+using static GameServer;
 using LitJson;
 
 // 空的新手引导对话框，用于处理

@@ -1,6 +1,5 @@
 using UnityEngine;
 using LitJson;
-using PureMVC_Lite;
 
 /// <summary>
 /// One reward slot. Init resets every visual and then fills in the icon, amount and click data for

@@ -1,10 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using GameSystem;
 using System.Collections;
 using LitJson;
-using UISystem;
+using static UISystem;
 
 /// <summary>
 /// 卡牌分解界面

@@ -1,5 +1,4 @@
 using System;
-using TableTool;
 using UnityEngine;
 
 public class ChangeNickNameInterface : MonoBehaviour

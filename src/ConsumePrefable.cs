@@ -1,5 +1,4 @@
 using LitJson;
-using GameCmd;
 using UnityEngine;
 
 /// <summary>

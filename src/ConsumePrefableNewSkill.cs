@@ -1,8 +1,6 @@
 using System;
-using GameCmd;
 using LitJson;
 using UnityEngine;
-using com.Data.card;
 
 /// <summary>
 /// Same row as ConsumePrefable, plus a currency icon and a separate skill-card slot set for

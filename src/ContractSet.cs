@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using Common;
+using static Common;
 
 public class ContractSet : UIWindow
 {

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Common;
+using static Common;
 
 public class CoopMazeMessageParser : ProtocolBase
 {

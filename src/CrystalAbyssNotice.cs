@@ -1,5 +1,4 @@
 using UnityEngine;
-using pbdm;
 using DG.Tweening;
 using System.Collections.Generic;
 using System;

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using RO;
 using P31RestKit;
 using P31RestKit.UI;
-using U3D_Render.Common;
 using LitJson;
 
 /// <summary>

@@ -1,10 +1,8 @@
-using Mogo.Util;
 using P31RestKit;
 using RO;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using U3D_Render.Common;
 
 /// <summary>
 /// Quantity picker for buying one shop product. The slider maps 0..1 to 0.._sliderMax units.

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using com.mylib.NetImage;
-using com.nucleus;
 using LitJson;
 using Newtonsoft.Json.Linq;
 using UnityEngine;

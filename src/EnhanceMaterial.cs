@@ -1,4 +1,3 @@
-using com.mylib.NetImage;
 using UnityEngine;
 using LitJson;
 using System;

@@ -1,8 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Logic;
-using CardData;
+using static CardData;
 
 /// <summary>
 /// Popup for one gear piece. Unlike EquipInfo, it also shows a type label and tier text, and it

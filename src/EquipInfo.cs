@@ -1,6 +1,5 @@
 using UnityEngine;
-using Logic;
-using CardData;
+using static CardData;
 using System.Collections.Generic;
 using System;
 

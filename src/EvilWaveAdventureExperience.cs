@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using System.Wuxia;
 using LitJson;
 using PathologicalGames;
 using Newtonsoft.Json;

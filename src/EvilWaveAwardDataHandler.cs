@@ -1,6 +1,4 @@
-using Attribute;
 using UnityEngine;
-using System.Wuxia;
 using LitJson;
 using Common = Utility.Common;
 using PathologicalGames;

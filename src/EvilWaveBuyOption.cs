@@ -1,7 +1,5 @@
 using System;
-using Attribute;
 using UnityEngine;
-using System.Wuxia;
 using LitJson;
 using Common = Utility.Common;
 using PathologicalGames;

@@ -1,6 +1,4 @@
-using Attribute;
 using UnityEngine;
-using System.Wuxia;
 using LitJson;
 using PathologicalGames;
 using Common = Utility.Common;

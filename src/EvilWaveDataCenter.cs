@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LitJson;
-using System.Wuxia;
 using System;
 using UnityEngine;
 

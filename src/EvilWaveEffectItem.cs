@@ -1,7 +1,5 @@
-using Attribute;
 using UnityEngine;
 using LitJson;
-using System.Wuxia;
 
 public class EvilWaveEffectItem : MonoBehaviour {
     [SerializeField]

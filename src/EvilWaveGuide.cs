@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
-using Attribute;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
-using System.Wuxia;
 using LitJson;
 using Common = Utility.Common;
 using PathologicalGames;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UI;
+using static UISystem;
 
 /// <summary>
 /// Friend contribution list with ten recycled rows that follow the scroll, and a claim-all that

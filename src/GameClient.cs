@@ -56,6 +56,8 @@ public class GameClient : MonoBehaviour
         Steam,
         AppleID,
         Honor,
+        NATIVE = None,            // the game's own login (password or passport)
+        SignalGameIDFail = -1,    // a state no login sets
     }
     public AuthPlatform m_eAuthPlatforms = AuthPlatform.None;
     public bool isPassport

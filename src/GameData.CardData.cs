@@ -1,8 +1,5 @@
-using ClientDataModel;
 using CodeStage.AntiCheat.ObscuredTypes;
-using DataModel;
 using LitJson;
-using spec;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

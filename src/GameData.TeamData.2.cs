@@ -1,5 +1,4 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using DataModel;
 using LitJson;
 using System;
 using UnityEngine;

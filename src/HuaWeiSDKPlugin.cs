@@ -1,4 +1,3 @@
-using OICQMsg;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
 using LitJson;
-using LC.Base;
-using LC.TableDB;
-using LC.NetProtocol;
 
 /// <summary>
 /// Shows a single card by id. If the card table has no such id, the component hides itself and

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using LitJson;
-using LC.TableDB;
 
 /// <summary>
 /// One row of the streak list, filled from one actInfo entry. The row's "range" identifies it when

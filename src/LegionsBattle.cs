@@ -1,9 +1,8 @@
 using UnityEngine;
-using UISystem;
+using static UISystem;
 using System;
 using System.Collections.Generic;
 using LitJson;
-using DataTable;
 using System.Security;
 using System.Security.Cryptography;
 using StorageData;
@@ -84,7 +83,7 @@ public class LegionsBattle : UIWindow
     public void Refresh()
     {
         GameServer.Instance.Request("legionattack.php?do=info", null, OnAckLegionAttackInfo);
-        UISystem.UISystem.Instance.StartLoading(gameObject);
+        UISystem.Instance.StartLoading(gameObject);
         m_btnRecords.SetActive(true);
         if (!m_bRecord)
         {
@@ -118,10 +117,10 @@ public class LegionsBattle : UIWindow
     /// </summary>
     void OnAckLegionAttackInfo(GameServer.Response res)
     {
-        UISystem.UISystem.Instance.OnLoadOK(gameObject);
+        UISystem.Instance.OnLoadOK(gameObject);
         if (!res.Success || res.NetError)
         {
-            UISystem.UISystem.Instance.Backward(gameObject);
+            UISystem.Instance.Backward(gameObject);
             return;
         }
         // The cache is cleared only when it holds exactly 10 names. Otherwise ids are overwritten
@@ -304,7 +303,7 @@ public class LegionsBattle : UIWindow
     {
         if (m_btnRecords.activeSelf)
         {
-            UISystem.UISystem.Instance.Backward(gameObject);
+            UISystem.Instance.Backward(gameObject);
             return;
         }
         m_bRecord = false;

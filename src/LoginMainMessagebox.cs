@@ -1,10 +1,8 @@
-using GameProtocol;
 using LitJson;
 using P31RestKit;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using WPFramework;
 
 /// <summary>
 /// Login UI root panel, contains all controller logic related to UI elements both in landscape and portrait mode.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using DG.Tweening;
-using Fading;
 using LitJson;
 using P31RestKit;
 using PP;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using UISystem;
+using static UISystem;
 using LitJson;
 
 

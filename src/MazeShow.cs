@@ -1,10 +1,8 @@
 using System;
 using LitJson;
-using DataCenter;
 using UnityEngine;
 using System.Collections;
 
-using Database;
 
 /// <summary>
 /// Floor screen for one maze stage. Init requests the floor from the server, OnGetMaze fills the

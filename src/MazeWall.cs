@@ -1,8 +1,6 @@
 using LitJson;
-using DataCenter;
 using UnityEngine;
 
-using Database;
 
 /// <summary>
 /// Wrapper around one wall sprite of the maze.

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using ZFramework.Client;
 using ZFramework.Utilities;
 
 /// <summary>

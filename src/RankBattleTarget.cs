@@ -1,5 +1,4 @@
 using System;
-using DataTable;
 using LitJson;
 using UnityEngine;
 

@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using UISystem;
+using static UISystem;
 using UnityEngine;
 using static UICardCollectItem;
 
@@ -702,8 +702,8 @@ public class SelectCardWindow : UIWindow
     {
         if (ret.NetError || !ret.Success)
         {
-            UISystem.UISystem.Instance.OnLoadOK(gameObject);
-            UISystem.UISystem.Instance.Backward(gameObject);
+            UISystem.Instance.OnLoadOK(gameObject);
+            UISystem.Instance.Backward(gameObject);
             return;
         }
 
@@ -714,12 +714,12 @@ public class SelectCardWindow : UIWindow
 
     private void InvokeOnGetUserCards()
     {
-        UISystem.UISystem.Instance.OnLoadOK(gameObject);
+        UISystem.Instance.OnLoadOK(gameObject);
         setUserCardsLoop();
     }
 
     public void OnClickClose()
     {
-        UISystem.UISystem.Instance.Backward(gameObject);
+        UISystem.Instance.Backward(gameObject);
     }
 }

@@ -1,4 +1,4 @@
-using UISystem;
+using static UISystem;
 using UnityEngine;
 
 /// <summary>

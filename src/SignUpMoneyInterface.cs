@@ -1,4 +1,4 @@
-using UISystem;
+using static UISystem;
 using UnityEngine;
 
 /// <summary>
@@ -25,7 +25,7 @@ public class SignUpMoneyInterface : MonoBehaviour
         // An empty bid shows a prompt. Non-numeric input is passed on to the server unchanged.
         if (string.IsNullOrEmpty(m_Input.text))
         {
-            UISystem.UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab", (UIMessageBox layer) =>
+            UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab", (UIMessageBox layer) =>
             {
                 layer.GetComponent<AlphaBox>().Init("corps_input_price", "dialog_sclose");
             });
@@ -40,16 +40,16 @@ public class SignUpMoneyInterface : MonoBehaviour
             guild_form,
             OnAckSure
            );
-        UISystem.UISystem.Instance.StartLoading();
+        UISystem.Instance.StartLoading();
     }
     void OnAckSure(GameServer.Response res)
     {
         // Passing null closes the global loading indicator started in OnClickSure.
-        UISystem.UISystem.Instance.OnLoadOK(null);
+        UISystem.Instance.OnLoadOK(null);
         if (res.NetError || !res.Success)
             return;
 
-        UISystem.UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab", (UIMessageBox layer) =>
+        UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab", (UIMessageBox layer) =>
         {
             AlphaBox box = layer.GetComponent<AlphaBox>();
             box.Init("corpsSignSuccess", "dialog_sclose");

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using GameDefine;
 using LitJson;
-using GamePlayDefine;
 
 /// <summary>
 /// Upgrade screen with two modes that share one result flow: soul-sworn raises a card's attack and

@@ -4,6 +4,7 @@ using LitJson;
 using System.Collections.Generic;
 using DG.Tweening;
 using System;
+using static UISystem;
 
 public class StageUI : UIWindow
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Common;
+using static Common;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

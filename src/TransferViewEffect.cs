@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using HedgehogTeam.EasyTouch;
-using ZFramework.Client;
 
 /// <summary>
 /// Screen changes done with a full-screen mask: either a fade through a color, or a black sheet

@@ -2,6 +2,7 @@ using UI;
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using static UISystem;
 
 /// <summary>
 /// Exchange shop screen: one entry per currency in the drop-down, and a three-wide grid of that

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SubPrint;
 
 /// <summary>
 /// Dialog that scales and fades in and out, and reports the player's choice as an int: 0 for

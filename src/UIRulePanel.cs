@@ -1,5 +1,4 @@
 using UnityEngine;
-using SettingTaffy;
 
 /// <summary>
 /// Message box repeating the rules for the draft window; SetData and Init fill the same labels.

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using LitJson;
-using UISystem;
+using static UISystem;
 using UnityEngine;
 using ZFramework.Utilities;
 using UnityEngine.Networking;
@@ -151,12 +151,12 @@ public class UIStoreNew : UIWindow
 	        {
 		        return;
 	        }
-            if(UISystem.UISystem.Instance.TopWindow == this && inited == false)
+            if(UISystem.Instance.TopWindow == this && inited == false)
             {
-				var alphaBox = (await UISystem.UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab")) as AlphaBox;
+				var alphaBox = (await UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab")) as AlphaBox;
 				alphaBox.Init("http_io","dialog_sclose");
-				UISystem.UISystem.Instance.OnLoadOK(gameObject);
-				UISystem.UISystem.Instance.Backward(gameObject,null);
+				UISystem.Instance.OnLoadOK(gameObject);
+				UISystem.Instance.Backward(gameObject,null);
             }
         });
 	}
@@ -227,7 +227,7 @@ public class UIStoreNew : UIWindow
 	            {
 		            this.hasGetAllPPData = true;
 		            toWillType();
-		            UISystem.UISystem.Instance.OnLoadOK(this.gameObject);
+		            UISystem.Instance.OnLoadOK(this.gameObject);
 	            }
 	            return;
             }
@@ -239,7 +239,7 @@ public class UIStoreNew : UIWindow
 	            {
 		            this.hasGetAllPPData = true;
 		            toWillType();
-		            UISystem.UISystem.Instance.OnLoadOK(this.gameObject);
+		            UISystem.Instance.OnLoadOK(this.gameObject);
 	            }
 	            return;
             }
@@ -273,7 +273,7 @@ public class UIStoreNew : UIWindow
             {
 	            this.hasGetAllPPData = true;
 	            toWillType();
-	            UISystem.UISystem.Instance.OnLoadOK(this.gameObject);
+	            UISystem.Instance.OnLoadOK(this.gameObject);
             }
         });
         
@@ -288,7 +288,7 @@ public class UIStoreNew : UIWindow
             {
                 this.hasGetAllPPData = true;
                 toWillType();
-                UISystem.UISystem.Instance.OnLoadOK(this.gameObject);
+                UISystem.Instance.OnLoadOK(this.gameObject);
             }
         }
         PassportPay.GetProductsForChannelNew(_payId, result =>
@@ -301,7 +301,7 @@ public class UIStoreNew : UIWindow
 	            {
 		            this.hasGetAllPPData = true;
 		            toWillType();
-		            UISystem.UISystem.Instance.OnLoadOK(this.gameObject);
+		            UISystem.Instance.OnLoadOK(this.gameObject);
 	            }
 
 	            return;
@@ -314,7 +314,7 @@ public class UIStoreNew : UIWindow
 	            {
 		            this.hasGetAllPPData = true;
 		            toWillType();
-		            UISystem.UISystem.Instance.OnLoadOK(this.gameObject);
+		            UISystem.Instance.OnLoadOK(this.gameObject);
 	            }
 
 	            return;
@@ -357,7 +357,7 @@ public class UIStoreNew : UIWindow
             {
 	            this.hasGetAllPPData = true;
 	            toWillType();
-	            UISystem.UISystem.Instance.OnLoadOK(this.gameObject);
+	            UISystem.Instance.OnLoadOK(this.gameObject);
             }
         });
     }
@@ -450,7 +450,7 @@ public class UIStoreNew : UIWindow
 		if (isGatchaOver)
         {
             isGatchaOver = false;
-			UISystem.UISystem.Instance.CreateWindow("GUI/Store/UIStoreContinueBuy", layer =>
+			UISystem.Instance.CreateWindow("GUI/Store/UIStoreContinueBuy", layer =>
 			{
 				var continueBuy = layer.GetComponent<UIStoreContinueBuy>();
 				StoreGoods storeGoods = this.m_dictGoods[this.m_strSelectID];
@@ -467,8 +467,8 @@ public class UIStoreNew : UIWindow
         {
             if (ret.NetError || !ret.Success)
             {
-                UISystem.UISystem.Instance.OnLoadOK(gameObject);
-                UISystem.UISystem.Instance.Backward(gameObject, null);
+                UISystem.Instance.OnLoadOK(gameObject);
+                UISystem.Instance.Backward(gameObject, null);
                 return;
             }
             if (ret.Success)
@@ -484,7 +484,7 @@ public class UIStoreNew : UIWindow
             if (hasGetAllPPData)
             {
 	            toWillType();
-	            UISystem.UISystem.Instance.OnLoadOK(gameObject);
+	            UISystem.Instance.OnLoadOK(gameObject);
             }
         });
     }
@@ -783,7 +783,7 @@ public class UIStoreNew : UIWindow
 
 	void OnClickClose()
     {
-        UISystem.UISystem.Instance.Backward(gameObject, null);
+        UISystem.Instance.Backward(gameObject, null);
     }
 
     void OnClickDiamondExchange()
@@ -798,7 +798,7 @@ public class UIStoreNew : UIWindow
 
         var inoriStoneNum = int.Parse(res.Data["InoriStoneChangeNum"].ToString());
         var diamondNum = int.Parse(res.Data["StoneChangeToCashNum"].ToString());
-        UISystem.UISystem.Instance.CreateMessageBox(
+        UISystem.Instance.CreateMessageBox(
             "GUI/Pray/ExchangItems_MsgBox", layer =>
             {
                 layer.GetComponent<ExchangItems_MsgBox>().DiamondExchangeInit(
@@ -839,7 +839,7 @@ public class UIStoreNew : UIWindow
             // rises with each purchase. Example: Coins 100, Add 10, Count 3 needs 130.
             if (UserData.Instance.Info.Coins < (gData.Coins + gData.Add * gData.Count))
             {
-                UISystem.UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab", layer =>
+                UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab", layer =>
                 {
                     layer.GetComponent<AlphaBox>().Init("没有足够的金币", null);
                 });
@@ -854,7 +854,7 @@ public class UIStoreNew : UIWindow
         {
             if (UserData.Instance.Info.Cash < (gData.Cash + gData.Add*gData.Count))
             {
-                UISystem.UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/CancelRechargeBoxPrefab", layer =>
+                UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/CancelRechargeBoxPrefab", layer =>
                 {
                     layer.GetComponent<CancelRechargeBox>().Init("没有足够的游戏币");
                 });
@@ -868,7 +868,7 @@ public class UIStoreNew : UIWindow
         {
             if (UserData.Instance.Info.Ticket < (gData.Ticket + gData.Add*gData.Count))
             {
-                UISystem.UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab", layer =>
+                UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab", layer =>
                 {
                     layer.GetComponent<AlphaBox>().Init("你还没有魔幻劵", "dialog_sclose");
                 });
@@ -882,7 +882,7 @@ public class UIStoreNew : UIWindow
         {
             if (UserData.Instance.Info.ContractTicket < (gData.ConTicket + gData.Add*gData.Count))
             {
-                UISystem.UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab", layer =>
+                UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab", layer =>
                 {
                     layer.GetComponent<AlphaBox>().Init("没有足够的契约券", "dialog_sclose");
                 });
@@ -900,7 +900,7 @@ public class UIStoreNew : UIWindow
         var MsgBoxUI = GameObject.Find("Store_MsgBox");
         if (MsgBoxUI == null)
         {
-            UISystem.UISystem.Instance.CreateMessageBox("GUI/Store/Store_MsgBox", layer =>
+            UISystem.Instance.CreateMessageBox("GUI/Store/Store_MsgBox", layer =>
             {
                 MsgBoxUI = layer.gameObject;
             });
@@ -958,7 +958,7 @@ public class UIStoreNew : UIWindow
             }
         }
         
-        UISystem.UISystem.Instance.StartLoading(gameObject);
+        UISystem.Instance.StartLoading(gameObject);
         WWWForm form = new WWWForm();
         form.AddField("GoodsId", goodData.GoodsId);
         form.AddField("Chip", "1");
@@ -968,7 +968,7 @@ public class UIStoreNew : UIWindow
         }
         GameServer.Instance.Request("shop.php?do=Buy", form, ret =>
         {
-            UISystem.UISystem.Instance.OnLoadOK(gameObject);
+            UISystem.Instance.OnLoadOK(gameObject);
             if (ret.Success)
             {
 	            //直接提交只要cost请求成功就刷新  不然会出现买完了还能继续买的情况 商品的cost和获取不是原子的
@@ -990,7 +990,7 @@ public class UIStoreNew : UIWindow
                 }
                 if (ret.Body.Contains("chips"))
 	                m_strFragIDs = ret.Body["chips"].ToString();
-                UISystem.UISystem.Instance.CreateWindow("GUI/CommonWindows/CardRuneBorn/CardRuneBornWindowPrefab",
+                UISystem.Instance.CreateWindow("GUI/CommonWindows/CardRuneBorn/CardRuneBornWindowPrefab",
 	                layer =>
 	                {
 		                var bornWin = layer as CardRuneBornWindow;
@@ -1680,16 +1680,16 @@ public class UIStoreNew : UIWindow
 		{
 			PassportPay.GetProductsForChannelNew(giftData.payID, result =>
 			{
-				UISystem.UISystem.Instance.StartLoading(gameObject);
+				UISystem.Instance.StartLoading(gameObject);
 				if (result.Success == false)
 				{
-					UISystem.UISystem.Instance.OnLoadOK(gameObject);
+					UISystem.Instance.OnLoadOK(gameObject);
 					return;
 				}
 				//91303渠道号对应的商品数据不存在。配置错误造成的原因。屏蔽掉。继续下面正确的流程。
 				if (result.ReturnCode == "91303")
 				{
-					UISystem.UISystem.Instance.OnLoadOK(gameObject);
+					UISystem.Instance.OnLoadOK(gameObject);
 					return;
 				}
 
@@ -1732,7 +1732,7 @@ public class UIStoreNew : UIWindow
 					}
 				}
 
-				UISystem.UISystem.Instance.OnLoadOK(gameObject);
+				UISystem.Instance.OnLoadOK(gameObject);
 			});
 		}
 	}

@@ -127,7 +127,7 @@ public abstract class UIWindow : UILayer
         isAtop = true;
         
         // 如果界面是新创建的，重置面板的状态
-        if (op.status == UISystem.Navigation.Status.WindowCreated)
+        if (op.status == UISystem.Navigation.Status.Create)
         {
             // Toggling each panel, including inactive ones, forces OnDisable and OnEnable so that
             // a freshly created window's panels reset their state.

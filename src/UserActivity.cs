@@ -1,5 +1,4 @@
 using UnityEngine;
-using LorriVan;
 using LitJson;
 
 public class UserActivity

@@ -1,7 +1,7 @@
 using System;
 
 using System.Linq;
-using GameServer;
+using static GameServer;
 using LitJson;
 using PP;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using System;
-using GameServer;
+using static GameServer;
 using LitJson;
 using PP;
 using UnityEngine;

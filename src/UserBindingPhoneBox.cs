@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using GameServer;
+using static GameServer;
 using LitJson;
 using PP;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using GameServer;
+using static GameServer;
 using LitJson;
 
 

@@ -1,4 +1,3 @@
-using RenvolixPlatform;
 using LitJson;
 using Newtonsoft.Json;
 using System;

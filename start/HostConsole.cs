@@ -1,0 +1,170 @@
+// The start (the host's part): the console that stands for the host's screen and input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+namespace Start
+{
+    public class HostConsole
+    {
+        /// <summary>Real milliseconds slept per frame: 60 frames a second in the start.</summary>
+        public int FrameSleepMs = 16;
+
+        /// <summary>Runs frames for the given seconds of game time.</summary>
+        public void Wait(float seconds)
+        {
+            int frames = Math.Max(1, (int)Math.Ceiling(seconds * 60f - 0.001f));
+            for (int i = 0; i < frames && !EngineLoop.QuitRequested; i++)
+            {
+                EngineLoop.Step();
+                if (FrameSleepMs > 0)
+                {
+                    Thread.Sleep(FrameSleepMs);
+                }
+            }
+        }
+
+        /// <summary>Runs one command line; returns what it prints, or null for quit.</summary>
+        public string Execute(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+            {
+                return "";
+            }
+            string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            switch (parts[0])
+            {
+                case "quit":
+                    return null;
+                case "show":
+                    return Show();
+                case "wait":
+                    Wait(parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 1f);
+                    return "";
+                case "click":
+                {
+                    GameObject target = parts.Length > 1 ? FindPath(line.Substring(6).Trim()) : null;
+                    if (target == null)
+                    {
+                        return "no active object " + line.Substring(5).Trim();
+                    }
+                    UICamera.Click(target);
+                    EngineLoop.Step();
+                    return "";
+                }
+                case "type":
+                {
+                    GameObject target = parts.Length > 1 ? FindPath(parts[1]) : null;
+                    UIInput input = target == null ? null : target.GetComponent<UIInput>();
+                    if (input == null)
+                    {
+                        return "no input " + (parts.Length > 1 ? parts[1] : "");
+                    }
+                    input.value = parts.Length > 2 ? parts[2] : "";
+                    EngineLoop.Step();
+                    return "";
+                }
+                default:
+                    return "unknown command " + parts[0] + " (show, click PATH, type PATH TEXT, wait SECONDS, quit)";
+            }
+        }
+
+        /// <summary>The active object at PATH under the UI camera, without making missing children.</summary>
+        public GameObject FindPath(string path)
+        {
+            Transform current = Camera();
+            if (current == null)
+            {
+                return null;
+            }
+            foreach (string name in path.Split('/'))
+            {
+                Transform next = null;
+                for (int i = 0; i < current.childCount && next == null; i++)
+                {
+                    Transform child = current.GetChild(i);
+                    if (child.name == name && child.gameObject.activeInHierarchy)
+                    {
+                        next = child;
+                    }
+                }
+                if (next == null)
+                {
+                    return null;
+                }
+                current = next;
+            }
+            return current.gameObject;
+        }
+
+        public string Show()
+        {
+            StringBuilder sb = new StringBuilder();
+            UISystem ui = UISystem.Instance;
+            List<string> windows = new List<string>();
+            ui.EachWindow((i, w) => windows.Add(w == null ? "?" : w.name));
+            sb.AppendLine("windows: " + string.Join(" > ", windows) + (ui.TopWindow != null ? "  (top: " + ui.TopWindow.name + ")" : ""));
+            List<string> boxes = new List<string>();
+            foreach (UIMessageBox box in UnityEngine.Object.FindObjectsOfType<UIMessageBox>())
+            {
+                boxes.Add(box.name);
+            }
+            sb.AppendLine("message boxes: " + string.Join(", ", boxes) + (ui.TopMessageBox != null ? "  (top: " + ui.TopMessageBox.name + ")" : ""));
+            Transform camera = Camera();
+            if (camera != null)
+            {
+                for (int i = 0; i < camera.childCount; i++)
+                {
+                    Describe(camera.GetChild(i), camera.GetChild(i).name, sb);
+                }
+            }
+            return sb.ToString().TrimEnd();
+        }
+
+        void Describe(Transform t, string path, StringBuilder sb)
+        {
+            if (!t.gameObject.activeInHierarchy)
+            {
+                return;
+            }
+            List<string> what = new List<string>();
+            UILabel label = t.GetComponent<UILabel>();
+            if (label != null && !string.IsNullOrEmpty(label.text))
+            {
+                what.Add("label \"" + label.text.Replace("\n", "\\n") + "\"");
+            }
+            UIInput input = t.GetComponent<UIInput>();
+            if (input != null)
+            {
+                what.Add("input \"" + input.value + "\"");
+            }
+            UISprite sprite = t.GetComponent<UISprite>();
+            if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
+            {
+                what.Add("sprite " + sprite.spriteName);
+            }
+            if (t.GetComponent<UIButtonMessage>() != null || t.GetComponent<UIButton>() != null)
+            {
+                what.Add("[button]");
+            }
+            if (what.Count > 0)
+            {
+                sb.AppendLine(path + ": " + string.Join(" ", what));
+            }
+            for (int i = 0; i < t.childCount; i++)
+            {
+                Describe(t.GetChild(i), path + "/" + t.GetChild(i).name, sb);
+            }
+        }
+
+        static Transform Camera()
+        {
+            UICamera camera = UISystem.Instance.uiCamera;
+            return camera == null ? null : camera.transform;
+        }
+    }
+}

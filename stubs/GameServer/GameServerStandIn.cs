@@ -1,0 +1,466 @@
+// Stand-in for the game's servers (not rebuilt): HTTP on 127.0.0.1 for the game server, passport and pay centre.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+
+namespace GameServerStandIns
+{
+    /// <summary>
+    /// One request as the stand-in understood it. Op is the game operation (do=Op) or the passport
+    /// serviceName; Form holds the form fields (unwrapped from the client's z/b transport form) or
+    /// the passport callPara fields; Query holds the query parameters (from the URL or from mzsg).
+    /// </summary>
+    public sealed record StandInRequest(string Method, string Path, string Op, IReadOnlyDictionary<string, string> Query, IReadOnlyDictionary<string, string> Form, string Body);
+
+    /// <summary>
+    /// Game server, passport and pay centre stand-in. Answers come from data/&lt;path&gt;/&lt;Op&gt;.json,
+    /// data/passport/&lt;serviceName&gt;.json and data/paycenter/&lt;serviceName&gt;.json; "{BASE}",
+    /// "{HOST}" and "{CHAT_PORT}" in a file are replaced by this server's values. Accounts, players
+    /// and nicknames are kept in memory. Every purchase or order answers unpaid.
+    /// </summary>
+    public class GameServerStandIn
+    {
+        class Account
+        {
+            public string UserName;
+            public string Password;
+            public string Uid;
+            public string Key;
+            public readonly Dictionary<string, string> Roles = new Dictionary<string, string>();
+        }
+
+        class Player
+        {
+            public string Uid;
+            public string NickName = "";
+            public string Sex = "0";
+        }
+
+        static readonly string[] RefusedNickWords = { "admin", "gm" };
+
+        readonly object m_objLock = new object();
+        readonly List<StandInRequest> m_listRequests = new List<StandInRequest>();
+        readonly Dictionary<string, Account> m_dictAccounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
+        readonly Dictionary<string, Player> m_dictPlayers = new Dictionary<string, Player>();
+        readonly Dictionary<string, Player> m_dictSessions = new Dictionary<string, Player>();
+        Player m_objLastPlayer;
+        int m_n32NextId = 10000;
+
+        HttpListener m_objListener;
+        ChatStandIn m_objChat;
+
+        public string BaseUrl { get; private set; }
+        public int Port { get; private set; }
+        public int ChatPort { get { return m_objChat == null ? 0 : m_objChat.Port; } }
+        public string DataRoot { get; set; }
+
+        /// <summary>Copy of every request received so far, oldest first.</summary>
+        public IReadOnlyList<StandInRequest> Requests
+        {
+            get { lock (m_objLock) { return m_listRequests.ToArray(); } }
+        }
+
+        /// <summary>Chat lines received from clients, as (uid, channel or target, content).</summary>
+        public IReadOnlyList<(string Uid, string Destination, string Content)> ChatMessages
+        {
+            get { return m_objChat == null ? Array.Empty<(string, string, string)>() : m_objChat.Messages; }
+        }
+
+        public GameServerStandIn(string dataRoot = null)
+        {
+            DataRoot = dataRoot ?? FindDataRoot();
+        }
+
+        /// <summary>Starts HTTP on 127.0.0.1 (a free port when 0) and chat on another free port; returns the base URL without a trailing slash.</summary>
+        public string Start(int port = 0)
+        {
+            m_objChat = new ChatStandIn();
+            m_objChat.Start();
+            for (int attempt = 0; ; attempt++)
+            {
+                int p = port != 0 ? port : FreePort();
+                var listener = new HttpListener();
+                listener.Prefixes.Add("http://127.0.0.1:" + p + "/");
+                try
+                {
+                    listener.Start();
+                }
+                catch (HttpListenerException)
+                {
+                    listener.Close();
+                    if (port != 0 || attempt > 10)
+                        throw;
+                    continue;
+                }
+                m_objListener = listener;
+                Port = p;
+                break;
+            }
+            BaseUrl = "http://127.0.0.1:" + Port;
+            var thread = new Thread(Serve) { IsBackground = true, Name = "GameServerStandIn" };
+            thread.Start();
+            return BaseUrl;
+        }
+
+        public void Stop()
+        {
+            if (m_objListener != null)
+            {
+                m_objListener.Close();
+                m_objListener = null;
+            }
+            if (m_objChat != null)
+            {
+                m_objChat.Stop();
+                m_objChat = null;
+            }
+        }
+
+        static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int p = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return p;
+        }
+
+        static string FindDataRoot()
+        {
+            string dir = AppContext.BaseDirectory;
+            if (Directory.Exists(Path.Combine(dir, "data", "passport")))
+                return Path.Combine(dir, "data");
+            for (var d = new DirectoryInfo(dir); d != null; d = d.Parent)
+            {
+                string candidate = Path.Combine(d.FullName, "stubs", "GameServer", "data");
+                if (Directory.Exists(candidate))
+                    return candidate;
+            }
+            return Path.Combine(dir, "data");
+        }
+
+        void Serve()
+        {
+            var listener = m_objListener;
+            while (listener != null && listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try
+                {
+                    ctx = listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                ThreadPool.QueueUserWorkItem(_ => Answer(ctx));
+            }
+        }
+
+        void Answer(HttpListenerContext ctx)
+        {
+            int status = 200;
+            string text;
+            try
+            {
+                string body;
+                using (var reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
+                    body = reader.ReadToEnd();
+                string sid = ctx.Request.Cookies["sid"]?.Value;
+                string path = "/" + string.Join("/", ctx.Request.Url.AbsolutePath.Split('/', StringSplitOptions.RemoveEmptyEntries));
+                text = Handle(ctx.Request.HttpMethod, path, ctx.Request.Url.Query, body, ref sid);
+                if (text == null)
+                {
+                    status = 404;
+                    text = "not found";
+                }
+                if (sid != null)
+                    ctx.Response.AppendHeader("Set-Cookie", "sid=" + sid + "; Path=/");
+            }
+            catch (Exception e)
+            {
+                status = 500;
+                text = e.ToString();
+            }
+            try
+            {
+                byte[] bytes = Encoding.UTF8.GetBytes(text);
+                ctx.Response.StatusCode = status;
+                ctx.Response.ContentType = status == 200 ? "application/json; charset=utf-8" : "text/plain";
+                ctx.Response.ContentLength64 = bytes.Length;
+                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                ctx.Response.Close();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>Answers one request; null means 404. Public so tests can call it without HTTP.</summary>
+        public string Handle(string method, string path, string query, string body, ref string sid)
+        {
+            if (path.EndsWith("/httpService.do", StringComparison.OrdinalIgnoreCase))
+                return HandlePassport(method, path, body);
+
+            if (!path.EndsWith(".php", StringComparison.OrdinalIgnoreCase))
+                return null;
+
+            var q = ParseUrlEncoded(query);
+            var form = ParseUrlEncoded(body);
+            if (form.TryGetValue("z", out string z))
+            {
+                var inner = Unwrap(z);
+                form = new Dictionary<string, string>();
+                foreach (var kv in inner)
+                {
+                    if (kv.Key == "mzsg")
+                        foreach (var p in ParseUrlEncoded(kv.Value?.ToString()))
+                            q[p.Key] = p.Value;
+                    else
+                        form[kv.Key] = kv.Value == null ? "" : (kv.Value is JsonValue v && v.TryGetValue(out string s) ? s : kv.Value.ToJsonString());
+                }
+            }
+            q.TryGetValue("do", out string op);
+            op ??= "";
+            string folder = path.Substring(1, path.Length - ".php".Length - 1);
+            Record(method, path, op, q, form, body);
+
+            lock (m_objLock)
+            {
+                Player player = null;
+                if (sid != null)
+                    m_dictSessions.TryGetValue(sid, out player);
+                player ??= m_objLastPlayer;
+
+                if (folder == "login" && op == "PassportLogin")
+                    return PassportLogin(form, ref sid);
+                if (folder == "user" && op == "EditNickName")
+                    return EditNickName(player, form);
+
+                JsonObject answer = Load(folder + "/" + op);
+                if (answer == null)
+                    return Fail("Unknown operation " + folder + ".php?do=" + op);
+                if (folder == "user" && op == "GetUserinfo" && player != null && answer["data"] is JsonObject info)
+                {
+                    info["Uid"] = player.Uid;
+                    info["NickName"] = player.NickName;
+                    info["Sex"] = player.Sex;
+                }
+                return answer.ToJsonString();
+            }
+        }
+
+        string PassportLogin(Dictionary<string, string> form, ref string sid)
+        {
+            form.TryGetValue("Password", out string ppUid);
+            form.TryGetValue("UserName", out string userName);
+            form.TryGetValue("key", out string key);
+            Account account = m_dictAccounts.Values.FirstOrDefault(a => a.Uid == ppUid && a.UserName == userName);
+            if (account == null || account.Key != key)
+                return Load("login/PassportLogin_refused")?.ToJsonString() ?? Fail("Login refused");
+            if (!m_dictPlayers.TryGetValue(account.Uid, out Player player))
+            {
+                player = new Player { Uid = (++m_n32NextId).ToString() };
+                m_dictPlayers[account.Uid] = player;
+            }
+            sid = Guid.NewGuid().ToString("N");
+            m_dictSessions[sid] = player;
+            m_objLastPlayer = player;
+            JsonObject answer = Load("login/PassportLogin") ?? new JsonObject { ["status"] = 1, ["data"] = new JsonObject() };
+            var data = (JsonObject)answer["data"];
+            data["Uid"] = player.Uid;
+            data["isSetNick"] = player.NickName.Length == 0 ? 1 : 0;
+            return answer.ToJsonString();
+        }
+
+        string EditNickName(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("NickName", out string nick);
+            nick = (nick ?? "").Trim();
+            bool taken = m_dictPlayers.Values.Any(p => p != player && string.Equals(p.NickName, nick, StringComparison.OrdinalIgnoreCase));
+            bool refused = nick.Length == 0 || taken || RefusedNickWords.Any(w => nick.Contains(w, StringComparison.OrdinalIgnoreCase));
+            if (player == null || refused)
+                return (Load(nick.Length == 0 ? "user/EditNickName_empty" : "user/EditNickName_refused") ?? JsonNode.Parse(Fail("Refused"))).ToJsonString();
+            player.NickName = nick;
+            if (form.TryGetValue("Sex", out string sex))
+                player.Sex = sex;
+            return (Load("user/EditNickName") ?? new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }).ToJsonString();
+        }
+
+        string HandlePassport(string method, string path, string body)
+        {
+            JsonObject req = null;
+            try
+            {
+                req = JsonNode.Parse(body) as JsonObject;
+            }
+            catch (Exception)
+            {
+            }
+            string service = req?["serviceName"]?.ToString() ?? "";
+            var para = new Dictionary<string, string>();
+            if (req?["callPara"] is JsonObject cp)
+                foreach (var kv in cp)
+                    para[kv.Key] = kv.Value?.ToString() ?? "";
+            Record(method, path, service, new Dictionary<string, string>(), para, body);
+
+            lock (m_objLock)
+            {
+                switch (service)
+                {
+                    case "activeGame":
+                        return ActiveGame(para);
+                    case "checkUserActivedJson":
+                        return CheckUserActived(para);
+                    case "startGuestJson":
+                        return StartGuest(para);
+                    case "changeGameServer":
+                        if (CurrentAccount(para) == null)
+                            return Load("passport/changeGameServer_refused").ToJsonString();
+                        return LoginAnswer("passport/changeGameServer", CurrentAccount(para));
+                    case "updateRoleInfo":
+                        if (CurrentAccount(para) != null && para.TryGetValue("selGsId", out string gsId) && para.TryGetValue("roleInfo", out string role))
+                            CurrentAccount(para).Roles[gsId] = role;
+                        break;
+                    case "getUsedGameServers":
+                        if (CurrentAccount(para) != null && CurrentAccount(para).Roles.Count > 0)
+                        {
+                            var used = new JsonArray();
+                            foreach (var kv in CurrentAccount(para).Roles)
+                                used.Add(new JsonObject { ["gsId"] = kv.Key, ["roleInfo"] = kv.Value });
+                            return new JsonObject { ["returnCode"] = "0", ["returnObjs"] = new JsonObject { ["GAME_SERVER"] = used.ToJsonString() } }.ToJsonString();
+                        }
+                        break;
+                }
+                JsonObject answer = Load("passport/" + service) ?? Load("paycenter/" + service);
+                if (answer != null)
+                    return answer.ToJsonString();
+                string lower = service.ToLowerInvariant();
+                if (lower.Contains("purchase") || lower.Contains("pay") || lower.Contains("consumption") || lower.Contains("notify") || lower.Contains("order"))
+                    return (Load("paycenter/_unpaid") ?? new JsonObject { ["returnCode"] = "90500", ["returnMsg"] = "not paid" }).ToJsonString();
+                return new JsonObject { ["returnCode"] = "99999", ["returnMsg"] = "Unknown service " + service }.ToJsonString();
+            }
+        }
+
+        Account m_objLastAccount;
+
+        /// <summary>The account named by callPara.identifier, else the one that logged in last (guests send no identifier).</summary>
+        Account CurrentAccount(Dictionary<string, string> para)
+        {
+            if (para.TryGetValue("identifier", out string id) && id != null && m_dictAccounts.TryGetValue(id, out Account account))
+                return account;
+            return m_objLastAccount;
+        }
+
+        string ActiveGame(Dictionary<string, string> para)
+        {
+            para.TryGetValue("userName", out string name);
+            para.TryGetValue("userPassword", out string pwd);
+            name ??= "";
+            if (m_dictAccounts.ContainsKey(name))
+                return Load("passport/activeGame_exists").ToJsonString();
+            var account = new Account { UserName = name, Password = pwd ?? "", Uid = (++m_n32NextId).ToString() };
+            m_dictAccounts[name] = account;
+            return LoginAnswer("passport/activeGame", account);
+        }
+
+        string CheckUserActived(Dictionary<string, string> para)
+        {
+            para.TryGetValue("userName", out string name);
+            para.TryGetValue("userPassword", out string pwd);
+            if (name == null || !m_dictAccounts.TryGetValue(name, out Account account) || account.Password != pwd)
+                return Load("passport/checkUserActivedJson_wrong").ToJsonString();
+            return LoginAnswer("passport/checkUserActivedJson", account);
+        }
+
+        string StartGuest(Dictionary<string, string> para)
+        {
+            para.TryGetValue("udid", out string udid);
+            string name = "guest_" + (udid ?? "").Replace(":", "");
+            if (!m_dictAccounts.TryGetValue(name, out Account account))
+            {
+                account = new Account { UserName = name, Password = null, Uid = (++m_n32NextId).ToString() };
+                m_dictAccounts[name] = account;
+            }
+            return LoginAnswer("passport/startGuestJson", account);
+        }
+
+        string LoginAnswer(string file, Account account)
+        {
+            account.Key = Guid.NewGuid().ToString("N");
+            m_objLastAccount = account;
+            JsonObject answer = Load(file);
+            FillAccount((JsonObject)answer["returnObjs"], account);
+            return answer.ToJsonString();
+        }
+
+        static void FillAccount(JsonObject objs, Account account)
+        {
+            objs["userName"] = account.UserName;
+            objs["U_ID"] = account.Uid;
+            objs["key"] = account.Key;
+            objs["timestamp"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
+        }
+
+        JsonObject Load(string name)
+        {
+            string file = Path.Combine(DataRoot, name + ".json");
+            if (!File.Exists(file))
+                return null;
+            string text = File.ReadAllText(file)
+                .Replace("{BASE}", BaseUrl)
+                .Replace("{HOST}", "127.0.0.1")
+                .Replace("{CHAT_PORT}", ChatPort.ToString());
+            return JsonNode.Parse(text) as JsonObject;
+        }
+
+        static string Fail(string message)
+        {
+            return new JsonObject { ["status"] = 0, ["message"] = message }.ToJsonString();
+        }
+
+        void Record(string method, string path, string op, Dictionary<string, string> query, Dictionary<string, string> form, string body)
+        {
+            lock (m_objLock)
+                m_listRequests.Add(new StandInRequest(method, path, op, query, form, body));
+        }
+
+        /// <summary>
+        /// The client's transport form: z = 5 random chars, one digit n, n random chars, then
+        /// base64 of zlib-compressed JSON (mzsg = the query string, other keys = form fields).
+        /// </summary>
+        static JsonObject Unwrap(string z)
+        {
+            int pos = z[5] - '0';
+            byte[] packed = Convert.FromBase64String(z.Substring(6 + pos).Replace(' ', '+'));
+            using var input = new MemoryStream(packed);
+            using Stream inflater = packed.Length > 1 && packed[0] == 0x78
+                ? new ZLibStream(input, CompressionMode.Decompress)
+                : new DeflateStream(input, CompressionMode.Decompress);
+            using var reader = new StreamReader(inflater, Encoding.UTF8);
+            return JsonNode.Parse(reader.ReadToEnd()) as JsonObject;
+        }
+
+        static Dictionary<string, string> ParseUrlEncoded(string text)
+        {
+            var result = new Dictionary<string, string>();
+            if (string.IsNullOrEmpty(text))
+                return result;
+            foreach (string pair in text.TrimStart('?').Split('&', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int eq = pair.IndexOf('=');
+                string k = eq < 0 ? pair : pair.Substring(0, eq);
+                string v = eq < 0 ? "" : pair.Substring(eq + 1);
+                result[WebUtility.UrlDecode(k)] = WebUtility.UrlDecode(v);
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,139 @@
+// Replacement for NGUI (outside UI library that can't be had here): UICamera, the UI event source; the host taps an object with UICamera.Click.
+using System.Collections.Generic;
+using UnityEngine;
+
+[RequireComponent(typeof(Camera))]
+public class UICamera : MonoBehaviour
+{
+    /// <summary>One touch (or the mouse): where it is and what it is on.</summary>
+    public class MouseOrTouch
+    {
+        public Vector2 pos;
+        public Vector2 delta;
+        public Vector2 totalDelta;
+        public GameObject current;
+        public GameObject pressed;
+        public float pressTime;
+    }
+
+    static readonly List<UICamera> s_listCameras = new List<UICamera>();
+    static GameObject s_selected;
+
+    public static UICamera current;
+    public static Camera currentCamera;
+    public static MouseOrTouch currentTouch;
+    public static int currentTouchID = -1;
+    public static Vector2 lastTouchPosition = Vector2.zero;
+    public static RaycastHit lastHit;
+    public static GameObject hoveredObject;
+
+    public LayerMask eventReceiverMask = -1;
+    Camera m_camera;
+
+    public Camera cachedCamera
+    {
+        get
+        {
+            if (m_camera == null)
+                m_camera = GetComponent<Camera>();
+            return m_camera;
+        }
+    }
+
+    /// <summary>The object that has the focus (an input being typed into, say); changing it sends OnSelect(false) / OnSelect(true).</summary>
+    public static GameObject selectedObject
+    {
+        get { return s_selected; }
+        set
+        {
+            if (s_selected == value)
+                return;
+            GameObject old = s_selected;
+            s_selected = value;
+            if (old != null)
+                old.SendMessage("OnSelect", false, SendMessageOptions.DontRequireReceiver);
+            if (s_selected != null && s_selected == value)
+                s_selected.SendMessage("OnSelect", true, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+
+    protected void Awake()
+    {
+        if (!s_listCameras.Contains(this))
+            s_listCameras.Add(this);
+        if (current == null)
+            current = this;
+        if (currentCamera == null)
+            currentCamera = cachedCamera;
+    }
+
+    protected void OnDestroy()
+    {
+        s_listCameras.Remove(this);
+        if (current == this)
+            current = s_listCameras.Count > 0 ? s_listCameras[0] : null;
+        if (currentCamera == m_camera)
+            currentCamera = current != null ? current.cachedCamera : null;
+    }
+
+    /// <summary>
+    /// Host entry: a tap on go as the player makes it. Nothing happens when go is inactive, its
+    /// collider is switched off or its UIButton is disabled; otherwise go gets OnPress(true), the
+    /// selection, OnPress(false) and OnClick, with currentTouch, lastHit and lastTouchPosition set.
+    /// </summary>
+    public static bool Click(GameObject go)
+    {
+        if (!CanTap(go))
+            return false;
+        s_listCameras.RemoveAll(c => c == null);
+        foreach (UICamera cam in s_listCameras)
+        {
+            if (cam.isActiveAndEnabled && (cam.eventReceiverMask & (1 << go.layer)) != 0)
+            {
+                current = cam;
+                break;
+            }
+        }
+        if (current != null)
+            currentCamera = current.cachedCamera;
+        Vector3 world = go.transform.position;
+        Vector3 screen = currentCamera != null ? currentCamera.WorldToScreenPoint(world) : world;
+        currentTouchID = -1;
+        currentTouch = new MouseOrTouch
+        {
+            pos = screen,
+            current = go,
+            pressed = go,
+            pressTime = Time.realtimeSinceStartup,
+        };
+        lastTouchPosition = screen;
+        lastHit = new RaycastHit { point = world, collider = NGUITools.Peek<Collider>(go) };
+        hoveredObject = go;
+
+        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        selectedObject = go;
+        if (go != null)
+            go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        if (go != null && go.activeInHierarchy)
+            go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        return true;
+    }
+
+    /// <summary>Whether a tap can reach go: active, no switched-off collider, no disabled UIButton.</summary>
+    public static bool CanTap(GameObject go)
+    {
+        if (go == null || !go.activeInHierarchy)
+            return false;
+        Collider[] colliders = go.GetComponents<Collider>();
+        if (colliders.Length > 0)
+        {
+            bool on = false;
+            foreach (Collider c in colliders)
+                on |= c.enabled;
+            if (!on)
+                return false;
+        }
+        UIButton button = NGUITools.Peek<UIButton>(go);
+        return button == null || button.isEnabled;
+    }
+}

@@ -1,0 +1,147 @@
+// Stand-in for UnityEngine (the engine is not rebuilt): cameras, renderers, materials and shaders that keep their values; nothing draws.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum CameraClearFlags
+    {
+        Skybox = 1,
+        SolidColor = 2,
+        Depth = 3,
+        Nothing = 4
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) => new Shader { name = name };
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, float> m_dicFloats = new Dictionary<string, float>();
+        readonly Dictionary<string, Color> m_dicColors = new Dictionary<string, Color>();
+        readonly Dictionary<string, Texture> m_dicTextures = new Dictionary<string, Texture>();
+
+        public Material()
+        {
+        }
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            m_dicFloats = new Dictionary<string, float>(source.m_dicFloats);
+            m_dicColors = new Dictionary<string, Color>(source.m_dicColors);
+            m_dicTextures = new Dictionary<string, Texture>(source.m_dicTextures);
+            renderQueue = source.renderQueue;
+        }
+
+        public Shader shader { get; set; }
+        public int renderQueue { get; set; }
+
+        public Color color
+        {
+            get => GetColor("_Color");
+            set => SetColor("_Color", value);
+        }
+
+        public Texture mainTexture
+        {
+            get => GetTexture("_MainTex");
+            set => SetTexture("_MainTex", value);
+        }
+
+        public void SetFloat(string name, float value) => m_dicFloats[name] = value;
+        public float GetFloat(string name) => m_dicFloats.TryGetValue(name, out float v) ? v : 0f;
+        public void SetVector(string name, Vector4 value) => SetColor(name, value);
+        public void SetColor(string name, Color value) => m_dicColors[name] = value;
+        public Color GetColor(string name) => m_dicColors.TryGetValue(name, out Color v) ? v : Color.white;
+        public void SetTexture(string name, Texture value) => m_dicTextures[name] = value;
+        public Texture GetTexture(string name) => m_dicTextures.TryGetValue(name, out Texture v) ? v : null;
+
+        public void CopyPropertiesFromMaterial(Material source)
+        {
+            foreach (var kv in source.m_dicFloats)
+                m_dicFloats[kv.Key] = kv.Value;
+            foreach (var kv in source.m_dicColors)
+                m_dicColors[kv.Key] = kv.Value;
+            foreach (var kv in source.m_dicTextures)
+                m_dicTextures[kv.Key] = kv.Value;
+        }
+    }
+
+    // Screen and world space are taken as the same space.
+    public class Camera : Behaviour
+    {
+        public static Camera main { get; set; }
+        public static Camera current { get; set; }
+
+        public float orthographicSize { get; set; } = 5f;
+        public bool orthographic { get; set; }
+        public int cullingMask { get; set; } = -1;
+        public float depth { get; set; }
+        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public Color backgroundColor { get; set; }
+        public RenderTexture targetTexture { get; set; }
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+        public bool useOcclusionCulling { get; set; } = true;
+        public int pixelWidth => (int)pixelRect.width;
+        public int pixelHeight => (int)pixelRect.height;
+        public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
+
+        public Vector3 WorldToScreenPoint(Vector3 position) => position;
+        public Vector3 ScreenToWorldPoint(Vector3 position) => position;
+        public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
+        public Ray ScreenPointToRay(Vector3 position) => new Ray(position, Vector3.forward);
+
+        public void Render()
+        {
+        }
+    }
+
+    public class Renderer : Component
+    {
+        Material[] m_materials = new Material[0];
+
+        public bool enabled { get; set; } = true;
+        public int sortingOrder { get; set; }
+
+        public Material sharedMaterial
+        {
+            get => m_materials.Length > 0 ? m_materials[0] : null;
+            set => m_materials = new[] { value };
+        }
+
+        public Material material
+        {
+            get => sharedMaterial;
+            set => sharedMaterial = value;
+        }
+
+        public Material[] sharedMaterials
+        {
+            get => m_materials;
+            set => m_materials = value ?? new Material[0];
+        }
+
+        public Material[] materials
+        {
+            get => m_materials;
+            set => m_materials = value ?? new Material[0];
+        }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    public class MeshFilter : Component
+    {
+    }
+}

@@ -1,0 +1,355 @@
+// Stand-in for UnityEngine (the engine is not rebuilt): Resources, giving placeholder prefabs from Resources/prefabs.txt and blank assets.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class ResourceRequest : AsyncOperation
+    {
+        public Object asset { get; internal set; }
+    }
+
+    public static class Resources
+    {
+        const int MaxPlaceholderDepth = 4;
+
+        static string s_strRootPath;
+        static Dictionary<string, List<string>> s_dictLines;
+        static readonly Dictionary<string, GameObject> s_dictPrefabs = new Dictionary<string, GameObject>();
+        static readonly Dictionary<(string, Type), Object> s_dictAssets = new Dictionary<(string, Type), Object>();
+        static readonly Stack<Type> s_stackFilling = new Stack<Type>();
+        static Dictionary<string, Type> s_dictTypes;
+
+        /// <summary>The folder holding prefabs.txt; the host may set it (default: the first folder named Resources holding prefabs.txt, searching upward from the program's folder).</summary>
+        public static string rootPath
+        {
+            get
+            {
+                if (s_strRootPath == null)
+                {
+                    for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+                    {
+                        string candidate = Path.Combine(d.FullName, "Resources");
+                        if (File.Exists(Path.Combine(candidate, "prefabs.txt")))
+                        {
+                            s_strRootPath = candidate;
+                            break;
+                        }
+                    }
+                }
+                return s_strRootPath;
+            }
+            set
+            {
+                s_strRootPath = value;
+                ClearCache();
+            }
+        }
+
+        public static Object Load(string path)
+        {
+            return Load(path, typeof(Object));
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return Load(path, typeof(T)) as T;
+        }
+
+        // A listed path gives its placeholder prefab (or a component of it); a text file Resources/PATH.* gives
+        // a TextAsset; otherwise a blank asset of a requested asset or component type, and null for GameObject or no type.
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (string.IsNullOrEmpty(path))
+                return null;
+            Type type = systemTypeInstance ?? typeof(Object);
+            path = path.Replace('\\', '/');
+            GameObject prefab = Prefab(path);
+            if (prefab != null)
+            {
+                if (type.IsInstanceOfType(prefab))
+                    return prefab;
+                if (typeof(Component).IsAssignableFrom(type))
+                    return prefab.GetComponent(type);
+            }
+            Object asset;
+            if (s_dictAssets.TryGetValue((path, type), out asset))
+                return asset;
+            string file = type.IsAssignableFrom(typeof(TextAsset)) ? TextFile(path) : null;
+            if (file != null)
+            {
+                asset = new TextAsset(File.ReadAllText(file));
+                asset.name = Path.GetFileNameWithoutExtension(file);
+                s_dictAssets[(path, type)] = asset;
+                return asset;
+            }
+            if (type.IsAssignableFrom(typeof(GameObject)))
+            {
+                Debug.LogWarning("Resources.Load: no line for \"" + path + "\" in prefabs.txt");
+                return null;
+            }
+            string name = path.Substring(path.LastIndexOf('/') + 1);
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                if (!CanAddToPlaceholder(type))
+                    return null;
+                GameObject holder = GameObject.CreateDetached(name);
+                holder.m_bPrefab = true;
+                holder.m_bPlaceholder = true;
+                asset = holder.AddComponent(type);
+            }
+            else
+            {
+                asset = Blank(type);
+                if (asset == null)
+                    return null;
+                asset.name = name;
+            }
+            s_dictAssets[(path, type)] = asset;
+            return asset;
+        }
+
+        // A text file kept under Resources/ for this path (any extension).
+        static string TextFile(string path)
+        {
+            if (rootPath == null)
+                return null;
+            string dir = Path.GetDirectoryName(Path.Combine(rootPath, path));
+            string name = Path.GetFileName(path);
+            if (!Directory.Exists(dir))
+                return null;
+            foreach (string f in Directory.GetFiles(dir, name + ".*"))
+            {
+                if (Path.GetFileNameWithoutExtension(f) == name)
+                    return f;
+            }
+            return null;
+        }
+
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object
+        {
+            var request = new ResourceRequest();
+            EngineLoop.Post(() =>
+            {
+                request.asset = Load(path, typeof(T));
+                request.SetDone();
+            });
+            return request;
+        }
+
+        public static void UnloadAsset(Object assetToUnload)
+        {
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            var op = new AsyncOperation();
+            op.SetDone();
+            return op;
+        }
+
+        internal static void ClearCache()
+        {
+            foreach (GameObject go in s_dictPrefabs.Values)
+                Object.DestroyNow(go);
+            foreach (Object o in s_dictAssets.Values)
+                Object.DestroyNow(o is Component c ? c.gameObject : o);
+            s_dictPrefabs.Clear();
+            s_dictAssets.Clear();
+            s_dictLines = null;
+        }
+
+        // ---- prefabs.txt ----
+
+        static void ReadLines()
+        {
+            s_dictLines = new Dictionary<string, List<string>>();
+            string file = rootPath == null ? null : Path.Combine(rootPath, "prefabs.txt");
+            if (file == null || !File.Exists(file))
+            {
+                Debug.LogWarning("Resources: prefabs.txt not found (Resources.rootPath = " + rootPath + ")");
+                return;
+            }
+            foreach (string raw in File.ReadAllLines(file))
+            {
+                string line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                    continue;
+                string[] parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                List<string> tokens;
+                if (!s_dictLines.TryGetValue(parts[0], out tokens))
+                    s_dictLines[parts[0]] = tokens = new List<string>();
+                for (int i = 1; i < parts.Length; i++)
+                    tokens.Add(parts[i]);
+            }
+        }
+
+        static GameObject Prefab(string path)
+        {
+            if (s_dictLines == null)
+                ReadLines();
+            List<string> tokens;
+            if (!s_dictLines.TryGetValue(path, out tokens))
+                return null;
+            GameObject go;
+            if (s_dictPrefabs.TryGetValue(path, out go) && go != null)
+                return go;
+            go = GameObject.CreateDetached(path.Substring(path.LastIndexOf('/') + 1));
+            go.m_bPrefab = true;
+            go.m_bPlaceholder = true;
+            s_dictPrefabs[path] = go;
+            Type message = FindType("UIButtonMessage");
+            Type collider = FindType("BoxCollider");
+            foreach (string token in tokens)
+            {
+                int eq = token.IndexOf('=');
+                if (eq < 0)
+                    continue;
+                GameObject button = go.transform.Find(token.Substring(0, eq)).gameObject;
+                string method = token.Substring(eq + 1);
+                if (collider != null && button.FindComponent(collider) == null)
+                    button.AddComponent(collider);
+                if (message != null)
+                {
+                    button.AddComponent(message, c =>
+                    {
+                        message.GetField("target")?.SetValue(c, go);
+                        message.GetField("functionName")?.SetValue(c, method);
+                    });
+                }
+            }
+            foreach (string token in tokens)
+            {
+                if (token.IndexOf('=') >= 0)
+                    continue;
+                Type t = FindType(token);
+                if (t == null || !typeof(Component).IsAssignableFrom(t))
+                    Debug.LogWarning("prefabs.txt: unknown component " + token + " on " + path);
+                else if (go.FindComponent(t) == null)
+                    go.AddComponent(t);
+            }
+            return go;
+        }
+
+        static Type FindType(string name)
+        {
+            if (s_dictTypes == null)
+            {
+                s_dictTypes = new Dictionary<string, Type>();
+                foreach (Type t in typeof(Resources).Assembly.GetTypes())
+                {
+                    if (t.FullName != null)
+                        s_dictTypes[t.FullName] = t;
+                }
+                foreach (Type t in typeof(Resources).Assembly.GetTypes())
+                {
+                    if (!s_dictTypes.ContainsKey(t.Name) && typeof(Component).IsAssignableFrom(t))
+                        s_dictTypes[t.Name] = t;
+                }
+            }
+            Type found;
+            s_dictTypes.TryGetValue(name, out found);
+            return found;
+        }
+
+        // A blank instance of an asset type (a concrete subclass for an abstract one).
+        static Object Blank(Type type)
+        {
+            if (type.IsAbstract)
+            {
+                Type best = null;
+                foreach (Type t in typeof(Resources).Assembly.GetTypes())
+                {
+                    if (!t.IsAbstract && type.IsAssignableFrom(t) && t.Name.StartsWith(type.Name) && (best == null || t.Name.Length < best.Name.Length))
+                        best = t;
+                }
+                if (best == null)
+                    return null;
+                type = best;
+            }
+            ConstructorInfo ctor = null;
+            foreach (ConstructorInfo c in type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (ctor == null || c.GetParameters().Length < ctor.GetParameters().Length)
+                    ctor = c;
+            }
+            if (ctor == null)
+                return null;
+            ParameterInfo[] ps = ctor.GetParameters();
+            var args = new object[ps.Length];
+            for (int i = 0; i < ps.Length; i++)
+                args[i] = ps[i].ParameterType.IsValueType ? Activator.CreateInstance(ps[i].ParameterType) : null;
+            try
+            {
+                return (Object)ctor.Invoke(args);
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning("Resources: cannot make a blank " + type.Name + ": " + e.Message);
+                return null;
+            }
+        }
+
+        // ---- placeholders ----
+
+        internal static bool CanAddToPlaceholder(Type type)
+        {
+            return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters
+                && type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour) && type != typeof(Transform);
+        }
+
+        internal static Transform MakePlaceholderChild(Transform parent, string name, bool forField)
+        {
+            GameObject go = GameObject.CreateDetached(name);
+            go.m_bPlaceholder = true;
+            go.m_nPlaceholderDepth = parent.gameObject.m_nPlaceholderDepth + (forField ? 1 : 0);
+            go.layer = parent.gameObject.layer;
+            go.transform.AttachTo(parent, false);
+            return go.transform;
+        }
+
+        // Fills a new placeholder component's null GameObject/Component fields (public or [SerializeField])
+        // with blank placeholder children named after the fields.
+        internal static void FillPlaceholderFields(Component c)
+        {
+            GameObject go = c.gameObject;
+            if (go.m_nPlaceholderDepth >= MaxPlaceholderDepth || c is Transform)
+                return;
+            s_stackFilling.Push(c.GetType());
+            try
+            {
+                foreach (FieldInfo f in Object.UserFields(c.GetType()))
+                {
+                    Type ft = f.FieldType;
+                    bool component = typeof(Component).IsAssignableFrom(ft);
+                    if (f.IsInitOnly || (!component && ft != typeof(GameObject)) || (component && ft != typeof(Transform) && !CanAddToPlaceholder(ft)))
+                        continue;
+                    if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(NonSerializedAttribute), true))
+                        continue;
+                    if (f.GetValue(c) != null || Filling(ft))
+                        continue;
+                    Transform child = go.transform.FindDirect(f.Name) ?? MakePlaceholderChild(go.transform, f.Name, true);
+                    object value = ft == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(ft);
+                    f.SetValue(c, value);
+                }
+            }
+            finally
+            {
+                s_stackFilling.Pop();
+            }
+        }
+
+        // True when a component of this type is already being filled further up (no endless chains).
+        static bool Filling(Type ft)
+        {
+            foreach (Type t in s_stackFilling)
+            {
+                if (ft.IsAssignableFrom(t))
+                    return true;
+            }
+            return false;
+        }
+    }
+}
