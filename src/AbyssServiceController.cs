@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Threading;
 using Newtonsoft.Json;
+using ZFramework.Utilities;
 /// <summary>
 /// Static client for the mode's server calls. Every endpoint goes through Post, which sends one
 /// request at a time in call order and returns the raw response for the caller to parse.

@@ -46,7 +46,7 @@ public class AccountManageMessagebox : UIMessageBox
     private int countTime = 60;
 
     private float messageTime;
-    public void Init(bool isRegister)
+    public void Init(bool isRegister = false)
     {
         m_objAccount.label.text = m_pobjmainMessagebox.GetComponentInChildren<PwdLogin_Login>().m_objAccount.text;
         m_pobjRegisterPanel.gameObject.SetActive(false);

@@ -25,7 +25,7 @@ public class ActionBuffRemove : BattleAction
 		// A card not on the battlefield keeps the current focus index, so focusing causes no
 		// scroll.
 		int nFocusIndex = battleGround.BattleAreaFocusIndex;
-		if (card.m_eStatus == CardData.Status.Fighting)
+		if (card.m_eStatus == FighterBase.CardData.Status.Fighting)
 		{
 			nFocusIndex = card.currFighter.GetBattleCardIndex(card);
 		}

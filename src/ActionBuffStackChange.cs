@@ -31,7 +31,7 @@ public class ActionBuffStackChange : BattleAction
 			return;
 		}
 		int nFocusIndex = battleGround.BattleAreaFocusIndex;
-		if (card.m_eStatus == CardData.Status.Fighting)
+		if (card.m_eStatus == FighterBase.CardData.Status.Fighting)
 		{
 			nFocusIndex = card.currFighter.GetBattleCardIndex(card);
 		}

@@ -64,7 +64,7 @@ public class ActionCardMove : BattleAction
 		}
 		// TryAddCard runs first so a card arriving from outside known zones can be found.
 		TryAddCard();
-		CardData card = FindCard(UUID);
+		FighterBase.CardData card = FindCard(UUID);
 		if (card == null)
 		{
 			UnityEngine.Debug.LogErrorFormat("卡牌{0} 移动失败: 卡牌未找到", UUID);
@@ -78,26 +78,26 @@ public class ActionCardMove : BattleAction
 		{
 			fromArea = (int)GetExtra("from");
 		}
-		CardData.Status tostatus = CardData.Status.Instock;
+		FighterBase.CardData.Status tostatus = FighterBase.CardData.Status.Instock;
 		switch (areaCode)
 		{
 		case AreaCode.AreaLibrary:
-			tostatus = CardData.Status.Instock;
+			tostatus = FighterBase.CardData.Status.Instock;
 			break;
 		case AreaCode.AreaHand:
-			tostatus = CardData.Status.Waiting;
+			tostatus = FighterBase.CardData.Status.Waiting;
 			break;
 		case AreaCode.AreaBattlefield:
-			tostatus = CardData.Status.Fighting;
+			tostatus = FighterBase.CardData.Status.Fighting;
 			break;
 		case AreaCode.AreaGraveyard:
-			tostatus = CardData.Status.Cemetery;
+			tostatus = FighterBase.CardData.Status.Cemetery;
 			break;
 		case AreaCode.AreaExile:
-			tostatus = CardData.Status.Instock;
+			tostatus = FighterBase.CardData.Status.Instock;
 			break;
 		case AreaCode.AreaScratch:
-			tostatus = CardData.Status.Instock;
+			tostatus = FighterBase.CardData.Status.Instock;
 			break;
 		default:
 			UnityEngine.Debug.LogErrorFormat("卡牌{0} 移动失败: 目标区域{1}未知", UUID, Value);
@@ -108,7 +108,7 @@ public class ActionCardMove : BattleAction
 		int nFocusIndex = 0;
 		bool playEnterVFX = false;
 		// A card leaving the battlefield needs focus on its current slot.
-		if (card.m_eStatus == CardData.Status.Fighting)
+		if (card.m_eStatus == FighterBase.CardData.Status.Fighting)
 		{
 			needFocus = true;
 			nFocusIndex = card.currFighter.GetBattleCardIndex(card);
@@ -168,17 +168,17 @@ public class ActionCardMove : BattleAction
 	/// <summary>
 	/// Same zone-to-status mapping as in Work, with unknown codes as Instock.
 	/// </summary>
-	public static CardData.Status AreaCodeToStatus(AreaCode area)
+	public static FighterBase.CardData.Status AreaCodeToStatus(AreaCode area)
 	{
 		return area switch
 		{
-			AreaCode.AreaLibrary => CardData.Status.Instock, 
-			AreaCode.AreaHand => CardData.Status.Waiting, 
-			AreaCode.AreaBattlefield => CardData.Status.Fighting, 
-			AreaCode.AreaGraveyard => CardData.Status.Cemetery, 
-			AreaCode.AreaExile => CardData.Status.Instock, 
-			AreaCode.AreaScratch => CardData.Status.Instock, 
-			_ => CardData.Status.Instock, 
+			AreaCode.AreaLibrary => FighterBase.CardData.Status.Instock, 
+			AreaCode.AreaHand => FighterBase.CardData.Status.Waiting, 
+			AreaCode.AreaBattlefield => FighterBase.CardData.Status.Fighting, 
+			AreaCode.AreaGraveyard => FighterBase.CardData.Status.Cemetery, 
+			AreaCode.AreaExile => FighterBase.CardData.Status.Instock, 
+			AreaCode.AreaScratch => FighterBase.CardData.Status.Instock, 
+			_ => FighterBase.CardData.Status.Instock, 
 		};
 	}
 }

@@ -34,7 +34,7 @@ public class ActionSpellCast : BattleAction
 		// Rune ids are recognised by containing "rune".
 		if (UUID.Contains("rune"))
 		{
-			RuneData runeData = FindRune(UUID);
+			FighterBase.RuneData runeData = FindRune(UUID);
 			if (runeData == null)
 			{
 				DebugLog.LogError("Error: Rune " + UUID + " not found");
@@ -54,7 +54,7 @@ public class ActionSpellCast : BattleAction
 			OnFinish();
 			return;
 		}
-		CardData card = FindCard(UUID);
+		FighterBase.CardData card = FindCard(UUID);
 		if (card == null)
 		{
 			DebugLog.LogError("Error: Card " + UUID + " not found");
@@ -64,7 +64,7 @@ public class ActionSpellCast : BattleAction
 		FightCard fightcard = null;
 		// Cards off the battlefield keep the current focus and get no attack pose.
 		int nFocusIndex = battleGround.BattleAreaFocusIndex;
-		if (card.m_eStatus == CardData.Status.Fighting)
+		if (card.m_eStatus == FighterBase.CardData.Status.Fighting)
 		{
 			nFocusIndex = card.currFighter.GetBattleCardIndex(card);
 			fightcard = card.FightCard;
@@ -130,7 +130,7 @@ public class ActionSpellCast : BattleAction
 		}
 	}
 
-	private async Task playCastNamingEffectOnCard(CardData card)
+	private async Task playCastNamingEffectOnCard(FighterBase.CardData card)
 	{
 		int spellEffect = GetExtraInt("spell_effect");
 		if (spellEffect >= 0)
@@ -161,11 +161,11 @@ public class ActionSpellCast : BattleAction
 			BattleGroundCastEffect battleGroundCastEffect;
 			// The name shows on the card in hand or battlefield, on the graveyard in the cemetery,
 			// otherwise on the head.
-			if (card.m_eStatus == CardData.Status.Waiting || card.m_eStatus == CardData.Status.Fighting)
+			if (card.m_eStatus == FighterBase.CardData.Status.Waiting || card.m_eStatus == FighterBase.CardData.Status.Fighting)
 			{
 				battleGroundCastEffect = card.FightCard.GetComponentInChildren<BattleGroundCastEffectManager>().createEffect();
 			}
-			else if (card.m_eStatus == CardData.Status.Cemetery)
+			else if (card.m_eStatus == FighterBase.CardData.Status.Cemetery)
 			{
 				battleGroundCastEffect = card.currFighter.transform.Find("Cemetery").GetComponentInChildren<BattleGroundCastEffectManager>().createEffect();
 			}
@@ -180,7 +180,7 @@ public class ActionSpellCast : BattleAction
 		}
 	}
 
-	private async Task playCastEffectOnCard(CardData card)
+	private async Task playCastEffectOnCard(FighterBase.CardData card)
 	{
 		int vfx;
 		if ((vfx = GetExtraInt("vfx")) != 0 && !(card.FightCard == null))

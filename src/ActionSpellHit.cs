@@ -23,7 +23,7 @@ public class ActionSpellHit : BattleAction
 		// Basic attacks use a claw visual for races "3" and "4", otherwise a weapon visual.
 		if (GetExtraInt("spell_effect") == 10000 || OP == OpCode.OP_Attack)
 		{
-			CardData cardData = FindCard(UUID);
+			FighterBase.CardData cardData = FindCard(UUID);
 			if (cardData == null)
 			{
 				DebugLog.LogError("Error: Card " + UUID + " not found");
@@ -51,7 +51,7 @@ public class ActionSpellHit : BattleAction
 		m_n32FinishCount = 0;
 		foreach (string targetId in Target)
 		{
-			CardData pobjTargetCard;
+			FighterBase.CardData pobjTargetCard;
 			if (targetId == "atk" || targetId == "def")
 			{
 				FighterBase tar = ((targetId == "atk") ? battleGround.Attacker : battleGround.Defender);
@@ -75,7 +75,7 @@ public class ActionSpellHit : BattleAction
 			{
 				DebugLog.LogError("Error: Card " + targetId.ToString() + " be attacked not found");
 			}
-			else if (pobjTargetCard.m_eStatus == CardData.Status.Fighting)
+			else if (pobjTargetCard.m_eStatus == FighterBase.CardData.Status.Fighting)
 			{
 				int nFocusIndex = pobjTargetCard.currFighter.GetBattleCardIndex(pobjTargetCard);
 				m_n32FinishCount++;
@@ -100,7 +100,7 @@ public class ActionSpellHit : BattleAction
 					});
 				});
 			}
-			else if (pobjTargetCard.m_eStatus == CardData.Status.Cemetery)
+			else if (pobjTargetCard.m_eStatus == FighterBase.CardData.Status.Cemetery)
 			{
 				m_n32FinishCount++;
 				pobjTargetCard.currFighter.CreateTombEffect(vfx, delegate(Effect effect)
@@ -115,7 +115,7 @@ public class ActionSpellHit : BattleAction
 					}
 				});
 			}
-			else if (pobjTargetCard.m_eStatus == CardData.Status.Waiting)
+			else if (pobjTargetCard.m_eStatus == FighterBase.CardData.Status.Waiting)
 			{
 				m_n32FinishCount++;
 				pobjTargetCard.FightCard.CreateEffect(vfx, delegate(Effect effect)

@@ -5,6 +5,13 @@ public class AgreeCancelBox : UIMessageBox
 {
     public GameObject info;
     public StringIDLabel m_pobjLabel;
+
+    // Callback codes: 0 for cancel, 1 for confirm.
+    public enum BoxStatus
+    {
+        cancel,
+        sure
+    }
     
     /// <summary>
     /// The label is looked up here on each call, so Init must run before Format.
@@ -15,7 +22,7 @@ public class AgreeCancelBox : UIMessageBox
 		m_pobjLabel.stringID = strInfo_id;
     }
     
-    public void Format(string[] paramList)
+    public void Format(params string[] paramList)
     {
         m_pobjLabel.Format(paramList);
     }

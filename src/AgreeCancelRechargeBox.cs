@@ -9,7 +9,14 @@ public class AgreeCancelRechargeBox : UIMessageBox
     public UITexture m_pobjIcon;
 	public GameObject m_pobjRebate;
     
-    public void Init(string stringID, string[] paramList)
+    public enum BoxStatus
+    {
+        cancel,
+        sure,
+        recharge
+    }
+
+    public void Init(string stringID, params string[] paramList)
     {
         m_pobjLabel.stringID = stringID;
         // A null paramList leaves the label unformatted. The one-argument Init relies on this.

@@ -7,7 +7,7 @@ public class AlphaBox : UIMessageBox
     public GameObject info;
     public GameObject hint_hd;
     
-    public void Init(string strInfo_id , string strHints_id)
+    public void Init(string strInfo_id , string strHints_id = "dialog_sclose")
     {
         info.GetComponent<StringIDLabel>().stringID = strInfo_id;
         hints.GetComponent<StringIDLabel>().stringID = strHints_id;
@@ -19,7 +19,7 @@ public class AlphaBox : UIMessageBox
         }
     }
 
-    public void setFormatInfo(string[] format)
+    public void setFormatInfo(params string[] format)
     {
         info.GetComponent<StringIDLabel>().Format(format);
     }

@@ -245,7 +245,7 @@ public class ArenakingArenaHall : UIWindow
 			{
 				strGroupId = "";
 			}
-			component2.Init(bShowCards, strGroupId, bUseArenaking: true);
+			component2.Init(bShowCards, strGroupId, true);
 		});
 	}
 
@@ -254,7 +254,7 @@ public class ArenakingArenaHall : UIWindow
 		UISystem.Instance.CreateWindow("GUI/Arenaking/ArenakingGetCard", delegate(UIWindow layer)
 		{
 			UIArenakingGetCard component = layer.GetComponent<UIArenakingGetCard>();
-			component.Init(m_UserFightInfoData, bArenking: true);
+			component.Init(m_UserFightInfoData, true);
 		});
 	}
 

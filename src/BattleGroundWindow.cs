@@ -414,7 +414,7 @@ public class BattleGroundWindow : BattleGroundBase
                     MainInterface.Instace.isFightFail = true;
                 }
                 msgBox.Init(IsMeWinner);
-                if (battleType == BattleType.Normal || battleType == BattleType.StageCounter)
+                if (battleType == BattleType.Stage || battleType == BattleType.StageCounter)
                 {
                     int coins = 0;
                     int exp = 0;

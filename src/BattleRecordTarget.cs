@@ -27,7 +27,7 @@ public class BattleRecordTarget : MonoBehaviour {
     {
         m_JsData = data;
         m_objInterfaceScript = script;
-        m_labelTime.text = StorageData.Common.GetTime(data["Time"].ToString()).ToString();
+        m_labelTime.text = Common.GetTime(data["Time"].ToString()).ToString();
         m_labelName.text = data["NickName"].ToString();
         m_labelLevel.text = "LV."+(data["Level"].ToString());
         ResourceSystem.LoadAsync(Common.GetCardHeadPath(data["Avatar"].ToString(), data["Sex"].ToString()),(Object texture)=> {

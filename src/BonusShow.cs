@@ -30,7 +30,7 @@ public class BonusShow
 	/// Shows every queued reward as its own message box and empties the queue. With nothing queued,
 	/// the finish handlers and callback run at once and callback gets 1.
 	/// </summary>
-	public static void Show(Action<int> callback)
+	public static void Show(Action<int> callback = null)
 	{
 		UILayer.ZOrder Zorder = UILayer.ZOrder.Layer_MessageBox_Low;
 		if (m_queueBonus.Count == 0)

@@ -142,7 +142,7 @@ public class CapsuleToy : UIWindow
 		}
 		else if (text == "10")
 		{
-			this.m_bestAwardItem.Init(choiceFinalAwardIndex, showNumTag: true);
+			this.m_bestAwardItem.Init(choiceFinalAwardIndex, true);
 			this.m_bestAwardName.text = Common.GetAwardNameByAwardType(text, text2);
 			this.m_bestAwardItem.gameObject.SetActive(true);
 			this.m_bestAwardName.gameObject.SetActive(true);
@@ -200,7 +200,7 @@ public class CapsuleToy : UIWindow
 			{
 				text = Common.FillString(_message, this.capsuleToyData["ResetConsume"].ToString());
 			}
-			consumeBox.Init(text, "00", showNumBt: true, "", "", delegate(int ret)
+			consumeBox.Init(text, "00", true, "", "", delegate(int ret)
 			{
 				// Only result 2 from the consume box sends the reset.
 				if (ret == 2)
@@ -413,7 +413,7 @@ public class CapsuleToy : UIWindow
 			}
 			else if (text == "10")
 			{
-				this.m_bestAwardItem.Init(jsonData, showNumTag: true);
+				this.m_bestAwardItem.Init(jsonData, true);
 				this.m_bestAwardName.text = global::Common.GetAwardNameByAwardType(text, text2);
 				this.m_bestAwardItem.gameObject.SetActive(true);
 				this.m_bestAwardName.gameObject.SetActive(true);
@@ -456,7 +456,7 @@ public class CapsuleToy : UIWindow
 			{
 				Transform transform2 = this.m_selectAwardList[num].transform.Find("item");
 				transform2.gameObject.SetActive(true);
-				transform2.Find("AwardItem").GetComponent<CommonReward>().Init(jsonData, showNumTag: true);
+				transform2.Find("AwardItem").GetComponent<CommonReward>().Init(jsonData, true);
 				transform2.Find("label").GetComponent<UILabel>().text = Common.GetAwardNameByAwardType(text, awardValue);
 			}
 			this.m_selectAwardList[num].transform.Find("received").gameObject.SetActive(jsonData["Get"].ToString() == "1");

@@ -42,6 +42,11 @@ public class CardData
         storeLevel = 0;
     }
 
+    /// <summary>
+    /// The row as the server sent it; equipment rows are read from it by EquipData.
+    /// </summary>
+    public JsonData OriginalData { get { return m_pobjData; } }
+
     public string CardId { get { return m_pobjData["CardId"].ToString(); } }
 
     public string CardName { get { return m_pobjData["CardName"].ToString(); } }

@@ -61,7 +61,7 @@ public class CardElement : MonoBehaviour
         }
   }
 
-  public void Active (CardData info, int skinId)
+  public void Active (CardData info, int skinId = 0)
 	{
     m_strID = info.CardId;
     Common.LoadCardHead(info.CardId, m_uitexCardTex, skinId);

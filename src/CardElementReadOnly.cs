@@ -88,7 +88,7 @@ public class CardElementReadOnly : MonoBehaviour
 		if (!string.IsNullOrEmpty(m_n32Cardid))
 		{
 			// The level string must parse as an int, so setCardID needs a numeric level.
-			CardRuneDetailsWindow.ShowUserCard(new UserCardInfo("0", m_n32Cardid, int.Parse(m_strCardidLevel), isLock: false, null, 0, 0, 0, 0, 0, null, 0, 0, null, null, null, null, 0), CardRuneDetailsWindow.ButtonType.None, CardRuneDetailsWindow.ButtonType.None);
+			CardRuneDetailsWindow.ShowUserCard(new UserCardInfo("0", m_n32Cardid, int.Parse(m_strCardidLevel), false, null, 0, 0, 0, 0, 0, null, 0, 0, null, null, null, null, 0), CardRuneDetailsWindow.ButtonType.None, CardRuneDetailsWindow.ButtonType.None);
 		}
 	}
 }

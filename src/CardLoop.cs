@@ -236,7 +236,7 @@ public class CardLoop : MonoBehaviour {
 		m_n32CardNum++;
 	}
 
-	public void Recenter(bool isCard)
+	public void Recenter(bool isCard = true)
 	{
 		for(int i=0;i<transform.childCount;++i)
 		{

@@ -20,6 +20,8 @@ public class CardRuneDetailsWindow : UIWindow
         ConfigureDeck = 5,  // 配牌
         ConfigureSkill = 6, // 配合技
         Hide = 7,           // 隐藏按钮
+        Power = 8,          // power up the card (button 8 of obj_buttons)
+        Forget = 9,         // forget (button 9 of obj_buttons)
     }
 
     /// <summary>

@@ -80,7 +80,7 @@ public class CardsContainer
 
         // OrderByAdd relies on Keys order matching insertion, which holds only while cards are
         // added without removal.
-        if (m_eCardsSortType == CardSortType.OrderByAdd)
+        if (m_eCardsSortType == CardSortType.OrderByGetTime)
         {
             m_dictUserCardInfo.Keys.CopyTo(sequences, 0);
         }

@@ -631,7 +631,7 @@ public class CrystalAbyssMain : UIWindow
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelRechargeBoxPrefab", delegate(UIMessageBox layer)
 		{
 			AgreeCancelRechargeBox component = layer.GetComponent<AgreeCancelRechargeBox>();
-			component.Init("CrystalAbyss_buyAbyssAbility", UserAbyssData.abyssData.energy_delta.ToString(), UserAbyssData.abyssData.next_energy_cost.ToString());
+			component.Init("CrystalAbyss_buyAbyssAbility", new string[] { UserAbyssData.abyssData.energy_delta.ToString(), UserAbyssData.abyssData.next_energy_cost.ToString() });
 			component.SetCallback(AddBrawnCallResult);
 		});
 	}

@@ -65,7 +65,7 @@ public class DetailCardHead : MonoBehaviour
 			// missing.
 			if ((bool)obj_stars)
 			{
-				obj_stars.setStarNum(value, showAnim: false);
+				obj_stars.setStarNum(value, reposition: false);
 			}
 		}
 	}

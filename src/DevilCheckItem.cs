@@ -55,7 +55,7 @@ public class DevilCheckItem : MonoBehaviour
             // If the card is found in neither place, an earlier card object is left showing.
             return;
         }
-        Card card = Singleton<CardDataBase>.Instance.GetCardForID(info.CardId);
+        CardData card = Singleton<CardDataBase>.Instance.GetCardForID(info.CardId);
 
         if (!cardObject)
             cardObject = CardObject.Create(CardObject.Type.Small, m_transCardParent);

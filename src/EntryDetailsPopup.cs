@@ -131,7 +131,7 @@ public class EntryDetailsPopup : UIMessageBox
         string name = linkText.Replace("card:", "");
         CardData data = Singleton<CardDataBase>.Instance.GetCardForID(name);
         
-            CardRuneDetailsWindow.ShowBaseCard(data, cardIndex:0);
+            CardRuneDetailsWindow.ShowBaseCard(data, 0);
 
     }
     private void OnClickSelf()

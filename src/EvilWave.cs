@@ -301,14 +301,14 @@ public class EvilWave : UIWindow
                             messageBox.m_pobjIcon.mainTexture = asset as Texture;
                         });
                     messageBox.m_pobjRebate.SetActive(false);
-                    messageBox.Init("EvilWaveBuyTickets2", buyprice, enableByCount.ToString());
+                    messageBox.Init("EvilWaveBuyTickets2", new string[] { buyprice, enableByCount.ToString() });
                 }
                 else
                 {
                     messageBox.m_pobjRebate.SetActive(true);
                     messageBox.m_pobjIcon.transform.localPosition = new Vector3(122, 54, -1);
 
-                    messageBox.Init("EvilWaveBuyTickets1", buyprice, enableByCount.ToString());
+                    messageBox.Init("EvilWaveBuyTickets1", new string[] { buyprice, enableByCount.ToString() });
                 }
 
                 messageBox.SetCallback((int a) =>

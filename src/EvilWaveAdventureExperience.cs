@@ -3,7 +3,6 @@ using UnityEngine;
 using LitJson;
 using PathologicalGames;
 using Newtonsoft.Json;
-using Common = Utility.Common;
 
 /// <summary>
 /// Dialog listing the adventures found on each map, together with the player's name, level, head

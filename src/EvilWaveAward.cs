@@ -107,7 +107,7 @@ public class EvilWaveAward : UIMessageBox
 		ShowAward(data, finishedCallback, zOrder, delay, new DefaultAwardDataHandler());
 	}
 
-	public static void ShowAward(JsonData data, Action finishedCallback = null, UILayer.ZOrder zOrder = UILayer.ZOrder.Layer_MessageBox_Low, float delay = 0f, IAwardDataHandler awardDataHandler = null)
+	public static void ShowAward(JsonData data, Action finishedCallback, UILayer.ZOrder zOrder, float delay, IAwardDataHandler awardDataHandler)
 	{
 		GameClient.Instance.NextTick(delegate
 		{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using LitJson;
-using Common = Utility.Common;
 using PathologicalGames;
 public class EvilWaveAwardDataHandler:DefaultAwardDataHandler
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using LitJson;
-using Common = Utility.Common;
 using PathologicalGames;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using LitJson;
 using PathologicalGames;
-using Common = Utility.Common;
 
 public class EvilWaveClearance : UIMessageBox
 {

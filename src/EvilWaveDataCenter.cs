@@ -312,4 +312,13 @@ public class EvilWaveDataCenter : Singleton<EvilWaveDataCenter>
         public int WashSkillPropNum { get; set; } //更新全部牌的道具数量
         public  int ResetSelectCardNum { get; set; } //可替换的数量
     }
+
+    /// <summary>
+    /// Which extra option a card recruitment was bought with.
+    /// </summary>
+    public enum eCardSelect
+    {
+        None,
+        AddCard,
+    }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 using LitJson;
-using Common = Utility.Common;
 using PathologicalGames;
 
 /// <summary>

@@ -147,7 +147,7 @@ public class EvilWaveSelectEvent : UIWindow
         clearButtons();
         // One button is made per entry of "choose". Its key, a number, becomes the button's Index
         // and ChooseId, and NeedCoins (0 if absent) goes to every button.
-        LitJson.JsonDataExtensions.GetKeyValue(stepinfo["choose"], (key, value) =>
+        JsonDataExtensions.GetKeyValue(stepinfo["choose"], (key, value) =>
         {
             buttonObj = GameObject.Instantiate(EventButton, ButtonsGrid.transform) as GameObject;
             button = buttonObj.GetComponent<EvilWaveEventSelectButton>();

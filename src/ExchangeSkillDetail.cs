@@ -115,7 +115,7 @@ public class ExchangeSkillDetail : UIWindow {
 		UISystem.Instance.CreateWindow("GUI/StrengthenRoom/SelectBase", (UIWindow layer) => {
 			data.m_IsCanSelectCallback = new SelectElementData.IsCanSure(OnCanSelect);
 			data.m_IsCanShowCallback = new SelectElementData.IsCanSure(OnCanShow);
-			layer.GetComponent<SelectBase>().Init(data, false, false, SelectBase.InterfaceType.eCard);
+			layer.GetComponent<SelectBase>().Init(data, false, false, SelectBase.InterfaceType.eCard, null);
 		});
 	}
 

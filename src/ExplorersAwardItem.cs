@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using LitJson;
 
 /// <summary>
 /// One stage's reward row, with first-clear rewards and repeat rewards in two grids.

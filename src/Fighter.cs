@@ -532,7 +532,7 @@ public class Fighter : FighterBase
         if (resetData) pobjCard.Reset();
 
         if (targetRegion == CardData.Status.Waiting)           CardMoveToWaiting(pobjCard , from, onFinish);
-        if (targetRegion == CardData.Status.Stock)             CardMoveToStock(pobjCard , from, onFinish);
+        if (targetRegion == CardData.Status.Instock)           CardMoveToStock(pobjCard , from, onFinish);
         if (targetRegion == CardData.Status.Fighting)          CardMoveToBattle(pobjCard , from, onFinish);
         if (targetRegion == CardData.Status.Cemetery)          CardMoveToCemetery(pobjCard , from, onFinish);
     }  

@@ -112,7 +112,7 @@ public class FreeBattle : UIWindow {
             DebugLog.Log(result.ToJson());
             if (result["Award"].Contains("Chip")) {
                 BonusShow.AddBonus("Chip_" + result["Award"]["Chip"].ToString());
-                BonusShow.Show();
+                BonusShow.Show(null);
             }
         }
 

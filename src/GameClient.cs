@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using LitJson;
 using ZFramework;
 using ZFramework.Log;
+using ZFramework.Utilities;
 using DG.Tweening;
 using sdkwrapper;
 

@@ -11,16 +11,6 @@ public struct AWardInfo
     public bool isReceives;
 }
 
-/// <summary>
-/// FINISHED is 2 here and in ExplorersState.
-/// </summary>
-public enum AbyssMapState
-{
-    Battle = 0,
-    UnBattle = 1,
-    FINISHED = 2,
-}
-
 public struct AcitveInfo
 {
     public string activeKey;
@@ -52,13 +42,13 @@ public enum AwardType
     Christal = 2,
     Ticket = 3,
     Card = 4,
-    Unknown_5 = 5,
+    Rune = 5,
     Unknown_6 = 6,
-    Unknown_7 = 7,
+    Ticket_Card = 7,
     Unknown_8 = 8,
-    Unknown_10 = 10,
-    Unknown_12 = 12,
-    Unknown_13 = 13,
+    Skill = 10,
+    UltimateCard = 12,
+    Essence = 13,
     EvilWaveTrendValue = 14,
     EvilWave_Coin = 15,
     EvilWave_Intergal = 16,
@@ -90,6 +80,7 @@ public enum CardMask
     Star_4 = 128,
     Star_5 = 256,
     Star_All = 496,
+    All = Race_All | Star_All,
 }
 
 public enum CardSortType
@@ -116,6 +107,7 @@ public enum CloudType
 {
     White = 0,
     Black = 1,
+    CurveMove = 2,
 }
 
 public enum ConstractSortType
@@ -244,20 +236,6 @@ public interface IUIWrapper
     void Control(string param);
 }
 
-public enum InnerBtnType
-{
-    Null = 0,
-    Btn_CardRuneUI = 1,
-    Btn_ContractUI = 2,
-    Btn_SellStoryUI = 3,
-    Btn_ArenaUI = 4,
-    Btn_ChopShopUI = 5,
-    Btn_WorshipUI = 6,
-    Btn_RuneStrengUI = 7,
-    Btn_LegionUI = 8,
-    Btn_EquipUI = 9,
-}
-
 public enum Limit
 {
     Day = 0,
@@ -289,6 +267,7 @@ public enum Rarity
 /// </summary>
 public enum RuneMask
 {
+    None = 0,
     Property_1 = 1,
     Property_2 = 2,
     Property_3 = 4,
@@ -300,6 +279,7 @@ public enum RuneMask
     Star_4 = 128,
     Star_5 = 256,
     Star_All = 4080,
+    All = Property_All | Star_All,
 }
 
 public enum RuneSortType

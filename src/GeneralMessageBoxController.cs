@@ -18,11 +18,11 @@ public static class GeneralMessageBoxController {
     return await Pop(id, null, "", Style.Agree, null);
   }
 
-  public static async Task<AlphaBox> Pop(string id, string text, System.Action<int> callback) {
+  public static async Task<AlphaBox> Pop(string id, string text, System.Action<int> callback = null) {
     return await Pop(id, null, text, Style.Agree, callback);
   }
 
-  public static async Task<AlphaBox> Pop(string id, string[] formats, System.Action<int> callback) {
+  public static async Task<AlphaBox> Pop(string id, string[] formats, System.Action<int> callback = null) {
     return await Pop(id, formats, "", Style.Agree, callback);
   }
 

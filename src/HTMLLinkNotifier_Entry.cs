@@ -27,7 +27,7 @@ using System;
                 string name = link.linkText.Replace("card:", "");
                 CardData data = Singleton<CardDataBase>.Instance.GetCardForID(name);
 
-                CardRuneDetailsWindow.ShowBaseCard(data, cardIndex: 0);
+                CardRuneDetailsWindow.ShowBaseCard(data, 0);
 
                 return;
 

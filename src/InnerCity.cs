@@ -359,7 +359,7 @@ public class InnerCity : UIWindow
 
     public void OnClickClose()
     {
-        UISystem.Instance.Backward(this.gameObject, (System.Action<UIWindow>)null);
+        UISystem.Instance.Backward(this.gameObject, (System.Action)null);
     }
 
     public void onClickScenes()

@@ -3,6 +3,7 @@ using static UISystem;
 using System;
 using System.Collections.Generic;
 using LitJson;
+using static MapDataBase;
 using System.Security;
 using System.Security.Cryptography;
 using StorageData;

@@ -1576,7 +1576,7 @@ public class LoginMainMessagebox : UIWindow
 				{
 					GameServer.Instance.Login(OnLogin);
 				}
-			}, m_DefaultServer.gsId, InfoPlugin, isChecked: true);
+			}, m_DefaultServer.gsId, InfoPlugin, true);
 			break;
 		case GameClient.AuthPlatform.Facebook:
 			jsonData = JsonMapper.ToObject<JsonData>(InfoPlugin);
@@ -1841,7 +1841,7 @@ public class LoginMainMessagebox : UIWindow
 							PP.PassportAccount.LoginUGame(delegate (PP.CallbackData callback_UC)
 							{
 								GetUsedLoginGameServers();
-							}, m_DefaultServer.gsId, InfoPlugin, isChecked: false);
+							}, m_DefaultServer.gsId, InfoPlugin, false);
 						}
 						showSelectSever();
 					}

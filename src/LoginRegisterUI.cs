@@ -1,5 +1,6 @@
 using UnityEngine;
 using P31;
+using PP;
 using System.Threading.Tasks;
 using LitJson;
 using DG.Tweening;

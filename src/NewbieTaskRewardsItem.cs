@@ -95,7 +95,7 @@ public class NewbieTaskRewardsItem : MonoBehaviour
 			UISystem.Instance.CreateMessageBox("GUI/CompettionSeason/SeasonReceiveAward", delegate(UIMessageBox box)
 			{
 				box.GetComponent<SeasonReceiveAward>().Init(this.Data["TaskAward"]);
-			}, false);
+			});
 			// Balances are raised locally by the remembered amounts so the change shows before any
 			// refresh from the server.
 			bool flag = this.cash != 0;
@@ -144,8 +144,8 @@ public class NewbieTaskRewardsItem : MonoBehaviour
 			{
 				UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab", delegate(UIMessageBox layer)
 				{
-					layer.GetComponent<AlphaBox>().Init("evoLowLevelTips", "dialog_sclose", null);
-				}, false);
+					layer.GetComponent<AlphaBox>().Init("evoLowLevelTips", "dialog_sclose");
+				});
 			}
 			else
 			{
@@ -166,7 +166,7 @@ public class NewbieTaskRewardsItem : MonoBehaviour
 			bool flag = UserData.Instance.Info.Level < 7;
 			if (flag)
 			{
-				GeneralMessageBoxController.Pop("openGrowthByLevel", null, GeneralMessageBoxController.Style.Agree, null);
+				GeneralMessageBoxController.Pop("openGrowthByLevel", (string)null, GeneralMessageBoxController.Style.Agree, null);
 			}
 			else
 			{
@@ -179,7 +179,7 @@ public class NewbieTaskRewardsItem : MonoBehaviour
 			bool flag2 = UserData.Instance.Info.Level < 7;
 			if (flag2)
 			{
-				GeneralMessageBoxController.Pop("openGrowthByLevel", null, GeneralMessageBoxController.Style.Agree, null);
+				GeneralMessageBoxController.Pop("openGrowthByLevel", (string)null, GeneralMessageBoxController.Style.Agree, null);
 			}
 			else
 			{
@@ -201,7 +201,7 @@ public class NewbieTaskRewardsItem : MonoBehaviour
 			bool flag3 = UserData.Instance.Info.Level < 7;
 			if (flag3)
 			{
-				GeneralMessageBoxController.Pop("openGrowthByLevel", null, GeneralMessageBoxController.Style.Agree, null);
+				GeneralMessageBoxController.Pop("openGrowthByLevel", (string)null, GeneralMessageBoxController.Style.Agree, null);
 			}
 			else
 			{
@@ -214,7 +214,7 @@ public class NewbieTaskRewardsItem : MonoBehaviour
 			bool flag4 = UserData.Instance.Info.Level < 21;
 			if (flag4)
 			{
-				GeneralMessageBoxController.Pop("openTempleByLevel", null, GeneralMessageBoxController.Style.Agree, null);
+				GeneralMessageBoxController.Pop("openTempleByLevel", (string)null, GeneralMessageBoxController.Style.Agree, null);
 			}
 			else
 			{

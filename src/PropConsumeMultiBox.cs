@@ -38,7 +38,7 @@ public class PropConsumeMultiBox : UIMessageBox
     /// <summary>
     /// The stock string must parse as an int, because every later method re-parses it.
     /// </summary>
-    public void Init(JsonData data,string _stock,WarehouseItem.Refresh _refresh)
+    public void Init(JsonData data,string _stock,WarehouseItem.Refresh _refresh = null)
     {
         refresh = _refresh;
         stock = _stock;

@@ -145,7 +145,7 @@ public class RuinExplorers : UIWindow
         string id = m_scriptContent.GetCurrentID();
 
         m_buttonBattle.enabled = false;
-        GameObject objBattle = await UISystem.Instance.CreateWindow("GUI/Battle/BattleGround");
+        UIWindow objBattle = await UISystem.Instance.CreateWindow("GUI/Battle/BattleGround");
 
         BattleGroundBase ground = objBattle.GetComponent<BattleGroundBase>();
 

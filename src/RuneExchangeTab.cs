@@ -57,7 +57,7 @@ public class RuneExchangeTab : MonoBehaviour
 
         // Groups runes by Property "1" to "4"; runes with any other Property are left out, and
         // their array slots stay null at the end.
-        RuneData[] objBasicRunes = Singleton<RuneDataBase>.Instance.GetRunes(RuneMask.Lv0 | RuneMask.Lv1 | RuneMask.Lv2 | RuneMask.Lv3 | RuneMask.Lv0_1 | RuneMask.Lv0_2 | RuneMask.Lv0_3 );
+        RuneData[] objBasicRunes = Singleton<RuneDataBase>.Instance.GetRunes(RuneMask.Property_All | RuneMask.Star_All);
         // Two extra entries for the two fragment kinds, added after the runes.
         m_objRunes = new RuneData[objBasicRunes.Length + 2];
 

@@ -161,7 +161,7 @@ public class SeasonReceiveAwardItem : MonoBehaviour
             // marks it as a fragment rather than the whole card.
             case 7:
                 {
-                    CardData m_tmpcard = Singleton<CardDataBase>.Instance.GetCardForID(data["AwardValue"].ToString());
+                    m_tmpcard = Singleton<CardDataBase>.Instance.GetCardForID(data["AwardValue"].ToString());
                     if (m_tmpcard == null)
                         return;
                     m_labName.text = m_tmpcard.CardName + " " + LanguageSystem.Instance.IDTable.GetUIString("chip");

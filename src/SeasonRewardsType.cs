@@ -237,7 +237,7 @@ public class SeasonRewardsType: MonoBehaviour {
 							mLabNum.gameObject.SetActive( true );
 						}
 					}
-					CardData cardData = Singleton<CardDataBase>.Instance.GetCardForID(data[ "AwardValue" ].ToString());
+					cardData = Singleton<CardDataBase>.Instance.GetCardForID(data[ "AwardValue" ].ToString());
 
 					m_cardData = cardData;
 

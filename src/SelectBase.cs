@@ -185,11 +185,11 @@ public class SelectBase : UIWindow
 		SelectList.CardRuneForm cardRuneForm;
 		if (this.m_bShowEquipCard && this.m_InterfaceType == SelectBase.InterfaceType.eCard)
 		{
-			cardRuneForm = SelectList.CardRuneForm.eCardEquip;
+			cardRuneForm = SelectList.CardRuneForm.eFormGroup;
 		}
 		else
 		{
-			cardRuneForm = SelectList.CardRuneForm.eCardAll;
+			cardRuneForm = SelectList.CardRuneForm.eFormAll;
 		}
 		// The sort key (attack, hp, cost, level or id) is set in setCardSoft. The "Down" variants
 		// only flip this descending flag. Any sort type not listed here is shown ascending.
@@ -206,11 +206,11 @@ public class SelectBase : UIWindow
 		SelectList.CardRuneForm cardRuneForm;
 		if (this.m_bShowEquipRune && this.m_InterfaceType == SelectBase.InterfaceType.eRune)
 		{
-			cardRuneForm = SelectList.CardRuneForm.eCardEquip;
+			cardRuneForm = SelectList.CardRuneForm.eFormGroup;
 		}
 		else
 		{
-			cardRuneForm = SelectList.CardRuneForm.eCardAll;
+			cardRuneForm = SelectList.CardRuneForm.eFormAll;
 		}
 		// Only level and star have a descending variant for runes. Every other sort type is shown
 		// ascending.

@@ -308,7 +308,7 @@ public class SelectConstract : UIWindow
         }
         cards = sArray;
 
-        SelectList.CardRuneForm form = (this.m_bShowEquipCard && (this.m_InterfaceType == InterfaceType.eCard)) ? SelectList.CardRuneForm.eEquiped : SelectList.CardRuneForm.eUnEquiped;
+        SelectList.CardRuneForm form = (this.m_bShowEquipCard && (this.m_InterfaceType == InterfaceType.eCard)) ? SelectList.CardRuneForm.eFormGroup : SelectList.CardRuneForm.eFormAll;
 
         bool bDescending = (((((((m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByAttackDown) ||
                                  (m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByCostDown)) ||
@@ -403,7 +403,7 @@ public class SelectConstract : UIWindow
             }
         }
         cards = sArray;
-        SelectList.CardRuneForm form = (this.m_bShowEquipRune && (this.m_InterfaceType == InterfaceType.eRune)) ? SelectList.CardRuneForm.eEquiped : SelectList.CardRuneForm.eUnEquiped;
+        SelectList.CardRuneForm form = (this.m_bShowEquipRune && (this.m_InterfaceType == InterfaceType.eRune)) ? SelectList.CardRuneForm.eFormGroup : SelectList.CardRuneForm.eFormAll;
         bool bDescending = (this.m_SelectElementData.m_eRuneSortType == Common.UIRuneSortType.OrderByLevelDown) || (this.m_SelectElementData.m_eRuneSortType == Common.UIRuneSortType.OrderByStarDown);
         this.m_SelectList.RefreshConstractList(form, bDescending, cards, true);
 

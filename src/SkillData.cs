@@ -257,7 +257,7 @@ public class SkillData
     /// A seasonSpecific of 0 falls back to the global season; special mode applies only when
     /// seasonSpecific is positive.
     /// </summary>
-    public string GetFullDesc(int seasonGlobal, int seasonSpecific, bool specialMode = false)
+    public string GetFullDesc(int seasonGlobal, int seasonSpecific = 0, bool specialMode = false)
     {
         parseSeasonSpecific();
 

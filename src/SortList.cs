@@ -60,6 +60,11 @@ public class SortList<T> : IEnumerable<T>
         m_listItems.CopyTo(array, arrayIndex);
     }
 
+    public T[] ToArray()
+    {
+        return m_listItems.ToArray();
+    }
+
     public IEnumerator<T> GetEnumerator()
     {
         return m_listItems.GetEnumerator();

@@ -652,7 +652,7 @@ public class StarExpeditionInterface : UIWindow
         UISystem.Instance.CreateWindow("GUI/Battle/BattleGround", delegate (UIWindow layer) {
             BattleGroundBase bg = layer.GetComponent<BattleGroundBase>();
 			bg.isStarExpedBattle = true;
-			bg.StartPVERecord("/pve.php?do=GetRecord");
+			bg.StartPVERecord("/pve.php?do=GetRecord", null);
         });
 	}
 

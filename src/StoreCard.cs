@@ -67,7 +67,7 @@ public class StoreCard : MonoBehaviour
         {
             m_labelName.text = cardData.CardName;
         }
-        m_labelAtk.text = cardData.Attack.ToString();
+        m_labelAtk.text = cardData.AttackArray[0].ToString();
         m_labelHp.text = cardData.HpArray[0].ToString();
         string race;
         switch (cardData.Race)

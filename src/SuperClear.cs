@@ -517,7 +517,7 @@ public class SuperClear : MonoBehaviour
 					                                   {
 						AgreeCancelBox cBox = layer.GetComponent<AgreeCancelBox>();
 						cBox.Init("superClearWashTips");
-						cBox.Format(userCardInfo.BaseCard.CardName,skillVo.Name);
+						cBox.Format(new string[] { userCardInfo.BaseCard.CardName, skillVo.Name });
 						// skillName keeps the skill about to be replaced so the result window can
 						// show old and new together.
 						skillName  = skillVo.Name;
@@ -561,7 +561,7 @@ public class SuperClear : MonoBehaviour
 					                                   {
 						AgreeCancelBox cBox = layer.GetComponent<AgreeCancelBox>();
 						cBox.Init("superClearWashTips");
-						cBox.Format(userCardInfo.BaseCard.CardName,skillVo.Name);
+						cBox.Format(new string[] { userCardInfo.BaseCard.CardName, skillVo.Name });
 						skillName  = skillVo.Name;
 						cBox.SetCallback(delegate (int ret)
 						{
@@ -692,7 +692,7 @@ public class SuperClear : MonoBehaviour
 
 			int time = (washType == 0) ? userCardInfo.SuperWashTime : userCardInfo.SuperHighWashTime;
 
-			sr.InitWashCard(userCardInfo.UserCardId, skillNew,"S", skillName, time);
+			sr.InitWashCard(userCardInfo.UserCardId, skillNew,"S", skillName, time, false);
 		});
 	}
 

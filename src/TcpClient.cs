@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.IO;
 using System.Net.Sockets;
 using System.Collections.Concurrent;
+using ZFramework.Utilities;
 
 public class TcpClient
 {

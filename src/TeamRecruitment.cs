@@ -297,4 +297,14 @@ public class TeamRecruitment : UIWindow
         state = _stata;
         UISystem.Instance.CreateWindow("GUI/EvilWave/TeamRecruitment");
     }
+
+    /// <summary>
+    /// Remembers which extra option the recruitment opened by Init was bought with.
+    /// </summary>
+    private static EvilWaveDataCenter.eCardSelect selectType;
+
+    public static void SetSelectType(EvilWaveDataCenter.eCardSelect _type)
+    {
+        selectType = _type;
+    }
 }

@@ -1,4 +1,3 @@
-using SGameRule;
 using System;
 using UnityEngine;
 using Spine;
@@ -312,25 +311,25 @@ public class UIArenakingConfigureCard : UIWindow
         {
             case Common.UICardSortType.OrderByAttackUp:
             case Common.UICardSortType.OrderByAttackDown:
-                UserData.Instance.ArenaKingCards.SetCardsSortType(SGameRule.CardSortType.OrderByAttack);
+                UserData.Instance.ArenaKingCards.SetCardsSortType(CardSortType.OrderByAttack);
                 break;
             case Common.UICardSortType.OrderByHpUp:
             case Common.UICardSortType.OrderByHpDown:
-                UserData.Instance.ArenaKingCards.SetCardsSortType(SGameRule.CardSortType.OrderByHp);
+                UserData.Instance.ArenaKingCards.SetCardsSortType(CardSortType.OrderByHp);
                 break;
             case Common.UICardSortType.OrderByCostUp:
             case Common.UICardSortType.OrderByCostDown:
-                UserData.Instance.ArenaKingCards.SetCardsSortType(SGameRule.CardSortType.OrderByCost);
+                UserData.Instance.ArenaKingCards.SetCardsSortType(CardSortType.OrderByCost);
                 break;
             case Common.UICardSortType.OrderByLevelUp:
             case Common.UICardSortType.OrderByLevelDown:
-                UserData.Instance.ArenaKingCards.SetCardsSortType(SGameRule.CardSortType.OrderByLevel);
+                UserData.Instance.ArenaKingCards.SetCardsSortType(CardSortType.OrderByLevel);
                 break;
 
             // Any value not listed, including OrderByGetTime, falls back to get-time order and
             // also rewrites the field, so the field and the store's key never disagree afterwards.
             default:
-                UserData.Instance.ArenaKingCards.SetCardsSortType(SGameRule.CardSortType.OrderByGetTime);
+                UserData.Instance.ArenaKingCards.SetCardsSortType(CardSortType.OrderByGetTime);
                 m_eUICardSortType = Common.UICardSortType.OrderByGetTime;
                 break;
         }
@@ -355,15 +354,15 @@ public class UIArenakingConfigureCard : UIWindow
         {
             case Common.UIRuneSortType.OrderByLevelUp:
             case Common.UIRuneSortType.OrderByLevelDown:
-                UserData.Instance.ArenaKingRunes.SetRunesSortType(SGameRule.RuneSortType.OrderByLevel);
+                UserData.Instance.ArenaKingRunes.SetRunesSortType(RuneSortType.OrderByLevel);
                 break;
             case Common.UIRuneSortType.OrderByStarUp:
             case Common.UIRuneSortType.OrderByStarDown:
-                UserData.Instance.ArenaKingRunes.SetRunesSortType(SGameRule.RuneSortType.OrderByStar);
+                UserData.Instance.ArenaKingRunes.SetRunesSortType(RuneSortType.OrderByStar);
                 break;
             // Unlisted rune sort values fall back to get-time order and reset the field to match.
             default:
-                UserData.Instance.ArenaKingRunes.SetRunesSortType(SGameRule.RuneSortType.OrderByGetTime);
+                UserData.Instance.ArenaKingRunes.SetRunesSortType(RuneSortType.OrderByGetTime);
                 m_eUIRuneSortType = Common.UIRuneSortType.OrderByGetTime;
                 break;
         }
@@ -644,7 +643,7 @@ public class UIArenakingConfigureCard : UIWindow
     /// Must be called before the window loads; an empty or null group id means a new group is being
     /// created. State is reset here because the same instance may be reused.
     /// </summary>
-    public void Init(bool isCard, string nowGroupId, bool isHall)
+    public void Init(bool isCard, string nowGroupId, bool isHall = false)
     {
         m_bIsHall = isHall;
         m_bLoaded = false;

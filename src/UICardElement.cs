@@ -50,12 +50,12 @@ public class UICardElement : MonoBehaviour
 	/// <summary>
 	/// Convenience overload that always passes bEvolution as false.
 	/// </summary>
-	public void setCard(string userCardId, int level, bool isSelect, bool showLock, string AwekenLevel = "")
+	public void setCard(string userCardId, int level, bool isSelect = false, bool showLock = false, string AwekenLevel = "")
 	{
 		this.setCard (userCardId, level, isSelect, showLock, false, AwekenLevel);
 	}
 
-	public void setCard(string userCardId, int level, bool isSelect, bool showLock, bool bEvolution, string AwekenLevel)
+	public void setCard(string userCardId, int level, bool isSelect, bool showLock, bool bEvolution, string AwekenLevel = "")
 	{	
 		UserCardInfo usercardInfo = null;
 

@@ -1052,7 +1052,7 @@ public class UICardsRunesSet : UIWindow {
             {
                 return false;
             }
-            if(m_eCardUIStar == card.Star)
+            if((int)m_eCardUIStar == card.Star)
             {
                 return true;
             }
@@ -1069,7 +1069,7 @@ public class UICardsRunesSet : UIWindow {
             {
                 return false;
             }
-            if(m_eRuneUIStar== rune.Star)
+            if((int)m_eRuneUIStar== rune.Star)
             {
                 return true;
             } 

@@ -56,4 +56,11 @@ public abstract class UILayer : MonoBehaviour
     {
         get { return UISystem.Instance.TopLayer == this; }
     }
+
+    /// <summary>
+    /// Nothing to do every frame here; layers that have their own Update call it first.
+    /// </summary>
+    protected void Update()
+    {
+    }
 }

@@ -7,6 +7,13 @@ using UnityEngine;
 /// </summary>
 public class UIMessageBox : UILayer
 {
+    /// <summary>
+    /// The results Cancel and Confirm report, under the names the boxes' callers use.
+    /// </summary>
+    public enum BoxState { Cancel = 0, Confirm = 1 }
+    public enum BoxResult { Cancel = 0, OK = 1 }
+    public enum ResultButtonType { Cancel = 0, Confirm = 1 }
+
     public override Type type
     {
         get { return Type.MessageBox; }

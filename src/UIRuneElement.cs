@@ -21,7 +21,7 @@ public class UIRuneElement : MonoBehaviour
 
 	RuneObject	runeObject;
 
-	public void		setRune(string id, int level, bool isSelect)
+	public void		setRune(string id, int level, bool isSelect = false)
 	{
 		UserRuneInfo info = null;
 

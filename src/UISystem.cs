@@ -1048,7 +1048,7 @@ public class UISystem
     /// <summary>
     /// The argument is only checked for a warning. Loading always uses the default loading box.
     /// </summary>
-    public void StartLoading(GameObject pobjLayer)
+    public void StartLoading(GameObject pobjLayer = null)
     {
         if (inLoading)
             return;
@@ -1098,7 +1098,7 @@ public class UISystem
     /// A caller outside the top window can only end loading once the top window is initialized. A
     /// call from inside an uninitialized top window also triggers OnNewWindowReady.
     /// </summary>
-    public void OnLoadOK(GameObject pobjLayer)
+    public void OnLoadOK(GameObject pobjLayer = null)
     {
         if (!inLoading)
             return;

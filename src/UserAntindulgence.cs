@@ -571,7 +571,7 @@ public class UserAntindulgence : MonoBehaviour
                 AM.Init("BindIdWarning");
                 // Expects lastDate as eight digits, e.g. "20240131" becomes "2024/01/31"; a
                 // shorter or empty value makes Insert throw.
-                AM.Format(_finalDay.Insert(4, "/").Insert(7, "/") + " 0点");
+                AM.Format(new string[] { _finalDay.Insert(4, "/").Insert(7, "/") + " 0点" });
                 AM.SetCallback(delegate (int ret)
                 {
                     if (ret == 1)

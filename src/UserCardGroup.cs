@@ -125,11 +125,12 @@ public class UserCardGroup
     }
 
     /// <summary>
-    /// The deck's contract cards (contract true) or its other cards.
+    /// The deck's contract cards (true) or its other cards; the arena-king hall names the flag
+    /// isRandom.
     /// </summary>
-    public string[] GetUserCardIDs(bool contract)
+    public string[] GetUserCardIDs(bool isRandom)
     {
-        return GetUserCardIDs(m_listCardIds.ToArray(), contract);
+        return GetUserCardIDs(m_listCardIds.ToArray(), isRandom);
     }
 
     /// <summary>

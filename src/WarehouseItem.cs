@@ -72,7 +72,7 @@ public class WarehouseItem : MonoBehaviour
 				string uIString2 = LanguageSystem.Instance.IDTable.GetUIString("Use");
 				PropConsumeBox component = layer.GetComponent<PropConsumeBox>();
 				component.m_labContent.gameObject.transform.localPosition = new UnityEngine.Vector3(-230f, 38f, component.m_texPropIcon.transform.localPosition.z);
-				component.Init(text2, "", isCostMoney: false, uIString, uIString2, delegate(int ret)
+				component.Init(text2, "", false, uIString, uIString2, delegate(int ret)
 				{
 					if (ret == 2)
 					{
@@ -109,7 +109,7 @@ public class WarehouseItem : MonoBehaviour
 				{
 					component.m_labContent.GetComponent<UILabel>().lineWidth = 350;
 				}
-				component.Init(text, "", isCostMoney: false, uIString, uIString2, async delegate(int ret)
+				component.Init(text, "", false, uIString, uIString2, async delegate(int ret)
 				{
 					if (ret == 2)
 					{
@@ -124,7 +124,7 @@ public class WarehouseItem : MonoBehaviour
 						{
 							// This awaits inside an async void delegate, so any exception from
 							// Create is not seen by the caller.
-							UIMessageBox obj = await PropGiftBagBox.Create();
+							PropGiftBagBox obj = await PropGiftBagBox.Create();
 							obj.Init(item, 1, refresh);
 						}
 					}

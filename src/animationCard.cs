@@ -81,24 +81,24 @@ public class animationCard : MonoBehaviour
         if (isMoving) return;
 
         UserCardInfo userCardInfo = new UserCardInfo(
-               index: "0",//玩家卡牌的PK ID
-               cardID: cardId, //玩家卡牌的ID
+               userCardId: "0",//玩家卡牌的PK ID
+               baseCardId: cardId, //玩家卡牌的ID
                level: 15,//玩家卡牌的等级
-               isIllusted: true,
-               talentRune1: null,
-               talentRune1Level: 0,
-               talentRune2: 0,
-               talentRune2Level: 0,
-               talentRune3: 0,
-               talentRune3Level: 0,
-               talentRune4: null,
-               talentRune4Level: 0,
-               talentRune5: 0,
-               talentRune5Level: null,
-               talentRune6: null,
-               talentRune7: null,
-               talentRune8: null,
-               transformWeeks: 0);
+               isEvolution: true,
+               newSkill: null,
+               washTime: 0,
+               superWashTime: 0,
+               superHighWashTime: 0,
+               addatk: 0,
+               addhp: 0,
+               contractSkill: null,
+               SoulMark: 0,
+               GodGraceCamp: 0,
+               ExtraSkills: null,
+               NewSkill1: null,
+               NewSkill2: null,
+               NewSkill3: null,
+               SkinId: 0);
         CardRuneDetailsWindow.Options options = new CardRuneDetailsWindow.Options()
         {
             seasonSpecific = UISystem.Instance.FindWindow<UIArenakingEnterGame>() == null ? 0 : UISystem.Instance.FindWindow<UIArenakingEnterGame>().Season,

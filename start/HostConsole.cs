@@ -59,7 +59,7 @@ namespace Start
                 case "type":
                 {
                     GameObject target = parts.Length > 1 ? FindPath(parts[1]) : null;
-                    UIInput input = target == null ? null : target.GetComponent<UIInput>();
+                    UIInput input = target == null ? null : First<UIInput>(target.transform);
                     if (input == null)
                     {
                         return "no input " + (parts.Length > 1 ? parts[1] : "");
@@ -132,22 +132,22 @@ namespace Start
                 return;
             }
             List<string> what = new List<string>();
-            UILabel label = t.GetComponent<UILabel>();
+            UILabel label = First<UILabel>(t);
             if (label != null && !string.IsNullOrEmpty(label.text))
             {
                 what.Add("label \"" + label.text.Replace("\n", "\\n") + "\"");
             }
-            UIInput input = t.GetComponent<UIInput>();
+            UIInput input = First<UIInput>(t);
             if (input != null)
             {
                 what.Add("input \"" + input.value + "\"");
             }
-            UISprite sprite = t.GetComponent<UISprite>();
+            UISprite sprite = First<UISprite>(t);
             if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
             {
                 what.Add("sprite " + sprite.spriteName);
             }
-            if (t.GetComponent<UIButtonMessage>() != null || t.GetComponent<UIButton>() != null)
+            if (First<UIButtonMessage>(t) != null || First<UIButton>(t) != null)
             {
                 what.Add("[button]");
             }
@@ -159,6 +159,13 @@ namespace Start
             {
                 Describe(t.GetChild(i), path + "/" + t.GetChild(i).name, sb);
             }
+        }
+
+        /// <summary>The component if the object has one; unlike GetComponent, never adds one to a placeholder.</summary>
+        static T First<T>(Transform t) where T : Component
+        {
+            T[] found = t.GetComponents<T>();
+            return found.Length > 0 ? found[0] : null;
         }
 
         static Transform Camera()

@@ -9,11 +9,8 @@ public class UICamera : MonoBehaviour
     public class MouseOrTouch
     {
         public Vector2 pos;
-        public Vector2 delta;
-        public Vector2 totalDelta;
         public GameObject current;
         public GameObject pressed;
-        public float pressTime;
     }
 
     static readonly List<UICamera> s_listCameras = new List<UICamera>();
@@ -22,10 +19,6 @@ public class UICamera : MonoBehaviour
     public static UICamera current;
     public static Camera currentCamera;
     public static MouseOrTouch currentTouch;
-    public static int currentTouchID = -1;
-    public static Vector2 lastTouchPosition = Vector2.zero;
-    public static RaycastHit lastHit;
-    public static GameObject hoveredObject;
 
     public LayerMask eventReceiverMask = -1;
     Camera m_camera;
@@ -77,9 +70,9 @@ public class UICamera : MonoBehaviour
     }
 
     /// <summary>
-    /// Host entry: a tap on go as the player makes it. Nothing happens when go is inactive, its
-    /// collider is switched off or its UIButton is disabled; otherwise go gets OnPress(true), the
-    /// selection, OnPress(false) and OnClick, with currentTouch, lastHit and lastTouchPosition set.
+    /// Host entry: a tap on go as the player makes it. Nothing happens (false) when go is inactive,
+    /// its collider is switched off or its UIButton is disabled; otherwise go gets OnPress(true),
+    /// becomes the selected object, gets OnPress(false) and OnClick, with currentTouch set.
     /// </summary>
     public static bool Click(GameObject go)
     {
@@ -98,17 +91,7 @@ public class UICamera : MonoBehaviour
             currentCamera = current.cachedCamera;
         Vector3 world = go.transform.position;
         Vector3 screen = currentCamera != null ? currentCamera.WorldToScreenPoint(world) : world;
-        currentTouchID = -1;
-        currentTouch = new MouseOrTouch
-        {
-            pos = screen,
-            current = go,
-            pressed = go,
-            pressTime = Time.realtimeSinceStartup,
-        };
-        lastTouchPosition = screen;
-        lastHit = new RaycastHit { point = world, collider = NGUITools.Peek<Collider>(go) };
-        hoveredObject = go;
+        currentTouch = new MouseOrTouch { pos = screen, current = go, pressed = go };
 
         go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
         selectedObject = go;

@@ -5,7 +5,6 @@ using UnityEngine;
 public class UIButton : MonoBehaviour
 {
     public Color hover = new Color(0.6f, 1f, 0.2f, 1f);
-    public Color pressed = Color.grey;
     public Color disabledColor = Color.grey;
     [SerializeField] bool m_bIsEnabled = true;
     Color m_defaultColor;
@@ -80,14 +79,6 @@ public class UIButton : MonoBehaviour
         InitColor();
         Tint(isOver ? hover : m_defaultColor, false);
     }
-
-    protected void OnPress(bool isPressed)
-    {
-        if (!enabled || !isEnabled)
-            return;
-        InitColor();
-        Tint(isPressed ? pressed : m_defaultColor, false);
-    }
 }
 
 public class UIButtonMessage : MonoBehaviour
@@ -102,17 +93,11 @@ public class UIButtonMessage : MonoBehaviour
         OnDoubleClick,
     }
 
-    GameObject m_target;
+    /// <summary>Who gets the message; null = this object (so placeholders leave it unfilled).</summary>
+    [System.NonSerialized] public GameObject target;
     public string functionName;
     public Trigger trigger = Trigger.OnClick;
     public bool includeChildren;
-
-    /// <summary>Who gets the message; null = this object.</summary>
-    public GameObject target
-    {
-        get { return m_target; }
-        set { m_target = value; }
-    }
 
     protected void OnClick()
     {
@@ -143,7 +128,7 @@ public class UIButtonMessage : MonoBehaviour
     {
         if (string.IsNullOrEmpty(functionName))
             return;
-        GameObject to = m_target != null ? m_target : gameObject;
+        GameObject to = target != null ? target : gameObject;
         if (includeChildren)
             to.BroadcastMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
         else
@@ -154,23 +139,16 @@ public class UIButtonMessage : MonoBehaviour
 /// <summary>Plays a sound on tap; nothing is heard here.</summary>
 public class UIButtonSound : MonoBehaviour
 {
-    public AudioClip audioClip;
-    public float volume = 1f;
 }
 
 /// <summary>Scales the object while pressed; the scale is left alone here.</summary>
 public class UIButtonScale : MonoBehaviour
 {
-    public Vector3 hover = new Vector3(1.1f, 1.1f, 1.1f);
-    public Vector3 pressed = new Vector3(1.05f, 1.05f, 1.05f);
-    public float duration = 0.2f;
 }
 
 public class UICheckbox : MonoBehaviour
 {
     public delegate void OnStateChange(bool state);
-
-    public static UICheckbox current;
 
     public bool startsChecked = true;
     public bool optionCanBeNone;
@@ -243,13 +221,10 @@ public class UICheckbox : MonoBehaviour
         }
         m_bChecked = state;
         startsChecked = state;
-        UICheckbox previous = current;
-        current = this;
         if (onStateChange != null)
             onStateChange(state);
         if (!string.IsNullOrEmpty(functionName))
             (m_receiver != null ? m_receiver : gameObject).SendMessage(functionName, state, SendMessageOptions.DontRequireReceiver);
-        current = previous;
     }
 }
 
@@ -389,8 +364,6 @@ public class UISlider : MonoBehaviour
 {
     public delegate void OnValueChange(float val);
 
-    public static UISlider current;
-
     public string functionName = "OnSliderChange";
     public OnValueChange onValueChange;
     [SerializeField] float m_fValue = 1f;
@@ -412,13 +385,10 @@ public class UISlider : MonoBehaviour
             if (v == m_fValue)
                 return;
             m_fValue = v;
-            UISlider previous = current;
-            current = this;
             if (onValueChange != null)
                 onValueChange(v);
             if (!string.IsNullOrEmpty(functionName))
                 (m_receiver != null ? m_receiver : gameObject).SendMessage(functionName, v, SendMessageOptions.DontRequireReceiver);
-            current = previous;
         }
     }
 }
@@ -464,8 +434,6 @@ public class UIScrollBar : MonoBehaviour
 
 public class UIPopupList : MonoBehaviour
 {
-    public static UIPopupList current;
-
     public List<string> items = new List<string>();
     public string functionName = "OnSelectionChange";
     GameObject m_receiver;
@@ -488,11 +456,8 @@ public class UIPopupList : MonoBehaviour
             m_strSelection = value;
             if (string.IsNullOrEmpty(functionName))
                 return;
-            UIPopupList previous = current;
-            current = this;
             GameObject to = m_receiver != null ? m_receiver : gameObject;
             to.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
-            current = previous;
         }
     }
 }

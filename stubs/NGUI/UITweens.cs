@@ -28,7 +28,6 @@ public abstract class UITweener : MonoBehaviour
     public bool ignoreTimeScale = true;
     public float delay;
     public float duration = 1f;
-    public int tweenGroup;
     public string callWhenFinished;
     public OnFinished onFinished;
     GameObject m_receiver;
@@ -42,12 +41,6 @@ public abstract class UITweener : MonoBehaviour
     {
         get { return m_receiver; }
         set { m_receiver = value; }
-    }
-
-    /// <summary>How far along the tween is, 0 .. 1.</summary>
-    public float tweenFactor
-    {
-        get { return m_fFactor; }
     }
 
     float amountPerDelta
@@ -177,11 +170,6 @@ public abstract class UITweener : MonoBehaviour
         Sample(m_fFactor, false);
     }
 
-    public void Toggle()
-    {
-        Play(m_fDirection < 0f);
-    }
-
     protected abstract void OnUpdate(float factor, bool isFinished);
 
     /// <summary>The tween of type T on go (added if missing), restarted forward over duration with no callbacks.</summary>
@@ -265,7 +253,7 @@ public class TweenPosition : UITweener
     public Vector3 from;
     public Vector3 to;
 
-    public Vector3 position
+    Vector3 position
     {
         get { return transform.localPosition; }
         set { transform.localPosition = value; }
@@ -321,7 +309,7 @@ public class TweenRotation : UITweener
     public Vector3 from;
     public Vector3 to;
 
-    public Quaternion rotation
+    Quaternion rotation
     {
         get { return transform.localRotation; }
         set { transform.localRotation = value; }
@@ -348,37 +336,12 @@ public class TweenColor : UITweener
 {
     public Color from = Color.white;
     public Color to = Color.white;
-    Color m_color = Color.white;
-
-    public Color color
-    {
-        get
-        {
-            UIWidget w = NGUITools.Peek<UIWidget>(gameObject);
-            return w != null ? w.color : m_color;
-        }
-        set
-        {
-            m_color = value;
-            UIWidget w = NGUITools.Peek<UIWidget>(gameObject);
-            if (w != null)
-                w.color = value;
-        }
-    }
 
     protected override void OnUpdate(float factor, bool isFinished)
     {
-        color = Color.Lerp(from, to, factor);
-    }
-
-    public static TweenColor Begin(GameObject go, float duration, Color color)
-    {
-        TweenColor comp = Begin<TweenColor>(go, duration);
-        comp.from = comp.color;
-        comp.to = color;
-        if (duration <= 0f)
-            comp.Sample(1f, true);
-        return comp;
+        UIWidget w = NGUITools.Peek<UIWidget>(gameObject);
+        if (w != null)
+            w.color = Color.Lerp(from, to, factor);
     }
 }
 
@@ -389,7 +352,7 @@ public class TweenVolume : UITweener
     public float from = 1f;
     public float to = 1f;
 
-    public float volume
+    float volume
     {
         get
         {
@@ -420,19 +383,15 @@ public class TweenVolume : UITweener
     }
 }
 
-/// <summary>Springs the object's position to target (set by Begin or target), then stops and calls back.</summary>
+/// <summary>Springs the object's local position to target (set by Begin or target), then stops and calls back.</summary>
 public class SpringPosition : MonoBehaviour
 {
     public delegate void OnFinished(SpringPosition spring);
 
     public float strength = 10f;
-    public bool worldSpace;
-    public bool ignoreTimeScale;
-    public string callWhenFinished;
     public OnFinished onFinished;
     [SerializeField] Vector3 m_target = Vector3.zero;
     [SerializeField] bool m_bHasTarget;
-    GameObject m_receiver;
 
     public Vector3 target
     {
@@ -444,46 +403,21 @@ public class SpringPosition : MonoBehaviour
         }
     }
 
-    /// <summary>Gets callWhenFinished(this spring) on arrival; null = this object.</summary>
-    public GameObject eventReceiver
-    {
-        get { return m_receiver; }
-        set { m_receiver = value; }
-    }
-
-    Vector3 position
-    {
-        get { return worldSpace ? transform.position : transform.localPosition; }
-        set
-        {
-            if (worldSpace)
-                transform.position = value;
-            else
-                transform.localPosition = value;
-        }
-    }
-
     protected void Update()
     {
         if (!m_bHasTarget)
             return;
-        float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-        Vector3 pos = position;
-        pos = pos + (m_target - pos) * NGUIMath.SpringFactor(strength, delta);
+        Vector3 pos = transform.localPosition;
+        pos = pos + (m_target - pos) * NGUIMath.SpringFactor(strength, Time.deltaTime);
         if ((m_target - pos).sqrMagnitude < 0.001f)
         {
-            position = m_target;
+            transform.localPosition = m_target;
             enabled = false;
             if (onFinished != null)
                 onFinished(this);
-            if (!string.IsNullOrEmpty(callWhenFinished))
-            {
-                GameObject to = m_receiver != null ? m_receiver : gameObject;
-                to.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
-            }
             return;
         }
-        position = pos;
+        transform.localPosition = pos;
     }
 
     public static SpringPosition Begin(GameObject go, Vector3 pos, float strength)

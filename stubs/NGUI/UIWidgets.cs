@@ -144,7 +144,6 @@ public class UIAtlas : MonoBehaviour
     }
 
     public List<Sprite> spriteList = new List<Sprite>();
-    public Material spriteMaterial;
 
     /// <summary>The sprite of that name; a blank atlas knows every name and makes a blank entry for it.</summary>
     public Sprite GetSprite(string name)
@@ -633,12 +632,6 @@ public class UIRoot : MonoBehaviour
         get { return Screen.height > 0 ? (float)activeHeight / Screen.height : 1f; }
     }
 
-    public static float GetPixelSizeAdjustment(GameObject go)
-    {
-        UIRoot root = NGUITools.FindInParents<UIRoot>(go);
-        return root != null ? root.pixelSizeAdjustment : 1f;
-    }
-
     protected void Start()
     {
         Rescale();
@@ -690,18 +683,7 @@ public class UIAnchor : MonoBehaviour
 
 public class UIStretch : MonoBehaviour
 {
-    public enum Style
-    {
-        None,
-        Horizontal,
-        Vertical,
-        Both,
-        BasedOnHeight,
-    }
-
     UIWidget m_container;
-    public Style style = Style.None;
-    public Vector2 relativeSize = Vector2.one;
 
     public UIWidget widgetContainer
     {

@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         public string stringParameter;
         public int intParameter;
-        public float floatParameter;
         public string functionName;
         public float time;
     }
@@ -30,7 +29,6 @@ namespace UnityEngine
     public struct AnimatorClipInfo
     {
         public AnimationClip clip { get; internal set; }
-        public float weight { get; internal set; }
     }
 
     public class Animator : Behaviour
@@ -52,12 +50,11 @@ namespace UnityEngine
         }
 
         public void SetBool(string name, bool value) => m_dicParameters[name] = value;
-        public bool GetBool(string name) => m_dicParameters.TryGetValue(name, out object v) && v is bool b && b;
         public void SetTrigger(string name) => m_dicParameters[name] = true;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_strName = m_strState };
 
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new[] { new AnimatorClipInfo { clip = m_clip, weight = 1f } };
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new[] { new AnimatorClipInfo { clip = m_clip } };
     }
 
     public class Animation : Behaviour

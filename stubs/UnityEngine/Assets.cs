@@ -1,16 +1,11 @@
 // Stand-in for UnityEngine (the engine is not rebuilt): asset types (textures, text, bundles) that keep their values.
 using System;
-using System.Text;
 
 namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        ARGB4444 = 2,
-        RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
+        RGB24 = 3
     }
 
     public enum TextureWrapMode
@@ -19,26 +14,16 @@ namespace UnityEngine
         Clamp
     }
 
-    public enum FilterMode
-    {
-        Point,
-        Bilinear,
-        Trilinear
-    }
-
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
         public TextureWrapMode wrapMode { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
     }
 
-    // Holds its size and the encoded bytes it was given; nothing is decoded or drawn, so pixels read as clear.
+    // Holds its size; nothing is decoded or drawn, so pixels read as clear.
     public class Texture2D : Texture
     {
-        byte[] m_bytes;
-
         public Texture2D() : this(2, 2)
         {
         }
@@ -56,7 +41,6 @@ namespace UnityEngine
         // Takes the size from a PNG header; other images keep the current size.
         public bool LoadImage(byte[] data)
         {
-            m_bytes = data;
             if (data != null && data.Length >= 24 && data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G')
             {
                 width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
@@ -64,8 +48,6 @@ namespace UnityEngine
             }
             return true;
         }
-
-        public byte[] EncodeToPNG() => m_bytes ?? new byte[0];
 
         public Color GetPixel(int x, int y) => Color.clear;
 
@@ -86,39 +68,31 @@ namespace UnityEngine
     {
         public static RenderTexture active { get; set; }
 
-        public RenderTexture(int width, int height, int depth)
+        RenderTexture(int width, int height)
         {
             this.width = width;
             this.height = height;
         }
 
-        public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height, 0);
+        public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height);
 
         public static void ReleaseTemporary(RenderTexture temp)
         {
         }
     }
 
-    public class Sprite : Object
-    {
-        public Texture2D texture { get; set; }
-    }
-
     public class TextAsset : Object
     {
-        byte[] m_bytes;
-
         public TextAsset() : this("")
         {
         }
 
         public TextAsset(string text)
         {
-            m_bytes = Encoding.UTF8.GetBytes(text ?? "");
+            this.text = text ?? "";
         }
 
-        public string text => Encoding.UTF8.GetString(m_bytes);
-        public byte[] bytes => m_bytes;
+        public string text { get; }
         public override string ToString() => text;
     }
 

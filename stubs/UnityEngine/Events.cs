@@ -4,25 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
     public delegate void UnityAction<T0>(T0 arg0);
-
-    [Serializable]
-    public class UnityEvent
-    {
-        readonly List<UnityAction> m_listListeners = new List<UnityAction>();
-
-        public void AddListener(UnityAction call) => m_listListeners.Add(call);
-        public void RemoveListener(UnityAction call) => m_listListeners.Remove(call);
-        public void RemoveAllListeners() => m_listListeners.Clear();
-
-        public void Invoke()
-        {
-            foreach (UnityAction call in m_listListeners.ToArray())
-                call();
-        }
-    }
 
     [Serializable]
     public class UnityEvent<T0>

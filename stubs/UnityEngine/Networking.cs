@@ -26,9 +26,9 @@ namespace UnityEngine.Networking
         static readonly HttpClient s_client = new HttpClient(new HttpClientHandler { UseCookies = false }) { Timeout = Timeout.InfiniteTimeSpan };
 
         readonly Dictionary<string, string> m_dicHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        Dictionary<string, string> m_dicResponseHeaders;
         CancellationTokenSource m_cancel;
         UnityWebRequestAsyncOperation m_operation;
+        bool m_bAborted;
 
         public string url { get; set; }
         public Uri uri => new Uri(url);
@@ -60,8 +60,6 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
 
-        public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
-
         public static string UnEscapeURL(string s) => s == null ? null : Uri.UnescapeDataString(s.Replace('+', ' '));
 
         public void SetRequestHeader(string name, string value)
@@ -69,22 +67,13 @@ namespace UnityEngine.Networking
             m_dicHeaders[name] = value;
         }
 
-        public string GetResponseHeader(string name)
-        {
-            string v = null;
-            m_dicResponseHeaders?.TryGetValue(name, out v);
-            return v;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders() => m_dicResponseHeaders;
-
         // Runs the request on a background task; the results are set and isDone flips on the main
         // thread (the SynchronizationContext current at this call), i.e. at a frame.
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (m_operation != null)
                 return m_operation;
-            m_operation = new UnityWebRequestAsyncOperation(this);
+            m_operation = new UnityWebRequestAsyncOperation();
             m_cancel = new CancellationTokenSource();
             if (timeout > 0)
                 m_cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
@@ -95,7 +84,7 @@ namespace UnityEngine.Networking
             }
             catch (Exception e)
             {
-                Complete(null, 0, null, e.Message, Result.ConnectionError);
+                Complete(null, 0, e.Message, Result.ConnectionError);
                 return m_operation;
             }
             SynchronizationContext context = SynchronizationContext.Current;
@@ -106,18 +95,12 @@ namespace UnityEngine.Networking
                 long code = 0;
                 string err = null;
                 Result res = Result.Success;
-                Dictionary<string, string> headers = null;
                 try
                 {
                     using (HttpResponseMessage response = await s_client.SendAsync(message, token).ConfigureAwait(false))
                     {
                         code = (long)response.StatusCode;
                         body = await response.Content.ReadAsByteArrayAsync(token).ConfigureAwait(false);
-                        headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                        foreach (var h in response.Headers)
-                            headers[h.Key] = string.Join(", ", h.Value);
-                        foreach (var h in response.Content.Headers)
-                            headers[h.Key] = string.Join(", ", h.Value);
                         if (code >= 400)
                         {
                             res = Result.ProtocolError;
@@ -145,24 +128,19 @@ namespace UnityEngine.Networking
                     message.Dispose();
                 }
                 if (context != null)
-                    context.Post(_ => Complete(body, code, headers, err, res), null);
+                    context.Post(_ => Complete(body, code, err, res), null);
                 else
-                    Complete(body, code, headers, err, res);
+                    Complete(body, code, err, res);
             });
             return m_operation;
         }
-
-        bool m_bAborted;
 
         HttpRequestMessage BuildMessage()
         {
             var message = new HttpRequestMessage(new HttpMethod(method ?? kHttpVerbGET), url);
             string contentType = null;
             if (uploadHandler != null && uploadHandler.data != null)
-            {
                 message.Content = new ByteArrayContent(uploadHandler.data);
-                contentType = uploadHandler.contentType;
-            }
             foreach (var kv in m_dicHeaders)
             {
                 if (string.Equals(kv.Key, "Content-Type", StringComparison.OrdinalIgnoreCase))
@@ -175,10 +153,9 @@ namespace UnityEngine.Networking
             return message;
         }
 
-        void Complete(byte[] body, long code, Dictionary<string, string> headers, string err, Result res)
+        void Complete(byte[] body, long code, string err, Result res)
         {
             responseCode = code;
-            m_dicResponseHeaders = headers;
             error = err;
             result = res;
             if (downloadHandler != null)
@@ -187,39 +164,31 @@ namespace UnityEngine.Networking
             m_operation.SetDone();
         }
 
-        public void Abort()
-        {
-            m_bAborted = true;
-            m_cancel?.Cancel();
-        }
-
+        // Disposing a request still running cancels it.
         public void Dispose()
         {
-            if (!isDone)
-                Abort();
+            if (isDone)
+                return;
+            m_bAborted = true;
+            m_cancel?.Cancel();
         }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; }
-
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request)
+        internal UnityWebRequestAsyncOperation()
         {
-            webRequest = request;
         }
     }
 
     public class DownloadHandler
     {
         public byte[] data { get; private set; }
-        public bool isDone { get; private set; }
         public string text => data == null ? null : Encoding.UTF8.GetString(data);
 
-        internal virtual void Receive(byte[] body)
+        internal void Receive(byte[] body)
         {
             data = body;
-            isDone = true;
         }
     }
 
@@ -239,14 +208,16 @@ namespace UnityEngine.Networking
         {
         }
 
+        // Only a PNG or JPEG body gives a texture; anything else (an error page, nothing) gives null.
         public Texture2D texture
         {
             get
             {
-                if (m_texture == null && data != null)
+                byte[] d = data;
+                if (m_texture == null && d != null && d.Length > 3 && ((d[0] == 0x89 && d[1] == (byte)'P') || (d[0] == 0xFF && d[1] == 0xD8)))
                 {
                     m_texture = new Texture2D(2, 2);
-                    m_texture.LoadImage(data);
+                    m_texture.LoadImage(d);
                 }
                 return m_texture;
             }
@@ -256,7 +227,6 @@ namespace UnityEngine.Networking
     public class UploadHandler
     {
         public byte[] data { get; protected set; }
-        public string contentType { get; set; }
     }
 
     public class UploadHandlerRaw : UploadHandler
@@ -273,8 +243,6 @@ namespace UnityEngine
     public class WWWForm
     {
         readonly StringBuilder m_sb = new StringBuilder();
-
-        public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
 
         public byte[] data => Encoding.UTF8.GetBytes(m_sb.ToString());
 
@@ -298,14 +266,6 @@ namespace UnityEngine
         readonly bool m_bBundle;
         AssetBundle m_assetBundle;
 
-        public WWW(string url) : this(url, null, null)
-        {
-        }
-
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers)
-        {
-        }
-
         public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, false)
         {
         }
@@ -328,10 +288,8 @@ namespace UnityEngine
         public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
 
         public override bool keepWaiting => !m_request.isDone;
-        public bool isDone => m_request.isDone;
         public string url => m_request.url;
         public string error => m_request.isDone ? m_request.error : null;
-        public byte[] bytes => m_request.isDone ? m_request.downloadHandler.data : null;
         public string text => m_request.isDone ? m_request.downloadHandler.text : null;
 
         public AssetBundle assetBundle

@@ -48,7 +48,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
         public virtual bool OverlapPoint(Vector2 point) => false;
     }
 

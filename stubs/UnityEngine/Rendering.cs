@@ -31,15 +31,6 @@ namespace UnityEngine
             this.shader = shader;
         }
 
-        public Material(Material source)
-        {
-            shader = source.shader;
-            m_dicFloats = new Dictionary<string, float>(source.m_dicFloats);
-            m_dicColors = new Dictionary<string, Color>(source.m_dicColors);
-            m_dicTextures = new Dictionary<string, Texture>(source.m_dicTextures);
-            renderQueue = source.renderQueue;
-        }
-
         public Shader shader { get; set; }
         public int renderQueue { get; set; }
 
@@ -56,7 +47,6 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) => m_dicFloats[name] = value;
-        public float GetFloat(string name) => m_dicFloats.TryGetValue(name, out float v) ? v : 0f;
         public void SetVector(string name, Vector4 value) => SetColor(name, value);
         public void SetColor(string name, Color value) => m_dicColors[name] = value;
         public Color GetColor(string name) => m_dicColors.TryGetValue(name, out Color v) ? v : Color.white;
@@ -77,13 +67,22 @@ namespace UnityEngine
     // Screen and world space are taken as the same space.
     public class Camera : Behaviour
     {
-        public static Camera main { get; set; }
-        public static Camera current { get; set; }
+        // The first enabled camera tagged MainCamera.
+        public static Camera main
+        {
+            get
+            {
+                foreach (Camera cam in FindObjectsOfType<Camera>())
+                {
+                    if (cam.enabled && cam.tag == "MainCamera")
+                        return cam;
+                }
+                return null;
+            }
+        }
 
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; }
         public int cullingMask { get; set; } = -1;
-        public float depth { get; set; }
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
@@ -107,38 +106,8 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        Material[] m_materials = new Material[0];
-
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-
-        public Material sharedMaterial
-        {
-            get => m_materials.Length > 0 ? m_materials[0] : null;
-            set => m_materials = new[] { value };
-        }
-
-        public Material material
-        {
-            get => sharedMaterial;
-            set => sharedMaterial = value;
-        }
-
-        public Material[] sharedMaterials
-        {
-            get => m_materials;
-            set => m_materials = value ?? new Material[0];
-        }
-
-        public Material[] materials
-        {
-            get => m_materials;
-            set => m_materials = value ?? new Material[0];
-        }
-    }
-
-    public class MeshRenderer : Renderer
-    {
     }
 
     public class MeshFilter : Component

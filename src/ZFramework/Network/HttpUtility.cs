@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
+using ZFramework.Utilities;
 
 namespace ZFramework.Network
 {
