@@ -316,12 +316,17 @@ public class Common
     #region 时间
 
     /// <summary>
-    /// Local time of a Unix time stamp in seconds, given as text.
+    /// Local time of a Unix time stamp in seconds, given as text; text that is a date already is
+    /// read as one.
     /// </summary>
     public static DateTime GetTime(string timeStamp)
     {
         long seconds;
-        long.TryParse(timeStamp, out seconds);
+        DateTime date;
+        if (!long.TryParse(timeStamp, out seconds) && DateTime.TryParse(timeStamp, out date))
+        {
+            return date;
+        }
         return DateTimeOffset.FromUnixTimeSeconds(seconds).LocalDateTime;
     }
 

@@ -3,7 +3,7 @@ using System.Text;
 /// <summary>
 /// MD5 digest of request text for the game server's signatures.
 /// </summary>
-public class MD5
+public static class MD5
 {
     /// <summary>
     /// Lowercase hex MD5 of the UTF-8 bytes of the text; null counts as "".

@@ -151,10 +151,7 @@ namespace Start
             {
                 what.Add("[button]");
             }
-            if (what.Count > 0)
-            {
-                sb.AppendLine(path + ": " + string.Join(" ", what));
-            }
+            sb.AppendLine(what.Count > 0 ? path + ": " + string.Join(" ", what) : path);
             for (int i = 0; i < t.childCount; i++)
             {
                 Describe(t.GetChild(i), path + "/" + t.GetChild(i).name, sb);

@@ -13,8 +13,6 @@ namespace UnityEngine
     {
         public string stringParameter;
         public int intParameter;
-        public string functionName;
-        public float time;
     }
 
     public struct AnimatorStateInfo
@@ -44,11 +42,6 @@ namespace UnityEngine
             m_strState = stateName;
         }
 
-        public void Play(string stateName)
-        {
-            m_strState = stateName;
-        }
-
         public void SetBool(string name, bool value) => m_dicParameters[name] = value;
         public void SetTrigger(string name) => m_dicParameters[name] = true;
 
@@ -57,20 +50,9 @@ namespace UnityEngine
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new[] { new AnimatorClipInfo { clip = m_clip } };
     }
 
+    // Has no clips, so Play plays nothing and answers false.
     public class Animation : Behaviour
     {
-        public AnimationClip clip { get; set; }
-        public bool isPlaying { get; private set; }
-
-        public bool Play()
-        {
-            isPlaying = clip != null;
-            return isPlaying;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
-        }
+        public bool Play() => false;
     }
 }

@@ -93,7 +93,6 @@ namespace UnityEngine
         }
 
         public string text { get; }
-        public override string ToString() => text;
     }
 
     public class AssetBundleRequest : AsyncOperation

@@ -33,10 +33,6 @@ namespace UnityEngine
         {
         }
 
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-        }
-
         public void Pause()
         {
             isPlaying = false;

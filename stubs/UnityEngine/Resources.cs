@@ -222,7 +222,7 @@ namespace UnityEngine
             }
             foreach (string token in tokens)
             {
-                if (token.IndexOf('=') >= 0)
+                if (token.IndexOf('=') >= 0 || token.IndexOf('[') >= 0)
                     continue;
                 Type t = FindType(token);
                 if (t == null || !typeof(Component).IsAssignableFrom(t))
@@ -230,7 +230,32 @@ namespace UnityEngine
                 else if (go.FindComponent(t) == null)
                     go.AddComponent(t);
             }
+            foreach (string token in tokens)
+            {
+                int open = token.IndexOf('[');
+                if (open > 0 && token.IndexOf('=') < 0)
+                    FillArrayField(go, token.Substring(0, open), int.Parse(token.Substring(open + 1).TrimEnd(']')));
+            }
             return go;
+        }
+
+        // `field[N]` on a prefab line: the root's array or list field gets N placeholder children (field0, field1, ...).
+        static void FillArrayField(GameObject go, string name, int count)
+        {
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f == null)
+                    continue;
+                Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+                Array values = Array.CreateInstance(element, count);
+                for (int i = 0; i < count; i++)
+                {
+                    Transform child = MakePlaceholderChild(go.transform, name + i, true);
+                    values.SetValue(element == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(element), i);
+                }
+                f.SetValue(c, f.FieldType.IsArray ? values : Activator.CreateInstance(f.FieldType, values));
+            }
         }
 
         static Type FindType(string name)
