@@ -1,7 +1,6 @@
 using UnityEngine;
 using static UISystem;
 using LitJson;
-using StorageData;
 
 public class BattleRecordTarget : MonoBehaviour {
 

@@ -6,7 +6,6 @@ using LitJson;
 using static MapDataBase;
 using System.Security;
 using System.Security.Cryptography;
-using StorageData;
 
 /// <summary>
 /// Guild-war territory map window. The map under m_targetTran is zoomed and dragged, and taps are

@@ -13,11 +13,16 @@ namespace Start
         public static int Main(string[] args)
         {
             string strServer = null;
+            string folder = Path.Combine(AppContext.BaseDirectory, "host");
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--server")
                 {
                     strServer = args[i + 1];
+                }
+                else if (args[i] == "--folder")
+                {
+                    folder = args[i + 1];
                 }
             }
             GameServerStandIn server = null;
@@ -28,7 +33,6 @@ namespace Start
             }
             Console.WriteLine("server: " + strServer);
 
-            string folder = Path.Combine(AppContext.BaseDirectory, "host");
             Boot.Scene(strServer, folder);
             HostConsole console = new HostConsole();
 

@@ -209,13 +209,17 @@ namespace UnityEngine
                     continue;
                 GameObject button = go.transform.Find(token.Substring(0, eq)).gameObject;
                 string method = token.Substring(eq + 1);
+                // `child=target/Method` sends to the root's child at that path (a button of a sub-panel's component).
+                int slash = method.LastIndexOf('/');
+                GameObject to = slash < 0 ? go : go.transform.Find(method.Substring(0, slash)).gameObject;
+                method = method.Substring(slash + 1);
                 if (collider != null && button.FindComponent(collider) == null)
                     button.AddComponent(collider);
                 if (message != null)
                 {
                     button.AddComponent(message, c =>
                     {
-                        message.GetField("target")?.SetValue(c, go);
+                        message.GetField("target")?.SetValue(c, to);
                         message.GetField("functionName")?.SetValue(c, method);
                     });
                 }

@@ -1,0 +1,47 @@
+using Xunit;
+
+namespace Program.Tests
+{
+    public class BootTests
+    {
+        [Fact]
+        public void LogoThenLoginWindowWithConsentBoxFirst()
+        {
+            using (Session session = new Session())
+            {
+                string output = session.Run("show", "wait 3", "show");
+                Assert.StartsWith("windows: LogoScene", output.Substring(output.IndexOf("windows:")));
+                Assert.Equal("LoginRegister", Session.TopWindow(output));
+                Assert.Equal("LoginPersonalConcealBox", Session.TopMessageBox(output));
+            }
+        }
+
+        [Fact]
+        public void DecliningConsentQuitsAndAsksAgainNextStart()
+        {
+            using (Session session = new Session())
+            {
+                string output = session.Run("wait 3", "click LoginPersonalConcealBox/m_pobjMain/btn_refuse", "wait 1", "show");
+                Assert.DoesNotContain("windows:", output);
+                output = session.Run("wait 3", "show");
+                Assert.Equal("LoginPersonalConcealBox", Session.TopMessageBox(output));
+            }
+        }
+
+        [Fact]
+        public void AcceptedConsentChecksVersionAndShowsTapHintAndIsRemembered()
+        {
+            using (Session session = new Session())
+            {
+                string output = session.Run("wait 3", "click LoginPersonalConcealBox/m_pobjMain/btn_agree", "wait 3", "show");
+                Assert.Contains("GetVersion", session.Ops);
+                Assert.Contains("LoginRegister/label_hint", output);
+                Assert.Contains("label \"ver: 1.2.0", output);
+                Assert.Null(Session.TopMessageBox(output));
+                output = session.Run("wait 4", "show");
+                Assert.Null(Session.TopMessageBox(output));
+                Assert.Contains("LoginRegister/label_hint", output);
+            }
+        }
+    }
+}
