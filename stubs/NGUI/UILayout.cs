@@ -24,6 +24,21 @@ public class UIGrid : MonoBehaviour
         return string.Compare(a.name, b.name, System.StringComparison.Ordinal);
     }
 
+    /// <summary>The children a grid or table lays out: the active ones (all when hideInactive is off), by name when sorted.</summary>
+    internal static List<Transform> Children(Transform parent, bool hideInactive, bool sorted)
+    {
+        var list = new List<Transform>();
+        for (int i = 0; i < parent.childCount; ++i)
+        {
+            Transform t = parent.GetChild(i);
+            if (t != null && (!hideInactive || NGUITools.GetActive(t.gameObject)))
+                list.Add(t);
+        }
+        if (sorted)
+            list.Sort(SortByName);
+        return list;
+    }
+
     protected void Start()
     {
         m_bStarted = true;
@@ -47,16 +62,7 @@ public class UIGrid : MonoBehaviour
             repositionNow = true;
             return;
         }
-        Transform myTrans = transform;
-        var list = new List<Transform>();
-        for (int i = 0; i < myTrans.childCount; ++i)
-        {
-            Transform t = myTrans.GetChild(i);
-            if (t != null && (!hideInactive || NGUITools.GetActive(t.gameObject)))
-                list.Add(t);
-        }
-        if (sorted)
-            list.Sort(SortByName);
+        List<Transform> list = Children(transform, hideInactive, sorted);
         int x = 0;
         int y = 0;
         foreach (Transform t in list)
@@ -116,16 +122,7 @@ public class UITable : MonoBehaviour
             repositionNow = true;
             return;
         }
-        Transform myTrans = transform;
-        var list = new List<Transform>();
-        for (int i = 0; i < myTrans.childCount; ++i)
-        {
-            Transform t = myTrans.GetChild(i);
-            if (t != null && (!hideInactive || NGUITools.GetActive(t.gameObject)))
-                list.Add(t);
-        }
-        if (sorted)
-            list.Sort(UIGrid.SortByName);
+        List<Transform> list = UIGrid.Children(transform, hideInactive, sorted);
         int cols = columns > 0 ? columns : Mathf.Max(list.Count, 1);
         int rows = (list.Count + cols - 1) / cols;
         var bounds = new Bounds[list.Count];
