@@ -60,9 +60,9 @@ namespace Start
                 {
                     GameObject target = parts.Length > 1 ? FindPath(parts[1]) : null;
                     UIInput input = target == null ? null : First<UIInput>(target.transform);
-                    if (input == null)
+                    if (input == null || !input.enabled)
                     {
-                        return "no input " + (parts.Length > 1 ? parts[1] : "");
+                        return "no input " + (parts.Length > 1 ? parts[1] : "") + (input == null ? "" : " (disabled)");
                     }
                     input.value = parts.Length > 2 ? parts[2] : "";
                     EngineLoop.Step();

@@ -24,6 +24,10 @@ namespace Start
                 {
                     folder = args[i + 1];
                 }
+                else if (args[i] == "--platform")
+                {
+                    Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), args[i + 1]);
+                }
             }
             GameServerStandIn server = null;
             if (strServer == null)

@@ -109,6 +109,15 @@ namespace GameServerStandIns
             return BaseUrl;
         }
 
+        /// <summary>Another player, elsewhere, already goes by this nickname.</summary>
+        public void AddPlayer(string uid, string nickName)
+        {
+            lock (m_objLock)
+            {
+                m_dictPlayers[uid] = new Player { Uid = uid, NickName = nickName };
+            }
+        }
+
         public void Stop()
         {
             if (m_objListener != null)

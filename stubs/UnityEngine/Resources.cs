@@ -226,26 +226,44 @@ namespace UnityEngine
             }
             foreach (string token in tokens)
             {
-                if (token.IndexOf('=') >= 0 || token.IndexOf('[') >= 0)
+                // `!child`: the child starts inactive, as a prefab's hidden panel does.
+                if (token.StartsWith("!"))
+                    go.transform.Find(token.Substring(1)).gameObject.SetActive(false);
+            }
+            foreach (string token in tokens)
+            {
+                if (token.IndexOf('=') >= 0 || token.IndexOf('[') >= 0 || token.IndexOf(':') >= 0 || token.StartsWith("!"))
                     continue;
-                Type t = FindType(token);
+                // `child+Component`: the component sits on that child (a label's own script).
+                int plus = token.IndexOf('+');
+                GameObject holder = plus < 0 ? go : go.transform.Find(token.Substring(0, plus)).gameObject;
+                Type t = FindType(token.Substring(plus + 1));
                 if (t == null || !typeof(Component).IsAssignableFrom(t))
                     Debug.LogWarning("prefabs.txt: unknown component " + token + " on " + path);
-                else if (go.FindComponent(t) == null)
-                    go.AddComponent(t);
+                else if (holder.FindComponent(t) == null)
+                    holder.AddComponent(t);
             }
             foreach (string token in tokens)
             {
                 int open = token.IndexOf('[');
                 if (open > 0 && token.IndexOf('=') < 0)
                     FillArrayField(go, token.Substring(0, open), int.Parse(token.Substring(open + 1).TrimEnd(']')));
+                int colon = token.IndexOf(':');
+                if (colon > 0 && token.IndexOf('=') < 0)
+                    LinkField(go, token.Substring(0, colon), token.Substring(colon + 1));
             }
             return go;
         }
 
-        // `field[N]` on a prefab line: the root's array or list field gets N placeholder children (field0, field1, ...).
+        // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...).
         static void FillArrayField(GameObject go, string name, int count)
         {
+            int slash = name.LastIndexOf('/');
+            if (slash > 0)
+            {
+                go = go.transform.Find(name.Substring(0, slash)).gameObject;
+                name = name.Substring(slash + 1);
+            }
             foreach (Component c in go.GetComponents<Component>())
             {
                 FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
@@ -259,6 +277,22 @@ namespace UnityEngine
                     values.SetValue(element == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(element), i);
                 }
                 f.SetValue(c, f.FieldType.IsArray ? values : Activator.CreateInstance(f.FieldType, values));
+            }
+        }
+
+        // `field:path` on a prefab line: the root's field takes the object at path (e.g. an input's own label) in place of its blank child.
+        static void LinkField(GameObject go, string name, string path)
+        {
+            GameObject target = go.transform.Find(path).gameObject;
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f == null)
+                    continue;
+                Transform blank = go.transform.FindDirect(name);
+                f.SetValue(c, f.FieldType == typeof(GameObject) ? target : (object)target.GetComponent(f.FieldType));
+                if (blank != null && blank.gameObject != target)
+                    Object.DestroyNow(blank.gameObject);
             }
         }
 
@@ -352,6 +386,13 @@ namespace UnityEngine
                 foreach (FieldInfo f in Object.UserFields(c.GetType()))
                 {
                     Type ft = f.FieldType;
+                    if ((ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))) && !f.IsInitOnly && f.GetValue(c) == null
+                        && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsDefined(typeof(NonSerializedAttribute), true))
+                    {
+                        // A prefab's serialized array or list is empty, never null.
+                        f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+                        continue;
+                    }
                     bool component = typeof(Component).IsAssignableFrom(ft);
                     if (f.IsInitOnly || (!component && ft != typeof(GameObject)) || (component && ft != typeof(Transform) && !CanAddToPlaceholder(ft)))
                         continue;
