@@ -1,0 +1,159 @@
+using System.Linq;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class LoginTests
+    {
+        static readonly string[] Consent = { "wait 3", "click LoginPersonalConcealBox/m_pobjMain/btn_agree", "wait 3" };
+
+        static readonly string[] Register =
+        {
+            "click LoginRegister", "wait 2",
+            "click LoginMainMessagebox/m_pobjPwdLogin", "click LoginMainMessagebox/m_pobjPwdPanel/btn_register", "wait 1",
+            "type AccountManageMessagebox/m_pobjRegisterPanel/m_objAccount alice",
+            "type AccountManageMessagebox/m_pobjRegisterPanel/m_objPassword1 secret1",
+            "type AccountManageMessagebox/m_pobjRegisterPanel/m_objPassword2 secret1",
+            "click AccountManageMessagebox/m_pobjRegisterPanel/btn_register", "wait 3",
+        };
+
+        static readonly string[] SetNick = { "click SetNickUI/btn_start", "wait 8" };
+
+        static readonly string[] Logout =
+        {
+            "click MainInterface/btn_avatar", "wait 2", "click PlayerInfo/m_objBtnsIsMe/btn_account_switch", "wait 1",
+            "click ChangeAccountBox/btn_exit", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 4",
+            "click LoginRegister", "wait 2", "click LoginMainMessagebox/m_pobjPwdLogin",
+        };
+
+        static string[] PasswordLogin(string password)
+        {
+            return new[]
+            {
+                "type LoginMainMessagebox/m_pobjPwdPanel/m_objAccount alice",
+                "type LoginMainMessagebox/m_pobjPwdPanel/m_objPassword " + password,
+                "click LoginMainMessagebox/m_pobjPwdPanel/mBtnLogin", "wait 2",
+            };
+        }
+
+        static readonly string[] Enter = { "click LoginMainMessagebox/m_pobjCheckList/btn_agree", "click LoginMainMessagebox/m_pobjSever/btn_enter", "wait 8", "show" };
+
+        static string[] Script(params string[][] parts)
+        {
+            return parts.SelectMany(p => p).ToArray();
+        }
+
+        [Fact]
+        public void RegisterThenPasswordLoginAndTheAccountIsRememberedNextStart()
+        {
+            using (Session session = new Session())
+            {
+                string output = session.Run(Script(Consent, Register, SetNick, Logout, PasswordLogin("secret1"), Enter));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Equal("alice", session.Form("activeGame")["userName"]);
+                Assert.Equal("secret1", session.Form("checkUserActivedJson")["userPassword"]);
+                int sent = session.Ops.Length;
+
+                output = session.Run("wait 12", "show");
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                string[] next = session.Ops.Skip(sent).ToArray();
+                Assert.Contains("PassportLogin", next);
+                Assert.DoesNotContain("checkUserActivedJson", next);
+            }
+        }
+
+        [Fact]
+        public void TakenNameAndWrongPasswordGetTheCodesAnswers()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Script(Consent, Register, SetNick, Logout));
+                string output = session.Send("click LoginMainMessagebox/m_pobjPwdPanel/btn_register", "wait 1",
+                    "type AccountManageMessagebox/m_pobjRegisterPanel/m_objAccount alice",
+                    "type AccountManageMessagebox/m_pobjRegisterPanel/m_objPassword1 other1",
+                    "type AccountManageMessagebox/m_pobjRegisterPanel/m_objPassword2 other1",
+                    "click AccountManageMessagebox/m_pobjRegisterPanel/btn_register", "wait 2", "show");
+                Assert.Equal("This account name is already registered.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab", "click AccountManageMessagebox/btn_close", "wait 2" }, PasswordLogin("wrong1"), new[] { "show" }));
+                Assert.Contains("LoginMainMessagebox/m_pobjForgotPassword: [button]", output);
+                Assert.Equal("wrong1", session.Form("checkUserActivedJson")["userPassword"]);
+                Assert.Equal("checkUserActivedJson", session.Ops.Last());
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void TouristLoginOnAPhone()
+        {
+            using (Session session = new Session())
+            {
+                session.Options.AddRange(new[] { "--platform", "Android" });
+                session.Config("{\"GameName\": \"CARDNEW-ANDROID-CHS-GOOGLE\"}");
+                string output = session.Run(Script(Consent, new[] { "click LoginRegister", "wait 2", "click LoginMainMessagebox/m_btnTouristLogin", "wait 2" }, Enter.Take(3).ToArray(), new[] { "wait 1" }, SetNick, new[] { "show" }));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Contains("startGuestJson", session.Ops);
+                Assert.Equal("device", session.Form("changeGameServer")["regtype"]);
+            }
+        }
+
+        [Fact]
+        public void ChooseAServerFromTheListAndEnterIt()
+        {
+            using (Session session = new Session())
+            {
+                string output = session.Run(Script(Consent, Register, SetNick, Logout, PasswordLogin("secret1"),
+                    new[] { "click LoginMainMessagebox/m_pobjSelectSever", "wait 1", "show", "click AccountLogin_ServerList/m_objGrids/ServerElement_1", "click AccountLogin_ServerList/btn_ok", "wait 1" }, Enter));
+                Assert.Equal("S1", Session.Label(output, "AccountLogin_ServerList/m_objGrids/ServerElement_0/m_labelServerName"));
+                Assert.Equal("S2", Session.Label(output, "AccountLogin_ServerList/m_objGrids/ServerElement_1/m_labelServerName"));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Equal("2", session.Form("changeGameServer")["selGsId"]);
+            }
+        }
+
+        [Fact]
+        public void NewPlayerSetsANicknameAndATakenOneIsRefused()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(Script(Consent, Register, new[] { "show" }));
+                Assert.Equal("SetNickUI", Session.TopWindow(output));
+                string taken = Session.Label(output, "SetNickUI/m_objName/label");
+                session.Server.AddPlayer("another", taken);
+
+                output = session.Send("click SetNickUI/btn_start", "wait 2", "show");
+                Assert.Equal(taken, session.Form("EditNickName")["NickName"]);
+                Assert.NotNull(Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("SetNickUI", Session.TopWindow(output));
+
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab", "click SetNickUI/m_objRight", "show" }, SetNick, new[] { "show" }));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.NotEqual(taken, session.Form("EditNickName")["NickName"]);
+                Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "MainInterface/m_pobjNameLabel"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void MainInterfaceShowsThePlayerAndLogoutReturnsToLogin()
+        {
+            using (Session session = new Session())
+            {
+                string output = session.Run(Script(Consent, Register, SetNick, new[] { "show" }));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "MainInterface/m_pobjNameLabel"));
+                Assert.Equal("LV.1", Session.Label(output, "MainInterface/m_pobjLvLabel"));
+                Assert.Equal("5000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.Equal("100", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+                Assert.Equal("30/30", Session.Label(output, "MainInterface/label_energy"));
+                Assert.Contains("GetUserinfo", session.Ops);
+
+                output = session.Run(Script(new[] { "wait 12" }, Logout.Take(8).ToArray(), new[] { "show" }));
+                Assert.Equal("LoginRegister", Session.TopWindow(output));
+                Assert.Contains("LoginRegister/label_hint", output);
+            }
+        }
+    }
+}
