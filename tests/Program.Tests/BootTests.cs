@@ -43,5 +43,26 @@ namespace Program.Tests
                 Assert.Contains("LoginRegister/label_hint", output);
             }
         }
-    }
+
+        [Fact]
+        public void FailedVersionCheckShowsTheCodesMessageAndTappingItRetries()
+        {
+            using (Session session = new Session())
+            {
+                int port = session.Server.Port;
+                session.Server.Stop();
+                session.Open();
+                string output = session.Send("wait 3", "click LoginPersonalConcealBox/m_pobjMain/btn_agree", "wait 4", "show");
+                Assert.StartsWith("检查更新失败", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("LoginRegister/label_hint", output);
+
+                session.Server.Start(port);
+                output = session.Send("click AlphaBoxPrefab", "wait 6", "show");
+                Assert.Null(Session.TopMessageBox(output));
+                Assert.Contains("LoginRegister/label_hint", output);
+                Assert.Contains("GetVersion", session.Ops);
+                session.Close();
+            }
+        }
+}
 }
