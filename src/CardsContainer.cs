@@ -78,7 +78,7 @@ public class CardsContainer
         string[] sequences = null;
         sequences = new string[m_dictUserCardInfo.Keys.Count];
 
-        // OrderByAdd relies on Keys order matching insertion, which holds only while cards are
+        // OrderByGetTime relies on Keys order matching insertion, which holds only while cards are
         // added without removal.
         if (m_eCardsSortType == CardSortType.OrderByGetTime)
         {
@@ -86,7 +86,7 @@ public class CardsContainer
         }
         else
         {
-            // m_listUserCardInfo is built by SetCardsSortType; a sort type other than OrderByAdd
+            // m_listUserCardInfo is built by SetCardsSortType; a sort type other than OrderByGetTime
             // needs that call first, and cards added afterwards are not in the list.
             for (int i = 0; i < m_listUserCardInfo.Count; i++)
             {
@@ -257,7 +257,7 @@ public class CardsContainer
                 m_listUserCardInfo = new SortList<UserCardInfo>(new UserCardInfo.ComparerByLevel());
                 break;
 
-            // Unlisted sort types, including OrderByAdd, still build an attack-ordered list.
+            // Unlisted sort types, including OrderByGetTime, still build an attack-ordered list.
             default:
                 m_listUserCardInfo = new SortList<UserCardInfo>(new UserCardInfo.ComparerByAttack());
                 break;

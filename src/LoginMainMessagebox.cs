@@ -1837,7 +1837,7 @@ public class LoginMainMessagebox : UIWindow
 							}
 							// The result is not checked here. This call is only used to refresh
 							// the list of servers the account has played on; the real UC login
-							// happens in OnSureSever with isChecked true.
+							// happens in OnSureSever with isLogin true.
 							PP.PassportAccount.LoginUGame(delegate (PP.CallbackData callback_UC)
 							{
 								GetUsedLoginGameServers();
