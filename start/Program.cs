@@ -39,6 +39,8 @@ namespace Start
 
             Boot.Scene(strServer, folder);
             HostConsole console = new HostConsole();
+            // The scene's first frame (Start of its objects) runs before any command, as the host shows it before input.
+            console.Wait(1f / 60f);
 
             BlockingCollection<string> lines = new BlockingCollection<string>();
             Thread reader = new Thread(() =>
