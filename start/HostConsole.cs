@@ -59,7 +59,7 @@ namespace Start
                 case "type":
                 {
                     GameObject target = parts.Length > 1 ? FindPath(parts[1]) : null;
-                    UIInput input = target == null ? null : First<UIInput>(target.transform);
+                    UIInput input = NGUITools.Peek<UIInput>(target);
                     if (input == null || !input.enabled)
                     {
                         return "no input " + (parts.Length > 1 ? parts[1] : "") + (input == null ? "" : " (disabled)");
@@ -132,22 +132,22 @@ namespace Start
                 return;
             }
             List<string> what = new List<string>();
-            UILabel label = First<UILabel>(t);
+            UILabel label = NGUITools.Peek<UILabel>(t.gameObject);
             if (label != null && !string.IsNullOrEmpty(label.text))
             {
                 what.Add("label \"" + label.text.Replace("\n", "\\n") + "\"");
             }
-            UIInput input = First<UIInput>(t);
+            UIInput input = NGUITools.Peek<UIInput>(t.gameObject);
             if (input != null)
             {
                 what.Add("input \"" + input.value + "\"");
             }
-            UISprite sprite = First<UISprite>(t);
+            UISprite sprite = NGUITools.Peek<UISprite>(t.gameObject);
             if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
             {
                 what.Add("sprite " + sprite.spriteName);
             }
-            if (First<UIButtonMessage>(t) != null || First<UIButton>(t) != null)
+            if (NGUITools.Peek<UIButtonMessage>(t.gameObject) != null || NGUITools.Peek<UIButton>(t.gameObject) != null)
             {
                 what.Add("[button]");
             }
@@ -156,13 +156,6 @@ namespace Start
             {
                 Describe(t.GetChild(i), path + "/" + t.GetChild(i).name, sb);
             }
-        }
-
-        /// <summary>The component if the object has one; unlike GetComponent, never adds one to a placeholder.</summary>
-        static T First<T>(Transform t) where T : Component
-        {
-            T[] found = t.GetComponents<T>();
-            return found.Length > 0 ? found[0] : null;
         }
 
         static Transform Camera()

@@ -8,7 +8,7 @@ public static class NGUITools
     public static float soundVolume = 1f;
 
     /// <summary>The component of type T already on the object, never adding one (placeholders add on GetComponent).</summary>
-    internal static T Peek<T>(GameObject go) where T : Component
+    public static T Peek<T>(GameObject go) where T : Component
     {
         if (go == null)
             return null;
