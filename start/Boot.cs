@@ -12,7 +12,6 @@ namespace Start
         public static GameClient Scene(string serverUrl, string folder)
         {
             EngineLoop.Reset();
-            DG.Tweening.DOTween.Clear();
             Application.dataPath = Path.Combine(folder, "data");
             Application.persistentDataPath = Path.Combine(folder, "persistent");
             Directory.CreateDirectory(Application.dataPath);
