@@ -471,6 +471,11 @@ public class MainInterface : UIWindow
         UISystem.Instance.CreateWindow("GUI/Society/friend/FriendListInterface");
     }
 
+    void OnClickSocietyMain()
+    {
+        UISystem.Instance.CreateWindow("GUI/Society/SocietyMainInterface");
+    }
+
     public void FirstPayTimeLimit()
     {
         if (GameClient.Instance.m_strLanguage == "chs")
@@ -1087,6 +1092,11 @@ public class MainInterface : UIWindow
     void OnClickDeco()
     {
         UISystem.Instance.CreateWindow("GUI/StrengthenRoom/FragDecompose");
+    }
+
+    void OnClickStrengthenRoom()
+    {
+        UISystem.Instance.CreateWindow("GUI/StrengthenRoom/StrengthenMainInterface");
     }
 
     /// <summary>

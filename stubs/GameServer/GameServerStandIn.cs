@@ -25,7 +25,7 @@ namespace GameServerStandIns
     /// "{HOST}" and "{CHAT_PORT}" in a file are replaced by this server's values. Accounts, players
     /// and nicknames are kept in memory. Every purchase or order answers unpaid.
     /// </summary>
-    public class GameServerStandIn
+    public partial class GameServerStandIn
     {
         class Account
         {
@@ -41,6 +41,7 @@ namespace GameServerStandIns
             public string Uid;
             public string NickName = "";
             public string Sex = "0";
+            public readonly Dictionary<string, JsonObject> Own = new Dictionary<string, JsonObject>();
         }
 
         static readonly string[] RefusedNickWords = { "admin", "gm" };
@@ -253,7 +254,7 @@ namespace GameServerStandIns
                 if (folder == "user" && op == "EditNickName")
                     return EditNickName(player, form);
 
-                JsonObject answer = Load(folder + "/" + op);
+                JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)
                     return Fail("Unknown operation " + folder + ".php?do=" + op);
                 if (folder == "user" && op == "GetUserinfo" && player != null && answer["data"] is JsonObject info)
@@ -416,6 +417,17 @@ namespace GameServerStandIns
             objs["U_ID"] = account.Uid;
             objs["key"] = account.Key;
             objs["timestamp"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
+        }
+
+        /// <summary>
+        /// The player's own copy of a data file, made on first use: an operation that changes the
+        /// player's values changes this copy, and later answers of that file's operation come from it.
+        /// </summary>
+        JsonObject Own(Player player, string name)
+        {
+            if (!player.Own.TryGetValue(name, out JsonObject answer))
+                player.Own[name] = answer = Load(name);
+            return answer;
         }
 
         JsonObject Load(string name)

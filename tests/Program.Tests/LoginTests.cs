@@ -5,9 +5,9 @@ namespace Program.Tests
 {
     public class LoginTests
     {
-        static readonly string[] Consent = { "wait 3", "click LoginPersonalConcealBox/m_pobjMain/btn_agree", "wait 3" };
+        internal static readonly string[] Consent = { "wait 3", "click LoginPersonalConcealBox/m_pobjMain/btn_agree", "wait 3" };
 
-        static readonly string[] Register =
+        internal static readonly string[] Register =
         {
             "click LoginRegister", "wait 2",
             "click LoginMainMessagebox/m_pobjPwdLogin", "click LoginMainMessagebox/m_pobjPwdPanel/btn_register", "wait 1",
@@ -17,7 +17,7 @@ namespace Program.Tests
             "click AccountManageMessagebox/m_pobjRegisterPanel/btn_register", "wait 3",
         };
 
-        static readonly string[] SetNick = { "click SetNickUI/btn_start", "wait 8" };
+        internal static readonly string[] SetNick = { "click SetNickUI/btn_start", "wait 8" };
 
         static readonly string[] Logout =
         {
@@ -38,7 +38,7 @@ namespace Program.Tests
 
         static readonly string[] Enter = { "click LoginMainMessagebox/m_pobjCheckList/btn_agree", "click LoginMainMessagebox/m_pobjSever/btn_enter", "wait 8", "show" };
 
-        static string[] Script(params string[][] parts)
+        internal static string[] Script(params string[][] parts)
         {
             return parts.SelectMany(p => p).ToArray();
         }
@@ -141,14 +141,24 @@ namespace Program.Tests
         {
             using (Session session = new Session())
             {
-                string output = session.Run(Script(Consent, Register, SetNick, new[] { "show" }));
+                session.Open();
+                string output = session.Send(Script(Consent, Register, SetNick, new[] { "click MainInterface/m_pobjMenuButton", "wait 1", "show" }));
                 Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Contains("MainInterface/m_sprBtnMenu: sprite xiala_shou", output);
+                Assert.Contains("MainInterface/btn_strengthen: [button]", output);
                 Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "MainInterface/m_pobjNameLabel"));
                 Assert.Equal("LV.1", Session.Label(output, "MainInterface/m_pobjLvLabel"));
                 Assert.Equal("5000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 Assert.Equal("100", Session.Label(output, "MainInterface/m_pobjGemLabel"));
                 Assert.Equal("30/30", Session.Label(output, "MainInterface/label_energy"));
                 Assert.Contains("GetUserinfo", session.Ops);
+
+                output = session.Send("click MainInterface/m_pobjMenuButton", "wait 1", "click MainInterface/btn_strengthen", "wait 1", "show");
+                Assert.Contains("MainInterface/m_sprBtnMenu: sprite xiala_kai", output);
+                Assert.Equal("StrengthenMainInterface", Session.TopWindow(output));
+                output = session.Send("click StrengthenMainInterface/btn_back", "wait 1", "click MainInterface/btn_society", "wait 1", "show");
+                Assert.Equal("SocietyMainInterface", Session.TopWindow(output));
+                session.Close();
 
                 output = session.Run(Script(new[] { "wait 12" }, Logout.Take(8).ToArray(), new[] { "show" }));
                 Assert.Equal("LoginRegister", Session.TopWindow(output));
