@@ -160,7 +160,8 @@ namespace Program.Tests
                 Assert.Equal("SocietyMainInterface", Session.TopWindow(output));
                 session.Close();
 
-                output = session.Run(Script(new[] { "wait 12" }, Logout.Take(8).ToArray(), new[] { "show" }));
+                output = session.Run(Script(new[] { "wait 12" }, Logout.Take(2).ToArray(), new[] { "show" }, Logout.Skip(2).Take(6).ToArray(), new[] { "show" }));
+                Assert.Equal("6", Session.Label(output, "PlayerInfo/m_labCollectedCount"));
                 Assert.Equal("LoginRegister", Session.TopWindow(output));
                 Assert.Contains("LoginRegister/label_hint", output);
             }
