@@ -253,6 +253,8 @@ namespace GameServerStandIns
                     return PassportLogin(form, ref sid);
                 if (folder == "user" && op == "EditNickName")
                     return EditNickName(player, form);
+                if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat"))
+                    return Palace(player, op);
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)

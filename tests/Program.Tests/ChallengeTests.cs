@@ -1,0 +1,37 @@
+using Xunit;
+
+namespace Program.Tests
+{
+    public class ChallengeTests
+    {
+        [Fact]
+        public void EndlessPalaceRunOpensAFloorAndARoomPaysItsAward()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_infinite_palace", "wait 2", "click UIEndlessPalace/btn_buy_ticket", "wait 1", "show" }));
+                Assert.Equal("UIEndlessPalace", Session.TopWindow(output));
+                Assert.Equal("3/3", Session.Label(output, "UIEndlessPalace/mLab_Ticket"));
+                Assert.Equal("You already hold as many tickets as you can.", Session.Label(output, "Palace_MsgBox/mLabInfo"));
+                Assert.DoesNotContain("BuyItem", session.Ops);
+
+                output = session.Send("click Palace_MsgBox/btn_close", "click UIEndlessPalace/mBtn_Start", "wait 1", "click TipWindow/btn_right", "wait 2", "show");
+                Assert.Equal("2/3", Session.Label(output, "UIEndlessPalace/mLab_Ticket"));
+                Assert.Equal("1", Session.Label(output, "UIEndlessPalace/mLab_Stage"));
+                Assert.Equal("Scorched Ground", Session.Label(output, "UIEndlessPalace/mLevelParents1/Level1/mGird/mKeywordPre(Clone)/mLabName"));
+
+                output = session.Send("click UIEndlessPalace/mLevelParents1/Level1/mCardIcon", "wait 1", "click UIEndlessPalace/PalaceLevelInfo/btn_enter", "wait 2", "show");
+                Assert.Equal("102", session.Form("NoCombat")["SenceId"]);
+                Assert.Equal("PalaceLevelAward", Session.TopMessageBox(output));
+                Assert.Contains("PalaceLevelAward/mGird/mItemPre(Clone)/m_labCount: label \"x200\"", output);
+                Assert.Equal("5200", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+
+                output = session.Send("click PalaceLevelAward/btn_ok", "click UIEndlessPalace/btn_rank", "wait 1", "show");
+                Assert.Equal("Mira", Session.Label(output, "PalaceRank/mList/m_objGrids/000/m_labelName"));
+                session.Close();
+            }
+        }
+    }
+}
