@@ -255,6 +255,8 @@ namespace GameServerStandIns
                     return EditNickName(player, form);
                 if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat"))
                     return Palace(player, op);
+                if (folder == "SecretLand" && op == "Exchange" && player != null)
+                    return ExplorersExchange(player, form);
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)

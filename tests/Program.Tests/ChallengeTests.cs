@@ -33,5 +33,30 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void RuinExplorersExchangePointsAndListRanksAndAwards()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_secret_land", "wait 2", "click RuinExplorers/btn_buy_energy", "wait 1", "show" }));
+                Assert.Equal("RuinExplorers", Session.TopWindow(output));
+                Assert.Equal("120/200", Session.Label(output, "RuinExplorers/m_labelEmergy"));
+                Assert.Equal("1", session.Form("SetMission")["MissionId"]);
+                Assert.Equal("No energy purchases are left today.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("BuyEnergy", session.Ops);
+
+                output = session.Send("click AlphaBoxPrefab", "click RuinExplorers/btn_exchange", "wait 1", "click ExplorersPointExchange/m_shopList/m_shopitemPrefab(Clone)/btn_buy", "wait 1", "show");
+                Assert.Equal("1", session.Form("Exchange")["GoodsId"]);
+                Assert.Equal("20", Session.Label(output, "ExplorersPointExchange/m_diamonds"));
+
+                output = session.Send("click ExplorersPointExchange/btn_close", "wait 1", "click RuinExplorers/btn_ranking", "wait 1", "click ExplorersRanking/btn_award", "wait 1", "show");
+                Assert.Equal("Mira", Session.Label(output, "ExplorersRanking/mList/m_objGrids/000/m_labelName"));
+                Assert.Equal("Enhancement Stone", Session.Label(output, "ExplorersRankAward/m_Cycle/m_objGrids/001/m_strlabelType"));
+                session.Close();
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
-// Part of the game-server stand-in (the game's server is not rebuilt): the endless palace's run state per player.
+// Part of the game-server stand-in (the game's server is not rebuilt): the endless palace's run and the ruin explorers' exchange, per player.
+using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
 namespace GameServerStandIns
@@ -31,6 +32,26 @@ namespace GameServerStandIns
                     info["Coins"] = (int.Parse(info["Coins"].ToString()) + int.Parse(answer["data"]["Awards"]["Coins"].ToString())).ToString();
                     return answer.ToJsonString();
             }
+        }
+
+        /// <summary>
+        /// SecretLand.php?do=Exchange: the goods of the player's own SecretLand/GetExchange cost its
+        /// points; a good with no exchanges left, or too few points, is refused.
+        /// </summary>
+        string ExplorersExchange(Player player, Dictionary<string, string> form)
+        {
+            JsonObject shop = Own(player, "SecretLand/GetExchange");
+            form.TryGetValue("GoodsId", out string id);
+            JsonObject goods = null;
+            foreach (JsonNode node in (JsonArray)shop["data"])
+                if (node["goodsId"].ToString() == id)
+                    goods = (JsonObject)node;
+            int point = int.Parse(shop["point"].ToString());
+            if (goods == null || goods["times"].ToString() == "0" || point < int.Parse(goods["point"].ToString()))
+                return Fail("This exchange is not possible");
+            shop["point"] = (point - int.Parse(goods["point"].ToString())).ToString();
+            goods["times"] = (int.Parse(goods["times"].ToString()) - 1).ToString();
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
         }
     }
 }
