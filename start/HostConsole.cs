@@ -73,32 +73,35 @@ namespace Start
             }
         }
 
-        /// <summary>The active object at PATH under the UI camera, without making missing children.</summary>
+        /// <summary>
+        /// The active object at PATH under the UI camera, without making missing children; where siblings
+        /// share a name (copies of one template), the first whose subtree holds the rest of the path.
+        /// </summary>
         public GameObject FindPath(string path)
         {
             Transform current = Camera();
-            if (current == null)
+            return current == null ? null : FindPath(current, path.Split('/'), 0);
+        }
+
+        static GameObject FindPath(Transform current, string[] names, int index)
+        {
+            if (index == names.Length)
             {
-                return null;
+                return current.gameObject;
             }
-            foreach (string name in path.Split('/'))
+            for (int i = 0; i < current.childCount; i++)
             {
-                Transform next = null;
-                for (int i = 0; i < current.childCount && next == null; i++)
+                Transform child = current.GetChild(i);
+                if (child.name == names[index] && child.gameObject.activeInHierarchy)
                 {
-                    Transform child = current.GetChild(i);
-                    if (child.name == name && child.gameObject.activeInHierarchy)
+                    GameObject found = FindPath(child, names, index + 1);
+                    if (found != null)
                     {
-                        next = child;
+                        return found;
                     }
                 }
-                if (next == null)
-                {
-                    return null;
-                }
-                current = next;
             }
-            return current.gameObject;
+            return null;
         }
 
         public string Show()

@@ -1,5 +1,6 @@
-// Part of the game-server stand-in (the game's server is not rebuilt): the endless palace's run and the ruin explorers' exchange, per player.
+// Part of the game-server stand-in (the game's server is not rebuilt): the endless palace's run the ruin explorers' exchange and the DLC points awards, per player.
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServerStandIns
@@ -52,6 +53,30 @@ namespace GameServerStandIns
             shop["point"] = (point - int.Parse(goods["point"].ToString())).ToString();
             goods["times"] = (int.Parse(goods["times"].ToString()) - 1).ToString();
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
+        }
+
+        /// <summary>
+        /// seasonmapstagedlc.php?do=ReceivePointAward: a points award of the player's own
+        /// seasonmapstagedlc/PointAward is taken once, when the player's points reach it; its coins
+        /// go to the player.
+        /// </summary>
+        string DlcReceivePointAward(Player player, Dictionary<string, string> form)
+        {
+            JsonObject data = (JsonObject)Own(player, "seasonmapstagedlc/PointAward")["data"];
+            form.TryGetValue("ReceivePoint", out string point);
+            if (data["Receive"] is not JsonArray)
+                data["Receive"] = new JsonArray();
+            JsonArray received = (JsonArray)data["Receive"];
+            if (point == null || data["PointAward"][point] == null || received.Any(n => n.ToString() == point)
+                || int.Parse(data["UserPoints"].ToString()) < int.Parse(point))
+                return Fail("This award can't be taken");
+            received.Add(point);
+            JsonObject info = (JsonObject)Own(player, "user/GetUserinfo")["data"];
+            JsonArray award = (JsonArray)data["PointAward"][point].DeepClone();
+            foreach (JsonNode item in award)
+                if (item["AwardType"].ToString() == "1")
+                    info["Coins"] = (int.Parse(info["Coins"].ToString()) + int.Parse(item["AwardValue"].ToString())).ToString();
+            return new JsonObject { ["status"] = 1, ["data"] = award }.ToJsonString();
         }
     }
 }

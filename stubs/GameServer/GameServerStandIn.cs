@@ -257,6 +257,8 @@ namespace GameServerStandIns
                     return Palace(player, op);
                 if (folder == "SecretLand" && op == "Exchange" && player != null)
                     return ExplorersExchange(player, form);
+                if (folder == "seasonmapstagedlc" && op == "ReceivePointAward" && player != null)
+                    return DlcReceivePointAward(player, form);
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)

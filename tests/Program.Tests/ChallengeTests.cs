@@ -58,5 +58,29 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void DreamWarChapterPaysAPointsAwardOnceAndShowsItsHallOfFame()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/m_DLC_Btn_BG", "wait 2", "click DreamWarDLC/m_ChapterGroup/m_Btn_IntegralAward", "wait 1",
+                        "click PointsAwardDLC/m_gridList/m_prefabList(Clone)/m_obj_receive", "wait 2", "show" }));
+                Assert.Equal("4 days", Session.Label(output, "DreamWarDLC/m_ChapterGroup/m_LabelRankingAwardLeftTime"));
+                Assert.Equal("2001", session.Form("ReceivePointAward")["MapId"]);
+                Assert.Equal("100", session.Form("ReceivePointAward")["ReceivePoint"]);
+                Assert.Equal("SeasonReceiveAward", Session.TopMessageBox(output));
+                Assert.Equal("5500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+
+                output = session.Send("click SeasonReceiveAward/btn_ok", "click PointsAwardDLC/btn_close", "click DreamWarDLC/m_ChapterGroup/m_Btn_IntegralAward", "wait 1", "show");
+                Assert.DoesNotContain("PointsAwardDLC/m_gridList/m_prefabList(Clone)/m_obj_receive", output);
+
+                output = session.Send("click PointsAwardDLC/btn_close", "click DreamWarDLC/m_ChapterGroup/m_Btn_Glory", "wait 1", "show");
+                Assert.Equal("Mira", Session.Label(output, "GloryPeakDLC/m_objGloryPeakGroup/m_items0/m_name"));
+                session.Close();
+            }
+        }
     }
 }
