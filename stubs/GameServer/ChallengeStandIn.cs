@@ -1,4 +1,4 @@
-// Part of the game-server stand-in (the game's server is not rebuilt): the endless palace's run the ruin explorers' exchange and the DLC points awards, per player.
+// Part of the game-server stand-in (the game's server is not rebuilt): the endless palace's run, the ruin explorers' exchange, the DLC points awards and the evil wave's tickets, per player.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -77,6 +77,25 @@ namespace GameServerStandIns
                 if (item["AwardType"].ToString() == "1")
                     info["Coins"] = (int.Parse(info["Coins"].ToString()) + int.Parse(item["AwardValue"].ToString())).ToString();
             return new JsonObject { ["status"] = 1, ["data"] = award }.ToJsonString();
+        }
+
+        /// <summary>
+        /// evilWave.php?do=BuyTicket: one ticket of the player's own evilWave/EnterGame for its price in
+        /// gems; a player without the gems is refused.
+        /// </summary>
+        string EvilWaveBuyTicket(Player player)
+        {
+            JsonObject game = (JsonObject)Own(player, "evilWave/EnterGame")["data"];
+            JsonObject ticket = (JsonObject)game["TicketInfo"];
+            JsonObject info = (JsonObject)Own(player, "user/GetUserinfo")["data"];
+            int cash = int.Parse(info["Cash"].ToString());
+            int price = int.Parse(ticket["Cash"].ToString());
+            if (cash < price)
+                return Fail("Not enough gems");
+            info["Cash"] = (cash - price).ToString();
+            game["UserTicket"] = (int.Parse(game["UserTicket"].ToString()) + 1).ToString();
+            ticket["buyCounts"] = (int.Parse(ticket["buyCounts"].ToString()) + 1).ToString();
+            return new JsonObject { ["status"] = 1, ["data"] = ticket.DeepClone() }.ToJsonString();
         }
     }
 }

@@ -259,6 +259,8 @@ namespace GameServerStandIns
                     return ExplorersExchange(player, form);
                 if (folder == "seasonmapstagedlc" && op == "ReceivePointAward" && player != null)
                     return DlcReceivePointAward(player, form);
+                if (folder == "evilWave" && op == "BuyTicket" && player != null)
+                    return EvilWaveBuyTicket(player);
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)

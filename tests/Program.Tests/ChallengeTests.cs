@@ -82,5 +82,23 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void EvilWaveRefusesAStartWithoutTicketsAndSellsOne()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_evil_wave", "wait 2", "click EvilWave/StartButtonObj", "wait 1", "show" }));
+                Assert.Equal("0/", Session.Label(output, "EvilWave/m_labCurrentNum"));
+                Assert.Equal("You have no tickets left.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click EvilWave/btn_add", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Contains("BuyTicket", session.Ops);
+                Assert.Equal("1/", Session.Label(output, "EvilWave/m_labCurrentNum"));
+                session.Close();
+            }
+        }
     }
 }
