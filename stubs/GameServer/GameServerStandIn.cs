@@ -220,7 +220,7 @@ namespace GameServerStandIns
                 return HandlePassport(method, path, body);
 
             if (!path.EndsWith(".php", StringComparison.OrdinalIgnoreCase))
-                return null;
+                return HandleJsonService(method, path, body);
 
             var q = ParseUrlEncoded(query);
             var form = ParseUrlEncoded(body);
@@ -272,6 +272,19 @@ namespace GameServerStandIns
                     info["Sex"] = player.Sex;
                 }
                 return answer.ToJsonString();
+            }
+        }
+
+        /// <summary>
+        /// The JSON services (crystal abyss, season pass: {BASE}/abyss/api/Op): answers from
+        /// data/&lt;path&gt;.json (status 0 is success); null when there is no such file.
+        /// </summary>
+        string HandleJsonService(string method, string path, string body)
+        {
+            Record(method, path, path.Substring(path.LastIndexOf('/') + 1), new Dictionary<string, string>(), new Dictionary<string, string>(), body);
+            lock (m_objLock)
+            {
+                return Load(path.Substring(1))?.ToJsonString();
             }
         }
 

@@ -100,5 +100,23 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void CrystalAbyssShowsItsLayersFromTheJsonServiceAndTheRankAwards()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_crystal_abyss", "wait 2", "click CrystalAbyssMain/btn_rank_reward", "wait 1", "show" }));
+                Assert.Equal("60/100", Session.Label(output, "CrystalAbyssMain/m_brawnNum"));
+                Assert.Equal("Layer 2", Session.Label(output, "CrystalAbyssMain/m_CurreAbyssName"));
+                Assert.Equal("Layer 3", Session.Label(output, "CrystalAbyssMain/m_LayerTempGrid/Level3/m_title"));
+                Assert.Equal("CrystalAbyssRankingAward", Session.TopWindow(output));
+                Assert.Contains("CrystalAbyssRankingAward/m_gridList/m_prefabList(Clone)/m_Range: label \"2~10\"", output);
+                Assert.Equal("You are not ranked yet.", Session.Label(output, "CrystalAbyssRankingAward/m_myrank_txt"));
+                session.Close();
+            }
+        }
     }
 }
