@@ -331,6 +331,13 @@ namespace GameServerStandIns
                         return CheckUserActived(para);
                     case "startGuestJson":
                         return StartGuest(para);
+                    case "getTelephoneLoginCode":
+                    case "bindTelephone":
+                        return SendPhoneCode(para);
+                    case "telephoneLogin":
+                        return TelephoneLogin(para);
+                    case "checkTelephoneCode":
+                        return BindTelephone(para);
                     case "changeGameServer":
                         if (CurrentAccount(para) == null)
                             return Load("passport/changeGameServer_refused").ToJsonString();

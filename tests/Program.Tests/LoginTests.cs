@@ -166,5 +166,53 @@ namespace Program.Tests
                 Assert.Contains("LoginRegister/label_hint", output);
             }
         }
+
+        [Fact]
+        public void PhoneCodeLoginAWrongCodeIsRefused()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(Script(Consent, new[] { "click LoginRegister", "wait 2", "click LoginMainMessagebox/m_pobjPhoneLogin",
+                    "type LoginMainMessagebox/m_pobjPhonePanel/m_objPhone 13800000001", "click LoginMainMessagebox/m_pobjPhonePanel/m_pobjGetPhoneMes", "wait 1", "show" }));
+                Assert.Equal("The verification code has been sent.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Contains("LoginMainMessagebox/m_pobjPhonePanel/m_pobjCountDown", output);
+                Assert.DoesNotContain("LoginMainMessagebox/m_pobjPhonePanel/m_pobjGetPhoneMes", output);
+                string code = session.Server.PhoneCode("13800000001");
+
+                output = session.Send("click AlphaBoxPrefab", "type LoginMainMessagebox/m_pobjPhonePanel/m_objMessage 000000x",
+                    "click LoginMainMessagebox/m_pobjPhonePanel/m_pobjLogin", "wait 1", "show");
+                Assert.Equal("The verification code is wrong.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("000000x", session.Form("telephoneLogin")["telephoneCode"]);
+
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab", "type LoginMainMessagebox/m_pobjPhonePanel/m_objMessage " + code,
+                    "click LoginMainMessagebox/m_pobjPhonePanel/m_pobjLogin", "wait 2" }, Enter.Take(3).ToArray(), new[] { "wait 1" }, SetNick, new[] { "show" }));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Equal(code, session.Form("telephoneLogin")["telephoneCode"]);
+                Assert.Equal("13800000001", session.Form("PassportLogin")["UserName"]);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void BindAPhoneToTheAccountFromTheMainInterface()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Script(Consent, Register, SetNick));
+                string output = session.Send("click MainInterface/m_pobjNewBindPhoneRing", "wait 1", "type UserBindingPhoneBoxPrefab/m_objEmail 13800000002",
+                    "click UserBindingPhoneBoxPrefab/m_pobjGetPhoneMes", "wait 1", "click AlphaBoxPrefab", "show");
+                Assert.Contains("UserBindingPhoneBoxPrefab/m_pobjCountDown", output);
+                Assert.Equal("alice", session.Form("bindTelephone")["userName"]);
+
+                output = session.Send("type UserBindingPhoneBoxPrefab/m_objPassword " + session.Server.PhoneCode("13800000002"), "click UserBindingPhoneBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Bound successfully.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("AlphaBoxPrefab", Session.TopMessageBox(output));
+                Assert.DoesNotContain("UserBindingPhoneBoxPrefab", output);
+                Assert.Equal("13800000002", session.Server.BoundPhone("alice"));
+                session.Close();
+            }
+        }
     }
 }
