@@ -1,4 +1,4 @@
-// Part of the game-server stand-in: the passport's account services (phone code login and binding).
+// Part of the game-server stand-in: the passport's account services (phone code login and binding, password change, account deletion).
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -8,7 +8,7 @@ namespace GameServerStandIns
     public partial class GameServerStandIn
     {
         /// <summary>Wrong or missing phone code: the passport's invalid-captcha code.</summary>
-        const string WrongCodeAnswer = "{\"returnCode\": \"90231\", \"returnMsg\": \"wrong telephone code\"}";
+        static readonly string WrongCodeAnswer = PassportAnswer("90231", "wrong telephone code");
 
         readonly Dictionary<string, string> m_dictPhoneCodes = new Dictionary<string, string>();
         readonly Dictionary<string, string> m_dictBoundPhones = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -37,7 +37,7 @@ namespace GameServerStandIns
         {
             para.TryGetValue("telephone", out string phone);
             m_dictPhoneCodes[phone ?? ""] = m_objCodeRandom.Next(100000, 1000000).ToString();
-            return new JsonObject { ["returnCode"] = "0", ["returnMsg"] = "code sent" }.ToJsonString();
+            return PassportAnswer("0", "code sent");
         }
 
         bool TakePhoneCode(Dictionary<string, string> para, out string phone)
@@ -73,11 +73,51 @@ namespace GameServerStandIns
         {
             para.TryGetValue("userName", out string name);
             if (name == null || !m_dictAccounts.ContainsKey(name))
-                return new JsonObject { ["returnCode"] = "90401", ["returnMsg"] = "no such user" }.ToJsonString();
+                return PassportAnswer("90401", "user not find");
             if (!TakePhoneCode(para, out string phone))
                 return WrongCodeAnswer;
             m_dictBoundPhones[name] = phone;
-            return new JsonObject { ["returnCode"] = "0", ["returnMsg"] = "bound" }.ToJsonString();
+            return PassportAnswer("0", "bound");
+        }
+
+        static string PassportAnswer(string code, string message)
+        {
+            return new JsonObject { ["returnCode"] = code, ["returnMsg"] = message }.ToJsonString();
+        }
+
+        /// <summary>forgetPwd: a known account gets its password mail (none is sent).</summary>
+        string ForgetPassword(Dictionary<string, string> para)
+        {
+            para.TryGetValue("userName", out string name);
+            return name != null && m_dictAccounts.ContainsKey(name) ? PassportAnswer("0", "mail sent") : PassportAnswer("90401", "user not find");
+        }
+
+        /// <summary>changePwd: the old password must match.</summary>
+        string ChangePassword(Dictionary<string, string> para)
+        {
+            para.TryGetValue("userName", out string name);
+            para.TryGetValue("userPassword", out string old);
+            para.TryGetValue("newPassword", out string pwd);
+            if (name == null || !m_dictAccounts.TryGetValue(name, out Account account))
+                return PassportAnswer("90401", "user not find");
+            if (account.Password != old)
+                return PassportAnswer("60133", "wrong password");
+            account.Password = pwd;
+            return PassportAnswer("0", "password changed");
+        }
+
+        /// <summary>deleteUser: the account goes when its password is given as the verify code.</summary>
+        string DeleteUser(Dictionary<string, string> para)
+        {
+            para.TryGetValue("userName", out string name);
+            para.TryGetValue("verifyCode", out string code);
+            if (name == null || !m_dictAccounts.TryGetValue(name, out Account account))
+                return PassportAnswer("90401", "user not find");
+            if (account.Password != code)
+                return PassportAnswer("60133", "wrong password");
+            m_dictAccounts.Remove(name);
+            m_dictBoundPhones.Remove(name);
+            return PassportAnswer("0", "user deleted");
         }
     }
 }

@@ -338,6 +338,12 @@ namespace GameServerStandIns
                         return TelephoneLogin(para);
                     case "checkTelephoneCode":
                         return BindTelephone(para);
+                    case "forgetPwd":
+                        return ForgetPassword(para);
+                    case "changePwd":
+                        return ChangePassword(para);
+                    case "deleteUser":
+                        return DeleteUser(para);
                     case "changeGameServer":
                         if (CurrentAccount(para) == null)
                             return Load("passport/changeGameServer_refused").ToJsonString();

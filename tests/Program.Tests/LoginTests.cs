@@ -214,5 +214,58 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void ForgotPasswordOpensAccountManagementWhereThePasswordIsChanged()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Script(Consent, Register, SetNick, Logout, PasswordLogin("wrong1")));
+                string output = session.Send("click LoginMainMessagebox/m_pobjForgotPassword", "wait 1", "click AccountManageMessagebox/m_pobjFindPanel/m_objEmailFing/btn_ok", "wait 1", "show");
+                Assert.Equal("A mail to reset your password has been sent.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("alice", session.Form("forgetPwd")["userName"]);
+
+                string[] change =
+                {
+                    "click AlphaBoxPrefab", "click AccountManageMessagebox/m_pobjAlterPassword",
+                    "type AccountManageMessagebox/m_pobjAlterPanel/m_objAccount0 alice", "type AccountManageMessagebox/m_pobjAlterPanel/m_objPasswordOld wrong1",
+                    "type AccountManageMessagebox/m_pobjAlterPanel/m_objPassword1 secret2", "type AccountManageMessagebox/m_pobjAlterPanel/m_objPassword2 secret2",
+                    "click AccountManageMessagebox/m_pobjAlterPanel/btn_ok", "wait 1", "show",
+                };
+                output = session.Send(change);
+                Assert.Equal("The password is wrong.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "type AccountManageMessagebox/m_pobjAlterPanel/m_objPasswordOld secret1", "click AccountManageMessagebox/m_pobjAlterPanel/btn_ok", "wait 1", "show");
+                Assert.Equal("The password has been changed.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("secret2", session.Form("changePwd")["newPassword"]);
+
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab", "click AccountManageMessagebox/btn_close", "wait 2" }, PasswordLogin("secret2"), Enter));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void DeleteTheAccountAndItsLoginIsRefused()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Script(Consent, Register, SetNick, Logout, PasswordLogin("secret1")));
+                string output = session.Send("click LoginMainMessagebox/m_pobjDeleteUser", "wait 1", "click DeleteUserAccount/m_OTHER/btn_delete", "wait 1", "show");
+                Assert.Equal("Please enter your password to delete the account.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("deleteUser", session.Ops);
+
+                output = session.Send("click AlphaBoxPrefab", "type DeleteUserAccount/m_OTHER/m_objIDCard secret1", "click DeleteUserAccount/m_OTHER/btn_delete", "wait 3", "show");
+                Assert.Equal("The account has been deleted.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("LoginRegister", Session.TopWindow(output));
+
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab", "click LoginRegister", "wait 2", "click LoginMainMessagebox/m_pobjPwdLogin" }, PasswordLogin("secret1"), new[] { "show" }));
+                Assert.Contains("LoginMainMessagebox/m_pobjForgotPassword: [button]", output);
+                Assert.Equal("checkUserActivedJson", session.Ops.Last());
+                session.Close();
+            }
+        }
     }
 }
