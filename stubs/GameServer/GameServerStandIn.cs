@@ -328,7 +328,7 @@ namespace GameServerStandIns
                     case "activeGame":
                         return ActiveGame(para);
                     case "checkUserActivedJson":
-                        return CheckUserActived(para);
+                        return MarkAbnormal(CheckUserActived(para));
                     case "startGuestJson":
                         return StartGuest(para);
                     case "getTelephoneLoginCode":
@@ -344,6 +344,18 @@ namespace GameServerStandIns
                         return ChangePassword(para);
                     case "deleteUser":
                         return DeleteUser(para);
+                    case "isBindIDCard":
+                    case "isGuestBindIDCard":
+                    case "gameTime":
+                    case "guestGameTime":
+                        return PlayTime(service, para);
+                    case "bindIDCard":
+                    case "guestBindIDCard":
+                        return BindIdCard(para);
+                    case "bindEmailByPhone":
+                        return SendEmailCode(para);
+                    case "checkBindEmailByPhoneCode":
+                        return BindEmail(para);
                     case "changeGameServer":
                         if (CurrentAccount(para) == null)
                             return Load("passport/changeGameServer_refused").ToJsonString();

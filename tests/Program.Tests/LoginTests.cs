@@ -36,6 +36,13 @@ namespace Program.Tests
             };
         }
 
+        static string[] PhoneLogin(Session session, string phone)
+        {
+            session.Send("click LoginRegister", "wait 2", "click LoginMainMessagebox/m_pobjPhoneLogin",
+                "type LoginMainMessagebox/m_pobjPhonePanel/m_objPhone " + phone, "click LoginMainMessagebox/m_pobjPhonePanel/m_pobjGetPhoneMes", "wait 1", "click AlphaBoxPrefab");
+            return new[] { "type LoginMainMessagebox/m_pobjPhonePanel/m_objMessage " + session.Server.PhoneCode(phone), "click LoginMainMessagebox/m_pobjPhonePanel/m_pobjLogin", "wait 2" };
+        }
+
         static readonly string[] Enter = { "click LoginMainMessagebox/m_pobjCheckList/btn_agree", "click LoginMainMessagebox/m_pobjSever/btn_enter", "wait 8", "show" };
 
         internal static string[] Script(params string[][] parts)
@@ -264,6 +271,111 @@ namespace Program.Tests
                 output = session.Send(Script(new[] { "click AlphaBoxPrefab", "click LoginRegister", "wait 2", "click LoginMainMessagebox/m_pobjPwdLogin" }, PasswordLogin("secret1"), new[] { "show" }));
                 Assert.Contains("LoginMainMessagebox/m_pobjForgotPassword: [button]", output);
                 Assert.Equal("checkUserActivedJson", session.Ops.Last());
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void BindAnIdCardBeforeEnteringThenAnEmail()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Consent);
+                string output = session.Send(Script(PhoneLogin(session, "13800000003"), new[] { "show", "click LoginMainMessagebox/Authentication/btn_bind", "click LoginMainMessagebox/m_objBindIDPanel/btn_sure", "wait 1", "show" }));
+                Assert.Contains("LoginMainMessagebox/Authentication/btn_bind: [button]", output);
+                Assert.Equal("The name or ID card number is not valid.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("", session.Form("bindIDCard")["idCardName"]);
+
+                output = session.Send("click AlphaBoxPrefab", "type LoginMainMessagebox/m_objBindIDPanel/m_objName ZhangSan", "type LoginMainMessagebox/m_objBindIDPanel/m_objID 110101199001011234",
+                    "click LoginMainMessagebox/m_objBindIDPanel/btn_sure", "wait 1", "show");
+                Assert.Equal("Bound successfully.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("LoginMainMessagebox/Authentication", output);
+                Assert.Equal("110101199001011234", session.Server.IdCard("13800000003"));
+
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab" }, Enter.Take(3).ToArray(), new[] { "wait 1" }, SetNick,
+                    new[] { "click MainInterface/m_pobjNewBindEmailRing", "wait 1", "type UserBindingEmailBoxPrefab/m_objEmail zhang@example.com", "click UserBindingEmailBoxPrefab/m_pobjGetEmailMes", "wait 1", "show" }));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Equal("The code is sent to 138****0003.", Session.Label(output, "UserBindingEmailBoxPrefab/m_objPhoneTip"));
+                Assert.Contains("UserBindingEmailBoxPrefab/m_pobjCountDown", output);
+
+                output = session.Send("click AlphaBoxPrefab", "type UserBindingEmailBoxPrefab/m_objIdentifyCode " + session.Server.PhoneCode("13800000003"), "click UserBindingEmailBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("The e-mail address has been bound.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("UserBindingEmailBoxPrefab", output);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void PlayTimeLeftIsWhatTheAntiAddictionRulesShow()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Consent);
+                session.Server.SetPlayTime("13800000004", 20);
+                string output = session.Send(Script(PhoneLogin(session, "13800000004"), new[] { "show" }));
+                Assert.Equal("Your play time for today is used up. Please come back tomorrow.", Session.Label(output, "AlphaBoxPrefab/info"));
+                output = session.Send("click AlphaBoxPrefab", "wait 3", "show");
+                Assert.Equal("LoginRegister", Session.TopWindow(output));
+                Assert.DoesNotContain("changeGameServer", session.Ops);
+
+                session.Server.SetPlayTime("13800000004", 303);
+                output = session.Send(Script(PhoneLogin(session, "13800000004"), Enter.Take(3).ToArray(), new[] { "wait 1" }, SetNick, new[] { "show" }));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Equal("Please complete real-name verification before 2099/12/31 0点.", Session.Label(output, "AgreeCancelBoxPrefab/info"));
+                Assert.Equal("You have 5 minutes of play time left today.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("13800000004", session.Form("gameTime")["userName"]);
+
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void AnAbnormalIdCardMustBeBoundAgainBeforeEntering()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Script(Consent, Register, SetNick, Logout));
+                session.Server.SetIdCardAbnormal("alice");
+                string output = session.Send(Script(PasswordLogin("secret1"), new[] { "show" }));
+                Assert.Equal("Your ID card information is abnormal. Please verify your real name again.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Contains("LoginMainMessagebox/AbnormalIDCard/btn_bind: [button]", output);
+
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab" }, Enter.Take(2).ToArray(), new[] { "wait 1", "show" }));
+                Assert.Equal("Your ID card information is abnormal. Please verify your real name again.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("changeGameServer", session.Ops.Skip(session.Ops.ToList().LastIndexOf("checkUserActivedJson")));
+
+                output = session.Send("click AlphaBoxPrefab", "click LoginMainMessagebox/AbnormalIDCard/btn_bind", "type LoginMainMessagebox/m_objAbnormalBindIDPanel/m_objAbnormalName ZhangSan",
+                    "type LoginMainMessagebox/m_objAbnormalBindIDPanel/m_objAbnormalID 110101199001011234", "click LoginMainMessagebox/m_objAbnormalBindIDPanel/btn_sure", "wait 1", "show");
+                Assert.Equal("Bound successfully.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("LoginMainMessagebox/AbnormalIDCard", output);
+                Assert.Equal("ZhangSan", session.Form("bindIDCard")["idCardName"]);
+
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab" }, Enter.Skip(1).ToArray()));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void PhoneLoginWithAnAbnormalIdCardAsksForTheCardInItsBox()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Consent);
+                                session.Server.SetIdCardAbnormal("13800000005");
+                string output = session.Send(Script(PhoneLogin(session, "13800000005"), new[] { "show", "click UserBindingIDBoxPrefab/btn_sure", "wait 1", "show" }));
+                Assert.Equal("UserBindingIDBoxPrefab", Session.TopMessageBox(output.Substring(0, output.LastIndexOf("windows:"))));
+                Assert.Equal("The name or ID card number is not valid.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("13800000005", session.Form("bindIDCard")["userName"]);
+
+                output = session.Send("click AlphaBoxPrefab", "type UserBindingIDBoxPrefab/m_objName LiSi", "type UserBindingIDBoxPrefab/m_objID 110101199202021234", "click UserBindingIDBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Bound successfully.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("UserBindingIDBoxPrefab", output);
+                Assert.Equal("110101199202021234", session.Server.IdCard("13800000005"));
                 session.Close();
             }
         }
