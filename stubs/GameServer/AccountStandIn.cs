@@ -17,6 +17,7 @@ namespace GameServerStandIns
         readonly HashSet<string> m_setNoIdCard = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         readonly Dictionary<string, string> m_dictIdCards = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         readonly Dictionary<string, string> m_dictAskedEmails = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        readonly Dictionary<string, string> m_dictAskedPasswords = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         /// <summary>Accounts whose ID card the passport finds abnormal until a card is bound again.</summary>
         readonly HashSet<string> m_setAbnormalIdCard = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         /// <summary>Play time left today, in seconds, of accounts under the anti-addiction rules.</summary>
@@ -143,6 +144,40 @@ namespace GameServerStandIns
         {
             para.TryGetValue("userName", out string name);
             return name != null && m_dictAccounts.ContainsKey(name) ? PassportAnswer("0", "mail sent") : PassportAnswer("90401", "user not find");
+        }
+
+        /// <summary>isBindPhone: returnMsg is the account's bound phone, "" without one.</summary>
+        string BoundPhoneAnswer(Dictionary<string, string> para)
+        {
+            para.TryGetValue("userName", out string name);
+            if (name == null || !m_dictAccounts.ContainsKey(name))
+                return PassportAnswer("0", "user not find");
+            return PassportAnswer("0", m_dictBoundPhones.TryGetValue(name, out string phone) ? phone : "");
+        }
+
+        /// <summary>changePwdByPhone: the code for the new password goes to the account's bound phone.</summary>
+        string SendPasswordCode(Dictionary<string, string> para)
+        {
+            para.TryGetValue("userName", out string name);
+            para.TryGetValue("newPassword", out string pwd);
+            if (name == null || !m_dictBoundPhones.TryGetValue(name, out string phone))
+                return PassportAnswer("90401", "no phone bound");
+            m_dictPhoneCodes[phone] = m_objCodeRandom.Next(100000, 1000000).ToString();
+            m_dictAskedPasswords[name] = pwd;
+            return PassportAnswer("0", "code sent");
+        }
+
+        /// <summary>checkChangePwdByPhoneCode: the right code sets the new password asked for.</summary>
+        string ChangePasswordByPhone(Dictionary<string, string> para)
+        {
+            para.TryGetValue("userName", out string name);
+            if (name == null || !m_dictAccounts.TryGetValue(name, out Account account) || !m_dictBoundPhones.TryGetValue(name, out string phone) || !m_dictAskedPasswords.TryGetValue(name, out string pwd))
+                return PassportAnswer("90401", "no phone bound");
+            para["telephone"] = phone;
+            if (!TakePhoneCode(para, out phone))
+                return WrongCodeAnswer;
+            account.Password = pwd;
+            return PassportAnswer("0", "password changed");
         }
 
         /// <summary>changePwd: the old password must match.</summary>

@@ -342,6 +342,12 @@ namespace GameServerStandIns
                         return ForgetPassword(para);
                     case "changePwd":
                         return ChangePassword(para);
+                    case "isBindPhone":
+                        return BoundPhoneAnswer(para);
+                    case "changePwdByPhone":
+                        return SendPasswordCode(para);
+                    case "checkChangePwdByPhoneCode":
+                        return ChangePasswordByPhone(para);
                     case "deleteUser":
                         return DeleteUser(para);
                     case "isBindIDCard":

@@ -254,6 +254,33 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AForgottenPasswordIsSetAgainWithACodeToTheBoundPhone()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Consent);
+                session.Send(Script(PhoneLogin(session, "13800000006"), new[] { "click LoginMainMessagebox/m_pobjSwitchAccount", "wait 2", "click LoginMainMessagebox/m_pobjPwdLogin",
+                    "type LoginMainMessagebox/m_pobjPwdPanel/m_objAccount 13800000006", "type LoginMainMessagebox/m_pobjPwdPanel/m_objPassword wrong1", "click LoginMainMessagebox/m_pobjPwdPanel/mBtnLogin", "wait 2" }));
+                string output = session.Send("click LoginMainMessagebox/m_pobjForgotPassword", "wait 1", "click AccountManageMessagebox/m_pobjFindPanel/m_objEmailFing/btn_phone", "wait 1",
+                    "type AccountManageMessagebox/m_pobjFindPanel/m_pobjPhoneFind/m_objPasswordfind new111", "type AccountManageMessagebox/m_pobjFindPanel/m_pobjPhoneFind/m_objPasswordfind1 new111",
+                    "click AccountManageMessagebox/m_pobjFindPanel/m_pobjPhoneFind/m_pobjGetPhoneMes", "wait 1", "show");
+                Assert.Equal("The code is sent to 13800000006.", Session.Label(output, "AccountManageMessagebox/m_pobjFindPanel/m_pobjPhoneFind/m_pobjPhoneTips"));
+                Assert.Equal("The verification code has been sent.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("new111", session.Form("changePwdByPhone")["newPassword"]);
+                output = session.Send("click AlphaBoxPrefab", "type AccountManageMessagebox/m_pobjFindPanel/m_pobjPhoneFind/m_objCodefind " + session.Server.PhoneCode("13800000006"),
+                    "click AccountManageMessagebox/m_pobjFindPanel/m_pobjPhoneFind/btn_ok", "wait 2", "show");
+                Assert.Equal("The password has been changed.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("LoginMainMessagebox", Session.TopWindow(output));
+                output = session.Send("click AlphaBoxPrefab", "click LoginMainMessagebox/m_pobjPwdLogin", "type LoginMainMessagebox/m_pobjPwdPanel/m_objAccount 13800000006",
+                    "type LoginMainMessagebox/m_pobjPwdPanel/m_objPassword new111", "click LoginMainMessagebox/m_pobjPwdPanel/mBtnLogin", "wait 2", "show");
+                Assert.Contains("LoginMainMessagebox/m_pobjSever/btn_enter: [button]", output);
+                Assert.Equal("new111", session.Form("checkUserActivedJson")["userPassword"]);
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void DeleteTheAccountAndItsLoginIsRefused()
         {
             using (Session session = new Session())
