@@ -349,9 +349,40 @@ namespace GameServerStandIns
                     case "activeGame":
                         return ActiveGame(para);
                     case "checkUserActivedJson":
-                        return CheckUserActived(para);
+                        return MarkAbnormal(CheckUserActived(para));
                     case "startGuestJson":
                         return StartGuest(para);
+                    case "getTelephoneLoginCode":
+                    case "bindTelephone":
+                        return SendPhoneCode(para);
+                    case "telephoneLogin":
+                        return TelephoneLogin(para);
+                    case "checkTelephoneCode":
+                        return BindTelephone(para);
+                    case "forgetPwd":
+                        return ForgetPassword(para);
+                    case "changePwd":
+                        return ChangePassword(para);
+                    case "isBindPhone":
+                        return BoundPhoneAnswer(para);
+                    case "changePwdByPhone":
+                        return SendPasswordCode(para);
+                    case "checkChangePwdByPhoneCode":
+                        return ChangePasswordByPhone(para);
+                    case "deleteUser":
+                        return DeleteUser(para);
+                    case "isBindIDCard":
+                    case "isGuestBindIDCard":
+                    case "gameTime":
+                    case "guestGameTime":
+                        return PlayTime(service, para);
+                    case "bindIDCard":
+                    case "guestBindIDCard":
+                        return BindIdCard(para);
+                    case "bindEmailByPhone":
+                        return SendEmailCode(para);
+                    case "checkBindEmailByPhoneCode":
+                        return BindEmail(para);
                     case "changeGameServer":
                         if (CurrentAccount(para) == null)
                             return Load("passport/changeGameServer_refused").ToJsonString();

@@ -36,6 +36,13 @@ namespace Program.Tests
             };
         }
 
+        static string[] PhoneLogin(Session session, string phone)
+        {
+            session.Send("click LoginRegister", "wait 2", "click LoginMainMessagebox/m_pobjPhoneLogin",
+                "type LoginMainMessagebox/m_pobjPhonePanel/m_objPhone " + phone, "click LoginMainMessagebox/m_pobjPhonePanel/m_pobjGetPhoneMes", "wait 1", "click AlphaBoxPrefab");
+            return new[] { "type LoginMainMessagebox/m_pobjPhonePanel/m_objMessage " + session.Server.PhoneCode(phone), "click LoginMainMessagebox/m_pobjPhonePanel/m_pobjLogin", "wait 2" };
+        }
+
         static readonly string[] Enter = { "click LoginMainMessagebox/m_pobjCheckList/btn_agree", "click LoginMainMessagebox/m_pobjSever/btn_enter", "wait 8", "show" };
 
         internal static string[] Script(params string[][] parts)
@@ -164,6 +171,239 @@ namespace Program.Tests
                 Assert.Equal("6", Session.Label(output, "PlayerInfo/m_labCollectedCount"));
                 Assert.Equal("LoginRegister", Session.TopWindow(output));
                 Assert.Contains("LoginRegister/label_hint", output);
+            }
+        }
+
+        [Fact]
+        public void PhoneCodeLoginAWrongCodeIsRefused()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(Script(Consent, new[] { "click LoginRegister", "wait 2", "click LoginMainMessagebox/m_pobjPhoneLogin",
+                    "type LoginMainMessagebox/m_pobjPhonePanel/m_objPhone 13800000001", "click LoginMainMessagebox/m_pobjPhonePanel/m_pobjGetPhoneMes", "wait 1", "show" }));
+                Assert.Equal("The verification code has been sent.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Contains("LoginMainMessagebox/m_pobjPhonePanel/m_pobjCountDown", output);
+                Assert.DoesNotContain("LoginMainMessagebox/m_pobjPhonePanel/m_pobjGetPhoneMes", output);
+                string code = session.Server.PhoneCode("13800000001");
+
+                output = session.Send("click AlphaBoxPrefab", "type LoginMainMessagebox/m_pobjPhonePanel/m_objMessage 000000x",
+                    "click LoginMainMessagebox/m_pobjPhonePanel/m_pobjLogin", "wait 1", "show");
+                Assert.Equal("The verification code is wrong.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("000000x", session.Form("telephoneLogin")["telephoneCode"]);
+
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab", "type LoginMainMessagebox/m_pobjPhonePanel/m_objMessage " + code,
+                    "click LoginMainMessagebox/m_pobjPhonePanel/m_pobjLogin", "wait 2" }, Enter.Take(3).ToArray(), new[] { "wait 1" }, SetNick, new[] { "show" }));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Equal(code, session.Form("telephoneLogin")["telephoneCode"]);
+                Assert.Equal("13800000001", session.Form("PassportLogin")["UserName"]);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void BindAPhoneToTheAccountFromTheMainInterface()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Script(Consent, Register, SetNick));
+                string output = session.Send("click MainInterface/m_pobjNewBindPhoneRing", "wait 1", "type UserBindingPhoneBoxPrefab/m_objEmail 13800000002",
+                    "click UserBindingPhoneBoxPrefab/m_pobjGetPhoneMes", "wait 1", "click AlphaBoxPrefab", "show");
+                Assert.Contains("UserBindingPhoneBoxPrefab/m_pobjCountDown", output);
+                Assert.Equal("alice", session.Form("bindTelephone")["userName"]);
+
+                output = session.Send("type UserBindingPhoneBoxPrefab/m_objPassword " + session.Server.PhoneCode("13800000002"), "click UserBindingPhoneBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Bound successfully.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("AlphaBoxPrefab", Session.TopMessageBox(output));
+                Assert.DoesNotContain("UserBindingPhoneBoxPrefab", output);
+                Assert.Equal("13800000002", session.Server.BoundPhone("alice"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void ForgotPasswordOpensAccountManagementWhereThePasswordIsChanged()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Script(Consent, Register, SetNick, Logout, PasswordLogin("wrong1")));
+                string output = session.Send("click LoginMainMessagebox/m_pobjForgotPassword", "wait 1", "click AccountManageMessagebox/m_pobjFindPanel/m_objEmailFing/btn_ok", "wait 1", "show");
+                Assert.Equal("A mail to reset your password has been sent.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("alice", session.Form("forgetPwd")["userName"]);
+
+                string[] change =
+                {
+                    "click AlphaBoxPrefab", "click AccountManageMessagebox/m_pobjAlterPassword",
+                    "type AccountManageMessagebox/m_pobjAlterPanel/m_objAccount0 alice", "type AccountManageMessagebox/m_pobjAlterPanel/m_objPasswordOld wrong1",
+                    "type AccountManageMessagebox/m_pobjAlterPanel/m_objPassword1 secret2", "type AccountManageMessagebox/m_pobjAlterPanel/m_objPassword2 secret2",
+                    "click AccountManageMessagebox/m_pobjAlterPanel/btn_ok", "wait 1", "show",
+                };
+                output = session.Send(change);
+                Assert.Equal("The password is wrong.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "type AccountManageMessagebox/m_pobjAlterPanel/m_objPasswordOld secret1", "click AccountManageMessagebox/m_pobjAlterPanel/btn_ok", "wait 1", "show");
+                Assert.Equal("The password has been changed.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("secret2", session.Form("changePwd")["newPassword"]);
+
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab", "click AccountManageMessagebox/btn_close", "wait 2" }, PasswordLogin("secret2"), Enter));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void AForgottenPasswordIsSetAgainWithACodeToTheBoundPhone()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Consent);
+                session.Send(Script(PhoneLogin(session, "13800000006"), new[] { "click LoginMainMessagebox/m_pobjSwitchAccount", "wait 2", "click LoginMainMessagebox/m_pobjPwdLogin",
+                    "type LoginMainMessagebox/m_pobjPwdPanel/m_objAccount 13800000006", "type LoginMainMessagebox/m_pobjPwdPanel/m_objPassword wrong1", "click LoginMainMessagebox/m_pobjPwdPanel/mBtnLogin", "wait 2" }));
+                string output = session.Send("click LoginMainMessagebox/m_pobjForgotPassword", "wait 1", "click AccountManageMessagebox/m_pobjFindPanel/m_objEmailFing/btn_phone", "wait 1",
+                    "type AccountManageMessagebox/m_pobjFindPanel/m_pobjPhoneFind/m_objPasswordfind new111", "type AccountManageMessagebox/m_pobjFindPanel/m_pobjPhoneFind/m_objPasswordfind1 new111",
+                    "click AccountManageMessagebox/m_pobjFindPanel/m_pobjPhoneFind/m_pobjGetPhoneMes", "wait 1", "show");
+                Assert.Equal("The code is sent to 13800000006.", Session.Label(output, "AccountManageMessagebox/m_pobjFindPanel/m_pobjPhoneFind/m_pobjPhoneTips"));
+                Assert.Equal("The verification code has been sent.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("new111", session.Form("changePwdByPhone")["newPassword"]);
+                output = session.Send("click AlphaBoxPrefab", "type AccountManageMessagebox/m_pobjFindPanel/m_pobjPhoneFind/m_objCodefind " + session.Server.PhoneCode("13800000006"),
+                    "click AccountManageMessagebox/m_pobjFindPanel/m_pobjPhoneFind/btn_ok", "wait 2", "show");
+                Assert.Equal("The password has been changed.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("LoginMainMessagebox", Session.TopWindow(output));
+                output = session.Send("click AlphaBoxPrefab", "click LoginMainMessagebox/m_pobjPwdLogin", "type LoginMainMessagebox/m_pobjPwdPanel/m_objAccount 13800000006",
+                    "type LoginMainMessagebox/m_pobjPwdPanel/m_objPassword new111", "click LoginMainMessagebox/m_pobjPwdPanel/mBtnLogin", "wait 2", "show");
+                Assert.Contains("LoginMainMessagebox/m_pobjSever/btn_enter: [button]", output);
+                Assert.Equal("new111", session.Form("checkUserActivedJson")["userPassword"]);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void DeleteTheAccountAndItsLoginIsRefused()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Script(Consent, Register, SetNick, Logout, PasswordLogin("secret1")));
+                string output = session.Send("click LoginMainMessagebox/m_pobjDeleteUser", "wait 1", "click DeleteUserAccount/m_OTHER/btn_delete", "wait 1", "show");
+                Assert.Equal("Please enter your password to delete the account.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("deleteUser", session.Ops);
+
+                output = session.Send("click AlphaBoxPrefab", "type DeleteUserAccount/m_OTHER/m_objIDCard secret1", "click DeleteUserAccount/m_OTHER/btn_delete", "wait 3", "show");
+                Assert.Equal("The account has been deleted.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("LoginRegister", Session.TopWindow(output));
+
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab", "click LoginRegister", "wait 2", "click LoginMainMessagebox/m_pobjPwdLogin" }, PasswordLogin("secret1"), new[] { "show" }));
+                Assert.Contains("LoginMainMessagebox/m_pobjForgotPassword: [button]", output);
+                Assert.Equal("checkUserActivedJson", session.Ops.Last());
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void BindAnIdCardBeforeEnteringThenAnEmail()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Consent);
+                string output = session.Send(Script(PhoneLogin(session, "13800000003"), new[] { "show", "click LoginMainMessagebox/Authentication/btn_bind", "click LoginMainMessagebox/m_objBindIDPanel/btn_sure", "wait 1", "show" }));
+                Assert.Contains("LoginMainMessagebox/Authentication/btn_bind: [button]", output);
+                Assert.Equal("The name or ID card number is not valid.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("", session.Form("bindIDCard")["idCardName"]);
+
+                output = session.Send("click AlphaBoxPrefab", "type LoginMainMessagebox/m_objBindIDPanel/m_objName ZhangSan", "type LoginMainMessagebox/m_objBindIDPanel/m_objID 110101199001011234",
+                    "click LoginMainMessagebox/m_objBindIDPanel/btn_sure", "wait 1", "show");
+                Assert.Equal("Bound successfully.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("LoginMainMessagebox/Authentication", output);
+                Assert.Equal("110101199001011234", session.Server.IdCard("13800000003"));
+
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab" }, Enter.Take(3).ToArray(), new[] { "wait 1" }, SetNick,
+                    new[] { "click MainInterface/m_pobjNewBindEmailRing", "wait 1", "type UserBindingEmailBoxPrefab/m_objEmail zhang@example.com", "click UserBindingEmailBoxPrefab/m_pobjGetEmailMes", "wait 1", "show" }));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Equal("The code is sent to 138****0003.", Session.Label(output, "UserBindingEmailBoxPrefab/m_objPhoneTip"));
+                Assert.Contains("UserBindingEmailBoxPrefab/m_pobjCountDown", output);
+
+                output = session.Send("click AlphaBoxPrefab", "type UserBindingEmailBoxPrefab/m_objIdentifyCode " + session.Server.PhoneCode("13800000003"), "click UserBindingEmailBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("The e-mail address has been bound.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("UserBindingEmailBoxPrefab", output);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void PlayTimeLeftIsWhatTheAntiAddictionRulesShow()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Consent);
+                session.Server.SetPlayTime("13800000004", 20);
+                string output = session.Send(Script(PhoneLogin(session, "13800000004"), new[] { "show" }));
+                Assert.Equal("Your play time for today is used up. Please come back tomorrow.", Session.Label(output, "AlphaBoxPrefab/info"));
+                output = session.Send("click AlphaBoxPrefab", "wait 3", "show");
+                Assert.Equal("LoginRegister", Session.TopWindow(output));
+                Assert.DoesNotContain("changeGameServer", session.Ops);
+
+                session.Server.SetPlayTime("13800000004", 303);
+                output = session.Send(Script(PhoneLogin(session, "13800000004"), Enter.Take(3).ToArray(), new[] { "wait 1" }, SetNick, new[] { "show" }));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Equal("Please complete real-name verification before 2099/12/31 0点.", Session.Label(output, "AgreeCancelBoxPrefab/info"));
+                Assert.Equal("You have 5 minutes of play time left today.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("13800000004", session.Form("gameTime")["userName"]);
+
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void AnAbnormalIdCardMustBeBoundAgainBeforeEntering()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Script(Consent, Register, SetNick, Logout));
+                session.Server.SetIdCardAbnormal("alice");
+                string output = session.Send(Script(PasswordLogin("secret1"), new[] { "show" }));
+                Assert.Equal("Your ID card information is abnormal. Please verify your real name again.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Contains("LoginMainMessagebox/AbnormalIDCard/btn_bind: [button]", output);
+
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab" }, Enter.Take(2).ToArray(), new[] { "wait 1", "show" }));
+                Assert.Equal("Your ID card information is abnormal. Please verify your real name again.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("changeGameServer", session.Ops.Skip(session.Ops.ToList().LastIndexOf("checkUserActivedJson")));
+
+                output = session.Send("click AlphaBoxPrefab", "click LoginMainMessagebox/AbnormalIDCard/btn_bind", "type LoginMainMessagebox/m_objAbnormalBindIDPanel/m_objAbnormalName ZhangSan",
+                    "type LoginMainMessagebox/m_objAbnormalBindIDPanel/m_objAbnormalID 110101199001011234", "click LoginMainMessagebox/m_objAbnormalBindIDPanel/btn_sure", "wait 1", "show");
+                Assert.Equal("Bound successfully.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("LoginMainMessagebox/AbnormalIDCard", output);
+                Assert.Equal("ZhangSan", session.Form("bindIDCard")["idCardName"]);
+
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab" }, Enter.Skip(1).ToArray()));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void PhoneLoginWithAnAbnormalIdCardAsksForTheCardInItsBox()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Consent);
+                                session.Server.SetIdCardAbnormal("13800000005");
+                string output = session.Send(Script(PhoneLogin(session, "13800000005"), new[] { "show", "click UserBindingIDBoxPrefab/btn_sure", "wait 1", "show" }));
+                Assert.Equal("UserBindingIDBoxPrefab", Session.TopMessageBox(output.Substring(0, output.LastIndexOf("windows:"))));
+                Assert.Equal("The name or ID card number is not valid.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("13800000005", session.Form("bindIDCard")["userName"]);
+
+                output = session.Send("click AlphaBoxPrefab", "type UserBindingIDBoxPrefab/m_objName LiSi", "type UserBindingIDBoxPrefab/m_objID 110101199202021234", "click UserBindingIDBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Bound successfully.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("UserBindingIDBoxPrefab", output);
+                Assert.Equal("110101199202021234", session.Server.IdCard("13800000005"));
+                session.Close();
             }
         }
     }
