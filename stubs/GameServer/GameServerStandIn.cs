@@ -253,6 +253,7 @@ namespace GameServerStandIns
                     return PassportLogin(form, ref sid);
                 if (folder == "user" && op == "EditNickName")
                     return EditNickName(player, form);
+                if (player != null && Cards(player, folder, op, form) is string cards) return cards;
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)

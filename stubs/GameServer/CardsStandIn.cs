@@ -1,0 +1,83 @@
+// Part of the game-server stand-in (not rebuilt): the operations of the cards area that change a player's decks, cards, runes and props.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIns
+{
+    public partial class GameServerStandIn
+    {
+        /// <summary>The cards area's answer for this operation, or null when it is not one of them.</summary>
+        string Cards(Player player, string folder, string op, Dictionary<string, string> form)
+        {
+            switch (folder + "/" + op)
+            {
+                case "card/SetCardGroup":
+                    return SetCardGroup(player, form);
+                case "card/SetDefalutGroup":
+                    form.TryGetValue("GroupId", out string groupId);
+                    if (Group(player, groupId) == null)
+                        return Fail("No such deck");
+                    Own(player, "user/GetUserinfo")["data"]["DefaultGroupId"] = groupId;
+                    return Ok(new JsonObject());
+            }
+            return null;
+        }
+
+        static string Ok(JsonNode data)
+        {
+            return new JsonObject { ["status"] = 1, ["data"] = data }.ToJsonString();
+        }
+
+        JsonObject Group(Player player, string groupId)
+        {
+            return Own(player, "card/GetCardGroup")["data"]["Groups"].AsArray().OfType<JsonObject>().FirstOrDefault(g => (string)g["GroupId"] == groupId);
+        }
+
+        JsonObject UserCard(Player player, string userCardId)
+        {
+            return Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().OfType<JsonObject>().FirstOrDefault(c => (string)c["UserCardId"] == userCardId);
+        }
+
+        JsonObject BaseCard(string cardId)
+        {
+            return Load("card/GetAllCard")["data"]["Cards"].AsArray().OfType<JsonObject>().FirstOrDefault(c => (string)c["CardId"] == cardId);
+        }
+
+        /// <summary>Saves a deck's cards and runes; a deck whose cost passes the player's LeaderShip is refused.</summary>
+        string SetCardGroup(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("GroupId", out string groupId);
+            form.TryGetValue("Cards", out string cardIds);
+            form.TryGetValue("Runes", out string runeIds);
+            JsonObject group = Group(player, groupId);
+            if (group == null)
+                return Fail("No such deck");
+            var cards = new JsonArray();
+            int cost = 0;
+            foreach (string id in (cardIds ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                JsonObject card = UserCard(player, id);
+                if (card == null)
+                    return Fail("No such card");
+                cost += int.Parse((string)BaseCard((string)card["CardId"])["Cost"]);
+                cards.Add(card.DeepClone());
+            }
+            if (cost > int.Parse((string)Own(player, "user/GetUserinfo")["data"]["LeaderShip"]))
+                return Fail("The deck's cost is over your leadership");
+            var runes = new JsonArray();
+            foreach (string id in (runeIds ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                JsonObject rune = Own(player, "rune/GetUserRunes")["data"]["Runes"].AsArray().OfType<JsonObject>().FirstOrDefault(r => (string)r["UserRuneId"] == id);
+                if (rune == null)
+                    return Fail("No such rune");
+                runes.Add(rune.DeepClone());
+            }
+            group["UserCardIds"] = cardIds ?? "";
+            group["UserRuneIds"] = runeIds ?? "";
+            group["Cards"] = cards;
+            group["Runes"] = runes;
+            return Ok(new JsonObject { ["GroupId"] = groupId });
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System.Linq;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class CardsTests
+    {
+        const string Loop = "CardsRunesSet/loopPanel/m_parentCardLoop/";
+        const string DeckSlot = "CardGroup/m_UICardMain/m_UICardGroupElements{0}/m_transCardParent/CardSmall(Clone)/label_name";
+
+        static string[] Login(params string[] commands)
+        {
+            return LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick, commands);
+        }
+
+        [Fact]
+        public void DeckTakesACardOutAndAnotherInIsSavedAndChosen()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_cardgroup", "wait 2", "show"));
+                Assert.Equal("CardGroup", Session.TopWindow(output));
+                Assert.Equal("Marsh Lizard", Session.Label(output, string.Format(DeckSlot, 2)));
+
+                // Marsh Lizard out, Ash Imp in; the level-1 deck has three card slots and no rune slot.
+                output = session.Send("click CardGroup/btn_set_cards", "wait 2", "click " + Loop + "CardElement_3", "click " + Loop + "CardElement_2",
+                    "click " + Loop + "CardElement_0", "show");
+                Assert.Equal("10", Session.Label(output, "CardsRunesSet/m_UICardPlaceMain/m_uilabNowCost"));
+                Assert.Contains(Loop + "CardElement_2/CardMiddle(Clone)/obj_checkMark", output);
+                Assert.DoesNotContain(Loop + "CardElement_0/CardMiddle(Clone)/obj_checkMark", output);
+                output = session.Send("click CardsRunesSet/m_EidtorRunesdBtn", "wait 2", "click " + Loop + "CardElement_0", "show");
+                Assert.Equal("Gale Blade", Session.Label(output, Loop + "CardElement_0/RuneMiddle(Clone)/label_name"));
+                Assert.DoesNotContain(Loop + "CardElement_0/RuneMiddle(Clone)/obj_checkMark", output);
+
+                output = session.Send("click CardsRunesSet/btn_save", "wait 2", "show");
+                Assert.Equal("1001_1002_1004", session.Form("SetCardGroup")["Cards"]);
+                Assert.Equal("", session.Form("SetCardGroup")["Runes"]);
+                Assert.Equal("CardGroup", Session.TopWindow(output));
+                Assert.Equal("Ash Imp", Session.Label(output, string.Format(DeckSlot, 2)));
+
+                output = session.Send("click CardGroup/btn_change_group", "wait 1", "show");
+                Assert.Equal("SelectGroupBoxPrefab", Session.TopMessageBox(output));
+                Assert.Equal("1/1", Session.Label(output, "SelectGroupBoxPrefab/numPanel/m_CardGroupNum"));
+                output = session.Send("click SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)", "wait 1", "show");
+                Assert.Null(Session.TopMessageBox(output));
+                Assert.Equal("1", session.Form("SetDefalutGroup")["GroupId"]);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void DeckOverItsCostTurnsTheCostRedAndIsNotSaved()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2",
+                    "click " + Loop + "CardElement_5", "click " + Loop + "CardElement_0", "click CardsRunesSet/btn_save", "wait 2", "show"));
+                Assert.Equal("19", Session.Label(output, "CardsRunesSet/m_UICardPlaceMain/m_uilabNowCost"));
+                Assert.Equal("AlphaBoxPrefab", Session.TopMessageBox(output));
+                Assert.Equal("The deck's cost is over your leadership", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("CardsRunesSet", Session.TopWindow(output));
+
+                output = session.Send("click AlphaBoxPrefab", "wait 1", "click CardsRunesSet/btn_cancel", "wait 2", "show");
+                Assert.Equal("CardGroup", Session.TopWindow(output));
+                Assert.Equal("Iron Knight", Session.Label(output, string.Format(DeckSlot, 0)));
+                session.Close();
+            }
+        }
+    }
+}
