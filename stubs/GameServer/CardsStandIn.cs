@@ -20,6 +20,8 @@ namespace GameServerStandIns
                         return Fail("No such deck");
                     Own(player, "user/GetUserinfo")["data"]["DefaultGroupId"] = groupId;
                     return Ok(new JsonObject());
+                case "streng/Card":
+                    return StrengthenCard(player, form);
             }
             return null;
         }
@@ -78,6 +80,34 @@ namespace GameServerStandIns
             group["Cards"] = cards;
             group["Runes"] = runes;
             return Ok(new JsonObject { ["GroupId"] = groupId });
+        }
+    
+        /// <summary>
+        /// Enhances a card with material cards: the materials are used up, their base and own exp go to
+        /// the card (its level from the card's ExpArray), and the same number of coins is paid.
+        /// </summary>
+        string StrengthenCard(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("UserCardId1", out string targetId);
+            form.TryGetValue("UserCardId2", out string materialIds);
+            JsonObject target = UserCard(player, targetId);
+            string[] ids = (materialIds ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries);
+            if (target == null || ids.Length == 0 || ids.Contains(targetId) || ids.Any(id => UserCard(player, id) == null))
+                return Fail("Choose a card and its materials");
+            int gained = ids.Sum(id => int.Parse((string)BaseCard((string)UserCard(player, id)["CardId"])["BaseExp"]) + int.Parse((string)UserCard(player, id)["Exp"]));
+            JsonNode info = Own(player, "user/GetUserinfo")["data"];
+            int coins = int.Parse((string)info["Coins"]);
+            if (coins < gained)
+                return Fail("Not enough coins");
+            info["Coins"] = (coins - gained).ToString();
+            JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
+            foreach (string id in ids)
+                cards.Remove(UserCard(player, id));
+            int exp = int.Parse((string)target["Exp"]) + gained;
+            int level = BaseCard((string)target["CardId"])["ExpArray"].AsArray().Count(e => (int)e <= exp) - 1;
+            target["Exp"] = exp.ToString();
+            target["Level"] = level.ToString();
+            return Ok(new JsonObject { ["Coins"] = gained, ["Exp"] = exp, ["CardLevel"] = level });
         }
     }
 }

@@ -68,5 +68,36 @@ namespace Program.Tests
                 session.Close();
             }
         }
+        [Fact]
+        public void StrengthenRoomEnhancesACardWithAMaterialAndRefusesWithoutATarget()
+        {
+            using (Session session = new Session())
+            {
+                const string Select = "SelectBase/list/loopPanel/m_parentGrid/";
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_card_strengthen", "wait 2",
+                    "click CardRuneMsg/btn_strengthen", "wait 1", "show"));
+                Assert.Equal("CardRuneMsg", Session.TopWindow(output));
+                Assert.Equal("Choose the card or rune to strengthen first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("Card", session.Ops.Skip(session.Ops.Length - 3));
+
+                output = session.Send("click AlphaBoxPrefab", "click CardRuneMsg/btn_select_card", "wait 2", "show");
+                Assert.Equal("Iron Knight", Session.Label(output, Select + "CardElement_2/CardMiddle(Clone)/label_name"));
+                output = session.Send("click " + Select + "CardElement_2", "click SelectBase/btn_ok", "wait 1", "click CardRuneMsg/btn_select_material", "wait 2", "show");
+                Assert.Equal("Ash Imp", Session.Label(output, Select + "CardElement_2/CardMiddle(Clone)/label_name"));
+                output = session.Send("click " + Select + "CardElement_2", "click SelectBase/btn_ok", "wait 1", "click CardRuneMsg/btn_strengthen", "wait 3", "show");
+                Assert.Equal("1001", session.Form("Card")["UserCardId1"]);
+                Assert.Equal("1004", session.Form("Card")["UserCardId2"]);
+                Assert.Equal("StrengthenResult", Session.TopWindow(output));
+                Assert.Equal("LV1", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelLevel1"));
+                Assert.Equal("LV3", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelLevel2"));
+                Assert.Equal("130", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelAttack2"));
+
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "show");
+                Assert.Equal("CardRuneMsg", Session.TopWindow(output));
+                Assert.Equal("4950", Session.Label(output, "CardRuneMsg/m_uilabCoin"));
+                session.Close();
+            }
+        }
     }
 }
