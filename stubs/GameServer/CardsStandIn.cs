@@ -21,7 +21,8 @@ namespace GameServerStandIns
                     Own(player, "user/GetUserinfo")["data"]["DefaultGroupId"] = groupId;
                     return Ok(new JsonObject());
                 case "streng/Card":
-                    return StrengthenCard(player, form);
+                case "streng/Rune":
+                    return Strengthen(player, form, op);
             }
             return null;
         }
@@ -83,31 +84,34 @@ namespace GameServerStandIns
         }
     
         /// <summary>
-        /// Enhances a card with material cards: the materials are used up, their base and own exp go to
-        /// the card (its level from the card's ExpArray), and the same number of coins is paid.
+        /// Enhances a card (or rune) with materials of its kind: the materials are used up, their base and
+        /// own exp go to it (its level from its ExpArray), and the same number of coins is paid.
         /// </summary>
-        string StrengthenCard(Player player, Dictionary<string, string> form)
+        string Strengthen(Player player, Dictionary<string, string> form, string kind)
         {
-            form.TryGetValue("UserCardId1", out string targetId);
-            form.TryGetValue("UserCardId2", out string materialIds);
-            JsonObject target = UserCard(player, targetId);
+            JsonArray owned = Own(player, kind == "Card" ? "card/GetUserCards" : "rune/GetUserRunes")["data"][kind + "s"].AsArray();
+            JsonArray bases = Load(kind == "Card" ? "card/GetAllCard" : "rune/GetAllRune")["data"][kind + "s"].AsArray();
+            JsonObject Mine(string id) => owned.OfType<JsonObject>().FirstOrDefault(c => (string)c["User" + kind + "Id"] == id);
+            JsonObject Base(JsonObject mine) => bases.OfType<JsonObject>().First(b => (string)b[kind + "Id"] == (string)mine[kind + "Id"]);
+            form.TryGetValue("User" + kind + "Id1", out string targetId);
+            form.TryGetValue("User" + kind + "Id2", out string materialIds);
+            JsonObject target = Mine(targetId);
             string[] ids = (materialIds ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries);
-            if (target == null || ids.Length == 0 || ids.Contains(targetId) || ids.Any(id => UserCard(player, id) == null))
-                return Fail("Choose a card and its materials");
-            int gained = ids.Sum(id => int.Parse((string)BaseCard((string)UserCard(player, id)["CardId"])["BaseExp"]) + int.Parse((string)UserCard(player, id)["Exp"]));
+            if (target == null || ids.Length == 0 || ids.Contains(targetId) || ids.Any(id => Mine(id) == null))
+                return Fail("Choose what to strengthen and its materials");
+            int gained = ids.Sum(id => int.Parse((string)Base(Mine(id))["BaseExp"]) + int.Parse((string)Mine(id)["Exp"]));
             JsonNode info = Own(player, "user/GetUserinfo")["data"];
             int coins = int.Parse((string)info["Coins"]);
             if (coins < gained)
                 return Fail("Not enough coins");
             info["Coins"] = (coins - gained).ToString();
-            JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
             foreach (string id in ids)
-                cards.Remove(UserCard(player, id));
+                owned.Remove(Mine(id));
             int exp = int.Parse((string)target["Exp"]) + gained;
-            int level = BaseCard((string)target["CardId"])["ExpArray"].AsArray().Count(e => (int)e <= exp) - 1;
+            int level = Base(target)["ExpArray"].AsArray().Count(e => (int)e <= exp) - 1;
             target["Exp"] = exp.ToString();
             target["Level"] = level.ToString();
-            return Ok(new JsonObject { ["Coins"] = gained, ["Exp"] = exp, ["CardLevel"] = level });
+            return Ok(new JsonObject { ["Coins"] = gained, ["Exp"] = exp, [kind + "Level"] = level });
         }
     }
 }

@@ -99,5 +99,24 @@ namespace Program.Tests
                 session.Close();
             }
         }
+        [Fact]
+        public void AwakeningAsksForATargetAndOffersNoCardBelowTheMaxLevel()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_card_awakening", "wait 2", "click CardAwakening/btn_awaken", "wait 1", "show"));
+                Assert.Equal("CardAwakening", Session.TopWindow(output));
+                Assert.Contains("GetAwakingCard", session.Ops);
+                Assert.Equal("5000", Session.Label(output, "CardAwakening/m_lab_coinNum"));
+                Assert.Equal("Choose the card first.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click CardAwakening/btn_select_card", "wait 2", "show");
+                Assert.Equal("SelectBase", Session.TopWindow(output));
+                Assert.DoesNotContain("SelectBase/list/loopPanel/m_parentGrid/CardElement_0", output);
+                Assert.DoesNotContain("UpgradeUserAwakingCard", session.Ops);
+                session.Close();
+            }
+        }
     }
 }
