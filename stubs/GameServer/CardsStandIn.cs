@@ -23,6 +23,8 @@ namespace GameServerStandIns
                 case "streng/Card":
                 case "streng/Rune":
                     return Strengthen(player, form, op);
+                case "prop/ConsumeUserPropByType":
+                    return ConsumeProp(player, form);
             }
             return null;
         }
@@ -112,6 +114,24 @@ namespace GameServerStandIns
             target["Exp"] = exp.ToString();
             target["Level"] = level.ToString();
             return Ok(new JsonObject { ["Coins"] = gained, ["Exp"] = exp, [kind + "Level"] = level });
+        }
+
+        /// <summary>Uses props the player holds: the count goes down; an Energy Potion (1001) gives 30 energy each.</summary>
+        string ConsumeProp(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("PropIdConsume", out string propId);
+            form.TryGetValue("PropNumConsume", out string num);
+            int count = int.TryParse(num, out int n) ? n : 0;
+            JsonObject held = Own(player, "prop/GetUserProps")["data"]["Props"].AsArray().OfType<JsonObject>().FirstOrDefault(p => (string)p["PropId"] == propId);
+            if (held == null || count < 1 || int.Parse((string)held["Cnt"]) < count)
+                return Fail("Not enough of this prop");
+            held["Cnt"] = (int.Parse((string)held["Cnt"]) - count).ToString();
+            if (propId == "1001")
+            {
+                JsonNode info = Own(player, "user/GetUserinfo")["data"];
+                info["Energy"] = (int.Parse((string)info["Energy"]) + 30 * count).ToString();
+            }
+            return Ok(new JsonObject());
         }
     }
 }

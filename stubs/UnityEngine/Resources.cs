@@ -273,7 +273,8 @@ namespace UnityEngine
                 Array values = Array.CreateInstance(element, count);
                 for (int i = 0; i < count; i++)
                 {
-                    Transform child = MakePlaceholderChild(go.transform, name + i, true);
+                    // A child of that name made earlier on the line (e.g. a button `field0=Method`) is the element.
+                    Transform child = go.transform.FindDirect(name + i) ?? MakePlaceholderChild(go.transform, name + i, true);
                     values.SetValue(element == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(element), i);
                 }
                 f.SetValue(c, f.FieldType.IsArray ? values : Activator.CreateInstance(f.FieldType, values));

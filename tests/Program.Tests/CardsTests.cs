@@ -118,5 +118,38 @@ namespace Program.Tests
                 session.Close();
             }
         }
+        [Fact]
+        public void AlbumMarksTheCollectedCardsShowsACardsDetailsAndUsesProps()
+        {
+            using (Session session = new Session())
+            {
+                const string Row = "AlbumInterface/m_cardsInterface/panel/grid/000/";
+                const string Potion = "AlbumInterface/m_wareInterface/panel/grid/001/";
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_collection", "wait 2", "show"));
+                Assert.Equal("AlbumInterface", Session.TopWindow(output));
+                Assert.Equal("6/10", Session.Label(output, "AlbumInterface/m_cardsInterface/m_labelCount"));
+                Assert.DoesNotContain(Row + "m_uiHeaderSprite0", output);
+                Assert.Contains(Row + "m_uiHeaderSprite2", output);
+
+                output = session.Send("click " + Row + "m_objs0", "wait 2", "show");
+                Assert.Equal("CardRuneDetailsWindowPrefab", Session.TopWindow(output));
+                Assert.Equal("Iron Knight", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click AlbumInterface/btn_warehouse", "wait 2", "show");
+                Assert.Equal("Energy Potion", Session.Label(output, Potion + "m_labName"));
+                Assert.Equal("2", Session.Label(output, Potion + "m_labCount"));
+                output = session.Send("click " + Potion.TrimEnd('/'), "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 1", "click PropConsumeMultiBoxPrefab/btn_add",
+                    "click PropConsumeMultiBoxPrefab/btn_right", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
+                Assert.Equal("2", session.Form("ConsumeUserPropByType")["PropNumConsume"]);
+                Assert.Equal("Used.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("0", Session.Label(output, Potion + "m_labCount"));
+
+                output = session.Send("click AlphaBoxPrefab", "click " + Potion.TrimEnd('/'), "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 1", "show");
+                Assert.Equal("You have none of this prop left.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Single(session.Ops, "ConsumeUserPropByType");
+                session.Close();
+            }
+        }
     }
 }
