@@ -69,14 +69,16 @@ namespace Program.Tests
             }
         }
         [Fact]
-        public void StrengthenRoomEnhancesACardWithAMaterialAndRefusesWithoutATarget()
+        public void StrengthenRoomEnhancesACardWithAMaterialAndRefusesLockedOrEmptyChoices()
         {
             using (Session session = new Session())
             {
                 const string Select = "SelectBase/list/loopPanel/m_parentGrid/";
                 session.Open();
-                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_card_strengthen", "wait 2",
-                    "click CardRuneMsg/btn_strengthen", "wait 1", "show"));
+                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/m_buttonCompose", "wait 1", "show"));
+                Assert.Equal("Opens at level 30.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("FragCompose", output);
+                output = session.Send("click AlphaBoxPrefab", "click StrengthenMainInterface/btn_card_strengthen", "wait 2", "click CardRuneMsg/btn_strengthen", "wait 1", "show");
                 Assert.Equal("CardRuneMsg", Session.TopWindow(output));
                 Assert.Equal("Choose the card or rune to strengthen first.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.DoesNotContain("Card", session.Ops.Skip(session.Ops.Length - 3));
