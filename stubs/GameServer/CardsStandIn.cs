@@ -116,7 +116,7 @@ namespace GameServerStandIns
             return Ok(new JsonObject { ["Coins"] = gained, ["Exp"] = exp, [kind + "Level"] = level });
         }
 
-        /// <summary>Uses props the player holds: the count goes down; an Energy Potion (1001) gives 30 energy each.</summary>
+        /// <summary>Uses props the player holds: the count goes down; an Energy Potion (1001) gives 30 energy each, a gift bag its awards.</summary>
         string ConsumeProp(Player player, Dictionary<string, string> form)
         {
             form.TryGetValue("PropIdConsume", out string propId);
@@ -126,12 +126,21 @@ namespace GameServerStandIns
             if (held == null || count < 1 || int.Parse((string)held["Cnt"]) < count)
                 return Fail("Not enough of this prop");
             held["Cnt"] = (int.Parse((string)held["Cnt"]) - count).ToString();
+            JsonNode info = Own(player, "user/GetUserinfo")["data"];
             if (propId == "1001")
-            {
-                JsonNode info = Own(player, "user/GetUserinfo")["data"];
                 info["Energy"] = (int.Parse((string)info["Energy"]) + 30 * count).ToString();
+            var award = new JsonArray();
+            if (Load("prop/GetAllProp")["data"]["Props"].AsArray().Any(p => (string)p["PropId"] == propId && (string)p["Type"] == "200"))
+            {
+                // A gift bag opens into the fixed awards of prop.php?do=GetUserFixedPropInfo; coins (AwardType 1) are paid.
+                foreach (JsonNode a in Load("prop/GetUserFixedPropInfo")["data"]["FixedAward"].AsArray())
+                {
+                    award.Add(a.DeepClone());
+                    if ((string)a["AwardType"] == "1")
+                        info["Coins"] = (int.Parse((string)info["Coins"]) + int.Parse((string)a["AwardValue"]) * count).ToString();
+                }
             }
-            return Ok(new JsonObject());
+            return Ok(new JsonObject { ["Award"] = award });
         }
     }
 }

@@ -121,7 +121,7 @@ namespace Program.Tests
             }
         }
         [Fact]
-        public void AlbumMarksTheCollectedCardsShowsACardsDetailsAndUsesProps()
+        public void AlbumMarksTheCollectedCardsShowsACardsDetailsOpensAGiftBagAndUsesProps()
         {
             using (Session session = new Session())
             {
@@ -139,6 +139,16 @@ namespace Program.Tests
                 Assert.Equal("Iron Knight", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
 
                 output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click AlbumInterface/btn_warehouse", "wait 2", "show");
+                Assert.Equal("Starter Gift Bag", Session.Label(output, Potion + "m_labName"));
+                output = session.Send("click " + Potion.TrimEnd('/'), "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
+                Assert.Equal("PropGiftBagBoxPrefab", Session.TopWindow(output));
+                Assert.Equal("1000", Session.Label(output, "PropGiftBagBoxPrefab/panel/grid/0/mLabNum"));
+                output = session.Send("click PropGiftBagBoxPrefab/m_pobjBtnType0", "wait 2", "click SeasonReceiveAward/btn_ok", "wait 1", "show");
+                Assert.Equal("5001", session.Form("ConsumeUserPropByType")["PropIdConsume"]);
+                Assert.Equal("6000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.Equal("0", Session.Label(output, Potion + "m_labCount"));
+
+                output = session.Send("click AlbumInterface/m_wareInterface/m_gridTabs/100", "wait 1", "show");
                 Assert.Equal("Energy Potion", Session.Label(output, Potion + "m_labName"));
                 Assert.Equal("2", Session.Label(output, Potion + "m_labCount"));
                 output = session.Send("click " + Potion.TrimEnd('/'), "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 1", "click PropConsumeMultiBoxPrefab/btn_add",
@@ -149,7 +159,7 @@ namespace Program.Tests
 
                 output = session.Send("click AlphaBoxPrefab", "click " + Potion.TrimEnd('/'), "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 1", "show");
                 Assert.Equal("You have none of this prop left.", Session.Label(output, "AlphaBoxPrefab/info"));
-                Assert.Single(session.Ops, "ConsumeUserPropByType");
+                Assert.Equal(2, session.Ops.Count(op => op == "ConsumeUserPropByType"));
                 session.Close();
             }
         }
