@@ -45,6 +45,13 @@ namespace Program.Tests
                 output = session.Send("click SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)", "wait 1", "show");
                 Assert.Null(Session.TopMessageBox(output));
                 Assert.Equal("1", session.Form("SetDefalutGroup")["GroupId"]);
+
+                // Contract slots open from level 10 (ConCardLimit): at level 1 all are locked.
+                output = session.Send("click CardGroup/btn_contract", "wait 2", "show");
+                Assert.Equal("ContractInterface", Session.TopWindow(output));
+                Assert.Contains("ContractInterface/m_UContractElements0/m_objCardLock", output);
+                Assert.Contains("ContractInterface/m_UContractElements0/m_labelNextLevel", output);
+                Assert.DoesNotContain("ContractInterface/m_UContractElements0/m_transCardParent/", output);
                 session.Close();
             }
         }
