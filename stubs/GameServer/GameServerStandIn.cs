@@ -261,6 +261,7 @@ namespace GameServerStandIns
                     return DlcReceivePointAward(player, form);
                 if (folder == "evilWave" && op == "BuyTicket" && player != null)
                     return EvilWaveBuyTicket(player);
+                if (player != null && Cards(player, folder, op, form) is string cards) return cards;
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)

@@ -1,0 +1,146 @@
+// Part of the game-server stand-in (not rebuilt): the operations of the cards area that change a player's decks, cards, runes and props.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIns
+{
+    public partial class GameServerStandIn
+    {
+        /// <summary>The cards area's answer for this operation, or null when it is not one of them.</summary>
+        string Cards(Player player, string folder, string op, Dictionary<string, string> form)
+        {
+            switch (folder + "/" + op)
+            {
+                case "card/SetCardGroup":
+                    return SetCardGroup(player, form);
+                case "card/SetDefalutGroup":
+                    form.TryGetValue("GroupId", out string groupId);
+                    if (Group(player, groupId) == null)
+                        return Fail("No such deck");
+                    Own(player, "user/GetUserinfo")["data"]["DefaultGroupId"] = groupId;
+                    return Ok(new JsonObject());
+                case "streng/Card":
+                case "streng/Rune":
+                    return Strengthen(player, form, op);
+                case "prop/ConsumeUserPropByType":
+                    return ConsumeProp(player, form);
+            }
+            return null;
+        }
+
+        static string Ok(JsonNode data)
+        {
+            return new JsonObject { ["status"] = 1, ["data"] = data }.ToJsonString();
+        }
+
+        JsonObject Group(Player player, string groupId)
+        {
+            return Own(player, "card/GetCardGroup")["data"]["Groups"].AsArray().OfType<JsonObject>().FirstOrDefault(g => (string)g["GroupId"] == groupId);
+        }
+
+        JsonObject UserCard(Player player, string userCardId)
+        {
+            return Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().OfType<JsonObject>().FirstOrDefault(c => (string)c["UserCardId"] == userCardId);
+        }
+
+        JsonObject BaseCard(string cardId)
+        {
+            return Load("card/GetAllCard")["data"]["Cards"].AsArray().OfType<JsonObject>().FirstOrDefault(c => (string)c["CardId"] == cardId);
+        }
+
+        /// <summary>Saves a deck's cards and runes; a deck whose cost passes the player's LeaderShip is refused.</summary>
+        string SetCardGroup(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("GroupId", out string groupId);
+            form.TryGetValue("Cards", out string cardIds);
+            form.TryGetValue("Runes", out string runeIds);
+            JsonObject group = Group(player, groupId);
+            if (group == null)
+                return Fail("No such deck");
+            var cards = new JsonArray();
+            int cost = 0;
+            foreach (string id in (cardIds ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                JsonObject card = UserCard(player, id);
+                if (card == null)
+                    return Fail("No such card");
+                cost += int.Parse((string)BaseCard((string)card["CardId"])["Cost"]);
+                cards.Add(card.DeepClone());
+            }
+            if (cost > int.Parse((string)Own(player, "user/GetUserinfo")["data"]["LeaderShip"]))
+                return Fail("The deck's cost is over your leadership");
+            var runes = new JsonArray();
+            foreach (string id in (runeIds ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                JsonObject rune = Own(player, "rune/GetUserRunes")["data"]["Runes"].AsArray().OfType<JsonObject>().FirstOrDefault(r => (string)r["UserRuneId"] == id);
+                if (rune == null)
+                    return Fail("No such rune");
+                runes.Add(rune.DeepClone());
+            }
+            group["UserCardIds"] = cardIds ?? "";
+            group["UserRuneIds"] = runeIds ?? "";
+            group["Cards"] = cards;
+            group["Runes"] = runes;
+            return Ok(new JsonObject { ["GroupId"] = groupId });
+        }
+    
+        /// <summary>
+        /// Enhances a card (or rune) with materials of its kind: the materials are used up, their base and
+        /// own exp go to it (its level from its ExpArray), and the same number of coins is paid.
+        /// </summary>
+        string Strengthen(Player player, Dictionary<string, string> form, string kind)
+        {
+            JsonArray owned = Own(player, kind == "Card" ? "card/GetUserCards" : "rune/GetUserRunes")["data"][kind + "s"].AsArray();
+            JsonArray bases = Load(kind == "Card" ? "card/GetAllCard" : "rune/GetAllRune")["data"][kind + "s"].AsArray();
+            JsonObject Mine(string id) => owned.OfType<JsonObject>().FirstOrDefault(c => (string)c["User" + kind + "Id"] == id);
+            JsonObject Base(JsonObject mine) => bases.OfType<JsonObject>().First(b => (string)b[kind + "Id"] == (string)mine[kind + "Id"]);
+            form.TryGetValue("User" + kind + "Id1", out string targetId);
+            form.TryGetValue("User" + kind + "Id2", out string materialIds);
+            JsonObject target = Mine(targetId);
+            string[] ids = (materialIds ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries);
+            if (target == null || ids.Length == 0 || ids.Contains(targetId) || ids.Any(id => Mine(id) == null))
+                return Fail("Choose what to strengthen and its materials");
+            int gained = ids.Sum(id => int.Parse((string)Base(Mine(id))["BaseExp"]) + int.Parse((string)Mine(id)["Exp"]));
+            JsonNode info = Own(player, "user/GetUserinfo")["data"];
+            int coins = int.Parse((string)info["Coins"]);
+            if (coins < gained)
+                return Fail("Not enough coins");
+            info["Coins"] = (coins - gained).ToString();
+            foreach (string id in ids)
+                owned.Remove(Mine(id));
+            int exp = int.Parse((string)target["Exp"]) + gained;
+            int level = Base(target)["ExpArray"].AsArray().Count(e => (int)e <= exp) - 1;
+            target["Exp"] = exp.ToString();
+            target["Level"] = level.ToString();
+            return Ok(new JsonObject { ["Coins"] = gained, ["Exp"] = exp, [kind + "Level"] = level });
+        }
+
+        /// <summary>Uses props the player holds: the count goes down; an Energy Potion (1001) gives 30 energy each, a gift bag its awards.</summary>
+        string ConsumeProp(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("PropIdConsume", out string propId);
+            form.TryGetValue("PropNumConsume", out string num);
+            int count = int.TryParse(num, out int n) ? n : 0;
+            JsonObject held = Own(player, "prop/GetUserProps")["data"]["Props"].AsArray().OfType<JsonObject>().FirstOrDefault(p => (string)p["PropId"] == propId);
+            if (held == null || count < 1 || int.Parse((string)held["Cnt"]) < count)
+                return Fail("Not enough of this prop");
+            held["Cnt"] = (int.Parse((string)held["Cnt"]) - count).ToString();
+            JsonNode info = Own(player, "user/GetUserinfo")["data"];
+            if (propId == "1001")
+                info["Energy"] = (int.Parse((string)info["Energy"]) + 30 * count).ToString();
+            var award = new JsonArray();
+            if (Load("prop/GetAllProp")["data"]["Props"].AsArray().Any(p => (string)p["PropId"] == propId && (string)p["Type"] == "200"))
+            {
+                // A gift bag opens into the fixed awards of prop.php?do=GetUserFixedPropInfo; coins (AwardType 1) are paid.
+                foreach (JsonNode a in Load("prop/GetUserFixedPropInfo")["data"]["FixedAward"].AsArray())
+                {
+                    award.Add(a.DeepClone());
+                    if ((string)a["AwardType"] == "1")
+                        info["Coins"] = (int.Parse((string)info["Coins"]) + int.Parse((string)a["AwardValue"]) * count).ToString();
+                }
+            }
+            return Ok(new JsonObject { ["Award"] = award });
+        }
+    }
+}
