@@ -232,7 +232,7 @@ namespace UnityEngine
             }
             foreach (string token in tokens)
             {
-                if (token.IndexOf('=') >= 0 || token.IndexOf('[') >= 0 || token.IndexOf(':') >= 0 || token.StartsWith("!"))
+                if (token.IndexOf('=') >= 0 || token.IndexOf('[') >= 0 || token.IndexOf(':') >= 0 || token.StartsWith("!") || token.StartsWith("-"))
                     continue;
                 // `child+Component`: the component sits on that child (a label's own script).
                 int plus = token.IndexOf('+');
@@ -246,17 +246,22 @@ namespace UnityEngine
             foreach (string token in tokens)
             {
                 int open = token.IndexOf('[');
+                int close = token.IndexOf(']');
                 if (open > 0 && token.IndexOf('=') < 0)
-                    FillArrayField(go, token.Substring(0, open), int.Parse(token.Substring(open + 1).TrimEnd(']')));
+                    FillArrayField(go, token.Substring(0, open), int.Parse(token.Substring(open + 1, close - open - 1)), token.Substring(close + 1).TrimStart('/'));
                 int colon = token.IndexOf(':');
                 if (colon > 0 && token.IndexOf('=') < 0)
                     LinkField(go, token.Substring(0, colon), token.Substring(colon + 1));
+                // `-field`: the root's field stays null, as a prefab leaves it empty for the code to set.
+                if (token.StartsWith("-"))
+                    ClearField(go, token.Substring(1));
             }
             return go;
         }
 
-        // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...).
-        static void FillArrayField(GameObject go, string name, int count)
+        // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...; a button token's child of that name is reused);
+        // `field[N]/inner`: the elements are each such child's own child `inner` (a sprite inside its own button).
+        static void FillArrayField(GameObject go, string name, int count, string inner)
         {
             int slash = name.LastIndexOf('/');
             if (slash > 0)
@@ -273,18 +278,22 @@ namespace UnityEngine
                 Array values = Array.CreateInstance(element, count);
                 for (int i = 0; i < count; i++)
                 {
-                    // A child of that name made earlier on the line (e.g. a button `field0=Method`) is the element.
+                    // A child already made by a button token of the same line (`field0=Method`) is that element.
                     Transform child = go.transform.FindDirect(name + i) ?? MakePlaceholderChild(go.transform, name + i, true);
+                    if (inner.Length > 0)
+                        child = child.Find(inner);
                     values.SetValue(element == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(element), i);
                 }
                 f.SetValue(c, f.FieldType.IsArray ? values : Activator.CreateInstance(f.FieldType, values));
             }
         }
 
-        // `field:path` on a prefab line: the root's (or `child/field:path`: that child's) field takes the object at path (e.g. an input's own label) in place of its blank child.
+        // `field:path` on a prefab line: the root's field takes the object at path (e.g. an input's own label) in place of its blank child
+        // (`child/field:path`: that child's field or property, e.g. a tween's eventReceiver; an empty path is the root);
+        // a plain (bool, number, string, enum) field takes the value itself, as a prefab's inspector value.
         static void LinkField(GameObject go, string name, string path)
         {
-            GameObject target = go.transform.Find(path).gameObject;
+            GameObject root = go;
             int slash = name.LastIndexOf('/');
             if (slash > 0)
             {
@@ -294,11 +303,40 @@ namespace UnityEngine
             foreach (Component c in go.GetComponents<Component>())
             {
                 FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                PropertyInfo p = f == null ? c.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public) : null;
+                Type type = f != null ? f.FieldType : p?.PropertyType;
+                if (type == null)
+                    continue;
+                object value;
+                if (type.IsPrimitive || type == typeof(string) || type.IsEnum)
+                {
+                    value = type.IsEnum ? Enum.Parse(type, path) : Convert.ChangeType(path, type, System.Globalization.CultureInfo.InvariantCulture);
+                }
+                else
+                {
+                    GameObject target = root.transform.Find(path).gameObject;
+                    value = type == typeof(GameObject) ? target : (object)target.GetComponent(type);
+                    Transform blank = go.transform.FindDirect(name);
+                    if (blank != null && blank.gameObject != target)
+                        Object.DestroyNow(blank.gameObject);
+                }
+                if (f != null)
+                    f.SetValue(c, value);
+                else
+                    p.SetValue(c, value);
+            }
+        }
+
+        static void ClearField(GameObject go, string name)
+        {
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 if (f == null)
                     continue;
+                f.SetValue(c, null);
                 Transform blank = go.transform.FindDirect(name);
-                f.SetValue(c, f.FieldType == typeof(GameObject) ? target : (object)target.GetComponent(f.FieldType));
-                if (blank != null && blank.gameObject != target)
+                if (blank != null)
                     Object.DestroyNow(blank.gameObject);
             }
         }
