@@ -1,0 +1,134 @@
+// Part of the game-server stand-in (not rebuilt): the tasks area's operations that change the player's values (daily tasks, newbie tasks, achievements, activities).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIns
+{
+    public partial class GameServerStandIn
+    {
+        /// <summary>Answers the tasks area's changing operations; null for any other operation.</summary>
+        string Tasks(Player player, string folder, string op, Dictionary<string, string> form)
+        {
+            if (player == null)
+                return null;
+            switch (folder + "/" + op)
+            {
+                case "activitydaily/GetPoint":
+                    return DailyTaskPoint(player, form);
+                case "activitydaily/ExchangeReward":
+                    return DailyTaskChest(player, form);
+                case "noviceTasks/GetUserTaskStatus":
+                case "noviceTasks/UserTaskByStage":
+                    return NewbieTasks(player, op);
+                case "noviceTasks/UserTaskReceive":
+                    return NewbieTaskAward(player, form);
+                case "achievement/GetAchievementReward":
+                case "achievement/GetAllReward":
+                    return AchievementAward(player, form);
+            }
+            return null;
+        }
+
+        // A finished daily task's points join the player's points and the task leaves the list; an unfinished one is refused.
+        string DailyTaskPoint(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("ActivityId", out string id);
+            JsonObject data = (JsonObject)Own(player, "activitydaily/Init")["data"];
+            JsonArray tasks = (JsonArray)data["UserActivity"];
+            JsonNode task = tasks.FirstOrDefault(t => (string)t["ActivityId"] == id);
+            if (task == null || (string)task["IsFinish"] == "1")
+                return Fail("This task is not finished yet.");
+            tasks.Remove(task);
+            data["UserPoint"]["Now"] = (int.Parse((string)data["UserPoint"]["Now"]) + int.Parse((string)task["Point"])).ToString();
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["Point"] = (string)task["Point"] } }.ToJsonString();
+        }
+
+        // A reached chest's goods (coins, gems) go to the player once.
+        string DailyTaskChest(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("Point", out string point);
+            JsonObject data = (JsonObject)Own(player, "activitydaily/Init")["data"];
+            JsonNode chest = point == null ? null : data["PointInfo"][point];
+            if (chest == null || (string)chest["IsGet"] == "1" || int.Parse((string)data["UserPoint"]["Now"]) < int.Parse(point))
+                return Fail("This chest can't be opened.");
+            chest["IsGet"] = "1";
+            Give(player, chest["Goods"].AsArray());
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
+        }
+
+        // The newbie tasks run for a week and a half hour from now (the time the client counts down to).
+        string NewbieTasks(Player player, string op)
+        {
+            JsonObject answer = Own(player, "noviceTasks/" + op);
+            answer["data"]["UserTaskTime"] = (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 7 * 86400 + 1800).ToString();
+            return answer.ToJsonString();
+        }
+
+        // A finished newbie task (status 1) gives its award once (status 2); the stage award (Type 1) once all are taken.
+        string NewbieTaskAward(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("TaskId", out string id);
+            form.TryGetValue("Type", out string type);
+            JsonObject data = (JsonObject)Own(player, "noviceTasks/UserTaskByStage")["data"];
+            JsonArray tasks = (JsonArray)data["stageTask"];
+            if (type == "1")
+            {
+                if (tasks.Any(t => (string)t["TaskStatus"] != "2") || ((JsonArray)data["Received"]["stageReceived"]).Any(s => (string)s == (string)data["stageId"]))
+                    return Fail("The stage's tasks are not all done yet.");
+                ((JsonArray)data["Received"]["stageReceived"]).Add((string)data["stageId"]);
+                Give(player, data["stageAwards"].AsArray());
+            }
+            else
+            {
+                JsonNode task = tasks.FirstOrDefault(t => (string)t["TaskId"] == id);
+                if (task == null || (string)task["TaskStatus"] != "1")
+                    return Fail("This task is not finished yet.");
+                task["TaskStatus"] = "2";
+                Give(player, task["TaskAward"].AsArray());
+            }
+            if (!tasks.Any(t => (string)t["TaskStatus"] == "1"))
+                Own(player, "noviceTasks/GetUserTaskStatus")["data"]["HaveUserAward"] = "False";
+            return Load("noviceTasks/UserTaskReceive").ToJsonString();
+        }
+
+        // A reached achievement's reward (one, or all reached ones) is taken once; none reached and untaken is refused.
+        string AchievementAward(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("AchievementId", out string id);
+            JsonArray mine = (JsonArray)Own(player, "achievement/GetUserAchievement")["data"]["Achievement"];
+            JsonArray all = (JsonArray)Load("achievement/GetAchievement")["data"]["Achievement"];
+            var reward = new JsonObject();
+            foreach (JsonNode a in mine)
+            {
+                JsonNode def = all.FirstOrDefault(d => (string)d["AchievementId"] == (string)a["AchievementId"]);
+                bool reached = def != null && int.Parse((string)a["Num"]) >= int.Parse((string)def["Amount"]);
+                if (!reached || (string)a["IsReward"] == "1" || (id != null && (string)a["AchievementId"] != id))
+                    continue;
+                a["IsReward"] = "1";
+                JsonNode info = Own(player, "user/GetUserinfo")["data"];
+                foreach (var kv in a["Reward"].AsObject())
+                {
+                    reward[kv.Key] = (int.Parse((string)reward[kv.Key] ?? "0") + int.Parse((string)kv.Value)).ToString();
+                    info[kv.Key] = (int.Parse((string)info[kv.Key]) + int.Parse((string)kv.Value)).ToString();
+                }
+            }
+            if (reward.Count == 0)
+                return Fail("There is no achievement award to take.");
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["reward"] = reward } }.ToJsonString();
+        }
+
+        // Coins (AwardType 1) and gems (AwardType 2) of an award list join the player's user info.
+        void Give(Player player, JsonArray goods)
+        {
+            JsonNode info = Own(player, "user/GetUserinfo")["data"];
+            foreach (JsonNode good in goods)
+            {
+                string key = (string)good["AwardType"] == "1" ? "Coins" : (string)good["AwardType"] == "2" ? "Cash" : null;
+                if (key != null)
+                    info[key] = (int.Parse((string)info[key]) + int.Parse((string)good["AwardValue"])).ToString();
+            }
+        }
+    }
+}
