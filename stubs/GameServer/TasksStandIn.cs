@@ -27,6 +27,8 @@ namespace GameServerStandIns
                 case "achievement/GetAchievementReward":
                 case "achievement/GetAllReward":
                     return AchievementAward(player, form);
+                case "lastingLogin/GetActReward":
+                    return LastingLoginAward(player, form);
             }
             return null;
         }
@@ -117,6 +119,20 @@ namespace GameServerStandIns
             if (reward.Count == 0)
                 return Fail("There is no achievement award to take.");
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["reward"] = reward } }.ToJsonString();
+        }
+
+        // A lasting-login day that is due (status 1) gives its coins or gems once (status 2); another day is refused.
+        string LastingLoginAward(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("Days", out string days);
+            JsonArray daysInfo = (JsonArray)Own(player, "lastingLogin/GetActInfo")["data"]["actInfo"];
+            JsonNode day = daysInfo.FirstOrDefault(d => (string)d["range"] == days);
+            if (day == null || (string)day["status"] != "1")
+                return Fail("This day's award is not due.");
+            day["status"] = "2";
+            Give(player, new JsonArray(new JsonObject { ["AwardType"] = (string)day["type"], ["AwardValue"] = (string)day["value"] }));
+            string key = (string)day["type"] == "2" ? "Cash" : "Coins";
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["lastingLoginReward"] = new JsonObject { [key] = (string)day["value"] } } }.ToJsonString();
         }
 
         // Coins (AwardType 1) and gems (AwardType 2) of an award list join the player's user info.

@@ -64,5 +64,42 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void ActivitiesSignInLastingLoginAndExpState()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/m_pobjActivityButton", "wait 2", "show");
+                Assert.Equal("ActiveInterface", Session.TopWindow(output));
+                Assert.Contains("ActiveInterface/Announcement/m_activity/m_objUIGrid/0001", output);
+                Assert.Contains("ActivityInfo", session.Ops);
+
+                output = session.Send("click ActiveInterface/Announcement/m_tabBtns1", "wait 1", "show");
+                Assert.Equal("UserSignAwardBoxPrefab", Session.TopMessageBox(output));
+                Assert.Contains("ActiveInterface/Announcement/m_signAward/m_objGrid/002/m_objSpriteHeader: sprite icon_dimond_2", output);
+                Assert.DoesNotContain("ActiveInterface/Announcement/m_activity", output);
+
+                output = session.Send("click UserSignAwardBoxPrefab", "click ActiveInterface/btn_close", "wait 1", "click MainInterface/m_objNewLastingLogin", "wait 2", "show");
+                Assert.Equal("LastingLoginWindow", Session.TopWindow(output));
+                Assert.Equal("20 x [FFD26E]Diamonds [-]", Session.Label(output, "LastingLoginWindow/m_DynamisObj/m_objGrids/001/m_labelRes"));
+                // A day not yet due offers no award button.
+                Assert.Contains("LastingLoginWindow/m_DynamisObj/m_objGrids/001/m_objweilinqu", output);
+                Assert.DoesNotContain("LastingLoginWindow/m_DynamisObj/m_objGrids/001/m_objlinqu", output);
+
+                output = session.Send("click LastingLoginWindow/m_DynamisObj/m_objGrids/000/m_objlinqu", "wait 2", "show");
+                Assert.Equal("1", session.Form("GetActReward")["Days"]);
+                Assert.Equal("1000", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Coin_Brief(Clone)/m_pobjLabelDiscp"));
+                Assert.Contains("LastingLoginWindow/m_DynamisObj/m_objGrids/000/m_objyilinqu", output);
+
+                output = session.Send("click LastingLoginWindow/btn_back", "wait 1", "click MainInterface/btn_exp_state", "wait 1", "show");
+                Assert.Equal("Double experience", Session.Label(output, "ExpStatesDetails/m_labName0"));
+                output = session.Send("click ExpStatesDetails/btn_close", "click MainInterface/btn_news", "wait 2", "show");
+                Assert.Equal("ActiveInterface", Session.TopWindow(output));
+                session.Close();
+            }
+        }
     }
 }
