@@ -60,6 +60,14 @@ namespace Start
                 {
                     GameObject target = parts.Length > 1 ? FindPath(parts[1]) : null;
                     UIInput input = NGUITools.Peek<UIInput>(target);
+                    UISlider slider = NGUITools.Peek<UISlider>(target);
+                    if (input == null && slider != null && parts.Length > 2)
+                    {
+                        // A slider is dragged to the typed value (0 to 1).
+                        slider.sliderValue = float.Parse(parts[2], CultureInfo.InvariantCulture);
+                        EngineLoop.Step();
+                        return "";
+                    }
                     if (input == null || !input.enabled)
                     {
                         return "no input " + (parts.Length > 1 ? parts[1] : "") + (input == null ? "" : " (disabled)");
@@ -141,6 +149,11 @@ namespace Start
             if (input != null)
             {
                 what.Add("input \"" + input.value + "\"");
+            }
+            UISlider slider = NGUITools.Peek<UISlider>(t.gameObject);
+            if (slider != null)
+            {
+                what.Add("slider " + slider.sliderValue.ToString(CultureInfo.InvariantCulture));
             }
             UISprite sprite = NGUITools.Peek<UISprite>(t.gameObject);
             if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))

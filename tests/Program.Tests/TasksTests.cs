@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -98,6 +99,31 @@ namespace Program.Tests
                 Assert.Equal("Double experience", Session.Label(output, "ExpStatesDetails/m_labName0"));
                 output = session.Send("click ExpStatesDetails/btn_close", "click MainInterface/btn_news", "wait 2", "show");
                 Assert.Equal("ActiveInterface", Session.TopWindow(output));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void SettingsKeepTheMusicVolumeShowHelpAndClearingTheCacheLogsOut()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string panel = "NewMenuSet/m_btnSystemStting/m_pobjPanel/";
+                string output = session.Send("click MainInterface/btn_settings", "wait 1", "type " + panel + "m_yinyueSlider 0.3", "show");
+                Assert.Equal("NewMenuSet", Session.TopWindow(output));
+                Assert.Contains(panel + "m_yinyueSlider: slider 0.3", output);
+                Assert.Contains("\"BGMVolume\":0.3", File.ReadAllText(Path.Combine(session.Folder, "persistent", "PlayerPrefs.json")));
+
+                output = session.Send("click NewMenuSet/btn_help", "wait 1", "click Menu_Help/m_objListGrids/0001/m_objButton", "wait 1", "show");
+                Assert.Equal("Energy", Session.Label(output, "Menu_Help/m_objTitle"));
+                Assert.Equal("Cards", Session.Label(output, "Menu_Help/m_objListGrids/0000/m_objRecordName"));
+
+                output = session.Send("click Menu_Help/btn_back", "wait 1", "click NewMenuSet/btn_clear_cache", "wait 1", "click AgreeCancelBoxPrefab/btn_cancel", "wait 1", "show");
+                Assert.Equal("NewMenuSet", Session.TopWindow(output));
+                output = session.Send("click NewMenuSet/btn_clear_cache", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 4", "show");
+                Assert.Equal("LoginRegister", Session.TopWindow(output));
                 session.Close();
             }
         }
