@@ -29,6 +29,8 @@ namespace GameServerStandIns
                     return AchievementAward(player, form);
                 case "lastingLogin/GetActReward":
                     return LastingLoginAward(player, form);
+                case "user/EditFresh":
+                    return EditFresh(player, form);
             }
             return null;
         }
@@ -133,6 +135,20 @@ namespace GameServerStandIns
             Give(player, new JsonArray(new JsonObject { ["AwardType"] = (string)day["type"], ["AwardValue"] = (string)day["value"] }));
             string key = (string)day["type"] == "2" ? "Cash" : "Coins";
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["lastingLoginReward"] = new JsonObject { [key] = (string)day["value"] } } }.ToJsonString();
+        }
+
+        // The guide's progress: FreshStep "guide_step" is kept in the player's user info.
+        string EditFresh(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("FreshStep", out string fresh);
+            string[] parts = (fresh ?? "").Split('_');
+            if (parts.Length != 2)
+                return Fail("Bad guide step.");
+            JsonNode info = Own(player, "user/GetUserinfo")["data"];
+            if (info["FreshStep"] is not JsonObject)
+                info["FreshStep"] = new JsonObject();
+            info["FreshStep"][parts[0]] = parts[1];
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["FreshStep"] = fresh } }.ToJsonString();
         }
 
         // Coins (AwardType 1) and gems (AwardType 2) of an award list join the player's user info.

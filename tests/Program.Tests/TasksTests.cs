@@ -127,5 +127,38 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void NewPlayersGuideTalksPointsAtTheMapAndSkippingEndsIt()
+        {
+            using (Session session = new Session())
+            {
+                // A player who has seen no guide yet: the data's user info without guide steps.
+                string data = Path.Combine(session.Folder, "server-data");
+                foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*.json", SearchOption.AllDirectories))
+                {
+                    string copy = Path.Combine(data, Path.GetRelativePath(session.Server.DataRoot, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy);
+                }
+                string info = Path.Combine(data, "user", "GetUserinfo.json");
+                File.WriteAllText(info, Regex.Replace(File.ReadAllText(info), "\"FreshStep\": \\{[^}]*\\}", "\"FreshStep\": {}"));
+                session.Server.DataRoot = data;
+
+                session.Open();
+                string output = session.Send(Login.Concat(new[] { "show" }).ToArray());
+                Assert.Equal("Welcome, commander. The forest beyond the city needs us.", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 1", "show");
+                Assert.Equal("Let us open the map and set out.", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 1", "show");
+                Assert.Contains("Map_Dialog/Skip/Buy_Btn: [button]", output);
+                Assert.DoesNotContain("White_Dialog", output);
+
+                output = session.Send("click Map_Dialog/Skip/Buy_Btn", "wait 1", "show");
+                Assert.DoesNotContain("Map_Dialog", output);
+                Assert.Equal(new[] { "1_21", "2_17" }, session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]).ToArray());
+                session.Close();
+            }
+        }
     }
 }
