@@ -160,5 +160,37 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void InnerCityBuildingsOutCityDistrictsAndThePosterGirlBackground()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_inside_city", "wait 1", "show");
+                Assert.Equal("InnerCity", Session.TopWindow(output));
+                Assert.Contains("InnerCity/btn_namelist/Btn_ArenaUI: label", output);
+                output = session.Send("click InnerCity/btn_parent/Btn_ArenaUI", "wait 1", "show");
+                Assert.Equal("The arena opens at level 11.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click InnerCity/btn_close", "wait 1", "click MainInterface/btn_out_city", "wait 2", "show");
+                Assert.Equal("OutCityUI", Session.TopWindow(output));
+                string districts = "OutCityUI/mapView/mapListParent/";
+                Assert.Equal("1.Green Valley", Session.Label(output, districts + "map1/content/DistrictInfo(Clone)/Label_mapName"));
+                Assert.Contains(districts + "map2/content/DistrictInfo(Clone)/icon_lock", output);
+                Assert.DoesNotContain(districts + "map1/content/DistrictInfo(Clone)/icon_lock", output);
+
+                output = session.Send("click OutCityUI/btn_ret", "wait 1", "click MainInterface/btn_main_bg", "wait 1", "show");
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Contains("MainInterface/m_pobjOldMain", output);
+                Assert.DoesNotContain("MainInterface/m_pobjNewMain", output);
+                // The server's poster girl (10) is the Live2D one that offers interaction.
+                Assert.Contains("MainInterface/m_pobjLive2D", output);
+                Assert.DoesNotContain("MainInterface/m_objKanban9", output);
+                Assert.Contains("MainInterface/m_pobjInteraction: [button]", output);
+                session.Close();
+            }
+        }
     }
 }
