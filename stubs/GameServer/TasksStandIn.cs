@@ -31,6 +31,8 @@ namespace GameServerStandIns
                     return LastingLoginAward(player, form);
                 case "user/EditFresh":
                     return EditFresh(player, form);
+                case "user/AwardSalary":
+                    return SalaryAward(player);
             }
             return null;
         }
@@ -149,6 +151,25 @@ namespace GameServerStandIns
                 info["FreshStep"] = new JsonObject();
             info["FreshStep"][parts[0]] = parts[1];
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["FreshStep"] = fresh } }.ToJsonString();
+        }
+
+        // The waiting awards (coins, gems) all go to the player at once; with none waiting the take is refused.
+        string SalaryAward(Player player)
+        {
+            JsonArray salaries = (JsonArray)Own(player, "user/GetUserSalary")["data"]["SalaryInfos"];
+            if (salaries.Count == 0)
+                return Fail("There is no award to take.");
+            Give(player, salaries);
+            var taken = new JsonObject { ["Title"] = "Awards" };
+            foreach (JsonNode salary in salaries)
+            {
+                string key = (string)salary["AwardType"] == "1" ? "Coins" : (string)salary["AwardType"] == "2" ? "Cash" : null;
+                if (key != null)
+                    taken[key] = (int.Parse((string)taken[key] ?? "0") + int.Parse((string)salary["AwardValue"])).ToString();
+            }
+            salaries.Clear();
+            Own(player, "user/GetUserinfo")["data"]["SalaryCount"] = "0";
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["base"] = taken } }.ToJsonString();
         }
 
         // Coins (AwardType 1) and gems (AwardType 2) of an award list join the player's user info.

@@ -97,7 +97,16 @@ namespace Program.Tests
 
                 output = session.Send("click LastingLoginWindow/btn_back", "wait 1", "click MainInterface/btn_exp_state", "wait 1", "show");
                 Assert.Equal("Double experience", Session.Label(output, "ExpStatesDetails/m_labName0"));
-                output = session.Send("click ExpStatesDetails/btn_close", "click MainInterface/btn_news", "wait 2", "show");
+                output = session.Send("click ExpStatesDetails/btn_close", "click MainInterface/m_objAward", "wait 2", "show");
+                Assert.Equal("2/200", Session.Label(output, "AwardInterface/m_labelCount"));
+                output = session.Send("click AwardInterface/btn_receive", "wait 1", "show");
+                Assert.Equal("x500", Session.Label(output, "AwardInterface/m_gridItem/001/m_labCount"));
+                output = session.Send("click AwardInterface/m_objBoxView/btn_sure", "wait 1", "show");
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Equal("6500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.DoesNotContain("MainInterface/m_objAward\n", output.Replace("\r", ""));
+
+                output = session.Send("click MainInterface/btn_news", "wait 2", "show");
                 Assert.Equal("ActiveInterface", Session.TopWindow(output));
                 session.Close();
             }
