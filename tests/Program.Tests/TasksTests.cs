@@ -95,7 +95,8 @@ namespace Program.Tests
                 Assert.Equal("1000", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Coin_Brief(Clone)/m_pobjLabelDiscp"));
                 Assert.Contains("LastingLoginWindow/m_DynamisObj/m_objGrids/000/m_objyilinqu", output);
 
-                output = session.Send("click LastingLoginWindow/btn_back", "wait 1", "click MainInterface/btn_exp_state", "wait 1", "show");
+                output = session.Send("click BonusShowBox", "wait 2", "click LastingLoginWindow/btn_back", "wait 1", "click MainInterface/btn_exp_state", "wait 1", "show");
+                Assert.DoesNotContain("BonusShowBox", output);
                 Assert.Equal("Double experience", Session.Label(output, "ExpStatesDetails/m_labName0"));
                 output = session.Send("click ExpStatesDetails/btn_close", "click MainInterface/m_objAward", "wait 2", "show");
                 Assert.Equal("2/200", Session.Label(output, "AwardInterface/m_labelCount"));
@@ -123,7 +124,10 @@ namespace Program.Tests
                 string output = session.Send("click MainInterface/btn_settings", "wait 1", "type " + panel + "m_yinyueSlider 0.3", "show");
                 Assert.Equal("NewMenuSet", Session.TopWindow(output));
                 Assert.Contains(panel + "m_yinyueSlider: slider 0.3", output);
-                Assert.Contains("\"BGMVolume\":0.3", File.ReadAllText(Path.Combine(session.Folder, "persistent", "PlayerPrefs.json")));
+                session.Send("click " + panel + "m_pobjAutoBattleOn", "wait 1");
+                string prefs = File.ReadAllText(Path.Combine(session.Folder, "persistent", "PlayerPrefs.json"));
+                Assert.Contains("\"BGMVolume\":0.3", prefs);
+                Assert.Matches("_AutoBattle\":1", prefs);
 
                 output = session.Send("click NewMenuSet/btn_help", "wait 1", "click Menu_Help/m_objListGrids/0001/m_objButton", "wait 1", "show");
                 Assert.Equal("Energy", Session.Label(output, "Menu_Help/m_objTitle"));
