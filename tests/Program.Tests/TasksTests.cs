@@ -45,7 +45,10 @@ namespace Program.Tests
                 Assert.Equal("Not enough diamonds.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.DoesNotContain("Refresh", session.Ops);
 
-                output = session.Send("click AlphaBoxPrefab", "click Dailytasks/btn_return", "wait 1", "click MainInterface/m_objOpenUpWasteland", "wait 1", "show");
+                output = session.Send("click AlphaBoxPrefab", "click " + Task + "/mBtns0", "wait 2", "show");
+                Assert.Equal("OutCityUI", Session.TopWindow(output));
+
+                output = session.Send("click OutCityUI/btn_ret", "wait 1", "click Dailytasks/btn_return", "wait 1", "click MainInterface/m_objOpenUpWasteland", "wait 1", "show");
                 Assert.Equal("NewbieTask", Session.TopWindow(output));
                 Assert.Equal("Daily tasks", Session.Label(output, "NewbieTask/m_gridItem/0/mLabTitle"));
                 output = session.Send("click NewbieTask/m_gridItem/0/mBtns1", "wait 1", "show");
