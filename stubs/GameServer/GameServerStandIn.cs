@@ -262,6 +262,8 @@ namespace GameServerStandIns
                 if (folder == "evilWave" && op == "BuyTicket" && player != null)
                     return EvilWaveBuyTicket(player);
                 if (player != null && Cards(player, folder, op, form) is string cards) return cards;
+                if (Tasks(player, folder, op, form) is string tasks)
+                    return tasks;
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)

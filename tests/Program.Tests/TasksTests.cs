@@ -1,0 +1,212 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class TasksTests
+    {
+        static readonly string[] Login = LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick);
+
+        const string Task = "Dailytasks/mTaskParent/taskItemPre(Clone)";
+
+        /// <summary>The label of the first object at this path in the last `show` (rows of a list share their path; a click takes the first).</summary>
+        static string First(string output, string path)
+        {
+            Match m = Regex.Match(output.Substring(output.LastIndexOf("windows: ")), "^" + Regex.Escape(path) + ": label \"(.*?)\"", RegexOptions.Multiline);
+            return m.Success ? m.Groups[1].Value : null;
+        }
+
+        [Fact]
+        public void DailyTaskAwardChestNewbieTaskAndAchievement()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_task", "wait 1", "show");
+                Assert.Equal("Dailytasks", Session.TopWindow(output));
+                Assert.Equal("Defeat a thief", First(output, Task + "/mLabDes"));
+                Assert.Contains(Task + "/mBtns1: [button]", output);
+
+                output = session.Send("click " + Task + "/mBtns1", "wait 1", "show");
+                Assert.Equal("1", session.Form("GetPoint")["ActivityId"]);
+                Assert.Equal("20", session.Form("ExchangeReward")["Point"]);
+                Assert.Equal("Chest reward received.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("Maze", First(output, Task + "/mLabTitle"));
+                // Unfinished tasks offer the way there, not the award.
+                Assert.DoesNotContain(Task + "/mBtns1", output);
+
+                output = session.Send("click AlphaBoxPrefab", "click Dailytasks/mProcessGiftParent/processGiftPre(Clone)", "wait 1", "show");
+                Assert.Equal("1000", First(output, "DailytaskAward/mItemParent/SimpleAwardHeadPrefab(Clone)/m_labCount"));
+
+                output = session.Send("click DailytaskAward/btn_confirm", "click " + Task + "/mReset", "wait 1", "click TwoOPTCloseableBoxPrefab/m_btnLeft", "wait 1", "show");
+                Assert.Equal("Not enough diamonds.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("Refresh", session.Ops);
+
+                output = session.Send("click AlphaBoxPrefab", "click " + Task + "/mBtns0", "wait 2", "show");
+                Assert.Equal("OutCityUI", Session.TopWindow(output));
+
+                output = session.Send("click OutCityUI/btn_ret", "wait 1", "click Dailytasks/btn_return", "wait 1", "click MainInterface/m_objOpenUpWasteland", "wait 1", "show");
+                Assert.Equal("NewbieTask", Session.TopWindow(output));
+                Assert.Equal("Daily tasks", Session.Label(output, "NewbieTask/m_gridItem/0/mLabTitle"));
+                output = session.Send("click NewbieTask/m_gridItem/0/mBtns1", "wait 1", "show");
+                Assert.Equal("x2000", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labCount"));
+                Assert.Equal("1", Session.Label(output, "NewbieTask/mLabProcessNow"));
+
+                output = session.Send("click SeasonReceiveAward/m_Cancel", "click NewbieTask/m_gridItem/0/mBtns0", "wait 1", "show");
+                Assert.Equal("Menu_Achievement", Session.TopWindow(output));
+                Assert.Equal("1/2", Session.Label(output, "Menu_Achievement/m_labelCnt"));
+                Assert.Equal("6/10", Session.Label(output, "Menu_Achievement/m_objListGrids/102/m_objAmount"));
+
+                output = session.Send("click Menu_Achievement/m_objListGrids/0000101/m_objBtn", "wait 1", "show");
+                Assert.Equal("500", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Coin_Brief(Clone)/m_pobjLabelDiscp"));
+                Assert.Contains("Menu_Achievement/m_objListGrids/0000101/m_objRecieced", output);
+                output = session.Send("click Menu_Achievement/m_claimReward", "wait 1", "show");
+                Assert.Equal("There is no achievement award to take.", Session.Label(output, "AlphaBoxPrefab/info"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void ActivitiesSignInLastingLoginAndExpState()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/m_pobjActivityButton", "wait 2", "show");
+                Assert.Equal("ActiveInterface", Session.TopWindow(output));
+                Assert.Contains("ActiveInterface/Announcement/m_activity/m_objUIGrid/0001", output);
+                Assert.Contains("ActivityInfo", session.Ops);
+
+                output = session.Send("click ActiveInterface/Announcement/m_tabBtns1", "wait 1", "show");
+                Assert.Equal("UserSignAwardBoxPrefab", Session.TopMessageBox(output));
+                Assert.Contains("ActiveInterface/Announcement/m_signAward/m_objGrid/002/m_objSpriteHeader: sprite icon_dimond_2", output);
+                Assert.DoesNotContain("ActiveInterface/Announcement/m_activity", output);
+
+                output = session.Send("click UserSignAwardBoxPrefab", "click ActiveInterface/btn_close", "wait 1", "click MainInterface/m_objNewLastingLogin", "wait 2", "show");
+                Assert.Equal("LastingLoginWindow", Session.TopWindow(output));
+                Assert.Equal("20 x [FFD26E]Diamonds [-]", Session.Label(output, "LastingLoginWindow/m_DynamisObj/m_objGrids/001/m_labelRes"));
+                // A day not yet due offers no award button.
+                Assert.Contains("LastingLoginWindow/m_DynamisObj/m_objGrids/001/m_objweilinqu", output);
+                Assert.DoesNotContain("LastingLoginWindow/m_DynamisObj/m_objGrids/001/m_objlinqu", output);
+
+                output = session.Send("click LastingLoginWindow/m_DynamisObj/m_objGrids/000/m_objlinqu", "wait 2", "show");
+                Assert.Equal("1", session.Form("GetActReward")["Days"]);
+                Assert.Equal("1000", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Coin_Brief(Clone)/m_pobjLabelDiscp"));
+                Assert.Contains("LastingLoginWindow/m_DynamisObj/m_objGrids/000/m_objyilinqu", output);
+
+                output = session.Send("click BonusShowBox", "wait 2", "click LastingLoginWindow/btn_back", "wait 1", "click MainInterface/btn_exp_state", "wait 1", "show");
+                Assert.DoesNotContain("BonusShowBox", output);
+                Assert.Equal("Double experience", Session.Label(output, "ExpStatesDetails/m_labName0"));
+                output = session.Send("click ExpStatesDetails/btn_close", "click MainInterface/m_objAward", "wait 2", "show");
+                Assert.Equal("2/200", Session.Label(output, "AwardInterface/m_labelCount"));
+                output = session.Send("click AwardInterface/btn_receive", "wait 1", "show");
+                Assert.Equal("x500", Session.Label(output, "AwardInterface/m_gridItem/001/m_labCount"));
+                output = session.Send("click AwardInterface/m_objBoxView/btn_sure", "wait 1", "show");
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Equal("6500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.DoesNotContain("MainInterface/m_objAward\n", output.Replace("\r", ""));
+
+                output = session.Send("click MainInterface/btn_news", "wait 2", "show");
+                Assert.Equal("ActiveInterface", Session.TopWindow(output));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void SettingsKeepTheMusicVolumeShowHelpAndClearingTheCacheLogsOut()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string panel = "NewMenuSet/m_btnSystemStting/m_pobjPanel/";
+                string output = session.Send("click MainInterface/btn_settings", "wait 1", "type " + panel + "m_yinyueSlider 0.3", "show");
+                Assert.Equal("NewMenuSet", Session.TopWindow(output));
+                Assert.Contains(panel + "m_yinyueSlider: slider 0.3", output);
+                session.Send("click " + panel + "m_pobjAutoBattleOn", "wait 1");
+                string prefs = File.ReadAllText(Path.Combine(session.Folder, "persistent", "PlayerPrefs.json"));
+                Assert.Contains("\"BGMVolume\":0.3", prefs);
+                Assert.Matches("_AutoBattle\":1", prefs);
+
+                output = session.Send("click NewMenuSet/btn_help", "wait 1", "click Menu_Help/m_objListGrids/0001/m_objButton", "wait 1", "show");
+                Assert.Equal("Energy", Session.Label(output, "Menu_Help/m_objTitle"));
+                Assert.Equal("Cards", Session.Label(output, "Menu_Help/m_objListGrids/0000/m_objRecordName"));
+
+                output = session.Send("click Menu_Help/btn_back", "wait 1", "click NewMenuSet/btn_clear_cache", "wait 1", "click AgreeCancelBoxPrefab/btn_cancel", "wait 1", "show");
+                Assert.Equal("NewMenuSet", Session.TopWindow(output));
+                output = session.Send("click NewMenuSet/btn_clear_cache", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 4", "show");
+                Assert.Equal("LoginRegister", Session.TopWindow(output));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void NewPlayersGuideTalksPointsAtTheMapAndSkippingEndsIt()
+        {
+            using (Session session = new Session())
+            {
+                // A player who has seen no guide yet: the data's user info without guide steps.
+                string data = Path.Combine(session.Folder, "server-data");
+                foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*.json", SearchOption.AllDirectories))
+                {
+                    string copy = Path.Combine(data, Path.GetRelativePath(session.Server.DataRoot, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy);
+                }
+                string info = Path.Combine(data, "user", "GetUserinfo.json");
+                File.WriteAllText(info, Regex.Replace(File.ReadAllText(info), "\"FreshStep\": \\{[^}]*\\}", "\"FreshStep\": {}"));
+                session.Server.DataRoot = data;
+
+                session.Open();
+                string output = session.Send(Login.Concat(new[] { "show" }).ToArray());
+                Assert.Equal("Welcome, commander. The forest beyond the city needs us.", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 1", "show");
+                Assert.Equal("Let us open the map and set out.", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 1", "show");
+                Assert.Contains("Map_Dialog/Skip/Buy_Btn: [button]", output);
+                Assert.DoesNotContain("White_Dialog", output);
+
+                output = session.Send("click Map_Dialog/Skip/Buy_Btn", "wait 1", "show");
+                Assert.DoesNotContain("Map_Dialog", output);
+                Assert.Equal(new[] { "1_21", "2_17" }, session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]).ToArray());
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void InnerCityBuildingsOutCityDistrictsAndThePosterGirlBackground()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_inside_city", "wait 1", "show");
+                Assert.Equal("InnerCity", Session.TopWindow(output));
+                Assert.Contains("InnerCity/btn_namelist/Btn_ArenaUI: label", output);
+                output = session.Send("click InnerCity/btn_parent/Btn_ArenaUI", "wait 1", "show");
+                Assert.Equal("The arena opens at level 11.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click InnerCity/btn_close", "wait 1", "click MainInterface/btn_out_city", "wait 2", "show");
+                Assert.Equal("OutCityUI", Session.TopWindow(output));
+                string districts = "OutCityUI/mapView/mapListParent/";
+                Assert.Equal("1.Green Valley", Session.Label(output, districts + "map1/content/DistrictInfo(Clone)/Label_mapName"));
+                Assert.Contains(districts + "map2/content/DistrictInfo(Clone)/icon_lock", output);
+                Assert.DoesNotContain(districts + "map1/content/DistrictInfo(Clone)/icon_lock", output);
+
+                output = session.Send("click OutCityUI/btn_ret", "wait 1", "click MainInterface/btn_main_bg", "wait 1", "show");
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Contains("MainInterface/m_pobjOldMain", output);
+                Assert.DoesNotContain("MainInterface/m_pobjNewMain", output);
+                // The server's poster girl (10) is the Live2D one that offers interaction.
+                Assert.Contains("MainInterface/m_pobjLive2D", output);
+                Assert.DoesNotContain("MainInterface/m_objKanban9", output);
+                Assert.Contains("MainInterface/m_pobjInteraction: [button]", output);
+                session.Close();
+            }
+        }
+    }
+}
