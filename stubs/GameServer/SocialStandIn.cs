@@ -1,0 +1,212 @@
+// Part of the game-server stand-in (not rebuilt): player info, mail, friends, legion and rank lists of the social jobs.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIns
+{
+    public partial class GameServerStandIn
+    {
+        /// <summary>The gift code the stand-in knows; it gives 1000 coins.</summary>
+        public const string GiftCode = "WELCOME";
+
+        /// <summary>The players of data/friend/Players.json are added on the first social operation.</summary>
+        bool m_bOthersAdded;
+
+        /// <summary>Answers the social jobs' operations that change or depend on a player; null for the others.</summary>
+        string HandleSocial(Player player, string folder, string op, Dictionary<string, string> form)
+        {
+            if (player == null)
+                return null;
+            if (!m_bOthersAdded)
+            {
+                m_bOthersAdded = true;
+                foreach (JsonNode other in Load("friend/Players")["data"].AsArray())
+                    if (!m_dictPlayers.Values.Any(p => p.Uid == other["Uid"].ToString()))
+                        AddPlayer(other["Uid"].ToString(), other["NickName"].ToString());
+            }
+            switch (folder + "/" + op)
+            {
+                case "peruser/GetUserInfo":
+                    return PlayerInfoOf(player, form);
+                case "user/ChangeNick":
+                    return ChangeNick(player, form);
+                case "user/SetGlory":
+                    form.TryGetValue("glory", out string glory);
+                    Info(player)["UserGlory"]["defaultGlory"] = glory ?? "";
+                    return Ok(new JsonObject());
+                case "user/EditAvatar":
+                    form.TryGetValue("Avatar", out string avatar);
+                    Info(player)["Avatar"] = avatar ?? "0";
+                    return Ok(new JsonObject());
+                case "activityCode/GetActiveCodeReward":
+                    form.TryGetValue("Gscode", out string code);
+                    if (code != GiftCode)
+                        return Ok(new JsonObject { ["errorcode"] = "20" });
+                    AddCoins(player, 1000);
+                    return Ok(new JsonObject { ["errorcode"] = "0", ["Coins"] = "1000" });
+                case "friend/Apply":
+                    return ApplyFriend(player, Other(form, "FUid"));
+                case "friend/DisposeFriendApply":
+                    return DisposeFriendApply(player, Other(form, "ApplyUid"), form.TryGetValue("type", out string type) && type == "agree");
+                case "friend/DelFriend":
+                    Player friend = Other(form, "FUid");
+                    if (friend == null)
+                        return Fail("No such player");
+                    Remove(Friends(player), friend.Uid);
+                    Remove(Friends(friend), player.Uid);
+                    return Ok(new JsonObject());
+                case "friend/Search":
+                    form.TryGetValue("NickName", out string name);
+                    return Ok(new JsonObject { ["Friends"] = Rows(m_dictPlayers.Values.Where(p => p != player && p.NickName.Length > 0 && p.NickName.Contains(name ?? "", StringComparison.OrdinalIgnoreCase))) });
+                case "friend/GetAddFriends":
+                    return Ok(new JsonObject { ["AddFriends"] = Rows(m_dictPlayers.Values.Where(p => p != player && p.NickName.Length > 0 && !Has(Friends(player), p.Uid))) });
+                case "friend/Shield":
+                    form.TryGetValue("Uids", out string uids);
+                    var shielded = (uids ?? "").Split('_', StringSplitOptions.RemoveEmptyEntries);
+                    return Ok(new JsonObject { ["Friends"] = Rows(m_dictPlayers.Values.Where(p => shielded.Contains(p.Uid))) });
+                case "fenergy/SendFEnergy":
+                case "fenergy/GetFEnergy":
+                    form.TryGetValue("Fid", out string fid);
+                    JsonNode row = Friends(player).FirstOrDefault(r => r["Uid"].ToString() == fid);
+                    if (row == null)
+                        return Fail("No such friend");
+                    row[op == "SendFEnergy" ? "FEnergySend" : "FEnergySurplus"] = 0;
+                    if (op == "GetFEnergy")
+                        Info(player)["Energy"] = (int.Parse(Info(player)["Energy"].ToString()) + 1).ToString();
+                    return Ok(new JsonObject());
+            }
+            return null;
+        }
+
+        /// <summary>Another player asks this one to be friends (as a test does for the second player).</summary>
+        public void ApplyFriend(string fromUid, string toUid)
+        {
+            lock (m_objLock)
+                ApplyFriend(m_dictPlayers.Values.First(p => p.Uid == fromUid), m_dictPlayers.Values.First(p => p.Uid == toUid));
+        }
+
+        string ApplyFriend(Player player, Player target)
+        {
+            if (target == null || target == player)
+                return Fail("No such player");
+            if (Has(Friends(player), target.Uid))
+                return Fail("You are friends already");
+            JsonArray applys = Applys(target);
+            if (!Has(applys, player.Uid))
+                applys.Add(Row(player));
+            Info(target)["FriendApplyNum"] = applys.Count.ToString();
+            return Ok(new JsonObject());
+        }
+
+        string DisposeFriendApply(Player player, Player applicant, bool agree)
+        {
+            if (applicant == null || !Has(Applys(player), applicant.Uid))
+                return Fail("No such friend request");
+            Remove(Applys(player), applicant.Uid);
+            Info(player)["FriendApplyNum"] = Applys(player).Count.ToString();
+            if (agree && !Has(Friends(player), applicant.Uid))
+            {
+                Friends(player).Add(Row(applicant));
+                Friends(applicant).Add(Row(player));
+            }
+            return Ok(new JsonObject());
+        }
+
+        Player Other(Dictionary<string, string> form, string key)
+        {
+            form.TryGetValue(key, out string uid);
+            return m_dictPlayers.Values.FirstOrDefault(p => p.Uid == uid);
+        }
+
+        JsonArray Friends(Player player)
+        {
+            return (JsonArray)Own(player, "friend/GetFriends")["data"]["Friends"];
+        }
+
+        JsonArray Applys(Player player)
+        {
+            return (JsonArray)Own(player, "friend/GetFriendApplys")["data"]["FriendApplys"];
+        }
+
+        static bool Has(JsonArray rows, string uid)
+        {
+            return rows.Any(r => r["Uid"].ToString() == uid);
+        }
+
+        static void Remove(JsonArray rows, string uid)
+        {
+            JsonNode row = rows.FirstOrDefault(r => r["Uid"].ToString() == uid);
+            if (row != null)
+                rows.Remove(row);
+        }
+
+        JsonArray Rows(IEnumerable<Player> players)
+        {
+            var rows = new JsonArray();
+            foreach (Player p in players)
+                rows.Add(Row(p));
+            return rows;
+        }
+
+        /// <summary>A player as the friend, apply, search and black lists show one.</summary>
+        JsonObject Row(Player p)
+        {
+            JsonObject info = Info(p);
+            return new JsonObject
+            {
+                ["Uid"] = p.Uid, ["NickName"] = p.NickName, ["Sex"] = p.Sex, ["Avatar"] = info["Avatar"].ToString(),
+                ["Level"] = info["Level"].ToString(), ["Rank"] = "0", ["Win"] = "0", ["Lose"] = "0", ["Coins"] = info["Coins"].ToString(),
+                ["LastLogin"] = "2026-01-01 00:00:00", ["LegionName"] = "", ["FriendNum"] = Friends(p).Count.ToString(), ["FriendNumMax"] = info["FriendNumMax"].ToString(),
+                ["FEnergySurplus"] = 1, ["FEnergySend"] = 1,
+            };
+        }
+
+        JsonObject Info(Player player)
+        {
+            return (JsonObject)Own(player, "user/GetUserinfo")["data"];
+        }
+
+        void AddCoins(Player player, long coins)
+        {
+            JsonObject info = Info(player);
+            info["Coins"] = (long.Parse(info["Coins"].ToString()) + coins).ToString();
+        }
+
+        /// <summary>The info of the player named by tuid: the caller's own or another player's that the stand-in holds.</summary>
+        string PlayerInfoOf(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("tuid", out string tuid);
+            Player target = tuid == null || tuid == player.Uid ? player : m_dictPlayers.Values.FirstOrDefault(p => p.Uid == tuid);
+            if (target == null)
+                return Fail("No such player");
+            JsonObject answer = Load("peruser/GetUserInfo");
+            var data = (JsonObject)answer["data"];
+            JsonObject info = Info(target);
+            data["NickName"] = target.NickName;
+            data["Sex"] = target.Sex;
+            data["Avatar"] = info["Avatar"].ToString();
+            data["UserLevel"] = info["Level"].ToString();
+            data["UserGlory"]["defaultGlory"] = info["UserGlory"]["defaultGlory"].ToString();
+            return answer.ToJsonString();
+        }
+
+        string ChangeNick(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("NickName", out string nick);
+            nick = (nick ?? "").Trim();
+            if (nick.Length == 0 || m_dictPlayers.Values.Any(p => p != player && string.Equals(p.NickName, nick, StringComparison.OrdinalIgnoreCase)))
+                return Load("user/EditNickName_refused").ToJsonString();
+            player.NickName = nick;
+            JsonObject info = Info(player);
+            info["Cash"] = (long.Parse(info["Cash"].ToString()) - long.Parse(Load("user/GetChangeNickCash")["data"]["Cash"].ToString())).ToString();
+            return Ok(new JsonObject());
+        }
+
+        static string Ok(JsonNode data)
+        {
+            return new JsonObject { ["status"] = 1, ["data"] = data }.ToJsonString();
+        }
+    }
+}

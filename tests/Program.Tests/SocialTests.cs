@@ -1,0 +1,57 @@
+using System.Linq;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>Player and social jobs: player info, mail, friends and black list, legion, chat, rank lists.</summary>
+    public class SocialTests
+    {
+        static readonly string[] Login = LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick);
+
+        const string ChangeName = "PlayerInfo/m_objChangeNamePrefab(Clone)";
+
+        static string[] Rename(string name)
+        {
+            return new[]
+            {
+                "click PlayerInfo/m_objBtnChangeName", "wait 1", "type " + ChangeName + "/m_input " + name,
+                "click " + ChangeName + "/m_AvailableButton", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show",
+            };
+        }
+
+        static string[] GiftCode(string code)
+        {
+            return new[] { "click PlayerInfo/m_ObjInter", "wait 1", "type GiftCodeInputBoxPrefab/m_input " + code, "click GiftCodeInputBoxPrefab/btn_sure", "wait 1", "show" };
+        }
+
+        [Fact]
+        public void PlayerInfoRenamesChoosesTitleAndHeadAndTakesAGiftCode()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send(LoginTests.Script(new[] { "click MainInterface/btn_avatar", "wait 2" }, Rename("Bob")));
+                Assert.Equal("该昵称不可用，请换一个", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send(LoginTests.Script(new[] { "click AlphaBoxPrefab" }, Rename("Zed")));
+                Assert.Equal("Lv.1 Zed", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                Assert.Equal("Zed", session.Form("ChangeNick")["NickName"]);
+
+                output = session.Send("click PlayerInfo/btn_appellation", "click PlayerInfo/m_objAppellation/m_Appellation_gridItem/002",
+                    "click PlayerInfo/m_objAppellation/btn_confirm", "wait 1", "click PlayerInfo/m_texAvatar", "wait 1",
+                    "click Headers/m_objGrids/000/header1", "wait 1", "click Headers/btn_close", "wait 1", "show");
+                Assert.Equal("Duelist", Session.Label(output, "PlayerInfo/m_appellationtxt"));
+                Assert.Equal("duelist", session.Form("SetGlory")["glory"]);
+                Assert.Equal("1", session.Form("EditAvatar")["Avatar"]);
+
+                output = session.Send(GiftCode("WRONG"));
+                Assert.Equal("This gift code does not exist.", Session.Label(output, "AlphaBoxPrefab/info"));
+                output = session.Send(LoginTests.Script(new[] { "click AlphaBoxPrefab" }, GiftCode("WELCOME")));
+                Assert.Equal("1000", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Coin_Brief(Clone)/m_pobjLabelDiscp"));
+                Assert.Equal("WELCOME", session.Form("GetActiveCodeReward")["Gscode"]);
+                session.Close();
+            }
+        }
+    }
+}
