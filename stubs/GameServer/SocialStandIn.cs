@@ -46,6 +46,9 @@ namespace GameServerStandIns
                         return Ok(new JsonObject { ["errorcode"] = "20" });
                     AddCoins(player, 1000);
                     return Ok(new JsonObject { ["errorcode"] = "0", ["Coins"] = "1000" });
+                case "ticket/ReadTicket":
+                case "ticket/DelTicket":
+                    return Ticket(player, op == "DelTicket", form);
                 case "friend/Apply":
                     return ApplyFriend(player, Other(form, "FUid"));
                 case "friend/DisposeFriendApply":
@@ -78,6 +81,33 @@ namespace GameServerStandIns
                     return Ok(new JsonObject());
             }
             return null;
+        }
+
+        /// <summary>Reading a mail marks it read and gives its attachment (coins, gems, energy); deleting removes it.</summary>
+        string Ticket(Player player, bool delete, Dictionary<string, string> form)
+        {
+            form.TryGetValue("TicketPostId", out string id);
+            var mails = (JsonArray)Own(player, "ticket/GetTicket")["data"];
+            JsonNode mail = mails.FirstOrDefault(m => m["TicketPostId"].ToString() == id);
+            if (mail == null)
+                return Fail("No such mail");
+            if (delete)
+            {
+                mails.Remove(mail);
+                return Ok(new JsonObject());
+            }
+            if (mail["Status"].ToString() == "0")
+            {
+                mail["Status"] = "1";
+                JsonObject info = Info(player);
+                foreach (JsonNode award in JsonNode.Parse(mail["Award"].ToString()).AsArray())
+                {
+                    string key = award["AwardType"].ToString() switch { "1" => "Coins", "2" => "Cash", "6" => "Energy", _ => null };
+                    if (key != null)
+                        info[key] = (long.Parse(info[key].ToString()) + long.Parse(award["AwardValue"].ToString())).ToString();
+                }
+            }
+            return Ok(new JsonObject());
         }
 
         /// <summary>Another player asks this one to be friends (as a test does for the second player).</summary>

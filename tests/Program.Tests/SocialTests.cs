@@ -53,5 +53,26 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void MailIsReadItsCoinsTakenAndItIsDeleted()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_mail", "wait 2", "click Menu_Mail/m_objMailRecordList/m_objGrids/000", "wait 1", "show");
+                Assert.Equal("Welcome", Session.Label(output, "Menu_Mail/m_objDetailObj/m_objTitle"));
+                Assert.Equal("1", session.Form("ReadTicket")["TicketPostId"]);
+
+                output = session.Send("click Menu_Mail/m_objButtonDelete", "wait 1", "show", "click Menu_Mail/btn_back", "wait 1",
+                    "click MainInterface/btn_avatar", "wait 2", "click PlayerInfo/btn_close", "wait 2", "show");
+                Assert.Equal("2026-01-02 Maintenance", Session.Label(output, "Menu_Mail/m_objMailRecordList/m_objGrids/000/m_objRecordName"));
+                Assert.DoesNotContain("Menu_Mail/m_objMailRecordList/m_objGrids/001", output);
+                Assert.Equal("1", session.Form("DelTicket")["TicketPostId"]);
+                Assert.Equal("5500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                session.Close();
+            }
+        }
     }
 }
