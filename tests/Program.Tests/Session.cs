@@ -23,6 +23,8 @@ namespace Program.Tests
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "program-tests-" + Guid.NewGuid().ToString("N"));
         /// <summary>Extra start options, e.g. --platform Android.</summary>
         public readonly List<string> Options = new List<string>();
+        /// <summary>What the program wrote to standard error (the engine's warnings), oldest first.</summary>
+        public readonly ConcurrentQueue<string> Errors = new ConcurrentQueue<string>();
         readonly string m_strUrl;
         Process m_process;
         BlockingCollection<string> m_lines;
@@ -54,7 +56,13 @@ namespace Program.Tests
                 info.ArgumentList.Add(arg);
             }
             m_process = Process.Start(info);
-            m_process.ErrorDataReceived += (sender, e) => { };
+            m_process.ErrorDataReceived += (sender, e) =>
+            {
+                if (e.Data != null)
+                {
+                    Errors.Enqueue(e.Data);
+                }
+            };
             m_process.BeginErrorReadLine();
             BlockingCollection<string> lines = m_lines = new BlockingCollection<string>();
             m_process.OutputDataReceived += (sender, e) =>

@@ -74,5 +74,43 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void FriendsApplyAcceptSendEnergyAndAFriendsInfoBlacksRemovesAndFights()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/m_pobjSocietyButton", "wait 2", "click FriendListInterface/btn_search", "wait 1",
+                    "click SearchFriendInterface/btn_apply", "wait 1", "show");
+                Assert.Equal("Choose a player first.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "type SearchFriendInterface/m_objSearchInput Carol", "click SearchFriendInterface/btn_search", "wait 1",
+                    "click SearchFriendInterface/m_objGrids/friendPanel_black_0", "click SearchFriendInterface/btn_apply", "wait 1", "show");
+                Assert.Equal("Carol", Session.Label(output, "SearchFriendInterface/m_objGrids/friendPanel_black_0/m_objName"));
+                Assert.Equal("Friend request sent.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("20002", session.Form("Apply")["FUid"]);
+
+                output = session.Send("click AlphaBoxPrefab", "click SearchFriendInterface/btn_back", "wait 1", "click FriendListInterface/m_objNoticeButton", "wait 1",
+                    "click FriendApplyInterface/m_objGrids/friendPanel_black_0", "click FriendApplyInterface/btn_agree", "wait 1", "click AlphaBoxPrefab", "wait 2",
+                    "click FriendListInterface/btn_batch", "wait 1", "click Batch_Operate_MsgBox/btn_send", "wait 2", "show");
+                Assert.Equal("agree", session.Form("DisposeFriendApply")["type"]);
+                Assert.Equal("Bob", Session.Label(output, "FriendListInterface/m_objGrids/000/m_objName"));
+                Assert.Equal("1/20", Session.Label(output, "FriendListInterface/m_objLabelFriendCnt"));
+                Assert.Equal("20001", session.Form("SendFEnergy")["Fid"]);
+
+                output = session.Send("click FriendListInterface/m_objGrids/000", "wait 2", "click PlayerInfo/m_objBtnsIsOthers/m_objBtnAddToBlackList",
+                    "click PlayerInfo/m_objBtnsIsOthers/m_objBtnDelFriend", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Lv.1 Bob", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                Assert.Contains("PlayerInfo/m_objBtnsIsOthers/m_objBtnRemoveFromBlackList: [button]", output);
+                Assert.Contains("PlayerInfo/m_objBtnsIsOthers/m_objBtnAddFriend: [button]", output);
+                Assert.Equal("20001", session.Form("DelFriend")["FUid"]);
+
+                session.Send("click PlayerInfo/m_objBtnsIsOthers/m_objBtnFight", "wait 1");
+                Assert.True(session.Ops.Contains("FreeFight") || session.Errors.Any(e => e.Contains("\"GUI/Battle/BattleGround\"")), "the fight was not asked for");
+                session.Close();
+            }
+        }
     }
 }
