@@ -49,6 +49,15 @@ namespace GameServerStandIns
                 case "ticket/ReadTicket":
                 case "ticket/DelTicket":
                     return Ticket(player, op == "DelTicket", form);
+                case "legion/Create":
+                    form.TryGetValue("Name", out string legion);
+                    if ((legion ?? "").Trim().Length < 2)
+                        return Fail("The legion name is too short.");
+                    if (long.Parse(Info(player)["Cash"].ToString()) < long.Parse(Load("legion/GetSetting")["data"]["create_legion_cash"].ToString()))
+                        return Fail("Not enough gems to create a legion.");
+                    return Fail("The stand-in keeps no legions of its own.");
+                case "legion/Apply":
+                    return Ok(new JsonObject());
                 case "friend/Apply":
                     return ApplyFriend(player, Other(form, "FUid"));
                 case "friend/DisposeFriendApply":

@@ -112,5 +112,31 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        const string LegionList = "LegionTab/m_objLegionListInterface";
+
+        [Fact]
+        public void LegionListApplyAndCreateRefusedForAShortNameAndTooFewGems()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_society", "wait 1", "click SocietyMainInterface/btn_legion", "wait 2",
+                    "click " + LegionList + "/m_objListAnchor/m_objLegionListPrefab(Clone)/child0/child0/LegionPanel0", "click " + LegionList + "/m_objButtonApply", "wait 1", "show");
+                Assert.Equal("Iron Wolves", Session.Label(output, LegionList + "/m_objListAnchor/m_objLegionListPrefab(Clone)/child0/child0/LegionPanel0/m_objLegionName"));
+                Assert.Equal("Your application was sent.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("1", session.Form("Apply")["LegionId"]);
+
+                string create = LegionList + "/m_objCreatelegionPrefab(Clone)";
+                output = session.Send("click AlphaBoxPrefab", "click " + LegionList + "/m_objButtonCreate", "wait 1", "type " + create + "/m_InputLegionName X",
+                    "click " + create + "/btn_create", "wait 1", "show");
+                Assert.Equal("The legion name is too short.", Session.Label(output, "AlphaBoxPrefab/info"));
+                output = session.Send("click AlphaBoxPrefab", "type " + create + "/m_InputLegionName Red Hawks", "click " + create + "/btn_create", "wait 1", "show");
+                Assert.Equal("Not enough gems to create a legion.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("Red Hawks", session.Form("Create")["Name"]);
+                session.Close();
+            }
+        }
     }
 }
