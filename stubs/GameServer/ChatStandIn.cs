@@ -136,18 +136,45 @@ namespace GameServerStandIns
             int messageType = BitConverter.ToInt32(body, 0);
             lock (m_listSessions)
                 m_listMessages.Add((session.Uid, destination, content));
+            bool delivered = Relay(session, messageType, session.Uid, session.Name, destination, content);
+            string away = delivered || AwayName == null ? null : AwayName(destination);
+            if (away != null)
+                Relay(null, messageType, destination, away, session.Uid, AwayLine);
+        }
+
+        /// <summary>The line a held player who is not connected answers to a private line.</summary>
+        public const string AwayLine = "I am not in the game now.";
+
+        /// <summary>Name of a player the server holds who has no chat connection (null for an unknown uid): such a player answers a private line with AwayLine.</summary>
+        public Func<string, string> AwayName;
+
+        /// <summary>
+        /// A line from a player without a connection of its own (a second player a test drives): type 2 to a
+        /// channel (destination "chat_world"), type 1 to a player (destination = that player's uid).
+        /// </summary>
+        public void Say(int messageType, string uid, string name, string destination, string content)
+        {
+            Relay(null, messageType, uid, name, destination, content);
+        }
+
+        /// <summary>Sends a line to its channel (112, everyone) or target (113, the target and the sender); true when the target is connected.</summary>
+        bool Relay(Session sender, int messageType, string uid, string name, string destination, string content)
+        {
             var reply = new MemoryStream();
             reply.Write(BitConverter.GetBytes(messageType));
-            reply.Write(Strings(session.Uid, session.Name, destination, content));
+            reply.Write(Strings(uid, name, destination, content));
             bool toTarget = destination.Length > 0 && char.IsDigit(destination[0]) && !destination.Contains('_');
+            bool delivered = false;
             Session[] receivers;
             lock (m_listSessions)
                 receivers = m_listSessions.ToArray();
             foreach (var r in receivers)
             {
-                if (!toTarget || r == session || r.Uid == destination)
+                if (!toTarget || r == sender || r.Uid == destination)
                     Send(r, (ushort)(toTarget ? 113 : 112), reply.ToArray());
+                delivered |= r != sender && r.Uid == destination;
             }
+            return delivered;
         }
 
         static string ReadString(byte[] body, ref int at)

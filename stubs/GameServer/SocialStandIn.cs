@@ -14,6 +14,25 @@ namespace GameServerStandIns
         /// <summary>The players of data/friend/Players.json are added on the first social operation.</summary>
         bool m_bOthersAdded;
 
+        /// <summary>
+        /// A chat line from a player the stand-in holds (no chat connection of its own): to the world
+        /// channel when toUid is null, else privately to that player.
+        /// </summary>
+        public void Chat(string fromUid, string toUid, string content)
+        {
+            string name;
+            lock (m_objLock)
+                name = m_dictPlayers.Values.First(p => p.Uid == fromUid).NickName;
+            m_objChat.Say(toUid == null ? 2 : 1, fromUid, name, toUid ?? "chat_world", content);
+        }
+
+        /// <summary>The name of a player the stand-in holds, for the chat stand-in's answer from a player who is not connected.</summary>
+        string HeldName(string uid)
+        {
+            lock (m_objLock)
+                return m_dictPlayers.Values.FirstOrDefault(p => p.Uid == uid)?.NickName;
+        }
+
         /// <summary>Answers the social jobs' operations that change or depend on a player; null for the others.</summary>
         string HandleSocial(Player player, string folder, string op, Dictionary<string, string> form)
         {
@@ -46,6 +65,13 @@ namespace GameServerStandIns
                         return Ok(new JsonObject { ["errorcode"] = "20" });
                     AddCoins(player, 1000);
                     return Ok(new JsonObject { ["errorcode"] = "0", ["Coins"] = "1000" });
+                case "Sensitive/GetMinGanCi":
+                    // A client that already holds the word list (it sends back its md5, as JSON) gets "unchanged", so its chat is not held up.
+                    JsonObject words = Load("Sensitive/GetMinGanCi");
+                    form.TryGetValue("key_md5", out string md5);
+                    if (md5 == words["data"]["WordInfo"]["md5"].ToJsonString())
+                        return Ok(new JsonObject { ["Type"] = "1", ["WordInfo"] = "False" });
+                    return null;
                 case "ticket/ReadTicket":
                 case "ticket/DelTicket":
                     return Ticket(player, op == "DelTicket", form);

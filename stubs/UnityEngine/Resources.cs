@@ -246,8 +246,9 @@ namespace UnityEngine
             foreach (string token in tokens)
             {
                 int open = token.IndexOf('[');
+                int close = token.IndexOf(']');
                 if (open > 0 && token.IndexOf('=') < 0)
-                    FillArrayField(go, token.Substring(0, open), int.Parse(token.Substring(open + 1).TrimEnd(']')));
+                    FillArrayField(go, token.Substring(0, open), int.Parse(token.Substring(open + 1, close - open - 1)), token.Substring(close + 1).TrimStart('/'));
                 int colon = token.IndexOf(':');
                 if (colon > 0 && token.IndexOf('=') < 0)
                     LinkField(go, token.Substring(0, colon), token.Substring(colon + 1));
@@ -255,8 +256,9 @@ namespace UnityEngine
             return go;
         }
 
-        // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...).
-        static void FillArrayField(GameObject go, string name, int count)
+        // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...);
+        // `field[N]/inner`: the elements are each such child's own child `inner` (a sprite inside its own button).
+        static void FillArrayField(GameObject go, string name, int count, string inner)
         {
             int slash = name.LastIndexOf('/');
             if (slash > 0)
@@ -273,7 +275,9 @@ namespace UnityEngine
                 Array values = Array.CreateInstance(element, count);
                 for (int i = 0; i < count; i++)
                 {
-                    Transform child = MakePlaceholderChild(go.transform, name + i, true);
+                    Transform child = go.transform.FindDirect(name + i) ?? MakePlaceholderChild(go.transform, name + i, true);
+                    if (inner.Length > 0)
+                        child = child.Find(inner);
                     values.SetValue(element == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(element), i);
                 }
                 f.SetValue(c, f.FieldType.IsArray ? values : Activator.CreateInstance(f.FieldType, values));

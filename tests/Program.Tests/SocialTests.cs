@@ -138,5 +138,33 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        const string Chat = "ChatUI(Clone)";
+
+        [Fact]
+        public void ChatShowsAnotherPlayersWorldLineAndSendsPrivatelyAndToTheWorld()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                session.Send("click MainInterface/m_pobjChatHints", "wait 1", "click " + Chat + "/m_pobjButtons1", "wait 1");
+                session.Server.Chat("20001", null, "<a href=\"event:user_20001##Bob\"><u>Bob</u></a> : Hi from Bob");
+                string output = session.Send("wait 1", "show");
+                Assert.Equal("【World】Bob : Hi from Bob", Session.Label(output, Chat + "/m_pobjGrid/Message(Clone)/text"));
+                Assert.Equal("【World】Bob : Hi from Bob", Session.Label(output, "MainInterface/message1/text"));
+
+                output = session.Send("click " + Chat + "/m_pobjGrid/Message(Clone)/link0", "wait 2", "click PlayerInfo/m_objBtnsIsOthers/btn_chat", "wait 1",
+                    "type " + Chat + "/m_pobjInput Hi Bob", "click " + Chat + "/btn_send", "wait 1", "show");
+                Assert.Equal("Lv.1 Bob", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                Assert.Contains(session.Server.ChatMessages, m => m.Destination == "20001" && m.Content == "Hi Bob");
+                Assert.Equal("【Private】Bob : " + GameServerStandIns.ChatStandIn.AwayLine, Session.Label(output, Chat + "/m_pobjGrid/Message(Clone)/text"));
+
+                output = session.Send("click " + Chat + "/m_pobjButtons1", "type " + Chat + "/m_pobjInput Hello all", "click " + Chat + "/btn_send", "wait 1", "show");
+                Assert.Contains(session.Server.ChatMessages, m => m.Destination == "chat_world" && m.Content.EndsWith(" : Hello all"));
+                Assert.EndsWith(" : Hello all", Session.Label(output, "MainInterface/message2/text"));
+                session.Close();
+            }
+        }
     }
 }
