@@ -45,6 +45,11 @@ namespace GameServerStandIns
                     if (!m_dictPlayers.Values.Any(p => p.Uid == other["Uid"].ToString()))
                         AddPlayer(other["Uid"].ToString(), other["NickName"].ToString());
             }
+            if (folder == "ranks" && op != "Default" && Load("ranks/" + op) is JsonObject ranks)
+            {
+                ranks["data"]["UserRank"]["NickName"] = player.NickName;
+                return ranks.ToJsonString();
+            }
             switch (folder + "/" + op)
             {
                 case "peruser/GetUserInfo":

@@ -166,5 +166,30 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void RankListsShowEachTabTheRuleAndAnEntrysPlayerInfo()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_worship", "wait 2", "show");
+                Assert.Equal("Bob", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head1/m_labName"));
+                Assert.Equal("Dan", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head3/m_labName"));
+                Assert.Equal("Eve", Session.Label(output, "RankMain/m_gridList/3/m_labName"));
+                Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "RankMain/m_labName"));
+                Assert.Equal("5", Session.Label(output, "RankMain/m_labRank"));
+
+                output = session.Send("click RankMain/m_gridType/1", "wait 1", "click RankMain/btn_tips", "wait 1", "show", "click RankRule/btn_close", "wait 1",
+                    "click RankMain/m_gridList/0/m_objHead/head1", "wait 2", "show");
+                Assert.Equal("RankRule", Session.TopMessageBox(output.Substring(0, output.IndexOf("windows: PlayerInfo"))));
+                Assert.Equal("[ffffff]Arena", Session.Label(output, "RankMain/m_gridType/1/m_labName"));
+                Assert.Equal("Carol", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head1/m_labName"));
+                Assert.Equal("PlayerInfo", Session.TopWindow(output));
+                Assert.Equal("Lv.1 Carol", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                session.Close();
+            }
+        }
     }
 }
