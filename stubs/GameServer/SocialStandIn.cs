@@ -86,7 +86,14 @@ namespace GameServerStandIns
                         return Fail("The legion name is too short.");
                     if (long.Parse(Info(player)["Cash"].ToString()) < long.Parse(Load("legion/GetSetting")["data"]["create_legion_cash"].ToString()))
                         return Fail("Not enough gems to create a legion.");
-                    return Fail("The stand-in keeps no legions of its own.");
+                    return CreateLegion(player, legion.Trim());
+                case "legion/GetMember":
+                    JsonObject me = Row(player);
+                    me["Duty"] = "1";
+                    me["Contribute"] = "0";
+                    me["JoinTime"] = "2026-01-01 00:00:00";
+                    me["LastLoginDate"] = "2026-01-01 00:00:00";
+                    return Ok(new JsonObject { ["Members"] = new JsonArray(me) });
                 case "legion/Apply":
                     return Ok(new JsonObject());
                 case "friend/Apply":
@@ -121,6 +128,28 @@ namespace GameServerStandIns
                     return Ok(new JsonObject());
             }
             return null;
+        }
+
+        /// <summary>The player founds a legion and heads it: the gems are taken, the player's legion and the list's MyLegion/MyInfo are set.</summary>
+        string CreateLegion(Player player, string name)
+        {
+            JsonObject info = Info(player);
+            info["Cash"] = (long.Parse(info["Cash"].ToString()) - long.Parse(Load("legion/GetSetting")["data"]["create_legion_cash"].ToString())).ToString();
+            var legion = (JsonObject)Own(player, "legion/GetUserLegion")["data"];
+            legion["LegionId"] = 2;
+            legion["LegionName"] = name;
+            legion["Duty"] = 1;
+            var list = (JsonObject)Own(player, "legion/GetLegions")["data"];
+            var mine = new JsonObject
+            {
+                ["LegionId"] = "2", ["Name"] = name, ["HeadName"] = player.NickName, ["HeadLevel"] = info["Level"].ToString(), ["LegionLevel"] = "1",
+                ["MemberCount"] = "1/20", ["Contribute1"] = "0", ["Resources"] = "0", ["Slogan"] = "", ["Emblem"] = "1", ["EmblemLevel"] = "1",
+            };
+            ((JsonArray)list["LegionInfos"]).Add(mine.DeepClone());
+            list["Count"] = ((JsonArray)list["LegionInfos"]).Count.ToString();
+            list["MyLegion"] = mine;
+            list["MyInfo"] = new JsonObject { ["Duty"] = "1", ["Honor"] = "0", ["Contribute"] = "0" };
+            return Ok(new JsonObject());
         }
 
         /// <summary>Reading a mail marks it read and gives its attachment (coins, gems, energy); deleting removes it.</summary>

@@ -116,7 +116,7 @@ namespace Program.Tests
         const string LegionList = "LegionTab/m_objLegionListInterface";
 
         [Fact]
-        public void LegionListApplyAndCreateRefusedForAShortNameAndTooFewGems()
+        public void LegionListApplyCreateRefusedThenCreatedWithMembersTechnologyAndShop()
         {
             using (Session session = new Session())
             {
@@ -135,6 +135,20 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "type " + create + "/m_InputLegionName Red Hawks", "click " + create + "/btn_create", "wait 1", "show");
                 Assert.Equal("Not enough gems to create a legion.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.Equal("Red Hawks", session.Form("Create")["Name"]);
+
+                // The welcome mail brings 200 gems: enough for a legion, which the player then heads.
+                output = session.Send("click AlphaBoxPrefab", "click " + create + "/btn_cancel", "click " + LegionList + "/btn_back", "wait 1", "click SocietyMainInterface/btn_back", "wait 1",
+                    "click MainInterface/btn_mail", "wait 2", "click Menu_Mail/m_objMailRecordList/m_objGrids/000", "wait 1", "click Menu_Mail/btn_back", "click Menu_Mail/btn_back", "wait 1",
+                    "click MainInterface/btn_society", "wait 1", "click SocietyMainInterface/btn_legion", "wait 2", "click " + LegionList + "/m_objButtonCreate", "wait 1",
+                    "type " + create + "/m_InputLegionName Red Hawks", "click " + create + "/btn_create", "wait 2", "show");
+                Assert.Equal("Red Hawks", Session.Label(output, "LegionTab/m_objLegionMyLegionInterface/m_objLegionName"));
+                Assert.Equal("1/20", Session.Label(output, "LegionTab/m_objLegionMyLegionInterface/m_objMembers"));
+
+                output = session.Send("click LegionTab/m_objLegionListButton", "wait 1", "click LegionTab/m_objLegionMemberButton", "wait 2", "show",
+                    "click LegionTab/m_objTechButton", "wait 2", "click LegionTab/m_objLegionTechInterface/btn_shop", "wait 2", "show");
+                Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "LegionTab/m_objLegionMemberInterface/m_objGrids/00000/m_objName"));
+                Assert.Equal("Red Hawks", Session.Label(output, "LegionTab/m_objLegionTechInterface/m_objLegionName"));
+                Assert.Equal("Iron Knight", Session.Label(output, "LegionTab/m_objLegionTechInterface/m_objLegionShopPrefab(Clone)/m_objGrids/000000/locatorCardObject/CardSmall(Clone)/label_name"));
                 session.Close();
             }
         }
