@@ -156,7 +156,7 @@ namespace Program.Tests
         const string Chat = "ChatUI(Clone)";
 
         [Fact]
-        public void ChatShowsAnotherPlayersWorldLineAndSendsPrivatelyAndToTheWorld()
+        public void ChatShowsAnotherPlayersWorldLineSendsPrivatelyAndToTheWorldAndKeepsABlackList()
         {
             using (Session session = new Session())
             {
@@ -177,6 +177,13 @@ namespace Program.Tests
                 output = session.Send("click " + Chat + "/m_pobjButtons1", "type " + Chat + "/m_pobjInput Hello all", "click " + Chat + "/btn_send", "wait 1", "show");
                 Assert.Contains(session.Server.ChatMessages, m => m.Destination == "chat_world" && m.Content.EndsWith(" : Hello all"));
                 Assert.EndsWith(" : Hello all", Session.Label(output, "MainInterface/message2/text"));
+
+                // The chat window's black list shows the players blacked from their info, and lets them go again.
+                output = session.Send("click PlayerInfo/m_objBtnsIsOthers/m_objBtnAddToBlackList", "click " + Chat + "/btn_black_list", "wait 2", "show");
+                Assert.Equal("BalckListInterface", Session.TopWindow(output));
+                Assert.Equal("Bob", Session.Label(output, "BalckListInterface/m_objGrids/000/m_objName"));
+                output = session.Send("click BalckListInterface/m_objGrids/000/btn_release", "wait 2", "show");
+                Assert.Equal("0", Session.Label(output, "BalckListInterface/m_objLabelBlackCnt"));
                 session.Close();
             }
         }
