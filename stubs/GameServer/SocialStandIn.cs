@@ -87,13 +87,15 @@ namespace GameServerStandIns
                     if (long.Parse(Info(player)["Cash"].ToString()) < long.Parse(Load("legion/GetSetting")["data"]["create_legion_cash"].ToString()))
                         return Fail("Not enough gems to create a legion.");
                     return CreateLegion(player, legion.Trim());
-                case "legion/GetMember":
-                    JsonObject me = Row(player);
-                    me["Duty"] = "1";
-                    me["Contribute"] = "0";
-                    me["JoinTime"] = "2026-01-01 00:00:00";
-                    me["LastLoginDate"] = "2026-01-01 00:00:00";
-                    return Ok(new JsonObject { ["Members"] = new JsonArray(me) });
+                case "legion/Handle":
+                    Player applicant = Other(form, "ApplyUid");
+                    var applys = (JsonArray)Own(player, "legion/ApplyList")["data"]["Applys"];
+                    if (applicant == null || !Has(applys, applicant.Uid))
+                        return Fail("No such application");
+                    Remove(applys, applicant.Uid);
+                    if (form.TryGetValue("Type", out string handle) && handle == "1")
+                        AddMember(player, applicant, "4");
+                    return Ok(new JsonObject());
                 case "legion/Apply":
                     return Ok(new JsonObject());
                 case "friend/Apply":
@@ -149,7 +151,21 @@ namespace GameServerStandIns
             list["Count"] = ((JsonArray)list["LegionInfos"]).Count.ToString();
             list["MyLegion"] = mine;
             list["MyInfo"] = new JsonObject { ["Duty"] = "1", ["Honor"] = "0", ["Contribute"] = "0" };
+            AddMember(player, player, "1");
             return Ok(new JsonObject());
+        }
+
+        /// <summary>A member of the player's legion as its member list shows one (duty 1 heads it).</summary>
+        void AddMember(Player player, Player member, string duty)
+        {
+            JsonObject row = Row(member);
+            row["Duty"] = duty;
+            row["Contribute"] = "0";
+            row["JoinTime"] = "2026-01-01 00:00:00";
+            row["LastLoginDate"] = "2026-01-01 00:00:00";
+            var members = (JsonArray)Own(player, "legion/GetMember")["data"]["Members"];
+            members.Add(row);
+            Own(player, "legion/GetLegions")["data"]["MyLegion"]["MemberCount"] = members.Count + "/20";
         }
 
         /// <summary>Reading a mail marks it read and gives its attachment (coins, gems, energy); deleting removes it.</summary>

@@ -144,9 +144,13 @@ namespace Program.Tests
                 Assert.Equal("Red Hawks", Session.Label(output, "LegionTab/m_objLegionMyLegionInterface/m_objLegionName"));
                 Assert.Equal("1/20", Session.Label(output, "LegionTab/m_objLegionMyLegionInterface/m_objMembers"));
 
-                output = session.Send("click LegionTab/m_objLegionListButton", "wait 1", "click LegionTab/m_objLegionMemberButton", "wait 2", "show",
+                output = session.Send("click LegionTab/m_objLegionListButton", "wait 1", "click LegionTab/m_objApplyButton", "wait 2",
+                    "click LegionTab/m_objLegionApplyInterface/m_objGrids/LegionApply0", "click LegionTab/m_objLegionApplyInterface/m_objAgreeButton", "wait 2",
+                    "click LegionTab/m_objLegionMemberButton", "wait 2", "show",
                     "click LegionTab/m_objTechButton", "wait 2", "click LegionTab/m_objLegionTechInterface/btn_shop", "wait 2", "show");
                 Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "LegionTab/m_objLegionMemberInterface/m_objGrids/00000/m_objName"));
+                Assert.Equal("Dan", Session.Label(output, "LegionTab/m_objLegionMemberInterface/m_objGrids/00001/m_objName"));
+                Assert.Equal("20003", session.Form("Handle")["ApplyUid"]);
                 Assert.Equal("Red Hawks", Session.Label(output, "LegionTab/m_objLegionTechInterface/m_objLegionName"));
                 Assert.Equal("Iron Knight", Session.Label(output, "LegionTab/m_objLegionTechInterface/m_objLegionShopPrefab(Clone)/m_objGrids/000000/locatorCardObject/CardSmall(Clone)/label_name"));
                 session.Close();
