@@ -57,8 +57,12 @@ namespace GameServerStandIns
                 case "user/ChangeNick":
                     return ChangeNick(player, form);
                 case "user/SetGlory":
+                    // The player's info shows the title's name (defaultGlory); the client sends its key.
                     form.TryGetValue("glory", out string glory);
-                    Info(player)["UserGlory"]["defaultGlory"] = glory ?? "";
+                    JsonNode title = Load("user/GetGlory")["data"].AsArray().FirstOrDefault(g => g["Glory"].ToString() == glory);
+                    if (title == null)
+                        return Fail("No such title");
+                    Info(player)["UserGlory"]["defaultGlory"] = title["GloryName"].ToString();
                     return Ok(new JsonObject());
                 case "user/EditAvatar":
                     form.TryGetValue("Avatar", out string avatar);
