@@ -199,13 +199,6 @@ namespace GameServerStandIns
             return Ok(new JsonObject());
         }
 
-        /// <summary>Another player asks this one to be friends (as a test does for the second player).</summary>
-        public void ApplyFriend(string fromUid, string toUid)
-        {
-            lock (m_objLock)
-                ApplyFriend(m_dictPlayers.Values.First(p => p.Uid == fromUid), m_dictPlayers.Values.First(p => p.Uid == toUid));
-        }
-
         string ApplyFriend(Player player, Player target)
         {
             if (target == null || target == player)

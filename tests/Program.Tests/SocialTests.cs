@@ -76,7 +76,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void FriendsApplyAcceptSendEnergyAndAFriendsInfoBlacksRemovesAndFights()
+        public void FriendsApplyRefuseAcceptSendEnergyAndAFriendsInfoBlacksRemovesAndFights()
         {
             using (Session session = new Session())
             {
@@ -93,9 +93,12 @@ namespace Program.Tests
                 Assert.Equal("20002", session.Form("Apply")["FUid"]);
 
                 output = session.Send("click AlphaBoxPrefab", "click SearchFriendInterface/btn_back", "wait 1", "click FriendListInterface/m_objNoticeButton", "wait 1",
+                    "click FriendApplyInterface/m_objGrids/friendPanel_black_1", "click FriendApplyInterface/btn_refuse", "wait 1", "show",
                     "click FriendApplyInterface/m_objGrids/friendPanel_black_0", "click FriendApplyInterface/btn_agree", "wait 1", "click AlphaBoxPrefab", "wait 2",
                     "click FriendListInterface/btn_batch", "wait 1", "click Batch_Operate_MsgBox/btn_send", "wait 2", "show");
-                Assert.Equal("agree", session.Form("DisposeFriendApply")["type"]);
+                Assert.Equal("Bob", Session.Label(output.Substring(0, output.IndexOf("windows: FriendListInterface")), "FriendApplyInterface/m_objGrids/friendPanel_black_0/m_objName"));
+                Assert.DoesNotContain("FriendApplyInterface/m_objGrids/friendPanel_black_1", output);
+                Assert.Equal(new[] { "reject", "agree" }, session.Server.Requests.Where(r => r.Op == "DisposeFriendApply").Select(r => r.Form["type"]));
                 Assert.Equal("Bob", Session.Label(output, "FriendListInterface/m_objGrids/000/m_objName"));
                 Assert.Equal("1/20", Session.Label(output, "FriendListInterface/m_objLabelFriendCnt"));
                 Assert.Equal("20001", session.Form("SendFEnergy")["Fid"]);
