@@ -1,0 +1,223 @@
+using System.Linq;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>Player and social jobs: player info, mail, friends and black list, legion, chat, rank lists.</summary>
+    public class SocialTests
+    {
+        static readonly string[] Login = LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick);
+
+        const string ChangeName = "PlayerInfo/m_objChangeNamePrefab(Clone)";
+
+        static string[] Rename(string name)
+        {
+            return new[]
+            {
+                "click PlayerInfo/m_objBtnChangeName", "wait 1", "type " + ChangeName + "/m_input " + name,
+                "click " + ChangeName + "/m_AvailableButton", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show",
+            };
+        }
+
+        static string[] GiftCode(string code)
+        {
+            return new[] { "click PlayerInfo/m_ObjInter", "wait 1", "type GiftCodeInputBoxPrefab/m_input " + code, "click GiftCodeInputBoxPrefab/btn_sure", "wait 1", "show" };
+        }
+
+        [Fact]
+        public void PlayerInfoRenamesChoosesTitleAndHeadAndTakesAGiftCode()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send(LoginTests.Script(new[] { "click MainInterface/btn_avatar", "wait 2" }, Rename("Bob")));
+                Assert.Equal("该昵称不可用，请换一个", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send(LoginTests.Script(new[] { "click AlphaBoxPrefab" }, Rename("Zed")));
+                Assert.Equal("Lv.1 Zed", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                Assert.Equal("Zed", session.Form("ChangeNick")["NickName"]);
+
+                output = session.Send("click PlayerInfo/btn_appellation", "click PlayerInfo/m_objAppellation/m_Appellation_gridItem/002",
+                    "click PlayerInfo/m_objAppellation/btn_confirm", "wait 1", "click PlayerInfo/m_texAvatar", "wait 1",
+                    "click Headers/m_objGrids/000/header1", "wait 1", "click Headers/btn_close", "wait 1", "show");
+                Assert.Equal("Duelist", Session.Label(output, "PlayerInfo/m_appellationtxt"));
+                Assert.Equal("duelist", session.Form("SetGlory")["glory"]);
+                Assert.Equal("1", session.Form("EditAvatar")["Avatar"]);
+
+                output = session.Send(GiftCode("WRONG"));
+                Assert.Equal("This gift code does not exist.", Session.Label(output, "AlphaBoxPrefab/info"));
+                output = session.Send(LoginTests.Script(new[] { "click AlphaBoxPrefab" }, GiftCode("WELCOME")));
+                Assert.Equal("1000", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Coin_Brief(Clone)/m_pobjLabelDiscp"));
+                Assert.Equal("WELCOME", session.Form("GetActiveCodeReward")["Gscode"]);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void MailIsReadItsCoinsTakenAndItIsDeleted()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_mail", "wait 2", "click Menu_Mail/m_objMailRecordList/m_objGrids/000", "wait 1", "show");
+                Assert.Equal("Welcome", Session.Label(output, "Menu_Mail/m_objDetailObj/m_objTitle"));
+                Assert.Equal("1", session.Form("ReadTicket")["TicketPostId"]);
+
+                output = session.Send("click Menu_Mail/m_objButtonDelete", "wait 1", "show", "click Menu_Mail/btn_back", "wait 1",
+                    "click MainInterface/btn_avatar", "wait 2", "click PlayerInfo/btn_close", "wait 2", "show");
+                Assert.Equal("2026-01-02 Maintenance", Session.Label(output, "Menu_Mail/m_objMailRecordList/m_objGrids/000/m_objRecordName"));
+                Assert.DoesNotContain("Menu_Mail/m_objMailRecordList/m_objGrids/001", output);
+                Assert.Equal("1", session.Form("DelTicket")["TicketPostId"]);
+                Assert.Equal("5500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void FriendsApplyRefuseAcceptSendEnergyAndAFriendsInfoBlacksRemovesAndFights()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/m_pobjSocietyButton", "wait 2", "click FriendListInterface/btn_search", "wait 1",
+                    "click SearchFriendInterface/btn_apply", "wait 1", "show");
+                Assert.Equal("Choose a player first.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "type SearchFriendInterface/m_objSearchInput Carol", "click SearchFriendInterface/btn_search", "wait 1",
+                    "click SearchFriendInterface/m_objGrids/friendPanel_black_0", "click SearchFriendInterface/btn_apply", "wait 1", "show");
+                Assert.Equal("Carol", Session.Label(output, "SearchFriendInterface/m_objGrids/friendPanel_black_0/m_objName"));
+                Assert.Equal("Friend request sent.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("20002", session.Form("Apply")["FUid"]);
+
+                output = session.Send("click AlphaBoxPrefab", "click SearchFriendInterface/btn_back", "wait 1", "click FriendListInterface/m_objNoticeButton", "wait 1",
+                    "click FriendApplyInterface/m_objGrids/friendPanel_black_1", "click FriendApplyInterface/btn_refuse", "wait 1", "show",
+                    "click FriendApplyInterface/m_objGrids/friendPanel_black_0", "click FriendApplyInterface/btn_agree", "wait 1", "click AlphaBoxPrefab", "wait 2",
+                    "click FriendListInterface/btn_batch", "wait 1", "click Batch_Operate_MsgBox/btn_send", "wait 2", "show");
+                Assert.Equal("Bob", Session.Label(output.Substring(0, output.IndexOf("windows: FriendListInterface")), "FriendApplyInterface/m_objGrids/friendPanel_black_0/m_objName"));
+                Assert.DoesNotContain("FriendApplyInterface/m_objGrids/friendPanel_black_1", output);
+                Assert.Equal(new[] { "reject", "agree" }, session.Server.Requests.Where(r => r.Op == "DisposeFriendApply").Select(r => r.Form["type"]));
+                Assert.Equal("Bob", Session.Label(output, "FriendListInterface/m_objGrids/000/m_objName"));
+                Assert.Equal("1/20", Session.Label(output, "FriendListInterface/m_objLabelFriendCnt"));
+                Assert.Equal("20001", session.Form("SendFEnergy")["Fid"]);
+
+                output = session.Send("click FriendListInterface/m_objGrids/000", "wait 2", "click PlayerInfo/m_objBtnsIsOthers/m_objBtnAddToBlackList",
+                    "click PlayerInfo/m_objBtnsIsOthers/m_objBtnDelFriend", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Lv.1 Bob", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                Assert.Contains("PlayerInfo/m_objBtnsIsOthers/m_objBtnRemoveFromBlackList: [button]", output);
+                Assert.Contains("PlayerInfo/m_objBtnsIsOthers/m_objBtnAddFriend: [button]", output);
+                Assert.Equal("20001", session.Form("DelFriend")["FUid"]);
+
+                session.Send("click PlayerInfo/m_objBtnsIsOthers/m_objBtnFight", "wait 1");
+                Assert.True(session.Ops.Contains("FreeFight") || session.Errors.Any(e => e.Contains("\"GUI/Battle/BattleGround\"")), "the fight was not asked for");
+                session.Close();
+            }
+        }
+
+        const string LegionList = "LegionTab/m_objLegionListInterface";
+
+        [Fact]
+        public void LegionListApplyCreateRefusedThenCreatedWithMembersTechnologyAndShop()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_society", "wait 1", "click SocietyMainInterface/btn_legion", "wait 2",
+                    "click " + LegionList + "/m_objListAnchor/m_objLegionListPrefab(Clone)/child0/child0/LegionPanel0", "click " + LegionList + "/m_objButtonApply", "wait 1", "show");
+                Assert.Equal("Iron Wolves", Session.Label(output, LegionList + "/m_objListAnchor/m_objLegionListPrefab(Clone)/child0/child0/LegionPanel0/m_objLegionName"));
+                Assert.Equal("Your application was sent.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("1", session.Form("Apply")["LegionId"]);
+
+                string create = LegionList + "/m_objCreatelegionPrefab(Clone)";
+                output = session.Send("click AlphaBoxPrefab", "click " + LegionList + "/m_objButtonCreate", "wait 1", "type " + create + "/m_InputLegionName X",
+                    "click " + create + "/btn_create", "wait 1", "show");
+                Assert.Equal("The legion name is too short.", Session.Label(output, "AlphaBoxPrefab/info"));
+                output = session.Send("click AlphaBoxPrefab", "type " + create + "/m_InputLegionName Red Hawks", "click " + create + "/btn_create", "wait 1", "show");
+                Assert.Equal("Not enough gems to create a legion.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("Red Hawks", session.Form("Create")["Name"]);
+
+                // The welcome mail brings 200 gems: enough for a legion, which the player then heads.
+                output = session.Send("click AlphaBoxPrefab", "click " + create + "/btn_cancel", "click " + LegionList + "/btn_back", "wait 1", "click SocietyMainInterface/btn_back", "wait 1",
+                    "click MainInterface/btn_mail", "wait 2", "click Menu_Mail/m_objMailRecordList/m_objGrids/000", "wait 1", "click Menu_Mail/btn_back", "click Menu_Mail/btn_back", "wait 1",
+                    "click MainInterface/btn_society", "wait 1", "click SocietyMainInterface/btn_legion", "wait 2", "click " + LegionList + "/m_objButtonCreate", "wait 1",
+                    "type " + create + "/m_InputLegionName Red Hawks", "click " + create + "/btn_create", "wait 2", "show");
+                Assert.Equal("Red Hawks", Session.Label(output, "LegionTab/m_objLegionMyLegionInterface/m_objLegionName"));
+                Assert.Equal("1/20", Session.Label(output, "LegionTab/m_objLegionMyLegionInterface/m_objMembers"));
+
+                output = session.Send("click LegionTab/m_objLegionListButton", "wait 1", "click LegionTab/m_objApplyButton", "wait 2",
+                    "click LegionTab/m_objLegionApplyInterface/m_objGrids/LegionApply0", "click LegionTab/m_objLegionApplyInterface/m_objAgreeButton", "wait 2",
+                    "click LegionTab/m_objLegionMemberButton", "wait 2", "show",
+                    "click LegionTab/m_objTechButton", "wait 2", "click LegionTab/m_objLegionTechInterface/btn_shop", "wait 2", "show");
+                Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "LegionTab/m_objLegionMemberInterface/m_objGrids/00000/m_objName"));
+                Assert.Equal("Dan", Session.Label(output, "LegionTab/m_objLegionMemberInterface/m_objGrids/00001/m_objName"));
+                Assert.Equal("20003", session.Form("Handle")["ApplyUid"]);
+                Assert.Equal("Red Hawks", Session.Label(output, "LegionTab/m_objLegionTechInterface/m_objLegionName"));
+                Assert.Equal("Iron Knight", Session.Label(output, "LegionTab/m_objLegionTechInterface/m_objLegionShopPrefab(Clone)/m_objGrids/000000/locatorCardObject/CardSmall(Clone)/label_name"));
+                session.Close();
+            }
+        }
+
+        const string Chat = "ChatUI(Clone)";
+
+        [Fact]
+        public void ChatShowsAnotherPlayersWorldLineSendsPrivatelyAndToTheWorldAndKeepsABlackList()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                session.Send("click MainInterface/m_pobjChatHints", "wait 1", "click " + Chat + "/m_pobjButtons1", "wait 1");
+                session.Server.Chat("20001", null, "<a href=\"event:user_20001##Bob\"><u>Bob</u></a> : Hi from Bob");
+                string output = session.Send("wait 1", "show");
+                Assert.Equal("【World】Bob : Hi from Bob", Session.Label(output, Chat + "/m_pobjGrid/Message(Clone)/text"));
+                Assert.Equal("【World】Bob : Hi from Bob", Session.Label(output, "MainInterface/message1/text"));
+
+                output = session.Send("click " + Chat + "/m_pobjGrid/Message(Clone)/link0", "wait 2", "click PlayerInfo/m_objBtnsIsOthers/btn_chat", "wait 1",
+                    "type " + Chat + "/m_pobjInput Hi Bob", "click " + Chat + "/btn_send", "wait 1", "show");
+                Assert.Equal("Lv.1 Bob", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                Assert.Contains(session.Server.ChatMessages, m => m.Destination == "20001" && m.Content == "Hi Bob");
+                Assert.Equal("【Private】Bob : " + GameServerStandIns.ChatStandIn.AwayLine, Session.Label(output, Chat + "/m_pobjGrid/Message(Clone)/text"));
+
+                output = session.Send("click " + Chat + "/m_pobjButtons1", "type " + Chat + "/m_pobjInput Hello all", "click " + Chat + "/btn_send", "wait 1", "show");
+                Assert.Contains(session.Server.ChatMessages, m => m.Destination == "chat_world" && m.Content.EndsWith(" : Hello all"));
+                Assert.EndsWith(" : Hello all", Session.Label(output, "MainInterface/message2/text"));
+
+                // The chat window's black list shows the players blacked from their info, and lets them go again.
+                output = session.Send("click PlayerInfo/m_objBtnsIsOthers/m_objBtnAddToBlackList", "click " + Chat + "/btn_black_list", "wait 2", "show");
+                Assert.Equal("BalckListInterface", Session.TopWindow(output));
+                Assert.Equal("Bob", Session.Label(output, "BalckListInterface/m_objGrids/000/m_objName"));
+                output = session.Send("click BalckListInterface/m_objGrids/000/btn_release", "wait 2", "show");
+                Assert.Equal("0", Session.Label(output, "BalckListInterface/m_objLabelBlackCnt"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void RankListsShowEachTabTheRuleAndAnEntrysPlayerInfo()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_worship", "wait 2", "show");
+                Assert.Equal("Bob", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head1/m_labName"));
+                Assert.Equal("Dan", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head3/m_labName"));
+                Assert.Equal("Eve", Session.Label(output, "RankMain/m_gridList/3/m_labName"));
+                Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "RankMain/m_labName"));
+                Assert.Equal("5", Session.Label(output, "RankMain/m_labRank"));
+
+                output = session.Send("click RankMain/m_gridType/1", "wait 1", "click RankMain/btn_tips", "wait 1", "show", "click RankRule/btn_close", "wait 1",
+                    "click RankMain/m_gridList/0/m_objHead/head1", "wait 2", "show");
+                Assert.Equal("RankRule", Session.TopMessageBox(output.Substring(0, output.IndexOf("windows: PlayerInfo"))));
+                Assert.Equal("[ffffff]Arena", Session.Label(output, "RankMain/m_gridType/1/m_labName"));
+                Assert.Equal("Carol", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head1/m_labName"));
+                Assert.Equal("PlayerInfo", Session.TopWindow(output));
+                Assert.Equal("Lv.1 Carol", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                session.Close();
+            }
+        }
+    }
+}
