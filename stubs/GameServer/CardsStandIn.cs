@@ -29,11 +29,6 @@ namespace GameServerStandIns
             return null;
         }
 
-        static string Ok(JsonNode data)
-        {
-            return new JsonObject { ["status"] = 1, ["data"] = data }.ToJsonString();
-        }
-
         JsonObject Group(Player player, string groupId)
         {
             return Own(player, "card/GetCardGroup")["data"]["Groups"].AsArray().OfType<JsonObject>().FirstOrDefault(g => (string)g["GroupId"] == groupId);

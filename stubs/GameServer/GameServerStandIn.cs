@@ -504,6 +504,11 @@ namespace GameServerStandIns
             return new JsonObject { ["status"] = 0, ["message"] = message }.ToJsonString();
         }
 
+        static string Ok(JsonNode data)
+        {
+            return new JsonObject { ["status"] = 1, ["data"] = data }.ToJsonString();
+        }
+
         void Record(string method, string path, string op, Dictionary<string, string> query, Dictionary<string, string> form, string body)
         {
             lock (m_objLock)

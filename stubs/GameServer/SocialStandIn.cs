@@ -315,10 +315,5 @@ namespace GameServerStandIns
             info["Cash"] = (long.Parse(info["Cash"].ToString()) - long.Parse(Load("user/GetChangeNickCash")["data"]["Cash"].ToString())).ToString();
             return Ok(new JsonObject());
         }
-
-        static string Ok(JsonNode data)
-        {
-            return new JsonObject { ["status"] = 1, ["data"] = data }.ToJsonString();
-        }
     }
 }
