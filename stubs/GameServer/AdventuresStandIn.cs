@@ -1,0 +1,55 @@
+// Part of the game-server stand-in (not rebuilt): the adventures' operations that change a player's values (dungeon, star expedition, journey, devil trials).
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIns
+{
+    public partial class GameServerStandIn
+    {
+        string m_strAdventureLevel;
+
+        /// <summary>A test's own call: from now on every player's user info answers this level (the adventures' level locks).</summary>
+        public void SetPlayerLevel(int level)
+        {
+            lock (m_objLock)
+            {
+                m_strAdventureLevel = level.ToString();
+            }
+        }
+
+        /// <summary>Answers an adventure operation that changes the player's values; null lets the data file answer.</summary>
+        string Adventures(Player player, string folder, string op, Dictionary<string, string> form)
+        {
+            if (player == null)
+                return null;
+            if (folder == "user" && op == "GetUserinfo" && m_strAdventureLevel != null)
+                Own(player, "user/GetUserinfo")["data"]["Level"] = m_strAdventureLevel;
+            if (folder == "dungeon" && op == "Sweep")
+            {
+                Own(player, "dungeon/GetUserDungeon")["data"]["UserDungeon"]["RaidsStatus"] = "1";
+                JsonObject answer = Load("dungeon/Sweep");
+                AddCoins(player, int.Parse(answer["data"]["Award"]["Coins"].ToString()));
+                return answer.ToJsonString();
+            }
+            if (folder == "dungeon" && op == "BuyBuffer" && form.TryGetValue("BuffId", out string buffId))
+            {
+                JsonNode dungeon = Own(player, "dungeon/GetUserDungeon")["data"];
+                JsonNode offers = Own(player, "dungeon/Buffer")["data"];
+                JsonNode buff = offers["Buffers"].AsArray().First(b => b["BuffId"].ToString() == buffId);
+                dungeon["UserDungeon"]["Anger"] = (int.Parse(dungeon["UserDungeon"]["Anger"].ToString()) - int.Parse(buff["Anger"].ToString())).ToString();
+                dungeon["BuffId"] = buffId;
+                dungeon["Content"] = buff["Content"].ToString();
+                offers["DisableBuff"].AsArray().Add(buffId);
+                return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["DisableBuff"] = offers["DisableBuff"].DeepClone() } }.ToJsonString();
+            }
+            return null;
+        }
+
+        void AddCoins(Player player, int coins)
+        {
+            JsonNode info = Own(player, "user/GetUserinfo")["data"];
+            info["Coins"] = (int.Parse(info["Coins"].ToString()) + coins).ToString();
+        }
+    }
+}

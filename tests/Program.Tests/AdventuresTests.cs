@@ -1,0 +1,61 @@
+using System.Linq;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>Adventures: dungeon, star expedition, journey, devil trials (J27-J30).</summary>
+    public class AdventuresTests
+    {
+        static readonly string[] Login = LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick);
+
+        internal static readonly string[] DungeonFromTasks = { "click MainInterface/btn_task", "wait 1", "click Dailytasks/mTaskParent/taskItemPre(Clone)/btn_go", "wait 1" };
+
+        [Fact]
+        public void DungeonFloorsSweepRageBuffAndRanks()
+        {
+            using (Session session = new Session())
+            {
+                session.Server.SetPlayerLevel(30);
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, DungeonFromTasks, new[] { "show" }));
+                Assert.Equal("DungeonMain", Session.TopWindow(output));
+                Assert.Equal("4", Session.Label(output, "DungeonMain/m_labelCurFloor"));
+                Assert.Contains("DungeonMain/m_objBtnSweep: [button]", output);
+
+                output = session.Send("click DungeonMain/m_objBtnSweep", "wait 7", "show");
+                Assert.Equal("[ff0000]Coins * 1500[-]", Session.Label(output, "DungeonMain/SweepResult(Clone)/m_objGrid/1_0/label"));
+                Assert.Contains("DungeonMain/m_objBtnBattle: [button]", output);
+                Assert.DoesNotContain("DungeonMain/m_objBtnSweep: [button]", output);
+
+                output = session.Send("click DungeonMain/SweepResult(Clone)", "click DungeonMain/m_objBtnBattle", "wait 1", "click BattleMain/m_Cycle/m_objGrids/002", "show");
+                Assert.Equal("Win within 10 rounds", Session.Label(output, "BattleMain/m_Cycle/m_objGrids/003/m_labelCondition"));
+                Assert.Contains("BattleMain/m_Cycle/m_objGrids/002/m_spriteSelect", output);
+                Assert.DoesNotContain("BattleMain/m_Cycle/m_objGrids/003/m_spriteSelect", output);
+
+                output = session.Send("click BattleMain/btn_anger", "wait 1", "click AngerMain/btn_exchange1", "wait 1", "show");
+                Assert.Equal("1", session.Form("BuyBuffer")["BuffId"]);
+                Assert.Equal("20", Session.Label(output, "AngerMain/m_labelAnger"));
+                Assert.Contains("AngerMain/btn_exchange1/m_spriteBtn1: sprite black", output);
+
+                output = session.Send("click AngerMain/btn_back", "wait 1", "click BattleMain/btn_back", "wait 1", "click DungeonMain/m_objBtnHistory", "wait 1",
+                    "show", "click TodayRank/btn_award", "wait 1", "show");
+                Assert.Equal("Rowan", Session.Label(output, "TodayRank/m_Cycle/m_objGrids/000/m_labelName"));
+                Assert.Equal("RankAward", Session.TopWindow(output));
+                Assert.Equal("2-10", Session.Label(output, "RankAward/m_Cycle/m_objGrids/001/m_labelRank"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void DungeonIsLockedBelowLevel30()
+        {
+            using (Session session = new Session())
+            {
+                string output = session.Run(LoginTests.Script(Login, DungeonFromTasks, new[] { "show" }));
+                Assert.Equal("Your level is too low to enter yet.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("Dailytasks", Session.TopWindow(output));
+                Assert.DoesNotContain("GetUserDungeon", session.Ops);
+            }
+        }
+    }
+}
