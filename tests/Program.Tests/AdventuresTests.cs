@@ -37,11 +37,16 @@ namespace Program.Tests
                 Assert.Equal("20", Session.Label(output, "AngerMain/m_labelAnger"));
                 Assert.Contains("AngerMain/btn_exchange1/m_spriteBtn1: sprite black", output);
 
-                output = session.Send("click AngerMain/btn_back", "wait 1", "click BattleMain/btn_back", "wait 1", "click DungeonMain/m_objBtnHistory", "wait 1",
-                    "show", "click TodayRank/btn_award", "wait 1", "show");
+                output = session.Send("click AngerMain/btn_back", "wait 1", "click BattleMain/btn_history", "wait 1", "show");
+                Assert.Equal("4", session.Form("GetStrategy")["Layer"]);
+                Assert.Equal("LV.45", Session.Label(output, "Records/m_pobjGrid/RecordItem(Clone)/m_pobjLevel"));
+
+                output = session.Send("click Records/btn_return", "click BattleMain/btn_back", "wait 1", "click DungeonMain/m_objBtnHistory", "wait 1",
+                    "show", "click TodayRank/btn_award", "wait 1", "show", "click RankAward/btn_back", "click TodayRank/btn_history", "wait 1", "show");
                 Assert.Equal("Rowan", Session.Label(output, "TodayRank/m_Cycle/m_objGrids/000/m_labelName"));
-                Assert.Equal("RankAward", Session.TopWindow(output));
                 Assert.Equal("2-10", Session.Label(output, "RankAward/m_Cycle/m_objGrids/001/m_labelRank"));
+                Assert.Equal("HistoryRank", Session.TopWindow(output));
+                Assert.Equal("Tamsin", Session.Label(output, "HistoryRank/m_Cycle/m_objGrids/000/m_labelName"));
                 session.Close();
             }
         }
