@@ -43,6 +43,16 @@ namespace GameServerStandIns
                 offers["DisableBuff"].AsArray().Add(buffId);
                 return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["DisableBuff"] = offers["DisableBuff"].DeepClone() } }.ToJsonString();
             }
+            if (folder == "pve" && op == "Exchange" && form.TryGetValue("GoodsId", out string goodsId))
+            {
+                JsonObject awards = Own(player, "pve/GetAwardInfo");
+                JsonNode goods = awards["data"].AsArray().First(g => g["goodsId"].ToString() == goodsId);
+                awards["Point"] = (int.Parse(awards["Point"].ToString()) - int.Parse(goods["point"].ToString())).ToString();
+                goods["buyTimes"] = (int.Parse(goods["buyTimes"].ToString()) - 1).ToString();
+                if (goods["AwardType"].ToString() == "1")
+                    AddCoins(player, int.Parse(goods["AwardValue"].ToString()));
+                return new JsonObject { ["status"] = 1 }.ToJsonString();
+            }
             return null;
         }
 

@@ -62,5 +62,32 @@ namespace Program.Tests
                 Assert.DoesNotContain("GetUserDungeon", session.Ops);
             }
         }
+            [Fact]
+        public void StarExpeditionAwardsRankingAndTeam()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_star_expedition", "wait 1", "click StarExpeditionInterface/btn_shop", "wait 1", "show" }));
+                Assert.Equal("[64f0ff]2[-]/5", Session.Label(output, "StarExpeditionInterface/m_Tickets"));
+                Assert.Equal("120", Session.Label(output, "StarExpeditionInterface/m_BP"));
+                Assert.Equal("Start the expedition before visiting the secret store.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("GetOccult", session.Ops);
+
+                output = session.Send("click AlphaBoxPrefab", "click StarExpeditionInterface/btn_awards", "wait 1", "click StarExpeditionjiangli/m_shopList/m_shopitemPrefab(Clone)/buy", "wait 1", "show");
+                Assert.Equal("1", session.Form("Exchange")["GoodsId"]);
+                Assert.Equal("70", Session.Label(output, "StarExpeditionjiangli/m_diamonds"));
+                Assert.Contains("StarExpeditionjiangli/m_shopList/m_shopitemPrefab(Clone)/const_xn: label \"2 left\"", output);
+                Assert.Equal("7000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+
+                output = session.Send("click StarExpeditionjiangli/btn_close", "wait 1", "click StarExpeditionInterface/btn_ranking", "wait 1", "show",
+                    "click StarExpeditionRanking/btn_back", "wait 1", "click StarExpeditionInterface/m_beigin", "wait 2", "show");
+                Assert.Equal("Rowan", Session.Label(output, "StarExpeditionRanking/panel/m_objGrids/000/m_labelName"));
+                Assert.Contains("StartPve", session.Ops);
+                Assert.Equal("StarExpeditionCreaTeam", Session.TopWindow(output));
+                Assert.Equal("(0/2)", Session.Label(output, "StarExpeditionCreaTeam/m_card4starCount"));
+                session.Close();
+            }
+        }
     }
 }
