@@ -53,6 +53,18 @@ namespace GameServerStandIns
                     AddCoins(player, int.Parse(goods["AwardValue"].ToString()));
                 return new JsonObject { ["status"] = 1 }.ToJsonString();
             }
+            if (folder == "Journey" && op == "ClearCDTime")
+            {
+                JsonNode info = Own(player, "user/GetUserinfo")["data"];
+                JsonNode boss = Own(player, "Journey/GetUserJourneyInfo")["data"]["userJourneyInfo"];
+                int blocks = (int.Parse(boss["CDTime"].ToString()) + int.Parse(boss["clear_cd_time"]["time"].ToString()) - 1) / int.Parse(boss["clear_cd_time"]["time"].ToString());
+                int cash = blocks * int.Parse(boss["clear_cd_time"]["cash"].ToString());
+                if (int.Parse(info["Cash"].ToString()) < cash)
+                    return Fail("Not enough gems.");
+                info["Cash"] = (int.Parse(info["Cash"].ToString()) - cash).ToString();
+                boss["CDTime"] = "0";
+                return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["Cash"] = cash } }.ToJsonString();
+            }
             return null;
         }
 

@@ -89,5 +89,40 @@ namespace Program.Tests
                 session.Close();
             }
         }
+            [Fact]
+        public void JourneyBossesPointsRanksAndACooldownWithoutGems()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_journey", "wait 1",
+                    "click JourneyInterface/m_Thieveparent/Thieve_1/m_btnGet", "wait 1", "show" }));
+                Assert.Equal("[0000ff]Ember Titan", Session.Label(output, "JourneyInterface/m_Thieveparent/Thieve_0/m_strIDThieveType"));
+                Assert.Equal("340", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
+                Assert.Equal("X3000", Session.Label(output, "JourneyInterface/m_Value"));
+                Assert.Equal("702", session.Form("GetJourneyPointReward")["userJourneyId"]);
+                Assert.Equal("100", Session.Label(output, "JourneyInterface/JourneykillPoint(Clone)/m_labelTotal"));
+
+                output = session.Send("click JourneyInterface/JourneykillPoint(Clone)/btn_close", "wait 1", "click JourneyInterface/btn_point_award", "wait 1", "show",
+                    "click JourneyInterface/JourneyPointAward(Clone)/btn_close", "click JourneyInterface/btn_rank", "wait 1", "click JourneyRankInterface/btn_awards", "wait 1", "show");
+                Assert.Equal("200 Point", Session.Label(output, "JourneyInterface/JourneyPointAward(Clone)/m_ItemGrid/000/m_strlabelPoint"));
+                Assert.Equal("Rowan", Session.Label(output, "JourneyRankInterface/panel/m_objGrids/000/m_labelName"));
+                Assert.Equal("2~10", Session.Label(output, "JourneyRankAwardInterface/panel/m_objGrids/001/m_labelRankNum"));
+
+                output = session.Send("click JourneyRankAwardInterface/btn_return", "click JourneyRankInterface/btn_back", "wait 1", "click JourneyInterface/btn_friend_contribution", "wait 1", "show",
+                    "click FriendContribution/btn_back", "wait 1", "click JourneyInterface/btn_detail", "wait 1", "click JourneyShow/btn_rules", "wait 1", "show");
+                Assert.Equal("15", Session.Label(output, "FriendContribution/m_objGrids/00000/m_labelContributePoitn"));
+                Assert.Equal("8000/10000", Session.Label(output, "JourneyShow/m_labelAttack"));
+                Assert.Equal("Ash Imp", Session.Label(output, "JourneyShow/JourneyRule(Clone)/m_ItemGrid/001/m_strlabelHint"));
+
+                output = session.Send("click JourneyShow/JourneyRule(Clone)/btn_close", "click JourneyShow/cd/btn_buy_time", "wait 1", "show", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Clear the cooldown for 150 gems?", Session.Label(output, "AgreeCancelRechargeBoxPrefab/m_pobjLabel"));
+                Assert.Contains("ClearCDTime", session.Ops);
+                Assert.Equal("Not enough gems.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.StartsWith("00:0", Session.Label(output, "JourneyShow/cd/m_labelCDTime/m_labelTimeTxt"));
+                Assert.NotEqual("00:00:00", Session.Label(output, "JourneyShow/cd/m_labelCDTime/m_labelTimeTxt"));
+                session.Close();
+            }
+        }
     }
 }
