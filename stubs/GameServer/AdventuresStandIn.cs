@@ -65,6 +65,35 @@ namespace GameServerStandIns
                 boss["CDTime"] = "0";
                 return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["Cash"] = cash } }.ToJsonString();
             }
+            if (folder == "NewBoss" && op == "ExchangeGian" && form.TryGetValue("GianId", out string gainId))
+            {
+                JsonNode info = Own(player, "user/GetUserinfo")["data"];
+                JsonNode gains = Own(player, "NewBoss/GetGain")["data"];
+                JsonNode gain = gains["UserGain"].AsArray().First(g => g["GainId"].ToString() == gainId);
+                int cash = int.Parse(gain["Price"].ToString());
+                if (int.Parse(info["Cash"].ToString()) < cash)
+                    return Fail("Not enough gems.");
+                info["Cash"] = (int.Parse(info["Cash"].ToString()) - cash).ToString();
+                gains["Cash"] = info["Cash"].ToString();
+                gain["IsBuy"] = "1";
+                var current = new JsonObject { ["GainId"] = gainId, ["GainName"] = gain["GainName"].ToString() };
+                gains["CurrentGain"] = current;
+                Own(player, "NewBoss/Default")["data"]["CurrentGain"] = current.DeepClone();
+                return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["CurrentGain"] = current.DeepClone(), ["Cash"] = cash } }.ToJsonString();
+            }
+            if (folder == "NewBoss" && op == "BuyGoods" && form.TryGetValue("GoodsId", out string cardId))
+            {
+                JsonNode trials = Own(player, "NewBoss/Default")["data"];
+                JsonNode store = Own(player, "NewBoss/Store")["data"];
+                JsonNode goods = store["StoreCards"].AsArray().First(g => g["CardId"].ToString() == cardId);
+                int price = int.Parse(goods["Price"].ToString());
+                if (int.Parse(store["EvidenceGlory"].ToString()) < price)
+                    return Fail("Not enough glory evidence.");
+                store["EvidenceGlory"] = (int.Parse(store["EvidenceGlory"].ToString()) - price).ToString();
+                trials["EvidenceGlory"] = store["EvidenceGlory"].ToString();
+                goods["RemainTimes"] = (int.Parse(goods["RemainTimes"].ToString()) - 1).ToString();
+                return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["EvidenceGlory"] = price } }.ToJsonString();
+            }
             return null;
         }
 

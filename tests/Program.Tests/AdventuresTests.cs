@@ -124,5 +124,44 @@ namespace Program.Tests
                 session.Close();
             }
         }
+            [Fact]
+        public void DevilTrialsBuffShopRanksTeamsAndTheOldTrial()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_new_devil_trials", "wait 1", "show",
+                    "click DevilTrialsInterface/btn_buff", "wait 1", "click BuffStatusInterface/buffs0/btnExchange", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show" }));
+                Assert.Equal("Sky Paladin", Session.Label(output, "DevilTrialsInterface/txt_devilName"));
+                Assert.Equal("4200/6000", Session.Label(output, "DevilTrialsInterface/txt_powerValue"));
+                Assert.Equal("11", session.Form("ExchangeGian")["GianId"]);
+                Assert.Equal("70", Session.Label(output, "BuffStatusInterface/cash"));
+                Assert.Contains("BuffStatusInterface/btn_buff/bg", output);
+
+                output = session.Send("click BuffStatusInterface/btn_return", "wait 1", "click DevilTrialsInterface/btn_exchange", "wait 1",
+                    "click DevilTrialsShopInterface/cards0/exchange", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Exchanged.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("200", Session.Label(output, "DevilTrialsShopInterface/slzzCoin"));
+                Assert.Equal("0 left", Session.Label(output, "DevilTrialsShopInterface/cards0/exchangeNum"));
+
+                output = session.Send("click AlphaBoxPrefab", "click DevilTrialsShopInterface/cards1/exchange", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("8", session.Form("BuyGoods")["GoodsId"]);
+                Assert.Equal("Not enough glory evidence.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("200", Session.Label(output, "DevilTrialsShopInterface/slzzCoin"));
+
+                output = session.Send("click AlphaBoxPrefab", "click DevilTrialsShopInterface/btn_return", "wait 1", "click DevilTrialsInterface/btn_rank", "wait 1", "show",
+                    "click DevilTrialsRanks/btn_awards", "wait 1", "show", "click RankDevilTrialsAwards/btn_back", "click DevilTrialsRanks/btn_return", "wait 1",
+                    "click DevilTrialsInterface/btn_lineUp", "wait 1", "show");
+                Assert.Equal("98000", Session.Label(output, "DevilTrialsRanks/m_objGrids/000/m_labelDamageHp"));
+                Assert.Equal("2~10", Session.Label(output, "RankDevilTrialsAwards/m_Cycle/m_objGrids/001/m_labelRankNum"));
+                Assert.Equal("Stone Skin", Session.Label(output, "DevilTrialsConfigure/runes/slot0/m_transRuneParent/RuneHead(Clone)/label_name"));
+
+                output = session.Send("click DevilTrialsConfigure/btn_back", "wait 1", "click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_devil_trials", "wait 1", "show");
+                Assert.Contains("Default", session.Server.Requests.Where(r => r.Path == "/bosstower.php").Select(r => r.Op));
+                Assert.Equal("240", Session.Label(output, "DevilTrialsInterface/txt_slzzNum"));
+                Assert.Equal("Bone Warlock", Session.Label(output, "DevilTrialsInterface/txt_devilName"));
+                session.Close();
+            }
+        }
     }
 }
