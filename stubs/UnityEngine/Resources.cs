@@ -255,7 +255,7 @@ namespace UnityEngine
             return go;
         }
 
-        // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...; one that another token already made is reused).
+        // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...).
         static void FillArrayField(GameObject go, string name, int count)
         {
             int slash = name.LastIndexOf('/');
@@ -273,6 +273,7 @@ namespace UnityEngine
                 Array values = Array.CreateInstance(element, count);
                 for (int i = 0; i < count; i++)
                 {
+                    // A child of that name made earlier on the line (e.g. a button `field0=Method`) is the element.
                     Transform child = go.transform.FindDirect(name + i) ?? MakePlaceholderChild(go.transform, name + i, true);
                     values.SetValue(element == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(element), i);
                 }
