@@ -43,6 +43,16 @@ namespace GameServerStandIns
                 offers["DisableBuff"].AsArray().Add(buffId);
                 return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["DisableBuff"] = offers["DisableBuff"].DeepClone() } }.ToJsonString();
             }
+            if (folder == "pve" && op == "SetUserCardOption" && form.TryGetValue("CardIds", out string cardIds))
+            {
+                JsonNode expedition = Own(player, "pve/Default");
+                expedition["openstatus"] = "1";
+                expedition["CardGroupStatus"] = "1";
+                expedition["ticketNum"] = (int.Parse(expedition["ticketNum"].ToString()) - 1).ToString();
+                expedition["data"]["FourNum"] = cardIds.Split('_').Length.ToString();
+                expedition["data"]["FourAliveNum"] = cardIds.Split('_').Length.ToString();
+                return new JsonObject { ["status"] = 1 }.ToJsonString();
+            }
             if (folder == "pve" && op == "Exchange" && form.TryGetValue("GoodsId", out string goodsId))
             {
                 JsonObject awards = Own(player, "pve/GetAwardInfo");

@@ -86,6 +86,16 @@ namespace Program.Tests
                 Assert.Contains("StartPve", session.Ops);
                 Assert.Equal("StarExpeditionCreaTeam", Session.TopWindow(output));
                 Assert.Equal("(0/2)", Session.Label(output, "StarExpeditionCreaTeam/m_card4starCount"));
+
+                output = session.Send("click StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "show", "click StarExpeditionCreaTeam/btn_save", "wait 1",
+                    "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show", "click StarExpeditionInterface/btn_shop", "wait 1", "show");
+                Assert.Equal("(1/2)", Session.Label(output, "StarExpeditionCreaTeam/m_card4starCount"));
+                Assert.Equal("1", session.Form("SetUserCardOption")["preCard"]);
+                Assert.Equal("(1/1)", Session.Label(output, "StarExpeditionInterface/m_4s_RemainingCard"));
+                Assert.Equal("[64f0ff]1[-]/5", Session.Label(output, "StarExpeditionInterface/m_Tickets"));
+                Assert.Contains("StarExpeditionInterface/m_fighting: [button]", output);
+                Assert.Equal("StarExpeditionSecretStore", Session.TopWindow(output));
+                Assert.Equal("100", Session.Label(output, "StarExpeditionSecretStore/m_diamonds"));
                 session.Close();
             }
         }
