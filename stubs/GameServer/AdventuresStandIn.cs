@@ -29,7 +29,7 @@ namespace GameServerStandIns
             {
                 Own(player, "dungeon/GetUserDungeon")["data"]["UserDungeon"]["RaidsStatus"] = "1";
                 JsonObject answer = Load("dungeon/Sweep");
-                AddCoins(player, int.Parse(answer["data"]["Award"]["Coins"].ToString()));
+                Add(Own(player, "user/GetUserinfo")["data"], "Coins", Number(answer["data"]["Award"]["Coins"]));
                 return answer.ToJsonString();
             }
             if (folder == "dungeon" && op == "BuyBuffer" && form.TryGetValue("BuffId", out string buffId))
@@ -37,80 +37,94 @@ namespace GameServerStandIns
                 JsonNode dungeon = Own(player, "dungeon/GetUserDungeon")["data"];
                 JsonNode offers = Own(player, "dungeon/Buffer")["data"];
                 JsonNode buff = offers["Buffers"].AsArray().First(b => b["BuffId"].ToString() == buffId);
-                dungeon["UserDungeon"]["Anger"] = (int.Parse(dungeon["UserDungeon"]["Anger"].ToString()) - int.Parse(buff["Anger"].ToString())).ToString();
+                Add(dungeon["UserDungeon"], "Anger", -Number(buff["Anger"]));
                 dungeon["BuffId"] = buffId;
                 dungeon["Content"] = buff["Content"].ToString();
                 offers["DisableBuff"].AsArray().Add(buffId);
-                return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["DisableBuff"] = offers["DisableBuff"].DeepClone() } }.ToJsonString();
+                return Done(new JsonObject { ["DisableBuff"] = offers["DisableBuff"].DeepClone() });
             }
             if (folder == "pve" && op == "SetUserCardOption" && form.TryGetValue("CardIds", out string cardIds))
             {
                 JsonNode expedition = Own(player, "pve/Default");
                 expedition["openstatus"] = "1";
                 expedition["CardGroupStatus"] = "1";
-                expedition["ticketNum"] = (int.Parse(expedition["ticketNum"].ToString()) - 1).ToString();
+                Add(expedition, "ticketNum", -1);
                 expedition["data"]["FourNum"] = cardIds.Split('_').Length.ToString();
                 expedition["data"]["FourAliveNum"] = cardIds.Split('_').Length.ToString();
-                return new JsonObject { ["status"] = 1 }.ToJsonString();
+                return Done(null);
             }
             if (folder == "pve" && op == "Exchange" && form.TryGetValue("GoodsId", out string goodsId))
             {
                 JsonObject awards = Own(player, "pve/GetAwardInfo");
                 JsonNode goods = awards["data"].AsArray().First(g => g["goodsId"].ToString() == goodsId);
-                awards["Point"] = (int.Parse(awards["Point"].ToString()) - int.Parse(goods["point"].ToString())).ToString();
-                goods["buyTimes"] = (int.Parse(goods["buyTimes"].ToString()) - 1).ToString();
+                Add(awards, "Point", -Number(goods["point"]));
+                Add(goods, "buyTimes", -1);
                 if (goods["AwardType"].ToString() == "1")
-                    AddCoins(player, int.Parse(goods["AwardValue"].ToString()));
-                return new JsonObject { ["status"] = 1 }.ToJsonString();
+                    Add(Own(player, "user/GetUserinfo")["data"], "Coins", Number(goods["AwardValue"]));
+                return Done(null);
             }
             if (folder == "Journey" && op == "ClearCDTime")
             {
-                JsonNode info = Own(player, "user/GetUserinfo")["data"];
                 JsonNode boss = Own(player, "Journey/GetUserJourneyInfo")["data"]["userJourneyInfo"];
-                int blocks = (int.Parse(boss["CDTime"].ToString()) + int.Parse(boss["clear_cd_time"]["time"].ToString()) - 1) / int.Parse(boss["clear_cd_time"]["time"].ToString());
-                int cash = blocks * int.Parse(boss["clear_cd_time"]["cash"].ToString());
-                if (int.Parse(info["Cash"].ToString()) < cash)
+                int block = Number(boss["clear_cd_time"]["time"]);
+                int cash = (Number(boss["CDTime"]) + block - 1) / block * Number(boss["clear_cd_time"]["cash"]);
+                if (!Spend(Own(player, "user/GetUserinfo")["data"], "Cash", cash))
                     return Fail("Not enough gems.");
-                info["Cash"] = (int.Parse(info["Cash"].ToString()) - cash).ToString();
                 boss["CDTime"] = "0";
-                return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["Cash"] = cash } }.ToJsonString();
+                return Done(new JsonObject { ["Cash"] = cash });
             }
             if (folder == "NewBoss" && op == "ExchangeGian" && form.TryGetValue("GianId", out string gainId))
             {
                 JsonNode info = Own(player, "user/GetUserinfo")["data"];
                 JsonNode gains = Own(player, "NewBoss/GetGain")["data"];
                 JsonNode gain = gains["UserGain"].AsArray().First(g => g["GainId"].ToString() == gainId);
-                int cash = int.Parse(gain["Price"].ToString());
-                if (int.Parse(info["Cash"].ToString()) < cash)
+                if (!Spend(info, "Cash", Number(gain["Price"])))
                     return Fail("Not enough gems.");
-                info["Cash"] = (int.Parse(info["Cash"].ToString()) - cash).ToString();
                 gains["Cash"] = info["Cash"].ToString();
                 gain["IsBuy"] = "1";
-                var current = new JsonObject { ["GainId"] = gainId, ["GainName"] = gain["GainName"].ToString() };
-                gains["CurrentGain"] = current;
-                Own(player, "NewBoss/Default")["data"]["CurrentGain"] = current.DeepClone();
-                return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["CurrentGain"] = current.DeepClone(), ["Cash"] = cash } }.ToJsonString();
+                gains["CurrentGain"] = new JsonObject { ["GainId"] = gainId, ["GainName"] = gain["GainName"].ToString() };
+                Own(player, "NewBoss/Default")["data"]["CurrentGain"] = gains["CurrentGain"].DeepClone();
+                return Done(new JsonObject { ["CurrentGain"] = gains["CurrentGain"].DeepClone(), ["Cash"] = Number(gain["Price"]) });
             }
             if (folder == "NewBoss" && op == "BuyGoods" && form.TryGetValue("GoodsId", out string cardId))
             {
-                JsonNode trials = Own(player, "NewBoss/Default")["data"];
                 JsonNode store = Own(player, "NewBoss/Store")["data"];
                 JsonNode goods = store["StoreCards"].AsArray().First(g => g["CardId"].ToString() == cardId);
-                int price = int.Parse(goods["Price"].ToString());
-                if (int.Parse(store["EvidenceGlory"].ToString()) < price)
+                if (!Spend(store, "EvidenceGlory", Number(goods["Price"])))
                     return Fail("Not enough glory evidence.");
-                store["EvidenceGlory"] = (int.Parse(store["EvidenceGlory"].ToString()) - price).ToString();
-                trials["EvidenceGlory"] = store["EvidenceGlory"].ToString();
-                goods["RemainTimes"] = (int.Parse(goods["RemainTimes"].ToString()) - 1).ToString();
-                return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["EvidenceGlory"] = price } }.ToJsonString();
+                Own(player, "NewBoss/Default")["data"]["EvidenceGlory"] = store["EvidenceGlory"].ToString();
+                Add(goods, "RemainTimes", -1);
+                return Done(new JsonObject { ["EvidenceGlory"] = Number(goods["Price"]) });
             }
             return null;
         }
 
-        void AddCoins(Player player, int coins)
+        static string Done(JsonObject data)
         {
-            JsonNode info = Own(player, "user/GetUserinfo")["data"];
-            info["Coins"] = (int.Parse(info["Coins"].ToString()) + coins).ToString();
+            JsonObject answer = new JsonObject { ["status"] = 1 };
+            if (data != null)
+                answer["data"] = data;
+            return answer.ToJsonString();
+        }
+
+        static int Number(JsonNode value)
+        {
+            return int.Parse(value.ToString());
+        }
+
+        /// <summary>Adds delta to a number the data keeps as a string.</summary>
+        static void Add(JsonNode holder, string key, int delta)
+        {
+            holder[key] = (Number(holder[key]) + delta).ToString();
+        }
+
+        /// <summary>Takes amount from a number the data keeps as a string; false, and nothing taken, when there is not enough.</summary>
+        static bool Spend(JsonNode holder, string key, int amount)
+        {
+            if (Number(holder[key]) < amount)
+                return false;
+            Add(holder, key, -amount);
+            return true;
         }
     }
 }
