@@ -119,7 +119,11 @@ namespace Program.Tests
                 Assert.Equal("Rowan", Session.Label(output, "JourneyRankInterface/panel/m_objGrids/000/m_labelName"));
                 Assert.Equal("2~10", Session.Label(output, "JourneyRankAwardInterface/panel/m_objGrids/001/m_labelRankNum"));
 
-                output = session.Send("click JourneyRankAwardInterface/btn_return", "click JourneyRankInterface/btn_back", "wait 1", "click JourneyInterface/btn_friend_contribution", "wait 1", "show",
+                output = session.Send("click JourneyRankAwardInterface/btn_return", "click JourneyRankInterface/btn_legion", "wait 1", "click JourneyRankInterface/btn_awards", "wait 1", "show");
+                Assert.Equal("Dawn Watch", Session.Label(output, "JourneyRankInterface/panel/m_objGrids/000/m_labelName"));
+                Assert.Equal("1~3", Session.Label(output, "JourneyLegionAwardInterface/panel/m_objGrids/000/m_labelRankNum"));
+
+                output = session.Send("click JourneyLegionAwardInterface/btn_return", "click JourneyRankInterface/btn_back", "wait 1", "click JourneyInterface/btn_friend_contribution", "wait 1", "show",
                     "click FriendContribution/btn_back", "wait 1", "click JourneyInterface/btn_detail", "wait 1", "click JourneyShow/btn_rules", "wait 1", "show");
                 Assert.Equal("15", Session.Label(output, "FriendContribution/m_objGrids/00000/m_labelContributePoitn"));
                 Assert.Equal("8000/10000", Session.Label(output, "JourneyShow/m_labelAttack"));
