@@ -1,4 +1,5 @@
 // Part of the game-server stand-in (not rebuilt): the adventures' operations that change a player's values (dungeon, star expedition, journey, devil trials).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -63,6 +64,14 @@ namespace GameServerStandIns
                     Add(Own(player, "user/GetUserinfo")["data"], "Coins", Number(goods["AwardValue"]));
                 return Done(null);
             }
+            if (folder == "pve" && op == "BuyOccult" && form.TryGetValue("OccultId", out string occultId))
+            {
+                JsonNode goods = Own(player, "pve/GetOccult")["data"].AsArray().First(g => g["OccultId"].ToString() == occultId);
+                if (!Spend(Own(player, "user/GetUserinfo")["data"], "Cash", Number(goods["price"])))
+                    return Fail("Not enough gems.");
+                Add(goods, "validNum", -1);
+                return Done(null);
+            }
             if (folder == "Journey" && op == "ClearCDTime")
             {
                 JsonNode boss = Own(player, "Journey/GetUserJourneyInfo")["data"]["userJourneyInfo"];
@@ -85,6 +94,18 @@ namespace GameServerStandIns
                 gains["CurrentGain"] = new JsonObject { ["GainId"] = gainId, ["GainName"] = gain["GainName"].ToString() };
                 Own(player, "NewBoss/Default")["data"]["CurrentGain"] = gains["CurrentGain"].DeepClone();
                 return Done(new JsonObject { ["CurrentGain"] = gains["CurrentGain"].DeepClone(), ["Cash"] = Number(gain["Price"]) });
+            }
+            if (folder == "NewBoss" && op == "SetUserCardGroup" && form.TryGetValue("GroupType", out string group))
+            {
+                JsonArray owned = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
+                JsonNode team = Own(player, "NewBoss/Default")["data"]["CardGroup"][group];
+                form.TryGetValue("CardIds", out string teamCards);
+                form.TryGetValue("RuneIds", out string teamRunes);
+                team["Cards"] = new JsonArray((teamCards ?? "").Split('_', StringSplitOptions.RemoveEmptyEntries)
+                    .Select(id => (JsonNode)new JsonObject { ["UserCardId"] = id, ["CardId"] = owned.First(c => c["UserCardId"].ToString() == id)["CardId"].ToString() }).ToArray());
+                team["Runes"] = new JsonArray((teamRunes ?? "").Split('_', StringSplitOptions.RemoveEmptyEntries)
+                    .Select(id => (JsonNode)new JsonObject { ["UserRuneId"] = id }).ToArray());
+                return Done(new JsonObject());
             }
             if (folder == "NewBoss" && op == "BuyGoods" && form.TryGetValue("GoodsId", out string cardId))
             {

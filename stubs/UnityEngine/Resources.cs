@@ -281,10 +281,16 @@ namespace UnityEngine
             }
         }
 
-        // `field:path` on a prefab line: the root's field takes the object at path (e.g. an input's own label) in place of its blank child.
+        // `field:path` on a prefab line: the root's (or `child/field:path`: that child's) field takes the object at path (e.g. an input's own label) in place of its blank child.
         static void LinkField(GameObject go, string name, string path)
         {
             GameObject target = go.transform.Find(path).gameObject;
+            int slash = name.LastIndexOf('/');
+            if (slash > 0)
+            {
+                go = go.transform.Find(name.Substring(0, slash)).gameObject;
+                name = name.Substring(slash + 1);
+            }
             foreach (Component c in go.GetComponents<Component>())
             {
                 FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
@@ -394,9 +400,9 @@ namespace UnityEngine
                         f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
                         continue;
                     }
-                    if (ft == typeof(AnimationCurve) && f.GetValue(c) == null && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+                    if (ft == typeof(AnimationCurve) && !f.IsInitOnly && f.GetValue(c) == null && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
                     {
-                        // A prefab's serialized curve is never null either.
+                        // A prefab's serialized curve is never null (an empty curve evaluates to 0).
                         f.SetValue(c, new AnimationCurve());
                         continue;
                     }

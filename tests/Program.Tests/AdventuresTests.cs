@@ -88,14 +88,17 @@ namespace Program.Tests
                 Assert.Equal("(0/2)", Session.Label(output, "StarExpeditionCreaTeam/m_card4starCount"));
 
                 output = session.Send("click StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "show", "click StarExpeditionCreaTeam/btn_save", "wait 1",
-                    "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show", "click StarExpeditionInterface/btn_shop", "wait 1", "show");
+                    "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show", "click StarExpeditionInterface/btn_shop", "wait 1", "show",
+                    "click StarExpeditionSecretStore/m_shopList/m_shopitemPrefab(Clone)/m_btnBuy", "wait 1", "show");
                 Assert.Equal("(1/2)", Session.Label(output, "StarExpeditionCreaTeam/m_card4starCount"));
                 Assert.Equal("1", session.Form("SetUserCardOption")["preCard"]);
                 Assert.Equal("(1/1)", Session.Label(output, "StarExpeditionInterface/m_4s_RemainingCard"));
                 Assert.Equal("[64f0ff]1[-]/5", Session.Label(output, "StarExpeditionInterface/m_Tickets"));
                 Assert.Contains("StarExpeditionInterface/m_fighting: [button]", output);
                 Assert.Equal("StarExpeditionSecretStore", Session.TopWindow(output));
-                Assert.Equal("100", Session.Label(output, "StarExpeditionSecretStore/m_diamonds"));
+                Assert.Equal("Field ration", Session.Label(output, "StarExpeditionSecretStore/m_shopList/m_shopitemPrefab(Clone)/m_titleText"));
+                Assert.Equal("1", session.Form("BuyOccult")["OccultId"]);
+                Assert.Equal("80", Session.Label(output, "StarExpeditionSecretStore/m_diamonds"));
                 session.Close();
             }
         }
@@ -165,10 +168,14 @@ namespace Program.Tests
 
                 output = session.Send("click AlphaBoxPrefab", "click DevilTrialsShopInterface/btn_return", "wait 1", "click DevilTrialsInterface/btn_rank", "wait 1", "show",
                     "click DevilTrialsRanks/btn_awards", "wait 1", "show", "click RankDevilTrialsAwards/btn_back", "click DevilTrialsRanks/btn_return", "wait 1",
-                    "click DevilTrialsInterface/btn_lineUp", "wait 1", "show");
+                    "click DevilTrialsInterface/btn_lineUp", "wait 1", "show", "click DevilTrialsConfigure/btn_edit_card", "wait 2",
+                    "click DevilSetCardRune/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "click DevilSetCardRune/btn_save", "wait 1", "show");
                 Assert.Equal("98000", Session.Label(output, "DevilTrialsRanks/m_objGrids/000/m_labelDamageHp"));
                 Assert.Equal("2~10", Session.Label(output, "RankDevilTrialsAwards/m_Cycle/m_objGrids/001/m_labelRankNum"));
                 Assert.Equal("Stone Skin", Session.Label(output, "DevilTrialsConfigure/runes/slot0/m_transRuneParent/RuneHead(Clone)/label_name"));
+                Assert.Equal("1001_1002", session.Form("SetUserCardGroup")["CardIds"]);
+                Assert.Equal("DevilTrialsConfigure", Session.TopWindow(output));
+                Assert.Equal("Forest Archer", Session.Label(output, "DevilTrialsConfigure/cards/slot1/m_transCardParent/CardSmall(Clone)/label_name"));
 
                 output = session.Send("click DevilTrialsConfigure/btn_back", "wait 1", "click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_devil_trials", "wait 1", "show");
                 Assert.Contains("Default", session.Server.Requests.Where(r => r.Path == "/bosstower.php").Select(r => r.Op));
