@@ -266,6 +266,8 @@ namespace GameServerStandIns
                     return tasks;
                 if (HandleSocial(player, folder, op, form) is string social)
                     return social;
+                if (Adventures(player, folder, op, form) is string adventures)
+                    return adventures;
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)

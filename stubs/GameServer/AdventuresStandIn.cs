@@ -1,0 +1,151 @@
+// Part of the game-server stand-in (not rebuilt): the adventures' operations that change a player's values (dungeon, star expedition, journey, devil trials).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIns
+{
+    public partial class GameServerStandIn
+    {
+        string m_strAdventureLevel;
+
+        /// <summary>A test's own call: from now on every player's user info answers this level (the adventures' level locks).</summary>
+        public void SetPlayerLevel(int level)
+        {
+            lock (m_objLock)
+            {
+                m_strAdventureLevel = level.ToString();
+            }
+        }
+
+        /// <summary>Answers an adventure operation that changes the player's values; null lets the data file answer.</summary>
+        string Adventures(Player player, string folder, string op, Dictionary<string, string> form)
+        {
+            if (player == null)
+                return null;
+            if (folder == "user" && op == "GetUserinfo" && m_strAdventureLevel != null)
+                Own(player, "user/GetUserinfo")["data"]["Level"] = m_strAdventureLevel;
+            if (folder == "dungeon" && op == "Sweep")
+            {
+                Own(player, "dungeon/GetUserDungeon")["data"]["UserDungeon"]["RaidsStatus"] = "1";
+                JsonObject answer = Load("dungeon/Sweep");
+                Add(Own(player, "user/GetUserinfo")["data"], "Coins", Number(answer["data"]["Award"]["Coins"]));
+                return answer.ToJsonString();
+            }
+            if (folder == "dungeon" && op == "BuyBuffer" && form.TryGetValue("BuffId", out string buffId))
+            {
+                JsonNode dungeon = Own(player, "dungeon/GetUserDungeon")["data"];
+                JsonNode offers = Own(player, "dungeon/Buffer")["data"];
+                JsonNode buff = offers["Buffers"].AsArray().First(b => b["BuffId"].ToString() == buffId);
+                Add(dungeon["UserDungeon"], "Anger", -Number(buff["Anger"]));
+                dungeon["BuffId"] = buffId;
+                dungeon["Content"] = buff["Content"].ToString();
+                offers["DisableBuff"].AsArray().Add(buffId);
+                return Done(new JsonObject { ["DisableBuff"] = offers["DisableBuff"].DeepClone() });
+            }
+            if (folder == "pve" && op == "SetUserCardOption" && form.TryGetValue("CardIds", out string cardIds))
+            {
+                JsonNode expedition = Own(player, "pve/Default");
+                expedition["openstatus"] = "1";
+                expedition["CardGroupStatus"] = "1";
+                Add(expedition, "ticketNum", -1);
+                expedition["data"]["FourNum"] = cardIds.Split('_').Length.ToString();
+                expedition["data"]["FourAliveNum"] = cardIds.Split('_').Length.ToString();
+                return Done(null);
+            }
+            if (folder == "pve" && op == "Exchange" && form.TryGetValue("GoodsId", out string goodsId))
+            {
+                JsonObject awards = Own(player, "pve/GetAwardInfo");
+                JsonNode goods = awards["data"].AsArray().First(g => g["goodsId"].ToString() == goodsId);
+                Add(awards, "Point", -Number(goods["point"]));
+                Add(goods, "buyTimes", -1);
+                if (goods["AwardType"].ToString() == "1")
+                    Add(Own(player, "user/GetUserinfo")["data"], "Coins", Number(goods["AwardValue"]));
+                return Done(null);
+            }
+            if (folder == "pve" && op == "BuyOccult" && form.TryGetValue("OccultId", out string occultId))
+            {
+                JsonNode goods = Own(player, "pve/GetOccult")["data"].AsArray().First(g => g["OccultId"].ToString() == occultId);
+                if (!Spend(Own(player, "user/GetUserinfo")["data"], "Cash", Number(goods["price"])))
+                    return Fail("Not enough gems.");
+                Add(goods, "validNum", -1);
+                return Done(null);
+            }
+            if (folder == "Journey" && op == "ClearCDTime")
+            {
+                JsonNode boss = Own(player, "Journey/GetUserJourneyInfo")["data"]["userJourneyInfo"];
+                int block = Number(boss["clear_cd_time"]["time"]);
+                int cash = (Number(boss["CDTime"]) + block - 1) / block * Number(boss["clear_cd_time"]["cash"]);
+                if (!Spend(Own(player, "user/GetUserinfo")["data"], "Cash", cash))
+                    return Fail("Not enough gems.");
+                boss["CDTime"] = "0";
+                return Done(new JsonObject { ["Cash"] = cash });
+            }
+            if (folder == "NewBoss" && op == "ExchangeGian" && form.TryGetValue("GianId", out string gainId))
+            {
+                JsonNode info = Own(player, "user/GetUserinfo")["data"];
+                JsonNode gains = Own(player, "NewBoss/GetGain")["data"];
+                JsonNode gain = gains["UserGain"].AsArray().First(g => g["GainId"].ToString() == gainId);
+                if (!Spend(info, "Cash", Number(gain["Price"])))
+                    return Fail("Not enough gems.");
+                gains["Cash"] = info["Cash"].ToString();
+                gain["IsBuy"] = "1";
+                gains["CurrentGain"] = new JsonObject { ["GainId"] = gainId, ["GainName"] = gain["GainName"].ToString() };
+                Own(player, "NewBoss/Default")["data"]["CurrentGain"] = gains["CurrentGain"].DeepClone();
+                return Done(new JsonObject { ["CurrentGain"] = gains["CurrentGain"].DeepClone(), ["Cash"] = Number(gain["Price"]) });
+            }
+            if (folder == "NewBoss" && op == "SetUserCardGroup" && form.TryGetValue("GroupType", out string group))
+            {
+                JsonArray owned = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
+                JsonNode team = Own(player, "NewBoss/Default")["data"]["CardGroup"][group];
+                form.TryGetValue("CardIds", out string teamCards);
+                form.TryGetValue("RuneIds", out string teamRunes);
+                team["Cards"] = new JsonArray((teamCards ?? "").Split('_', StringSplitOptions.RemoveEmptyEntries)
+                    .Select(id => (JsonNode)new JsonObject { ["UserCardId"] = id, ["CardId"] = owned.First(c => c["UserCardId"].ToString() == id)["CardId"].ToString() }).ToArray());
+                team["Runes"] = new JsonArray((teamRunes ?? "").Split('_', StringSplitOptions.RemoveEmptyEntries)
+                    .Select(id => (JsonNode)new JsonObject { ["UserRuneId"] = id }).ToArray());
+                return Done(new JsonObject());
+            }
+            if (folder == "NewBoss" && op == "BuyGoods" && form.TryGetValue("GoodsId", out string cardId))
+            {
+                JsonNode store = Own(player, "NewBoss/Store")["data"];
+                JsonNode goods = store["StoreCards"].AsArray().First(g => g["CardId"].ToString() == cardId);
+                if (!Spend(store, "EvidenceGlory", Number(goods["Price"])))
+                    return Fail("Not enough glory evidence.");
+                Own(player, "NewBoss/Default")["data"]["EvidenceGlory"] = store["EvidenceGlory"].ToString();
+                Add(goods, "RemainTimes", -1);
+                return Done(new JsonObject { ["EvidenceGlory"] = Number(goods["Price"]) });
+            }
+            return null;
+        }
+
+        static string Done(JsonObject data)
+        {
+            JsonObject answer = new JsonObject { ["status"] = 1 };
+            if (data != null)
+                answer["data"] = data;
+            return answer.ToJsonString();
+        }
+
+        static int Number(JsonNode value)
+        {
+            return int.Parse(value.ToString());
+        }
+
+        /// <summary>Adds delta to a number the data keeps as a string.</summary>
+        static void Add(JsonNode holder, string key, int delta)
+        {
+            holder[key] = (Number(holder[key]) + delta).ToString();
+        }
+
+        /// <summary>Takes amount from a number the data keeps as a string; false, and nothing taken, when there is not enough.</summary>
+        static bool Spend(JsonNode holder, string key, int amount)
+        {
+            if (Number(holder[key]) < amount)
+                return false;
+            Add(holder, key, -amount);
+            return true;
+        }
+    }
+}

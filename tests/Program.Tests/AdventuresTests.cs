@@ -1,0 +1,188 @@
+using System.Linq;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>Adventures: dungeon, star expedition, journey, devil trials (J27-J30).</summary>
+    public class AdventuresTests
+    {
+        static readonly string[] Login = LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick);
+
+        internal static readonly string[] DungeonFromTasks = { "click MainInterface/btn_task", "wait 1", "click Dailytasks/mTaskParent/taskItemPre(Clone)/btn_go", "wait 1" };
+
+        [Fact]
+        public void DungeonFloorsSweepRageBuffAndRanks()
+        {
+            using (Session session = new Session())
+            {
+                session.Server.SetPlayerLevel(30);
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, DungeonFromTasks, new[] { "show" }));
+                Assert.Equal("DungeonMain", Session.TopWindow(output));
+                Assert.Equal("4", Session.Label(output, "DungeonMain/m_labelCurFloor"));
+                Assert.Contains("DungeonMain/m_objBtnSweep: [button]", output);
+
+                output = session.Send("click DungeonMain/m_objBtnSweep", "wait 7", "show");
+                Assert.Equal("[ff0000]Coins * 1500[-]", Session.Label(output, "DungeonMain/SweepResult(Clone)/m_objGrid/1_0/label"));
+                Assert.Contains("DungeonMain/m_objBtnBattle: [button]", output);
+                Assert.DoesNotContain("DungeonMain/m_objBtnSweep: [button]", output);
+
+                output = session.Send("click DungeonMain/SweepResult(Clone)", "click DungeonMain/m_objBtnBattle", "wait 1", "click BattleMain/m_Cycle/m_objGrids/002", "show");
+                Assert.Equal("Win within 10 rounds", Session.Label(output, "BattleMain/m_Cycle/m_objGrids/003/m_labelCondition"));
+                Assert.Contains("BattleMain/m_Cycle/m_objGrids/002/m_spriteSelect", output);
+                Assert.DoesNotContain("BattleMain/m_Cycle/m_objGrids/003/m_spriteSelect", output);
+
+                output = session.Send("click BattleMain/btn_anger", "wait 1", "click AngerMain/btn_exchange1", "wait 1", "show");
+                Assert.Equal("1", session.Form("BuyBuffer")["BuffId"]);
+                Assert.Equal("20", Session.Label(output, "AngerMain/m_labelAnger"));
+                Assert.Contains("AngerMain/btn_exchange1/m_spriteBtn1: sprite black", output);
+
+                output = session.Send("click AngerMain/btn_back", "wait 1", "click BattleMain/btn_history", "wait 1", "show");
+                Assert.Equal("4", session.Form("GetStrategy")["Layer"]);
+                Assert.Equal("LV.45", Session.Label(output, "Records/m_pobjGrid/RecordItem(Clone)/m_pobjLevel"));
+
+                output = session.Send("click Records/btn_return", "click BattleMain/btn_back", "wait 1", "click DungeonMain/m_objBtnHistory", "wait 1",
+                    "show", "click TodayRank/btn_award", "wait 1", "show", "click RankAward/btn_back", "click TodayRank/btn_history", "wait 1", "show");
+                Assert.Equal("Rowan", Session.Label(output, "TodayRank/m_Cycle/m_objGrids/000/m_labelName"));
+                Assert.Equal("2-10", Session.Label(output, "RankAward/m_Cycle/m_objGrids/001/m_labelRank"));
+                Assert.Equal("HistoryRank", Session.TopWindow(output));
+                Assert.Equal("Tamsin", Session.Label(output, "HistoryRank/m_Cycle/m_objGrids/000/m_labelName"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void DungeonIsLockedBelowLevel30()
+        {
+            using (Session session = new Session())
+            {
+                string output = session.Run(LoginTests.Script(Login, DungeonFromTasks, new[] { "show" }));
+                Assert.Equal("Your level is too low to enter yet.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("Dailytasks", Session.TopWindow(output));
+                Assert.DoesNotContain("GetUserDungeon", session.Ops);
+            }
+        }
+            [Fact]
+        public void StarExpeditionAwardsRankingAndTeam()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_star_expedition", "wait 1", "click StarExpeditionInterface/btn_shop", "wait 1", "show" }));
+                Assert.Equal("[64f0ff]2[-]/5", Session.Label(output, "StarExpeditionInterface/m_Tickets"));
+                Assert.Equal("120", Session.Label(output, "StarExpeditionInterface/m_BP"));
+                Assert.Equal("Start the expedition before visiting the secret store.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("GetOccult", session.Ops);
+
+                output = session.Send("click AlphaBoxPrefab", "click StarExpeditionInterface/btn_awards", "wait 1", "click StarExpeditionjiangli/m_shopList/m_shopitemPrefab(Clone)/buy", "wait 1", "show");
+                Assert.Equal("1", session.Form("Exchange")["GoodsId"]);
+                Assert.Equal("70", Session.Label(output, "StarExpeditionjiangli/m_diamonds"));
+                Assert.Contains("StarExpeditionjiangli/m_shopList/m_shopitemPrefab(Clone)/const_xn: label \"2 left\"", output);
+                Assert.Equal("7000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+
+                output = session.Send("click StarExpeditionjiangli/btn_close", "wait 1", "click StarExpeditionInterface/btn_ranking", "wait 1", "show",
+                    "click StarExpeditionRanking/btn_back", "wait 1", "click StarExpeditionInterface/m_beigin", "wait 2", "show");
+                Assert.Equal("Rowan", Session.Label(output, "StarExpeditionRanking/panel/m_objGrids/000/m_labelName"));
+                Assert.Contains("StartPve", session.Ops);
+                Assert.Equal("StarExpeditionCreaTeam", Session.TopWindow(output));
+                Assert.Equal("(0/2)", Session.Label(output, "StarExpeditionCreaTeam/m_card4starCount"));
+
+                output = session.Send("click StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "show", "click StarExpeditionCreaTeam/btn_save", "wait 1",
+                    "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show", "click StarExpeditionInterface/btn_shop", "wait 1", "show",
+                    "click StarExpeditionSecretStore/m_shopList/m_shopitemPrefab(Clone)/m_btnBuy", "wait 1", "show");
+                Assert.Equal("(1/2)", Session.Label(output, "StarExpeditionCreaTeam/m_card4starCount"));
+                Assert.Equal("1", session.Form("SetUserCardOption")["preCard"]);
+                Assert.Equal("(1/1)", Session.Label(output, "StarExpeditionInterface/m_4s_RemainingCard"));
+                Assert.Equal("[64f0ff]1[-]/5", Session.Label(output, "StarExpeditionInterface/m_Tickets"));
+                Assert.Contains("StarExpeditionInterface/m_fighting: [button]", output);
+                Assert.Equal("StarExpeditionSecretStore", Session.TopWindow(output));
+                Assert.Equal("Field ration", Session.Label(output, "StarExpeditionSecretStore/m_shopList/m_shopitemPrefab(Clone)/m_titleText"));
+                Assert.Equal("1", session.Form("BuyOccult")["OccultId"]);
+                Assert.Equal("80", Session.Label(output, "StarExpeditionSecretStore/m_diamonds"));
+                session.Close();
+            }
+        }
+            [Fact]
+        public void JourneyBossesPointsRanksAndACooldownWithoutGems()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_journey", "wait 1",
+                    "click JourneyInterface/m_Thieveparent/Thieve_1/m_btnGet", "wait 1", "show" }));
+                Assert.Equal("[0000ff]Ember Titan", Session.Label(output, "JourneyInterface/m_Thieveparent/Thieve_0/m_strIDThieveType"));
+                Assert.Equal("340", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
+                Assert.Equal("X3000", Session.Label(output, "JourneyInterface/m_Value"));
+                Assert.Equal("702", session.Form("GetJourneyPointReward")["userJourneyId"]);
+                Assert.Equal("100", Session.Label(output, "JourneyInterface/JourneykillPoint(Clone)/m_labelTotal"));
+
+                output = session.Send("click JourneyInterface/JourneykillPoint(Clone)/btn_close", "wait 1", "click JourneyInterface/btn_point_award", "wait 1", "show",
+                    "click JourneyInterface/JourneyPointAward(Clone)/btn_close", "click JourneyInterface/btn_rank", "wait 1", "click JourneyRankInterface/btn_awards", "wait 1", "show");
+                Assert.Equal("200 Point", Session.Label(output, "JourneyInterface/JourneyPointAward(Clone)/m_ItemGrid/000/m_strlabelPoint"));
+                Assert.Equal("Rowan", Session.Label(output, "JourneyRankInterface/panel/m_objGrids/000/m_labelName"));
+                Assert.Equal("2~10", Session.Label(output, "JourneyRankAwardInterface/panel/m_objGrids/001/m_labelRankNum"));
+
+                output = session.Send("click JourneyRankAwardInterface/btn_return", "click JourneyRankInterface/btn_legion", "wait 1", "click JourneyRankInterface/btn_awards", "wait 1", "show");
+                Assert.Equal("Dawn Watch", Session.Label(output, "JourneyRankInterface/panel/m_objGrids/000/m_labelName"));
+                Assert.Equal("1~3", Session.Label(output, "JourneyLegionAwardInterface/panel/m_objGrids/000/m_labelRankNum"));
+
+                output = session.Send("click JourneyLegionAwardInterface/btn_return", "click JourneyRankInterface/btn_back", "wait 1", "click JourneyInterface/btn_friend_contribution", "wait 1", "show",
+                    "click FriendContribution/btn_back", "wait 1", "click JourneyInterface/btn_detail", "wait 1", "click JourneyShow/btn_rules", "wait 1", "show");
+                Assert.Equal("15", Session.Label(output, "FriendContribution/m_objGrids/00000/m_labelContributePoitn"));
+                Assert.Equal("8000/10000", Session.Label(output, "JourneyShow/m_labelAttack"));
+                Assert.Equal("Ash Imp", Session.Label(output, "JourneyShow/JourneyRule(Clone)/m_ItemGrid/001/m_strlabelHint"));
+
+                output = session.Send("click JourneyShow/JourneyRule(Clone)/btn_close", "click JourneyShow/cd/btn_buy_time", "wait 1", "show", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Clear the cooldown for 150 gems?", Session.Label(output, "AgreeCancelRechargeBoxPrefab/m_pobjLabel"));
+                Assert.Contains("ClearCDTime", session.Ops);
+                Assert.Equal("Not enough gems.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.StartsWith("00:0", Session.Label(output, "JourneyShow/cd/m_labelCDTime/m_labelTimeTxt"));
+                Assert.NotEqual("00:00:00", Session.Label(output, "JourneyShow/cd/m_labelCDTime/m_labelTimeTxt"));
+                session.Close();
+            }
+        }
+            [Fact]
+        public void DevilTrialsBuffShopRanksTeamsAndTheOldTrial()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_new_devil_trials", "wait 1", "show",
+                    "click DevilTrialsInterface/btn_buff", "wait 1", "click BuffStatusInterface/buffs0/btnExchange", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show" }));
+                Assert.Equal("Sky Paladin", Session.Label(output, "DevilTrialsInterface/txt_devilName"));
+                Assert.Equal("4200/6000", Session.Label(output, "DevilTrialsInterface/txt_powerValue"));
+                Assert.Equal("11", session.Form("ExchangeGian")["GianId"]);
+                Assert.Equal("70", Session.Label(output, "BuffStatusInterface/cash"));
+                Assert.Contains("BuffStatusInterface/btn_buff/bg", output);
+
+                output = session.Send("click BuffStatusInterface/btn_return", "wait 1", "click DevilTrialsInterface/btn_exchange", "wait 1",
+                    "click DevilTrialsShopInterface/cards0/exchange", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Exchanged.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("200", Session.Label(output, "DevilTrialsShopInterface/slzzCoin"));
+                Assert.Equal("0 left", Session.Label(output, "DevilTrialsShopInterface/cards0/exchangeNum"));
+
+                output = session.Send("click AlphaBoxPrefab", "click DevilTrialsShopInterface/cards1/exchange", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("8", session.Form("BuyGoods")["GoodsId"]);
+                Assert.Equal("Not enough glory evidence.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("200", Session.Label(output, "DevilTrialsShopInterface/slzzCoin"));
+
+                output = session.Send("click AlphaBoxPrefab", "click DevilTrialsShopInterface/btn_return", "wait 1", "click DevilTrialsInterface/btn_rank", "wait 1", "show",
+                    "click DevilTrialsRanks/btn_awards", "wait 1", "show", "click RankDevilTrialsAwards/btn_back", "click DevilTrialsRanks/btn_return", "wait 1",
+                    "click DevilTrialsInterface/btn_lineUp", "wait 1", "show", "click DevilTrialsConfigure/btn_edit_card", "wait 2",
+                    "click DevilSetCardRune/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "click DevilSetCardRune/btn_save", "wait 1", "show");
+                Assert.Equal("98000", Session.Label(output, "DevilTrialsRanks/m_objGrids/000/m_labelDamageHp"));
+                Assert.Equal("2~10", Session.Label(output, "RankDevilTrialsAwards/m_Cycle/m_objGrids/001/m_labelRankNum"));
+                Assert.Equal("Stone Skin", Session.Label(output, "DevilTrialsConfigure/runes/slot0/m_transRuneParent/RuneHead(Clone)/label_name"));
+                Assert.Equal("1001_1002", session.Form("SetUserCardGroup")["CardIds"]);
+                Assert.Equal("DevilTrialsConfigure", Session.TopWindow(output));
+                Assert.Equal("Forest Archer", Session.Label(output, "DevilTrialsConfigure/cards/slot1/m_transCardParent/CardSmall(Clone)/label_name"));
+
+                output = session.Send("click DevilTrialsConfigure/btn_back", "wait 1", "click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_devil_trials", "wait 1", "show");
+                Assert.Contains("Default", session.Server.Requests.Where(r => r.Path == "/bosstower.php").Select(r => r.Op));
+                Assert.Equal("240", Session.Label(output, "DevilTrialsInterface/txt_slzzNum"));
+                Assert.Equal("Bone Warlock", Session.Label(output, "DevilTrialsInterface/txt_devilName"));
+                session.Close();
+            }
+        }
+    }
+}
