@@ -83,7 +83,8 @@ namespace Start
 
         /// <summary>
         /// The active object at PATH under the UI camera, without making missing children; where siblings
-        /// share a name (copies of one template), the first whose subtree holds the rest of the path.
+        /// share a name (copies of one template), the first whose subtree holds the rest of the path, or
+        /// with `name#N` the N-th active one of them (from 0).
         /// </summary>
         public GameObject FindPath(string path)
         {
@@ -97,16 +98,28 @@ namespace Start
             {
                 return current.gameObject;
             }
+            string name = names[index];
+            int hash = name.LastIndexOf('#');
+            int nth;
+            if (hash <= 0 || !int.TryParse(name.Substring(hash + 1), out nth))
+            {
+                nth = -1;
+            }
+            else
+            {
+                name = name.Substring(0, hash);
+            }
             for (int i = 0; i < current.childCount; i++)
             {
                 Transform child = current.GetChild(i);
-                if (child.name == names[index] && child.gameObject.activeInHierarchy)
+                if (child.name != name || !child.gameObject.activeInHierarchy || (nth >= 0 && nth-- > 0))
                 {
-                    GameObject found = FindPath(child, names, index + 1);
-                    if (found != null)
-                    {
-                        return found;
-                    }
+                    continue;
+                }
+                GameObject found = FindPath(child, names, index + 1);
+                if (found != null || nth == 0)
+                {
+                    return found;
                 }
             }
             return null;

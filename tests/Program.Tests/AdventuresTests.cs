@@ -8,7 +8,7 @@ namespace Program.Tests
     {
         static readonly string[] Login = LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick);
 
-        internal static readonly string[] DungeonFromTasks = { "click MainInterface/btn_task", "wait 1", "click Dailytasks/mTaskParent/taskItemPre(Clone)/btn_go", "wait 1" };
+        internal static readonly string[] DungeonFromTasks = { "click MainInterface/btn_task", "wait 1", "click Dailytasks/mTaskParent/taskItemPre(Clone)#2/mBtns0", "wait 1" };
 
         [Fact]
         public void DungeonFloorsSweepRageBuffAndRanks()
