@@ -1,0 +1,67 @@
+using System.Linq;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class ArenaTests
+    {
+        static readonly string[] Login = LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick);
+
+        [Fact]
+        public void ArenaRankBattleFreeBattleAndATournamentLockedByLevel()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_arena", "wait 1", "click Arena/btn_rank_battle", "wait 1", "click RankBattle/btn_record", "wait 1", "show");
+                Assert.Equal("BattleRecordsInterface", Session.TopWindow(output));
+                Assert.Equal("Ragna", Session.Label(output, "RankBattle/m_objGrids/000/m_labelName"));
+                Assert.Equal("77%", Session.Label(output, "RankBattle/m_objGrids/000/m_labelRate"));
+                Assert.Equal("120", Session.Label(output, "RankBattle/m_objMyRank"));
+                Assert.Equal("Milla", Session.Label(output, "BattleRecordsInterface/m_objGrids/000/m_labelName"));
+
+                output = session.Send("click BattleRecordsInterface/btn_back", "click RankBattle/btn_rank", "wait 1", "show", "click RankInterface/btn_awards", "wait 1", "show");
+                Assert.Equal("Kaede", Session.Label(output, "RankInterface/m_objGrids/000/m_labelName"));
+                Assert.Equal("x 500", Session.Label(output, "RankBattleAwards/m_Cycle/m_objGrids/000/m_lblAwardCount"));
+                Assert.Equal("2~10", Session.Label(output, "RankBattleAwards/m_Cycle/m_objGrids/001/m_labelRankNum"));
+
+                output = session.Send("click RankBattleAwards/btn_back", "click RankInterface/btn_back", "click RankBattle/btn_back", "click Arena/btn_free_battle", "wait 1", "show");
+                Assert.Equal("FreeBattle", Session.TopWindow(output));
+                Assert.Equal("Sela", Session.Label(output, "FreeBattle/m_objGrids/001/m_labelName"));
+
+                output = session.Send("click FreeBattle/btn_back", "click Arena/btn_melee", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1", "show");
+                Assert.Equal("Kaede", Session.Label(output, "TournamentMainInterface/m_labelNameCoin"));
+                Assert.Equal("The tournament opens at level 15.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("Apply", session.Ops);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void TournamentSignUpDealsTheCardsAndTheRankSeasonShowsItsRivals()
+        {
+            using (Session session = new Session())
+            {
+                session.Server.SetLevel("alice", 15);
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_arena", "wait 1", "click Arena/btn_melee", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1",
+                    "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("LV.15", Session.Label(output, "MainInterface/m_pobjLvLabel"));
+                Assert.Equal("1", session.Form("Apply")["type"]);
+                Assert.Equal("ChangeCardsInterface", Session.TopWindow(output));
+                Assert.Equal("Iron Knight", Session.Label(output, "ChangeCardsInterface/m_UIGrid/m_StoreCard(Clone)/m_labelName"));
+                Assert.Equal("4000", Session.Label(output, "ChangeCardsInterface/m_labelCoins"));
+
+                output = session.Send("click ChangeCardsInterface/btn_return", "click TournamentMainInterface/btn_back", "click Arena/btn_back", "click MainInterface/btn_rank_season", "wait 1",
+                    "click RankBattleSeason/btn_rank", "wait 1", "show");
+                Assert.Equal("Talia", Session.Label(output, "RankBattleSeason/m_objGrids/000/m_labelName"));
+                Assert.Equal("5", Session.Label(output, "RankBattleSeason/m_objBattleCnt"));
+                Assert.Equal("Kaede", Session.Label(output, "RankBattleSeasionList/m_objGrids/000/m_labelName"));
+                Assert.Equal("1", session.Form("GetRank")["Type"]);
+                session.Close();
+            }
+        }
+    }
+}
