@@ -63,5 +63,35 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void ArenaKingWarnsOfSkillessCardsThenFindsOpponentsRanksAndRecords()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_compete", "wait 2", "click ArenakingArenaHall/btn_get_opponent", "wait 1", "show");
+                Assert.Equal("ArenakingArenaHall", Session.TopWindow(output));
+                Assert.Equal("100", Session.Label(output, "ArenakingArenaHall/m_LabelCash"));
+                Assert.Equal("A card in this deck has no skill set. Look for an opponent anyway?", Session.Label(output, "AgreeCancelBoxPrefab/info"));
+
+                output = session.Send("click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click GetOpponent/m_gridParent/_2", "show");
+                Assert.Equal("GetOpponent", Session.TopWindow(output));
+                Assert.Equal("Hald", Session.Label(output, "GetOpponent/m_gridParent/_2/m_labelName"));
+                Assert.Equal("X5000", Session.Label(output, "GetOpponent/m_Value"));
+                Assert.Contains("GetOpponent/m_gridParent/_2/m_objSelect", output);
+
+                output = session.Send("click GetOpponent/btn_rank", "wait 1", "click ArenakingRank/btn_all_war_zones", "wait 1", "click ArenakingAllWarZone/btn_awards", "wait 1", "show");
+                Assert.Equal("Kaede", Session.Label(output, "ArenakingRank/m_DynamisObj/m_objGrids/000/m_labelName"));
+                Assert.Equal("1~10", Session.Label(output, "ArenakingRankAwards/m_Rankparent/000/m_labelRankNum"));
+                Assert.Contains("OpenZoneInfo", session.Ops);
+
+                output = session.Send("click ArenakingRankAwards/btn_back", "click ArenakingAllWarZone/btn_back", "click ArenakingRank/btn_back", "click GetOpponent/btn_revenge", "wait 1", "show");
+                Assert.Equal("ArenakingRevengeList", Session.TopWindow(output));
+                Assert.Equal("Hald", Session.Label(output, "ArenakingRevengeList/m_DynamisObj/m_objGrids/000/m_labelName"));
+                session.Close();
+            }
+        }
     }
 }
