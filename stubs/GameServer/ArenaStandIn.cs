@@ -7,14 +7,27 @@ namespace GameServerStandIns
 {
     public partial class GameServerStandIn
     {
-        readonly Dictionary<string, int> m_dictLevels = new Dictionary<string, int>();
+        readonly Dictionary<string, Dictionary<string, string>> m_dictUserInfo = new Dictionary<string, Dictionary<string, string>>();
 
         /// <summary>A test's own call: the account of this name plays at this level from its next user info on.</summary>
         public void SetLevel(string userName, int level)
         {
+            SetUserInfo(userName, "Level", level.ToString());
+        }
+
+        /// <summary>A test's own call: the account of this name holds a paid month card (a card user) until the given day.</summary>
+        public void SetMonthCard(string userName, string until)
+        {
+            SetUserInfo(userName, "OnCard", until);
+        }
+
+        void SetUserInfo(string userName, string key, string value)
+        {
             lock (m_objLock)
             {
-                m_dictLevels[userName] = level;
+                if (!m_dictUserInfo.TryGetValue(userName, out Dictionary<string, string> values))
+                    m_dictUserInfo[userName] = values = new Dictionary<string, string>();
+                values[key] = value;
             }
         }
 
@@ -26,8 +39,9 @@ namespace GameServerStandIns
             if (folder == "user" && op == "GetUserinfo")
             {
                 Account account = m_dictAccounts.Values.FirstOrDefault(a => m_dictPlayers.TryGetValue(a.Uid, out Player p) && p == player);
-                if (account != null && m_dictLevels.TryGetValue(account.UserName, out int level))
-                    Own(player, "user/GetUserinfo")["data"]["Level"] = level.ToString();
+                if (account != null && m_dictUserInfo.TryGetValue(account.UserName, out Dictionary<string, string> values))
+                    foreach (KeyValuePair<string, string> kv in values)
+                        Own(player, "user/GetUserinfo")["data"][kv.Key] = kv.Value;
             }
             return null;
         }

@@ -93,5 +93,45 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void BossWarShowsTheBossJoinsTheFightRanksAndHonourAwardsAndAutoBattleNeedsAMonthCard()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_boss_war", "wait 2", "click BossWar/m_pobjButtonAutoBattle", "wait 1", "show");
+                Assert.Equal("64000/100000", Session.Label(output, "BossWar/m_labelHP"));
+                Assert.Equal("120", Session.Label(output, "BossWar/m_labelMyHonor"));
+                Assert.Equal("Auto battle is for month card holders.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click BossWar/btn_ranking", "wait 1", "click BossWarRanks/btn_awards", "wait 1", "show");
+                Assert.Equal("Kaede", Session.Label(output, "BossWarRanks/m_Rankparent/Rank_0/m_labelName"));
+                Assert.Equal("0-100", Session.Label(output, "BossHonorAwards/m_Rankparent/0000000003/m_labelRankNum"));
+
+                output = session.Send("click BossHonorAwards/btn_back", "click BossWarRanks/btn_back", "wait 1", "click BossWar/btn_fight", "wait 1", "show");
+                Assert.Equal("Fight", session.Ops.Last(op => op == "Fight" || op == "GetBoss"));
+                Assert.Contains(Session.Label(output, "BossWar/m_TimeCount/m_labelTimeTxt"), new[] { "00:01:00", "00:00:59", "00:00:58" });
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void AutoBossFightsForAMonthCardHolderAndShowsTheResult()
+        {
+            using (Session session = new Session())
+            {
+                session.Server.SetMonthCard("alice", "2099-01-01 00:00:00");
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_boss_war", "wait 2", "click BossWar/m_pobjButtonAutoBattle", "wait 1", "click AutoBossInterface/btn_start", "wait 2", "show");
+                Assert.Equal("AutoBossInterface", Session.TopWindow(output));
+                Assert.Contains("GetFightData", session.Ops);
+                Assert.Equal("800", Session.Label(output, "AutoBossInterface/m_pobjBattleList/0001/m_pobjCoins"));
+                Assert.Equal("35", Session.Label(output, "AutoBossInterface/m_pobjBattleList/0001/m_pobjHonor"));
+                session.Close();
+            }
+        }
     }
 }
