@@ -8,6 +8,7 @@ namespace GameServerStandIns
     public partial class GameServerStandIn
     {
         readonly Dictionary<string, Dictionary<string, string>> m_dictUserInfo = new Dictionary<string, Dictionary<string, string>>();
+        readonly HashSet<string> m_setThiefFinders = new HashSet<string>();
 
         /// <summary>A test's own call: the account of this name plays at this level from its next user info on.</summary>
         public void SetLevel(string userName, int level)
@@ -19,6 +20,15 @@ namespace GameServerStandIns
         public void SetMonthCard(string userName, string until)
         {
             SetUserInfo(userName, "OnCard", until);
+        }
+
+        /// <summary>A test's own call: the account of this name has found thieves (its thief list answers from arena/GetThieves_found).</summary>
+        public void FindThieves(string userName)
+        {
+            lock (m_objLock)
+            {
+                m_setThiefFinders.Add(userName);
+            }
         }
 
         void SetUserInfo(string userName, string key, string value)
@@ -36,13 +46,16 @@ namespace GameServerStandIns
         {
             if (player == null)
                 return null;
-            if (folder == "user" && op == "GetUserinfo")
+            Account account = m_dictAccounts.Values.FirstOrDefault(a => m_dictPlayers.TryGetValue(a.Uid, out Player p) && p == player);
+            if (account == null)
+                return null;
+            if (folder == "user" && op == "GetUserinfo" && m_dictUserInfo.TryGetValue(account.UserName, out Dictionary<string, string> values))
             {
-                Account account = m_dictAccounts.Values.FirstOrDefault(a => m_dictPlayers.TryGetValue(a.Uid, out Player p) && p == player);
-                if (account != null && m_dictUserInfo.TryGetValue(account.UserName, out Dictionary<string, string> values))
-                    foreach (KeyValuePair<string, string> kv in values)
-                        Own(player, "user/GetUserinfo")["data"][kv.Key] = kv.Value;
+                foreach (KeyValuePair<string, string> kv in values)
+                    Own(player, "user/GetUserinfo")["data"][kv.Key] = kv.Value;
             }
+            if (folder == "arena" && op == "GetThieves" && m_setThiefFinders.Contains(account.UserName))
+                return Load("arena/GetThieves_found").ToJsonString();
             return null;
         }
     }
