@@ -872,6 +872,11 @@ public class MainInterface : UIWindow
         UISystem.Instance.CreateWindow("GUI/Arena/RankBattle/RankBattleSeason");
     }
 
+    void OnClickCompettionSeason()
+    {
+        UISystem.Instance.CreateWindow("GUI/CompettionSeason/CompettionSeason");
+    }
+
     void OnClickSecretLand()
     {
         UISystem.Instance.CreateWindow("GUI/RuinExplorers/RuinExplorers");

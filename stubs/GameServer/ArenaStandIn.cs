@@ -56,6 +56,14 @@ namespace GameServerStandIns
             }
             if (folder == "arena" && op == "GetThieves" && m_setThiefFinders.Contains(account.UserName))
                 return Load("arena/GetThieves_found").ToJsonString();
+            if (folder == "seasonmapstage" && op == "ReceivePointAward" && form.TryGetValue("ReceivePoint", out string point))
+            {
+                JsonObject awards = (JsonObject)Own(player, "seasonmapstage/PointAward")["data"];
+                if (!(awards["Receive"] is JsonObject receive))
+                    awards["Receive"] = receive = new JsonObject { ["Received"] = new JsonArray() };
+                ((JsonArray)receive["Received"]).Add(point);
+                awards["NoReceive"] = "False";
+            }
             return null;
         }
     }

@@ -150,5 +150,37 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void CompetitionSeasonShowsItsTabsAndAReachedPointAwardIsReceivedOnce()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_compettion_season", "wait 1", "click CompettionSeason/m_objSeasonChallenge/btn_role", "wait 1", "show");
+                Assert.Equal("Season of Embers", Session.Label(output, "CompettionSeason/m_objSeasonChallenge/m_Title"));
+                Assert.Equal("Clear season stages to earn season points.", Session.Label(output, "CommonRole/m_labRule"));
+
+                output = session.Send("click CommonRole/btn_close", "click CompettionSeason/btn_cooperation_power", "wait 1", "click CompettionSeason/m_objCooperationPower/m_gridItem/1/btn_preview", "wait 1", "show");
+                Assert.Equal("Dawn oath", Session.Label(output, "SeasonCampPreview/m_gridItem/1/m_labelName"));
+                Assert.Equal("(Dusk)", Session.Label(output, "CompettionSeason/m_objCooperationPower/m_gridItem/2/campname2"));
+                Assert.Equal("Lv.1/2", Session.Label(output, "CompettionSeason/m_objCooperationPower/m_gridItem/1/m_labelLv"));
+
+                output = session.Send("click SeasonCampPreview/btn_close", "click CompettionSeason/btn_pinnacle", "wait 1", "click CompettionSeason/m_objThePinnacle/btn_rank_awards", "wait 1", "show");
+                Assert.Equal("x 300", Session.Label(output, "SeasonRankAwards/m_objGrids/000/m_lblAwardCount"));
+                Assert.Equal("Not ranked", Session.Label(output, "CompettionSeason/m_objThePinnacle/m_labRank"));
+
+                output = session.Send("click SeasonRankAwards/btn_back", "click CompettionSeason/btn_season_awards", "wait 1", "show", "click CompettionSeason/m_objSeasonAwards/m_gridItem/1/btn_Receive", "wait 1");
+                Assert.Equal("[9ef9ff]150[-]/300", Session.Label(output, "CompettionSeason/m_objSeasonAwards/m_gridItem/1/m_SeasonPoint"));
+                Assert.DoesNotContain("ReceivePointAward", session.Ops);
+
+                output = session.Send("click CompettionSeason/m_objSeasonAwards/m_gridItem/0/btn_Receive", "wait 1", "show");
+                Assert.Equal("100", session.Form("ReceivePointAward")["ReceivePoint"]);
+                Assert.Equal("x5000", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labCount"));
+                Assert.Contains("CompettionSeason/m_objSeasonAwards/m_gridItem/1/m_Received", output);
+                session.Close();
+            }
+        }
     }
 }
