@@ -56,6 +56,20 @@ namespace GameServerStandIns
             }
             if (folder == "arena" && op == "GetThieves" && m_setThiefFinders.Contains(account.UserName))
                 return Load("arena/GetThieves_found").ToJsonString();
+            if (folder == "arena" && (op == "RankFight" || op == "BuyRankTime"))
+            {
+                JsonObject info = (JsonObject)Own(player, "user/GetUserinfo")["data"];
+                int times = int.Parse(info["RankTimes"].ToString());
+                int cash = int.Parse(info["Cash"].ToString());
+                int price = int.Parse(Load("arena/GetRankCompetitors")["data"]["Cash"].ToString());
+                if (op == "RankFight" && times <= 0)
+                    return Load("arena/RankFight_none").ToJsonString();
+                if (op == "BuyRankTime" && cash < price)
+                    return Load("arena/BuyRankTime_short").ToJsonString();
+                info["RankTimes"] = (op == "RankFight" ? times - 1 : times + 1).ToString();
+                if (op == "BuyRankTime")
+                    info["Cash"] = (cash - price).ToString();
+            }
             if (folder == "seasonmapstage" && op == "ReceivePointAward" && form.TryGetValue("ReceivePoint", out string point))
             {
                 JsonObject awards = (JsonObject)Own(player, "seasonmapstage/PointAward")["data"];
