@@ -70,6 +70,8 @@ namespace GameServerStandIns
                 if (op == "BuyRankTime")
                     info["Cash"] = (cash - price).ToString();
             }
+            if (folder == "arena" && (op == "RankFight" || op == "FreeFight"))
+                Own(player, op == "RankFight" ? "arena/GetRankCompetitors" : "arena/GetCompetitors")["data"]["Countdown"] = 600;
             if (folder == "seasonmapstage" && op == "ReceivePointAward" && form.TryGetValue("ReceivePoint", out string point))
             {
                 JsonObject awards = (JsonObject)Own(player, "seasonmapstage/PointAward")["data"];

@@ -26,7 +26,11 @@ namespace Program.Tests
                 Assert.Equal("x 500", Session.Label(output, "RankBattleAwards/m_Cycle/m_objGrids/000/m_lblAwardCount"));
                 Assert.Equal("2~10", Session.Label(output, "RankBattleAwards/m_Cycle/m_objGrids/001/m_labelRankNum"));
 
-                output = session.Send("click RankBattleAwards/btn_back", "click RankInterface/btn_back", "click RankBattle/btn_back", "click Arena/btn_free_battle", "wait 1", "show");
+                output = session.Send("click RankBattleAwards/btn_back", "click RankInterface/btn_back", "click RankBattle/btn_add_count", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("1", Session.Label(output, "RankBattle/m_objBattleCnt"));
+                Assert.Equal(1, session.Ops.Count(op => op == "BuyRankTime"));
+
+                output = session.Send("click RankBattle/btn_back", "click Arena/btn_free_battle", "wait 1", "show");
                 Assert.Equal("FreeBattle", Session.TopWindow(output));
                 Assert.Equal("Sela", Session.Label(output, "FreeBattle/m_objGrids/001/m_labelName"));
 
