@@ -22,7 +22,7 @@ namespace Program.Tests
                 Assert.Equal("Milla", Session.Label(output, "BattleRecordsInterface/m_objGrids/000/m_labelName"));
 
                 output = session.Send("click BattleRecordsInterface/btn_back", "click RankBattle/btn_rank", "wait 1", "show", "click RankInterface/btn_awards", "wait 1", "show");
-                Assert.Equal("Kaede", Session.Label(output, "RankInterface/m_objGrids/000/m_labelName"));
+                Assert.Equal("Kaede", Session.Label(output, "RankInterface/scroll/grid/000/m_labelName"));
                 Assert.Equal("x 500", Session.Label(output, "RankBattleAwards/m_Cycle/m_objGrids/000/m_lblAwardCount"));
                 Assert.Equal("2~10", Session.Label(output, "RankBattleAwards/m_Cycle/m_objGrids/001/m_labelRankNum"));
 
@@ -38,6 +38,14 @@ namespace Program.Tests
                 Assert.Equal("Kaede", Session.Label(output, "TournamentMainInterface/m_labelNameCoin"));
                 Assert.Equal("The tournament opens at level 15.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.DoesNotContain("Apply", session.Ops);
+
+                output = session.Send("click AlphaBoxPrefab", "click TournamentMainInterface/btn_check_in_cash", "wait 1", "click TournamentInfoInterface/btn_my_games", "wait 1",
+                    "click DetailGamesInterface/btn_games", "wait 1", "show");
+                Assert.Equal("2", session.Form("GetRecord")["type"]);
+                Assert.Equal("Brom", Session.Label(output, "TournamentInfoInterface/m_labelName"));
+                Assert.Equal("Winners' group", Session.Label(output, "TournamentInfoInterface/m_strLabelStatus"));
+                Assert.Equal("Brom", Session.Label(output, "DetailGamesInterface/scroll/grid/000/m_labelRightName"));
+                Assert.Equal("Milla", Session.Label(output, "FriendGamesInterface/scroll/grid/000/m_labelName"));
                 session.Close();
             }
         }
@@ -62,7 +70,7 @@ namespace Program.Tests
                     "click RankBattleSeason/btn_rank", "wait 1", "show");
                 Assert.Equal("Talia", Session.Label(output, "RankBattleSeason/m_objGrids/000/m_labelName"));
                 Assert.Equal("5", Session.Label(output, "RankBattleSeason/m_objBattleCnt"));
-                Assert.Equal("Kaede", Session.Label(output, "RankBattleSeasionList/m_objGrids/000/m_labelName"));
+                Assert.Equal("Kaede", Session.Label(output, "RankBattleSeasionList/scroll/grid/000/m_labelName"));
                 Assert.Equal("1", session.Form("GetRank")["Type"]);
                 session.Close();
             }
