@@ -72,6 +72,8 @@ namespace GameServerStandIns
             }
             if (folder == "arena" && (op == "RankFight" || op == "FreeFight"))
                 Own(player, op == "RankFight" ? "arena/GetRankCompetitors" : "arena/GetCompetitors")["data"]["Countdown"] = 600;
+            if (folder == "melee" && op == "Apply" && form.TryGetValue("type", out string type))
+                Own(player, "melee/GetInfo")["data"][type == "1" ? "coins" : "cash"]["isApply"] = "2";
             if (folder == "seasonmapstage" && op == "ReceivePointAward" && form.TryGetValue("ReceivePoint", out string point))
             {
                 JsonObject awards = (JsonObject)Own(player, "seasonmapstage/PointAward")["data"];

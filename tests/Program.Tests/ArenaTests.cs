@@ -66,7 +66,12 @@ namespace Program.Tests
                 Assert.Equal("Iron Knight", Session.Label(output, "ChangeCardsInterface/m_UIGrid/m_StoreCard(Clone)/m_labelName"));
                 Assert.Equal("4000", Session.Label(output, "ChangeCardsInterface/m_labelCoins"));
 
-                output = session.Send("click ChangeCardsInterface/btn_return", "click TournamentMainInterface/btn_back", "click Arena/btn_back", "click MainInterface/btn_rank_season", "wait 1",
+                output = session.Send("click ChangeCardsInterface/btn_return", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1", "click TournamentCardGroupInterface/btn_back", "wait 1", "show");
+                Assert.Equal("1", session.Server.Requests.Last(r => r.Op == "GetCardGroup" && r.Path.Contains("melee")).Form["type"]);
+                Assert.Equal("1200", Session.Label(output, "TournamentCardGroupInterface/m_labelHeroHP"));
+                Assert.Equal("Set your tournament deck before leaving.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click MainInterface/btn_rank_season", "wait 1",
                     "click RankBattleSeason/btn_rank", "wait 1", "show");
                 Assert.Equal("Talia", Session.Label(output, "RankBattleSeason/m_objGrids/000/m_labelName"));
                 Assert.Equal("5", Session.Label(output, "RankBattleSeason/m_objBattleCnt"));
