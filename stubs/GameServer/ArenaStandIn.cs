@@ -1,4 +1,4 @@
-// Part of the game-server stand-in (not rebuilt): the arena area's operations that change a player's values, and a test's own level setting.
+// Part of the game-server stand-in (not rebuilt): the arena area's operations that change a player's values (rank fights and their purchase, cooldowns, tournament sign-up, season point awards), and a test's own settings (level, month card, thieves found).
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
