@@ -268,6 +268,8 @@ namespace GameServerStandIns
                     return social;
                 if (Adventures(player, folder, op, form) is string adventures)
                     return adventures;
+                if (Arena(player, folder, op, form) is string arena)
+                    return arena;
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)

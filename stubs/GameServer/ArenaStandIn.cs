@@ -1,0 +1,88 @@
+// Part of the game-server stand-in (not rebuilt): the arena area's operations that change a player's values (rank fights and their purchase, cooldowns, tournament sign-up, season point awards), and a test's own settings (level, month card, thieves found).
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIns
+{
+    public partial class GameServerStandIn
+    {
+        readonly Dictionary<string, Dictionary<string, string>> m_dictUserInfo = new Dictionary<string, Dictionary<string, string>>();
+        readonly HashSet<string> m_setThiefFinders = new HashSet<string>();
+
+        /// <summary>A test's own call: the account of this name plays at this level from its next user info on.</summary>
+        public void SetLevel(string userName, int level)
+        {
+            SetUserInfo(userName, "Level", level.ToString());
+        }
+
+        /// <summary>A test's own call: the account of this name holds a paid month card (a card user) until the given day.</summary>
+        public void SetMonthCard(string userName, string until)
+        {
+            SetUserInfo(userName, "OnCard", until);
+        }
+
+        /// <summary>A test's own call: the account of this name has found thieves (its thief list answers from arena/GetThieves_found).</summary>
+        public void FindThieves(string userName)
+        {
+            lock (m_objLock)
+            {
+                m_setThiefFinders.Add(userName);
+            }
+        }
+
+        void SetUserInfo(string userName, string key, string value)
+        {
+            lock (m_objLock)
+            {
+                if (!m_dictUserInfo.TryGetValue(userName, out Dictionary<string, string> values))
+                    m_dictUserInfo[userName] = values = new Dictionary<string, string>();
+                values[key] = value;
+            }
+        }
+
+        /// <summary>Answers an arena-area operation that changes values; null lets the data files answer.</summary>
+        string Arena(Player player, string folder, string op, Dictionary<string, string> form)
+        {
+            if (player == null)
+                return null;
+            Account account = m_dictAccounts.Values.FirstOrDefault(a => m_dictPlayers.TryGetValue(a.Uid, out Player p) && p == player);
+            if (account == null)
+                return null;
+            if (folder == "user" && op == "GetUserinfo" && m_dictUserInfo.TryGetValue(account.UserName, out Dictionary<string, string> values))
+            {
+                foreach (KeyValuePair<string, string> kv in values)
+                    Own(player, "user/GetUserinfo")["data"][kv.Key] = kv.Value;
+            }
+            if (folder == "arena" && op == "GetThieves" && m_setThiefFinders.Contains(account.UserName))
+                return Load("arena/GetThieves_found").ToJsonString();
+            if (folder == "arena" && (op == "RankFight" || op == "BuyRankTime"))
+            {
+                JsonObject info = (JsonObject)Own(player, "user/GetUserinfo")["data"];
+                int times = int.Parse(info["RankTimes"].ToString());
+                int cash = int.Parse(info["Cash"].ToString());
+                int price = int.Parse(Load("arena/GetRankCompetitors")["data"]["Cash"].ToString());
+                if (op == "RankFight" && times <= 0)
+                    return Load("arena/RankFight_none").ToJsonString();
+                if (op == "BuyRankTime" && cash < price)
+                    return Load("arena/BuyRankTime_short").ToJsonString();
+                info["RankTimes"] = (op == "RankFight" ? times - 1 : times + 1).ToString();
+                if (op == "BuyRankTime")
+                    info["Cash"] = (cash - price).ToString();
+            }
+            if (folder == "arena" && (op == "RankFight" || op == "FreeFight"))
+                Own(player, op == "RankFight" ? "arena/GetRankCompetitors" : "arena/GetCompetitors")["data"]["Countdown"] = 600;
+            if (folder == "melee" && op == "Apply" && form.TryGetValue("type", out string type))
+                Own(player, "melee/GetInfo")["data"][type == "1" ? "coins" : "cash"]["isApply"] = "2";
+            if (folder == "seasonmapstage" && op == "ReceivePointAward" && form.TryGetValue("ReceivePoint", out string point))
+            {
+                JsonObject awards = (JsonObject)Own(player, "seasonmapstage/PointAward")["data"];
+                if (!(awards["Receive"] is JsonObject receive))
+                    awards["Receive"] = receive = new JsonObject { ["Received"] = new JsonArray() };
+                ((JsonArray)receive["Received"]).Add(point);
+                awards["NoReceive"] = "False";
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,203 @@
+using System.Linq;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class ArenaTests
+    {
+        static readonly string[] Login = LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick);
+
+        [Fact]
+        public void ArenaRankBattleFreeBattleAndATournamentLockedByLevel()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_arena", "wait 1", "click Arena/btn_rank_battle", "wait 1", "click RankBattle/btn_record", "wait 1", "show");
+                Assert.Equal("BattleRecordsInterface", Session.TopWindow(output));
+                Assert.Equal("Ragna", Session.Label(output, "RankBattle/m_objGrids/000/m_labelName"));
+                Assert.Equal("77%", Session.Label(output, "RankBattle/m_objGrids/000/m_labelRate"));
+                Assert.Equal("120", Session.Label(output, "RankBattle/m_objMyRank"));
+                Assert.Equal("Milla", Session.Label(output, "BattleRecordsInterface/m_objGrids/000/m_labelName"));
+
+                output = session.Send("click BattleRecordsInterface/btn_back", "click RankBattle/btn_rank", "wait 1", "show", "click RankInterface/btn_awards", "wait 1", "show");
+                Assert.Equal("Kaede", Session.Label(output, "RankInterface/scroll/grid/000/m_labelName"));
+                Assert.Equal("x 500", Session.Label(output, "RankBattleAwards/m_Cycle/m_objGrids/000/m_lblAwardCount"));
+                Assert.Equal("2~10", Session.Label(output, "RankBattleAwards/m_Cycle/m_objGrids/001/m_labelRankNum"));
+
+                output = session.Send("click RankBattleAwards/btn_back", "click RankInterface/btn_back", "click RankBattle/btn_add_count", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("1", Session.Label(output, "RankBattle/m_objBattleCnt"));
+                Assert.Equal(1, session.Ops.Count(op => op == "BuyRankTime"));
+
+                output = session.Send("click RankBattle/btn_back", "click Arena/btn_free_battle", "wait 1", "show");
+                Assert.Equal("FreeBattle", Session.TopWindow(output));
+                Assert.Equal("Sela", Session.Label(output, "FreeBattle/m_objGrids/001/m_labelName"));
+
+                output = session.Send("click FreeBattle/btn_back", "click Arena/btn_melee", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1", "show");
+                Assert.Equal("Kaede", Session.Label(output, "TournamentMainInterface/m_labelNameCoin"));
+                Assert.Equal("The tournament opens at level 15.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("Apply", session.Ops);
+
+                output = session.Send("click AlphaBoxPrefab", "click TournamentMainInterface/btn_check_in_cash", "wait 1", "click TournamentInfoInterface/btn_my_games", "wait 1",
+                    "click DetailGamesInterface/btn_games", "wait 1", "show");
+                Assert.Equal("2", session.Form("GetRecord")["type"]);
+                Assert.Equal("Brom", Session.Label(output, "TournamentInfoInterface/m_labelName"));
+                Assert.Equal("Winners' group", Session.Label(output, "TournamentInfoInterface/m_strLabelStatus"));
+                Assert.Equal("Brom", Session.Label(output, "DetailGamesInterface/scroll/grid/000/m_labelRightName"));
+                Assert.Equal("Milla", Session.Label(output, "FriendGamesInterface/scroll/grid/000/m_labelName"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void TournamentSignUpDealsTheCardsAndTheRankSeasonShowsItsRivals()
+        {
+            using (Session session = new Session())
+            {
+                session.Server.SetLevel("alice", 15);
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_arena", "wait 1", "click Arena/btn_melee", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1",
+                    "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("LV.15", Session.Label(output, "MainInterface/m_pobjLvLabel"));
+                Assert.Equal("1", session.Form("Apply")["type"]);
+                Assert.Equal("ChangeCardsInterface", Session.TopWindow(output));
+                Assert.Equal("Iron Knight", Session.Label(output, "ChangeCardsInterface/m_UIGrid/m_StoreCard(Clone)/m_labelName"));
+                Assert.Equal("4000", Session.Label(output, "ChangeCardsInterface/m_labelCoins"));
+
+                output = session.Send("click ChangeCardsInterface/btn_return", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1", "click TournamentCardGroupInterface/btn_back", "wait 1", "show");
+                Assert.Equal("1", session.Server.Requests.Last(r => r.Op == "GetCardGroup" && r.Path.Contains("melee")).Form["type"]);
+                Assert.Equal("1200", Session.Label(output, "TournamentCardGroupInterface/m_labelHeroHP"));
+                Assert.Equal("Set your tournament deck before leaving.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click MainInterface/btn_rank_season", "wait 1",
+                    "click RankBattleSeason/btn_rank", "wait 1", "show");
+                Assert.Equal("Talia", Session.Label(output, "RankBattleSeason/m_objGrids/000/m_labelName"));
+                Assert.Equal("5", Session.Label(output, "RankBattleSeason/m_objBattleCnt"));
+                Assert.Equal("Kaede", Session.Label(output, "RankBattleSeasionList/scroll/grid/000/m_labelName"));
+                Assert.Equal("1", session.Form("GetRank")["Type"]);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void ArenaKingWarnsOfSkillessCardsThenFindsOpponentsRanksAndRecords()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_compete", "wait 2", "click ArenakingArenaHall/btn_get_opponent", "wait 1", "show");
+                Assert.Equal("ArenakingArenaHall", Session.TopWindow(output));
+                Assert.Equal("100", Session.Label(output, "ArenakingArenaHall/m_LabelCash"));
+                Assert.Equal("A card in this deck has no skill set. Look for an opponent anyway?", Session.Label(output, "AgreeCancelBoxPrefab/info"));
+
+                output = session.Send("click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click GetOpponent/m_gridParent/_2", "show");
+                Assert.Equal("GetOpponent", Session.TopWindow(output));
+                Assert.Equal("Hald", Session.Label(output, "GetOpponent/m_gridParent/_2/m_labelName"));
+                Assert.Equal("X5000", Session.Label(output, "GetOpponent/m_Value"));
+                Assert.Contains("GetOpponent/m_gridParent/_2/m_objSelect", output);
+
+                output = session.Send("click GetOpponent/btn_rank", "wait 1", "click ArenakingRank/btn_all_war_zones", "wait 1", "click ArenakingAllWarZone/btn_awards", "wait 1", "show");
+                Assert.Equal("Kaede", Session.Label(output, "ArenakingRank/m_DynamisObj/m_objGrids/000/m_labelName"));
+                Assert.Equal("1~10", Session.Label(output, "ArenakingRankAwards/m_Rankparent/000/m_labelRankNum"));
+                Assert.Contains("OpenZoneInfo", session.Ops);
+
+                output = session.Send("click ArenakingRankAwards/btn_back", "click ArenakingAllWarZone/btn_back", "click ArenakingRank/btn_back", "click GetOpponent/btn_revenge", "wait 1", "show");
+                Assert.Equal("ArenakingRevengeList", Session.TopWindow(output));
+                Assert.Equal("Hald", Session.Label(output, "ArenakingRevengeList/m_DynamisObj/m_objGrids/000/m_labelName"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void BossWarShowsTheBossJoinsTheFightRanksAndHonourAwardsAndAutoBattleNeedsAMonthCard()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_boss_war", "wait 2", "click BossWar/m_pobjButtonAutoBattle", "wait 1", "show");
+                Assert.Equal("64000/100000", Session.Label(output, "BossWar/m_labelHP"));
+                Assert.Equal("120", Session.Label(output, "BossWar/m_labelMyHonor"));
+                Assert.Equal("Auto battle is for month card holders.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click BossWar/btn_ranking", "wait 1", "click BossWarRanks/btn_awards", "wait 1", "show");
+                Assert.Equal("Kaede", Session.Label(output, "BossWarRanks/m_Rankparent/Rank_0/m_labelName"));
+                Assert.Equal("0-100", Session.Label(output, "BossHonorAwards/m_Rankparent/0000000003/m_labelRankNum"));
+
+                output = session.Send("click BossHonorAwards/btn_back", "click BossWarRanks/btn_back", "wait 1", "click BossWar/btn_fight", "wait 1", "show");
+                Assert.Equal("Fight", session.Ops.Last(op => op == "Fight" || op == "GetBoss"));
+                Assert.Contains(Session.Label(output, "BossWar/m_TimeCount/m_labelTimeTxt"), new[] { "00:01:00", "00:00:59", "00:00:58" });
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void AutoBossFightsForAMonthCardHolderAndShowsTheResult()
+        {
+            using (Session session = new Session())
+            {
+                session.Server.SetMonthCard("alice", "2099-01-01 00:00:00");
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_boss_war", "wait 2", "click BossWar/m_pobjButtonAutoBattle", "wait 1", "click AutoBossInterface/btn_start", "wait 2", "show");
+                Assert.Equal("AutoBossInterface", Session.TopWindow(output));
+                Assert.Contains("GetFightData", session.Ops);
+                Assert.Equal("800", Session.Label(output, "AutoBossInterface/m_pobjBattleList/0001/m_pobjCoins"));
+                Assert.Equal("35", Session.Label(output, "AutoBossInterface/m_pobjBattleList/0001/m_pobjHonor"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void ThieveListShowsTheThievesFoundAndOneIsChosenToFight()
+        {
+            using (Session session = new Session())
+            {
+                session.Server.FindThieves("alice");
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_thieve_list", "wait 1", "click ThieveList/m_Thieveparent/Thieve_1", "click ThieveList/btn_fight", "wait 1", "show");
+                Assert.Equal("ThieveList", Session.TopWindow(output));
+                Assert.Equal("Mystic thief", Session.Label(output, "ThieveList/m_Thieveparent/Thieve_0/m_strIDThieveType"));
+                Assert.Equal("[ffff00]1500[-]/5000", Session.Label(output, "ThieveList/m_Thieveparent/Thieve_0/m_labelAttack"));
+                Assert.Equal("5000/5000", Session.Label(output, "ThieveList/m_Thieveparent/Thieve_1/m_labelAttack"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void CompetitionSeasonShowsItsTabsAndAReachedPointAwardIsReceivedOnce()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_compettion_season", "wait 1", "click CompettionSeason/m_objSeasonChallenge/btn_role", "wait 1", "show");
+                Assert.Equal("Season of Embers", Session.Label(output, "CompettionSeason/m_objSeasonChallenge/m_Title"));
+                Assert.Equal("Clear season stages to earn season points.", Session.Label(output, "CommonRole/m_labRule"));
+
+                output = session.Send("click CommonRole/btn_close", "click CompettionSeason/btn_cooperation_power", "wait 1", "click CompettionSeason/m_objCooperationPower/m_gridItem/1/btn_preview", "wait 1", "show");
+                Assert.Equal("Dawn oath", Session.Label(output, "SeasonCampPreview/m_gridItem/1/m_labelName"));
+                Assert.Equal("(Dusk)", Session.Label(output, "CompettionSeason/m_objCooperationPower/m_gridItem/2/campname2"));
+                Assert.Equal("Lv.1/2", Session.Label(output, "CompettionSeason/m_objCooperationPower/m_gridItem/1/m_labelLv"));
+
+                output = session.Send("click SeasonCampPreview/btn_close", "click CompettionSeason/btn_pinnacle", "wait 1", "click CompettionSeason/m_objThePinnacle/btn_rank_awards", "wait 1", "show");
+                Assert.Equal("x 300", Session.Label(output, "SeasonRankAwards/m_objGrids/000/m_lblAwardCount"));
+                Assert.Equal("Not ranked", Session.Label(output, "CompettionSeason/m_objThePinnacle/m_labRank"));
+
+                output = session.Send("click SeasonRankAwards/btn_back", "click CompettionSeason/btn_season_awards", "wait 1", "show", "click CompettionSeason/m_objSeasonAwards/m_gridItem/1/btn_Receive", "wait 1");
+                Assert.Equal("[9ef9ff]150[-]/300", Session.Label(output, "CompettionSeason/m_objSeasonAwards/m_gridItem/1/m_SeasonPoint"));
+                Assert.DoesNotContain("ReceivePointAward", session.Ops);
+
+                output = session.Send("click CompettionSeason/m_objSeasonAwards/m_gridItem/0/btn_Receive", "wait 1", "show");
+                Assert.Equal("100", session.Form("ReceivePointAward")["ReceivePoint"]);
+                Assert.Equal("x5000", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labCount"));
+                Assert.Contains("CompettionSeason/m_objSeasonAwards/m_gridItem/1/m_Received", output);
+                session.Close();
+            }
+        }
+    }
+}
