@@ -8,24 +8,11 @@ namespace GameServerStandIns
 {
     public partial class GameServerStandIn
     {
-        string m_strAdventureLevel;
-
-        /// <summary>A test's own call: from now on every player's user info answers this level (the adventures' level locks).</summary>
-        public void SetPlayerLevel(int level)
-        {
-            lock (m_objLock)
-            {
-                m_strAdventureLevel = level.ToString();
-            }
-        }
-
         /// <summary>Answers an adventure operation that changes the player's values; null lets the data file answer.</summary>
         string Adventures(Player player, string folder, string op, Dictionary<string, string> form)
         {
             if (player == null)
                 return null;
-            if (folder == "user" && op == "GetUserinfo" && m_strAdventureLevel != null)
-                Own(player, "user/GetUserinfo")["data"]["Level"] = m_strAdventureLevel;
             if (folder == "dungeon" && op == "Sweep")
             {
                 Own(player, "dungeon/GetUserDungeon")["data"]["UserDungeon"]["RaidsStatus"] = "1";

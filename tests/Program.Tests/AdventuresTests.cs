@@ -15,7 +15,7 @@ namespace Program.Tests
         {
             using (Session session = new Session())
             {
-                session.Server.SetPlayerLevel(30);
+                session.Server.SetLevel("alice", 30);
                 session.Open();
                 string output = session.Send(LoginTests.Script(Login, DungeonFromTasks, new[] { "show" }));
                 Assert.Equal("DungeonMain", Session.TopWindow(output));
