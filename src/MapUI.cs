@@ -154,9 +154,14 @@ public class MapUI : UIWindow
 		m_pobjGrid.gameObject.SetActive(false);
 
 		mapSelectorUI = UISystem.Instance.uiCamera.cachedCamera.GetComponentInChildren<OutCityUI>();
+		MapSelectorUI worldMapUI = UISystem.Instance.uiCamera.cachedCamera.GetComponentInChildren<MapSelectorUI>();
 		if (mapSelectorUI != null)
 		{
 			mapSelectorUI.setMapUI(this);
+		}
+		else if (worldMapUI != null)
+		{
+			worldMapUI.setMapUI(this);
 		}
 		else
 		{

@@ -253,6 +253,8 @@ namespace GameServerStandIns
                     return PassportLogin(form, ref sid);
                 if (folder == "user" && op == "EditNickName")
                     return EditNickName(player, form);
+                if (Battle(player, folder, op, form) is string battle)
+                    return battle;
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)

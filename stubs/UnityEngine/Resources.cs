@@ -232,7 +232,7 @@ namespace UnityEngine
             }
             foreach (string token in tokens)
             {
-                if (token.IndexOf('=') >= 0 || token.IndexOf('[') >= 0 || token.IndexOf(':') >= 0 || token.StartsWith("!"))
+                if (token.IndexOf('=') >= 0 || token.IndexOf('[') >= 0 || token.IndexOf(':') >= 0 || token.StartsWith("!") || token.StartsWith("-"))
                     continue;
                 // `child+Component`: the component sits on that child (a label's own script).
                 int plus = token.IndexOf('+');
@@ -251,6 +251,9 @@ namespace UnityEngine
                 int colon = token.IndexOf(':');
                 if (colon > 0 && token.IndexOf('=') < 0)
                     LinkField(go, token.Substring(0, colon), token.Substring(colon + 1));
+                // `-field`: the root's field stays null, as a prefab leaves it empty for the code to set.
+                if (token.StartsWith("-"))
+                    ClearField(go, token.Substring(1));
             }
             return go;
         }
@@ -280,18 +283,55 @@ namespace UnityEngine
             }
         }
 
-        // `field:path` on a prefab line: the root's field takes the object at path (e.g. an input's own label) in place of its blank child.
+        // `field:path` on a prefab line: the root's field takes the object at path (e.g. an input's own label) in place of its blank child
+        // (`child/field:path`: that child's field or property, e.g. a tween's eventReceiver; an empty path is the root);
+        // a plain (bool, number, string) field takes the value itself, as a prefab's inspector value.
         static void LinkField(GameObject go, string name, string path)
         {
-            GameObject target = go.transform.Find(path).gameObject;
+            GameObject root = go;
+            int slash = name.LastIndexOf('/');
+            if (slash > 0)
+            {
+                go = go.transform.Find(name.Substring(0, slash)).gameObject;
+                name = name.Substring(slash + 1);
+            }
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                PropertyInfo p = f == null ? c.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public) : null;
+                Type type = f != null ? f.FieldType : p?.PropertyType;
+                if (type == null)
+                    continue;
+                object value;
+                if (type.IsPrimitive || type == typeof(string))
+                {
+                    value = Convert.ChangeType(path, type, System.Globalization.CultureInfo.InvariantCulture);
+                }
+                else
+                {
+                    GameObject target = root.transform.Find(path).gameObject;
+                    value = type == typeof(GameObject) ? target : (object)target.GetComponent(type);
+                    Transform blank = go.transform.FindDirect(name);
+                    if (blank != null && blank.gameObject != target)
+                        Object.DestroyNow(blank.gameObject);
+                }
+                if (f != null)
+                    f.SetValue(c, value);
+                else
+                    p.SetValue(c, value);
+            }
+        }
+
+        static void ClearField(GameObject go, string name)
+        {
             foreach (Component c in go.GetComponents<Component>())
             {
                 FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 if (f == null)
                     continue;
+                f.SetValue(c, null);
                 Transform blank = go.transform.FindDirect(name);
-                f.SetValue(c, f.FieldType == typeof(GameObject) ? target : (object)target.GetComponent(f.FieldType));
-                if (blank != null && blank.gameObject != target)
+                if (blank != null)
                     Object.DestroyNow(blank.gameObject);
             }
         }
