@@ -1,0 +1,104 @@
+using System.Linq;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class BattleTests
+    {
+        static readonly string[] OpenStage1 =
+        {
+            "click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map1", "wait 2",
+            "click MapUI/Map_1/m_pobjContent/1", "wait 2",
+        };
+
+        static readonly string[] WinStage1 =
+        {
+            "click StageUI/m_pobjButtonBattle", "wait 12", "show", "click BattleResultBoxPrefab/btn_sure", "wait 2",
+            "click BonusShowBox", "wait 2", "show",
+        };
+
+        static Session Start()
+        {
+            Session session = new Session();
+            session.Open();
+            session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick));
+            return session;
+        }
+
+        [Fact]
+        public void MapStageFightIsWonTheNextStageOpensAndTheClearedStageIsSwept()
+        {
+            using (Session session = Start())
+            {
+                string output = session.Send(LoginTests.Script(OpenStage1, new[] { "show" }));
+                Assert.Equal("1.Green Valley", Session.Label(output, "MapSelectorUI/world_map_1(Clone)/map1/mapName"));
+                Assert.Equal("Valley Gate", Session.Label(output, "MapUI/Map_1/m_pobjContent/1/m_pobjName"));
+                Assert.DoesNotContain("MapUI/Map_1/m_pobjContent/2", output);
+                Assert.Equal("2", Session.Label(output, "StageUI/m_pobjPower"));
+
+                output = session.Send(WinStage1);
+                Assert.Equal("1", session.Form("EditUserMapStages")["MapStageDetailId"]);
+                Assert.Equal("StageUI", Session.TopWindow(output));
+                Assert.Equal("Old Bridge", Session.Label(output, "MapUI/Map_1/m_pobjContent/2/m_pobjName"));
+                Assert.Equal("28/30", Session.Label(output, "MainInterface/label_energy"));
+                Assert.Equal("5100", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+
+                output = session.Send("click StageUI/btn_close", "wait 1", "click MapUI/Map_1/m_pobjContent/1", "wait 2",
+                    "click StageUI/m_pobjButtonExplore", "wait 2", "show");
+                Assert.Contains("Explore", session.Ops);
+                Assert.Equal("X50", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Coin_Exp_Brief(Clone)/m_pobjLabelCoins"));
+                Assert.Equal("26/30", Session.Label(output, "MainInterface/label_energy"));
+            }
+        }
+
+        [Fact]
+        public void AStageStrategyPlaysRoundByRoundToItsResultBoxAndClosesBack()
+        {
+            using (Session session = Start())
+            {
+                string output = session.Send(LoginTests.Script(OpenStage1, new[] { "click StageUI/btn_record", "wait 2", "show" }));
+                Assert.Equal("Rowan", Session.Label(output, "StageRecord/m_pobjGrid/ButtonStageRecord(Clone)/m_pobjName"));
+
+                output = session.Send("click StageRecord/m_pobjGrid/ButtonStageRecord(Clone)", "wait 4", "show");
+                Assert.Equal("BattleGround", Session.TopWindow(output));
+                Assert.Equal("Lv.5 Rowan", Session.Label(output, "BattleGround/Myself/m_pobjLabelNickName"));
+                Assert.Equal("Lv.2 Valley Gate", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                Assert.Contains("BattleGround/Myself/m_pobjWaitingList/atk_2", output);
+                Assert.Null(Session.TopMessageBox(output));
+
+                output = session.Send("wait 8", "show");
+                Assert.Equal("5", Session.Label(output, "BattleGround/RoundIndicator/m_pobjLabelRound"));
+                Assert.Contains("BattleGround/Myself/m_pobjBattleList/atk_1", output);
+                Assert.Contains("BattleGround/Opponent/m_pobjTomb/def_1", output);
+                Assert.Equal("0", Session.Label(output, "BattleGround/Opponent/m_pobjLabelHP"));
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.Contains("BattleResultBoxPrefab/m_pobjWinMark", output);
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("StageRecord", Session.TopWindow(output));
+                Assert.Null(Session.TopMessageBox(output));
+            }
+        }
+
+        [Fact]
+        public void AStageWithAStrongerHeroIsLostWithFailTipsAndOpensNothing()
+        {
+            using (Session session = Start())
+            {
+                session.Send(LoginTests.Script(OpenStage1, WinStage1));
+                string output = session.Send("click StageUI/btn_close", "wait 1", "click MapUI/Map_1/m_pobjContent/2", "wait 2",
+                    "click StageUI/m_pobjButtonBattle", "wait 10", "show");
+                Assert.Contains("BattleResultBoxPrefab/m_pobjLoseMark", output);
+                Assert.Equal("20", Session.Label(output, "BattleResultBoxPrefab/m_pobjLabelCoins"));
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Strengthen your cards or change your deck, then try again.", Session.Label(output, "BattleResultBoxPrefab/m_pobjFailTips/bannertips"));
+
+                output = session.Send("click BattleResultBoxPrefab/m_pobjFailTips/btn_next", "wait 2", "show");
+                Assert.Equal("StageUI", Session.TopWindow(output));
+                Assert.Null(Session.TopMessageBox(output));
+                Assert.DoesNotContain("MapUI/Map_1/m_pobjContent/3", output);
+            }
+        }
+    }
+}
