@@ -1,4 +1,4 @@
-// Part of the game-server stand-in (stubs/GameServer): stage fights (energy, stage progress, a battle record to play), stage sweeps, stage strategies and the player's past battles to replay.
+// Part of the game-server stand-in (stubs/GameServer): stage fights (energy, stage progress, a battle record to play), stage sweeps, stage strategies and the fight records with their battles to replay.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +11,13 @@ namespace GameServerStandIns
         /// <summary>Answers the battle operations that change or read a player's values; null for any other operation.</summary>
         string Battle(Player player, string folder, string op, Dictionary<string, string> form)
         {
-            if (player == null || folder != "mapstage")
+            if (player == null)
+                return null;
+            if (folder == "record" && op == "GetFightRecord")
+                return FightRecords(player);
+            if (folder == "record" && op == "GetFightBattle")
+                return FightBattle(player);
+            if (folder != "mapstage")
                 return null;
             form.TryGetValue("MapStageDetailId", out string stageId);
             switch (op)
@@ -107,6 +113,33 @@ namespace GameServerStandIns
                 ["status"] = 1,
                 ["data"] = new JsonObject { ["Bonus"] = bonus, ["Exp"] = (string)info["Exp"], ["PrevExp"] = (string)info["PrevExp"], ["NextExp"] = (string)info["NextExp"], ["UserLevel"] = (string)info["Level"] },
             }.ToJsonString();
+        }
+
+        /// <summary>The fight records: the player's own line first (nick, level, avatar), then the past battles to replay.</summary>
+        string FightRecords(Player player)
+        {
+            JsonObject answer = Load("record/GetFightRecord");
+            JsonObject info = (JsonObject)Own(player, "user/GetUserinfo")["data"];
+            JsonNode me = answer["data"]["FightRecords"][0];
+            me["Uid"] = player.Uid;
+            me["NickName"] = player.NickName;
+            me["Level"] = (string)info["Level"];
+            me["Avatar"] = (string)info["Avatar"];
+            me["Sex"] = player.Sex;
+            return answer.ToJsonString();
+        }
+
+        /// <summary>The past battle of the fight records: the player against the listed opponent.</summary>
+        string FightBattle(Player player)
+        {
+            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Own(player, "user/GetUserinfo")["data"]["Level"]);
+            JsonNode opponent = Load("record/GetFightRecord")["data"]["FightRecords"][1];
+            JsonObject defender = (JsonObject)answer["data"]["DefendPlayer"];
+            defender["Uid"] = (string)opponent["Uid"];
+            defender["NickName"] = (string)opponent["NickName"];
+            defender["Level"] = (string)opponent["Level"];
+            answer["data"]["BattleId"] = "record-1";
+            return answer.ToJsonString();
         }
 
         /// <summary>A battle record file with the attacking player's uid, nick and level filled in.</summary>

@@ -100,5 +100,25 @@ namespace Program.Tests
                 Assert.DoesNotContain("MapUI/Map_1/m_pobjContent/3", output);
             }
         }
+
+        [Fact]
+        public void FightRecordsListAPastBattleAndReplayIt()
+        {
+            using (Session session = Start())
+            {
+                string output = session.Send("click MainInterface/btn_fight_records", "wait 2", "show");
+                Assert.Equal("Menu_FightRecords", Session.TopWindow(output));
+                Assert.Equal("Rowan", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelName"));
+                Assert.Equal("58%", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelRate"));
+
+                output = session.Send("click Menu_FightRecords/m_objGrids/000000/btn_play", "wait 12", "show");
+                Assert.Contains("GetFightBattle", session.Ops);
+                Assert.Equal("Lv.5 Rowan", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("Menu_FightRecords", Session.TopWindow(output));
+            }
+        }
     }
 }
