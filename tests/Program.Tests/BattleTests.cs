@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -17,9 +18,23 @@ namespace Program.Tests
             "click BonusShowBox", "wait 2", "show",
         };
 
-        static Session Start()
+        static Session Start(int energy = 30)
         {
             Session session = new Session();
+            if (energy != 30)
+            {
+                // The server's data with a new player's energy changed.
+                string data = Path.Combine(session.Folder, "server-data");
+                foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*", SearchOption.AllDirectories))
+                {
+                    string copy = Path.Combine(data, Path.GetRelativePath(session.Server.DataRoot, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy);
+                }
+                string info = Path.Combine(data, "user", "GetUserinfo.json");
+                File.WriteAllText(info, File.ReadAllText(info).Replace("\"Energy\": \"30\"", "\"Energy\": \"" + energy + "\""));
+                session.Server.DataRoot = data;
+            }
             session.Open();
             session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick));
             return session;
@@ -118,6 +133,21 @@ namespace Program.Tests
 
                 output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
                 Assert.Equal("Menu_FightRecords", Session.TopWindow(output));
+            }
+        }
+
+        [Fact]
+        public void AFightWithTooLittleEnergyGetsTheServersMessageAndTheBuyEnergyBox()
+        {
+            using (Session session = Start(1))
+            {
+                string output = session.Send(LoginTests.Script(OpenStage1, new[] { "click StageUI/m_pobjButtonBattle", "wait 2", "show" }));
+                Assert.Equal("StageUI", Session.TopWindow(output));
+                Assert.Equal("Not enough energy.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "wait 1", "show");
+                Assert.Equal("AgreeCancelRechargeBoxPrefab", Session.TopMessageBox(output));
+                Assert.Equal("1/30", Session.Label(output, "MainInterface/label_energy"));
             }
         }
     }
