@@ -261,12 +261,7 @@ namespace UnityEngine
         // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...).
         static void FillArrayField(GameObject go, string name, int count)
         {
-            int slash = name.LastIndexOf('/');
-            if (slash > 0)
-            {
-                go = go.transform.Find(name.Substring(0, slash)).gameObject;
-                name = name.Substring(slash + 1);
-            }
+            go = FieldOwner(go, ref name);
             foreach (Component c in go.GetComponents<Component>())
             {
                 FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
@@ -283,18 +278,24 @@ namespace UnityEngine
             }
         }
 
+        // `child/field`: the child at that path holds the field (the root for a plain field name).
+        static GameObject FieldOwner(GameObject go, ref string name)
+        {
+            int slash = name.LastIndexOf('/');
+            if (slash <= 0)
+                return go;
+            GameObject owner = go.transform.Find(name.Substring(0, slash)).gameObject;
+            name = name.Substring(slash + 1);
+            return owner;
+        }
+
         // `field:path` on a prefab line: the root's field takes the object at path (e.g. an input's own label) in place of its blank child
         // (`child/field:path`: that child's field or property, e.g. a tween's eventReceiver; an empty path is the root);
         // a plain (bool, number, string) field takes the value itself, as a prefab's inspector value.
         static void LinkField(GameObject go, string name, string path)
         {
             GameObject root = go;
-            int slash = name.LastIndexOf('/');
-            if (slash > 0)
-            {
-                go = go.transform.Find(name.Substring(0, slash)).gameObject;
-                name = name.Substring(slash + 1);
-            }
+            go = FieldOwner(go, ref name);
             foreach (Component c in go.GetComponents<Component>())
             {
                 FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
