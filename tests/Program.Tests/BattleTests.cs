@@ -78,12 +78,12 @@ namespace Program.Tests
                 Assert.Equal("BattleGround", Session.TopWindow(output));
                 Assert.Equal("Lv.5 Rowan", Session.Label(output, "BattleGround/Myself/m_pobjLabelNickName"));
                 Assert.Equal("Lv.2 Valley Gate", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
-                Assert.Contains("BattleGround/Myself/m_pobjWaitingList/atk_2", output);
+                Assert.Equal("Forest Archer", Session.Label(output, "BattleGround/Myself/m_pobjWaitingList/atk_2/locatorCardObject/CardHead(Clone)/label_name"));
                 Assert.Null(Session.TopMessageBox(output));
 
                 output = session.Send("wait 8", "show");
                 Assert.Equal("5", Session.Label(output, "BattleGround/RoundIndicator/m_pobjLabelRound"));
-                Assert.Contains("BattleGround/Myself/m_pobjBattleList/atk_1", output);
+                Assert.Equal("230", Session.Label(output, "BattleGround/Myself/m_pobjBattleList/atk_1/locatorCardObject/CardSmall(Clone)/label_hp"));
                 Assert.Contains("BattleGround/Opponent/m_pobjTomb/def_1", output);
                 Assert.Equal("0", Session.Label(output, "BattleGround/Opponent/m_pobjLabelHP"));
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
