@@ -1,4 +1,4 @@
-// Part of the game-server stand-in (stubs/GameServer): stage fights (energy, stage progress, a battle record to play), stage sweeps, stage strategies and the fight records with their battles to replay.
+// Part of the game-server stand-in (stubs/GameServer): stage fights (energy, stage progress, a battle record to play), stage sweeps, stage strategies, maze fights and the fight records with their battles to replay.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +17,8 @@ namespace GameServerStandIns
                 return FightRecords(player);
             if (folder == "record" && op == "GetFightBattle")
                 return FightBattle(player);
+            if (folder == "maze" && op == "Battle")
+                return MazeFight(player);
             if (folder != "mapstage")
                 return null;
             form.TryGetValue("MapStageDetailId", out string stageId);
@@ -88,6 +90,25 @@ namespace GameServerStandIns
                 ext["Banner"] = "1";
                 ext["Msg"] = "Strengthen your cards or change your deck, then try again.";
             }
+            return answer.ToJsonString();
+        }
+
+        /// <summary>A maze fight (a monster, a chest or the stairs' guard): won, 2 energy, 50 coins and 5 exp.</summary>
+        string MazeFight(Player player)
+        {
+            JsonObject info = (JsonObject)Own(player, "user/GetUserinfo")["data"];
+            if (!Spend(info, "Energy", 2))
+                return new JsonObject { ["status"] = 0, ["type"] = 4, ["message"] = "Not enough energy." }.ToJsonString();
+            var bonus = new JsonArray { "Coins_50", "Exp_5" };
+            Pay(info, bonus);
+            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)info["Level"]);
+            answer["data"]["BattleId"] = "maze-1";
+            answer["data"]["ExtData"] = new JsonObject
+            {
+                ["User"] = new JsonObject { ["Exp"] = (string)info["Exp"], ["PrevExp"] = (string)info["PrevExp"], ["NextExp"] = (string)info["NextExp"], ["Level"] = (string)info["Level"] },
+                ["Award"] = new JsonObject { ["Coins"] = 50, ["Exp"] = 5, ["CardId"] = 0 },
+                ["Clear"] = new JsonObject { ["IsClear"] = 0, ["Coins"] = 0, ["CardId"] = 0 },
+            };
             return answer.ToJsonString();
         }
 

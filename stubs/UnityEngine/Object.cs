@@ -252,6 +252,10 @@ namespace UnityEngine
                     Object mapped;
                     f.SetValue(dst, map.TryGetValue(o, out mapped) ? mapped : o);
                 }
+                else if (v is Array grid && grid.Rank > 1)
+                {
+                    // Unity does not serialize multi-dimensional arrays: the copy keeps the one its own initializer made.
+                }
                 else if (v is Array arr)
                 {
                     var copy = (Array)arr.Clone();

@@ -18,12 +18,12 @@ namespace Program.Tests
             "click BonusShowBox", "wait 2", "show",
         };
 
-        static Session Start(int energy = 30)
+        // A session whose server data a test changes first (editData gets the copy's folder).
+        static Session Start(System.Action<string> editData = null)
         {
             Session session = new Session();
-            if (energy != 30)
+            if (editData != null)
             {
-                // The server's data with a new player's energy changed.
                 string data = Path.Combine(session.Folder, "server-data");
                 foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*", SearchOption.AllDirectories))
                 {
@@ -31,8 +31,7 @@ namespace Program.Tests
                     Directory.CreateDirectory(Path.GetDirectoryName(copy));
                     File.Copy(file, copy);
                 }
-                string info = Path.Combine(data, "user", "GetUserinfo.json");
-                File.WriteAllText(info, File.ReadAllText(info).Replace("\"Energy\": \"30\"", "\"Energy\": \"" + energy + "\""));
+                editData(data);
                 session.Server.DataRoot = data;
             }
             session.Open();
@@ -139,7 +138,11 @@ namespace Program.Tests
         [Fact]
         public void AFightWithTooLittleEnergyGetsTheServersMessageAndTheBuyEnergyBox()
         {
-            using (Session session = Start(1))
+            using (Session session = Start(data =>
+            {
+                string info = Path.Combine(data, "user", "GetUserinfo.json");
+                File.WriteAllText(info, File.ReadAllText(info).Replace("\"Energy\": \"30\"", "\"Energy\": \"1\""));
+            }))
             {
                 string output = session.Send(LoginTests.Script(OpenStage1, new[] { "click StageUI/m_pobjButtonBattle", "wait 2", "show" }));
                 Assert.Equal("StageUI", Session.TopWindow(output));
@@ -148,6 +151,32 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "wait 1", "show");
                 Assert.Equal("AgreeCancelRechargeBoxPrefab", Session.TopMessageBox(output));
                 Assert.Equal("1/30", Session.Label(output, "MainInterface/label_energy"));
+            }
+        }
+
+        [Fact]
+        public void TheMazeOfAClearedMapIsEnteredAndItsMonsterFought()
+        {
+            // A player who has cleared stages 1 to 7: map 2 is finished, so its maze (stage 13) is open.
+            using (Session session = Start(data => File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"),
+                "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 7).Select(i =>
+                    "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"" + (i <= 4 ? 1 : 2) + "\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}")))
+            {
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
+                    "click MapUI/Map_2/m_pobjContent/13", "wait 2", "click MazeUI/m_pobjMazeButton", "wait 2", "show");
+                Assert.Equal("MazeShow", Session.TopWindow(output));
+                Assert.Equal("1/3", Session.Label(output, "MazeShow/m_pobjLabelFloor"));
+                Assert.Equal("0/1", Session.Label(output, "MazeShow/m_pobjLabelMob"));
+                Assert.Contains("MazeShow/m_pobjMaze/m_pobjItems/Item_chesspiece(Clone)/m_pobjSprite: sprite chess_piece_4", output);
+
+                output = session.Send("click MazeShow/m_pobjMaze/m_pobjBricks/brick_02", "wait 12", "show");
+                Assert.Equal("2", session.Form("Battle")["ItemIndex"]);
+                Assert.Equal("50", Session.Label(output, "BattleResultBoxPrefab/m_pobjLabelCoins"));
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Equal("MazeShow", Session.TopWindow(output));
+                Assert.Equal("1/1", Session.Label(output, "MazeShow/m_pobjLabelMob"));
+                Assert.DoesNotContain("sprite chess_piece_4", output);
             }
         }
     }
