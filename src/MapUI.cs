@@ -128,6 +128,7 @@ public class MapUI : UIWindow
 	MapInstance m_pobjMapInstance;
 	bool m_bInited;
 	OutCityUI mapSelectorUI;
+	MapSelectorUI worldMapUI;
 	bool showFirstTopUp;
 	int m_n32StarCount;
 	int m_n32ExploreEnergy;
@@ -154,7 +155,7 @@ public class MapUI : UIWindow
 		m_pobjGrid.gameObject.SetActive(false);
 
 		mapSelectorUI = UISystem.Instance.uiCamera.cachedCamera.GetComponentInChildren<OutCityUI>();
-		MapSelectorUI worldMapUI = UISystem.Instance.uiCamera.cachedCamera.GetComponentInChildren<MapSelectorUI>();
+		worldMapUI = UISystem.Instance.uiCamera.cachedCamera.GetComponentInChildren<MapSelectorUI>();
 		if (mapSelectorUI != null)
 		{
 			mapSelectorUI.setMapUI(this);
@@ -762,13 +763,16 @@ public class MapUI : UIWindow
 				}
 
 				// When a map is cleared and the next map is active, the window closes and the
-				// selector plays that map's unlock animation. This relies on mapSelectorUI having
-				// been found in OnLoad.
+				// selector plays that map's unlock animation. This relies on the out-city or the
+				// world-map selector having been found in OnLoad.
 				UserMap map = UserData.UserMapStageManager.GetMap(mapData.Next);
 				if (bMapClear && map != null && map.isActive)
 				{
 					UISystem.Instance.Backward(gameObject);
-					mapSelectorUI.playUnlockAnimationByMapId(map.ID);
+					if (mapSelectorUI != null)
+						mapSelectorUI.playUnlockAnimationByMapId(map.ID);
+					else
+						worldMapUI.playUnlockAnimationByMapId(map.ID);
 				}
 			});
 		});
@@ -795,6 +799,8 @@ public class MapUI : UIWindow
 	{
 		if (mapSelectorUI != null)
 			mapSelectorUI.updateCurrentMapView();
+		else if (worldMapUI != null)
+			worldMapUI.updateCurrentMapView();
 		UISystem.Instance.Backward(gameObject, null);
 	}
 

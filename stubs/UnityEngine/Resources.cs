@@ -434,6 +434,12 @@ namespace UnityEngine
                         f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
                         continue;
                     }
+                    if (ft == typeof(AnimationCurve) && f.GetValue(c) == null && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+                    {
+                        // A prefab's serialized curve is an (empty) curve, never null.
+                        f.SetValue(c, new AnimationCurve());
+                        continue;
+                    }
                     bool component = typeof(Component).IsAssignableFrom(ft);
                     if (f.IsInitOnly || (!component && ft != typeof(GameObject)) || (component && ft != typeof(Transform) && !CanAddToPlaceholder(ft)))
                         continue;

@@ -179,5 +179,28 @@ namespace Program.Tests
                 Assert.DoesNotContain("sprite chess_piece_4", output);
             }
         }
+
+        [Fact]
+        public void WinningAMapsBossStageUnlocksTheNextMapOnTheWorldMap()
+        {
+            // A level 5 player who has cleared stages 1 to 3 fights map 1's boss stage 4.
+            using (Session session = Start(data =>
+            {
+                File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"), "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 3).Select(i =>
+                    "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"1\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}");
+                string info = Path.Combine(data, "user", "GetUserinfo.json");
+                File.WriteAllText(info, File.ReadAllText(info).Replace("\"Level\": \"1\", \"Exp\"", "\"Level\": \"5\", \"Exp\""));
+            }))
+            {
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "show");
+                Assert.Contains("MapSelectorUI/world_map_1(Clone)/map2/content/icon_lock", output);
+
+                output = session.Send("click MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "click MapUI/Map_1/m_pobjContent/4", "wait 2",
+                    "click StageUI/m_pobjButtonBattle", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click BonusShowBox", "wait 4", "show");
+                Assert.Contains("AwardClear", session.Ops);
+                Assert.Equal("2.Ash Hills", Session.Label(output, "MapSelectorUI/world_map_1(Clone)/map2/mapName"));
+                Assert.DoesNotContain("MapSelectorUI/world_map_1(Clone)/map2/content/icon_lock", output);
+            }
+        }
     }
 }
