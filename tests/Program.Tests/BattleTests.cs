@@ -155,7 +155,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void TheMazeOfAClearedMapIsEnteredAndItsMonsterFought()
+        public void TheMazeOfAClearedMapIsEnteredItsMonsterFoughtThenAutoMazeFightsTheRest()
         {
             // A player who has cleared stages 1 to 7: map 2 is finished, so its maze (stage 13) is open.
             using (Session session = Start(data => File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"),
@@ -177,6 +177,12 @@ namespace Program.Tests
                 Assert.Equal("MazeShow", Session.TopWindow(output));
                 Assert.Equal("1/1", Session.Label(output, "MazeShow/m_pobjLabelMob"));
                 Assert.DoesNotContain("sprite chess_piece_4", output);
+
+                int fights = session.Ops.Count(op => op == "Battle");
+                output = session.Send("click MazeShow/btn_back", "wait 2", "click MazeUI/m_pobjAutoMazeButton", "wait 1",
+                    "click AutoMazeInterface/m_pobjStartAttack", "wait 6", "show");
+                Assert.True(session.Ops.Count(op => op == "Battle") >= fights + 3);
+                Assert.Equal("50", Session.Label(output, "AutoMazeInterface/m_pobjBattleList/0003/m_pobjCoins"));
             }
         }
 
