@@ -270,6 +270,8 @@ namespace GameServerStandIns
                     return adventures;
                 if (Arena(player, folder, op, form) is string arena)
                     return arena;
+                if (Battle(player, folder, op, form) is string battle)
+                    return battle;
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)

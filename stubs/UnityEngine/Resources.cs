@@ -263,12 +263,7 @@ namespace UnityEngine
         // `field[N]/inner`: the elements are each such child's own child `inner` (a sprite inside its own button).
         static void FillArrayField(GameObject go, string name, int count, string inner)
         {
-            int slash = name.LastIndexOf('/');
-            if (slash > 0)
-            {
-                go = go.transform.Find(name.Substring(0, slash)).gameObject;
-                name = name.Substring(slash + 1);
-            }
+            go = FieldOwner(go, ref name);
             foreach (Component c in go.GetComponents<Component>())
             {
                 FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
@@ -288,18 +283,24 @@ namespace UnityEngine
             }
         }
 
+        // `child/field`: the child at that path holds the field (the root for a plain field name).
+        static GameObject FieldOwner(GameObject go, ref string name)
+        {
+            int slash = name.LastIndexOf('/');
+            if (slash <= 0)
+                return go;
+            GameObject owner = go.transform.Find(name.Substring(0, slash)).gameObject;
+            name = name.Substring(slash + 1);
+            return owner;
+        }
+
         // `field:path` on a prefab line: the root's field takes the object at path (e.g. an input's own label) in place of its blank child
         // (`child/field:path`: that child's field or property, e.g. a tween's eventReceiver; an empty path is the root);
         // a plain (bool, number, string, enum) field takes the value itself, as a prefab's inspector value.
         static void LinkField(GameObject go, string name, string path)
         {
             GameObject root = go;
-            int slash = name.LastIndexOf('/');
-            if (slash > 0)
-            {
-                go = go.transform.Find(name.Substring(0, slash)).gameObject;
-                name = name.Substring(slash + 1);
-            }
+            go = FieldOwner(go, ref name);
             foreach (Component c in go.GetComponents<Component>())
             {
                 FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);

@@ -1,0 +1,212 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class BattleTests
+    {
+        static readonly string[] OpenStage1 =
+        {
+            "click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map1", "wait 2",
+            "click MapUI/Map_1/m_pobjContent/1", "wait 2",
+        };
+
+        static readonly string[] WinStage1 =
+        {
+            "click StageUI/m_pobjButtonBattle", "wait 12", "show", "click BattleResultBoxPrefab/btn_sure", "wait 2",
+            "click BonusShowBox", "wait 2", "show",
+        };
+
+        // A session whose server data a test changes first (editData gets the copy's folder).
+        static Session Start(System.Action<string> editData = null)
+        {
+            Session session = new Session();
+            if (editData != null)
+            {
+                string data = Path.Combine(session.Folder, "server-data");
+                foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*", SearchOption.AllDirectories))
+                {
+                    string copy = Path.Combine(data, Path.GetRelativePath(session.Server.DataRoot, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy);
+                }
+                editData(data);
+                session.Server.DataRoot = data;
+            }
+            session.Open();
+            session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick));
+            return session;
+        }
+
+        [Fact]
+        public void MapStageFightIsWonTheNextStageOpensAndTheClearedStageIsSwept()
+        {
+            using (Session session = Start())
+            {
+                string output = session.Send(LoginTests.Script(OpenStage1, new[] { "show" }));
+                Assert.Equal("1.Green Valley", Session.Label(output, "MapSelectorUI/world_map_1(Clone)/map1/mapName"));
+                Assert.Equal("Valley Gate", Session.Label(output, "MapUI/Map_1/m_pobjContent/1/m_pobjName"));
+                Assert.DoesNotContain("MapUI/Map_1/m_pobjContent/2", output);
+                Assert.Equal("2", Session.Label(output, "StageUI/m_pobjPower"));
+
+                output = session.Send(WinStage1);
+                Assert.Equal("1", session.Form("EditUserMapStages")["MapStageDetailId"]);
+                Assert.Equal("StageUI", Session.TopWindow(output));
+                Assert.Equal("Old Bridge", Session.Label(output, "MapUI/Map_1/m_pobjContent/2/m_pobjName"));
+                Assert.Equal("28/30", Session.Label(output, "MainInterface/label_energy"));
+                Assert.Equal("5100", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+
+                output = session.Send("click StageUI/btn_close", "wait 1", "click MapUI/Map_1/m_pobjContent/1", "wait 2",
+                    "click StageUI/m_pobjButtonExplore", "wait 2", "show");
+                Assert.Contains("Explore", session.Ops);
+                Assert.Equal("X50", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Coin_Exp_Brief(Clone)/m_pobjLabelCoins"));
+                Assert.Equal("26/30", Session.Label(output, "MainInterface/label_energy"));
+            }
+        }
+
+        [Fact]
+        public void AStageStrategyPlaysRoundByRoundToItsResultBoxAndClosesBack()
+        {
+            using (Session session = Start())
+            {
+                string output = session.Send(LoginTests.Script(OpenStage1, new[] { "click StageUI/btn_record", "wait 2", "show" }));
+                Assert.Equal("Rowan", Session.Label(output, "StageRecord/m_pobjGrid/ButtonStageRecord(Clone)/m_pobjName"));
+
+                output = session.Send("click StageRecord/m_pobjGrid/ButtonStageRecord(Clone)", "wait 4", "show");
+                Assert.Equal("BattleGround", Session.TopWindow(output));
+                Assert.Equal("Lv.5 Rowan", Session.Label(output, "BattleGround/Myself/m_pobjLabelNickName"));
+                Assert.Equal("Lv.2 Valley Gate", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                Assert.Equal("Forest Archer", Session.Label(output, "BattleGround/Myself/m_pobjWaitingList/atk_2/locatorCardObject/CardHead(Clone)/label_name"));
+                Assert.Null(Session.TopMessageBox(output));
+
+                output = session.Send("wait 8", "show");
+                Assert.Equal("5", Session.Label(output, "BattleGround/RoundIndicator/m_pobjLabelRound"));
+                Assert.Equal("230", Session.Label(output, "BattleGround/Myself/m_pobjBattleList/atk_1/locatorCardObject/CardSmall(Clone)/label_hp"));
+                Assert.Contains("BattleGround/Opponent/m_pobjTomb/def_1", output);
+                Assert.Equal("0", Session.Label(output, "BattleGround/Opponent/m_pobjLabelHP"));
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.Contains("BattleResultBoxPrefab/m_pobjWinMark", output);
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("StageRecord", Session.TopWindow(output));
+                Assert.Null(Session.TopMessageBox(output));
+            }
+        }
+
+        [Fact]
+        public void AStageWithAStrongerHeroIsLostWithFailTipsAndOpensNothing()
+        {
+            using (Session session = Start())
+            {
+                session.Send(LoginTests.Script(OpenStage1, WinStage1));
+                string output = session.Send("click StageUI/btn_close", "wait 1", "click MapUI/Map_1/m_pobjContent/2", "wait 2",
+                    "click StageUI/m_pobjButtonBattle", "wait 10", "show");
+                Assert.Contains("BattleResultBoxPrefab/m_pobjLoseMark", output);
+                Assert.Equal("20", Session.Label(output, "BattleResultBoxPrefab/m_pobjLabelCoins"));
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Strengthen your cards or change your deck, then try again.", Session.Label(output, "BattleResultBoxPrefab/m_pobjFailTips/bannertips"));
+
+                output = session.Send("click BattleResultBoxPrefab/m_pobjFailTips/btn_next", "wait 2", "show");
+                Assert.Equal("StageUI", Session.TopWindow(output));
+                Assert.Null(Session.TopMessageBox(output));
+                Assert.DoesNotContain("MapUI/Map_1/m_pobjContent/3", output);
+            }
+        }
+
+        [Fact]
+        public void FightRecordsListAPastBattleAndReplayIt()
+        {
+            using (Session session = Start())
+            {
+                string output = session.Send("click MainInterface/btn_fight_records", "wait 2", "show");
+                Assert.Equal("Menu_FightRecords", Session.TopWindow(output));
+                Assert.Equal("Rowan", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelName"));
+                Assert.Equal("58%", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelRate"));
+
+                output = session.Send("click Menu_FightRecords/m_objGrids/000000/btn_play", "wait 12", "show");
+                Assert.Contains("GetFightBattle", session.Ops);
+                Assert.Equal("Lv.5 Rowan", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("Menu_FightRecords", Session.TopWindow(output));
+            }
+        }
+
+        [Fact]
+        public void AFightWithTooLittleEnergyGetsTheServersMessageAndTheBuyEnergyBox()
+        {
+            using (Session session = Start(data =>
+            {
+                string info = Path.Combine(data, "user", "GetUserinfo.json");
+                File.WriteAllText(info, File.ReadAllText(info).Replace("\"Energy\": \"30\"", "\"Energy\": \"1\""));
+            }))
+            {
+                string output = session.Send(LoginTests.Script(OpenStage1, new[] { "click StageUI/m_pobjButtonBattle", "wait 2", "show" }));
+                Assert.Equal("StageUI", Session.TopWindow(output));
+                Assert.Equal("Not enough energy.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "wait 1", "show");
+                Assert.Equal("AgreeCancelRechargeBoxPrefab", Session.TopMessageBox(output));
+                Assert.Equal("1/30", Session.Label(output, "MainInterface/label_energy"));
+            }
+        }
+
+        [Fact]
+        public void TheMazeOfAClearedMapIsEnteredItsMonsterFoughtThenAutoMazeFightsTheRest()
+        {
+            // A player who has cleared stages 1 to 7: map 2 is finished, so its maze (stage 13) is open.
+            using (Session session = Start(data => File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"),
+                "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 7).Select(i =>
+                    "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"" + (i <= 4 ? 1 : 2) + "\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}")))
+            {
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
+                    "click MapUI/Map_2/m_pobjContent/13", "wait 2", "click MazeUI/m_pobjMazeButton", "wait 2", "show");
+                Assert.Equal("MazeShow", Session.TopWindow(output));
+                Assert.Equal("1/3", Session.Label(output, "MazeShow/m_pobjLabelFloor"));
+                Assert.Equal("0/1", Session.Label(output, "MazeShow/m_pobjLabelMob"));
+                Assert.Contains("MazeShow/m_pobjMaze/m_pobjItems/Item_chesspiece(Clone)/m_pobjSprite: sprite chess_piece_4", output);
+
+                output = session.Send("click MazeShow/m_pobjMaze/m_pobjBricks/brick_02", "wait 12", "show");
+                Assert.Equal("2", session.Form("Battle")["ItemIndex"]);
+                Assert.Equal("50", Session.Label(output, "BattleResultBoxPrefab/m_pobjLabelCoins"));
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Equal("MazeShow", Session.TopWindow(output));
+                Assert.Equal("1/1", Session.Label(output, "MazeShow/m_pobjLabelMob"));
+                Assert.DoesNotContain("sprite chess_piece_4", output);
+
+                int fights = session.Ops.Count(op => op == "Battle");
+                output = session.Send("click MazeShow/btn_back", "wait 2", "click MazeUI/m_pobjAutoMazeButton", "wait 1",
+                    "click AutoMazeInterface/m_pobjStartAttack", "wait 6", "show");
+                Assert.True(session.Ops.Count(op => op == "Battle") >= fights + 3);
+                Assert.Equal("50", Session.Label(output, "AutoMazeInterface/m_pobjBattleList/0003/m_pobjCoins"));
+            }
+        }
+
+        [Fact]
+        public void WinningAMapsBossStageUnlocksTheNextMapOnTheWorldMap()
+        {
+            // A level 5 player who has cleared stages 1 to 3 fights map 1's boss stage 4.
+            using (Session session = Start(data =>
+            {
+                File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"), "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 3).Select(i =>
+                    "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"1\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}");
+                string info = Path.Combine(data, "user", "GetUserinfo.json");
+                File.WriteAllText(info, File.ReadAllText(info).Replace("\"Level\": \"1\", \"Exp\"", "\"Level\": \"5\", \"Exp\""));
+            }))
+            {
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "show");
+                Assert.Contains("MapSelectorUI/world_map_1(Clone)/map2/content/icon_lock", output);
+
+                output = session.Send("click MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "click MapUI/Map_1/m_pobjContent/4", "wait 2",
+                    "click StageUI/m_pobjButtonBattle", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click BonusShowBox", "wait 4", "show");
+                Assert.Contains("AwardClear", session.Ops);
+                Assert.Equal("2.Ash Hills", Session.Label(output, "MapSelectorUI/world_map_1(Clone)/map2/mapName"));
+                Assert.DoesNotContain("MapSelectorUI/world_map_1(Clone)/map2/content/icon_lock", output);
+            }
+        }
+    }
+}
