@@ -253,6 +253,8 @@ namespace GameServerStandIns
                     return PassportLogin(form, ref sid);
                 if (folder == "user" && op == "EditNickName")
                     return EditNickName(player, form);
+                if (Shops(player, folder, op, form) is string shops)
+                    return shops;
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)

@@ -255,7 +255,7 @@ namespace UnityEngine
             return go;
         }
 
-        // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...).
+        // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...; a child of that name made by a button token is reused).
         static void FillArrayField(GameObject go, string name, int count)
         {
             int slash = name.LastIndexOf('/');
@@ -273,7 +273,7 @@ namespace UnityEngine
                 Array values = Array.CreateInstance(element, count);
                 for (int i = 0; i < count; i++)
                 {
-                    Transform child = MakePlaceholderChild(go.transform, name + i, true);
+                    Transform child = go.transform.FindDirect(name + i) ?? MakePlaceholderChild(go.transform, name + i, true);
                     values.SetValue(element == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(element), i);
                 }
                 f.SetValue(c, f.FieldType.IsArray ? values : Activator.CreateInstance(f.FieldType, values));
