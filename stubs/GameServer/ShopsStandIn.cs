@@ -21,6 +21,18 @@ namespace GameServerStandIns
                     return PrayDraw(player, form);
                 case "Inori/ReceivePurchaseAward":
                     return PrayReceive(player);
+                case "InoriExchange/GetUserCurInfo":
+                    return CurrencyInfo(player);
+                case "InoriExchange/ExchangeStone":
+                    return CurrencyExchange(player);
+                case "InoriExchange/StoneExchangeCash":
+                    return StoneExchange(player, form);
+                case "gachapon/Default":
+                    return CapsuleInfo(player);
+                case "gachapon/SelectFinalAward":
+                    return CapsuleChoose(player, form);
+                case "gachapon/RandUserAward":
+                    return CapsuleTurn(player);
             }
             return null;
         }
@@ -100,6 +112,81 @@ namespace GameServerStandIns
                 }
             }
             return new JsonObject { ["status"] = 1, ["data"] = awards }.ToJsonString();
+        }
+    
+        /// <summary>The player's gems and stones, and today's gem-to-stone offer.</summary>
+        string CurrencyInfo(Player player)
+        {
+            JsonObject answer = Own(player, "InoriExchange/GetUserCurInfo");
+            answer["data"]["UserInfo"]["Cash"] = UserInfo(player)["Cash"].ToString();
+            answer["data"]["UserInfo"]["InoriStone"] = UserInfo(player)["InoriStone"].ToString();
+            return answer.ToJsonString();
+        }
+
+        /// <summary>One exchange of the offer: its gems for its stones, while exchanges are left today.</summary>
+        string CurrencyExchange(Player player)
+        {
+            JsonNode offer = Own(player, "InoriExchange/GetUserCurInfo")["data"]["ChangeInfo"];
+            JsonObject info = UserInfo(player);
+            if (Value(offer["CurTimes"]) <= 0)
+                return Fail("No exchanges left today.");
+            if (Value(info["Cash"]) < Value(offer["CashNum"]))
+                return Fail("Not enough gems.");
+            info["Cash"] = (Value(info["Cash"]) - Value(offer["CashNum"])).ToString();
+            info["InoriStone"] = (Value(info["InoriStone"]) + Value(offer["InoriStoneNum"])).ToString();
+            offer["CurTimes"] = (Value(offer["CurTimes"]) - 1).ToString();
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
+        }
+
+        /// <summary>Stones back to gems at the rate of GetChangeInfoByStone (InoriStoneNum stones).</summary>
+        string StoneExchange(Player player, Dictionary<string, string> form)
+        {
+            JsonNode rate = Load("InoriExchange/GetChangeInfoByStone")["data"];
+            JsonObject info = UserInfo(player);
+            int stones = form.TryGetValue("InoriStoneNum", out string num) && int.TryParse(num, out int n) ? n : 0;
+            if (stones <= 0 || Value(info["InoriStone"]) < stones)
+                return Fail("Not enough pray stones.");
+            info["InoriStone"] = (Value(info["InoriStone"]) - stones).ToString();
+            info["Cash"] = (Value(info["Cash"]) + stones / Value(rate["InoriStoneChangeNum"]) * Value(rate["StoneChangeToCashNum"])).ToString();
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
+        }
+    
+        /// <summary>The capsule machine, with the stones that the player's own user info holds.</summary>
+        string CapsuleInfo(Player player)
+        {
+            JsonObject answer = Own(player, "gachapon/Default");
+            answer["data"]["InoriStone"] = UserInfo(player)["InoriStone"].ToString();
+            return answer.ToJsonString();
+        }
+
+        /// <summary>Chooses the round's grand prize (FinalId, 1-based).</summary>
+        string CapsuleChoose(Player player, Dictionary<string, string> form)
+        {
+            JsonNode data = Own(player, "gachapon/Default")["data"];
+            form.TryGetValue("FinalId", out string id);
+            JsonNode final = data["AcTivityInfo"]["FinalAward"][id ?? ""];
+            if (final == null)
+                return Fail("Choose a grand prize.");
+            data["UserCurRoundInfo"] = new JsonObject { ["curRound"] = "1", ["selectFinalAward"] = id, ["FinalAwardInfo"] = final.DeepClone() };
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["AwardId"] = id } }.ToJsonString();
+        }
+
+        /// <summary>One turn for UserNextStoneConsume stones: the first prize not yet got, then the grand prize.</summary>
+        string CapsuleTurn(Player player)
+        {
+            JsonNode data = Own(player, "gachapon/Default")["data"];
+            JsonObject info = UserInfo(player);
+            int cost = Value(data["UserNextStoneConsume"]);
+            if (Value(info["InoriStone"]) < cost)
+                return Fail("Not enough pray stones.");
+            info["InoriStone"] = (Value(info["InoriStone"]) - cost).ToString();
+            KeyValuePair<string, JsonNode> next = ((JsonObject)data["AcTivityInfo"]["RandomAward"]).FirstOrDefault(a => a.Value["Get"].ToString() != "1");
+            string awardId = next.Key ?? "Final";
+            if (next.Key != null)
+                next.Value["Get"] = "1";
+            else
+                data["UserCurRoundInfo"]["GetFinalAward"] = "1";
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["AwardId"] = awardId, ["CurRoundOver"] = next.Key == null ? "1" : "0", ["UserNextPropConsume"] = data["UserNextPropConsume"].ToString(), ["UserNextStoneConsume"] = cost.ToString() } }.ToJsonString();
         }
     }
 }
