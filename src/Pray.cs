@@ -180,7 +180,7 @@ public class Pray : UIWindow {
     private void PTList(string type){
         JsonData PT = PTdata;
          List<System.Collections.DictionaryEntry> keyValue = new List<System.Collections.DictionaryEntry>();  
-         foreach (System.Collections.DictionaryEntry kv in PT)  
+         foreach (System.Collections.DictionaryEntry kv in (System.Collections.IDictionary)PT)  
          {  
              keyValue.Add(kv);  
          }    

@@ -27,6 +27,12 @@ namespace GameServerStandIns
                     return CurrencyExchange(player);
                 case "InoriExchange/StoneExchangeCash":
                     return StoneExchange(player, form);
+                case "Inori/SetUserRarityAvailable":
+                    return PraySetting(player, form);
+                case "InoriStore/PointExchange":
+                    return PointExchange(player, form);
+                case "Inori/PTExchange":
+                    return PtExchange(player, form);
                 case "gachapon/Default":
                     return CapsuleInfo(player);
                 case "gachapon/SelectFinalAward":
@@ -53,6 +59,7 @@ namespace GameServerStandIns
             JsonObject answer = Own(player, "Inori/GetInoriInfo");
             answer["data"]["InoriStone"] = UserInfo(player)["InoriStone"].ToString();
             answer["data"]["Ticket"] = UserInfo(player)["Ticket"].ToString();
+            answer["data"]["Points"] = Own(player, "InoriStore/GetStores")["data"]["Points"].ToString();
             return answer.ToJsonString();
         }
 
@@ -90,7 +97,6 @@ namespace GameServerStandIns
             JsonArray awards = new JsonArray();
             if (player.Own.Remove("Inori/_drawn", out JsonObject drawn))
             {
-                JsonArray cards = (JsonArray)Own(player, "card/GetUserCards")["data"]["Cards"];
                 foreach (JsonNode item in (JsonArray)drawn["data"])
                 {
                     string type = item["Type"].ToString();
@@ -98,12 +104,7 @@ namespace GameServerStandIns
                     if (type == "1")
                     {
                         awards.Add(new JsonObject { ["AwardType"] = "4", ["AwardValue"] = id });
-                        JsonObject card = (JsonObject)cards[0].DeepClone();
-                        card["UserCardId"] = (++m_n32NextId).ToString();
-                        card["CardId"] = id;
-                        card["Level"] = "0";
-                        card["Exp"] = "0";
-                        cards.Add(card);
+                        AddCard(player, id);
                     }
                     else if (type == "2")
                         awards.Add(new JsonObject { ["AwardType"] = "5", ["AwardValue"] = id });
@@ -187,6 +188,86 @@ namespace GameServerStandIns
             else
                 data["UserCurRoundInfo"]["GetFinalAward"] = "1";
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["AwardId"] = awardId, ["CurRoundOver"] = next.Key == null ? "1" : "0", ["UserNextPropConsume"] = data["UserNextPropConsume"].ToString(), ["UserNextStoneConsume"] = cost.ToString() } }.ToJsonString();
+        }
+    
+        /// <summary>A new card of this id among the player's cards.</summary>
+        void AddCard(Player player, string cardId)
+        {
+            JsonArray cards = (JsonArray)Own(player, "card/GetUserCards")["data"]["Cards"];
+            JsonObject card = (JsonObject)cards[0].DeepClone();
+            card["UserCardId"] = (++m_n32NextId).ToString();
+            card["CardId"] = cardId;
+            card["Level"] = "0";
+            card["Exp"] = "0";
+            cards.Add(card);
+        }
+
+        /// <summary>Adds count props of this id to the player's props.</summary>
+        void AddProp(Player player, string propId, int count)
+        {
+            JsonArray props = (JsonArray)Own(player, "prop/GetUserProps")["data"]["Props"];
+            JsonNode prop = props.FirstOrDefault(p => p["PropId"].ToString() == propId);
+            if (prop == null)
+                props.Add(new JsonObject { ["PropId"] = propId, ["Cnt"] = count.ToString() });
+            else
+                prop["Cnt"] = (Value(prop["Cnt"]) + count).ToString();
+        }
+
+        /// <summary>Saves which rarities and kinds a draw's results are broken down by default.</summary>
+        string PraySetting(Player player, Dictionary<string, string> form)
+        {
+            JsonNode data = Own(player, "Inori/GetUserRarityAvailable")["data"];
+            form.TryGetValue("UserRarity", out string rarity);
+            form.TryGetValue("EmptyRarity", out string empty);
+            data["userRarityAvailable"] = JsonNode.Parse(string.IsNullOrEmpty(rarity) ? "{}" : rarity);
+            data["userEmptyRarity"] = empty ?? "0";
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
+        }
+
+        /// <summary>Pray points for Amount of a pray shop good (StoreId), within its stock (Times 0: no limit).</summary>
+        string PointExchange(Player player, Dictionary<string, string> form)
+        {
+            JsonNode data = Own(player, "InoriStore/GetStores")["data"];
+            JsonNode good = ((JsonArray)data["InoriInfo"]).FirstOrDefault(g => form.TryGetValue("StoreId", out string id) && g["Id"].ToString() == id);
+            int amount = form.TryGetValue("Amount", out string a) && int.TryParse(a, out int n) ? n : 0;
+            if (good == null || amount <= 0)
+                return Fail("Choose how many to exchange.");
+            if (Value(good["Times"]) > 0 && Value(good["InoriTimes"]) + amount > Value(good["Times"]))
+                return Fail("Sold out.");
+            if (Value(data["Points"]) < Value(good["Points"]) * amount)
+                return Fail("Not enough pray points.");
+            data["Points"] = (Value(data["Points"]) - Value(good["Points"]) * amount).ToString();
+            good["InoriTimes"] = (Value(good["InoriTimes"]) + amount).ToString();
+            if (Value(good["Times"]) > 0 && Value(good["InoriTimes"]) >= Value(good["Times"]))
+                good["InoriTimesStatus"] = "1";
+            JsonNode award = good["AwardList"][0];
+            AddProp(player, award["AwardValue"].ToString(), Value(award["AwardNum"]) * amount);
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
+        }
+
+        /// <summary>A pool's PT for Amount of a PT good (StoreId); cards join the player's cards.</summary>
+        string PtExchange(Player player, Dictionary<string, string> form)
+        {
+            JsonNode pt = Own(player, "Inori/GetInoriInfo")["data"]["PT"];
+            JsonNode good = ((JsonArray)Own(player, "Inori/GetPTStores")["data"]).FirstOrDefault(g => form.TryGetValue("StoreId", out string id) && g["PTID"].ToString() == id);
+            form.TryGetValue("Type", out string type);
+            int amount = form.TryGetValue("Amount", out string a) && int.TryParse(a, out int n) ? n : 0;
+            if (good == null || amount <= 0 || type == null || pt[type] == null)
+                return Fail("Choose how many to exchange.");
+            if (Value(good["InoriPTTimes"]) + amount > Value(good["MaxTimes"]))
+                return Fail("Sold out.");
+            if (Value(pt[type]) < Value(good["Price"]) * amount)
+                return Fail("Not enough PT.");
+            pt[type] = (Value(pt[type]) - Value(good["Price"]) * amount).ToString();
+            good["InoriPTTimes"] = (Value(good["InoriPTTimes"]) + amount).ToString();
+            for (int i = 0; i < amount; i++)
+            {
+                if (good["Type"].ToString() == "1")
+                    AddCard(player, good["ProductId"].ToString());
+                else
+                    AddProp(player, good["ProductId"].ToString(), 1);
+            }
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
         }
     }
 }

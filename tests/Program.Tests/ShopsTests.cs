@@ -37,5 +37,45 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void PtExchangeGivesThePoolsCardAndExchangesStopWhenGemsOrStonesRunOut()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_pray", "wait 2", "click Pray/btn_tab2", "click Pray/m_pobjPT/btn_exchange", "wait 2", "show" }));
+                Assert.Equal("40", Session.Label(output, "Pray/m_labPTNum"));
+                Assert.Equal("Storm Hawk", Session.Label(output, "PtExchange/m_grid/0/m_labPropName"));
+
+                output = session.Send("click PtExchange/m_grid/0/btn_exchange", "wait 1", "click ExchangItems_MsgBox/btn_add", "wait 1", "click ExchangItems_MsgBox/btn_right", "wait 1",
+                    "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
+                Assert.Equal("Pray", Session.TopWindow(output));
+                Assert.Equal("0", Session.Label(output, "Pray/m_labPTNum"));
+                Assert.Equal("1", session.Form("PTExchange")["Amount"]);
+
+                string[] exchange = { "click CurrencyExchangeWindowPrefab/btn_exchange", "click CurrencyExchangeConfirmBoxPrefab/btn_right", "wait 1", "click AlphaBoxPrefab" };
+                output = session.Send(LoginTests.Script(new[] { "click AlphaBoxPrefab", "click Pray/btn_close", "wait 1", "click MainInterface/btn_currency_exchange", "wait 2" }, exchange, exchange,
+                    new[] { "click CurrencyExchangeWindowPrefab/btn_exchange", "click CurrencyExchangeConfirmBoxPrefab/btn_right", "wait 1", "show" }));
+                Assert.Equal("Not enough gems.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("0", Session.Label(output, "CurrencyExchangeWindowPrefab/m_labUserCashNum"));
+                Assert.Equal("400", Session.Label(output, "CurrencyExchangeWindowPrefab/m_labUserGemNum"));
+
+                string[] turn = { "click CapsuleToyWindow/m_lottery1", "click CapsuleToyWindow/m_exchangeTipPage/btn_confirm", "wait 1" };
+                output = session.Send(LoginTests.Script(new[] { "click AlphaBoxPrefab", "click CurrencyExchangeWindowPrefab/btn_close", "wait 1", "click MainInterface/btn_capsule_toy", "wait 2",
+                    "click CapsuleToyWindow/m_lottery1", "click CapsuleToyWindow/m_selectAwardPage/1", "click CapsuleToyWindow/m_selectAwardPage/btn_confirm", "wait 1", "click CapsuleToyWindow/btn_check" },
+                    turn, new[] { "show" }));
+                Assert.Equal("Enhancement Stone", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
+                Assert.Equal("300", Session.Label(output, "CapsuleToyWindow/m_inoriStone"));
+                Assert.Equal("2", session.Form("SelectFinalAward")["FinalId"]);
+
+                string[] next = LoginTests.Script(new[] { "click SeasonReceiveAward/btn_ok" }, turn);
+                output = session.Send(LoginTests.Script(next, next, next, next, new[] { "show" }));
+                Assert.Equal("0", Session.Label(output, "CapsuleToyWindow/m_inoriStone"));
+                Assert.Equal("Not enough pray stones.", Session.Label(output, "RectConfirmBoxPrefab/info"));
+                Assert.Equal(4, session.Ops.Count(op => op == "RandUserAward"));
+                session.Close();
+            }
+        }
     }
 }
