@@ -33,6 +33,8 @@ namespace GameServerStandIns
                     return PointExchange(player, form);
                 case "Inori/PTExchange":
                     return PtExchange(player, form);
+                case "shop/Buy":
+                    return StoreBuy(player, form);
                 case "gachapon/Default":
                     return CapsuleInfo(player);
                 case "gachapon/SelectFinalAward":
@@ -268,6 +270,34 @@ namespace GameServerStandIns
                     AddProp(player, good["ProductId"].ToString(), 1);
             }
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
+        }
+    
+        /// <summary>
+        /// A card pack of shop/GetGoods (GoodsId; TenTimesBatch 1: ten cards for TenTimesBatchCost),
+        /// paid in the currency its price names; the cards join the player's cards. Card ids come
+        /// round from the pack's Content cards: data/shop/Buy_cards.json.
+        /// </summary>
+        string StoreBuy(Player player, Dictionary<string, string> form)
+        {
+            JsonNode good = ((JsonArray)Load("shop/GetGoods")["data"]).FirstOrDefault(g => form.TryGetValue("GoodsId", out string id) && g["GoodsId"].ToString() == id);
+            if (good == null)
+                return Fail("These goods are gone.");
+            bool ten = form.TryGetValue("TenTimesBatch", out string batch) && batch == "1";
+            JsonObject info = UserInfo(player);
+            foreach ((string price, string field) in new[] { ("Coins", "Coins"), ("Cash", "Cash"), ("Ticket", "Ticket"), ("ConTicket", "ContractTicket") })
+            {
+                if (Value(good[price]) <= 0)
+                    continue;
+                int cost = ten ? Value(good["TenTimesBatchCost"]) : Value(good[price]);
+                if (Value(info[field]) < cost)
+                    return Fail("Not enough " + price + ".");
+                info[field] = (Value(info[field]) - cost).ToString();
+            }
+            JsonArray cards = (JsonArray)Load("shop/Buy_cards")["data"][good["GoodsId"].ToString()];
+            List<string> ids = Enumerable.Range(0, ten ? 10 : 1).Select(i => cards[i % cards.Count].ToString()).ToList();
+            foreach (string id in ids)
+                AddCard(player, id);
+            return new JsonObject { ["status"] = 1, ["data"] = string.Join("_", ids) }.ToJsonString();
         }
     }
 }

@@ -77,5 +77,35 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void StoreSellsACardPackForGemsThenWantsMoreAndARechargeStaysUnpaid()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_store", "wait 3", "show" }));
+                Assert.Equal("Gem Card Pack", Session.Label(output, "UIStoreNew/m_gridItem/002/m_LabName"));
+
+                output = session.Send("click UIStoreNew/m_gridItem/002/btn_buy", "wait 1", "click Store_MsgBox/btn_purchaseOneTime", "wait 3", "show");
+                Assert.Equal("UIStoreContinueBuy", Session.TopWindow(output));
+                Assert.Equal("2", session.Form("Buy")["GoodsId"]);
+                Assert.Equal("Grove Healer", Session.Label(output, "UIStoreContinueBuy/m_UIGrid/m_StoreCard(Clone)/m_labelName"));
+                Assert.Equal("20", Session.Label(output, "UIStoreContinueBuy/m_labelCash"));
+
+                output = session.Send("click UIStoreContinueBuy/btn_continue", "wait 1", "show");
+                Assert.Equal("Not enough gems.", Session.Label(output, "CancelRechargeBoxPrefab/m_pobjLabel"));
+                Assert.Single(session.Ops.Where(op => op == "Buy"));
+
+                output = session.Send("click CancelRechargeBoxPrefab/btn_cancel", "click UIStoreContinueBuy/btn_return", "wait 1", "click UIStoreNew/shopTypeBtn1", "wait 1",
+                    "click UIStoreNew/m_gridItem/001/btn_buy", "wait 1", "show", "click UIStoreNew/m_prefabDetail/btn_buy", "wait 2", "show");
+                Assert.Contains("UIStoreNew/m_labGiftTitle: label \"60 Gems\"", output);
+                Assert.Equal("gem.60", session.Form("alipaySecureJson")["productId"]);
+                Assert.Contains("AlphaBoxPrefab/info: label \"The purchase was not completed.\"", output);
+                Assert.Equal("20", Session.Label(output, "UIStoreNew/m_labelCash"));
+                session.Close();
+            }
+        }
     }
 }
+
