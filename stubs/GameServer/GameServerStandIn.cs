@@ -219,6 +219,8 @@ namespace GameServerStandIns
             if (path.EndsWith("/httpService.do", StringComparison.OrdinalIgnoreCase))
                 return HandlePassport(method, path, body);
 
+            if (path.StartsWith("/bpass/api/", StringComparison.Ordinal))
+                return BattlePassApi(method, path, body, sid);
             if (!path.EndsWith(".php", StringComparison.OrdinalIgnoreCase))
                 return null;
 

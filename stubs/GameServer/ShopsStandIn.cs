@@ -299,5 +299,157 @@ namespace GameServerStandIns
                 AddCard(player, id);
             return new JsonObject { ["status"] = 1, ["data"] = string.Join("_", ids) }.ToJsonString();
         }
+    
+        /// <summary>
+        /// The season-pass service (REST, {status 0, message, data}) that BattlePassController
+        /// posts to at the "bpass" address of aacrole.php?do=getUrl: /bpass/api/&lt;name&gt;.
+        /// </summary>
+        string BattlePassApi(string method, string path, string body, string sid)
+        {
+            string name = path.Substring("/bpass/api/".Length);
+            JsonObject req = null;
+            try
+            {
+                req = string.IsNullOrEmpty(body) ? null : JsonNode.Parse(body) as JsonObject;
+            }
+            catch (Exception)
+            {
+            }
+            var fields = new Dictionary<string, string>();
+            if (req != null)
+                foreach (var kv in req)
+                    fields[kv.Key] = kv.Value?.ToString() ?? "";
+            Record(method, path, name, new Dictionary<string, string>(), fields, body);
+            lock (m_objLock)
+            {
+                Player player = null;
+                if (sid != null)
+                    m_dictSessions.TryGetValue(sid, out player);
+                player ??= m_objLastPlayer;
+                if (player == null)
+                    return PassFail("Not logged in.");
+                JsonObject all = (JsonObject)Own(player, "bpass/api/getAllInfo")["data"];
+                switch (name)
+                {
+                    case "receiveLevelAward":
+                        return PassLevelAwards(player, all, Value(req?["level"]), Value(req?["type"]));
+                    case "receiveAllLevelAward":
+                        return PassLevelAwards(player, all, 0, 0);
+                    case "buyLevel":
+                        return PassBuyLevel(player, all, Value(req?["count"]));
+                    case "exchangeGoods":
+                        return PassExchange(player, all, Value(req?["product_id"]), Value(req?["count"]));
+                }
+                JsonObject answer = name == "getAllInfo" ? Own(player, "bpass/api/getAllInfo") : Load("bpass/api/" + name);
+                return answer == null ? PassFail("Unknown service " + name) : answer.ToJsonString();
+            }
+        }
+
+        static string PassFail(string message)
+        {
+            return new JsonObject { ["status"] = 1, ["message"] = message }.ToJsonString();
+        }
+
+        static string PassAnswer(JsonObject data)
+        {
+            return new JsonObject { ["status"] = 0, ["message"] = "", ["data"] = data }.ToJsonString();
+        }
+
+        /// <summary>Gives one award of the pass (AwardType 1 gold, 2 gems, 4 card, 10 prop) to the player.</summary>
+        void PassGive(Player player, JsonNode award)
+        {
+            JsonObject info = UserInfo(player);
+            int value = Value(award["AwardValue"]);
+            switch (Value(award["AwardType"]))
+            {
+                case 1:
+                    info["Coins"] = (Value(info["Coins"]) + value).ToString();
+                    break;
+                case 2:
+                    info["Cash"] = (Value(info["Cash"]) + value).ToString();
+                    break;
+                case 4:
+                    AddCard(player, value.ToString());
+                    break;
+                case 10:
+                    AddProp(player, value.ToString(), award["AwardNum"] == null ? 1 : Value(award["AwardNum"]));
+                    break;
+            }
+        }
+
+        /// <summary>One level's award of a track (type 0 normal, 1 premium), or with level 0 every reached award not yet received.</summary>
+        string PassLevelAwards(Player player, JsonObject all, int level, int type)
+        {
+            JsonNode role = all["roleinfo"];
+            JsonNode levels = all["level_award"];
+            if (level > Value(role["level"]))
+                return PassFail("This level is not reached yet.");
+            if (type == 1 && Value(role["vip"]) == 0)
+                return PassFail("Unlock the premium pass first.");
+            JsonArray awards = new JsonArray();
+            foreach (JsonNode cfg in (JsonArray)levels["awardscfg"])
+            {
+                int at = Value(cfg["level"]);
+                if (at > Value(role["level"]) || (level != 0 && at != level))
+                    continue;
+                foreach (int track in level != 0 ? new[] { type } : Value(role["vip"]) == 0 ? new[] { 0 } : new[] { 0, 1 })
+                {
+                    JsonArray received = (JsonArray)levels[track == 0 ? "rec_normal" : "rec_advanced"];
+                    if (received.Any(r => Value(r) == at))
+                    {
+                        if (level != 0)
+                            return PassFail("This award is already received.");
+                        continue;
+                    }
+                    received.Add(at);
+                    foreach (JsonNode award in (JsonArray)cfg[track == 0 ? "vip0awards" : "vip1awards"])
+                    {
+                        PassGive(player, award);
+                        awards.Add(award.DeepClone());
+                    }
+                }
+            }
+            JsonNode max = levels["max_info"];
+            max["rec_num"] = ((JsonArray)levels["awardscfg"]).Count(c => Value(c["level"]) <= Value(role["level"]) && !((JsonArray)levels["rec_normal"]).Any(r => Value(r) == Value(c["level"])));
+            return PassAnswer(new JsonObject { ["roleinfo"] = role.DeepClone(), ["level_award"] = levels.DeepClone(), ["awards"] = awards });
+        }
+
+        /// <summary>count levels for confinfo.level_consume pray stones each.</summary>
+        string PassBuyLevel(Player player, JsonObject all, int count)
+        {
+            JsonObject info = UserInfo(player);
+            int cost = Value(all["confinfo"]["level_consume"]) * count;
+            if (count <= 0)
+                return PassFail("Choose how many levels to buy.");
+            if (Value(info["InoriStone"]) < cost)
+                return PassFail("Not enough pray stones.");
+            info["InoriStone"] = (Value(info["InoriStone"]) - cost).ToString();
+            all["roleinfo"]["level"] = Value(all["roleinfo"]["level"]) + count;
+            return PassAnswer(new JsonObject { ["level_add"] = count, ["stone_consume"] = cost, ["max_info"] = all["level_award"]["max_info"].DeepClone() });
+        }
+
+        /// <summary>count of a pass-shop product for its discount price in pass coins, within its quantity.</summary>
+        string PassExchange(Player player, JsonObject all, int productId, int count)
+        {
+            JsonNode product = ((JsonArray)all["stores"]).FirstOrDefault(p => Value(p["product_id"]) == productId);
+            if (product == null || count <= 0)
+                return PassFail("Choose what to exchange.");
+            if (Value(product["progress"]) + count > Value(product["quantity"]))
+                return PassFail("Sold out.");
+            int cost = Value(product["price_discount"]) * count;
+            if (Value(all["roleinfo"]["bpcoins"]) < cost)
+                return PassFail("Not enough pass coins.");
+            all["roleinfo"]["bpcoins"] = Value(all["roleinfo"]["bpcoins"]) - cost;
+            product["progress"] = Value(product["progress"]) + count;
+            product["finished"] = Value(product["progress"]) >= Value(product["quantity"]);
+            JsonArray awards = new JsonArray();
+            for (int i = 0; i < count; i++)
+            {
+                PassGive(player, product["award"]);
+                awards.Add(product["award"].DeepClone());
+            }
+            return PassAnswer(new JsonObject { ["roleinfo"] = all["roleinfo"].DeepClone(), ["store"] = all["stores"].DeepClone(), ["awards"] = awards });
+        }
     }
 }
+

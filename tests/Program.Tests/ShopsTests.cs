@@ -106,6 +106,43 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void BattlePassStaysUnpaidGivesALevelAwardSellsALevelAndExchangesPassCoins()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/m_battlePassBtn", "wait 3", "show" }));
+                Assert.Equal("BuyBattlePass", Session.TopWindow(output));
+                Assert.Equal("Buy for ¥30", Session.Label(output, "BuyBattlePass/m_leftBuyBtnLable"));
+                Assert.Equal("40/100", Session.Label(output, "BattlePass/m_bonusPage/m_experienceNum"));
+
+                output = session.Send("click BuyBattlePass/m_leftBuyBtn", "wait 1", "click ChannelSwitchMessageBox/m_obj1", "click ChannelSwitchMessageBox/btn_buy", "wait 2", "show");
+                Assert.Equal("bpass.vip1", session.Form("alipaySecureGiftJson")["giftId"]);
+                Assert.Contains("AlphaBoxPrefab/info: label \"The purchase was not completed.\"", output);
+                Assert.Equal("Unlock the pass", Session.Label(output, "BattlePass/m_bonusPage/m_unLockBtnName"));
+
+                output = session.Send("click AlphaBoxPrefab", "click AlphaBoxPrefab", "click BuyBattlePass/btn_close", "wait 1",
+                    "click BattlePass/m_bonusPage/m_cycle/m_objGrids/000/m_item0", "wait 2", "show");
+                Assert.Equal("1", session.Form("receiveLevelAward")["level"]);
+                Assert.Equal("x1000", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labCount"));
+
+                output = session.Send("click SeasonReceiveAward/btn_ok", "click BattlePass/m_bonusPage/btn_buy_level", "wait 1", "click BuyBattlePassLevelMessageBox/btn_add", "wait 1",
+                    "click BuyBattlePassLevelMessageBox/btn_buy", "wait 2", "show");
+                Assert.Equal("3", Session.Label(output, "BattlePass/m_bonusPage/m_battlePassLevel"));
+                Assert.Equal("Bought.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click BattlePass/btn_shop", "wait 1", "click BattlePass/m_shopPage/m_grid/Product_0/btn_exchange", "wait 1",
+                    "click BattlePassShopExchangeMessageBox/btn_add", "wait 1", "click BattlePassShopExchangeMessageBox/btn_buy", "wait 2", "show");
+                Assert.Equal("10", Session.Label(output, "BattlePass/m_lab_currency"));
+                Assert.Equal("Great Enhancement Stone", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
+
+                output = session.Send("click SeasonReceiveAward/btn_ok", "click BattlePass/m_shopPage/m_grid/Product_1/btn_exchange", "wait 1", "show");
+                Assert.Contains("BattlePassShopExchangeMessageBox/CurrencyShortage", output);
+                session.Close();
+            }
+        }
     }
 }
 
