@@ -35,6 +35,8 @@ namespace GameServerStandIns
                     return PtExchange(player, form);
                 case "shop/Buy":
                     return StoreBuy(player, form);
+                case "devoteMazeActivity/GetReward":
+                    return ChopShopExchange(player);
                 case "gachapon/Default":
                     return CapsuleInfo(player);
                 case "gachapon/SelectFinalAward":
@@ -449,6 +451,60 @@ namespace GameServerStandIns
                 awards.Add(product["award"].DeepClone());
             }
             return PassAnswer(new JsonObject { ["roleinfo"] = all["roleinfo"].DeepClone(), ["store"] = all["stores"].DeepClone(), ["awards"] = awards });
+        }
+    
+        /// <summary>
+        /// The chop shop takes all the goods it lists for their points; every reward step the new
+        /// total reaches (status 3, not reached) is given (status 1, got) and named in actStatus.reward.
+        /// </summary>
+        string ChopShopExchange(Player player)
+        {
+            JsonNode status = Own(player, "devoteMazeActivity/GetActStatus")["data"]["actStatus"];
+            JsonArray goods = (JsonArray)status["goods"];
+            int gained = goods.Sum(g => Value(g["totalPoint"]));
+            if (gained == 0)
+                return Fail("You have nothing the shop takes.");
+            foreach (JsonNode good in goods)
+            {
+                AddProp(player, good["PropId"].ToString(), -Value(good["num"]));
+                good["num"] = "0";
+                good["totalPoint"] = "0";
+            }
+            int total = Value(status["recordPoint"]) + gained;
+            status["recordPoint"] = total.ToString();
+            JsonObject info = UserInfo(player);
+            JsonObject reward = new JsonObject();
+            foreach (JsonNode step in (JsonArray)status["exchangeStatus"])
+            {
+                if (step["status"].ToString() != "3" || Value(step["actPoint"]) > total)
+                    continue;
+                step["status"] = "1";
+                JsonNode give = step["reward"];
+                if (give["coins"] != null)
+                {
+                    info["Coins"] = (Value(info["Coins"]) + Value(give["coins"])).ToString();
+                    reward["Coins"] = (Value(reward["Coins"]) + Value(give["coins"])).ToString();
+                }
+                if (give["cash"] != null)
+                {
+                    info["Cash"] = (Value(info["Cash"]) + Value(give["cash"])).ToString();
+                    reward["Cash"] = (Value(reward["Cash"]) + Value(give["cash"])).ToString();
+                }
+                if (give["card"] != null)
+                {
+                    reward["card"] ??= new JsonArray();
+                    foreach (JsonNode card in (JsonArray)give["card"])
+                    {
+                        AddCard(player, card.ToString());
+                        ((JsonArray)reward["card"]).Add(new JsonObject { ["CardId"] = card.ToString() });
+                    }
+                }
+            }
+            JsonObject answer = (JsonObject)status.DeepClone();
+            answer["reward"] = reward;
+            answer["dialog"]["reward"] = "Thank you! Here is what your points earned.";
+            answer["dialog"]["finsh"] = "Come back with more goods.";
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["actStatus"] = answer } }.ToJsonString();
         }
     }
 }

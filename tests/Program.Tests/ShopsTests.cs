@@ -143,6 +143,35 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void ChopShopTakesTheGoodsForPointsGivesTheStepReachedThenHasNothingToTake()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_chop_shop", "wait 3", "show" }));
+                Assert.Equal("ChopShop", Session.TopWindow(output));
+                Assert.Equal("80 Point", Session.Label(output, "ChopShop/m_strlabelPointCnt"));
+                Assert.Equal("20", Session.Label(output, "ChopShop/m_GoodGrid/000/m_labelCount"));
+                Assert.Contains("ChopShop/m_ItemGrid/001/m_UILabelUnAchievement", output);
+
+                output = session.Send("click ChopShop/m_buttonExchange", "wait 3", "show");
+                Assert.Equal("200 Point", Session.Label(output, "ChopShop/m_strlabelPointCnt"));
+                Assert.Equal("0", Session.Label(output, "ChopShop/m_GoodGrid/000/m_labelCount"));
+                Assert.Equal("Received", Session.Label(output, "ChopShop/m_ItemGrid/001/m_strlabelStatus"));
+                Assert.Equal("BonusShowBox", Session.TopMessageBox(output));
+                Assert.Equal("120", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+
+                output = session.Send("click BonusShowBox", "wait 1", "click ChopShop/m_buttonExchange", "wait 1", "click ChopShop/btn_rank", "wait 2", "show");
+                Assert.Single(session.Ops.Where(op => op == "GetReward"));
+                Assert.Equal("Mira", Session.Label(output, "ChopShopRankInterface/m_objGrids/000/m_labelName"));
+
+                output = session.Send("click ChopShopRankInterface/btn_award", "wait 2", "show");
+                Assert.Equal("2~10", Session.Label(output, "ChopShopAward/m_objGrids/001/m_labelRankNum"));
+                session.Close();
+            }
+        }
     }
 }
 
