@@ -97,7 +97,12 @@ namespace Program.Tests
                 Assert.Equal("Not enough gems.", Session.Label(output, "CancelRechargeBoxPrefab/m_pobjLabel"));
                 Assert.Single(session.Ops.Where(op => op == "Buy"));
 
-                output = session.Send("click CancelRechargeBoxPrefab/btn_cancel", "click UIStoreContinueBuy/btn_return", "wait 1", "click UIStoreNew/shopTypeBtn1", "wait 1",
+                output = session.Send("click CancelRechargeBoxPrefab/btn_cancel", "click UIStoreContinueBuy/btn_return", "wait 1", "click UIStoreNew/btn_close", "wait 1",
+                    "click MainInterface/m_firstPayPanel/m_tweenBox", "wait 2", "show");
+                Assert.Equal("Storm Hawk", Session.Label(output, "MainInterface/m_firstPayPanel/m_bigAward/m_labName"));
+                Assert.Equal("Gemsx50", Session.Label(output, "MainInterface/m_firstPayPanel/m_smallAwards0/m_labName"));
+
+                output = session.Send("click MainInterface/m_firstPayPanel/m_objBtnRecharge", "wait 3",
                     "click UIStoreNew/m_gridItem/001/btn_buy", "wait 1", "show", "click UIStoreNew/m_prefabDetail/btn_buy", "wait 2", "show");
                 Assert.Contains("UIStoreNew/m_labGiftTitle: label \"60 Gems\"", output);
                 Assert.Equal("gem.60", session.Form("alipaySecureJson")["productId"]);
