@@ -145,6 +145,10 @@ namespace Program.Tests
 
                 output = session.Send("click SeasonReceiveAward/btn_ok", "click BattlePass/m_shopPage/m_grid/Product_1/btn_exchange", "wait 1", "show");
                 Assert.Contains("BattlePassShopExchangeMessageBox/CurrencyShortage", output);
+
+                output = session.Send("click BattlePassShopExchangeMessageBox/btn_close", "click BattlePass/btn_full_service", "wait 1", "click BattlePass/m_fullServiceBonusPage/btn_servers", "wait 2", "show");
+                Assert.Equal("38 more buyers to go", Session.Label(output, "BattlePass/m_fullServiceBonusPage/sliderLable1"));
+                Assert.Equal("Stand-in server 2", Session.Label(output, "ParticipateServerMessageBox/m_grid/serverItem_1/m_serverName"));
                 session.Close();
             }
         }
