@@ -37,6 +37,10 @@ namespace GameServerStandIns
                     return StoreBuy(player, form);
                 case "devoteMazeActivity/GetReward":
                     return ChopShopExchange(player);
+                case "exchangeStores/GetStores":
+                    return ExchangeStoreInfo(player);
+                case "exchangeStores/ExchangeStoreByProp":
+                    return ExchangeStoreBuy(player, form);
                 case "gachapon/Default":
                     return CapsuleInfo(player);
                 case "gachapon/SelectFinalAward":
@@ -505,6 +509,53 @@ namespace GameServerStandIns
             answer["dialog"]["reward"] = "Thank you! Here is what your points earned.";
             answer["dialog"]["finsh"] = "Come back with more goods.";
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["actStatus"] = answer } }.ToJsonString();
+        }
+    
+        /// <summary>How many of an exchange-store currency the player holds: 88 pray stones, else props.</summary>
+        int ExchangeHeld(Player player, string propId)
+        {
+            if (propId == "88")
+                return Value(UserInfo(player)["InoriStone"]);
+            JsonNode prop = ((JsonArray)Own(player, "prop/GetUserProps")["data"]["Props"]).FirstOrDefault(p => p["PropId"].ToString() == propId);
+            return prop == null ? 0 : Value(prop["Cnt"]);
+        }
+
+        /// <summary>The exchange store's shelves, with the player's own counts of its currencies.</summary>
+        string ExchangeStoreInfo(Player player)
+        {
+            JsonObject answer = Own(player, "exchangeStores/GetStores");
+            foreach (var kv in (JsonObject)answer["data"]["props"])
+                kv.Value["Cnt"] = ExchangeHeld(player, kv.Key).ToString();
+            return answer.ToJsonString();
+        }
+
+        /// <summary>One exchange of a shelf (StoreId) for its ConditionList, within its Times (0: no limit); the awards are given.</summary>
+        string ExchangeStoreBuy(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("StoreId", out string id);
+            JsonNode store = Own(player, "exchangeStores/GetStores")["data"]["stores"]["on"][id ?? ""];
+            if (store == null)
+                return Fail("This shelf is not open.");
+            if (Value(store["Times"]) > 0 && Value(store["ExchangeTimes"]) >= Value(store["Times"]))
+                return Fail("Sold out.");
+            var conditions = ((JsonObject)store["ConditionList"]).ToList();
+            if (conditions.Any(c => ExchangeHeld(player, c.Key) < Value(c.Value)))
+                return Fail("Not enough to exchange.");
+            foreach (var c in conditions)
+            {
+                if (c.Key == "88")
+                    UserInfo(player)["InoriStone"] = (Value(UserInfo(player)["InoriStone"]) - Value(c.Value)).ToString();
+                else
+                    AddProp(player, c.Key, -Value(c.Value));
+            }
+            store["ExchangeTimes"] = (Value(store["ExchangeTimes"]) + 1).ToString();
+            JsonArray awards = new JsonArray();
+            foreach (JsonNode award in (JsonArray)store["AwardList"])
+            {
+                PassGive(player, award);
+                awards.Add(award.DeepClone());
+            }
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["Awards"] = awards } }.ToJsonString();
         }
     }
 }

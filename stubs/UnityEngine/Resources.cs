@@ -255,7 +255,7 @@ namespace UnityEngine
             return go;
         }
 
-        // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...; a child of that name made by a button token is reused).
+        // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...; an object of that name that another token made below it, the nearest first, is reused).
         static void FillArrayField(GameObject go, string name, int count)
         {
             int slash = name.LastIndexOf('/');
@@ -273,11 +273,28 @@ namespace UnityEngine
                 Array values = Array.CreateInstance(element, count);
                 for (int i = 0; i < count; i++)
                 {
-                    Transform child = go.transform.FindDirect(name + i) ?? MakePlaceholderChild(go.transform, name + i, true);
+                    Transform child = FindMade(go.transform, name + i) ?? MakePlaceholderChild(go.transform, name + i, true);
                     values.SetValue(element == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(element), i);
                 }
                 f.SetValue(c, f.FieldType.IsArray ? values : Activator.CreateInstance(f.FieldType, values));
             }
+        }
+
+        // The nearest object of this name below t that a token already made, or null.
+        static Transform FindMade(Transform t, string name)
+        {
+            Queue<Transform> queue = new Queue<Transform>();
+            queue.Enqueue(t);
+            while (queue.Count > 0)
+            {
+                Transform next = queue.Dequeue();
+                Transform found = next.FindDirect(name);
+                if (found != null)
+                    return found;
+                for (int i = 0; i < next.childCount; i++)
+                    queue.Enqueue(next.GetChild(i));
+            }
+            return null;
         }
 
         // `field:path` on a prefab line: the root's field takes the object at path (e.g. an input's own label) in place of its blank child.

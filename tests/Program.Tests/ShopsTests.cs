@@ -108,6 +108,17 @@ namespace Program.Tests
                 Assert.Equal("gem.60", session.Form("alipaySecureJson")["productId"]);
                 Assert.Contains("AlphaBoxPrefab/info: label \"The purchase was not completed.\"", output);
                 Assert.Equal("20", Session.Label(output, "UIStoreNew/m_labelCash"));
+
+                output = session.Send("click AlphaBoxPrefab", "click AlphaBoxPrefab", "click UIStoreNew/btn_close", "wait 1", "click MainInterface/btn_exchange_store", "wait 3",
+                    "click ExchangeStore/cycle/m_objGrids/000/item1", "wait 1", "click ExchangeStore/StoreItemBox/mSureBtn", "wait 1",
+                    "click ExchangeStore/cycle/m_objGrids/000/item0", "wait 1", "click ExchangeStore/StoreItemBox/mSureBtn", "wait 2", "show");
+                Assert.Equal("1", session.Form("ExchangeStoreByProp")["StoreId"]);
+                Assert.Single(session.Ops.Where(op => op == "ExchangeStoreByProp"));
+                Assert.Equal("Great Enhancement Stone", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
+                Assert.Equal("X250", Session.Label(output, "ExchangeStore/m_propNum"));
+
+                output = session.Send("click SeasonReceiveAward/btn_ok", "click ExchangeStore/btn_screen", "wait 1", "show");
+                Assert.Contains("Keyword/btn_sure: [button]", output);
                 session.Close();
             }
         }
