@@ -33,7 +33,7 @@ namespace Program.Tests
 
                 output = session.Send("click PrayHistory/btn_close", "click Pray/btn_ten", "wait 1", "show");
                 Assert.Equal("Not enough items. Go to the store to buy some!", Session.Label(output, "PropConsumeBoxPrefab/m_labContent"));
-                Assert.Single(session.Ops.Where(op => op == "BuyPackage"));
+                Assert.Single(session.Ops, op => op == "BuyPackage");
                 session.Close();
             }
         }
@@ -95,7 +95,7 @@ namespace Program.Tests
 
                 output = session.Send("click UIStoreContinueBuy/btn_continue", "wait 1", "show");
                 Assert.Equal("Not enough gems.", Session.Label(output, "CancelRechargeBoxPrefab/m_pobjLabel"));
-                Assert.Single(session.Ops.Where(op => op == "Buy"));
+                Assert.Single(session.Ops, op => op == "Buy");
 
                 output = session.Send("click CancelRechargeBoxPrefab/btn_cancel", "click UIStoreContinueBuy/btn_return", "wait 1", "click UIStoreNew/btn_close", "wait 1",
                     "click MainInterface/m_firstPayPanel/m_tweenBox", "wait 2", "show");
@@ -113,7 +113,7 @@ namespace Program.Tests
                     "click ExchangeStore/cycle/m_objGrids/000/item1", "wait 1", "click ExchangeStore/StoreItemBox/mSureBtn", "wait 1",
                     "click ExchangeStore/cycle/m_objGrids/000/item0", "wait 1", "click ExchangeStore/StoreItemBox/mSureBtn", "wait 2", "show");
                 Assert.Equal("1", session.Form("ExchangeStoreByProp")["StoreId"]);
-                Assert.Single(session.Ops.Where(op => op == "ExchangeStoreByProp"));
+                Assert.Single(session.Ops, op => op == "ExchangeStoreByProp");
                 Assert.Equal("Great Enhancement Stone", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
                 Assert.Equal("X250", Session.Label(output, "ExchangeStore/m_propNum"));
 
@@ -184,7 +184,7 @@ namespace Program.Tests
                 Assert.Equal("120", Session.Label(output, "MainInterface/m_pobjGemLabel"));
 
                 output = session.Send("click BonusShowBox", "wait 1", "click ChopShop/m_buttonExchange", "wait 1", "click ChopShop/btn_rank", "wait 2", "show");
-                Assert.Single(session.Ops.Where(op => op == "GetReward"));
+                Assert.Single(session.Ops, op => op == "GetReward");
                 Assert.Equal("Mira", Session.Label(output, "ChopShopRankInterface/m_objGrids/000/m_labelName"));
 
                 output = session.Send("click ChopShopRankInterface/btn_award", "wait 2", "show");
