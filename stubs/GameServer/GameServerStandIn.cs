@@ -219,6 +219,8 @@ namespace GameServerStandIns
             if (path.EndsWith("/httpService.do", StringComparison.OrdinalIgnoreCase))
                 return HandlePassport(method, path, body);
 
+            if (path.StartsWith("/bpass/api/", StringComparison.Ordinal))
+                return BattlePassApi(method, path, body, sid);
             if (!path.EndsWith(".php", StringComparison.OrdinalIgnoreCase))
                 return HandleJsonService(method, path, body);
 
@@ -272,6 +274,8 @@ namespace GameServerStandIns
                     return arena;
                 if (Battle(player, folder, op, form) is string battle)
                     return battle;
+                if (Shops(player, folder, op, form) is string shops)
+                    return shops;
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)

@@ -1,0 +1,562 @@
+// Part of the game-server stand-in (not rebuilt): the pray, store, battle pass and chop shop operations that change a player's values.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIns
+{
+    public partial class GameServerStandIn
+    {
+        /// <summary>Answers the shops' operations that change the player's values; null for any other.</summary>
+        string Shops(Player player, string folder, string op, Dictionary<string, string> form)
+        {
+            if (player == null)
+                return null;
+            switch (folder + "/" + op)
+            {
+                case "Inori/GetInoriInfo":
+                    return PrayInfo(player);
+                case "Inori/BuyPackage":
+                    return PrayDraw(player, form);
+                case "Inori/ReceivePurchaseAward":
+                    return PrayReceive(player);
+                case "InoriExchange/GetUserCurInfo":
+                    return CurrencyInfo(player);
+                case "InoriExchange/ExchangeStone":
+                    return CurrencyExchange(player);
+                case "InoriExchange/StoneExchangeCash":
+                    return StoneExchange(player, form);
+                case "Inori/SetUserRarityAvailable":
+                    return PraySetting(player, form);
+                case "InoriStore/PointExchange":
+                    return PointExchange(player, form);
+                case "Inori/PTExchange":
+                    return PtExchange(player, form);
+                case "shop/Buy":
+                    return StoreBuy(player, form);
+                case "devoteMazeActivity/GetReward":
+                    return ChopShopExchange(player);
+                case "exchangeStores/GetStores":
+                    return ExchangeStoreInfo(player);
+                case "exchangeStores/ExchangeStoreByProp":
+                    return ExchangeStoreBuy(player, form);
+                case "gachapon/Default":
+                    return CapsuleInfo(player);
+                case "gachapon/SelectFinalAward":
+                    return CapsuleChoose(player, form);
+                case "gachapon/RandUserAward":
+                    return CapsuleTurn(player);
+            }
+            return null;
+        }
+
+        JsonObject UserInfo(Player player)
+        {
+            return (JsonObject)Own(player, "user/GetUserinfo")["data"];
+        }
+
+        static int Value(JsonNode node)
+        {
+            return node == null ? 0 : int.Parse(node.ToString());
+        }
+
+        /// <summary>The pools, with the stones and tickets that the player's own user info holds.</summary>
+        string PrayInfo(Player player)
+        {
+            JsonObject answer = Own(player, "Inori/GetInoriInfo");
+            answer["data"]["InoriStone"] = UserInfo(player)["InoriStone"].ToString();
+            answer["data"]["Ticket"] = UserInfo(player)["Ticket"].ToString();
+            answer["data"]["Points"] = Own(player, "InoriStore/GetStores")["data"]["Points"].ToString();
+            return answer.ToJsonString();
+        }
+
+        /// <summary>One draw (TenTimesBatch 0) or ten (1): tickets first, else stones; the results wait to be received.</summary>
+        string PrayDraw(Player player, Dictionary<string, string> form)
+        {
+            bool ten = form.TryGetValue("TenTimesBatch", out string batch) && batch == "1";
+            int count = ten ? 10 : 1;
+            JsonObject info = UserInfo(player);
+            int cost = Value(Own(player, "Inori/GetInoriInfo")["data"]["Cost"]) * count;
+            if (Value(info["Ticket"]) >= count)
+                info["Ticket"] = (Value(info["Ticket"]) - count).ToString();
+            else if (Value(info["InoriStone"]) >= cost)
+                info["InoriStone"] = (Value(info["InoriStone"]) - cost).ToString();
+            else
+                return Fail("Not enough pray stones.");
+
+            JsonArray pool = (JsonArray)Load("Inori/BuyPackage_pool")["data"];
+            JsonArray drawn = new JsonArray(pool.Take(count).Select(n => n.DeepClone()).ToArray());
+            JsonArray history = (JsonArray)Own(player, "Inori/GetHistory")["data"];
+            foreach (JsonNode item in drawn)
+            {
+                JsonObject entry = (JsonObject)item.DeepClone();
+                entry["InoriTime"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm");
+                entry["ActivityName"] = "Pray";
+                history.Insert(0, entry);
+            }
+            player.Own["Inori/_drawn"] = new JsonObject { ["data"] = drawn.DeepClone() };
+            return new JsonObject { ["status"] = 1, ["data"] = drawn, ["isTenTimesBatch"] = ten }.ToJsonString();
+        }
+
+        /// <summary>The last draw's results as awards: cards join the player's cards, props and runes are listed.</summary>
+        string PrayReceive(Player player)
+        {
+            JsonArray awards = new JsonArray();
+            if (player.Own.Remove("Inori/_drawn", out JsonObject drawn))
+            {
+                foreach (JsonNode item in (JsonArray)drawn["data"])
+                {
+                    string type = item["Type"].ToString();
+                    string id = item["ProductId"].ToString();
+                    if (type == "1")
+                    {
+                        awards.Add(new JsonObject { ["AwardType"] = "4", ["AwardValue"] = id });
+                        AddCard(player, id);
+                    }
+                    else if (type == "2")
+                        awards.Add(new JsonObject { ["AwardType"] = "5", ["AwardValue"] = id });
+                    else
+                        awards.Add(new JsonObject { ["AwardType"] = "10", ["AwardValue"] = id, ["AwardNum"] = item["Num"].ToString() });
+                }
+            }
+            return new JsonObject { ["status"] = 1, ["data"] = awards }.ToJsonString();
+        }
+    
+        /// <summary>The player's gems and stones, and today's gem-to-stone offer.</summary>
+        string CurrencyInfo(Player player)
+        {
+            JsonObject answer = Own(player, "InoriExchange/GetUserCurInfo");
+            answer["data"]["UserInfo"]["Cash"] = UserInfo(player)["Cash"].ToString();
+            answer["data"]["UserInfo"]["InoriStone"] = UserInfo(player)["InoriStone"].ToString();
+            return answer.ToJsonString();
+        }
+
+        /// <summary>One exchange of the offer: its gems for its stones, while exchanges are left today.</summary>
+        string CurrencyExchange(Player player)
+        {
+            JsonNode offer = Own(player, "InoriExchange/GetUserCurInfo")["data"]["ChangeInfo"];
+            JsonObject info = UserInfo(player);
+            if (Value(offer["CurTimes"]) <= 0)
+                return Fail("No exchanges left today.");
+            if (Value(info["Cash"]) < Value(offer["CashNum"]))
+                return Fail("Not enough gems.");
+            info["Cash"] = (Value(info["Cash"]) - Value(offer["CashNum"])).ToString();
+            info["InoriStone"] = (Value(info["InoriStone"]) + Value(offer["InoriStoneNum"])).ToString();
+            offer["CurTimes"] = (Value(offer["CurTimes"]) - 1).ToString();
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
+        }
+
+        /// <summary>Stones back to gems at the rate of GetChangeInfoByStone (InoriStoneNum stones).</summary>
+        string StoneExchange(Player player, Dictionary<string, string> form)
+        {
+            JsonNode rate = Load("InoriExchange/GetChangeInfoByStone")["data"];
+            JsonObject info = UserInfo(player);
+            int stones = form.TryGetValue("InoriStoneNum", out string num) && int.TryParse(num, out int n) ? n : 0;
+            if (stones <= 0 || Value(info["InoriStone"]) < stones)
+                return Fail("Not enough pray stones.");
+            info["InoriStone"] = (Value(info["InoriStone"]) - stones).ToString();
+            info["Cash"] = (Value(info["Cash"]) + stones / Value(rate["InoriStoneChangeNum"]) * Value(rate["StoneChangeToCashNum"])).ToString();
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
+        }
+    
+        /// <summary>The capsule machine, with the stones that the player's own user info holds.</summary>
+        string CapsuleInfo(Player player)
+        {
+            JsonObject answer = Own(player, "gachapon/Default");
+            answer["data"]["InoriStone"] = UserInfo(player)["InoriStone"].ToString();
+            return answer.ToJsonString();
+        }
+
+        /// <summary>Chooses the round's grand prize (FinalId, 1-based).</summary>
+        string CapsuleChoose(Player player, Dictionary<string, string> form)
+        {
+            JsonNode data = Own(player, "gachapon/Default")["data"];
+            form.TryGetValue("FinalId", out string id);
+            JsonNode final = data["AcTivityInfo"]["FinalAward"][id ?? ""];
+            if (final == null)
+                return Fail("Choose a grand prize.");
+            data["UserCurRoundInfo"] = new JsonObject { ["curRound"] = "1", ["selectFinalAward"] = id, ["FinalAwardInfo"] = final.DeepClone() };
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["AwardId"] = id } }.ToJsonString();
+        }
+
+        /// <summary>One turn for UserNextStoneConsume stones: the first prize not yet got, then the grand prize.</summary>
+        string CapsuleTurn(Player player)
+        {
+            JsonNode data = Own(player, "gachapon/Default")["data"];
+            JsonObject info = UserInfo(player);
+            int cost = Value(data["UserNextStoneConsume"]);
+            if (Value(info["InoriStone"]) < cost)
+                return Fail("Not enough pray stones.");
+            info["InoriStone"] = (Value(info["InoriStone"]) - cost).ToString();
+            KeyValuePair<string, JsonNode> next = ((JsonObject)data["AcTivityInfo"]["RandomAward"]).FirstOrDefault(a => a.Value["Get"].ToString() != "1");
+            string awardId = next.Key ?? "Final";
+            if (next.Key != null)
+                next.Value["Get"] = "1";
+            else
+                data["UserCurRoundInfo"]["GetFinalAward"] = "1";
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["AwardId"] = awardId, ["CurRoundOver"] = next.Key == null ? "1" : "0", ["UserNextPropConsume"] = data["UserNextPropConsume"].ToString(), ["UserNextStoneConsume"] = cost.ToString() } }.ToJsonString();
+        }
+    
+        /// <summary>A new card of this id among the player's cards.</summary>
+        void AddCard(Player player, string cardId)
+        {
+            JsonArray cards = (JsonArray)Own(player, "card/GetUserCards")["data"]["Cards"];
+            JsonObject card = (JsonObject)cards[0].DeepClone();
+            card["UserCardId"] = (++m_n32NextId).ToString();
+            card["CardId"] = cardId;
+            card["Level"] = "0";
+            card["Exp"] = "0";
+            cards.Add(card);
+        }
+
+        /// <summary>Adds count props of this id to the player's props.</summary>
+        void AddProp(Player player, string propId, int count)
+        {
+            JsonArray props = (JsonArray)Own(player, "prop/GetUserProps")["data"]["Props"];
+            JsonNode prop = props.FirstOrDefault(p => p["PropId"].ToString() == propId);
+            if (prop == null)
+                props.Add(new JsonObject { ["PropId"] = propId, ["Cnt"] = count.ToString() });
+            else
+                prop["Cnt"] = (Value(prop["Cnt"]) + count).ToString();
+        }
+
+        /// <summary>Saves which rarities and kinds a draw's results are broken down by default.</summary>
+        string PraySetting(Player player, Dictionary<string, string> form)
+        {
+            JsonNode data = Own(player, "Inori/GetUserRarityAvailable")["data"];
+            form.TryGetValue("UserRarity", out string rarity);
+            form.TryGetValue("EmptyRarity", out string empty);
+            data["userRarityAvailable"] = JsonNode.Parse(string.IsNullOrEmpty(rarity) ? "{}" : rarity);
+            data["userEmptyRarity"] = empty ?? "0";
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
+        }
+
+        /// <summary>Pray points for Amount of a pray shop good (StoreId), within its stock (Times 0: no limit).</summary>
+        string PointExchange(Player player, Dictionary<string, string> form)
+        {
+            JsonNode data = Own(player, "InoriStore/GetStores")["data"];
+            JsonNode good = ((JsonArray)data["InoriInfo"]).FirstOrDefault(g => form.TryGetValue("StoreId", out string id) && g["Id"].ToString() == id);
+            int amount = form.TryGetValue("Amount", out string a) && int.TryParse(a, out int n) ? n : 0;
+            if (good == null || amount <= 0)
+                return Fail("Choose how many to exchange.");
+            if (Value(good["Times"]) > 0 && Value(good["InoriTimes"]) + amount > Value(good["Times"]))
+                return Fail("Sold out.");
+            if (Value(data["Points"]) < Value(good["Points"]) * amount)
+                return Fail("Not enough pray points.");
+            data["Points"] = (Value(data["Points"]) - Value(good["Points"]) * amount).ToString();
+            good["InoriTimes"] = (Value(good["InoriTimes"]) + amount).ToString();
+            if (Value(good["Times"]) > 0 && Value(good["InoriTimes"]) >= Value(good["Times"]))
+                good["InoriTimesStatus"] = "1";
+            JsonNode award = good["AwardList"][0];
+            AddProp(player, award["AwardValue"].ToString(), Value(award["AwardNum"]) * amount);
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
+        }
+
+        /// <summary>A pool's PT for Amount of a PT good (StoreId); cards join the player's cards.</summary>
+        string PtExchange(Player player, Dictionary<string, string> form)
+        {
+            JsonNode pt = Own(player, "Inori/GetInoriInfo")["data"]["PT"];
+            JsonNode good = ((JsonArray)Own(player, "Inori/GetPTStores")["data"]).FirstOrDefault(g => form.TryGetValue("StoreId", out string id) && g["PTID"].ToString() == id);
+            form.TryGetValue("Type", out string type);
+            int amount = form.TryGetValue("Amount", out string a) && int.TryParse(a, out int n) ? n : 0;
+            if (good == null || amount <= 0 || type == null || pt[type] == null)
+                return Fail("Choose how many to exchange.");
+            if (Value(good["InoriPTTimes"]) + amount > Value(good["MaxTimes"]))
+                return Fail("Sold out.");
+            if (Value(pt[type]) < Value(good["Price"]) * amount)
+                return Fail("Not enough PT.");
+            pt[type] = (Value(pt[type]) - Value(good["Price"]) * amount).ToString();
+            good["InoriPTTimes"] = (Value(good["InoriPTTimes"]) + amount).ToString();
+            for (int i = 0; i < amount; i++)
+            {
+                if (good["Type"].ToString() == "1")
+                    AddCard(player, good["ProductId"].ToString());
+                else
+                    AddProp(player, good["ProductId"].ToString(), 1);
+            }
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
+        }
+    
+        /// <summary>
+        /// A card pack of shop/GetGoods (GoodsId; TenTimesBatch 1: ten cards for TenTimesBatchCost),
+        /// paid in the currency its price names; the cards join the player's cards. Card ids come
+        /// round from the pack's Content cards: data/shop/Buy_cards.json.
+        /// </summary>
+        string StoreBuy(Player player, Dictionary<string, string> form)
+        {
+            JsonNode good = ((JsonArray)Load("shop/GetGoods")["data"]).FirstOrDefault(g => form.TryGetValue("GoodsId", out string id) && g["GoodsId"].ToString() == id);
+            if (good == null)
+                return Fail("These goods are gone.");
+            bool ten = form.TryGetValue("TenTimesBatch", out string batch) && batch == "1";
+            JsonObject info = UserInfo(player);
+            foreach ((string price, string field) in new[] { ("Coins", "Coins"), ("Cash", "Cash"), ("Ticket", "Ticket"), ("ConTicket", "ContractTicket") })
+            {
+                if (Value(good[price]) <= 0)
+                    continue;
+                int cost = ten ? Value(good["TenTimesBatchCost"]) : Value(good[price]);
+                if (Value(info[field]) < cost)
+                    return Fail("Not enough " + price + ".");
+                info[field] = (Value(info[field]) - cost).ToString();
+            }
+            JsonArray cards = (JsonArray)Load("shop/Buy_cards")["data"][good["GoodsId"].ToString()];
+            List<string> ids = Enumerable.Range(0, ten ? 10 : 1).Select(i => cards[i % cards.Count].ToString()).ToList();
+            foreach (string id in ids)
+                AddCard(player, id);
+            return new JsonObject { ["status"] = 1, ["data"] = string.Join("_", ids) }.ToJsonString();
+        }
+    
+        /// <summary>
+        /// The season-pass service (REST, {status 0, message, data}) that BattlePassController
+        /// posts to at the "bpass" address of aacrole.php?do=getUrl: /bpass/api/&lt;name&gt;.
+        /// </summary>
+        string BattlePassApi(string method, string path, string body, string sid)
+        {
+            string name = path.Substring("/bpass/api/".Length);
+            JsonObject req = null;
+            try
+            {
+                req = string.IsNullOrEmpty(body) ? null : JsonNode.Parse(body) as JsonObject;
+            }
+            catch (Exception)
+            {
+            }
+            var fields = new Dictionary<string, string>();
+            if (req != null)
+                foreach (var kv in req)
+                    fields[kv.Key] = kv.Value?.ToString() ?? "";
+            Record(method, path, name, new Dictionary<string, string>(), fields, body);
+            lock (m_objLock)
+            {
+                Player player = null;
+                if (sid != null)
+                    m_dictSessions.TryGetValue(sid, out player);
+                player ??= m_objLastPlayer;
+                if (player == null)
+                    return PassFail("Not logged in.");
+                JsonObject all = (JsonObject)Own(player, "bpass/api/getAllInfo")["data"];
+                switch (name)
+                {
+                    case "receiveLevelAward":
+                        return PassLevelAwards(player, all, Value(req?["level"]), Value(req?["type"]));
+                    case "receiveAllLevelAward":
+                        return PassLevelAwards(player, all, 0, 0);
+                    case "buyLevel":
+                        return PassBuyLevel(player, all, Value(req?["count"]));
+                    case "exchangeGoods":
+                        return PassExchange(player, all, Value(req?["product_id"]), Value(req?["count"]));
+                }
+                JsonObject answer = name == "getAllInfo" ? Own(player, "bpass/api/getAllInfo") : Load("bpass/api/" + name);
+                return answer == null ? PassFail("Unknown service " + name) : answer.ToJsonString();
+            }
+        }
+
+        static string PassFail(string message)
+        {
+            return new JsonObject { ["status"] = 1, ["message"] = message }.ToJsonString();
+        }
+
+        static string PassAnswer(JsonObject data)
+        {
+            return new JsonObject { ["status"] = 0, ["message"] = "", ["data"] = data }.ToJsonString();
+        }
+
+        /// <summary>Gives one award of the pass (AwardType 1 gold, 2 gems, 4 card, 10 prop) to the player.</summary>
+        void PassGive(Player player, JsonNode award)
+        {
+            JsonObject info = UserInfo(player);
+            int value = Value(award["AwardValue"]);
+            switch (Value(award["AwardType"]))
+            {
+                case 1:
+                    info["Coins"] = (Value(info["Coins"]) + value).ToString();
+                    break;
+                case 2:
+                    info["Cash"] = (Value(info["Cash"]) + value).ToString();
+                    break;
+                case 4:
+                    AddCard(player, value.ToString());
+                    break;
+                case 10:
+                    AddProp(player, value.ToString(), award["AwardNum"] == null ? 1 : Value(award["AwardNum"]));
+                    break;
+            }
+        }
+
+        /// <summary>One level's award of a track (type 0 normal, 1 premium), or with level 0 every reached award not yet received.</summary>
+        string PassLevelAwards(Player player, JsonObject all, int level, int type)
+        {
+            JsonNode role = all["roleinfo"];
+            JsonNode levels = all["level_award"];
+            if (level > Value(role["level"]))
+                return PassFail("This level is not reached yet.");
+            if (type == 1 && Value(role["vip"]) == 0)
+                return PassFail("Unlock the premium pass first.");
+            JsonArray awards = new JsonArray();
+            foreach (JsonNode cfg in (JsonArray)levels["awardscfg"])
+            {
+                int at = Value(cfg["level"]);
+                if (at > Value(role["level"]) || (level != 0 && at != level))
+                    continue;
+                foreach (int track in level != 0 ? new[] { type } : Value(role["vip"]) == 0 ? new[] { 0 } : new[] { 0, 1 })
+                {
+                    JsonArray received = (JsonArray)levels[track == 0 ? "rec_normal" : "rec_advanced"];
+                    if (received.Any(r => Value(r) == at))
+                    {
+                        if (level != 0)
+                            return PassFail("This award is already received.");
+                        continue;
+                    }
+                    received.Add(at);
+                    foreach (JsonNode award in (JsonArray)cfg[track == 0 ? "vip0awards" : "vip1awards"])
+                    {
+                        PassGive(player, award);
+                        awards.Add(award.DeepClone());
+                    }
+                }
+            }
+            JsonNode max = levels["max_info"];
+            max["rec_num"] = ((JsonArray)levels["awardscfg"]).Count(c => Value(c["level"]) <= Value(role["level"]) && !((JsonArray)levels["rec_normal"]).Any(r => Value(r) == Value(c["level"])));
+            return PassAnswer(new JsonObject { ["roleinfo"] = role.DeepClone(), ["level_award"] = levels.DeepClone(), ["awards"] = awards });
+        }
+
+        /// <summary>count levels for confinfo.level_consume pray stones each.</summary>
+        string PassBuyLevel(Player player, JsonObject all, int count)
+        {
+            JsonObject info = UserInfo(player);
+            int cost = Value(all["confinfo"]["level_consume"]) * count;
+            if (count <= 0)
+                return PassFail("Choose how many levels to buy.");
+            if (Value(info["InoriStone"]) < cost)
+                return PassFail("Not enough pray stones.");
+            info["InoriStone"] = (Value(info["InoriStone"]) - cost).ToString();
+            all["roleinfo"]["level"] = Value(all["roleinfo"]["level"]) + count;
+            return PassAnswer(new JsonObject { ["level_add"] = count, ["stone_consume"] = cost, ["max_info"] = all["level_award"]["max_info"].DeepClone() });
+        }
+
+        /// <summary>count of a pass-shop product for its discount price in pass coins, within its quantity.</summary>
+        string PassExchange(Player player, JsonObject all, int productId, int count)
+        {
+            JsonNode product = ((JsonArray)all["stores"]).FirstOrDefault(p => Value(p["product_id"]) == productId);
+            if (product == null || count <= 0)
+                return PassFail("Choose what to exchange.");
+            if (Value(product["progress"]) + count > Value(product["quantity"]))
+                return PassFail("Sold out.");
+            int cost = Value(product["price_discount"]) * count;
+            if (Value(all["roleinfo"]["bpcoins"]) < cost)
+                return PassFail("Not enough pass coins.");
+            all["roleinfo"]["bpcoins"] = Value(all["roleinfo"]["bpcoins"]) - cost;
+            product["progress"] = Value(product["progress"]) + count;
+            product["finished"] = Value(product["progress"]) >= Value(product["quantity"]);
+            JsonArray awards = new JsonArray();
+            for (int i = 0; i < count; i++)
+            {
+                PassGive(player, product["award"]);
+                awards.Add(product["award"].DeepClone());
+            }
+            return PassAnswer(new JsonObject { ["roleinfo"] = all["roleinfo"].DeepClone(), ["store"] = all["stores"].DeepClone(), ["awards"] = awards });
+        }
+    
+        /// <summary>
+        /// The chop shop takes all the goods it lists for their points; every reward step the new
+        /// total reaches (status 3, not reached) is given (status 1, got) and named in actStatus.reward.
+        /// </summary>
+        string ChopShopExchange(Player player)
+        {
+            JsonNode status = Own(player, "devoteMazeActivity/GetActStatus")["data"]["actStatus"];
+            JsonArray goods = (JsonArray)status["goods"];
+            int gained = goods.Sum(g => Value(g["totalPoint"]));
+            if (gained == 0)
+                return Fail("You have nothing the shop takes.");
+            foreach (JsonNode good in goods)
+            {
+                AddProp(player, good["PropId"].ToString(), -Value(good["num"]));
+                good["num"] = "0";
+                good["totalPoint"] = "0";
+            }
+            int total = Value(status["recordPoint"]) + gained;
+            status["recordPoint"] = total.ToString();
+            JsonObject info = UserInfo(player);
+            JsonObject reward = new JsonObject();
+            foreach (JsonNode step in (JsonArray)status["exchangeStatus"])
+            {
+                if (step["status"].ToString() != "3" || Value(step["actPoint"]) > total)
+                    continue;
+                step["status"] = "1";
+                JsonNode give = step["reward"];
+                if (give["coins"] != null)
+                {
+                    info["Coins"] = (Value(info["Coins"]) + Value(give["coins"])).ToString();
+                    reward["Coins"] = (Value(reward["Coins"]) + Value(give["coins"])).ToString();
+                }
+                if (give["cash"] != null)
+                {
+                    info["Cash"] = (Value(info["Cash"]) + Value(give["cash"])).ToString();
+                    reward["Cash"] = (Value(reward["Cash"]) + Value(give["cash"])).ToString();
+                }
+                if (give["card"] != null)
+                {
+                    reward["card"] ??= new JsonArray();
+                    foreach (JsonNode card in (JsonArray)give["card"])
+                    {
+                        AddCard(player, card.ToString());
+                        ((JsonArray)reward["card"]).Add(new JsonObject { ["CardId"] = card.ToString() });
+                    }
+                }
+            }
+            JsonObject answer = (JsonObject)status.DeepClone();
+            answer["reward"] = reward;
+            answer["dialog"]["reward"] = "Thank you! Here is what your points earned.";
+            answer["dialog"]["finsh"] = "Come back with more goods.";
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["actStatus"] = answer } }.ToJsonString();
+        }
+    
+        /// <summary>How many of an exchange-store currency the player holds: 88 pray stones, else props.</summary>
+        int ExchangeHeld(Player player, string propId)
+        {
+            if (propId == "88")
+                return Value(UserInfo(player)["InoriStone"]);
+            JsonNode prop = ((JsonArray)Own(player, "prop/GetUserProps")["data"]["Props"]).FirstOrDefault(p => p["PropId"].ToString() == propId);
+            return prop == null ? 0 : Value(prop["Cnt"]);
+        }
+
+        /// <summary>The exchange store's shelves, with the player's own counts of its currencies.</summary>
+        string ExchangeStoreInfo(Player player)
+        {
+            JsonObject answer = Own(player, "exchangeStores/GetStores");
+            foreach (var kv in (JsonObject)answer["data"]["props"])
+                kv.Value["Cnt"] = ExchangeHeld(player, kv.Key).ToString();
+            return answer.ToJsonString();
+        }
+
+        /// <summary>One exchange of a shelf (StoreId) for its ConditionList, within its Times (0: no limit); the awards are given.</summary>
+        string ExchangeStoreBuy(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("StoreId", out string id);
+            JsonNode store = Own(player, "exchangeStores/GetStores")["data"]["stores"]["on"][id ?? ""];
+            if (store == null)
+                return Fail("This shelf is not open.");
+            if (Value(store["Times"]) > 0 && Value(store["ExchangeTimes"]) >= Value(store["Times"]))
+                return Fail("Sold out.");
+            var conditions = ((JsonObject)store["ConditionList"]).ToList();
+            if (conditions.Any(c => ExchangeHeld(player, c.Key) < Value(c.Value)))
+                return Fail("Not enough to exchange.");
+            foreach (var c in conditions)
+            {
+                if (c.Key == "88")
+                    UserInfo(player)["InoriStone"] = (Value(UserInfo(player)["InoriStone"]) - Value(c.Value)).ToString();
+                else
+                    AddProp(player, c.Key, -Value(c.Value));
+            }
+            store["ExchangeTimes"] = (Value(store["ExchangeTimes"]) + 1).ToString();
+            JsonArray awards = new JsonArray();
+            foreach (JsonNode award in (JsonArray)store["AwardList"])
+            {
+                PassGive(player, award);
+                awards.Add(award.DeepClone());
+            }
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["Awards"] = awards } }.ToJsonString();
+        }
+    }
+}
+

@@ -1,0 +1,197 @@
+using System.Linq;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class ShopsTests
+    {
+        static readonly string[] Login = LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick);
+
+        [Fact]
+        public void PrayOnceTakesStonesAndGivesTheCardTenTimesWantsMoreStones()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_pray", "wait 2", "show" }));
+                Assert.Equal("Pray", Session.TopWindow(output));
+                Assert.Equal("300", Session.Label(output, "Pray/m_labNewCurrency"));
+
+                output = session.Send("click Pray/btn_once", "wait 1", "show", "click PropConsumeBoxPrefab/m_checkBtn", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
+                Assert.Equal("Use 150 for this pray?", Session.Label(output, "PropConsumeBoxPrefab/m_labContent"));
+                Assert.Equal("PrayDrawCard", Session.TopWindow(output));
+                Assert.Equal("0", session.Form("BuyPackage")["TenTimesBatch"]);
+                Assert.Contains("PrayDrawCard/m_grid/2/m_StarNumManager", output);
+
+                output = session.Send("click PrayDrawCard/m_pobjBtn0/bg", "wait 1", "click PrayResult_Tips_MsgBox/btn_right", "wait 2", "show");
+                Assert.Equal("SeasonReceiveAward", Session.TopMessageBox(output));
+                Assert.Equal("Shield Captain", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
+
+                output = session.Send("click SeasonReceiveAward/btn_ok", "wait 1", "click Pray/btn_history", "wait 1", "show");
+                Assert.Equal("150", Session.Label(output, "Pray/m_labNewCurrency"));
+                Assert.Equal("Shield Captain*1", Session.Label(output, "PrayHistory/m_grid/0/m_labInformation1"));
+
+                output = session.Send("click PrayHistory/btn_close", "click Pray/btn_ten", "wait 1", "show");
+                Assert.Equal("Not enough items. Go to the store to buy some!", Session.Label(output, "PropConsumeBoxPrefab/m_labContent"));
+                Assert.Single(session.Ops, op => op == "BuyPackage");
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void PtExchangeGivesThePoolsCardAndExchangesStopWhenGemsOrStonesRunOut()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_pray", "wait 2", "click Pray/btn_tab2", "click Pray/m_pobjPT/btn_exchange", "wait 2", "show" }));
+                Assert.Equal("40", Session.Label(output, "Pray/m_labPTNum"));
+                Assert.Equal("Storm Hawk", Session.Label(output, "PtExchange/m_grid/0/m_labPropName"));
+
+                output = session.Send("click PtExchange/m_grid/0/btn_exchange", "wait 1", "click ExchangItems_MsgBox/btn_add", "wait 1", "click ExchangItems_MsgBox/btn_right", "wait 1",
+                    "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
+                Assert.Equal("Pray", Session.TopWindow(output));
+                Assert.Equal("0", Session.Label(output, "Pray/m_labPTNum"));
+                Assert.Equal("1", session.Form("PTExchange")["Amount"]);
+
+                string[] exchange = { "click CurrencyExchangeWindowPrefab/btn_exchange", "click CurrencyExchangeConfirmBoxPrefab/btn_right", "wait 1", "click AlphaBoxPrefab" };
+                output = session.Send(LoginTests.Script(new[] { "click AlphaBoxPrefab", "click Pray/btn_close", "wait 1", "click MainInterface/btn_currency_exchange", "wait 2" }, exchange, exchange,
+                    new[] { "click CurrencyExchangeWindowPrefab/btn_exchange", "click CurrencyExchangeConfirmBoxPrefab/btn_right", "wait 1", "show" }));
+                Assert.Equal("Not enough gems.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("0", Session.Label(output, "CurrencyExchangeWindowPrefab/m_labUserCashNum"));
+                Assert.Equal("400", Session.Label(output, "CurrencyExchangeWindowPrefab/m_labUserGemNum"));
+
+                string[] turn = { "click CapsuleToyWindow/m_lottery1", "click CapsuleToyWindow/m_exchangeTipPage/btn_confirm", "wait 1" };
+                output = session.Send(LoginTests.Script(new[] { "click AlphaBoxPrefab", "click CurrencyExchangeWindowPrefab/btn_close", "wait 1", "click MainInterface/btn_capsule_toy", "wait 2",
+                    "click CapsuleToyWindow/m_lottery1", "click CapsuleToyWindow/m_selectAwardPage/1", "click CapsuleToyWindow/m_selectAwardPage/btn_confirm", "wait 1", "click CapsuleToyWindow/btn_check" },
+                    turn, new[] { "show" }));
+                Assert.Equal("Enhancement Stone", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
+                Assert.Equal("300", Session.Label(output, "CapsuleToyWindow/m_inoriStone"));
+                Assert.Equal("2", session.Form("SelectFinalAward")["FinalId"]);
+
+                string[] next = LoginTests.Script(new[] { "click SeasonReceiveAward/btn_ok" }, turn);
+                output = session.Send(LoginTests.Script(next, next, next, next, new[] { "show" }));
+                Assert.Equal("0", Session.Label(output, "CapsuleToyWindow/m_inoriStone"));
+                Assert.Equal("Not enough pray stones.", Session.Label(output, "RectConfirmBoxPrefab/info"));
+                Assert.Equal(4, session.Ops.Count(op => op == "RandUserAward"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void StoreSellsACardPackForGemsThenWantsMoreAndARechargeStaysUnpaid()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_store", "wait 3", "show" }));
+                Assert.Equal("Gem Card Pack", Session.Label(output, "UIStoreNew/m_gridItem/002/m_LabName"));
+
+                output = session.Send("click UIStoreNew/m_gridItem/002/btn_buy", "wait 1", "click Store_MsgBox/btn_purchaseOneTime", "wait 3", "show");
+                Assert.Equal("UIStoreContinueBuy", Session.TopWindow(output));
+                Assert.Equal("2", session.Form("Buy")["GoodsId"]);
+                Assert.Equal("Grove Healer", Session.Label(output, "UIStoreContinueBuy/m_UIGrid/m_StoreCard(Clone)/m_labelName"));
+                Assert.Equal("20", Session.Label(output, "UIStoreContinueBuy/m_labelCash"));
+
+                output = session.Send("click UIStoreContinueBuy/btn_continue", "wait 1", "show");
+                Assert.Equal("Not enough gems.", Session.Label(output, "CancelRechargeBoxPrefab/m_pobjLabel"));
+                Assert.Single(session.Ops, op => op == "Buy");
+
+                output = session.Send("click CancelRechargeBoxPrefab/btn_cancel", "click UIStoreContinueBuy/btn_return", "wait 1", "click UIStoreNew/btn_close", "wait 1",
+                    "click MainInterface/m_firstPayPanel/m_tweenBox", "wait 2", "show");
+                Assert.Equal("Storm Hawk", Session.Label(output, "MainInterface/m_firstPayPanel/m_bigAward/m_labName"));
+                Assert.Equal("Gemsx50", Session.Label(output, "MainInterface/m_firstPayPanel/m_smallAwards0/m_labName"));
+
+                output = session.Send("click MainInterface/m_firstPayPanel/m_objBtnRecharge", "wait 3",
+                    "click UIStoreNew/m_gridItem/001/btn_buy", "wait 1", "show", "click UIStoreNew/m_prefabDetail/btn_buy", "wait 2", "show");
+                Assert.Contains("UIStoreNew/m_labGiftTitle: label \"60 Gems\"", output);
+                Assert.Equal("gem.60", session.Form("alipaySecureJson")["productId"]);
+                Assert.Contains("AlphaBoxPrefab/info: label \"The purchase was not completed.\"", output);
+                Assert.Equal("20", Session.Label(output, "UIStoreNew/m_labelCash"));
+
+                output = session.Send("click AlphaBoxPrefab", "click AlphaBoxPrefab", "click UIStoreNew/btn_close", "wait 1", "click MainInterface/btn_exchange_store", "wait 3",
+                    "click ExchangeStore/cycle/m_objGrids/000/item1", "wait 1", "click ExchangeStore/StoreItemBox/mSureBtn", "wait 1",
+                    "click ExchangeStore/cycle/m_objGrids/000/item0", "wait 1", "click ExchangeStore/StoreItemBox/mSureBtn", "wait 2", "show");
+                Assert.Equal("1", session.Form("ExchangeStoreByProp")["StoreId"]);
+                Assert.Single(session.Ops, op => op == "ExchangeStoreByProp");
+                Assert.Equal("Great Enhancement Stone", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
+                Assert.Equal("X250", Session.Label(output, "ExchangeStore/m_propNum"));
+
+                output = session.Send("click SeasonReceiveAward/btn_ok", "click ExchangeStore/btn_screen", "wait 1", "show");
+                Assert.Contains("Keyword/btn_sure: [button]", output);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void BattlePassStaysUnpaidGivesALevelAwardSellsALevelAndExchangesPassCoins()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/m_battlePassBtn", "wait 3", "show" }));
+                Assert.Equal("BuyBattlePass", Session.TopWindow(output));
+                Assert.Equal("Buy for ¥30", Session.Label(output, "BuyBattlePass/m_leftBuyBtnLable"));
+                Assert.Equal("40/100", Session.Label(output, "BattlePass/m_bonusPage/m_experienceNum"));
+
+                output = session.Send("click BuyBattlePass/m_leftBuyBtn", "wait 1", "click ChannelSwitchMessageBox/m_obj1", "click ChannelSwitchMessageBox/btn_buy", "wait 2", "show");
+                Assert.Equal("bpass.vip1", session.Form("alipaySecureGiftJson")["giftId"]);
+                Assert.Contains("AlphaBoxPrefab/info: label \"The purchase was not completed.\"", output);
+                Assert.Equal("Unlock the pass", Session.Label(output, "BattlePass/m_bonusPage/m_unLockBtnName"));
+
+                output = session.Send("click AlphaBoxPrefab", "click AlphaBoxPrefab", "click BuyBattlePass/btn_close", "wait 1",
+                    "click BattlePass/m_bonusPage/m_cycle/m_objGrids/000/m_item0", "wait 2", "show");
+                Assert.Equal("1", session.Form("receiveLevelAward")["level"]);
+                Assert.Equal("x1000", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labCount"));
+
+                output = session.Send("click SeasonReceiveAward/btn_ok", "click BattlePass/m_bonusPage/btn_buy_level", "wait 1", "click BuyBattlePassLevelMessageBox/btn_add", "wait 1",
+                    "click BuyBattlePassLevelMessageBox/btn_buy", "wait 2", "show");
+                Assert.Equal("3", Session.Label(output, "BattlePass/m_bonusPage/m_battlePassLevel"));
+                Assert.Equal("Bought.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click BattlePass/btn_shop", "wait 1", "click BattlePass/m_shopPage/m_grid/Product_0/btn_exchange", "wait 1",
+                    "click BattlePassShopExchangeMessageBox/btn_add", "wait 1", "click BattlePassShopExchangeMessageBox/btn_buy", "wait 2", "show");
+                Assert.Equal("10", Session.Label(output, "BattlePass/m_lab_currency"));
+                Assert.Equal("Great Enhancement Stone", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
+
+                output = session.Send("click SeasonReceiveAward/btn_ok", "click BattlePass/m_shopPage/m_grid/Product_1/btn_exchange", "wait 1", "show");
+                Assert.Contains("BattlePassShopExchangeMessageBox/CurrencyShortage", output);
+
+                output = session.Send("click BattlePassShopExchangeMessageBox/btn_close", "click BattlePass/btn_full_service", "wait 1", "click BattlePass/m_fullServiceBonusPage/btn_servers", "wait 2", "show");
+                Assert.Equal("38 more buyers to go", Session.Label(output, "BattlePass/m_fullServiceBonusPage/sliderLable1"));
+                Assert.Equal("Stand-in server 2", Session.Label(output, "ParticipateServerMessageBox/m_grid/serverItem_1/m_serverName"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void ChopShopTakesTheGoodsForPointsGivesTheStepReachedThenHasNothingToTake()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_chop_shop", "wait 3", "show" }));
+                Assert.Equal("ChopShop", Session.TopWindow(output));
+                Assert.Equal("80 Point", Session.Label(output, "ChopShop/m_strlabelPointCnt"));
+                Assert.Equal("20", Session.Label(output, "ChopShop/m_GoodGrid/000/m_labelCount"));
+                Assert.Contains("ChopShop/m_ItemGrid/001/m_UILabelUnAchievement", output);
+
+                output = session.Send("click ChopShop/m_buttonExchange", "wait 3", "show");
+                Assert.Equal("200 Point", Session.Label(output, "ChopShop/m_strlabelPointCnt"));
+                Assert.Equal("0", Session.Label(output, "ChopShop/m_GoodGrid/000/m_labelCount"));
+                Assert.Equal("Received", Session.Label(output, "ChopShop/m_ItemGrid/001/m_strlabelStatus"));
+                Assert.Equal("BonusShowBox", Session.TopMessageBox(output));
+                Assert.Equal("120", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+
+                output = session.Send("click BonusShowBox", "wait 1", "click ChopShop/m_buttonExchange", "wait 1", "click ChopShop/btn_rank", "wait 2", "show");
+                Assert.Single(session.Ops, op => op == "GetReward");
+                Assert.Equal("Mira", Session.Label(output, "ChopShopRankInterface/m_objGrids/000/m_labelName"));
+
+                output = session.Send("click ChopShopRankInterface/btn_award", "wait 2", "show");
+                Assert.Equal("2~10", Session.Label(output, "ChopShopAward/m_objGrids/001/m_labelRankNum"));
+                session.Close();
+            }
+        }
+    }
+}
+
