@@ -157,7 +157,7 @@ namespace Program.Tests
 
                 output = session.Send("click BuffStatusInterface/btn_return", "wait 1", "click DevilTrialsInterface/btn_exchange", "wait 1",
                     "click DevilTrialsShopInterface/cards0/exchange", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
-                Assert.Equal("Exchanged.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("Bought.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.Equal("200", Session.Label(output, "DevilTrialsShopInterface/slzzCoin"));
                 Assert.Equal("0 left", Session.Label(output, "DevilTrialsShopInterface/cards0/exchangeNum"));
 

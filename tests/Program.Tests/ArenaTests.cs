@@ -159,11 +159,16 @@ namespace Program.Tests
                 session.Server.FindThieves("alice");
                 session.Open();
                 session.Send(Login);
-                string output = session.Send("click MainInterface/btn_thieve_list", "wait 1", "click ThieveList/m_Thieveparent/Thieve_1", "click ThieveList/btn_fight", "wait 1", "show");
+                string output = session.Send("click MainInterface/btn_thieve_list", "wait 1", "show");
                 Assert.Equal("ThieveList", Session.TopWindow(output));
                 Assert.Equal("Mystic thief", Session.Label(output, "ThieveList/m_Thieveparent/Thieve_0/m_strIDThieveType"));
                 Assert.Equal("[ffff00]1500[-]/5000", Session.Label(output, "ThieveList/m_Thieveparent/Thieve_0/m_labelAttack"));
                 Assert.Equal("5000/5000", Session.Label(output, "ThieveList/m_Thieveparent/Thieve_1/m_labelAttack"));
+
+                output = session.Send("click ThieveList/m_Thieveparent/Thieve_1", "click ThieveList/btn_fight", "wait 14", "show");
+                Assert.Contains("ThievesFight", session.Ops);
+                Assert.Equal("BattleGround", Session.TopWindow(output));
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 session.Close();
             }
         }
