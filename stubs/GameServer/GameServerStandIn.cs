@@ -82,7 +82,7 @@ namespace GameServerStandIns
         /// <summary>Starts HTTP on 127.0.0.1 (a free port when 0) and chat on another free port; returns the base URL without a trailing slash.</summary>
         public string Start(int port = 0)
         {
-            m_objChat = new ChatStandIn();
+            m_objChat = new ChatStandIn { AwayName = HeldName };
             m_objChat.Start();
             for (int attempt = 0; ; attempt++)
             {
@@ -261,6 +261,8 @@ namespace GameServerStandIns
                     return DlcReceivePointAward(player, form);
                 if (folder == "evilWave" && op == "BuyTicket" && player != null)
                     return EvilWaveBuyTicket(player);
+                if (HandleSocial(player, folder, op, form) is string social)
+                    return social;
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)
