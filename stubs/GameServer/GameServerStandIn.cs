@@ -263,6 +263,8 @@ namespace GameServerStandIns
                     return EvilWaveBuyTicket(player);
                 if (HandleSocial(player, folder, op, form) is string social)
                     return social;
+                if (Battle(player, folder, op, form) is string battle)
+                    return battle;
 
                 JsonObject answer = player != null && player.Own.TryGetValue(folder + "/" + op, out JsonObject own) ? own : Load(folder + "/" + op);
                 if (answer == null)
