@@ -829,6 +829,30 @@ public class MainInterface : UIWindow
         m_pobjRealtimeBattleHints.SetActive(set);
     }
 
+    void OnClickRealtimeBattleHints()
+    {
+        if (RealtimeBattleMessageParser.inviteList.Count == 0)
+        {
+            return;
+        }
+
+        RealtimeBattleMessageParser.Invite invite = RealtimeBattleMessageParser.inviteList[0];
+        UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelBoxPrefab",
+            (layer) =>
+            {
+                AgreeCancelBox msgBox = layer.GetComponent<AgreeCancelBox>();
+                msgBox.Init("realtimebattle_invited");
+                msgBox.Format(invite.nick);
+                msgBox.SetCallback(delegate (int result)
+                {
+                    if (invite.exist)
+                    {
+                        RealtimeBattleMessageParser.ConfirmRealtimeBattle(invite, result == 1);
+                    }
+                });
+            });
+    }
+
     public bool OpenMengHuiLiZhan { get; set; }
 
     public bool OpenMoShenShiLian { get; set; }

@@ -600,6 +600,16 @@ public class PlayerInfo : UIWindow
         );
     }
 
+    void OnClickRealtimeBattle()
+    {
+        if (IsMe)
+        {
+            return;
+        }
+
+        RealtimeBattleMessageParser.RequestRealtimeBattleInvite(UID, NickName);
+    }
+
     public void OnHeaderChanged()
     {
         if (!IsMe)

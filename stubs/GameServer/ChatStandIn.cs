@@ -17,7 +17,7 @@ namespace GameServerStandIns
     /// content) back as 112 (channel) or 113 (target): int type, src uid, src name, destination,
     /// content. Messages are told apart by their body, so the client's type numbers don't matter.
     /// </summary>
-    public class ChatStandIn
+    public partial class ChatStandIn
     {
         class Session
         {
@@ -110,6 +110,8 @@ namespace GameServerStandIns
                 Send(session, 2, new byte[0]);
                 return;
             }
+            if (LiveBattle(session, type, body))
+                return;
             byte[] key = Encoding.UTF8.GetBytes("serverkey");
             for (int i = 0; i + 4 + key.Length <= body.Length; i++)
             {

@@ -253,6 +253,8 @@ namespace GameServerStandIns
                     return PassportLogin(form, ref sid);
                 if (folder == "user" && op == "EditNickName")
                     return EditNickName(player, form);
+                if (LiveBattle(folder, op, form) is string live)
+                    return live;
                 if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat"))
                     return Palace(player, op);
                 if (folder == "SecretLand" && op == "Exchange" && player != null)

@@ -1,0 +1,76 @@
+using System.Linq;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>Live battle (J20b) over the chat connection: the stand-in's held player Bob (20001) is the other side.</summary>
+    public class LiveBattleTests
+    {
+        static readonly string[] Login = LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick);
+
+        static readonly string[] InviteBob =
+        {
+            "click MainInterface/btn_worship", "wait 2", "click RankMain/m_gridList/0/m_objHead/head1", "wait 2",
+            "click PlayerInfo/m_objBtnsIsOthers/btn_realtime_battle", "wait 1", "show",
+        };
+
+        const string Waiting = "LoadingBoxCountdownPrefab(Clone)/m_pobjInfo";
+
+        [Fact]
+        public void BobAcceptsAnInviteAndTheBattlePlaysToItsResult()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send(InviteBob);
+                Assert.Equal("Waiting for the other player to answer your invite...", Session.Label(output, Waiting));
+                Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1001);
+
+                Assert.True(session.Server.AnswerLiveBattle("20001", true));
+                output = session.Send("wait 2", "show");
+                Assert.Equal("BattleGround", Session.TopWindow(output));
+                Assert.Equal("Lv.1 Bob", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                Assert.DoesNotContain("LoadingBoxCountdownPrefab(Clone)", output);
+                Assert.StartsWith("live-", session.Form("Info")["battleid"]);
+
+                output = session.Send("wait 10", "show");
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1014);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void BobsInviteShowsTheHintIsRefusedThenAcceptedAndTheBattlePlays()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                Assert.True(session.Server.LiveBattleInvite("20001"));
+                string output = session.Send("wait 1", "click MainInterface/m_pobjRealtimeBattleHints", "wait 1", "show");
+                System.IO.File.WriteAllText("/tmp/lb/3.txt", output);
+                Assert.Equal("Bob invites you to a live battle.", Session.Label(output, "AgreeCancelBoxPrefab/info"));
+
+                output = session.Send("click AgreeCancelBoxPrefab/btn_cancel", "wait 1", "show");
+                System.IO.File.WriteAllText("/tmp/lb/4.txt", output);
+                Assert.DoesNotContain("MainInterface/m_pobjRealtimeBattleHints", output);
+                Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1004 && m.Value == "refuse");
+
+                Assert.True(session.Server.LiveBattleInvite("20001"));
+                output = session.Send("wait 1", "click MainInterface/m_pobjRealtimeBattleHints", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
+                System.IO.File.WriteAllText("/tmp/lb/5.txt", output + string.Join("\n", session.Errors));
+                Assert.Equal("BattleGround", Session.TopWindow(output));
+                Assert.Equal("20001", session.Form("Start")["uid1"]);
+                Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1006);
+                Assert.DoesNotContain("LoadingBoxCountdownPrefab(Clone)", output);
+
+                output = session.Send("wait 10", "show");
+                System.IO.File.WriteAllText("/tmp/lb/6.txt", output + string.Join("\n", session.Errors));
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                session.Close();
+            }
+        }
+    }
+}
