@@ -72,5 +72,28 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void AnInviteBobRefusesShowsTheRefusalAndOneNobodyAnswersExpires()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                session.Send(InviteBob);
+                Assert.True(session.Server.AnswerLiveBattle("20001", false));
+                string output = session.Send("wait 1", "show");
+                System.IO.File.WriteAllText("/tmp/lb/7.txt", output);
+                Assert.Equal("The other player refused your invite.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("LoadingBoxCountdownPrefab(Clone)", output);
+
+                output = session.Send("click AlphaBoxPrefab", "click PlayerInfo/m_objBtnsIsOthers/btn_realtime_battle", "wait 11", "show");
+                System.IO.File.WriteAllText("/tmp/lb/8.txt", output);
+                Assert.Equal("The invite has expired.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("LoadingBoxCountdownPrefab(Clone)", output);
+                Assert.Equal(2, session.Server.LiveBattleMessages.Count(m => m.Type == 1001));
+                session.Close();
+            }
+        }
     }
 }
