@@ -66,6 +66,15 @@ namespace GameServerStandIns
             return true;
         }
 
+        /// <summary>A held player says a line in its live battle (1016 to its opponent); false when it is in none.</summary>
+        public bool LiveChat(string heldUid, string content)
+        {
+            string opponent;
+            lock (m_listSessions)
+                m_dictLiveOpponents.TryGetValue(heldUid, out opponent);
+            return opponent != null && SendTo(opponent, 1016, Strings(heldUid, content));
+        }
+
         /// <summary>Handles a live-battle message (ids 1001 to 1015); false for any other message.</summary>
         bool LiveBattle(Session session, ushort type, byte[] body)
         {

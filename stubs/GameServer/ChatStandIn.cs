@@ -15,7 +15,7 @@ namespace GameServerStandIns
     /// (empty body), 101 + int 1 to a login (body holding "serverkey", uid, nick), 108 + name to
     /// entering a channel (body = one string), and sends a chat (body = int type, destination,
     /// content) back as 112 (channel) or 113 (target): int type, src uid, src name, destination,
-    /// content. Messages are told apart by their body, so the client's type numbers don't matter.
+    /// content. Chat messages are told apart by their body, so the client's type numbers don't matter (live-battle messages go by their ids: ChatLiveBattleStandIn.cs).
     /// </summary>
     public partial class ChatStandIn
     {

@@ -21,6 +21,12 @@ namespace GameServerStandIns
             return m_objChat.AnswerInvite(heldUid, accept);
         }
 
+        /// <summary>The held player says a line in its live battle; false when it is in none.</summary>
+        public bool LiveBattleChat(string heldUid, string content)
+        {
+            return m_objChat.LiveChat(heldUid, content);
+        }
+
         /// <summary>Live-battle messages the clients sent, as (uid, message id, first field; "accept"/"refuse" for a confirm).</summary>
         public IReadOnlyList<(string Uid, ushort Type, string Value)> LiveBattleMessages
         {

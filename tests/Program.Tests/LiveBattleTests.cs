@@ -34,7 +34,14 @@ namespace Program.Tests
                 Assert.DoesNotContain("LoadingBoxCountdownPrefab(Clone)", output);
                 Assert.StartsWith("live-", session.Form("Info")["battleid"]);
 
-                output = session.Send("wait 10", "show");
+                // Auto control (the server's user-control notify) and Bob's line in the battle.
+                Assert.True(session.Server.LiveBattleChat("20001", "Good luck"));
+                output = session.Send("click BattleGround/m_pobjManagedButton", "wait 1", "show");
+                Assert.DoesNotContain("BattleGround/m_pobjManagedButton:", output);
+                Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1012);
+                Assert.Equal("Good luck", Session.Label(output, "BattleGround/Opponent/ChatBox/m_pobjText"));
+
+                output = session.Send("wait 9", "show");
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1014);
                 session.Close();
@@ -50,24 +57,20 @@ namespace Program.Tests
                 session.Send(Login);
                 Assert.True(session.Server.LiveBattleInvite("20001"));
                 string output = session.Send("wait 1", "click MainInterface/m_pobjRealtimeBattleHints", "wait 1", "show");
-                System.IO.File.WriteAllText("/tmp/lb/3.txt", output);
                 Assert.Equal("Bob invites you to a live battle.", Session.Label(output, "AgreeCancelBoxPrefab/info"));
 
                 output = session.Send("click AgreeCancelBoxPrefab/btn_cancel", "wait 1", "show");
-                System.IO.File.WriteAllText("/tmp/lb/4.txt", output);
                 Assert.DoesNotContain("MainInterface/m_pobjRealtimeBattleHints", output);
                 Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1004 && m.Value == "refuse");
 
                 Assert.True(session.Server.LiveBattleInvite("20001"));
                 output = session.Send("wait 1", "click MainInterface/m_pobjRealtimeBattleHints", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
-                System.IO.File.WriteAllText("/tmp/lb/5.txt", output + string.Join("\n", session.Errors));
                 Assert.Equal("BattleGround", Session.TopWindow(output));
                 Assert.Equal("20001", session.Form("Start")["uid1"]);
                 Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1006);
                 Assert.DoesNotContain("LoadingBoxCountdownPrefab(Clone)", output);
 
                 output = session.Send("wait 10", "show");
-                System.IO.File.WriteAllText("/tmp/lb/6.txt", output + string.Join("\n", session.Errors));
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 session.Close();
             }
@@ -83,12 +86,10 @@ namespace Program.Tests
                 session.Send(InviteBob);
                 Assert.True(session.Server.AnswerLiveBattle("20001", false));
                 string output = session.Send("wait 1", "show");
-                System.IO.File.WriteAllText("/tmp/lb/7.txt", output);
                 Assert.Equal("The other player refused your invite.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.DoesNotContain("LoadingBoxCountdownPrefab(Clone)", output);
 
                 output = session.Send("click AlphaBoxPrefab", "click PlayerInfo/m_objBtnsIsOthers/btn_realtime_battle", "wait 11", "show");
-                System.IO.File.WriteAllText("/tmp/lb/8.txt", output);
                 Assert.Equal("The invite has expired.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.DoesNotContain("LoadingBoxCountdownPrefab(Clone)", output);
                 Assert.Equal(2, session.Server.LiveBattleMessages.Count(m => m.Type == 1001));
