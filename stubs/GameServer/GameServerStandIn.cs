@@ -265,7 +265,8 @@ namespace GameServerStandIns
                     return DlcReceivePointAward(player, form);
                 if (folder == "evilWave" && op == "BuyTicket" && player != null)
                     return EvilWaveBuyTicket(player);
-                if (player != null && Cards(player, folder, op, form) is string cards) return cards;
+                if (player != null && Cards(player, folder, op, form) is string cards)
+                    return cards;
                 if (Tasks(player, folder, op, form) is string tasks)
                     return tasks;
                 if (HandleSocial(player, folder, op, form) is string social)
