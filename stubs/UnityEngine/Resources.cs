@@ -259,7 +259,7 @@ namespace UnityEngine
             return go;
         }
 
-        // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...; a button token's child of that name is reused);
+        // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...; an object of that name that another token made below it, the nearest first, is reused);
         // `field[N]/inner`: the elements are each such child's own child `inner` (a sprite inside its own button).
         static void FillArrayField(GameObject go, string name, int count, string inner)
         {
@@ -273,14 +273,31 @@ namespace UnityEngine
                 Array values = Array.CreateInstance(element, count);
                 for (int i = 0; i < count; i++)
                 {
-                    // A child already made by a button token of the same line (`field0=Method`) is that element.
-                    Transform child = go.transform.FindDirect(name + i) ?? MakePlaceholderChild(go.transform, name + i, true);
+                    // An object of that name that another token of the line made (`field0=Method`, `a/field1+UILabel`) is that element.
+                    Transform child = FindMade(go.transform, name + i) ?? MakePlaceholderChild(go.transform, name + i, true);
                     if (inner.Length > 0)
                         child = child.Find(inner);
                     values.SetValue(element == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(element), i);
                 }
                 f.SetValue(c, f.FieldType.IsArray ? values : Activator.CreateInstance(f.FieldType, values));
             }
+        }
+
+        // The nearest object of this name below t that a token already made, or null.
+        static Transform FindMade(Transform t, string name)
+        {
+            Queue<Transform> queue = new Queue<Transform>();
+            queue.Enqueue(t);
+            while (queue.Count > 0)
+            {
+                Transform next = queue.Dequeue();
+                Transform found = next.FindDirect(name);
+                if (found != null)
+                    return found;
+                for (int i = 0; i < next.childCount; i++)
+                    queue.Enqueue(next.GetChild(i));
+            }
+            return null;
         }
 
         // `child/field`: the child at that path holds the field (the root for a plain field name).

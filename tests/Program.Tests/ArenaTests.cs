@@ -63,7 +63,7 @@ namespace Program.Tests
                 Assert.Equal("LV.15", Session.Label(output, "MainInterface/m_pobjLvLabel"));
                 Assert.Equal("1", session.Form("Apply")["type"]);
                 Assert.Equal("ChangeCardsInterface", Session.TopWindow(output));
-                Assert.Equal("Iron Knight", Session.Label(output, "ChangeCardsInterface/m_UIGrid/m_StoreCard(Clone)/m_labelName"));
+                Assert.Contains("ChangeCardsInterface/m_UIGrid/m_StoreCard(Clone)/m_labelName: label \"Iron Knight\"", output);
                 Assert.Equal("4000", Session.Label(output, "ChangeCardsInterface/m_labelCoins"));
 
                 output = session.Send("click ChangeCardsInterface/btn_return", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1", "click TournamentCardGroupInterface/btn_back", "wait 1", "show");
