@@ -23,7 +23,7 @@ namespace Program.Tests
                 Assert.Contains("DungeonMain/m_objBtnSweep: [button]", output);
 
                 output = session.Send("click DungeonMain/m_objBtnSweep", "wait 7", "show");
-                Assert.Equal("[ff0000]Coins * 1500[-]", Session.Label(output, "DungeonMain/SweepResult(Clone)/m_objGrid/1_0/label"));
+                Assert.Equal("[ff0000]Gold * 1500[-]", Session.Label(output, "DungeonMain/SweepResult(Clone)/m_objGrid/1_0/label"));
                 Assert.Contains("DungeonMain/m_objBtnBattle: [button]", output);
                 Assert.DoesNotContain("DungeonMain/m_objBtnSweep: [button]", output);
 

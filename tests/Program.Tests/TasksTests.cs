@@ -88,7 +88,7 @@ namespace Program.Tests
 
                 output = session.Send("click UserSignAwardBoxPrefab", "click ActiveInterface/btn_close", "wait 1", "click MainInterface/m_objNewLastingLogin", "wait 2", "show");
                 Assert.Equal("LastingLoginWindow", Session.TopWindow(output));
-                Assert.Equal("20 x [FFD26E]Diamonds [-]", Session.Label(output, "LastingLoginWindow/m_DynamisObj/m_objGrids/001/m_labelRes"));
+                Assert.Equal("20 x [FFD26E]Gems[-]", Session.Label(output, "LastingLoginWindow/m_DynamisObj/m_objGrids/001/m_labelRes"));
                 // A day not yet due offers no award button.
                 Assert.Contains("LastingLoginWindow/m_DynamisObj/m_objGrids/001/m_objweilinqu", output);
                 Assert.DoesNotContain("LastingLoginWindow/m_DynamisObj/m_objGrids/001/m_objlinqu", output);
