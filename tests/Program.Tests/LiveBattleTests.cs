@@ -41,7 +41,12 @@ namespace Program.Tests
                 Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1012);
                 Assert.Equal("Good luck", Session.Label(output, "BattleGround/Opponent/ChatBox/m_pobjText"));
 
-                output = session.Send("wait 9", "show");
+                session.Send("click BattleGround/m_pobjButtonChat", "wait 1", "type BattleGround/m_pobjChatInput/input Have fun", "click BattleGround/m_pobjChatInput/btn_send");
+                output = session.Send("wait 1", "show");
+                Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1015);
+                Assert.Equal("Have fun", Session.Label(output, "BattleGround/Myself/ChatBox/m_pobjText"));
+
+                output = session.Send("wait 7", "show");
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1014);
                 session.Close();
