@@ -428,9 +428,9 @@ public class UIEndlessPalace : UIWindow
 
                 Singleton<EndlessPalaceData>.Instance.Ticket_Now += Singleton<EndlessPalaceData>.Instance.Ticket_BuyNum;
 
-                if (Singleton<EndlessPalaceData>.Instance.Ticket_Now > Singleton<EndlessPalaceData>.Instance.Ticket_Now)
+                if (Singleton<EndlessPalaceData>.Instance.Ticket_Now > Singleton<EndlessPalaceData>.Instance.Ticket_Max)
                 {
-                    Singleton<EndlessPalaceData>.Instance.Ticket_Now = Singleton<EndlessPalaceData>.Instance.Ticket_Now;
+                    Singleton<EndlessPalaceData>.Instance.Ticket_Now = Singleton<EndlessPalaceData>.Instance.Ticket_Max;
                 }
                 UpdateTopDisplay();
             }

@@ -22,6 +22,11 @@ namespace Program.Tests
                 Assert.Equal("1", Session.Label(output, "UIEndlessPalace/mLab_Stage"));
                 Assert.Equal("Scorched Ground", Session.Label(output, "UIEndlessPalace/mLevelParents1/Level1/mGird/mKeywordPre(Clone)/mLabName"));
 
+                // Two tickets bought on 2 of 3: the count stops at the most the player can hold.
+                output = session.Send("click UIEndlessPalace/btn_buy_ticket", "wait 1", "click TipWindow/btn_right", "wait 1", "show");
+                Assert.Equal("9001", session.Form("BuyItem")["buyType"]);
+                Assert.Equal("3/3", Session.Label(output, "UIEndlessPalace/mLab_Ticket"));
+
                 output = session.Send("click UIEndlessPalace/mLevelParents1/Level1/mCardIcon", "wait 1", "click UIEndlessPalace/PalaceLevelInfo/btn_enter", "wait 2", "show");
                 Assert.Equal("102", session.Form("NoCombat")["SenceId"]);
                 Assert.Equal("PalaceLevelAward", Session.TopMessageBox(output));
