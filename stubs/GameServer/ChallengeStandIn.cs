@@ -18,9 +18,8 @@ namespace GameServerStandIns
             switch (op)
             {
                 case "Risk":
-                    if (int.Parse(ticket["Now"].ToString()) <= 0)
+                    if (!Spend(ticket, "Now", 1))
                         return Fail("No palace ticket left");
-                    ticket["Now"] = (int.Parse(ticket["Now"].ToString()) - 1).ToString();
                     JsonObject risk = Load("palace/Risk");
                     home["CurrentLayer"] = risk["data"]["CurrentLayer"].DeepClone();
                     return risk.ToJsonString();
@@ -29,8 +28,7 @@ namespace GameServerStandIns
                     return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
                 default:
                     JsonObject answer = Load("palace/NoCombat");
-                    JsonObject info = (JsonObject)Own(player, "user/GetUserinfo")["data"];
-                    info["Coins"] = (int.Parse(info["Coins"].ToString()) + int.Parse(answer["data"]["Awards"]["Coins"].ToString())).ToString();
+                    AddCoins(player, int.Parse(answer["data"]["Awards"]["Coins"].ToString()));
                     return answer.ToJsonString();
             }
         }
@@ -71,11 +69,10 @@ namespace GameServerStandIns
                 || int.Parse(data["UserPoints"].ToString()) < int.Parse(point))
                 return Fail("This award can't be taken");
             received.Add(point);
-            JsonObject info = (JsonObject)Own(player, "user/GetUserinfo")["data"];
             JsonArray award = (JsonArray)data["PointAward"][point].DeepClone();
             foreach (JsonNode item in award)
                 if (item["AwardType"].ToString() == "1")
-                    info["Coins"] = (int.Parse(info["Coins"].ToString()) + int.Parse(item["AwardValue"].ToString())).ToString();
+                    AddCoins(player, int.Parse(item["AwardValue"].ToString()));
             return new JsonObject { ["status"] = 1, ["data"] = award }.ToJsonString();
         }
 
@@ -87,12 +84,8 @@ namespace GameServerStandIns
         {
             JsonObject game = (JsonObject)Own(player, "evilWave/EnterGame")["data"];
             JsonObject ticket = (JsonObject)game["TicketInfo"];
-            JsonObject info = (JsonObject)Own(player, "user/GetUserinfo")["data"];
-            int cash = int.Parse(info["Cash"].ToString());
-            int price = int.Parse(ticket["Cash"].ToString());
-            if (cash < price)
+            if (!Spend((JsonObject)Own(player, "user/GetUserinfo")["data"], "Cash", int.Parse(ticket["Cash"].ToString())))
                 return Fail("Not enough gems");
-            info["Cash"] = (cash - price).ToString();
             game["UserTicket"] = (int.Parse(game["UserTicket"].ToString()) + 1).ToString();
             ticket["buyCounts"] = (int.Parse(ticket["buyCounts"].ToString()) + 1).ToString();
             return new JsonObject { ["status"] = 1, ["data"] = ticket.DeepClone() }.ToJsonString();
