@@ -313,7 +313,8 @@ namespace UnityEngine
 
         // `field:path` on a prefab line: the root's field takes the object at path (e.g. an input's own label) in place of its blank child
         // (`child/field:path`: that child's field or property, e.g. a tween's eventReceiver; an empty path is the root);
-        // a plain (bool, number, string, enum) field takes the value itself, as a prefab's inspector value.
+        // a plain (bool, number, string, enum) field takes the value itself, as a prefab's inspector value;
+        // an asset field (a texture, an atlas) takes the blank asset of that path, named as the prefab's art is.
         static void LinkField(GameObject go, string name, string path)
         {
             GameObject root = go;
@@ -329,6 +330,10 @@ namespace UnityEngine
                 if (type.IsPrimitive || type == typeof(string) || type.IsEnum)
                 {
                     value = type.IsEnum ? Enum.Parse(type, path) : Convert.ChangeType(path, type, System.Globalization.CultureInfo.InvariantCulture);
+                }
+                else if (typeof(Object).IsAssignableFrom(type) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+                {
+                    value = Load(path, type);
                 }
                 else
                 {

@@ -127,6 +127,10 @@ namespace Program.Tests
                 string output = session.Send("click MainInterface/btn_settings", "wait 1", "type " + panel + "m_yinyueSlider 0.3", "show");
                 Assert.Equal("NewMenuSet", Session.TopWindow(output));
                 Assert.Contains(panel + "m_yinyueSlider: slider 0.3", output);
+                output = session.Send("click NewMenuSet/m_btnCityStting", "wait 1", "show").Replace("\r", "");
+                Assert.Contains("NewMenuSet/m_btnCityStting/m_pobjPanel\n", output);
+                Assert.DoesNotContain("NewMenuSet/m_btnSystemStting/m_pobjPanel\n", output);
+                session.Send("click NewMenuSet/m_btnSystemStting", "wait 1");
                 session.Send("click " + panel + "m_pobjAutoBattleOn", "wait 1");
                 string prefs = File.ReadAllText(Path.Combine(session.Folder, "persistent", "PlayerPrefs.json"));
                 Assert.Contains("\"BGMVolume\":0.3", prefs);
