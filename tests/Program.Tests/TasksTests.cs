@@ -112,6 +112,13 @@ namespace Program.Tests
 
                 output = session.Send("click MainInterface/btn_news", "wait 2", "show");
                 Assert.Equal("ActiveInterface", Session.TopWindow(output));
+
+                // The activity panel shows the open activities' buttons (the user info's), each opening its window.
+                output = session.Send("click ActiveInterface/btn_close", "wait 1", "click MainInterface/btn_open_activity", "wait 1", "show").Replace("\r", "");
+                Assert.Contains("MainInterface/activityPanel/activityBtns17: [button]\n", output);
+                Assert.DoesNotContain("MainInterface/activityPanel/activityBtns18", output);
+                output = session.Send("click MainInterface/activityPanel/activityBtns17", "wait 3", "show");
+                Assert.Equal("ExchangeStore", Session.TopWindow(output));
                 session.Close();
             }
         }
