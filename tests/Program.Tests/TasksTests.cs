@@ -112,6 +112,13 @@ namespace Program.Tests
 
                 output = session.Send("click MainInterface/btn_news", "wait 2", "show");
                 Assert.Equal("ActiveInterface", Session.TopWindow(output));
+
+                // The activity panel shows the open activities' buttons (the user info's), each opening its window.
+                output = session.Send("click ActiveInterface/btn_close", "wait 1", "click MainInterface/btn_open_activity", "wait 1", "show").Replace("\r", "");
+                Assert.Contains("MainInterface/activityPanel/activityBtns17: [button]\n", output);
+                Assert.DoesNotContain("MainInterface/activityPanel/activityBtns18", output);
+                output = session.Send("click MainInterface/activityPanel/activityBtns17", "wait 3", "show");
+                Assert.Equal("ExchangeStore", Session.TopWindow(output));
                 session.Close();
             }
         }
@@ -127,6 +134,10 @@ namespace Program.Tests
                 string output = session.Send("click MainInterface/btn_settings", "wait 1", "type " + panel + "m_yinyueSlider 0.3", "show");
                 Assert.Equal("NewMenuSet", Session.TopWindow(output));
                 Assert.Contains(panel + "m_yinyueSlider: slider 0.3", output);
+                output = session.Send("click NewMenuSet/m_btnCityStting", "wait 1", "show").Replace("\r", "");
+                Assert.Contains("NewMenuSet/m_btnCityStting/m_pobjPanel\n", output);
+                Assert.DoesNotContain("NewMenuSet/m_btnSystemStting/m_pobjPanel\n", output);
+                session.Send("click NewMenuSet/m_btnSystemStting", "wait 1");
                 session.Send("click " + panel + "m_pobjAutoBattleOn", "wait 1");
                 string prefs = File.ReadAllText(Path.Combine(session.Folder, "persistent", "PlayerPrefs.json"));
                 Assert.Contains("\"BGMVolume\":0.3", prefs);
