@@ -41,6 +41,11 @@ namespace GameServerStandIns
                 expedition["data"]["FourAliveNum"] = cardIds.Split('_').Length.ToString();
                 return Done(null);
             }
+            if (folder == "pve" && op == "Fight")
+            {
+                Add(Own(player, "pve/Default")["data"], "ThroughMissionNum", 1);
+                return null;
+            }
             if (folder == "pve" && op == "Exchange" && form.TryGetValue("GoodsId", out string goodsId))
             {
                 JsonObject awards = Own(player, "pve/GetAwardInfo");

@@ -41,7 +41,16 @@ namespace Program.Tests
                 Assert.Equal("4", session.Form("GetStrategy")["Layer"]);
                 Assert.Equal("LV.45", Session.Label(output, "Records/m_pobjGrid/RecordItem(Clone)/m_pobjLevel"));
 
-                output = session.Send("click Records/btn_return", "click BattleMain/btn_back", "wait 1", "click DungeonMain/m_objBtnHistory", "wait 1",
+                output = session.Send("click Records/btn_return", "click BattleMain/btn_battle", "wait 12", "show");
+                Assert.Equal("4", session.Form("Fight")["Layer"]);
+                Assert.Contains("BattleResultBoxPrefab/m_pobjWinMark", output);
+                Assert.Equal("800", Session.Label(output, "BattleResultBoxPrefab/m_pobjLabelCoins"));
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("BattleMain", Session.TopWindow(output));
+                Assert.Equal("5800", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+
+                output = session.Send("click BattleMain/btn_back", "wait 1", "click DungeonMain/m_objBtnHistory", "wait 1",
                     "show", "click TodayRank/btn_award", "wait 1", "show", "click RankAward/btn_back", "click TodayRank/btn_history", "wait 1", "show");
                 Assert.Equal("Rowan", Session.Label(output, "TodayRank/m_Cycle/m_objGrids/000/m_labelName"));
                 Assert.Equal("2-10", Session.Label(output, "RankAward/m_Cycle/m_objGrids/001/m_labelRank"));
