@@ -108,6 +108,14 @@ namespace Program.Tests
                 Assert.Equal("Field ration", Session.Label(output, "StarExpeditionSecretStore/m_shopList/m_shopitemPrefab(Clone)/m_titleText"));
                 Assert.Equal("1", session.Form("BuyOccult")["OccultId"]);
                 Assert.Equal("80", Session.Label(output, "StarExpeditionSecretStore/m_diamonds"));
+
+                output = session.Send("click StarExpeditionSecretStore/btn_close", "wait 1", "click StarExpeditionInterface/m_fighting", "wait 12", "show");
+                Assert.Contains("pve.php", session.Server.Requests.Where(r => r.Op == "Fight").Select(r => r.Path).Single());
+                Assert.Contains("BattleResultBoxPrefab/m_pobjWinMark", output);
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("StarExpeditionInterface", Session.TopWindow(output));
+                Assert.Equal("1", Session.Label(output, "StarExpeditionInterface/state/m_stateName"));
                 session.Close();
             }
         }
@@ -147,6 +155,14 @@ namespace Program.Tests
                 Assert.Equal("Not enough gems.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.StartsWith("00:0", Session.Label(output, "JourneyShow/cd/m_labelCDTime/m_labelTimeTxt"));
                 Assert.NotEqual("00:00:00", Session.Label(output, "JourneyShow/cd/m_labelCDTime/m_labelTimeTxt"));
+
+                output = session.Send("click AlphaBoxPrefab", "click JourneyShow/btn_fight", "wait 12", "show");
+                Assert.Equal("701", session.Form("JourneyFight")["userJourneyId"]);
+                Assert.Contains("BattleResultBoxPrefab/m_pobjWinMark", output);
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("JourneyInterface", Session.TopWindow(output));
+                Assert.Equal("5500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 session.Close();
             }
         }
