@@ -99,6 +99,11 @@ namespace GameServerStandIns
                     .Select(id => (JsonNode)new JsonObject { ["UserRuneId"] = id }).ToArray());
                 return Done(new JsonObject());
             }
+            if (folder == "NewBoss" && op == "Fight")
+            {
+                Add(Own(player, "NewBoss/Default")["data"], "EvidenceGlory", Number(Load("NewBoss/Fight")["data"][0]["data"]["ExtData"]["Award"]["EvidenceGlory"]));
+                return null;
+            }
             if (folder == "NewBoss" && op == "BuyGoods" && form.TryGetValue("GoodsId", out string cardId))
             {
                 JsonNode store = Own(player, "NewBoss/Store")["data"];

@@ -202,7 +202,15 @@ namespace Program.Tests
                 Assert.Equal("DevilTrialsConfigure", Session.TopWindow(output));
                 Assert.Equal("Forest Archer", Session.Label(output, "DevilTrialsConfigure/cards/slot1/m_transCardParent/CardSmall(Clone)/label_name"));
 
-                output = session.Send("click DevilTrialsConfigure/btn_back", "wait 1", "click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_devil_trials", "wait 1", "show");
+                output = session.Send("click DevilTrialsConfigure/btn_back", "wait 1", "click DevilTrialsInterface/btn_fight", "wait 12", "show");
+                Assert.Contains("/NewBoss.php", session.Server.Requests.Where(r => r.Op == "Fight").Select(r => r.Path));
+                Assert.Contains("BattleResultBoxPrefab/m_pobjWinMark", output);
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("DevilTrialsInterface", Session.TopWindow(output));
+                Assert.Equal("220", Session.Label(output, "DevilTrialsInterface/tex_ryzzNum"));
+
+                output = session.Send("click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_devil_trials", "wait 1", "show");
                 Assert.Contains("Default", session.Server.Requests.Where(r => r.Path == "/bosstower.php").Select(r => r.Op));
                 Assert.Equal("240", Session.Label(output, "DevilTrialsInterface/txt_slzzNum"));
                 Assert.Equal("Bone Warlock", Session.Label(output, "DevilTrialsInterface/txt_devilName"));
