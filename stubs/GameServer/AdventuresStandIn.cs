@@ -41,6 +41,11 @@ namespace GameServerStandIns
                 expedition["data"]["FourAliveNum"] = cardIds.Split('_').Length.ToString();
                 return Done(null);
             }
+            if (folder == "pve" && op == "Fight")
+            {
+                Add(Own(player, "pve/Default")["data"], "ThroughMissionNum", 1);
+                return null;
+            }
             if (folder == "pve" && op == "Exchange" && form.TryGetValue("GoodsId", out string goodsId))
             {
                 JsonObject awards = Own(player, "pve/GetAwardInfo");
@@ -93,6 +98,11 @@ namespace GameServerStandIns
                 team["Runes"] = new JsonArray((teamRunes ?? "").Split('_', StringSplitOptions.RemoveEmptyEntries)
                     .Select(id => (JsonNode)new JsonObject { ["UserRuneId"] = id }).ToArray());
                 return Done(new JsonObject());
+            }
+            if (folder == "NewBoss" && op == "Fight")
+            {
+                Add(Own(player, "NewBoss/Default")["data"], "EvidenceGlory", Number(Load("NewBoss/Fight")["data"][0]["data"]["ExtData"]["Award"]["EvidenceGlory"]));
+                return null;
             }
             if (folder == "NewBoss" && op == "BuyGoods" && form.TryGetValue("GoodsId", out string cardId))
             {

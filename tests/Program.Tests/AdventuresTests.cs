@@ -41,7 +41,16 @@ namespace Program.Tests
                 Assert.Equal("4", session.Form("GetStrategy")["Layer"]);
                 Assert.Equal("LV.45", Session.Label(output, "Records/m_pobjGrid/RecordItem(Clone)/m_pobjLevel"));
 
-                output = session.Send("click Records/btn_return", "click BattleMain/btn_back", "wait 1", "click DungeonMain/m_objBtnHistory", "wait 1",
+                output = session.Send("click Records/btn_return", "click BattleMain/btn_battle", "wait 12", "show");
+                Assert.Equal("4", session.Form("Fight")["Layer"]);
+                Assert.Contains("BattleResultBoxPrefab/m_pobjWinMark", output);
+                Assert.Equal("800", Session.Label(output, "BattleResultBoxPrefab/m_pobjLabelCoins"));
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("BattleMain", Session.TopWindow(output));
+                Assert.Equal("5800", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+
+                output = session.Send("click BattleMain/btn_back", "wait 1", "click DungeonMain/m_objBtnHistory", "wait 1",
                     "show", "click TodayRank/btn_award", "wait 1", "show", "click RankAward/btn_back", "click TodayRank/btn_history", "wait 1", "show");
                 Assert.Equal("Rowan", Session.Label(output, "TodayRank/m_Cycle/m_objGrids/000/m_labelName"));
                 Assert.Equal("2-10", Session.Label(output, "RankAward/m_Cycle/m_objGrids/001/m_labelRank"));
@@ -99,6 +108,14 @@ namespace Program.Tests
                 Assert.Equal("Field ration", Session.Label(output, "StarExpeditionSecretStore/m_shopList/m_shopitemPrefab(Clone)/m_titleText"));
                 Assert.Equal("1", session.Form("BuyOccult")["OccultId"]);
                 Assert.Equal("80", Session.Label(output, "StarExpeditionSecretStore/m_diamonds"));
+
+                output = session.Send("click StarExpeditionSecretStore/btn_close", "wait 1", "click StarExpeditionInterface/m_fighting", "wait 12", "show");
+                Assert.Contains("pve.php", session.Server.Requests.Where(r => r.Op == "Fight").Select(r => r.Path).Single());
+                Assert.Contains("BattleResultBoxPrefab/m_pobjWinMark", output);
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("StarExpeditionInterface", Session.TopWindow(output));
+                Assert.Equal("1", Session.Label(output, "StarExpeditionInterface/state/m_stateName"));
                 session.Close();
             }
         }
@@ -138,6 +155,14 @@ namespace Program.Tests
                 Assert.Equal("Not enough gems.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.StartsWith("00:0", Session.Label(output, "JourneyShow/cd/m_labelCDTime/m_labelTimeTxt"));
                 Assert.NotEqual("00:00:00", Session.Label(output, "JourneyShow/cd/m_labelCDTime/m_labelTimeTxt"));
+
+                output = session.Send("click AlphaBoxPrefab", "click JourneyShow/btn_fight", "wait 12", "show");
+                Assert.Equal("701", session.Form("JourneyFight")["userJourneyId"]);
+                Assert.Contains("BattleResultBoxPrefab/m_pobjWinMark", output);
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("JourneyInterface", Session.TopWindow(output));
+                Assert.Equal("5500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 session.Close();
             }
         }
@@ -177,7 +202,15 @@ namespace Program.Tests
                 Assert.Equal("DevilTrialsConfigure", Session.TopWindow(output));
                 Assert.Equal("Forest Archer", Session.Label(output, "DevilTrialsConfigure/cards/slot1/m_transCardParent/CardSmall(Clone)/label_name"));
 
-                output = session.Send("click DevilTrialsConfigure/btn_back", "wait 1", "click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_devil_trials", "wait 1", "show");
+                output = session.Send("click DevilTrialsConfigure/btn_back", "wait 1", "click DevilTrialsInterface/btn_fight", "wait 12", "show");
+                Assert.Contains("/NewBoss.php", session.Server.Requests.Where(r => r.Op == "Fight").Select(r => r.Path));
+                Assert.Contains("BattleResultBoxPrefab/m_pobjWinMark", output);
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("DevilTrialsInterface", Session.TopWindow(output));
+                Assert.Equal("220", Session.Label(output, "DevilTrialsInterface/tex_ryzzNum"));
+
+                output = session.Send("click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_devil_trials", "wait 1", "show");
                 Assert.Contains("Default", session.Server.Requests.Where(r => r.Path == "/bosstower.php").Select(r => r.Op));
                 Assert.Equal("240", Session.Label(output, "DevilTrialsInterface/txt_slzzNum"));
                 Assert.Equal("Bone Warlock", Session.Label(output, "DevilTrialsInterface/txt_devilName"));
