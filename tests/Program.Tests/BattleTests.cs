@@ -187,6 +187,27 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheMysticMazeListsItsSubMazesKeepsTheTowerClosedAndEntersAnUnclearedMaze()
+        {
+            using (Session session = Start())
+            {
+                string output = session.Send("click MainInterface/btn_mystic_maze", "wait 2", "show");
+                Assert.Equal("MysticMazeUI", Session.TopWindow(output));
+                Assert.Equal("Ash Maze", Session.Label(output, "MysticMazeUI/m_Mazes0/mazeItem(Clone)/m_strlabelName"));
+                Assert.Equal("Star Maze", Session.Label(output, "MysticMazeUI/m_Mazes6/mazeItem(Clone)/m_strlabelName"));
+                Assert.Contains("MysticMazeUI/m_MyMaze/myMazeItem(Clone)/m_boxStatus: sprite big_close", output);
+
+                output = session.Send("click MysticMazeUI/m_MyMaze/myMazeItem(Clone)/m_box", "wait 1", "show");
+                Assert.Equal("The tower opens once every maze below it is cleared.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click MysticMazeUI/m_Mazes1/mazeItem(Clone)/m_box", "wait 2", "show");
+                Assert.Equal("MazeUI", Session.TopWindow(output));
+                Assert.Equal("Frost Maze", Session.Label(output, "MazeUI/m_pobjName"));
+                Assert.Equal("3", session.Form("Show")["MapStageId"]);
+            }
+        }
+
+        [Fact]
         public void WinningAMapsBossStageUnlocksTheNextMapOnTheWorldMap()
         {
             // A level 5 player who has cleared stages 1 to 3 fights map 1's boss stage 4.
