@@ -56,6 +56,8 @@ namespace GameServerStandIns
                     return PlayerInfoOf(player, form);
                 case "user/ChangeNick":
                     return ChangeNick(player, form);
+                case "peruser/SelectCard":
+                    return SelectDisplayCards(player, form);
                 case "user/SetGlory":
                     // The player's info shows the title's name (defaultGlory); the client sends its key.
                     form.TryGetValue("glory", out string glory);
@@ -293,7 +295,7 @@ namespace GameServerStandIns
             Player target = tuid == null || tuid == player.Uid ? player : m_dictPlayers.Values.FirstOrDefault(p => p.Uid == tuid);
             if (target == null)
                 return Fail("No such player");
-            JsonObject answer = Load("peruser/GetUserInfo");
+            JsonObject answer = Own(target, "peruser/GetUserInfo");
             var data = (JsonObject)answer["data"];
             JsonObject info = Info(target);
             data["NickName"] = target.NickName;
@@ -302,6 +304,24 @@ namespace GameServerStandIns
             data["UserLevel"] = info["Level"].ToString();
             data["UserGlory"]["defaultGlory"] = info["UserGlory"]["defaultGlory"].ToString();
             return answer.ToJsonString();
+        }
+
+        /// <summary>Fills the player's display boxes from Id_Str ("box_userCardId|...", 0 for an empty box).</summary>
+        string SelectDisplayCards(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("Id_Str", out string selected);
+            JsonArray boxes = Own(player, "peruser/GetUserInfo")["data"]["Boxs"].AsArray();
+            JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
+            foreach (string pair in (selected ?? "").Split('|', StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] parts = pair.Split('_');
+                JsonNode box = boxes.FirstOrDefault(b => b["Id"].ToString() == parts[0] && b["Status"].ToString() != "0");
+                if (box == null || parts.Length != 2)
+                    return Fail("No such box");
+                JsonNode card = cards.FirstOrDefault(c => c["UserCardId"].ToString() == parts[1]);
+                box["Cards"] = card == null ? new JsonArray() : new JsonArray(card.DeepClone());
+            }
+            return Ok(new JsonObject());
         }
 
         string ChangeNick(Player player, Dictionary<string, string> form)

@@ -55,6 +55,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DisplayCardsChosenShowInThePlayerInfo()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_avatar", "wait 2", "click PlayerInfo/btn_edit_cards", "wait 2",
+                    "click DisplayCardsSet/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "show");
+                string name = Session.Label(output, "DisplayCardsSet/loopPanel/m_parentCardLoop/CardElement_0/CardMiddle(Clone)/label_name");
+                Assert.Equal(name, Session.Label(output, "DisplayCardsSet/m_selectedCards0/m_tsfCardParent/CardShowMiddle(Clone)/m_labCardName"));
+
+                output = session.Send("click DisplayCardsSet/btn_save", "wait 2", "show");
+                Assert.Equal("PlayerInfo", Session.TopWindow(output));
+                Assert.EndsWith("|2_0", session.Form("SelectCard")["Id_Str"]);
+                Assert.Equal(name, Session.Label(output, "PlayerInfo/m_cards0/m_tsfCardParent/CardShowMiddle(Clone)/m_labCardName"));
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void MailIsReadItsCoinsTakenAndItIsDeleted()
         {
             using (Session session = new Session())
