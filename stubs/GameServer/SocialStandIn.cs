@@ -124,6 +124,27 @@ namespace GameServerStandIns
                     form.TryGetValue("Uids", out string uids);
                     var shielded = (uids ?? "").Split('_', StringSplitOptions.RemoveEmptyEntries);
                     return Ok(new JsonObject { ["Friends"] = Rows(m_dictPlayers.Values.Where(p => shielded.Contains(p.Uid))) });
+                case "legionattack/info":
+                    return LegionBattleInfo(player);
+                case "legionattack/baoming":
+                    form.TryGetValue("Id", out string mapId);
+                    form.TryGetValue("Coins", out string bid);
+                    if (!long.TryParse(bid, out long coins) || coins <= 0 || coins > long.Parse(Info(player)["Coins"].ToString()))
+                        return Fail("Not enough coins for this sign-up.");
+                    AddCoins(player, -coins);
+                    var uinfo = (JsonObject)Own(player, "legionattack/info")["data"]["uinfo"];
+                    uinfo["IsBaoming"] = true;
+                    uinfo["MapId"] = mapId;
+                    Own(player, "legionattack/bmlist")["data"].AsArray().Add(new JsonObject { ["LegionId"] = Own(player, "legion/GetUserLegion")["data"]["LegionId"].ToString(), ["LegionName"] = Own(player, "legion/GetUserLegion")["data"]["LegionName"].ToString() });
+                    return Ok(new JsonObject());
+                case "legionattack/GetFightRecords":
+                    // A nickname keeps the fights that player took part in; an empty one keeps all.
+                    form.TryGetValue("NickName", out string fighter);
+                    JsonObject records = Load("legionattack/GetFightRecords");
+                    var fights = records["data"]["legionFightInfo"].AsArray();
+                    foreach (JsonNode fight in fights.Where(f => !string.IsNullOrEmpty(fighter) && f["attackNickName"].ToString() != fighter && f["defendNickName"].ToString() != fighter).ToList())
+                        fights.Remove(fight);
+                    return records.ToJsonString();
                 case "fenergy/SendFEnergy":
                 case "fenergy/GetFEnergy":
                     form.TryGetValue("Fid", out string fid);
@@ -286,6 +307,16 @@ namespace GameServerStandIns
         {
             JsonObject info = Info(player);
             info["Coins"] = (long.Parse(info["Coins"].ToString()) + coins).ToString();
+        }
+
+        /// <summary>The legion battle map, with the player's own legion and duty in its uinfo.</summary>
+        string LegionBattleInfo(Player player)
+        {
+            JsonObject answer = Own(player, "legionattack/info");
+            JsonNode legion = Own(player, "legion/GetUserLegion")["data"];
+            answer["data"]["uinfo"]["LegionId"] = legion["LegionId"].ToString();
+            answer["data"]["uinfo"]["Duty"] = legion["Duty"].ToString();
+            return answer.ToJsonString();
         }
 
         /// <summary>The info of the player named by tuid: the caller's own or another player's that the stand-in holds.</summary>

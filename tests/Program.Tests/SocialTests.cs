@@ -239,5 +239,42 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void LegionBattleSignUpNeedsALegionAndABidAndAFoughtTerritoryOpensItsRoom()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string[] battle = { "click MainInterface/btn_arena", "wait 2", "click Arena/btn_legions_battle", "wait 2" };
+                string output = session.Send(LoginTests.Script(battle, new[] { "click LegionsBattle/m_objMapData0", "wait 1", "show" }));
+                Assert.Equal("Green Valley  2026-12-20 20:00", Session.Label(output, "LegionsBattle/time/legionBattleTimeInfo"));
+                Assert.Equal("Join a legion to sign up for the legion battle.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click LegionsBattle/m_objMapData1", "wait 1", "click LegionsBattle/JoinOrWatchInterface(Clone)/m_ButtonWatch0", "wait 2", "show");
+                Assert.Equal("Ash Hills", Session.Label(output, "BattleRoomInterface/m_labelMapName"));
+                Assert.Equal("2", session.Form("room")["Type"]);
+
+                string create = LegionList + "/m_objCreatelegionPrefab(Clone)";
+                string signUp = "LegionsBattle/SignUp_MoneyInterface(Clone)";
+                session.Send("click BattleRoomInterface/btn_close", "wait 1", "click LegionsBattle/btn_back", "wait 1", "click Arena/btn_back", "wait 1",
+                    "click MainInterface/btn_mail", "wait 2", "click Menu_Mail/m_objMailRecordList/m_objGrids/000", "wait 1", "click Menu_Mail/btn_back", "click Menu_Mail/btn_back", "wait 1",
+                    "click MainInterface/btn_society", "wait 1", "click SocietyMainInterface/btn_legion", "wait 2", "click " + LegionList + "/m_objButtonCreate", "wait 1",
+                    "type " + create + "/m_InputLegionName Red Hawks", "click " + create + "/btn_create", "wait 2",
+                    "click LegionTab/m_objLegionListButton", "wait 1", "click " + LegionList + "/btn_back", "wait 1", "click SocietyMainInterface/btn_back", "wait 1");
+                output = session.Send(LoginTests.Script(battle, new[] { "click LegionsBattle/m_objMapData0", "wait 1", "show" }));
+                Assert.Equal("Grey Owls", Session.Label(output, "LegionsBattle/SignUpBattleInterface(Clone)/list/m_objGrid/m_objLabelLegionNamePrefab(Clone)/label"));
+
+                output = session.Send("click LegionsBattle/SignUpBattleInterface(Clone)/btn_sure", "wait 1", "click " + signUp + "/btn_sure", "wait 1", "show");
+                Assert.Equal("Please enter the coins to bid.", Session.Label(output, "AlphaBoxPrefab/info"));
+                output = session.Send("click AlphaBoxPrefab", "type " + signUp + "/m_Input 500", "click " + signUp + "/btn_sure", "wait 2", "show");
+                Assert.Equal("Signed up. The battle starts at 2026-12-20 20:00.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("500", session.Form("baoming")["Coins"]);
+                output = session.Send("click AlphaBoxPrefab", "click LegionsBattle/m_objMapData0", "wait 1", "show");
+                Assert.Equal("Your legion has already signed up for Green Valley.", Session.Label(output, "AlphaBoxPrefab/info"));
+                session.Close();
+            }
+        }
     }
 }
