@@ -256,9 +256,15 @@ namespace Program.Tests
                 Assert.Equal("Ash Hills", Session.Label(output, "BattleRoomInterface/m_labelMapName"));
                 Assert.Equal("2", session.Form("room")["Type"]);
 
+                output = session.Send("click BattleRoomInterface/btn_close", "wait 1", "click LegionsBattle/btn_records", "click LegionsBattle/m_objMapData1/m_btnRecord", "wait 2", "show",
+                    "click LegionBattleRecords/btn_search", "wait 1", "type LegionRecordSearchBoxPrefab/m_input Dan", "click LegionRecordSearchBoxPrefab/btn_search", "wait 1", "show");
+                Assert.Equal("Carol", Session.Label(output, "LegionBattleRecords/m_Cycle/m_objGrids/000/m_labelLName"));
+                Assert.DoesNotContain("LegionBattleRecords/m_Cycle/m_objGrids/000", output.Substring(output.LastIndexOf("windows:")));
+                Assert.Equal("Dan", session.Form("GetFightRecords")["NickName"]);
+
                 string create = LegionList + "/m_objCreatelegionPrefab(Clone)";
                 string signUp = "LegionsBattle/SignUp_MoneyInterface(Clone)";
-                session.Send("click BattleRoomInterface/btn_close", "wait 1", "click LegionsBattle/btn_back", "wait 1", "click Arena/btn_back", "wait 1",
+                session.Send("click LegionBattleRecords/btn_back", "wait 2", "click LegionsBattle/btn_back", "wait 1", "click LegionsBattle/btn_back", "wait 1", "click Arena/btn_back", "wait 1",
                     "click MainInterface/btn_mail", "wait 2", "click Menu_Mail/m_objMailRecordList/m_objGrids/000", "wait 1", "click Menu_Mail/btn_back", "click Menu_Mail/btn_back", "wait 1",
                     "click MainInterface/btn_society", "wait 1", "click SocietyMainInterface/btn_legion", "wait 2", "click " + LegionList + "/m_objButtonCreate", "wait 1",
                     "type " + create + "/m_InputLegionName Red Hawks", "click " + create + "/btn_create", "wait 2",
