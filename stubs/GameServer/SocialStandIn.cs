@@ -56,6 +56,8 @@ namespace GameServerStandIns
                     return PlayerInfoOf(player, form);
                 case "user/ChangeNick":
                     return ChangeNick(player, form);
+                case "peruser/SelectCard":
+                    return SelectDisplayCards(player, form);
                 case "user/SetGlory":
                     // The player's info shows the title's name (defaultGlory); the client sends its key.
                     form.TryGetValue("glory", out string glory);
@@ -122,6 +124,27 @@ namespace GameServerStandIns
                     form.TryGetValue("Uids", out string uids);
                     var shielded = (uids ?? "").Split('_', StringSplitOptions.RemoveEmptyEntries);
                     return Ok(new JsonObject { ["Friends"] = Rows(m_dictPlayers.Values.Where(p => shielded.Contains(p.Uid))) });
+                case "legionattack/info":
+                    return LegionBattleInfo(player);
+                case "legionattack/baoming":
+                    form.TryGetValue("Id", out string mapId);
+                    form.TryGetValue("Coins", out string bid);
+                    if (!long.TryParse(bid, out long coins) || coins <= 0 || coins > long.Parse(Info(player)["Coins"].ToString()))
+                        return Fail("Not enough coins for this sign-up.");
+                    AddCoins(player, -coins);
+                    var uinfo = (JsonObject)Own(player, "legionattack/info")["data"]["uinfo"];
+                    uinfo["IsBaoming"] = true;
+                    uinfo["MapId"] = mapId;
+                    Own(player, "legionattack/bmlist")["data"].AsArray().Add(new JsonObject { ["LegionId"] = Own(player, "legion/GetUserLegion")["data"]["LegionId"].ToString(), ["LegionName"] = Own(player, "legion/GetUserLegion")["data"]["LegionName"].ToString() });
+                    return Ok(new JsonObject());
+                case "legionattack/GetFightRecords":
+                    // A nickname keeps the fights that player took part in; an empty one keeps all.
+                    form.TryGetValue("NickName", out string fighter);
+                    JsonObject records = Load("legionattack/GetFightRecords");
+                    var fights = records["data"]["legionFightInfo"].AsArray();
+                    foreach (JsonNode fight in fights.Where(f => !string.IsNullOrEmpty(fighter) && f["attackNickName"].ToString() != fighter && f["defendNickName"].ToString() != fighter).ToList())
+                        fights.Remove(fight);
+                    return records.ToJsonString();
                 case "fenergy/SendFEnergy":
                 case "fenergy/GetFEnergy":
                     form.TryGetValue("Fid", out string fid);
@@ -286,6 +309,16 @@ namespace GameServerStandIns
             info["Coins"] = (long.Parse(info["Coins"].ToString()) + coins).ToString();
         }
 
+        /// <summary>The legion battle map, with the player's own legion and duty in its uinfo.</summary>
+        string LegionBattleInfo(Player player)
+        {
+            JsonObject answer = Own(player, "legionattack/info");
+            JsonNode legion = Own(player, "legion/GetUserLegion")["data"];
+            answer["data"]["uinfo"]["LegionId"] = legion["LegionId"].ToString();
+            answer["data"]["uinfo"]["Duty"] = legion["Duty"].ToString();
+            return answer.ToJsonString();
+        }
+
         /// <summary>The info of the player named by tuid: the caller's own or another player's that the stand-in holds.</summary>
         string PlayerInfoOf(Player player, Dictionary<string, string> form)
         {
@@ -293,7 +326,7 @@ namespace GameServerStandIns
             Player target = tuid == null || tuid == player.Uid ? player : m_dictPlayers.Values.FirstOrDefault(p => p.Uid == tuid);
             if (target == null)
                 return Fail("No such player");
-            JsonObject answer = Load("peruser/GetUserInfo");
+            JsonObject answer = Own(target, "peruser/GetUserInfo");
             var data = (JsonObject)answer["data"];
             JsonObject info = Info(target);
             data["NickName"] = target.NickName;
@@ -302,6 +335,24 @@ namespace GameServerStandIns
             data["UserLevel"] = info["Level"].ToString();
             data["UserGlory"]["defaultGlory"] = info["UserGlory"]["defaultGlory"].ToString();
             return answer.ToJsonString();
+        }
+
+        /// <summary>Fills the player's display boxes from Id_Str ("box_userCardId|...", 0 for an empty box).</summary>
+        string SelectDisplayCards(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("Id_Str", out string selected);
+            JsonArray boxes = Own(player, "peruser/GetUserInfo")["data"]["Boxs"].AsArray();
+            JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
+            foreach (string pair in (selected ?? "").Split('|', StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] parts = pair.Split('_');
+                JsonNode box = boxes.FirstOrDefault(b => b["Id"].ToString() == parts[0] && b["Status"].ToString() != "0");
+                if (box == null || parts.Length != 2)
+                    return Fail("No such box");
+                JsonNode card = cards.FirstOrDefault(c => c["UserCardId"].ToString() == parts[1]);
+                box["Cards"] = card == null ? new JsonArray() : new JsonArray(card.DeepClone());
+            }
+            return Ok(new JsonObject());
         }
 
         string ChangeNick(Player player, Dictionary<string, string> form)

@@ -55,6 +55,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DisplayCardsChosenShowInThePlayerInfo()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_avatar", "wait 2", "click PlayerInfo/btn_edit_cards", "wait 2",
+                    "click DisplayCardsSet/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "show");
+                string name = Session.Label(output, "DisplayCardsSet/loopPanel/m_parentCardLoop/CardElement_0/CardMiddle(Clone)/label_name");
+                Assert.Equal(name, Session.Label(output, "DisplayCardsSet/m_selectedCards0/m_tsfCardParent/CardShowMiddle(Clone)/m_labCardName"));
+
+                output = session.Send("click DisplayCardsSet/btn_save", "wait 2", "show");
+                Assert.Equal("PlayerInfo", Session.TopWindow(output));
+                Assert.EndsWith("|2_0", session.Form("SelectCard")["Id_Str"]);
+                Assert.Equal(name, Session.Label(output, "PlayerInfo/m_cards0/m_tsfCardParent/CardShowMiddle(Clone)/m_labCardName"));
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void MailIsReadItsCoinsTakenAndItIsDeleted()
         {
             using (Session session = new Session())
@@ -216,6 +236,49 @@ namespace Program.Tests
                 Assert.Equal("Carol", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head1/m_labName"));
                 Assert.Equal("PlayerInfo", Session.TopWindow(output));
                 Assert.Equal("Lv.1 Carol", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void LegionBattleSignUpNeedsALegionAndABidAndAFoughtTerritoryOpensItsRoom()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string[] battle = { "click MainInterface/btn_arena", "wait 2", "click Arena/btn_legions_battle", "wait 2" };
+                string output = session.Send(LoginTests.Script(battle, new[] { "click LegionsBattle/m_objMapData0", "wait 1", "show" }));
+                Assert.Equal("Green Valley  2026-12-20 20:00", Session.Label(output, "LegionsBattle/time/legionBattleTimeInfo"));
+                Assert.Equal("Join a legion to sign up for the legion battle.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click LegionsBattle/m_objMapData1", "wait 1", "click LegionsBattle/JoinOrWatchInterface(Clone)/m_ButtonWatch0", "wait 2", "show");
+                Assert.Equal("Ash Hills", Session.Label(output, "BattleRoomInterface/m_labelMapName"));
+                Assert.Equal("2", session.Form("room")["Type"]);
+
+                output = session.Send("click BattleRoomInterface/btn_close", "wait 1", "click LegionsBattle/btn_records", "click LegionsBattle/m_objMapData1/m_btnRecord", "wait 2", "show",
+                    "click LegionBattleRecords/btn_search", "wait 1", "type LegionRecordSearchBoxPrefab/m_input Dan", "click LegionRecordSearchBoxPrefab/btn_search", "wait 1", "show");
+                Assert.Equal("Carol", Session.Label(output, "LegionBattleRecords/m_Cycle/m_objGrids/000/m_labelLName"));
+                Assert.DoesNotContain("LegionBattleRecords/m_Cycle/m_objGrids/000", output.Substring(output.LastIndexOf("windows:")));
+                Assert.Equal("Dan", session.Form("GetFightRecords")["NickName"]);
+
+                string create = LegionList + "/m_objCreatelegionPrefab(Clone)";
+                string signUp = "LegionsBattle/SignUp_MoneyInterface(Clone)";
+                session.Send("click LegionBattleRecords/btn_back", "wait 2", "click LegionsBattle/btn_back", "wait 1", "click LegionsBattle/btn_back", "wait 1", "click Arena/btn_back", "wait 1",
+                    "click MainInterface/btn_mail", "wait 2", "click Menu_Mail/m_objMailRecordList/m_objGrids/000", "wait 1", "click Menu_Mail/btn_back", "click Menu_Mail/btn_back", "wait 1",
+                    "click MainInterface/btn_society", "wait 1", "click SocietyMainInterface/btn_legion", "wait 2", "click " + LegionList + "/m_objButtonCreate", "wait 1",
+                    "type " + create + "/m_InputLegionName Red Hawks", "click " + create + "/btn_create", "wait 2",
+                    "click LegionTab/m_objLegionListButton", "wait 1", "click " + LegionList + "/btn_back", "wait 1", "click SocietyMainInterface/btn_back", "wait 1");
+                output = session.Send(LoginTests.Script(battle, new[] { "click LegionsBattle/m_objMapData0", "wait 1", "show" }));
+                Assert.Equal("Grey Owls", Session.Label(output, "LegionsBattle/SignUpBattleInterface(Clone)/list/m_objGrid/m_objLabelLegionNamePrefab(Clone)/label"));
+
+                output = session.Send("click LegionsBattle/SignUpBattleInterface(Clone)/btn_sure", "wait 1", "click " + signUp + "/btn_sure", "wait 1", "show");
+                Assert.Equal("Please enter the coins to bid.", Session.Label(output, "AlphaBoxPrefab/info"));
+                output = session.Send("click AlphaBoxPrefab", "type " + signUp + "/m_Input 500", "click " + signUp + "/btn_sure", "wait 2", "show");
+                Assert.Equal("Signed up. The battle starts at 2026-12-20 20:00.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("500", session.Form("baoming")["Coins"]);
+                output = session.Send("click AlphaBoxPrefab", "click LegionsBattle/m_objMapData0", "wait 1", "show");
+                Assert.Equal("Your legion has already signed up for Green Valley.", Session.Label(output, "AlphaBoxPrefab/info"));
                 session.Close();
             }
         }
