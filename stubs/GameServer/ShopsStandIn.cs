@@ -345,6 +345,8 @@ namespace GameServerStandIns
                         return PassBuyLevel(player, all, Value(req?["count"]));
                     case "exchangeGoods":
                         return PassExchange(player, all, Value(req?["product_id"]), Value(req?["count"]));
+                    case "receiveQuestAward":
+                        return PassQuestAward(all, Value(req?["quest_id"]));
                 }
                 JsonObject answer = name == "getAllInfo" ? Own(player, "bpass/api/getAllInfo") : Load("bpass/api/" + name);
                 return answer == null ? PassFail("Unknown service " + name) : answer.ToJsonString();
@@ -418,6 +420,24 @@ namespace GameServerStandIns
             JsonNode max = levels["max_info"];
             max["rec_num"] = ((JsonArray)levels["awardscfg"]).Count(c => Value(c["level"]) <= Value(role["level"]) && !((JsonArray)levels["rec_normal"]).Any(r => Value(r) == Value(c["level"])));
             return PassAnswer(new JsonObject { ["roleinfo"] = role.DeepClone(), ["level_award"] = levels.DeepClone(), ["awards"] = awards });
+        }
+
+        /// <summary>A finished task's pass exp (award type 2001), once; a full level_exp makes a level.</summary>
+        string PassQuestAward(JsonObject all, int questId)
+        {
+            JsonNode quest = ((JsonObject)all["quests"]).SelectMany(kv => (JsonArray)kv.Value).FirstOrDefault(q => Value(q["quest_id"]) == questId);
+            if (quest == null || !(bool)quest["finished"])
+                return PassFail("This task is not finished yet.");
+            if ((bool)quest["rewared"])
+                return PassFail("This award is already received.");
+            quest["rewared"] = true;
+            JsonNode role = all["roleinfo"];
+            int exp = Value(quest["exp"]), levelExp = Value(all["confinfo"]["level_exp"]);
+            role["exp_cum"] = Value(role["exp_cum"]) + exp;
+            role["level"] = Value(role["level"]) + (Value(role["exp"]) + exp) / levelExp;
+            role["exp"] = (Value(role["exp"]) + exp) % levelExp;
+            JsonArray awards = new JsonArray { new JsonObject { ["AwardType"] = 2001, ["AwardValue"] = exp } };
+            return PassAnswer(new JsonObject { ["roleinfo"] = role.DeepClone(), ["max_info"] = all["level_award"]["max_info"].DeepClone(), ["awards"] = awards });
         }
 
         /// <summary>count levels for confinfo.level_consume pray stones each.</summary>

@@ -124,7 +124,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void BattlePassStaysUnpaidGivesALevelAwardSellsALevelAndExchangesPassCoins()
+        public void BattlePassStaysUnpaidGivesALevelAwardSellsALevelExchangesPassCoinsAndTakesATaskAward()
         {
             using (Session session = new Session())
             {
@@ -160,6 +160,12 @@ namespace Program.Tests
                 output = session.Send("click BattlePassShopExchangeMessageBox/btn_close", "click BattlePass/btn_full_service", "wait 1", "click BattlePass/m_fullServiceBonusPage/btn_servers", "wait 2", "show");
                 Assert.Equal("38 more buyers to go", Session.Label(output, "BattlePass/m_fullServiceBonusPage/sliderLable1"));
                 Assert.Equal("Stand-in server 2", Session.Label(output, "ParticipateServerMessageBox/m_grid/serverItem_1/m_serverName"));
+
+                output = session.Send("click ParticipateServerMessageBox/btn_close", "click BattlePass/btn_task", "wait 1", "click BattlePass/m_taskPage/m_grid/task_1/m_receiveBtn", "wait 2", "show");
+                Assert.Equal("Task award received: 80 pass exp.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("4", Session.Label(output, "BattlePass/m_taskPage/m_battlePassLevel"));
+                Assert.Equal("20/100", Session.Label(output, "BattlePass/m_taskPage/m_experienceNum"));
+                Assert.Contains("BattlePass/m_taskPage/m_grid/task_1/m_complete", output);
                 session.Close();
             }
         }
