@@ -51,6 +51,16 @@ namespace GameServerStandIns
             return null;
         }
 
+        /// <summary>A test's own call: the logged-in player of this account gets count magic tickets (the store's ticket packs).</summary>
+        public void GiveTickets(string userName, int count)
+        {
+            lock (m_objLock)
+            {
+                JsonObject info = UserInfo(m_dictPlayers[m_dictAccounts[userName].Uid]);
+                info["Ticket"] = (Value(info["Ticket"]) + count).ToString();
+            }
+        }
+
         JsonObject UserInfo(Player player)
         {
             return (JsonObject)Own(player, "user/GetUserinfo")["data"];
@@ -303,7 +313,10 @@ namespace GameServerStandIns
             List<string> ids = Enumerable.Range(0, ten ? 10 : 1).Select(i => cards[i % cards.Count].ToString()).ToList();
             foreach (string id in ids)
                 AddCard(player, id);
-            return new JsonObject { ["status"] = 1, ["data"] = string.Join("_", ids) }.ToJsonString();
+            JsonObject answer = new JsonObject { ["status"] = 1, ["data"] = string.Join("_", ids) };
+            if (Load("shop/Buy_cards")["chips"][good["GoodsId"].ToString()] is JsonArray chips)
+                answer["chips"] = string.Join("_", chips.Select(c => c.ToString()));
+            return answer.ToJsonString();
         }
     
         /// <summary>

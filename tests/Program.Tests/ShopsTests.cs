@@ -79,7 +79,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void StoreSellsACardPackForGemsThenWantsMoreAndARechargeStaysUnpaid()
+        public void StoreSellsCardPacksForGemsAndTicketsThenWantsMoreAndARechargeStaysUnpaid()
         {
             using (Session session = new Session())
             {
@@ -97,7 +97,18 @@ namespace Program.Tests
                 Assert.Equal("Not enough gems.", Session.Label(output, "CancelRechargeBoxPrefab/m_pobjLabel"));
                 Assert.Single(session.Ops, op => op == "Buy");
 
-                output = session.Send("click CancelRechargeBoxPrefab/btn_cancel", "click UIStoreContinueBuy/btn_return", "wait 1", "click UIStoreNew/btn_close", "wait 1",
+                output = session.Send("click CancelRechargeBoxPrefab/btn_cancel", "click UIStoreContinueBuy/btn_return", "wait 1", "click UIStoreNew/m_gridItem/003/btn_buy", "wait 1", "show");
+                Assert.Equal("You have no magic tickets.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Single(session.Ops, op => op == "Buy");
+                session.Server.GiveTickets("alice", 1);
+                output = session.Send("click AlphaBoxPrefab", "click UIStoreNew/btn_close", "wait 1", "click MainInterface/btn_store", "wait 3", "click UIStoreNew/m_gridItem/003/btn_buy", "wait 1", "show", "click Store_MsgBox/btn_purchaseOneTime", "wait 3", "show");
+                Assert.Contains("UIStoreNew/m_labelTicket: label \"1\"", output);
+                Assert.Equal("3", session.Form("Buy")["GoodsId"]);
+                Assert.Equal("0", Session.Label(output, "UIStoreContinueBuy/m_labelTicket"));
+                Assert.Contains("UIStoreContinueBuy/m_UIGrid/m_StoreCard(Clone)/m_transCardParent/CardHead(Clone)/label_name: label \"Sky Paladin\"", output);
+                Assert.Contains("UIStoreContinueBuy/m_UIGrid/m_StoreCard(Clone)/m_transCardParent/CardHead(Clone)/tex_fragmentMask", output);
+
+                output = session.Send("click UIStoreContinueBuy/btn_return", "wait 1", "click UIStoreNew/btn_close", "wait 1",
                     "click MainInterface/m_firstPayPanel/m_tweenBox", "wait 2", "show");
                 Assert.Equal("Storm Hawk", Session.Label(output, "MainInterface/m_firstPayPanel/m_bigAward/m_labName"));
                 Assert.Equal("Gemsx50", Session.Label(output, "MainInterface/m_firstPayPanel/m_smallAwards0/m_labName"));
