@@ -19,7 +19,7 @@ namespace Program.Tests
         };
 
         // A session whose server data a test changes first (editData gets the copy's folder).
-        static Session Start(System.Action<string> editData = null)
+        internal static Session Start(System.Action<string> editData = null)
         {
             Session session = new Session();
             if (editData != null)

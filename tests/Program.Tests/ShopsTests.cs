@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -130,6 +131,35 @@ namespace Program.Tests
 
                 output = session.Send("click SeasonReceiveAward/btn_ok", "click ExchangeStore/btn_screen", "wait 1", "show");
                 Assert.Contains("Keyword/btn_sure: [button]", output);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void EnteringMapTwosStageTenOpensTheFirstRechargeWindowOnTheWayBack()
+        {
+            // Map 2's second stage is given the id 10 (the stage MapUI opens the window for) and stages 1 to 5 are cleared.
+            using (Session session = BattleTests.Start(data =>
+            {
+                string stages = Path.Combine(data, "mapstage", "GetMapStageALL.json");
+                File.WriteAllText(stages, File.ReadAllText(stages).Replace("\"MapStageDetailId\": \"6\"", "\"MapStageDetailId\": \"10\"").Replace("\"Next\": \"6\"", "\"Next\": \"10\"").Replace("\"Prev\": \"6\"", "\"Prev\": \"10\""));
+                File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"), "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 5).Select(i =>
+                    "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"" + (i <= 4 ? 1 : 2) + "\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}");
+            }))
+            {
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
+                    "click MapUI/Map_2/m_pobjContent/10", "wait 2", "click StageUI/btn_close", "wait 2", "show");
+                Assert.Equal("FirstAccrualRecharge", Session.TopWindow(output));
+                Assert.Equal("300 Gems", Session.Label(output, "FirstAccrualRecharge/m_labRechargeCash1"));
+                Assert.Equal("Recharge first", Session.Label(output, "FirstAccrualRecharge/m_labBtnTextStatus0"));
+                Assert.Equal("30", Session.Label(output, "FirstAccrualRecharge/uiGrids0/0/mLabNum"));
+
+                output = session.Send("click FirstAccrualRecharge/btn_gear1", "wait 1", "show");
+                Assert.Equal("150", Session.Label(output, "FirstAccrualRecharge/uiGrids0/0/mLabNum"));
+
+                output = session.Send("click FirstAccrualRecharge/btn_recharge", "wait 3", "show");
+                Assert.Equal("UIStoreNew", Session.TopWindow(output));
+                Assert.Contains("UIStoreNew/m_gridItem/001/btn_buy", output);
                 session.Close();
             }
         }
