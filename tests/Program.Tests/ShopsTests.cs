@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -79,7 +80,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void StoreSellsACardPackForGemsThenWantsMoreAndARechargeStaysUnpaid()
+        public void StoreSellsCardPacksForGemsAndTicketsThenWantsMoreAndARechargeStaysUnpaid()
         {
             using (Session session = new Session())
             {
@@ -97,7 +98,18 @@ namespace Program.Tests
                 Assert.Equal("Not enough gems.", Session.Label(output, "CancelRechargeBoxPrefab/m_pobjLabel"));
                 Assert.Single(session.Ops, op => op == "Buy");
 
-                output = session.Send("click CancelRechargeBoxPrefab/btn_cancel", "click UIStoreContinueBuy/btn_return", "wait 1", "click UIStoreNew/btn_close", "wait 1",
+                output = session.Send("click CancelRechargeBoxPrefab/btn_cancel", "click UIStoreContinueBuy/btn_return", "wait 1", "click UIStoreNew/m_gridItem/003/btn_buy", "wait 1", "show");
+                Assert.Equal("You have no magic tickets.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Single(session.Ops, op => op == "Buy");
+                session.Server.GiveTickets("alice", 1);
+                output = session.Send("click AlphaBoxPrefab", "click UIStoreNew/btn_close", "wait 1", "click MainInterface/btn_store", "wait 3", "click UIStoreNew/m_gridItem/003/btn_buy", "wait 1", "show", "click Store_MsgBox/btn_purchaseOneTime", "wait 3", "show");
+                Assert.Contains("UIStoreNew/m_labelTicket: label \"1\"", output);
+                Assert.Equal("3", session.Form("Buy")["GoodsId"]);
+                Assert.Equal("0", Session.Label(output, "UIStoreContinueBuy/m_labelTicket"));
+                Assert.Contains("UIStoreContinueBuy/m_UIGrid/m_StoreCard(Clone)/m_transCardParent/CardHead(Clone)/label_name: label \"Sky Paladin\"", output);
+                Assert.Contains("UIStoreContinueBuy/m_UIGrid/m_StoreCard(Clone)/m_transCardParent/CardHead(Clone)/tex_fragmentMask", output);
+
+                output = session.Send("click UIStoreContinueBuy/btn_return", "wait 1", "click UIStoreNew/btn_close", "wait 1",
                     "click MainInterface/m_firstPayPanel/m_tweenBox", "wait 2", "show");
                 Assert.Equal("Storm Hawk", Session.Label(output, "MainInterface/m_firstPayPanel/m_bigAward/m_labName"));
                 Assert.Equal("Gemsx50", Session.Label(output, "MainInterface/m_firstPayPanel/m_smallAwards0/m_labName"));
@@ -124,7 +136,36 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void BattlePassStaysUnpaidGivesALevelAwardSellsALevelAndExchangesPassCoins()
+        public void EnteringMapTwosStageTenOpensTheFirstRechargeWindowOnTheWayBack()
+        {
+            // Map 2's second stage is given the id 10 (the stage MapUI opens the window for) and stages 1 to 5 are cleared.
+            using (Session session = BattleTests.Start(data =>
+            {
+                string stages = Path.Combine(data, "mapstage", "GetMapStageALL.json");
+                File.WriteAllText(stages, File.ReadAllText(stages).Replace("\"MapStageDetailId\": \"6\"", "\"MapStageDetailId\": \"10\"").Replace("\"Next\": \"6\"", "\"Next\": \"10\"").Replace("\"Prev\": \"6\"", "\"Prev\": \"10\""));
+                File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"), "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 5).Select(i =>
+                    "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"" + (i <= 4 ? 1 : 2) + "\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}");
+            }))
+            {
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
+                    "click MapUI/Map_2/m_pobjContent/10", "wait 2", "click StageUI/btn_close", "wait 2", "show");
+                Assert.Equal("FirstAccrualRecharge", Session.TopWindow(output));
+                Assert.Equal("300 Gems", Session.Label(output, "FirstAccrualRecharge/m_labRechargeCash1"));
+                Assert.Equal("Recharge first", Session.Label(output, "FirstAccrualRecharge/m_labBtnTextStatus0"));
+                Assert.Equal("30", Session.Label(output, "FirstAccrualRecharge/uiGrids0/0/mLabNum"));
+
+                output = session.Send("click FirstAccrualRecharge/btn_gear1", "wait 1", "show");
+                Assert.Equal("150", Session.Label(output, "FirstAccrualRecharge/uiGrids0/0/mLabNum"));
+
+                output = session.Send("click FirstAccrualRecharge/btn_recharge", "wait 3", "show");
+                Assert.Equal("UIStoreNew", Session.TopWindow(output));
+                Assert.Contains("UIStoreNew/m_gridItem/001/btn_buy", output);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void BattlePassStaysUnpaidGivesALevelAwardSellsALevelExchangesPassCoinsAndTakesATaskAward()
         {
             using (Session session = new Session())
             {
@@ -160,6 +201,12 @@ namespace Program.Tests
                 output = session.Send("click BattlePassShopExchangeMessageBox/btn_close", "click BattlePass/btn_full_service", "wait 1", "click BattlePass/m_fullServiceBonusPage/btn_servers", "wait 2", "show");
                 Assert.Equal("38 more buyers to go", Session.Label(output, "BattlePass/m_fullServiceBonusPage/sliderLable1"));
                 Assert.Equal("Stand-in server 2", Session.Label(output, "ParticipateServerMessageBox/m_grid/serverItem_1/m_serverName"));
+
+                output = session.Send("click ParticipateServerMessageBox/btn_close", "click BattlePass/btn_task", "wait 1", "click BattlePass/m_taskPage/m_grid/task_1/m_receiveBtn", "wait 2", "show");
+                Assert.Equal("Task award received: 80 pass exp.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("4", Session.Label(output, "BattlePass/m_taskPage/m_battlePassLevel"));
+                Assert.Equal("20/100", Session.Label(output, "BattlePass/m_taskPage/m_experienceNum"));
+                Assert.Contains("BattlePass/m_taskPage/m_grid/task_1/m_complete", output);
                 session.Close();
             }
         }
