@@ -17,7 +17,7 @@ namespace GameServerStandIns
             {
                 Own(player, "dungeon/GetUserDungeon")["data"]["UserDungeon"]["RaidsStatus"] = "1";
                 JsonObject answer = Load("dungeon/Sweep");
-                Add(Own(player, "user/GetUserinfo")["data"], "Coins", Number(answer["data"]["Award"]["Coins"]));
+                Add(Info(player), "Coins", Number(answer["data"]["Award"]["Coins"]));
                 return answer.ToJsonString();
             }
             if (folder == "dungeon" && op == "BuyBuffer" && form.TryGetValue("BuffId", out string buffId))
@@ -53,13 +53,13 @@ namespace GameServerStandIns
                 Add(awards, "Point", -Number(goods["point"]));
                 Add(goods, "buyTimes", -1);
                 if (goods["AwardType"].ToString() == "1")
-                    Add(Own(player, "user/GetUserinfo")["data"], "Coins", Number(goods["AwardValue"]));
+                    Add(Info(player), "Coins", Number(goods["AwardValue"]));
                 return Done(null);
             }
             if (folder == "pve" && op == "BuyOccult" && form.TryGetValue("OccultId", out string occultId))
             {
                 JsonNode goods = Own(player, "pve/GetOccult")["data"].AsArray().First(g => g["OccultId"].ToString() == occultId);
-                if (!Spend(Own(player, "user/GetUserinfo")["data"], "Cash", Number(goods["price"])))
+                if (!Spend(Info(player), "Cash", Number(goods["price"])))
                     return Fail("Not enough gems.");
                 Add(goods, "validNum", -1);
                 return Done(null);
@@ -69,14 +69,14 @@ namespace GameServerStandIns
                 JsonNode boss = Own(player, "Journey/GetUserJourneyInfo")["data"]["userJourneyInfo"];
                 int block = Number(boss["clear_cd_time"]["time"]);
                 int cash = (Number(boss["CDTime"]) + block - 1) / block * Number(boss["clear_cd_time"]["cash"]);
-                if (!Spend(Own(player, "user/GetUserinfo")["data"], "Cash", cash))
+                if (!Spend(Info(player), "Cash", cash))
                     return Fail("Not enough gems.");
                 boss["CDTime"] = "0";
                 return Done(new JsonObject { ["Cash"] = cash });
             }
             if (folder == "NewBoss" && op == "ExchangeGian" && form.TryGetValue("GianId", out string gainId))
             {
-                JsonNode info = Own(player, "user/GetUserinfo")["data"];
+                JsonNode info = Info(player);
                 JsonNode gains = Own(player, "NewBoss/GetGain")["data"];
                 JsonNode gain = gains["UserGain"].AsArray().First(g => g["GainId"].ToString() == gainId);
                 if (!Spend(info, "Cash", Number(gain["Price"])))
@@ -123,26 +123,6 @@ namespace GameServerStandIns
             if (data != null)
                 answer["data"] = data;
             return answer.ToJsonString();
-        }
-
-        static int Number(JsonNode value)
-        {
-            return int.Parse(value.ToString());
-        }
-
-        /// <summary>Adds delta to a number the data keeps as a string.</summary>
-        static void Add(JsonNode holder, string key, int delta)
-        {
-            holder[key] = (Number(holder[key]) + delta).ToString();
-        }
-
-        /// <summary>Takes amount from a number the data keeps as a string; false, and nothing taken, when there is not enough.</summary>
-        static bool Spend(JsonNode holder, string key, int amount)
-        {
-            if (Number(holder[key]) < amount)
-                return false;
-            Add(holder, key, -amount);
-            return true;
         }
     }
 }

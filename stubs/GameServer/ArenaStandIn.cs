@@ -52,13 +52,13 @@ namespace GameServerStandIns
             if (folder == "user" && op == "GetUserinfo" && m_dictUserInfo.TryGetValue(account.UserName, out Dictionary<string, string> values))
             {
                 foreach (KeyValuePair<string, string> kv in values)
-                    Own(player, "user/GetUserinfo")["data"][kv.Key] = kv.Value;
+                    Info(player)[kv.Key] = kv.Value;
             }
             if (folder == "arena" && op == "GetThieves" && m_setThiefFinders.Contains(account.UserName))
                 return Load("arena/GetThieves_found").ToJsonString();
             if (folder == "arena" && (op == "RankFight" || op == "BuyRankTime"))
             {
-                JsonObject info = (JsonObject)Own(player, "user/GetUserinfo")["data"];
+                JsonObject info = Info(player);
                 int times = int.Parse(info["RankTimes"].ToString());
                 int cash = int.Parse(info["Cash"].ToString());
                 int price = int.Parse(Load("arena/GetRankCompetitors")["data"]["Cash"].ToString());

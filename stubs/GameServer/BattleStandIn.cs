@@ -45,7 +45,7 @@ namespace GameServerStandIns
             JsonObject stage = StageData(stageId, out string mapId);
             if (stage == null)
                 return Fail("No such stage");
-            JsonObject info = (JsonObject)Own(player, "user/GetUserinfo")["data"];
+            JsonObject info = Info(player);
             JsonArray stages = (JsonArray)Own(player, "mapstage/GetUserMapStages")["data"];
             JsonNode mine = stages.FirstOrDefault(s => (string)s["MapStageDetailId"] == stageId);
             int star = mine == null ? 0 : int.Parse((string)mine["FinishedStage"]);
@@ -96,7 +96,7 @@ namespace GameServerStandIns
         /// <summary>A maze fight (a monster, a chest or the stairs' guard): won, 2 energy, 50 coins and 5 exp.</summary>
         string MazeFight(Player player)
         {
-            JsonObject info = (JsonObject)Own(player, "user/GetUserinfo")["data"];
+            JsonObject info = Info(player);
             if (!Spend(info, "Energy", 2))
                 return new JsonObject { ["status"] = 0, ["type"] = 4, ["message"] = "Not enough energy." }.ToJsonString();
             var bonus = new JsonArray { "Coins_50", "Exp_5" };
@@ -120,7 +120,7 @@ namespace GameServerStandIns
             JsonNode mine = stages.FirstOrDefault(s => (string)s["MapStageDetailId"] == stageId);
             if (stage == null || mine == null)
                 return Fail("Clear the stage first");
-            JsonObject info = (JsonObject)Own(player, "user/GetUserinfo")["data"];
+            JsonObject info = Info(player);
             JsonArray levels = (JsonArray)stage["Levels"];
             JsonNode level = levels[Math.Min(int.Parse((string)mine["FinishedStage"]), levels.Count) - 1];
             if (!Spend(info, "Energy", int.Parse((string)level["EnergyExplore"])))
@@ -140,7 +140,7 @@ namespace GameServerStandIns
         string FightRecords(Player player)
         {
             JsonObject answer = Load("record/GetFightRecord");
-            JsonObject info = (JsonObject)Own(player, "user/GetUserinfo")["data"];
+            JsonObject info = Info(player);
             JsonNode me = answer["data"]["FightRecords"][0];
             me["Uid"] = player.Uid;
             me["NickName"] = player.NickName;
@@ -153,7 +153,7 @@ namespace GameServerStandIns
         /// <summary>The past battle of the fight records: the player against the listed opponent.</summary>
         string FightBattle(Player player)
         {
-            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Own(player, "user/GetUserinfo")["data"]["Level"]);
+            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"]);
             JsonNode opponent = Load("record/GetFightRecord")["data"]["FightRecords"][1];
             JsonObject defender = (JsonObject)answer["data"]["DefendPlayer"];
             defender["Uid"] = (string)opponent["Uid"];
@@ -186,15 +186,6 @@ namespace GameServerStandIns
                 }
             }
             return null;
-        }
-
-        static bool Spend(JsonObject info, string key, int cost)
-        {
-            int have = int.Parse(info[key].ToString());
-            if (have < cost)
-                return false;
-            info[key] = (have - cost).ToString();
-            return true;
         }
 
         // "Coins_100,Exp_10" as a list; coins and exp go to the player's values.

@@ -18,7 +18,7 @@ namespace GameServerStandIns
                     form.TryGetValue("GroupId", out string groupId);
                     if (Group(player, groupId) == null)
                         return Fail("No such deck");
-                    Own(player, "user/GetUserinfo")["data"]["DefaultGroupId"] = groupId;
+                    Info(player)["DefaultGroupId"] = groupId;
                     return Ok(new JsonObject());
                 case "streng/Card":
                 case "streng/Rune":
@@ -63,7 +63,7 @@ namespace GameServerStandIns
                 cost += int.Parse((string)BaseCard((string)card["CardId"])["Cost"]);
                 cards.Add(card.DeepClone());
             }
-            if (cost > int.Parse((string)Own(player, "user/GetUserinfo")["data"]["LeaderShip"]))
+            if (cost > int.Parse((string)Info(player)["LeaderShip"]))
                 return Fail("The deck's cost is over your leadership");
             var runes = new JsonArray();
             foreach (string id in (runeIds ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries))
@@ -97,7 +97,7 @@ namespace GameServerStandIns
             if (target == null || ids.Length == 0 || ids.Contains(targetId) || ids.Any(id => Mine(id) == null))
                 return Fail("Choose what to strengthen and its materials");
             int gained = ids.Sum(id => int.Parse((string)Base(Mine(id))["BaseExp"]) + int.Parse((string)Mine(id)["Exp"]));
-            JsonNode info = Own(player, "user/GetUserinfo")["data"];
+            JsonNode info = Info(player);
             int coins = int.Parse((string)info["Coins"]);
             if (coins < gained)
                 return Fail("Not enough coins");
@@ -121,7 +121,7 @@ namespace GameServerStandIns
             if (held == null || count < 1 || int.Parse((string)held["Cnt"]) < count)
                 return Fail("Not enough of this prop");
             held["Cnt"] = (int.Parse((string)held["Cnt"]) - count).ToString();
-            JsonNode info = Own(player, "user/GetUserinfo")["data"];
+            JsonNode info = Info(player);
             if (propId == "1001")
                 info["Energy"] = (int.Parse((string)info["Energy"]) + 30 * count).ToString();
             var award = new JsonArray();

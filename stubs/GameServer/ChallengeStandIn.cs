@@ -84,7 +84,7 @@ namespace GameServerStandIns
         {
             JsonObject game = (JsonObject)Own(player, "evilWave/EnterGame")["data"];
             JsonObject ticket = (JsonObject)game["TicketInfo"];
-            if (!Spend((JsonObject)Own(player, "user/GetUserinfo")["data"], "Cash", int.Parse(ticket["Cash"].ToString())))
+            if (!Spend(Info(player), "Cash", int.Parse(ticket["Cash"].ToString())))
                 return Fail("Not enough gems");
             game["UserTicket"] = (int.Parse(game["UserTicket"].ToString()) + 1).ToString();
             ticket["buyCounts"] = (int.Parse(ticket["buyCounts"].ToString()) + 1).ToString();

@@ -500,6 +500,32 @@ namespace GameServerStandIns
             return answer;
         }
 
+        /// <summary>The player's own user info (the data of user/GetUserinfo).</summary>
+        JsonObject Info(Player player)
+        {
+            return (JsonObject)Own(player, "user/GetUserinfo")["data"];
+        }
+
+        static int Number(JsonNode value)
+        {
+            return int.Parse(value.ToString());
+        }
+
+        /// <summary>Adds delta to a number the data keeps as a string.</summary>
+        static void Add(JsonNode holder, string key, int delta)
+        {
+            holder[key] = (Number(holder[key]) + delta).ToString();
+        }
+
+        /// <summary>Takes amount from a number the data keeps as a string; false, and nothing taken, when there is not enough.</summary>
+        static bool Spend(JsonNode holder, string key, int amount)
+        {
+            if (Number(holder[key]) < amount)
+                return false;
+            Add(holder, key, -amount);
+            return true;
+        }
+
         JsonObject Load(string name)
         {
             string file = Path.Combine(DataRoot, name + ".json");

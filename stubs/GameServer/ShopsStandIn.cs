@@ -56,14 +56,9 @@ namespace GameServerStandIns
         {
             lock (m_objLock)
             {
-                JsonObject info = UserInfo(m_dictPlayers[m_dictAccounts[userName].Uid]);
+                JsonObject info = Info(m_dictPlayers[m_dictAccounts[userName].Uid]);
                 info["Ticket"] = (Value(info["Ticket"]) + count).ToString();
             }
-        }
-
-        JsonObject UserInfo(Player player)
-        {
-            return (JsonObject)Own(player, "user/GetUserinfo")["data"];
         }
 
         static int Value(JsonNode node)
@@ -75,8 +70,8 @@ namespace GameServerStandIns
         string PrayInfo(Player player)
         {
             JsonObject answer = Own(player, "Inori/GetInoriInfo");
-            answer["data"]["InoriStone"] = UserInfo(player)["InoriStone"].ToString();
-            answer["data"]["Ticket"] = UserInfo(player)["Ticket"].ToString();
+            answer["data"]["InoriStone"] = Info(player)["InoriStone"].ToString();
+            answer["data"]["Ticket"] = Info(player)["Ticket"].ToString();
             answer["data"]["Points"] = Own(player, "InoriStore/GetStores")["data"]["Points"].ToString();
             return answer.ToJsonString();
         }
@@ -86,7 +81,7 @@ namespace GameServerStandIns
         {
             bool ten = form.TryGetValue("TenTimesBatch", out string batch) && batch == "1";
             int count = ten ? 10 : 1;
-            JsonObject info = UserInfo(player);
+            JsonObject info = Info(player);
             int cost = Value(Own(player, "Inori/GetInoriInfo")["data"]["Cost"]) * count;
             if (Value(info["Ticket"]) >= count)
                 info["Ticket"] = (Value(info["Ticket"]) - count).ToString();
@@ -137,8 +132,8 @@ namespace GameServerStandIns
         string CurrencyInfo(Player player)
         {
             JsonObject answer = Own(player, "InoriExchange/GetUserCurInfo");
-            answer["data"]["UserInfo"]["Cash"] = UserInfo(player)["Cash"].ToString();
-            answer["data"]["UserInfo"]["InoriStone"] = UserInfo(player)["InoriStone"].ToString();
+            answer["data"]["UserInfo"]["Cash"] = Info(player)["Cash"].ToString();
+            answer["data"]["UserInfo"]["InoriStone"] = Info(player)["InoriStone"].ToString();
             return answer.ToJsonString();
         }
 
@@ -146,7 +141,7 @@ namespace GameServerStandIns
         string CurrencyExchange(Player player)
         {
             JsonNode offer = Own(player, "InoriExchange/GetUserCurInfo")["data"]["ChangeInfo"];
-            JsonObject info = UserInfo(player);
+            JsonObject info = Info(player);
             if (Value(offer["CurTimes"]) <= 0)
                 return Fail("No exchanges left today.");
             if (Value(info["Cash"]) < Value(offer["CashNum"]))
@@ -161,7 +156,7 @@ namespace GameServerStandIns
         string StoneExchange(Player player, Dictionary<string, string> form)
         {
             JsonNode rate = Load("InoriExchange/GetChangeInfoByStone")["data"];
-            JsonObject info = UserInfo(player);
+            JsonObject info = Info(player);
             int stones = form.TryGetValue("InoriStoneNum", out string num) && int.TryParse(num, out int n) ? n : 0;
             if (stones <= 0 || Value(info["InoriStone"]) < stones)
                 return Fail("Not enough pray stones.");
@@ -174,7 +169,7 @@ namespace GameServerStandIns
         string CapsuleInfo(Player player)
         {
             JsonObject answer = Own(player, "gachapon/Default");
-            answer["data"]["InoriStone"] = UserInfo(player)["InoriStone"].ToString();
+            answer["data"]["InoriStone"] = Info(player)["InoriStone"].ToString();
             return answer.ToJsonString();
         }
 
@@ -194,7 +189,7 @@ namespace GameServerStandIns
         string CapsuleTurn(Player player)
         {
             JsonNode data = Own(player, "gachapon/Default")["data"];
-            JsonObject info = UserInfo(player);
+            JsonObject info = Info(player);
             int cost = Value(data["UserNextStoneConsume"]);
             if (Value(info["InoriStone"]) < cost)
                 return Fail("Not enough pray stones.");
@@ -299,7 +294,7 @@ namespace GameServerStandIns
             if (good == null)
                 return Fail("These goods are gone.");
             bool ten = form.TryGetValue("TenTimesBatch", out string batch) && batch == "1";
-            JsonObject info = UserInfo(player);
+            JsonObject info = Info(player);
             foreach ((string price, string field) in new[] { ("Coins", "Coins"), ("Cash", "Cash"), ("Ticket", "Ticket"), ("ConTicket", "ContractTicket") })
             {
                 if (Value(good[price]) <= 0)
@@ -379,7 +374,7 @@ namespace GameServerStandIns
         /// <summary>Gives one award of the pass (AwardType 1 gold, 2 gems, 4 card, 10 prop) to the player.</summary>
         void PassGive(Player player, JsonNode award)
         {
-            JsonObject info = UserInfo(player);
+            JsonObject info = Info(player);
             int value = Value(award["AwardValue"]);
             switch (Value(award["AwardType"]))
             {
@@ -456,7 +451,7 @@ namespace GameServerStandIns
         /// <summary>count levels for confinfo.level_consume pray stones each.</summary>
         string PassBuyLevel(Player player, JsonObject all, int count)
         {
-            JsonObject info = UserInfo(player);
+            JsonObject info = Info(player);
             int cost = Value(all["confinfo"]["level_consume"]) * count;
             if (count <= 0)
                 return PassFail("Choose how many levels to buy.");
@@ -509,7 +504,7 @@ namespace GameServerStandIns
             }
             int total = Value(status["recordPoint"]) + gained;
             status["recordPoint"] = total.ToString();
-            JsonObject info = UserInfo(player);
+            JsonObject info = Info(player);
             JsonObject reward = new JsonObject();
             foreach (JsonNode step in (JsonArray)status["exchangeStatus"])
             {
@@ -548,7 +543,7 @@ namespace GameServerStandIns
         int ExchangeHeld(Player player, string propId)
         {
             if (propId == "88")
-                return Value(UserInfo(player)["InoriStone"]);
+                return Value(Info(player)["InoriStone"]);
             JsonNode prop = ((JsonArray)Own(player, "prop/GetUserProps")["data"]["Props"]).FirstOrDefault(p => p["PropId"].ToString() == propId);
             return prop == null ? 0 : Value(prop["Cnt"]);
         }
@@ -577,7 +572,7 @@ namespace GameServerStandIns
             foreach (var c in conditions)
             {
                 if (c.Key == "88")
-                    UserInfo(player)["InoriStone"] = (Value(UserInfo(player)["InoriStone"]) - Value(c.Value)).ToString();
+                    Info(player)["InoriStone"] = (Value(Info(player)["InoriStone"]) - Value(c.Value)).ToString();
                 else
                     AddProp(player, c.Key, -Value(c.Value));
             }

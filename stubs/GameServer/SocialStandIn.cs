@@ -298,10 +298,6 @@ namespace GameServerStandIns
             };
         }
 
-        JsonObject Info(Player player)
-        {
-            return (JsonObject)Own(player, "user/GetUserinfo")["data"];
-        }
 
         void AddCoins(Player player, long coins)
         {

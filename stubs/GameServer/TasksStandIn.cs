@@ -113,7 +113,7 @@ namespace GameServerStandIns
                 if (!reached || (string)a["IsReward"] == "1" || (id != null && (string)a["AchievementId"] != id))
                     continue;
                 a["IsReward"] = "1";
-                JsonNode info = Own(player, "user/GetUserinfo")["data"];
+                JsonNode info = Info(player);
                 foreach (var kv in a["Reward"].AsObject())
                 {
                     reward[kv.Key] = (int.Parse((string)reward[kv.Key] ?? "0") + int.Parse((string)kv.Value)).ToString();
@@ -146,7 +146,7 @@ namespace GameServerStandIns
             string[] parts = (fresh ?? "").Split('_');
             if (parts.Length != 2)
                 return Fail("Bad guide step.");
-            JsonNode info = Own(player, "user/GetUserinfo")["data"];
+            JsonNode info = Info(player);
             if (info["FreshStep"] is not JsonObject)
                 info["FreshStep"] = new JsonObject();
             info["FreshStep"][parts[0]] = parts[1];
@@ -168,14 +168,14 @@ namespace GameServerStandIns
                     taken[key] = (int.Parse((string)taken[key] ?? "0") + int.Parse((string)salary["AwardValue"])).ToString();
             }
             salaries.Clear();
-            Own(player, "user/GetUserinfo")["data"]["SalaryCount"] = "0";
+            Info(player)["SalaryCount"] = "0";
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["base"] = taken } }.ToJsonString();
         }
 
         // Coins (AwardType 1) and gems (AwardType 2) of an award list join the player's user info.
         void Give(Player player, JsonArray goods)
         {
-            JsonNode info = Own(player, "user/GetUserinfo")["data"];
+            JsonNode info = Info(player);
             foreach (JsonNode good in goods)
             {
                 string key = (string)good["AwardType"] == "1" ? "Coins" : (string)good["AwardType"] == "2" ? "Cash" : null;
