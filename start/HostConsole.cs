@@ -13,12 +13,16 @@ namespace Start
         /// <summary>Real milliseconds slept per frame: 60 frames a second in the start.</summary>
         public int FrameSleepMs = 16;
 
-        /// <summary>Runs frames for the given seconds of game time.</summary>
+        /// <summary>Runs frames for the given seconds of game time; game time stands still while a request is on its way, so a slow machine sees the same frames.</summary>
         public void Wait(float seconds)
         {
             int frames = Math.Max(1, (int)Math.Ceiling(seconds * 60f - 0.001f));
             for (int i = 0; i < frames && !EngineLoop.QuitRequested; i++)
             {
+                for (int ms = 0; UnityEngine.Networking.UnityWebRequest.InFlight > 0 && ms < 30000; ms += 5)
+                {
+                    Thread.Sleep(5);
+                }
                 EngineLoop.Step();
                 if (FrameSleepMs > 0)
                 {

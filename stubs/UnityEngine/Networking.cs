@@ -25,6 +25,11 @@ namespace UnityEngine.Networking
 
         static readonly HttpClient s_client = new HttpClient(new HttpClientHandler { UseCookies = false }) { Timeout = Timeout.InfiniteTimeSpan };
 
+        static int s_nInFlight;
+
+        /// <summary>Requests sent whose answer has not come back yet (the host's waits let them land first).</summary>
+        public static int InFlight => Volatile.Read(ref s_nInFlight);
+
         readonly Dictionary<string, string> m_dicHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         CancellationTokenSource m_cancel;
         UnityWebRequestAsyncOperation m_operation;
@@ -89,6 +94,7 @@ namespace UnityEngine.Networking
             }
             SynchronizationContext context = SynchronizationContext.Current;
             CancellationToken token = m_cancel.Token;
+            Interlocked.Increment(ref s_nInFlight);
             Task.Run(async () =>
             {
                 byte[] body = null;
@@ -126,6 +132,7 @@ namespace UnityEngine.Networking
                 finally
                 {
                     message.Dispose();
+                    Interlocked.Decrement(ref s_nInFlight);
                 }
                 if (context != null)
                     context.Post(_ => Complete(body, code, err, res), null);
