@@ -248,6 +248,10 @@ public class friendList : UIWindow
             m_btnEnergy.SetActive(true);
             m_btnInvite.SetActive(false);
         }
+        else
+        {
+            m_btnInvite.SetActive(true);
+        }
         
     }
 

@@ -145,6 +145,13 @@ namespace GameServerStandIns
                     foreach (JsonNode fight in fights.Where(f => !string.IsNullOrEmpty(fighter) && f["attackNickName"].ToString() != fighter && f["defendNickName"].ToString() != fighter).ToList())
                         fights.Remove(fight);
                     return records.ToJsonString();
+                case "user/GetUserinfo":
+                    // Each player has an invite code of its own, which the friend list's invite window shows.
+                    if (Info(player)["InviteCode"].ToString() == "")
+                        Info(player)["InviteCode"] = "F" + player.Uid;
+                    return null;
+                case "legionattack/FightBattle":
+                    return LegionFightBattle();
                 case "fenergy/SendFEnergy":
                 case "fenergy/GetFEnergy":
                     form.TryGetValue("Fid", out string fid);
@@ -361,6 +368,20 @@ namespace GameServerStandIns
             JsonObject info = Info(player);
             info["Cash"] = (long.Parse(info["Cash"].ToString()) - long.Parse(Load("user/GetChangeNickCash")["data"]["Cash"].ToString())).ToString();
             return Ok(new JsonObject());
+        }
+
+        /// <summary>The legion fight of the records (the stand-in holds one) to replay: its attacker against its defender, won as the record says.</summary>
+        string LegionFightBattle()
+        {
+            JsonNode fight = Load("legionattack/GetFightRecords")["data"]["legionFightInfo"][0];
+            Player attacker = m_dictPlayers.Values.First(p => p.NickName == fight["attackNickName"].ToString());
+            Player defender = m_dictPlayers.Values.First(p => p.NickName == fight["defendNickName"].ToString());
+            JsonObject answer = FightRecord(Load(fight["Win"].ToString() == "1" ? "mapstage/EditUserMapStages" : "mapstage/EditUserMapStages_lost"), attacker.Uid, attacker.NickName, Info(attacker)["Level"].ToString());
+            answer["data"]["DefendPlayer"]["Uid"] = defender.Uid;
+            answer["data"]["DefendPlayer"]["NickName"] = defender.NickName;
+            answer["data"]["DefendPlayer"]["Level"] = Info(defender)["Level"].ToString();
+            answer["data"]["BattleId"] = "legion-1";
+            return answer.ToJsonString();
         }
     }
 }

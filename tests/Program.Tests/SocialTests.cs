@@ -282,5 +282,48 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void FriendListsEnergyModeShowsTheInviteButtonAndTheInviteShowsTheCodeAndTheCard()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/m_pobjSocietyButton", "wait 2", "show");
+                Assert.DoesNotContain("FriendListInterface/m_btnInvite", output);
+
+                output = session.Send("click FriendListInterface/m_btnEnergy", "wait 1", "click FriendListInterface/m_btnInvite", "wait 2", "show");
+                Assert.Equal("InviteFriendInterface", Session.TopWindow(output));
+                Assert.Matches("F[0-9]+$", Session.Label(output, "InviteFriendInterface/m_objInviteCodeLabel"));
+                Assert.Equal("Invite your friends with your code and win Friendship Herald.", Session.Label(output, "InviteFriendInterface/m_strLabelContent"));
+                Assert.Equal("Friendship Herald", Session.Label(output, "InviteFriendInterface/locatorCardObject/CardMiddle(Clone)/label_name"));
+
+                output = session.Send("click InviteFriendInterface/btn_back", "wait 1", "show");
+                Assert.Equal("FriendListInterface", Session.TopWindow(output));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void LegionBattleRecordReplaysInTheBattleWindow()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_arena", "wait 2", "click Arena/btn_legions_battle", "wait 2", "click LegionsBattle/btn_records",
+                    "click LegionsBattle/m_objMapData1/m_btnRecord", "wait 2", "click LegionBattleRecords/m_Cycle/m_objGrids/000/btn_play", "wait 12", "show");
+                Assert.Contains("FightBattle", session.Ops);
+                Assert.Equal("Lv.1 Carol", Session.Label(output, "BattleGround/Myself/m_pobjLabelNickName"));
+                Assert.Equal("Lv.1 Bob", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.Contains("BattleResultBoxPrefab/m_pobjLoseMark", output);
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("LegionBattleRecords", Session.TopWindow(output));
+                session.Close();
+            }
+        }
     }
 }
