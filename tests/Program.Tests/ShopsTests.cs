@@ -136,25 +136,30 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void EnteringMapTwosStageTenOpensTheFirstRechargeWindowOnTheWayBack()
+        public void EnteringMapTwosStageTenOpensTheFirstRechargeWindowOnTheWayBackAndItsUnpaidDaysAreRefused()
         {
-            // Map 2's second stage is given the id 10 (the stage MapUI opens the window for) and stages 1 to 5 are cleared.
-            using (Session session = BattleTests.Start(data =>
+            // A player who has cleared map 1 and taken all three stars of map 2's stage 6: its branch, stage 10, is open.
+            using (Session session = BattleTests.Start(data => File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"),
+                "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 6).Select(i =>
+                    "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"" + (i <= 4 ? 1 : 2) + "\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}")))
             {
-                string stages = Path.Combine(data, "mapstage", "GetMapStageALL.json");
-                File.WriteAllText(stages, File.ReadAllText(stages).Replace("\"MapStageDetailId\": \"6\"", "\"MapStageDetailId\": \"10\"").Replace("\"Next\": \"6\"", "\"Next\": \"10\"").Replace("\"Prev\": \"6\"", "\"Prev\": \"10\""));
-                File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"), "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 5).Select(i =>
-                    "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"" + (i <= 4 ? 1 : 2) + "\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}");
-            }))
-            {
-                string output = session.Send("click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
-                    "click MapUI/Map_2/m_pobjContent/10", "wait 2", "click StageUI/btn_close", "wait 2", "show");
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map2", "wait 2", "show");
+                Assert.Equal("Ember Well", Session.Label(output, "MapUI/Map_2/m_pobjContent/10/m_pobjName"));
+
+                output = session.Send("click MapUI/Map_2/m_pobjContent/10", "wait 2", "click StageUI/btn_close", "wait 2", "show");
                 Assert.Equal("FirstAccrualRecharge", Session.TopWindow(output));
                 Assert.Equal("300 Gems", Session.Label(output, "FirstAccrualRecharge/m_labRechargeCash1"));
                 Assert.Equal("Recharge first", Session.Label(output, "FirstAccrualRecharge/m_labBtnTextStatus0"));
                 Assert.Equal("30", Session.Label(output, "FirstAccrualRecharge/uiGrids0/0/mLabNum"));
 
-                output = session.Send("click FirstAccrualRecharge/btn_gear1", "wait 1", "show");
+                // Nothing is paid, so no day can be taken: the server refuses and the day stays as it was.
+                output = session.Send("click FirstAccrualRecharge/btn_receive0", "wait 1", "show");
+                Assert.Equal("1", session.Form("AwardByGift")["AccountId"]);
+                Assert.Equal("Recharge to reach this tier before taking its awards.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("Recharge first", Session.Label(output, "FirstAccrualRecharge/m_labBtnTextStatus0"));
+                Assert.Equal("100", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+
+                output = session.Send("click AlphaBoxPrefab", "click FirstAccrualRecharge/btn_gear1", "wait 1", "show");
                 Assert.Equal("150", Session.Label(output, "FirstAccrualRecharge/uiGrids0/0/mLabNum"));
 
                 output = session.Send("click FirstAccrualRecharge/btn_recharge", "wait 3", "show");
