@@ -219,5 +219,30 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void MapTwosFirstStageFightShowsItsFightTipAndWaitsUntilItIsClosed()
+        {
+            // A player who has cleared map 1 fights map 2's first stage, the one GetMapFightInfos gives a tip.
+            using (Session session = BattleTests.Start(data => File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"),
+                "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 4).Select(i =>
+                    "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"1\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}")))
+            {
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
+                    "click MapUI/Map_2/m_pobjContent/5", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 3", "show");
+                Assert.Equal("BattleDescription", Session.TopMessageBox(output));
+                Assert.Equal("Mend I", Session.Label(output, "BattleDescription/mLabSkillName"));
+                Assert.Contains("BattleGround/m_pobjBattleTip: [button]", output);
+                string round = Session.Label(output, "BattleGround/RoundIndicator/m_pobjLabelRound");
+
+                // The battle waits while the tip is open.
+                output = session.Send("wait 4", "show");
+                Assert.Equal(round, Session.Label(output, "BattleGround/RoundIndicator/m_pobjLabelRound"));
+
+                output = session.Send("click BattleDescription/btn_close", "wait 12", "show");
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                session.Close();
+            }
+        }
     }
 }
