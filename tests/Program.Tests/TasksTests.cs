@@ -244,5 +244,21 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void TheActivityPanelsChopShopButtonOpensTheChopShop()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_open_activity", "wait 1", "show").Replace("\r", "");
+                Assert.Contains("MainInterface/activityPanel/activityBtns8: [button]\n", output);
+                output = session.Send("click MainInterface/activityPanel/activityBtns8", "wait 3", "show");
+                Assert.Equal("ChopShop", Session.TopWindow(output));
+                Assert.Equal("80 Point", Session.Label(output, "ChopShop/m_strlabelPointCnt"));
+                session.Close();
+            }
+        }
     }
 }
