@@ -80,6 +80,8 @@ namespace GameServerStandIns
             {
                 ["StarUp"] = starUp, ["Bonus"] = bonus, ["FirstBonusWin"] = first,
                 ["Exp"] = (string)info["Exp"], ["PrevExp"] = (string)info["PrevExp"], ["NextExp"] = (string)info["NextExp"], ["UserLevel"] = (string)info["Level"],
+                // The forest, the scene the battle window shows anyway: only a named scene makes it look up the stage's fight tip (GetMapFightInfos).
+                ["FightScenes"] = "A",
             };
             if (!win)
             {

@@ -33,8 +33,6 @@ namespace GameServerStandIns
                     return EditFresh(player, form);
                 case "user/AwardSalary":
                     return SalaryAward(player);
-                case "mapstage/EditUserMapStages":
-                    return FightInScene(player, folder, op, form);
             }
             return null;
         }
@@ -184,16 +182,6 @@ namespace GameServerStandIns
                 if (key != null)
                     info[key] = (int.Parse((string)info[key]) + int.Parse((string)good["AwardValue"])).ToString();
             }
-        }
-
-        // A stage fight (the battle stand-in's answer) names its scene, the forest ("A") that the battle window shows by
-        // default: only then does the window look up the stage's fight tip (mapstage/GetMapFightInfos, stage 5).
-        string FightInScene(Player player, string folder, string op, Dictionary<string, string> form)
-        {
-            JsonNode answer = JsonNode.Parse(Battle(player, folder, op, form));
-            if (answer["data"]?["ExtData"] is JsonObject ext)
-                ext["FightScenes"] = "A";
-            return answer.ToJsonString();
         }
     }
 }
