@@ -205,9 +205,9 @@ public class PalaceShop : MonoBehaviour
             {
                 UserData.Instance.Info.Cash -= Price;
                 Singleton<EndlessPalaceData>.Instance.Ticket_Now += Singleton<EndlessPalaceData>.Instance.Ticket_BuyNum;
-                if (Singleton<EndlessPalaceData>.Instance.Ticket_Now > Singleton<EndlessPalaceData>.Instance.Ticket_Now)
+                if (Singleton<EndlessPalaceData>.Instance.Ticket_Now > Singleton<EndlessPalaceData>.Instance.Ticket_Max)
                 {
-                    Singleton<EndlessPalaceData>.Instance.Ticket_Now = Singleton<EndlessPalaceData>.Instance.Ticket_Now;
+                    Singleton<EndlessPalaceData>.Instance.Ticket_Now = Singleton<EndlessPalaceData>.Instance.Ticket_Max;
                 }
                 UpdateTopDisplay();
             }

@@ -9,9 +9,9 @@ namespace GameServerStandIns
     {
         /// <summary>
         /// palace.php: Risk spends a ticket and opens the first floor of data/palace/Risk.json in the
-        /// player's own palace/Default; Reset ends the run; NoCombat pays a room's coins.
+        /// player's own palace/Default; Reset ends the run; NoCombat pays a room's coins and holy power.
         /// </summary>
-        string Palace(Player player, string op)
+        string Palace(Player player, string op, Dictionary<string, string> form)
         {
             JsonObject home = (JsonObject)Own(player, "palace/Default")["data"];
             JsonObject ticket = (JsonObject)home["InitPower"]["Ticket"];
@@ -26,10 +26,13 @@ namespace GameServerStandIns
                 case "Reset":
                     home.Remove("CurrentLayer");
                     return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
-                default:
+                case "NoCombat":
                     JsonObject answer = Load("palace/NoCombat");
                     AddCoins(player, int.Parse(answer["data"]["Awards"]["Coins"].ToString()));
+                    Add(home["InitPower"]["HolySpirit"], "Now", Number(answer["data"]["Awards"]["HolyPower"]));
                     return answer.ToJsonString();
+                default:
+                    return PalaceRoomOrShop(player, home, op, form);
             }
         }
 
@@ -89,6 +92,55 @@ namespace GameServerStandIns
             game["UserTicket"] = (int.Parse(game["UserTicket"].ToString()) + 1).ToString();
             ticket["buyCounts"] = (int.Parse(ticket["buyCounts"].ToString()) + 1).ToString();
             return new JsonObject { ["status"] = 1, ["data"] = ticket.DeepClone() }.ToJsonString();
+        }
+    
+        /// <summary>
+        /// palace.php: Fight wins a fight room of the floor (the shared battle record, its action points
+        /// spent, 300 coins and 20 holy power, the room gone from the floor); SaveSelectedUserHoly keeps the
+        /// chosen holy items; BuyHoly buys a relic temple's holy item for holy power; buy pays a palace shop
+        /// good with coins or holy power.
+        /// </summary>
+        string PalaceRoomOrShop(Player player, JsonObject home, string op, Dictionary<string, string> form)
+        {
+            JsonNode power = home["InitPower"];
+            switch (op)
+            {
+                case "Fight":
+                    form.TryGetValue("SceneId", out string id);
+                    JsonArray rooms = (JsonArray)home["CurrentLayer"]?["currentSence"];
+                    int index = rooms == null ? -1 : rooms.ToList().FindIndex(r => r?["Id"]?.ToString() == id);
+                    if (index < 0 || !Spend(power["ActionPower"], "Now", Number(rooms[index]["ActionPower"])))
+                        return Fail("Not enough action points");
+                    JsonObject info = Info(player);
+                    JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)info["Level"]);
+                    answer["data"]["BattleId"] = "palace-1";
+                    answer["data"]["DefendPlayer"]["NickName"] = rooms[index]["Name"].ToString();
+                    answer["data"]["ExtData"] = new JsonObject { ["Awards"] = new JsonObject { ["Coins"] = "300", ["HolyPower"] = "20" } };
+                    rooms[index] = new JsonObject();
+                    AddCoins(player, 300);
+                    Add(power["HolySpirit"], "Now", 20);
+                    return answer.ToJsonString();
+                case "SaveSelectedUserHoly":
+                    form.TryGetValue("HolyId", out string chosen);
+                    home["Holy"] = new JsonArray((chosen ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries).Select(h => (JsonNode)h).ToArray());
+                    return Ok(new JsonObject());
+                case "BuyHoly":
+                    form.TryGetValue("PropId", out string holy);
+                    JsonNode offer = Load("palace/NoCombat")["data"]["HolyStore"]["Holy"][holy ?? ""];
+                    if (offer == null || !Spend(power["HolySpirit"], "Now", Number(offer["Price"])))
+                        return Fail("Not enough holy power");
+                    Own(player, "palace/GetHoly")["data"][holy] = new JsonObject { ["status"] = "1" };
+                    return Ok(new JsonObject());
+                case "buy":
+                    form.TryGetValue("AwardValue", out string value);
+                    JsonNode goods = ((JsonArray)Own(player, "palace/Store")["data"]["StoreProps"]).FirstOrDefault(g => g["AwardValue"].ToString() == value);
+                    if (goods == null || Number(goods["HaveBuyTimes"]) >= Number(goods["BuyTimes"])
+                        || !Spend(goods["Paytype"].ToString() == "3" ? power["HolySpirit"] : Info(player), goods["Paytype"].ToString() == "3" ? "Now" : "Coins", Number(goods["Price"])))
+                        return Fail("This good can't be bought");
+                    Add(goods, "HaveBuyTimes", 1);
+                    return Ok(new JsonObject());
+            }
+            return null;
         }
     }
 }

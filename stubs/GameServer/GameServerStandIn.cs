@@ -257,8 +257,8 @@ namespace GameServerStandIns
                     return EditNickName(player, form);
                 if (LiveBattle(folder, op, form) is string live)
                     return live;
-                if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat"))
-                    return Palace(player, op);
+                if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat" || op == "Fight" || op == "SaveSelectedUserHoly" || op == "BuyHoly" || op == "buy"))
+                    return Palace(player, op, form);
                 if (folder == "SecretLand" && op == "Exchange" && player != null)
                     return ExplorersExchange(player, form);
                 if (folder == "seasonmapstagedlc" && op == "ReceivePointAward" && player != null)

@@ -123,5 +123,67 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void EndlessPalaceHolyItemsAFoughtRoomItsAwardTheShopsAndRankAwards()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                // Holy items: the keyword panel hides the items of an unchosen keyword; all chosen, one item is taken along.
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_infinite_palace", "wait 2", "click UIEndlessPalace/mBtn_HolyChoose", "wait 1",
+                        "click mShengwuChoosePre(Clone)/mGird/shengwuPre(Clone)", "click mShengwuChoosePre(Clone)/btn_keyword", "wait 1",
+                        "click KeywordPanel/mGirdParent/mConditionPre(Clone)/mGird/KeywordPre(Clone)", "click KeywordPanel/btn_confirm", "wait 1", "show" }));
+                Assert.Equal("(1/3)", Session.Label(output, "mShengwuChoosePre(Clone)/mLabNum"));
+                Assert.DoesNotContain("mShengwuChoosePre(Clone)/mGird/shengwuPre(Clone)", output);
+                session.Send("click mShengwuChoosePre(Clone)/btn_keyword", "wait 1", "click KeywordPanel/btn_sel_all", "click KeywordPanel/btn_confirm", "wait 1",
+                    "click mShengwuChoosePre(Clone)/btn_save", "wait 1", "click TipWindow/btn_right", "wait 1");
+                Assert.Equal("5001", session.Form("SaveSelectedUserHoly")["HolyId"]);
+
+                // A fight room: its keyword's tip, the enemy lineup, the holy item equipped, the battle window, the level award.
+                output = session.Send("click UIEndlessPalace/mBtn_Start", "wait 1", "click TipWindow/btn_right", "wait 2",
+                    "click UIEndlessPalace/mLevelParents0/Level0/mGird/mKeywordPre(Clone)", "wait 1", "show");
+                Assert.Equal("Thick Fog", Session.Label(output, "KeywordInfo/mNameLab"));
+                output = session.Send("click KeywordInfo/btn_confirm", "click UIEndlessPalace/mLevelParents0/Level0/mCardIcon", "wait 1",
+                    "click UIEndlessPalace/PalaceLevelInfo/btn_lineup", "click UIEndlessPalace/PalaceLevelInfo/btn_equip", "show");
+                Assert.Contains("UIEndlessPalace/PalaceLevelInfo/girdCard/cardPre(Clone)", output);
+                Assert.Equal("Silver Chalice", Session.Label(output, "UIEndlessPalace/PalaceLevelInfo/mGird_Holy/mHolyPre(Clone)/mName"));
+                output = session.Send("click UIEndlessPalace/PalaceLevelInfo/mGird_Holy/mHolyPre(Clone)", "click UIEndlessPalace/PalaceLevelInfo/btn_enter",
+                    "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("5001", session.Form("FitHoly")["HolyId"]);
+                Assert.Equal("101", session.Form("Fight")["SceneId"]);
+                Assert.Equal("PalaceLevelAward", Session.TopMessageBox(output));
+                Assert.Equal("5300", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.Equal("20", Session.Label(output, "UIEndlessPalace/mLab_HolySpirit"));
+                Assert.Equal("15/20", Session.Label(output, "UIEndlessPalace/mLab_ActionPower"));
+                Assert.DoesNotContain("UIEndlessPalace/mLevelParents0/Level0", output);
+
+                // The relic temple's holy-item shop: an item bought for holy power.
+                output = session.Send("click PalaceLevelAward/btn_ok", "click UIEndlessPalace/mLevelParents2/Level2/mCardIcon", "wait 1",
+                    "click UIEndlessPalace/PalaceLevelInfo/btn_enter", "wait 2", "click UIEndlessPalace/ShengwuShop/mGird/shengwuPre(Clone)",
+                    "click UIEndlessPalace/ShengwuShop/btn_buy", "wait 1", "show");
+                Assert.Equal("5002", session.Form("BuyHoly")["PropId"]);
+                Assert.Equal("0", Session.Label(output, "UIEndlessPalace/mLab_HolySpirit"));
+                Assert.DoesNotContain("UIEndlessPalace/ShengwuShop/mGird/shengwuPre(Clone)", output);
+
+                // The palace shop: too little holy power is the code's message; a good for gold is bought; tickets stop at the most held.
+                output = session.Send("click UIEndlessPalace/ShengwuShop/btn_close", "click TipWindow/btn_right", "wait 1", "click PalaceLevelAward/btn_ok",
+                    "click UIEndlessPalace/btn_shop", "wait 1", "click UIEndlessPalace/PalaceShop/mGird/mItemPre(Clone)/btn_buy", "wait 1", "show");
+                Assert.Equal("Not enough holy power.", Session.Label(output, "Palace_MsgBox/mLabInfo"));
+                output = session.Send("click Palace_MsgBox/btn_close", "click UIEndlessPalace/PalaceShop/mGird/mItemPre(Clone)#1/btn_buy", "wait 1",
+                    "click TipWindow/btn_right", "wait 1", "click Palace_MsgBox/btn_close", "click UIEndlessPalace/PalaceShop/btn_buy_ticket", "wait 1",
+                    "click TipWindow/btn_right", "wait 1", "show");
+                Assert.Equal("2002", session.Form("buy")["AwardValue"]);
+                Assert.Equal("5400", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.Equal("1", Session.Label(output, "UIEndlessPalace/PalaceShop/mGird/mItemPre(Clone)/mLabLimitNum"));
+                Assert.Equal("3/3", Session.Label(output, "UIEndlessPalace/PalaceShop/mLab_Ticket"));
+
+                output = session.Send("click UIEndlessPalace/PalaceShop/btn_close", "click UIEndlessPalace/btn_rank", "wait 1", "click PalaceRank/btn_rank_award", "wait 1", "show");
+                Assert.Equal("PalaceRankAwards", Session.TopWindow(output));
+                Assert.Equal("2~10", Session.Label(output, "PalaceRankAwards/mList/m_objGrids/001/m_labelRankNum"));
+                session.Close();
+            }
+        }
     }
 }
