@@ -142,5 +142,45 @@ namespace GameServerStandIns
             }
             return null;
         }
+    
+        /// <summary>
+        /// seasonmapstagedlc.php?do=EditUserMapStages: a DLC stage of seasonmapstagedlc/GetMapStageALL costs its level's
+        /// energy and is won (the shared battle record): a star more in the player's own GetUserMapStages (the next stage
+        /// opens), 40 points, the level's BonusWin and, for a new star, its FirstBonusWin.
+        /// </summary>
+        string DlcStageFight(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("MapStageDetailId", out string id);
+            JsonNode stage = ((JsonArray)Load("seasonmapstagedlc/GetMapStageALL")["data"][0]["MapStageDetails"]).FirstOrDefault(s => s["MapStageDetailId"].ToString() == id);
+            if (stage == null)
+                return Fail("No such stage");
+            JsonObject mine = Own(player, "seasonmapstagedlc/GetUserMapStages");
+            JsonObject done = (JsonObject)mine["data"];
+            int star = done[id] == null ? 0 : Number(done[id]["FinishedStage"]);
+            JsonArray levels = (JsonArray)stage["Levels"];
+            JsonNode level = levels[System.Math.Min(star, levels.Count - 1)];
+            JsonObject info = Info(player);
+            if (!Spend(info, "Energy", Number(level["EnergyExpend"])))
+                return new JsonObject { ["status"] = 0, ["type"] = 4, ["message"] = "Not enough energy." }.ToJsonString();
+            var bonus = new JsonArray(Bonuses(level["BonusWin"].ToString()).Select(b => (JsonNode)b).ToArray());
+            var first = new JsonArray();
+            if (star < levels.Count)
+            {
+                done[id] = new JsonObject { ["MapStageDetailId"] = id, ["MapStageId"] = "2001", ["FinishedStage"] = (star + 1).ToString(), ["CounterAttackTime"] = "0" };
+                foreach (string b in Bonuses(level["FirstBonusWin"].ToString()))
+                    first.Add(b);
+            }
+            Add(mine, "point", 40);
+            Pay(info, bonus);
+            Pay(info, first);
+            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)info["Level"]);
+            answer["data"]["DefendPlayer"]["NickName"] = stage["FightName"].ToString();
+            answer["data"]["ExtData"] = new JsonObject
+            {
+                ["StarUp"] = star < levels.Count ? 1 : 0, ["Bonus"] = bonus, ["FirstBonusWin"] = first,
+                ["Exp"] = (string)info["Exp"], ["PrevExp"] = (string)info["PrevExp"], ["NextExp"] = (string)info["NextExp"], ["UserLevel"] = (string)info["Level"],
+            };
+            return answer.ToJsonString();
+        }
     }
 }

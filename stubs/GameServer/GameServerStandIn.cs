@@ -261,8 +261,8 @@ namespace GameServerStandIns
                     return Palace(player, op, form);
                 if (folder == "SecretLand" && op == "Exchange" && player != null)
                     return ExplorersExchange(player, form);
-                if (folder == "seasonmapstagedlc" && op == "ReceivePointAward" && player != null)
-                    return DlcReceivePointAward(player, form);
+                if (folder == "seasonmapstagedlc" && (op == "ReceivePointAward" || op == "EditUserMapStages") && player != null)
+                    return op == "EditUserMapStages" ? DlcStageFight(player, form) : DlcReceivePointAward(player, form);
                 if (folder == "evilWave" && op == "BuyTicket" && player != null)
                     return EvilWaveBuyTicket(player);
                 if (player != null && Cards(player, folder, op, form) is string cards)

@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Program.Tests
@@ -182,6 +183,58 @@ namespace Program.Tests
                 output = session.Send("click UIEndlessPalace/PalaceShop/btn_close", "click UIEndlessPalace/btn_rank", "wait 1", "click PalaceRank/btn_rank_award", "wait 1", "show");
                 Assert.Equal("PalaceRankAwards", Session.TopWindow(output));
                 Assert.Equal("2~10", Session.Label(output, "PalaceRankAwards/mList/m_objGrids/001/m_labelRankNum"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void DlcChapterRanksAwardsAndItsSeasonMapStageWonWithTheDeckAtHand()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/m_DLC_Btn_BG", "wait 2", "click DreamWarDLC/m_ChapterGroup/m_Btn_Glory", "wait 1",
+                        "click GloryPeakDLC/m_btnTimeLimitedRanking", "wait 1", "show" }));
+                Assert.Equal("Mira", Session.Label(output, "GloryPeakDLC/m_objTimeLimitedRanking/m_gridList/m_prefabList(Clone)/m_name"));
+                Assert.Equal("Not ranked", Session.Label(output, "GloryPeakDLC/m_objTimeLimitedRanking/m_MyRank/m_rank_label"));
+
+                output = session.Send("click GloryPeakDLC/btn_close", "click DreamWarDLC/m_ChapterGroup/m_Btn_RankingAward", "wait 1", "show");
+                Assert.Equal("RankingAwardDLC", Session.TopWindow(output));
+                Assert.Contains("RankingAwardDLC/m_gridList/m_prefabList(Clone)/m_Range: label \"2~10\"", output);
+                output = session.Send("click RankingAwardDLC/btn_close", "click DreamWarDLC/m_ChapterGroup/m_Btn_AchievementAward", "wait 1", "show");
+                Assert.Equal("AchievementAwardDLC", Session.TopWindow(output));
+                Assert.Contains("AchievementAwardDLC/m_gridList/m_prefabList(Clone)/m_AchieveProgress: label \"0/6\"", output);
+
+                // The chapter's season map: its first stage fought in the battle window opens the next; the deck at hand.
+                output = session.Send("click AchievementAwardDLC/btn_close", "click DreamWarDLC/m_ChapterGroup/btn_enter", "wait 2",
+                    "click SeasonMapUI/SeasonMap/m_pobjContent/20011", "wait 2", "show");
+                Assert.Equal("120", Session.Label(output, "SeasonMapUI/mLabScore"));
+                Assert.Equal("Rift Gate", Session.Label(output, "StageUI/m_pobjLabelName"));
+                Assert.DoesNotContain("SeasonMapUI/SeasonMap/m_pobjContent/20012", output);
+                output = session.Send("click StageUI/m_pobjButtonBattle", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("20011", session.Form("EditUserMapStages")["MapStageDetailId"]);
+                Assert.Equal("160", Session.Label(output, "SeasonMapUI/mLabScore"));
+                Assert.Equal("Mirror Hall", Session.Label(output, "SeasonMapUI/SeasonMap/m_pobjContent/20012/stageName"));
+                Assert.Equal("5150", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                output = session.Send("click SeasonMapUI/btn_cardgroup", "wait 2", "show");
+                Assert.Equal("CardGroup", Session.TopWindow(output));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void DlcBelowItsLevelShowsTheCodesMessage()
+        {
+            using (Session session = BattleTests.Start(data =>
+            {
+                string info = Path.Combine(data, "user", "GetUserinfo.json");
+                File.WriteAllText(info, File.ReadAllText(info).Replace("\"SeasonDlcInfo\": {\"Status\": \"1\"", "\"SeasonDlcInfo\": {\"Status\": \"-1\""));
+            }))
+            {
+                string output = session.Send("click MainInterface/m_DLC_Btn_BG", "wait 1", "show");
+                Assert.Equal("Your level is too low for the DLC chapters.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
                 session.Close();
             }
         }
