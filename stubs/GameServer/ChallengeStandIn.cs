@@ -1,4 +1,4 @@
-// Part of the game-server stand-in (the game's server is not rebuilt): the endless palace's run, the ruin explorers' exchange, the DLC points awards and the evil wave's tickets, per player.
+// Part of the game-server stand-in (the game's server is not rebuilt): the endless palace's run, fights and shops, the ruin explorers' exchange, the DLC points awards and stage fights and the evil wave's tickets, per player.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -166,7 +166,7 @@ namespace GameServerStandIns
             var first = new JsonArray();
             if (star < levels.Count)
             {
-                done[id] = new JsonObject { ["MapStageDetailId"] = id, ["MapStageId"] = "2001", ["FinishedStage"] = (star + 1).ToString(), ["CounterAttackTime"] = "0" };
+                done[id] = new JsonObject { ["MapStageDetailId"] = id, ["MapStageId"] = stage["MapStageId"].ToString(), ["FinishedStage"] = (star + 1).ToString(), ["CounterAttackTime"] = "0" };
                 foreach (string b in Bonuses(level["FirstBonusWin"].ToString()))
                     first.Add(b);
             }
