@@ -257,12 +257,12 @@ namespace GameServerStandIns
                     return EditNickName(player, form);
                 if (LiveBattle(folder, op, form) is string live)
                     return live;
-                if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat"))
-                    return Palace(player, op);
+                if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat" || op == "Fight" || op == "SaveSelectedUserHoly" || op == "BuyHoly" || op == "buy"))
+                    return Palace(player, op, form);
                 if (folder == "SecretLand" && op == "Exchange" && player != null)
                     return ExplorersExchange(player, form);
-                if (folder == "seasonmapstagedlc" && op == "ReceivePointAward" && player != null)
-                    return DlcReceivePointAward(player, form);
+                if (folder == "seasonmapstagedlc" && (op == "ReceivePointAward" || op == "EditUserMapStages") && player != null)
+                    return op == "EditUserMapStages" ? DlcStageFight(player, form) : DlcReceivePointAward(player, form);
                 if (folder == "evilWave" && op == "BuyTicket" && player != null)
                     return EvilWaveBuyTicket(player);
                 if (player != null && Cards(player, folder, op, form) is string cards)

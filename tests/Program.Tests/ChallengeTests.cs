@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Program.Tests
@@ -120,6 +121,120 @@ namespace Program.Tests
                 Assert.Equal("CrystalAbyssRankingAward", Session.TopWindow(output));
                 Assert.Contains("CrystalAbyssRankingAward/m_gridList/m_prefabList(Clone)/m_Range: label \"2~10\"", output);
                 Assert.Equal("You are not ranked yet.", Session.Label(output, "CrystalAbyssRankingAward/m_myrank_txt"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void EndlessPalaceHolyItemsAFoughtRoomItsAwardTheShopsAndRankAwards()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                // Holy items: the keyword panel hides the items of an unchosen keyword; all chosen, one item is taken along.
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_infinite_palace", "wait 2", "click UIEndlessPalace/mBtn_HolyChoose", "wait 1",
+                        "click mShengwuChoosePre(Clone)/mGird/shengwuPre(Clone)", "click mShengwuChoosePre(Clone)/btn_keyword", "wait 1",
+                        "click KeywordPanel/mGirdParent/mConditionPre(Clone)/mGird/KeywordPre(Clone)", "click KeywordPanel/btn_confirm", "wait 1", "show" }));
+                Assert.Equal("(1/3)", Session.Label(output, "mShengwuChoosePre(Clone)/mLabNum"));
+                Assert.DoesNotContain("mShengwuChoosePre(Clone)/mGird/shengwuPre(Clone)", output);
+                session.Send("click mShengwuChoosePre(Clone)/btn_keyword", "wait 1", "click KeywordPanel/btn_sel_all", "click KeywordPanel/btn_confirm", "wait 1",
+                    "click mShengwuChoosePre(Clone)/btn_save", "wait 1", "click TipWindow/btn_right", "wait 1");
+                Assert.Equal("5001", session.Form("SaveSelectedUserHoly")["HolyId"]);
+
+                // A fight room: its keyword's tip, the enemy lineup, the holy item equipped, the battle window, the level award.
+                output = session.Send("click UIEndlessPalace/mBtn_Start", "wait 1", "click TipWindow/btn_right", "wait 2",
+                    "click UIEndlessPalace/mLevelParents0/Level0/mGird/mKeywordPre(Clone)", "wait 1", "show");
+                Assert.Equal("Thick Fog", Session.Label(output, "KeywordInfo/mNameLab"));
+                output = session.Send("click KeywordInfo/btn_confirm", "click UIEndlessPalace/mLevelParents0/Level0/mCardIcon", "wait 1",
+                    "click UIEndlessPalace/PalaceLevelInfo/btn_lineup", "click UIEndlessPalace/PalaceLevelInfo/btn_equip", "show");
+                Assert.Contains("UIEndlessPalace/PalaceLevelInfo/girdCard/cardPre(Clone)", output);
+                Assert.Equal("Silver Chalice", Session.Label(output, "UIEndlessPalace/PalaceLevelInfo/mGird_Holy/mHolyPre(Clone)/mName"));
+                output = session.Send("click UIEndlessPalace/PalaceLevelInfo/mGird_Holy/mHolyPre(Clone)", "click UIEndlessPalace/PalaceLevelInfo/btn_enter",
+                    "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("5001", session.Form("FitHoly")["HolyId"]);
+                Assert.Equal("101", session.Form("Fight")["SceneId"]);
+                Assert.Equal("PalaceLevelAward", Session.TopMessageBox(output));
+                Assert.Equal("5300", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.Equal("20", Session.Label(output, "UIEndlessPalace/mLab_HolySpirit"));
+                Assert.Equal("15/20", Session.Label(output, "UIEndlessPalace/mLab_ActionPower"));
+                Assert.DoesNotContain("UIEndlessPalace/mLevelParents0/Level0", output);
+
+                // The relic temple's holy-item shop: an item bought for holy power.
+                output = session.Send("click PalaceLevelAward/btn_ok", "click UIEndlessPalace/mLevelParents2/Level2/mCardIcon", "wait 1",
+                    "click UIEndlessPalace/PalaceLevelInfo/btn_enter", "wait 2", "click UIEndlessPalace/ShengwuShop/mGird/shengwuPre(Clone)",
+                    "click UIEndlessPalace/ShengwuShop/btn_buy", "wait 1", "show");
+                Assert.Equal("5002", session.Form("BuyHoly")["PropId"]);
+                Assert.Equal("0", Session.Label(output, "UIEndlessPalace/mLab_HolySpirit"));
+                Assert.DoesNotContain("UIEndlessPalace/ShengwuShop/mGird/shengwuPre(Clone)", output);
+
+                // The palace shop: too little holy power is the code's message; a good for gold is bought; tickets stop at the most held.
+                output = session.Send("click UIEndlessPalace/ShengwuShop/btn_close", "click TipWindow/btn_right", "wait 1", "click PalaceLevelAward/btn_ok",
+                    "click UIEndlessPalace/btn_shop", "wait 1", "click UIEndlessPalace/PalaceShop/mGird/mItemPre(Clone)/btn_buy", "wait 1", "show");
+                Assert.Equal("Not enough holy power.", Session.Label(output, "Palace_MsgBox/mLabInfo"));
+                output = session.Send("click Palace_MsgBox/btn_close", "click UIEndlessPalace/PalaceShop/mGird/mItemPre(Clone)#1/btn_buy", "wait 1",
+                    "click TipWindow/btn_right", "wait 1", "click Palace_MsgBox/btn_close", "click UIEndlessPalace/PalaceShop/btn_buy_ticket", "wait 1",
+                    "click TipWindow/btn_right", "wait 1", "show");
+                Assert.Equal("2002", session.Form("buy")["AwardValue"]);
+                Assert.Equal("5400", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.Equal("1", Session.Label(output, "UIEndlessPalace/PalaceShop/mGird/mItemPre(Clone)/mLabLimitNum"));
+                Assert.Equal("3/3", Session.Label(output, "UIEndlessPalace/PalaceShop/mLab_Ticket"));
+
+                output = session.Send("click UIEndlessPalace/PalaceShop/btn_close", "click UIEndlessPalace/btn_rank", "wait 1", "click PalaceRank/btn_rank_award", "wait 1", "show");
+                Assert.Equal("PalaceRankAwards", Session.TopWindow(output));
+                Assert.Equal("2~10", Session.Label(output, "PalaceRankAwards/mList/m_objGrids/001/m_labelRankNum"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void DlcChapterRanksAwardsAndItsSeasonMapStageWonWithTheDeckAtHand()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/m_DLC_Btn_BG", "wait 2", "click DreamWarDLC/m_ChapterGroup/m_Btn_Glory", "wait 1",
+                        "click GloryPeakDLC/m_btnTimeLimitedRanking", "wait 1", "show" }));
+                Assert.Equal("Mira", Session.Label(output, "GloryPeakDLC/m_objTimeLimitedRanking/m_gridList/m_prefabList(Clone)/m_name"));
+                Assert.Equal("Not ranked", Session.Label(output, "GloryPeakDLC/m_objTimeLimitedRanking/m_MyRank/m_rank_label"));
+
+                output = session.Send("click GloryPeakDLC/btn_close", "click DreamWarDLC/m_ChapterGroup/m_Btn_RankingAward", "wait 1", "show");
+                Assert.Equal("RankingAwardDLC", Session.TopWindow(output));
+                Assert.Contains("RankingAwardDLC/m_gridList/m_prefabList(Clone)/m_Range: label \"2~10\"", output);
+                output = session.Send("click RankingAwardDLC/btn_close", "click DreamWarDLC/m_ChapterGroup/m_Btn_AchievementAward", "wait 1", "show");
+                Assert.Equal("AchievementAwardDLC", Session.TopWindow(output));
+                Assert.Contains("AchievementAwardDLC/m_gridList/m_prefabList(Clone)/m_AchieveProgress: label \"0/6\"", output);
+
+                // The chapter's season map: its first stage fought in the battle window opens the next; the deck at hand.
+                output = session.Send("click AchievementAwardDLC/btn_close", "click DreamWarDLC/m_ChapterGroup/btn_enter", "wait 2",
+                    "click SeasonMapUI/SeasonMap/m_pobjContent/20011", "wait 2", "show");
+                Assert.Equal("120", Session.Label(output, "SeasonMapUI/mLabScore"));
+                Assert.Equal("Rift Gate", Session.Label(output, "StageUI/m_pobjLabelName"));
+                Assert.DoesNotContain("SeasonMapUI/SeasonMap/m_pobjContent/20012", output);
+                output = session.Send("click StageUI/m_pobjButtonBattle", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("20011", session.Form("EditUserMapStages")["MapStageDetailId"]);
+                Assert.Equal("160", Session.Label(output, "SeasonMapUI/mLabScore"));
+                Assert.Equal("Mirror Hall", Session.Label(output, "SeasonMapUI/SeasonMap/m_pobjContent/20012/stageName"));
+                Assert.Equal("5150", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                output = session.Send("click SeasonMapUI/btn_cardgroup", "wait 2", "show");
+                Assert.Equal("CardGroup", Session.TopWindow(output));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void DlcBelowItsLevelShowsTheCodesMessage()
+        {
+            using (Session session = BattleTests.Start(data =>
+            {
+                string info = Path.Combine(data, "user", "GetUserinfo.json");
+                File.WriteAllText(info, File.ReadAllText(info).Replace("\"SeasonDlcInfo\": {\"Status\": \"1\"", "\"SeasonDlcInfo\": {\"Status\": \"-1\""));
+            }))
+            {
+                string output = session.Send("click MainInterface/m_DLC_Btn_BG", "wait 1", "show");
+                Assert.Equal("Your level is too low for the DLC chapters.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
                 session.Close();
             }
         }
