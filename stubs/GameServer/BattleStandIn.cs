@@ -17,8 +17,8 @@ namespace GameServerStandIns
                 return FightRecords(player);
             if (folder == "record" && op == "GetFightBattle")
                 return FightBattle(player);
-            if (folder == "maze" && op == "Battle")
-                return MazeFight(player);
+            if (folder == "maze")
+                return Maze(player, op, form);
             if (folder != "mapstage")
                 return null;
             form.TryGetValue("MapStageDetailId", out string stageId);
@@ -90,25 +90,6 @@ namespace GameServerStandIns
                 ext["Banner"] = "1";
                 ext["Msg"] = "Strengthen your cards or change your deck, then try again.";
             }
-            return answer.ToJsonString();
-        }
-
-        /// <summary>A maze fight (a monster, a chest or the stairs' guard): won, 2 energy, 50 coins and 5 exp.</summary>
-        string MazeFight(Player player)
-        {
-            JsonObject info = Info(player);
-            if (!Spend(info, "Energy", 2))
-                return new JsonObject { ["status"] = 0, ["type"] = 4, ["message"] = "Not enough energy." }.ToJsonString();
-            var bonus = new JsonArray { "Coins_50", "Exp_5" };
-            Pay(info, bonus);
-            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)info["Level"]);
-            answer["data"]["BattleId"] = "maze-1";
-            answer["data"]["ExtData"] = new JsonObject
-            {
-                ["User"] = new JsonObject { ["Exp"] = (string)info["Exp"], ["PrevExp"] = (string)info["PrevExp"], ["NextExp"] = (string)info["NextExp"], ["Level"] = (string)info["Level"] },
-                ["Award"] = new JsonObject { ["Coins"] = 50, ["Exp"] = 5, ["CardId"] = 0 },
-                ["Clear"] = new JsonObject { ["IsClear"] = 0, ["Coins"] = 0, ["CardId"] = 0 },
-            };
             return answer.ToJsonString();
         }
 
@@ -202,6 +183,144 @@ namespace GameServerStandIns
                 if (parts[0] == "Coins" || parts[0] == "Exp")
                     info[parts[0]] = (int.Parse(info[parts[0]].ToString()) + int.Parse(parts[1])).ToString();
             }
+        }
+
+        /// <summary>
+        /// The maze operations: a map's maze (Show: its name, the floor reached, cleared or not; Info: a floor of the
+        /// map's MazeCount floors, what was fought there gone), the mystic tower (map 100: MysticMazeInfo, its floors)
+        /// and buying tower time (BuyTime); null for the operations answered from the data files (ShowMysticMaze).
+        /// </summary>
+        string Maze(Player player, string op, Dictionary<string, string> form)
+        {
+            form.TryGetValue("MapStageId", out string mapId);
+            form.TryGetValue("Layer", out string layer);
+            switch (op)
+            {
+                case "Show":
+                    JsonObject show = Load("maze/Show");
+                    JsonObject state = MazeState(player, mapId);
+                    show["data"]["Name"] = (string)MazeStage(mapId)?["Name"];
+                    show["data"]["Layer"] = Number(state["Layer"]);
+                    show["data"]["Clear"] = Number(state["Clear"]);
+                    return show.ToJsonString();
+                case "Info":
+                    return MazeFloor(player, mapId, layer);
+                case "MysticMazeInfo":
+                    return MazeFloor(player, "100", layer);
+                case "Battle":
+                    form.TryGetValue("ItemIndex", out string index);
+                    return MazeFight(player, mapId, Number(layer), Number(index));
+                case "BuyTime":
+                    return MazeBuyTime(player);
+            }
+            return null;
+        }
+
+        /// <summary>The player's maze of a map (100: the mystic tower): the floor reached, cleared, and the items won per floor.</summary>
+        JsonObject MazeState(Player player, string mapId)
+        {
+            if (!player.Own.TryGetValue("maze/_state", out JsonObject mazes))
+                player.Own["maze/_state"] = mazes = new JsonObject();
+            if (!(mazes[mapId] is JsonObject state))
+                mazes[mapId] = state = new JsonObject { ["Layer"] = "1", ["Clear"] = "0", ["Won"] = new JsonObject() };
+            return state;
+        }
+
+        /// <summary>A floor: the map's (or the tower's) floor file, its items won gone; the stairs' guard won finishes it.</summary>
+        string MazeFloor(Player player, string mapId, string layer)
+        {
+            JsonObject answer = Load(mapId == "100" ? "maze/MysticMazeInfo" : "maze/Info");
+            JsonObject data = (JsonObject)answer["data"];
+            if (mapId != "100")
+                data["TotalLayer"] = (string)MapData(mapId)?["MazeCount"] ?? "1";
+            JsonArray items = (JsonArray)data["Map"]["Items"];
+            foreach (JsonNode index in (JsonArray)MazeState(player, mapId)["Won"][layer] ?? new JsonArray())
+            {
+                int item = Number(items[Number(index)]);
+                if (item == 5)
+                    data["Map"]["IsFinish"] = true;
+                else
+                {
+                    Add(data, item == 2 ? "RemainBoxNum" : "RemainMonsterNum", -1);
+                    items[Number(index)] = 1;
+                }
+            }
+            return answer.ToJsonString();
+        }
+
+        /// <summary>
+        /// A maze fight (a chest, a monster or the stairs' guard): won, 2 energy, 50 coins and 5 exp. The stairs' guard
+        /// opens the next floor; on the top floor it clears the maze (100 coins more), and a map's cleared maze is
+        /// cleared in the mystic maze too.
+        /// </summary>
+        string MazeFight(Player player, string mapId, int layer, int index)
+        {
+            JsonObject info = Info(player);
+            if (!Spend(info, "Energy", 2))
+                return new JsonObject { ["status"] = 0, ["type"] = 4, ["message"] = "Not enough energy." }.ToJsonString();
+            var bonus = new JsonArray { "Coins_50", "Exp_5" };
+            JsonObject floor = (JsonObject)JsonNode.Parse(MazeFloor(player, mapId, layer.ToString()))["data"];
+            JsonObject state = MazeState(player, mapId);
+            JsonObject won = (JsonObject)state["Won"];
+            if (!(won[layer.ToString()] is JsonArray list))
+                won[layer.ToString()] = list = new JsonArray();
+            if (index >= 0 && index < 32 && !list.Any(i => Number(i) == index))
+                list.Add(index);
+            bool clear = false;
+            if (index >= 0 && index < 32 && Number(floor["Map"]["Items"][index]) == 5)
+            {
+                clear = layer >= Number(floor["TotalLayer"]);
+                state["Layer"] = Math.Max(Number(state["Layer"]), Math.Min(layer + 1, Number(floor["TotalLayer"]))).ToString();
+                if (clear)
+                {
+                    state["Clear"] = "1";
+                    bonus.Add("Coins_100");
+                }
+                JsonObject mystic = (JsonObject)Own(player, "maze/ShowMysticMaze")["data"];
+                if (mapId == "100")
+                    mystic["layer"] = state["Layer"].ToString();
+                else if (clear && mystic["subMazeInfo"][mapId] != null)
+                    mystic["subMazeInfo"][mapId] = "1";
+            }
+            Pay(info, bonus);
+            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)info["Level"]);
+            answer["data"]["BattleId"] = "maze-1";
+            answer["data"]["DefendPlayer"]["NickName"] = mapId == "100" ? "Tower Guard" : (string)MazeStage(mapId)?["FightName"] ?? "Maze Guard";
+            answer["data"]["ExtData"] = new JsonObject
+            {
+                ["User"] = new JsonObject { ["Exp"] = (string)info["Exp"], ["PrevExp"] = (string)info["PrevExp"], ["NextExp"] = (string)info["NextExp"], ["Level"] = (string)info["Level"] },
+                ["Award"] = new JsonObject { ["Coins"] = 50, ["Exp"] = 5, ["CardId"] = 0 },
+                ["Clear"] = new JsonObject { ["IsClear"] = clear ? 1 : 0, ["Coins"] = clear ? 100 : 0, ["CardId"] = 0 },
+            };
+            return answer.ToJsonString();
+        }
+
+        /// <summary>
+        /// Buying tower time: the price in gems (cash), addTime seconds more (expire), one purchase fewer (restTime);
+        /// the next purchase costs 30 gems more.
+        /// </summary>
+        string MazeBuyTime(Player player)
+        {
+            JsonObject mystic = (JsonObject)Own(player, "maze/ShowMysticMaze")["data"];
+            if (Number(mystic["restTime"]) <= 0)
+                return Fail("No more time can be bought today.");
+            if (!Spend(Info(player), "Cash", Number(mystic["cash"])))
+                return Fail("Not enough gems.");
+            Add(mystic, "expire", Number(mystic["addTime"]));
+            Add(mystic, "restTime", -1);
+            Add(mystic, "cash", 30);
+            return Ok(new JsonObject { ["restTime"] = (string)mystic["restTime"], ["cash"] = (string)mystic["cash"], ["addTime"] = (string)mystic["addTime"], ["expire"] = (string)mystic["expire"] });
+        }
+
+        JsonNode MapData(string mapId)
+        {
+            return ((JsonArray)Load("mapstage/GetMapStageALL")["data"]).FirstOrDefault(m => (string)m["MapStageId"] == mapId);
+        }
+
+        /// <summary>The map's maze stage (its stage of Type 3).</summary>
+        JsonNode MazeStage(string mapId)
+        {
+            return ((JsonArray)MapData(mapId)?["MapStageDetails"])?.FirstOrDefault(s => (string)s["Type"] == "3");
         }
     }
 }

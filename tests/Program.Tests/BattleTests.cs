@@ -229,5 +229,39 @@ namespace Program.Tests
                 Assert.DoesNotContain("MapSelectorUI/world_map_1(Clone)/map2/content/icon_lock", output);
             }
         }
+
+        [Fact]
+        public void TheOpenMysticTowerSellsTimeForGemsUntilTooFewAndItsStairsGuardLeadsUpAFloor()
+        {
+            // A player who has cleared every sub-maze ("0" to "1"): the tower is open for 10 more minutes.
+            using (Session session = Start(data =>
+            {
+                string mystic = Path.Combine(data, "maze", "ShowMysticMaze.json");
+                File.WriteAllText(mystic, File.ReadAllText(mystic).Replace("\"0\"", "\"1\"").Replace("\"expire\": \"1\"", "\"expire\": \"600\""));
+            }))
+            {
+                string output = session.Send("click MainInterface/btn_mystic_maze", "wait 2", "click MysticMazeUI/btn_add", "wait 1", "show");
+                Assert.Contains("MysticMazeUI/m_MyMaze/myMazeItem(Clone)/m_boxStatus: sprite big_open", output);
+                Assert.Equal("Buy 30 more minutes of the tower for 50 gems?", Session.Label(output, "AgreeCancelRechargeBoxPrefab/m_pobjLabel"));
+
+                output = session.Send("click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Contains("BuyTime", session.Ops);
+                Assert.StartsWith("39:5", Session.Label(output, "MysticMazeUI/m_labelT"));
+                Assert.Equal("50", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+
+                output = session.Send("click MysticMazeUI/btn_add", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Not enough gems.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click MysticMazeUI/m_MyMaze/myMazeItem(Clone)/m_box", "wait 2", "show");
+                Assert.Equal("MazeShow", Session.TopWindow(output));
+                Assert.Equal("Mystic Tower", Session.Label(output, "MazeShow/m_pobjName"));
+                Assert.Equal("1/5", Session.Label(output, "MazeShow/m_pobjLabelFloor"));
+
+                output = session.Send("click MazeShow/m_pobjMaze/m_pobjBricks/brick_02", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Equal("100", session.Form("Battle")["MapStageId"]);
+                Assert.Equal("2", session.Form("MysticMazeInfo")["Layer"]);
+                Assert.Equal("2/5", Session.Label(output, "MazeShow/m_pobjLabelFloor"));
+            }
+        }
     }
 }
