@@ -1,4 +1,4 @@
-// Part of the game-server stand-in (stubs/GameServer): stage fights (energy, stage progress, a battle record to play), stage sweeps, stage strategies, maze fights and the fight records with their battles to replay.
+// Part of the game-server stand-in (stubs/GameServer): stage fights (energy, stage progress, a battle record to play), stage sweeps, stage strategies, the mazes (floors, their fights, the mystic tower and its time), the coop maze's run in a tower and the fight records with their battles to replay.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +19,8 @@ namespace GameServerStandIns
                 return FightBattle(player);
             if (folder == "maze")
                 return Maze(player, op, form);
+            if (folder == "towerdup")
+                return CoopMaze(player, op, form);
             if (folder != "mapstage")
                 return null;
             form.TryGetValue("MapStageDetailId", out string stageId);
@@ -321,6 +323,84 @@ namespace GameServerStandIns
         JsonNode MazeStage(string mapId)
         {
             return ((JsonArray)MapData(mapId)?["MapStageDetails"])?.FirstOrDefault(s => (string)s["Type"] == "3");
+        }
+
+        /// <summary>
+        /// A held player (Bob 20001, ...) opens a coop maze room in the Twin Tower (hall 1) and invites the world to it
+        /// in chat, as the client's own invite reads (a link "teammaze_" with the tower and the room); its room id.
+        /// </summary>
+        public int CoopInvite(string fromUid)
+        {
+            string nick = HeldName(fromUid);
+            int room = m_objChat.CoopRoom(fromUid, nick, 1);
+            string team = "{@tower@:{@id@:1,@name@:@Twin Tower@},@team@:{@Id@:" + room + ",@Uid@:@" + fromUid + "@,@JoinCnd@:0}}";
+            Chat(fromUid, null, "<a href=\"event:user_" + fromUid + nick + "\"><u>" + nick + "</u></a> invites you to climb the Twin Tower: <a href=\"event:teammaze_" + team + "\"><u>Join</u></a>");
+            return room;
+        }
+
+        /// <summary>
+        /// The coop maze's run in a tower (towerdup.php): InTower places the team at the entrance (site 9), Move takes a
+        /// hero to the next site, Battle fights the monster at a site (the tower lord, a hero 11 levels above a new
+        /// player, kills the hero at the first try; once revived the hero beats it and the tower is cleared: IsFinish 1),
+        /// Revive brings the hero back (type 1 at the entrance, free; type 2 on the spot for GetReviveCash's 20 gems).
+        /// Null for the operations answered from the data files (Show, GetTeamId, Award, DayRank, Quit, ...).
+        /// </summary>
+        string CoopMaze(Player player, string op, Dictionary<string, string> form)
+        {
+            if (!player.Own.TryGetValue("towerdup/_run", out JsonObject run))
+                player.Own["towerdup/_run"] = run = new JsonObject { ["Site"] = "9", ["Died"] = "0", ["Uids"] = player.Uid };
+            JsonObject answer;
+            switch (op)
+            {
+                case "InTower":
+                    answer = Load("towerdup/InTower");
+                    if (form.TryGetValue("uids", out string uids))
+                        run = player.Own["towerdup/_run"] = new JsonObject { ["Site"] = "9", ["Died"] = "0", ["Uids"] = uids };
+                    var heroes = new JsonArray();
+                    foreach (string uid in ((string)run["Uids"]).Split('_'))
+                        heroes.Add(new JsonObject { ["Uid"] = uid, ["NickName"] = uid == player.Uid ? player.NickName : HeldName(uid), ["Level"] = uid == player.Uid ? (string)Info(player)["Level"] : "10", ["AvatarLv"] = 0, ["IsDie"] = false });
+                    answer["data"]["UserData"] = heroes;
+                    answer["data"]["Stance"] = CoopStance(Number(run["Site"]), (string)run["Uids"]);
+                    return answer.ToJsonString();
+                case "Move":
+                    run["Site"] = form["nseat"];
+                    return Ok(new JsonObject { ["Stance"] = CoopStance(Number(run["Site"]), player.Uid), ["IsEvent"] = false });
+                case "Battle":
+                {
+                    int site = Number(form["siteid"]);
+                    bool boss = Number(Load("towerdup/InTower")["data"]["Grids"][site]) == 8;
+                    bool win = !boss || run["Died"].ToString() == "1";
+                    if (!win)
+                        run["Died"] = "1";
+                    answer = FightRecord(Load(win ? "mapstage/EditUserMapStages" : "mapstage/EditUserMapStages_lost"), player.Uid, player.NickName, (string)Info(player)["Level"]);
+                    answer["data"]["DefendPlayer"]["NickName"] = (string)Load("towerdup/InTower")["data"]["Monster"][site.ToString()]?["NpcName"] ?? "Tower Imp";
+                    answer["data"]["ExtData"] = new JsonObject
+                    {
+                        ["Uid"] = player.Uid, ["IsDie"] = !win, ["NpcSite"] = site, ["NpcCd"] = 1, ["IsFinish"] = win && boss ? 1 : 0,
+                        ["Event"] = new JsonObject(), ["Grids"] = new JsonObject { [site.ToString()] = win ? 9 : (boss ? 8 : 5) },
+                    };
+                    return answer.ToJsonString();
+                }
+                case "Revive":
+                {
+                    bool now = form.TryGetValue("type", out string type) && type == "2";
+                    if (now && !Spend(Info(player), "Cash", Number(Load("towerdup/GetReviveCash")["data"]["Cash"])))
+                        return Fail("Not enough gems.");
+                    if (!now)
+                        run["Site"] = "9";
+                    return Ok(new JsonObject { ["Uid"] = player.Uid, ["Sta"] = 100, ["NewSite"] = Number(run["Site"]), ["Stance"] = CoopStance(Number(run["Site"]), player.Uid) });
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The tower's 50 sites, the heroes (uids joined by "_") standing at one.</summary>
+        static JsonArray CoopStance(int site, string uids)
+        {
+            var stance = new JsonArray();
+            for (int i = 0; i < 50; i++)
+                stance.Add(i == site ? JsonValue.Create(uids) : JsonValue.Create(0));
+            return stance;
         }
     }
 }

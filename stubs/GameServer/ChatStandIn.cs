@@ -112,6 +112,8 @@ namespace GameServerStandIns
             }
             if (LiveBattle(session, type, body))
                 return;
+            if (CoopMaze(session, type, body))
+                return;
             byte[] key = Encoding.UTF8.GetBytes("serverkey");
             for (int i = 0; i + 4 + key.Length <= body.Length; i++)
             {

@@ -39,6 +39,13 @@ namespace Program.Tests
             return session;
         }
 
+        // A player who has cleared stages 1 to 7: map 2 is finished, so its maze (stage 13) and coop maze (stage 14) are open.
+        static void ClearedToStage7(string data)
+        {
+            File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"), "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 7).Select(i =>
+                "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"" + (i <= 4 ? 1 : 2) + "\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}");
+        }
+
         [Fact]
         public void MapStageFightIsWonTheNextStageOpensAndTheClearedStageIsSwept()
         {
@@ -157,10 +164,7 @@ namespace Program.Tests
         [Fact]
         public void TheMazeOfAClearedMapIsEnteredItsMonsterFoughtThenAutoMazeFightsTheRest()
         {
-            // A player who has cleared stages 1 to 7: map 2 is finished, so its maze (stage 13) is open.
-            using (Session session = Start(data => File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"),
-                "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 7).Select(i =>
-                    "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"" + (i <= 4 ? 1 : 2) + "\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}")))
+            using (Session session = Start(ClearedToStage7))
             {
                 string output = session.Send("click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
                     "click MapUI/Map_2/m_pobjContent/13", "wait 2", "click MazeUI/m_pobjMazeButton", "wait 2", "show");
@@ -261,6 +265,65 @@ namespace Program.Tests
                 Assert.Equal("100", session.Form("Battle")["MapStageId"]);
                 Assert.Equal("2", session.Form("MysticMazeInfo")["Layer"]);
                 Assert.Equal("2/5", Session.Label(output, "MazeShow/m_pobjLabelFloor"));
+            }
+        }
+
+        [Fact]
+        public void TheCoopMazeOpensFromItsMapStageJoinsAnInviteThenAPartyClimbsTheTowerDiesRevivesAndClearsIt()
+        {
+            using (Session session = Start(ClearedToStage7))
+            {
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
+                    "click MapUI/Map_2/m_pobjContent/14", "wait 2", "show");
+                Assert.Equal("Twin Tower", Session.Label(output, "CoopMazePortalInterface/Content/Grid/List/Portal 1/Contents/Name"));
+                Assert.Equal("Clear the Twin Tower", Session.Label(output, "CoopMazePortalInterface/Content/Grid/List/Portal 2/Remains/Count"));
+                Assert.Equal("10:00-14:00  18:00-23:00", Session.Label(output, "CoopMazePortalInterface/openTimes"));
+
+                // Bob's invite in world chat: its link opens the hall and joins his room.
+                session.Send("click MainInterface/m_pobjChatHints", "wait 1", "click ChatUI(Clone)/m_pobjButtons1", "wait 1");
+                session.Server.CoopInvite("20001");
+                output = session.Send("wait 1", "click ChatUI(Clone)/m_pobjGrid/Message(Clone)/link1", "wait 2",
+                    "click CoopMazeHall/Room/Members/Grid/Member 1/RightAnchor/ButtonPrepare", "wait 1", "show");
+                Assert.Equal("CoopMazeHall", Session.TopWindow(output));
+                Assert.Equal("Bob", Session.Label(output, "CoopMazeHall/Room/Members/Grid/Member 0/Name"));
+                Assert.Equal("Captain", Session.Label(output, "CoopMazeHall/Room/Members/Grid/Member 0/RightAnchor/Status"));
+                Assert.Equal("Ready", Session.Label(output, "CoopMazeHall/Room/Members/Grid/Member 1/RightAnchor/Status"));
+
+                output = session.Send("click CoopMazeHall/Room/RightButton/ButtonQuit", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1",
+                    "click CoopMazeHall/BottomBar/ButtonRanks", "wait 1", "show");
+                Assert.Equal("1/3", Session.Label(output, "CoopMazeHall/Hall/Parties/Grid/Party 0/RightAnchor/Label_Number"));
+                Assert.Equal("Carol", Session.Label(output, "CoopMazeRankInterface/m_Cycle/m_objGrids/000/m_labelName01"));
+
+                // The player's own party of one: the code asks before a party under 3 starts.
+                output = session.Send("click CoopMazeRankInterface/btn_back", "wait 1", "click CoopMazeHall/Hall/RightButton/ButtonCreate", "wait 1",
+                    "click CoopMazeCreateRoomMessageBox/btn_middle", "wait 1", "click CoopMazeHall/Room/RightButton/ButtonFight", "wait 1", "show");
+                Assert.Equal("Captain", Session.Label(output, "CoopMazeHall/Room/Members/Grid/Member 0/RightAnchor/Status"));
+                Assert.Equal("The party has fewer than 3 players. Start anyway?", Session.Label(output, "AgreeCancelBoxPrefab/info"));
+
+                output = session.Send("click AgreeCancelBoxPrefab/btn_sure", "wait 2", "click CoopMazeMain/btn_chat", "wait 1",
+                    "type CoopMazeMain/objChatInput/inputText Hello team", "click CoopMazeMain/objChatInput/btnSubmit", "wait 1",
+                    "click CoopMazeMain/btn_rules", "wait 1", "show");
+                Assert.Equal("CoopMazeRulesBox", Session.TopMessageBox(output));
+                Assert.Equal("1/1", Session.Label(output, "CoopMazeMain/labelBoss"));
+                Assert.Equal("Tower Lord", Session.Label(output, "CoopMazeMain/Map/MapRoot/g(18)/Item(Clone)/Title/Name"));
+                Assert.Equal("Hello team", Session.Label(output, "CoopMazeMain/Map/MapRoot/Item(Clone)/ChatBox/m_pobjText"));
+
+                // A step left, then down into the tower lord: the first fight is lost and the hero dies.
+                output = session.Send("click CoopMazeRulesBox/btn_close", "click CoopMazeMain/Map/MoveIndicator/Left", "wait 2",
+                    "click CoopMazeMain/Map/MoveIndicator/Down", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Equal("8", session.Form("Move")["nseat"]);
+                Assert.Equal("18", session.Form("Battle")["siteid"]);
+                Assert.Equal("Revive at the entrance for free, or here for 20 gems?", Session.Label(output, "CoopMazeReviveMessageBox/labelTitle"));
+
+                output = session.Send("click CoopMazeReviveMessageBox/btn_middle", "wait 2", "click CoopMazeMain/Map/MoveIndicator/Down", "wait 12",
+                    "click BattleResultBoxPrefab/btn_sure", "wait 4", "show");
+                Assert.Equal("2", session.Form("Revive")["type"]);
+                Assert.Equal("CoopMazeResultBox", Session.TopMessageBox(output));
+                Assert.Contains("CoopMazeResultBox/objPopVictory", output);
+                Assert.Equal("860", Session.Label(output, "CoopMazeResultBox/labelScore"));
+
+                output = session.Send("click CoopMazeResultBox/btn_sure", "wait 2", "show");
+                Assert.Equal("CoopMazeHall", Session.TopWindow(output));
             }
         }
     }
