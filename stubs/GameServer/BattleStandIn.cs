@@ -1,4 +1,4 @@
-// Part of the game-server stand-in (stubs/GameServer): stage fights (energy, stage progress, a battle record to play), stage sweeps, stage strategies, maze fights and the fight records with their battles to replay.
+// Part of the game-server stand-in (stubs/GameServer): stage fights (energy, stage progress, a battle record to play), stage sweeps, stage strategies, the mazes (floors, their fights, the mystic tower and its time), the coop maze's run in a tower and the fight records with their battles to replay.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,8 +17,10 @@ namespace GameServerStandIns
                 return FightRecords(player);
             if (folder == "record" && op == "GetFightBattle")
                 return FightBattle(player);
-            if (folder == "maze" && op == "Battle")
-                return MazeFight(player);
+            if (folder == "maze")
+                return Maze(player, op, form);
+            if (folder == "towerdup")
+                return CoopMaze(player, op, form);
             if (folder != "mapstage")
                 return null;
             form.TryGetValue("MapStageDetailId", out string stageId);
@@ -92,25 +94,6 @@ namespace GameServerStandIns
                 ext["Banner"] = "1";
                 ext["Msg"] = "Strengthen your cards or change your deck, then try again.";
             }
-            return answer.ToJsonString();
-        }
-
-        /// <summary>A maze fight (a monster, a chest or the stairs' guard): won, 2 energy, 50 coins and 5 exp.</summary>
-        string MazeFight(Player player)
-        {
-            JsonObject info = Info(player);
-            if (!Spend(info, "Energy", 2))
-                return new JsonObject { ["status"] = 0, ["type"] = 4, ["message"] = "Not enough energy." }.ToJsonString();
-            var bonus = new JsonArray { "Coins_50", "Exp_5" };
-            Pay(info, bonus);
-            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)info["Level"]);
-            answer["data"]["BattleId"] = "maze-1";
-            answer["data"]["ExtData"] = new JsonObject
-            {
-                ["User"] = new JsonObject { ["Exp"] = (string)info["Exp"], ["PrevExp"] = (string)info["PrevExp"], ["NextExp"] = (string)info["NextExp"], ["Level"] = (string)info["Level"] },
-                ["Award"] = new JsonObject { ["Coins"] = 50, ["Exp"] = 5, ["CardId"] = 0 },
-                ["Clear"] = new JsonObject { ["IsClear"] = 0, ["Coins"] = 0, ["CardId"] = 0 },
-            };
             return answer.ToJsonString();
         }
 
@@ -204,6 +187,222 @@ namespace GameServerStandIns
                 if (parts[0] == "Coins" || parts[0] == "Exp")
                     info[parts[0]] = (int.Parse(info[parts[0]].ToString()) + int.Parse(parts[1])).ToString();
             }
+        }
+
+        /// <summary>
+        /// The maze operations: a map's maze (Show: its name, the floor reached, cleared or not; Info: a floor of the
+        /// map's MazeCount floors, what was fought there gone), the mystic tower (map 100: MysticMazeInfo, its floors)
+        /// and buying tower time (BuyTime); null for the operations answered from the data files (ShowMysticMaze).
+        /// </summary>
+        string Maze(Player player, string op, Dictionary<string, string> form)
+        {
+            form.TryGetValue("MapStageId", out string mapId);
+            form.TryGetValue("Layer", out string layer);
+            switch (op)
+            {
+                case "Show":
+                    JsonObject show = Load("maze/Show");
+                    JsonObject state = MazeState(player, mapId);
+                    show["data"]["Name"] = (string)MazeStage(mapId)?["Name"];
+                    show["data"]["Layer"] = Number(state["Layer"]);
+                    show["data"]["Clear"] = Number(state["Clear"]);
+                    return show.ToJsonString();
+                case "Info":
+                    return MazeFloor(player, mapId, layer);
+                case "MysticMazeInfo":
+                    return MazeFloor(player, "100", layer);
+                case "Battle":
+                    form.TryGetValue("ItemIndex", out string index);
+                    return MazeFight(player, mapId, Number(layer), Number(index));
+                case "BuyTime":
+                    return MazeBuyTime(player);
+            }
+            return null;
+        }
+
+        /// <summary>The player's maze of a map (100: the mystic tower): the floor reached, cleared, and the items won per floor.</summary>
+        JsonObject MazeState(Player player, string mapId)
+        {
+            if (!player.Own.TryGetValue("maze/_state", out JsonObject mazes))
+                player.Own["maze/_state"] = mazes = new JsonObject();
+            if (!(mazes[mapId] is JsonObject state))
+                mazes[mapId] = state = new JsonObject { ["Layer"] = "1", ["Clear"] = "0", ["Won"] = new JsonObject() };
+            return state;
+        }
+
+        /// <summary>A floor: the map's (or the tower's) floor file, its items won gone; the stairs' guard won finishes it.</summary>
+        string MazeFloor(Player player, string mapId, string layer)
+        {
+            JsonObject answer = Load(mapId == "100" ? "maze/MysticMazeInfo" : "maze/Info");
+            JsonObject data = (JsonObject)answer["data"];
+            if (mapId != "100")
+                data["TotalLayer"] = (string)MapData(mapId)?["MazeCount"] ?? "1";
+            JsonArray items = (JsonArray)data["Map"]["Items"];
+            foreach (JsonNode index in (JsonArray)MazeState(player, mapId)["Won"][layer] ?? new JsonArray())
+            {
+                int item = Number(items[Number(index)]);
+                if (item == 5)
+                    data["Map"]["IsFinish"] = true;
+                else
+                {
+                    Add(data, item == 2 ? "RemainBoxNum" : "RemainMonsterNum", -1);
+                    items[Number(index)] = 1;
+                }
+            }
+            return answer.ToJsonString();
+        }
+
+        /// <summary>
+        /// A maze fight (a chest, a monster or the stairs' guard): won, 2 energy, 50 coins and 5 exp. The stairs' guard
+        /// opens the next floor; on the top floor it clears the maze (100 coins more), and a map's cleared maze is
+        /// cleared in the mystic maze too.
+        /// </summary>
+        string MazeFight(Player player, string mapId, int layer, int index)
+        {
+            JsonObject info = Info(player);
+            if (!Spend(info, "Energy", 2))
+                return new JsonObject { ["status"] = 0, ["type"] = 4, ["message"] = "Not enough energy." }.ToJsonString();
+            var bonus = new JsonArray { "Coins_50", "Exp_5" };
+            JsonObject floor = (JsonObject)JsonNode.Parse(MazeFloor(player, mapId, layer.ToString()))["data"];
+            JsonObject state = MazeState(player, mapId);
+            JsonObject won = (JsonObject)state["Won"];
+            if (!(won[layer.ToString()] is JsonArray list))
+                won[layer.ToString()] = list = new JsonArray();
+            if (index >= 0 && index < 32 && !list.Any(i => Number(i) == index))
+                list.Add(index);
+            bool clear = false;
+            if (index >= 0 && index < 32 && Number(floor["Map"]["Items"][index]) == 5)
+            {
+                clear = layer >= Number(floor["TotalLayer"]);
+                state["Layer"] = Math.Max(Number(state["Layer"]), Math.Min(layer + 1, Number(floor["TotalLayer"]))).ToString();
+                if (clear)
+                {
+                    state["Clear"] = "1";
+                    bonus.Add("Coins_100");
+                }
+                JsonObject mystic = (JsonObject)Own(player, "maze/ShowMysticMaze")["data"];
+                if (mapId == "100")
+                    mystic["layer"] = state["Layer"].ToString();
+                else if (clear && mystic["subMazeInfo"][mapId] != null)
+                    mystic["subMazeInfo"][mapId] = "1";
+            }
+            Pay(info, bonus);
+            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)info["Level"]);
+            answer["data"]["BattleId"] = "maze-1";
+            answer["data"]["DefendPlayer"]["NickName"] = mapId == "100" ? "Tower Guard" : (string)MazeStage(mapId)?["FightName"] ?? "Maze Guard";
+            answer["data"]["ExtData"] = new JsonObject
+            {
+                ["User"] = new JsonObject { ["Exp"] = (string)info["Exp"], ["PrevExp"] = (string)info["PrevExp"], ["NextExp"] = (string)info["NextExp"], ["Level"] = (string)info["Level"] },
+                ["Award"] = new JsonObject { ["Coins"] = 50, ["Exp"] = 5, ["CardId"] = 0 },
+                ["Clear"] = new JsonObject { ["IsClear"] = clear ? 1 : 0, ["Coins"] = clear ? 100 : 0, ["CardId"] = 0 },
+            };
+            return answer.ToJsonString();
+        }
+
+        /// <summary>
+        /// Buying tower time: the price in gems (cash), addTime seconds more (expire), one purchase fewer (restTime);
+        /// the next purchase costs 30 gems more.
+        /// </summary>
+        string MazeBuyTime(Player player)
+        {
+            JsonObject mystic = (JsonObject)Own(player, "maze/ShowMysticMaze")["data"];
+            if (Number(mystic["restTime"]) <= 0)
+                return Fail("No more time can be bought today.");
+            if (!Spend(Info(player), "Cash", Number(mystic["cash"])))
+                return Fail("Not enough gems.");
+            Add(mystic, "expire", Number(mystic["addTime"]));
+            Add(mystic, "restTime", -1);
+            Add(mystic, "cash", 30);
+            return Ok(new JsonObject { ["restTime"] = (string)mystic["restTime"], ["cash"] = (string)mystic["cash"], ["addTime"] = (string)mystic["addTime"], ["expire"] = (string)mystic["expire"] });
+        }
+
+        JsonNode MapData(string mapId)
+        {
+            return ((JsonArray)Load("mapstage/GetMapStageALL")["data"]).FirstOrDefault(m => (string)m["MapStageId"] == mapId);
+        }
+
+        /// <summary>The map's maze stage (its stage of Type 3).</summary>
+        JsonNode MazeStage(string mapId)
+        {
+            return ((JsonArray)MapData(mapId)?["MapStageDetails"])?.FirstOrDefault(s => (string)s["Type"] == "3");
+        }
+
+        /// <summary>
+        /// A held player (Bob 20001, ...) opens a coop maze room in the Twin Tower (hall 1) and invites the world to it
+        /// in chat, as the client's own invite reads (a link "teammaze_" with the tower and the room); its room id.
+        /// </summary>
+        public int CoopInvite(string fromUid)
+        {
+            string nick = HeldName(fromUid);
+            int room = m_objChat.CoopRoom(fromUid, nick, 1);
+            string team = "{@tower@:{@id@:1,@name@:@Twin Tower@},@team@:{@Id@:" + room + ",@Uid@:@" + fromUid + "@,@JoinCnd@:0}}";
+            Chat(fromUid, null, "<a href=\"event:user_" + fromUid + nick + "\"><u>" + nick + "</u></a> invites you to climb the Twin Tower: <a href=\"event:teammaze_" + team + "\"><u>Join</u></a>");
+            return room;
+        }
+
+        /// <summary>
+        /// The coop maze's run in a tower (towerdup.php): InTower places the team at the entrance (site 9), Move takes a
+        /// hero to the next site, Battle fights the monster at a site (the tower lord, a hero 11 levels above a new
+        /// player, kills the hero at the first try; once revived the hero beats it and the tower is cleared: IsFinish 1),
+        /// Revive brings the hero back (type 1 at the entrance, free; type 2 on the spot for GetReviveCash's 20 gems).
+        /// Null for the operations answered from the data files (Show, GetTeamId, Award, DayRank, Quit, ...).
+        /// </summary>
+        string CoopMaze(Player player, string op, Dictionary<string, string> form)
+        {
+            if (!player.Own.TryGetValue("towerdup/_run", out JsonObject run))
+                player.Own["towerdup/_run"] = run = new JsonObject { ["Site"] = "9", ["Died"] = "0", ["Uids"] = player.Uid };
+            JsonObject answer;
+            switch (op)
+            {
+                case "InTower":
+                    answer = Load("towerdup/InTower");
+                    if (form.TryGetValue("uids", out string uids))
+                        run = player.Own["towerdup/_run"] = new JsonObject { ["Site"] = "9", ["Died"] = "0", ["Uids"] = uids };
+                    var heroes = new JsonArray();
+                    foreach (string uid in ((string)run["Uids"]).Split('_'))
+                        heroes.Add(new JsonObject { ["Uid"] = uid, ["NickName"] = uid == player.Uid ? player.NickName : HeldName(uid), ["Level"] = uid == player.Uid ? (string)Info(player)["Level"] : "10", ["AvatarLv"] = 0, ["IsDie"] = false });
+                    answer["data"]["UserData"] = heroes;
+                    answer["data"]["Stance"] = CoopStance(Number(run["Site"]), (string)run["Uids"]);
+                    return answer.ToJsonString();
+                case "Move":
+                    run["Site"] = form["nseat"];
+                    return Ok(new JsonObject { ["Stance"] = CoopStance(Number(run["Site"]), player.Uid), ["IsEvent"] = false });
+                case "Battle":
+                {
+                    int site = Number(form["siteid"]);
+                    bool boss = Number(Load("towerdup/InTower")["data"]["Grids"][site]) == 8;
+                    bool win = !boss || run["Died"].ToString() == "1";
+                    if (!win)
+                        run["Died"] = "1";
+                    answer = FightRecord(Load(win ? "mapstage/EditUserMapStages" : "mapstage/EditUserMapStages_lost"), player.Uid, player.NickName, (string)Info(player)["Level"]);
+                    answer["data"]["DefendPlayer"]["NickName"] = (string)Load("towerdup/InTower")["data"]["Monster"][site.ToString()]?["NpcName"] ?? "Tower Imp";
+                    answer["data"]["ExtData"] = new JsonObject
+                    {
+                        ["Uid"] = player.Uid, ["IsDie"] = !win, ["NpcSite"] = site, ["NpcCd"] = 1, ["IsFinish"] = win && boss ? 1 : 0,
+                        ["Event"] = new JsonObject(), ["Grids"] = new JsonObject { [site.ToString()] = win ? 9 : (boss ? 8 : 5) },
+                    };
+                    return answer.ToJsonString();
+                }
+                case "Revive":
+                {
+                    bool now = form.TryGetValue("type", out string type) && type == "2";
+                    if (now && !Spend(Info(player), "Cash", Number(Load("towerdup/GetReviveCash")["data"]["Cash"])))
+                        return Fail("Not enough gems.");
+                    if (!now)
+                        run["Site"] = "9";
+                    return Ok(new JsonObject { ["Uid"] = player.Uid, ["Sta"] = 100, ["NewSite"] = Number(run["Site"]), ["Stance"] = CoopStance(Number(run["Site"]), player.Uid) });
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The tower's 50 sites, the heroes (uids joined by "_") standing at one.</summary>
+        static JsonArray CoopStance(int site, string uids)
+        {
+            var stance = new JsonArray();
+            for (int i = 0; i < 50; i++)
+                stance.Add(i == site ? JsonValue.Create(uids) : JsonValue.Create(0));
+            return stance;
         }
     }
 }
