@@ -2,7 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -177,7 +179,8 @@ namespace UnityEngine
                 string line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith("#"))
                     continue;
-                string[] parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                // A token in double quotes may hold spaces (a child named "Portal 1").
+                string[] parts = Regex.Matches(line, "\"([^\"]*)\"|\\S+").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
                 List<string> tokens;
                 if (!s_dictLines.TryGetValue(parts[0], out tokens))
                     s_dictLines[parts[0]] = tokens = new List<string>();

@@ -278,6 +278,9 @@ namespace Program.Tests
                 Assert.Equal("Twin Tower", Session.Label(output, "CoopMazePortalInterface/Content/Grid/List/Portal 1/Contents/Name"));
                 Assert.Equal("Clear the Twin Tower", Session.Label(output, "CoopMazePortalInterface/Content/Grid/List/Portal 2/Remains/Count"));
                 Assert.Equal("10:00-14:00  18:00-23:00", Session.Label(output, "CoopMazePortalInterface/openTimes"));
+                output = session.Send("click CoopMazePortalInterface/Content/Grid/List/Portal 1/Contents", "wait 2", "show");
+                Assert.Equal("CoopMazeHall", Session.TopWindow(output));
+                session.Send("click CoopMazeHall/btn_back", "wait 1");
 
                 // Bob's invite in world chat: its link opens the hall and joins his room.
                 session.Send("click MainInterface/m_pobjChatHints", "wait 1", "click ChatUI(Clone)/m_pobjButtons1", "wait 1");
