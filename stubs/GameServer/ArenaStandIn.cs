@@ -82,7 +82,31 @@ namespace GameServerStandIns
                 ((JsonArray)receive["Received"]).Add(point);
                 awards["NoReceive"] = "False";
             }
+            if (folder == "melee" && (op == "ResetCardGroupAll" || op == "SetCardGroup"))
+                return TournamentDeck(player, op, form);
             return null;
+        }
+
+        /// <summary>The tournament deck: a new deal of the pool for coins or gems (one of the resets), or the seven cards set with their prize card.</summary>
+        string TournamentDeck(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonObject group = (JsonObject)Own(player, "melee/GetCardGroup")["data"];
+            if (op == "SetCardGroup")
+            {
+                group["OtherCardId"] = form["OtherCardId"];
+                group["PrizeCardId"] = form["PrizeCardId"];
+                return Ok(new JsonObject());
+            }
+            if (Number(group["ResetTime"]) <= 0)
+                return Fail("No deals left.");
+            if (!Spend(Info(player), form["type"] == "1" ? "Coins" : "Cash", Number(group["ResetPrice"])))
+                return Fail("Not enough to pay for a new deal.");
+            Add(group, "ResetTime", -1);
+            string[] cards = group["CardAll"].ToString().Split('_');
+            group["CardAll"] = string.Join("_", cards.Skip(3).Concat(cards.Take(3)));
+            group["OtherCardId"] = "";
+            group["PrizeCardId"] = "";
+            return Ok(group.DeepClone());
         }
     }
 }
