@@ -84,6 +84,8 @@ namespace GameServerStandIns
             }
             if (folder == "melee" && (op == "ResetCardGroupAll" || op == "SetCardGroup"))
                 return TournamentDeck(player, op, form);
+            if (folder == "seasonArena" && (op == "EditUserAtkGroup" || op == "EditUserDefGroup" || op == "SetUserGroup"))
+                return SeasonDeck(player, op, form);
             return null;
         }
 
@@ -107,6 +109,22 @@ namespace GameServerStandIns
             group["OtherCardId"] = "";
             group["PrizeCardId"] = "";
             return Ok(group.DeepClone());
+        }
+    
+        /// <summary>The rank season's attack and defence decks (cards and runes of team GroupId) and which attack team is the default.</summary>
+        string SeasonDeck(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonObject groups = (JsonObject)Own(player, "seasonArena/GetUserGroupInfo")["data"];
+            if (op == "SetUserGroup")
+            {
+                foreach (string key in new[] { "DefaultAtk", "DefaultDefOrder" })
+                    if (form.TryGetValue(key, out string value))
+                        groups[key] = value;
+                return Ok(new JsonObject());
+            }
+            groups[form["GroupName"] + form["GroupId"]] = form["Cards"];
+            groups[(op == "EditUserAtkGroup" ? "ATKRunes" : "DEFRunes") + form["GroupId"]] = form["Runes"];
+            return Ok(new JsonObject());
         }
     }
 }
