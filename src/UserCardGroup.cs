@@ -146,7 +146,7 @@ public class UserCardGroup
             {
                 continue;
             }
-            UserCardInfo info = GetUserCardInfo(id);
+            UserCardInfo info = HasCard(id) ? GetUserCardInfo(id) : (m_bIsArenaking ? UserData.Instance.ArenaKingCards : UserData.Instance.Cards)?.GetUserCardInfo(id);
             CardData card = info == null ? null : info.BaseCard;
             if (card != null && card.isContract == contract)
             {

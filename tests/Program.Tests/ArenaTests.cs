@@ -204,5 +204,42 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void TournamentDeckIsDealtAgainSetWithItsPrizeCardAndTheSeasonDeckSaved()
+        {
+            using (Session session = new Session())
+            {
+                const string Loop = "SetCardInterface/loopPanel/m_parentCardLoop/CardElement_";
+                session.Server.SetLevel("alice", 15);
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_arena", "wait 1", "click Arena/btn_melee", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1",
+                    "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click ChangeCardsInterface/btn_change", "show", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("A new deal of cards: 3 left, 20 coins each.", Session.Label(output, "AgreeCancelBoxPrefab/info"));
+                Assert.Equal("1", session.Form("ResetCardGroupAll")["type"]);
+                Assert.Equal("Marsh Lizard", Session.Label(output, "ChangeCardsInterface/m_UIGrid/m_StoreCard(Clone)/m_labelName"));
+
+                output = session.Send(new[] { "click ChangeCardsInterface/btn_return", "wait 1" }.Concat(Enumerable.Range(0, 7).Select(i => "click " + Loop + i)).Concat(new[] { "click SetCardInterface/btn_join", "show" }).ToArray());
+                Assert.Equal("Choose the prize card of your deck first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("SetCardGroup", session.Ops);
+
+                output = session.Send("click AlphaBoxPrefab", "click SetCardInterface/btn_set_prize", "click SetCardInterface/m_objSelectCards/m_objCards3", "click SetCardInterface/btn_join", "wait 1", "show");
+                Assert.Equal("TournamentCardGroupInterface", Session.TopWindow(output));
+                Assert.Equal("Your tournament deck is set.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal(6, session.Form("SetCardGroup")["OtherCardId"].Split('_').Length);
+                Assert.Equal("3600", Session.Label(output, "TournamentCardGroupInterface/m_labelCardsATK"));
+
+                output = session.Send("click AlphaBoxPrefab", "click TournamentCardGroupInterface/btn_back", "click MainInterface/btn_rank_season", "wait 1", "click RankBattleSeason/btn_group", "wait 1",
+                    "click RankBattleSeasonCardGroup/btn_team2", "click RankBattleSeasonCardGroup/m_IsOnAtk", "wait 1", "click RankBattleSeasonCardGroup/btn_edit_cards", "wait 2",
+                    "click CardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0", "click CardsRunesSet/btn_save", "wait 2", "show");
+                Assert.Equal("RankBattleSeasonCardGroup", Session.TopWindow(output));
+                Assert.Equal("2", session.Form("SetUserGroup")["DefaultAtk"]);
+                Assert.Equal("2", session.Form("EditUserAtkGroup")["GroupId"]);
+                Assert.Equal("1006", session.Form("EditUserAtkGroup")["Cards"]);
+                Assert.Equal("Storm Hawk", Session.Label(output, "RankBattleSeasonCardGroup/m_UICardGroupMain/m_UICardGroupElements0/m_transCardParent/CardSmall(Clone)/label_name"));
+                session.Close();
+            }
+        }
     }
 }
