@@ -36,7 +36,7 @@ public class ArenakingRunes : UIWindow
         {
             m_parentGrid.addCardElement(rarray[i], 4, false, true);
         }
-        m_parentGrid.Recenter();
+        m_parentGrid.Recenter(false);
 
     }
 

@@ -86,6 +86,8 @@ namespace GameServerStandIns
                 return TournamentDeck(player, op, form);
             if (folder == "seasonArena" && (op == "EditUserAtkGroup" || op == "EditUserDefGroup" || op == "SetUserGroup"))
                 return SeasonDeck(player, op, form);
+            if (folder == "arenaking" && (op == "SelectNewSkill" || op == "FreshSkill" || op == "SaveCardGroup" || op == "ExtraCard" || op == "SelectCard"))
+                return ArenaKingDeck(player, op, form);
             return null;
         }
 
@@ -125,6 +127,49 @@ namespace GameServerStandIns
             groups[form["GroupName"] + form["GroupId"]] = form["Cards"];
             groups[(op == "EditUserAtkGroup" ? "ATKRunes" : "DEFRunes") + form["GroupId"]] = form["Runes"];
             return Ok(new JsonObject());
+        }
+    
+        /// <summary>
+        /// The arena king's own cards: a card's new skill (chosen once, the three offered dealt anew for gems), the deck's cards and runes,
+        /// and the extra card drawn from three offered.
+        /// </summary>
+        string ArenaKingDeck(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonObject skills = (JsonObject)Own(player, "arenaking/GetSkill")["data"];
+            JsonObject cards = (JsonObject)Own(player, "arenaking/EnterConfigure")["data"]["CardInfos"];
+            JsonObject draft = (JsonObject)Own(player, "arenaking/EnterSelect")["data"];
+            JsonObject group = (JsonObject)Own(player, "arenaking/EnterArenaHall")["data"]["Groups"]["1"];
+            switch (op)
+            {
+                case "SelectNewSkill":
+                    cards[form["UserCardId"]]["NewSkill"] = form["Skill"];
+                    foreach (JsonNode card in (JsonArray)group["Cards"])
+                        if (card["UserCardId"].ToString() == form["UserCardId"])
+                            card["SkillNew"] = form["Skill"];
+                    skills["Refresh"] = "0";
+                    return Ok(new JsonObject());
+                case "FreshSkill":
+                    if (!Spend(Info(player), "Cash", Number(skills["Cash"])))
+                        return Fail("Not enough gems.");
+                    string[] offered = skills["Skills"].ToString().Split('_');
+                    skills["Skills"] = string.Join("_", offered.Select(id => (Number(id) % 16 + 101).ToString()));
+                    return Ok(skills.DeepClone());
+                case "SaveCardGroup":
+                    group["UserCardIds"] = form["UserCardIds"];
+                    group["UserRuneIds"] = form["RuneIds"];
+                    return Ok(new JsonObject());
+                case "ExtraCard":
+                    if (Number(draft["ExtraCount"]) <= 0)
+                        return Fail("No extra cards left.");
+                    Add(draft, "ExtraCount", -1);
+                    draft["OptionalCardIds"] = "5_6_7";
+                    return Ok("5_6_7");
+                default:
+                    draft["SelectedCardIds"] = draft["SelectedCardIds"] + "_" + form["CardId"];
+                    draft["OptionalCardIds"] = 0;
+                    cards[(cards.Count + 1).ToString()] = new JsonObject { ["CardId"] = form["CardId"], ["NewSkill"] = "" };
+                    return Ok(0);
+            }
         }
     }
 }
