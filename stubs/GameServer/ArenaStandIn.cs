@@ -152,7 +152,7 @@ namespace GameServerStandIns
                     if (!Spend(Info(player), "Cash", Number(skills["Cash"])))
                         return Fail("Not enough gems.");
                     string[] offered = skills["Skills"].ToString().Split('_');
-                    skills["Skills"] = string.Join("_", offered.Select(id => (Number(id) % 16 + 101).ToString()));
+                    skills["Skills"] = string.Join("_", offered.Select(id => (Number(id) + 1).ToString()));
                     return Ok(skills.DeepClone());
                 case "SaveCardGroup":
                     group["UserCardIds"] = form["UserCardIds"];

@@ -241,5 +241,47 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void ArenaKingSetsACardsSkillOnceConfiguresRunesAndDrawsAnExtraCard()
+        {
+            using (Session session = new Session())
+            {
+                string[] setSkill = { "click ArenakingConfigureCard/m_UICardPlaceMain/m_UICardPlaceElements0", "wait 1", "click CardRuneDetailsWindowPrefab/obj_buttonGrid/obj_buttons6", "wait 1" };
+                session.Open();
+                session.Send(Login);
+                session.Send("click MainInterface/btn_compete", "wait 2", "click ArenakingArenaHall/btn_group", "wait 2");
+                string output = session.Send(setSkill.Concat(new[] { "click ArenakingSetSkill/btn_refresh", "show" }).ToArray());
+                Assert.Equal("Slash I", Session.Label(output, "ArenakingSetSkill/m_skillEle0/m_strName"));
+                Assert.Equal("Three new skills for 20 gems? You hold 100 gems.", Session.Label(output, "AgreeCancelBoxPrefab/info"));
+
+                output = session.Send("click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show", "click ArenakingSetSkill/m_skillEle1", "click ArenakingSetSkill/btn_save", "wait 1", "show");
+                Assert.Equal("Fireball II", Session.Label(output, "ArenakingSetSkill/m_skillEle1/m_strName"));
+                Assert.Equal("ArenakingConfigureCard", Session.TopWindow(output));
+                Assert.Equal("109", session.Form("SelectNewSkill")["Skill"]);
+
+                output = session.Send(setSkill.Concat(new[] { "click ArenakingSetSkill/m_skillEle0", "click ArenakingSetSkill/btn_save", "wait 1", "show" }).ToArray());
+                Assert.Equal("ArenakingSetSkill", Session.TopWindow(output));
+                Assert.Contains("ArenakingSetSkill/m_skillEle1/m_objSelect", output);
+                Assert.Equal(1, session.Ops.Count(op => op == "SelectNewSkill"));
+
+                output = session.Send("click ArenakingSetSkill/btn_back", "click ArenakingConfigureCard/btn_runes", "click ArenakingConfigureCard/loopPanel/m_parentCardLoop/CardElement_0",
+                    "click ArenakingConfigureCard/btn_save", "wait 2", "show");
+                Assert.Equal("2", session.Form("SaveCardGroup")["RuneIds"]);
+                Assert.Equal("Spring Water", Session.Label(output, "ArenakingArenaHall/m_UIRuneMain/m_UIRuneGroupElements0/m_transParent/RuneHead(Clone)/label_name"));
+
+                output = session.Send("click ArenakingArenaHall/btn_get_card", "wait 2", "click ArenakingGetCard/btn_get_card", "wait 2", "click ArenakingGetCard/offer/m_animationCards1/btn_pick", "wait 2",
+                    "click ArenakingGetCard/btn_rule", "wait 1", "show");
+                Assert.Equal("6", session.Form("SelectCard")["CardId"]);
+                Assert.Equal("Grove Healer", Session.Label(output, "ArenakingGetCard/heads/95_6/CardHead(Clone)/label_name"));
+                Assert.Equal("Deck: 5/11 cards", Session.Label(output, "ArenakingGetCard/m_CardGroup"));
+                Assert.Equal("Extra cards left: 1", Session.Label(output, "ArenakingGetCard/m_GetCardNum"));
+                Assert.Equal("Runes: Stone Skin,Spring Water", Session.Label(output, "RuleMsgBox/m_labelRune"));
+
+                output = session.Send("click RuleMsgBox/btn_close", "click ArenakingGetCard/btn_runes", "wait 1", "show");
+                Assert.Equal("Stone Skin", Session.Label(output, "ArenakingRunes/loopPanel/m_parentGrid/CardElement_0/RuneMiddle(Clone)/label_name"));
+                session.Close();
+            }
+        }
     }
 }
