@@ -1,4 +1,4 @@
-// Part of the game-server stand-in (not rebuilt): the arena area's operations that change a player's values (rank fights and their purchase, cooldowns, tournament sign-up, season point awards), and a test's own settings (level, month card, thieves found).
+// Part of the game-server stand-in (not rebuilt): the arena area's operations that change a player's values (rank fights and their purchase, cooldowns, tournament sign-up and deck, rank season decks, arena-king skills, deck and extra cards, season point awards), and a test's own settings (level, month card, thieves found, the arena king's schedule).
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -9,6 +9,7 @@ namespace GameServerStandIns
     {
         readonly Dictionary<string, Dictionary<string, string>> m_dictUserInfo = new Dictionary<string, Dictionary<string, string>>();
         readonly HashSet<string> m_setThiefFinders = new HashSet<string>();
+        readonly Dictionary<string, string> m_dictArenaKingSchedules = new Dictionary<string, string>();
 
         /// <summary>A test's own call: the account of this name plays at this level from its next user info on.</summary>
         public void SetLevel(string userName, int level)
@@ -28,6 +29,15 @@ namespace GameServerStandIns
             lock (m_objLock)
             {
                 m_setThiefFinders.Add(userName);
+            }
+        }
+
+        /// <summary>A test's own call: the arena king's season of this account is at this schedule ("2": its rules before the start).</summary>
+        public void SetArenaKingSchedule(string userName, string schedule)
+        {
+            lock (m_objLock)
+            {
+                m_dictArenaKingSchedules[userName] = schedule;
             }
         }
 
@@ -54,6 +64,8 @@ namespace GameServerStandIns
                 foreach (KeyValuePair<string, string> kv in values)
                     Info(player)[kv.Key] = kv.Value;
             }
+            if (folder == "arenaking" && op == "EnterGame" && m_dictArenaKingSchedules.TryGetValue(account.UserName, out string schedule))
+                Own(player, "arenaking/EnterGame")["data"]["Schedule"] = schedule;
             if (folder == "arena" && op == "GetThieves" && m_setThiefFinders.Contains(account.UserName))
                 return Load("arena/GetThieves_found").ToJsonString();
             if (folder == "arena" && (op == "RankFight" || op == "BuyRankTime"))

@@ -243,7 +243,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ArenaKingSetsACardsSkillOnceConfiguresRunesAndDrawsAnExtraCard()
+        public void ArenaKingSetsACardsSkillOnceConfiguresRunesDrawsAnExtraCardAndShowsItsRules()
         {
             using (Session session = new Session())
             {
@@ -280,6 +280,14 @@ namespace Program.Tests
 
                 output = session.Send("click RuleMsgBox/btn_close", "click ArenakingGetCard/btn_runes", "wait 1", "show");
                 Assert.Equal("Stone Skin", Session.Label(output, "ArenakingRunes/loopPanel/m_parentGrid/CardElement_0/RuneMiddle(Clone)/label_name"));
+
+                session.Server.SetArenaKingSchedule("alice", "2");
+                output = session.Send("click ArenakingRunes/btn_back", "click ArenakingGetCard/btn_back", "click ArenakingArenaHall/btn_back", "wait 1", "click MainInterface/btn_compete", "wait 2",
+                    "show", "click ArenakingRule/btn_create_group", "wait 2", "show");
+                Assert.Equal("Draft your deck before the season starts.", Session.Label(output, "ArenakingRule/m_labelHine2"));
+                Assert.Equal("Deck cost up to 100", Session.Label(output, "ArenakingRule/m_labelCost"));
+                Assert.Equal("ArenakingGetCard", Session.TopWindow(output));
+                Assert.Equal("Draft your deck: pick one card of three each time.", Session.Label(output, "ArenakingGetCard/m_LabelTopTxt"));
                 session.Close();
             }
         }
