@@ -204,5 +204,92 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void TournamentDeckIsDealtAgainSetWithItsPrizeCardAndTheSeasonDeckSaved()
+        {
+            using (Session session = new Session())
+            {
+                const string Loop = "SetCardInterface/loopPanel/m_parentCardLoop/CardElement_";
+                session.Server.SetLevel("alice", 15);
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_arena", "wait 1", "click Arena/btn_melee", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1",
+                    "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click ChangeCardsInterface/btn_change", "show", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("A new deal of cards: 3 left, 20 coins each.", Session.Label(output, "AgreeCancelBoxPrefab/info"));
+                Assert.Equal("1", session.Form("ResetCardGroupAll")["type"]);
+                Assert.Equal("Marsh Lizard", Session.Label(output, "ChangeCardsInterface/m_UIGrid/m_StoreCard(Clone)/m_labelName"));
+
+                output = session.Send(new[] { "click ChangeCardsInterface/btn_return", "wait 1" }.Concat(Enumerable.Range(0, 7).Select(i => "click " + Loop + i)).Concat(new[] { "click SetCardInterface/btn_join", "show" }).ToArray());
+                Assert.Equal("Choose the prize card of your deck first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("SetCardGroup", session.Ops);
+
+                output = session.Send("click AlphaBoxPrefab", "click SetCardInterface/btn_set_prize", "click SetCardInterface/m_objSelectCards/m_objCards3", "click SetCardInterface/btn_join", "wait 1", "show");
+                Assert.Equal("TournamentCardGroupInterface", Session.TopWindow(output));
+                Assert.Equal("Your tournament deck is set.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal(6, session.Form("SetCardGroup")["OtherCardId"].Split('_').Length);
+                Assert.Equal("3600", Session.Label(output, "TournamentCardGroupInterface/m_labelCardsATK"));
+
+                output = session.Send("click AlphaBoxPrefab", "click TournamentCardGroupInterface/btn_back", "click MainInterface/btn_rank_season", "wait 1", "click RankBattleSeason/btn_group", "wait 1",
+                    "click RankBattleSeasonCardGroup/btn_team2", "click RankBattleSeasonCardGroup/m_IsOnAtk", "wait 1", "click RankBattleSeasonCardGroup/btn_edit_cards", "wait 2",
+                    "click CardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0", "click CardsRunesSet/btn_save", "wait 2", "show");
+                Assert.Equal("RankBattleSeasonCardGroup", Session.TopWindow(output));
+                Assert.Equal("2", session.Form("SetUserGroup")["DefaultAtk"]);
+                Assert.Equal("2", session.Form("EditUserAtkGroup")["GroupId"]);
+                Assert.Equal("1006", session.Form("EditUserAtkGroup")["Cards"]);
+                Assert.Equal("Storm Hawk", Session.Label(output, "RankBattleSeasonCardGroup/m_UICardGroupMain/m_UICardGroupElements0/m_transCardParent/CardSmall(Clone)/label_name"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void ArenaKingSetsACardsSkillOnceConfiguresRunesDrawsAnExtraCardAndShowsItsRules()
+        {
+            using (Session session = new Session())
+            {
+                string[] setSkill = { "click ArenakingConfigureCard/m_UICardPlaceMain/m_UICardPlaceElements0", "wait 1", "click CardRuneDetailsWindowPrefab/obj_buttonGrid/obj_buttons6", "wait 1" };
+                session.Open();
+                session.Send(Login);
+                session.Send("click MainInterface/btn_compete", "wait 2", "click ArenakingArenaHall/btn_group", "wait 2");
+                string output = session.Send(setSkill.Concat(new[] { "click ArenakingSetSkill/btn_refresh", "show" }).ToArray());
+                Assert.Equal("Slash I", Session.Label(output, "ArenakingSetSkill/m_skillEle0/m_strName"));
+                Assert.Equal("Three new skills for 20 gems? You hold 100 gems.", Session.Label(output, "AgreeCancelBoxPrefab/info"));
+
+                output = session.Send("click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show", "click ArenakingSetSkill/m_skillEle1", "click ArenakingSetSkill/btn_save", "wait 1", "show");
+                Assert.Equal("Fireball II", Session.Label(output, "ArenakingSetSkill/m_skillEle1/m_strName"));
+                Assert.Equal("ArenakingConfigureCard", Session.TopWindow(output));
+                Assert.Equal("109", session.Form("SelectNewSkill")["Skill"]);
+
+                output = session.Send(setSkill.Concat(new[] { "click ArenakingSetSkill/m_skillEle0", "click ArenakingSetSkill/btn_save", "wait 1", "show" }).ToArray());
+                Assert.Equal("ArenakingSetSkill", Session.TopWindow(output));
+                Assert.Contains("ArenakingSetSkill/m_skillEle1/m_objSelect", output);
+                Assert.Equal(1, session.Ops.Count(op => op == "SelectNewSkill"));
+
+                output = session.Send("click ArenakingSetSkill/btn_back", "click ArenakingConfigureCard/btn_runes", "click ArenakingConfigureCard/loopPanel/m_parentCardLoop/CardElement_0",
+                    "click ArenakingConfigureCard/btn_save", "wait 2", "show");
+                Assert.Equal("2", session.Form("SaveCardGroup")["RuneIds"]);
+                Assert.Equal("Spring Water", Session.Label(output, "ArenakingArenaHall/m_UIRuneMain/m_UIRuneGroupElements0/m_transParent/RuneHead(Clone)/label_name"));
+
+                output = session.Send("click ArenakingArenaHall/btn_get_card", "wait 2", "click ArenakingGetCard/btn_get_card", "wait 2", "click ArenakingGetCard/offer/m_animationCards1/btn_pick", "wait 2",
+                    "click ArenakingGetCard/btn_rule", "wait 1", "show");
+                Assert.Equal("6", session.Form("SelectCard")["CardId"]);
+                Assert.Equal("Grove Healer", Session.Label(output, "ArenakingGetCard/heads/95_6/CardHead(Clone)/label_name"));
+                Assert.Equal("Deck: 5/11 cards", Session.Label(output, "ArenakingGetCard/m_CardGroup"));
+                Assert.Equal("Extra cards left: 1", Session.Label(output, "ArenakingGetCard/m_GetCardNum"));
+                Assert.Equal("Runes: Stone Skin,Spring Water", Session.Label(output, "RuleMsgBox/m_labelRune"));
+
+                output = session.Send("click RuleMsgBox/btn_close", "click ArenakingGetCard/btn_runes", "wait 1", "show");
+                Assert.Equal("Stone Skin", Session.Label(output, "ArenakingRunes/loopPanel/m_parentGrid/CardElement_0/RuneMiddle(Clone)/label_name"));
+
+                session.Server.SetArenaKingSchedule("alice", "2");
+                output = session.Send("click ArenakingRunes/btn_back", "click ArenakingGetCard/btn_back", "click ArenakingArenaHall/btn_back", "wait 1", "click MainInterface/btn_compete", "wait 2",
+                    "show", "click ArenakingRule/btn_create_group", "wait 2", "show");
+                Assert.Equal("Draft your deck before the season starts.", Session.Label(output, "ArenakingRule/m_labelHine2"));
+                Assert.Equal("Deck cost up to 100", Session.Label(output, "ArenakingRule/m_labelCost"));
+                Assert.Equal("ArenakingGetCard", Session.TopWindow(output));
+                Assert.Equal("Draft your deck: pick one card of three each time.", Session.Label(output, "ArenakingGetCard/m_LabelTopTxt"));
+                session.Close();
+            }
+        }
     }
 }
