@@ -25,6 +25,12 @@ namespace GameServerStandIns
                     return Strengthen(player, form, op);
                 case "prop/ConsumeUserPropByType":
                     return ConsumeProp(player, form);
+                case "contractScreen/":
+                    return Load("contractScreen/Screen").ToJsonString();
+                case "contract/SelectCard":
+                    return Ok(new JsonObject { ["Cards"] = new JsonArray(ContractCards(player).Select(c => (JsonNode)new JsonObject { ["UserCardId"] = (string)c["UserCardId"] }).ToArray()) });
+                case "contract/Advance":
+                    return ContractAdvance(player, form);
             }
             return null;
         }
@@ -60,7 +66,8 @@ namespace GameServerStandIns
                 JsonObject card = UserCard(player, id);
                 if (card == null)
                     return Fail("No such card");
-                cost += int.Parse((string)BaseCard((string)card["CardId"])["Cost"]);
+                if ((string)BaseCard((string)card["CardId"])["IsContract"] == "0")
+                    cost += int.Parse((string)BaseCard((string)card["CardId"])["Cost"]);
                 cards.Add(card.DeepClone());
             }
             if (cost > int.Parse((string)Info(player)["LeaderShip"]))
@@ -136,6 +143,40 @@ namespace GameServerStandIns
                 }
             }
             return Ok(new JsonObject { ["Award"] = award });
+        }
+
+        /// <summary>A test's own call: the logged-in player of this account gets a card of this kind (a contract card with its contract condition).</summary>
+        public void GiveCard(string userName, string cardId, string contractCondition)
+        {
+            lock (m_objLock)
+            {
+                JsonArray cards = Own(m_dictPlayers[m_dictAccounts[userName].Uid], "card/GetUserCards")["data"]["Cards"].AsArray();
+                var card = (JsonObject)cards[0].DeepClone();
+                card["UserCardId"] = (1001 + cards.Count).ToString();
+                card["CardId"] = cardId;
+                card["Level"] = "0";
+                card["Exp"] = "0";
+                card["ContractCondition"] = contractCondition;
+                cards.Add(card);
+            }
+        }
+
+        IEnumerable<JsonObject> ContractCards(Player player)
+        {
+            return Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().OfType<JsonObject>().Where(c => (string)BaseCard((string)c["CardId"])["IsContract"] != "0");
+        }
+
+        /// <summary>Advances a contract card for the coins of contract/Default: it gets its new skill (SkillNew).</summary>
+        string ContractAdvance(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("UserCardId", out string id);
+            JsonObject card = ContractCards(player).FirstOrDefault(c => (string)c["UserCardId"] == id);
+            if (card == null)
+                return Fail("No such contract card");
+            if (!Spend(Info(player), "Coins", int.Parse((string)Load("contract/Default")["data"]["evolution"][0]["ConsumeValue"])))
+                return Fail("Not enough coins");
+            card["SkillNew"] = "104";
+            return Ok(new JsonObject { ["SkillNew"] = "104" });
         }
     }
 }

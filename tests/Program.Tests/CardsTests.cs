@@ -170,5 +170,64 @@ namespace Program.Tests
                 session.Close();
             }
         }
+        [Fact]
+        public void ContractSlotTakesAContractCardTheConditionButtonsFilterTheListAndTheDeckIsSaved()
+        {
+            using (Session session = new Session())
+            {
+                const string Condition = "ContractSet/m_interfaceCondition/m_grid/m_conditionInterface(Clone)/m_grid/condition_btn(Clone)";
+                const string ContractLoop = "ContractSet/loopPanel/m_parentCardLoop/CardElement_0";
+                // One contract slot opens at level 10 (ConCardLimit); the contract card's condition is skill 501 ("First strike").
+                session.Server.SetLevel("alice", 10);
+                session.Open();
+                session.Send(Login());
+                session.Server.GiveCard("alice", "11", "501");
+                string output = session.Send("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_contract", "wait 2",
+                    "click ContractInterface/btn_set_contract", "wait 2", "click ContractSet/btn_condition", "wait 1", "show");
+                Assert.Equal("Oath Seraph", Session.Label(output, ContractLoop + "/CardMiddle(Clone)/label_name"));
+                Assert.Contains(Condition + "/btnText: label \"[6ddbff]First strike\"", output);
+                Assert.Contains(Condition + "/btnText: label \"[a6a6a6]Last stand\"", output);
+
+                // Unchoosing the only owned condition leaves no contract card; a condition no card has stays disabled.
+                output = session.Send("click " + Condition + "#1", "click " + Condition + "#0", "click ContractSet/m_interfaceCondition/btn_confirm", "wait 1", "show");
+                Assert.DoesNotContain(ContractLoop, output);
+                output = session.Send("click ContractSet/btn_condition", "wait 1", "show");
+                Assert.Contains(Condition + "/btnText: label \"[79bcd2]First strike\"", output);
+                Assert.Contains(Condition + "/btnText: label \"[a6a6a6]Last stand\"", output);
+                output = session.Send("click " + Condition + "#0", "click ContractSet/m_interfaceCondition/btn_confirm", "wait 1", "click " + ContractLoop, "show");
+                Assert.Equal("Oath Seraph", Session.Label(output, "ContractSet/m_UContractElements0/m_transCardParent/CardSmall(Clone)/label_name"));
+
+                output = session.Send("click ContractSet/btn_save", "wait 2", "show");
+                Assert.Equal("1001_1002_1003_1007", session.Form("SetCardGroup")["Cards"]);
+                Assert.Equal("ContractInterface", Session.TopWindow(output));
+                Assert.Equal("Oath Seraph", Session.Label(output, "ContractInterface/m_UContractElements0/m_transCardParent/CardSmall(Clone)/label_name"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void StrengthenRoomAdvancesAContractCardAndAsksForOneFirst()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login());
+                session.Server.GiveCard("alice", "11", "501");
+                string output = session.Send("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_contract", "wait 2",
+                    "click ContractCard/m_objBtnJinjie", "wait 1", "show");
+                Assert.Equal("ContractCard", Session.TopWindow(output));
+                Assert.Equal("Choose the contract card to advance first.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click ContractCard/m_objChild_jinjie/btn_select_card", "wait 2",
+                    "click SelectConstract/list/loopPanel/m_parentGrid/CardElement_0", "click SelectConstract/btn_ok", "wait 2", "show");
+                Assert.Equal("/1000", Session.Label(output, "ContractCard/m_labNeedCoins"));
+                output = session.Send("click ContractCard/m_objBtnJinjie", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Equal("1007", session.Form("Advance")["UserCardId"]);
+                Assert.Equal("StrengthenResult", Session.TopWindow(output));
+                Assert.Equal("Slash II", Session.Label(output, "StrengthenResult/m_ParentObj/m_ContractObj(Clone)/m_labelSkilE2"));
+                Assert.Equal("4000", Session.Label(output, "ContractCard/m_labelGold"));
+                session.Close();
+            }
+        }
     }
 }
