@@ -138,17 +138,16 @@ public class StrengthenRuneObj : MonoBehaviour
             if (m_uisprExpRed != null)
             {
                 // Progress is exp beyond ExpArray[level2] over the width of the
-                // ExpArray[level2-1]..ExpArray[level2] step. For example, ExpArray {0,100,300},
-                // level2 2 and exp 350 give (350-300)/(300-100) = 0.25. At level2 0, index -1
-                // throws.
-                float fAmount = (exp - rd.ExpArray[level2]) * 1.0f / (rd.ExpArray[nLevel2] - rd.ExpArray[nLevel2 - 1]);
+                // ExpArray[level2]..ExpArray[level2+1] step, as the strengthen window shows it. For
+                // example, ExpArray {0,100,300}, level2 1 and exp 150 give (150-100)/(300-100) = 0.25.
+                float fAmount = (exp - rd.ExpArray[level2]) * 1.0f / (rd.ExpArray[nLevel2 + 1] - rd.ExpArray[nLevel2]);
                 m_uisprExpRed.fillAmount = fAmount;
             }
                 
             //经验 num
             if (m_labeExpNum != null)
             {
-                m_labeExpNum.text = (exp - rd.ExpArray[level2]).ToString() + "/" + (rd.ExpArray[nLevel2] - rd.ExpArray[nLevel2 - 1]).ToString();
+                m_labeExpNum.text = (exp - rd.ExpArray[level2]).ToString() + "/" + (rd.ExpArray[nLevel2 + 1] - rd.ExpArray[nLevel2]).ToString();
             }
         }
     }

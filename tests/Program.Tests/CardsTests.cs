@@ -229,5 +229,37 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void StrengthenRoomEnhancesADeckRuneWithAnotherRune()
+        {
+            using (Session session = new Session())
+            {
+                const string Select = "SelectBase/list/loopPanel/m_parentGrid/";
+                const string Result = "StrengthenResult/m_ParentObj/m_StrengthenRuneObj(Clone)/";
+                // The rune picker offers the deck's runes (its checkbox starts on them): at level 6 the deck's first rune slot opens.
+                session.Server.SetLevel("alice", 6);
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2",
+                    "click CardsRunesSet/m_EidtorRunesdBtn", "wait 2", "click " + Loop + "CardElement_0", "click CardsRunesSet/btn_save", "wait 2",
+                    "click CardGroup/btn_back", "wait 1", "click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_rune_strengthen", "wait 2",
+                    "click CardRuneMsg/btn_strengthen", "wait 1", "show"));
+                Assert.Equal("2003", session.Form("SetCardGroup")["Runes"]);
+                Assert.Equal("Choose the card or rune to strengthen first.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click CardRuneMsg/btn_select_card", "wait 2", "show");
+                Assert.Equal("Gale Blade", Session.Label(output, Select + "CardElement_0/RuneMiddle(Clone)/label_name"));
+                Assert.DoesNotContain(Select + "CardElement_1", output);
+                output = session.Send("click " + Select + "CardElement_0", "click SelectBase/btn_ok", "wait 1", "click CardRuneMsg/btn_select_material", "wait 2", "show");
+                Assert.Equal("Spring Water", Session.Label(output, Select + "CardElement_0/RuneMiddle(Clone)/label_name"));
+                output = session.Send("click " + Select + "CardElement_0", "click SelectBase/btn_ok", "wait 1", "click CardRuneMsg/btn_strengthen", "wait 3", "show");
+                Assert.Equal("2003", session.Form("Rune")["UserRuneId1"]);
+                Assert.Equal("2002", session.Form("Rune")["UserRuneId2"]);
+                Assert.Equal("StrengthenResult", Session.TopWindow(output));
+                Assert.Equal("60", Session.Label(output, Result + "m_labelExp"));
+                Assert.Equal("60/300", Session.Label(output, Result + "m_labeExpNum"));
+                session.Close();
+            }
+        }
     }
 }
