@@ -31,6 +31,10 @@ namespace GameServerStandIns
                     return Ok(new JsonObject { ["Cards"] = new JsonArray(ContractCards(player).Select(c => (JsonNode)new JsonObject { ["UserCardId"] = (string)c["UserCardId"] }).ToArray()) });
                 case "contract/Advance":
                     return ContractAdvance(player, form);
+                case "evolution/":
+                case "evolution/Wash":
+                case "evolution/SetSkill":
+                    return Evolve(player, form, op);
             }
             return null;
         }
@@ -145,8 +149,8 @@ namespace GameServerStandIns
             return Ok(new JsonObject { ["Award"] = award });
         }
 
-        /// <summary>A test's own call: the logged-in player of this account gets a card of this kind (a contract card with its contract condition).</summary>
-        public void GiveCard(string userName, string cardId, string contractCondition)
+        /// <summary>A test's own call: the logged-in player of this account gets a card of this kind at this level (a contract card with its contract condition).</summary>
+        public void GiveCard(string userName, string cardId, int level, string contractCondition = "0")
         {
             lock (m_objLock)
             {
@@ -154,8 +158,8 @@ namespace GameServerStandIns
                 var card = (JsonObject)cards[0].DeepClone();
                 card["UserCardId"] = (1001 + cards.Count).ToString();
                 card["CardId"] = cardId;
-                card["Level"] = "0";
-                card["Exp"] = "0";
+                card["Level"] = level.ToString();
+                card["Exp"] = BaseCard(cardId)["ExpArray"][level].ToString();
                 card["ContractCondition"] = contractCondition;
                 cards.Add(card);
             }
@@ -176,7 +180,52 @@ namespace GameServerStandIns
             if (!Spend(Info(player), "Coins", int.Parse((string)Load("contract/Default")["data"]["evolution"][0]["ConsumeValue"])))
                 return Fail("Not enough coins");
             card["SkillNew"] = "104";
+            SyncGroups(player, card);
             return Ok(new JsonObject { ["SkillNew"] = "104" });
+        }
+
+        /// <summary>
+        /// Evolves (evolution.php), washes or sets the skill of a card with a material card of its kind, which is used
+        /// up: evolving marks it evolved, a wash counts one more wash; the new skill is the preview's (evolve), the next
+        /// one (wash) or the chosen one. Evolve and wash cost the preview's coins, setting a skill the setting's gems.
+        /// </summary>
+        string Evolve(Player player, Dictionary<string, string> form, string op)
+        {
+            form.TryGetValue("UserCardId1", out string id);
+            form.TryGetValue("UserCardId2", out string materialId);
+            JsonObject card = UserCard(player, id);
+            JsonObject material = UserCard(player, materialId);
+            if (card == null || material == null || id == materialId || (string)material["CardId"] != (string)card["CardId"])
+                return Fail("Choose a card and a material card of its kind");
+            JsonNode preview = Load("evolution/Preview")["data"];
+            bool setSkill = op == "SetSkill";
+            if (!Spend(Info(player), setSkill ? "Cash" : "Coins", Number(setSkill ? Load("evolution/GetSetSkillSetting")["data"]["RefreshCash"] : preview["Coins"])))
+                return Fail(setSkill ? "Not enough gems" : "Not enough coins");
+            Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Remove(material);
+            string skill = setSkill ? form.GetValueOrDefault("SkillId", "") : (string)preview["SkillNew"];
+            if (op == "Wash")
+            {
+                skill = (Number(preview["SkillNew"]) + 2).ToString();
+                Add(card, "WashTime", 1);
+            }
+            card["Evolution"] = "1";
+            card["SkillNew"] = skill;
+            SyncGroups(player, card);
+            return Ok(new JsonObject { ["Coins"] = setSkill ? "0" : (string)preview["Coins"], ["SkillNew"] = skill, ["SkillLevel"] = (string)preview["SkillLevel"] });
+        }
+
+        /// <summary>The decks hold copies of their cards: a changed card is copied into them again.</summary>
+        void SyncGroups(Player player, JsonObject card)
+        {
+            foreach (JsonObject group in Own(player, "card/GetCardGroup")["data"]["Groups"].AsArray().OfType<JsonObject>())
+            {
+                JsonArray cards = group["Cards"].AsArray();
+                for (int i = 0; i < cards.Count; i++)
+                {
+                    if ((string)cards[i]["UserCardId"] == (string)card["UserCardId"])
+                        cards[i] = card.DeepClone();
+                }
+            }
         }
     }
 }

@@ -181,7 +181,7 @@ namespace Program.Tests
                 session.Server.SetLevel("alice", 10);
                 session.Open();
                 session.Send(Login());
-                session.Server.GiveCard("alice", "11", "501");
+                session.Server.GiveCard("alice", "11", 0, "501");
                 string output = session.Send("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_contract", "wait 2",
                     "click ContractInterface/btn_set_contract", "wait 2", "click ContractSet/btn_condition", "wait 1", "show");
                 Assert.Equal("Oath Seraph", Session.Label(output, ContractLoop + "/CardMiddle(Clone)/label_name"));
@@ -212,7 +212,7 @@ namespace Program.Tests
             {
                 session.Open();
                 session.Send(Login());
-                session.Server.GiveCard("alice", "11", "501");
+                session.Server.GiveCard("alice", "11", 0, "501");
                 string output = session.Send("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_contract", "wait 2",
                     "click ContractCard/m_objBtnJinjie", "wait 1", "show");
                 Assert.Equal("ContractCard", Session.TopWindow(output));
@@ -258,6 +258,51 @@ namespace Program.Tests
                 Assert.Equal("StrengthenResult", Session.TopWindow(output));
                 Assert.Equal("60", Session.Label(output, Result + "m_labelExp"));
                 Assert.Equal("60/300", Session.Label(output, Result + "m_labeExpNum"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void StrengthenRoomEvolvesWashesAndSetsTheSkillOfAMaxLevelDeckCard()
+        {
+            using (Session session = new Session())
+            {
+                const string Panel = "CardEvolutionWash/m_objJinHua/";
+                const string Select = "SelectBase/list/loopPanel/m_parentGrid/CardElement_0";
+                string[] pick = { "click " + Select, "click SelectBase/btn_ok" };
+                session.Open();
+                session.Send(Login());
+                // Two Iron Knights at the max level 10 (the target and the evolve material) and two at level 0 (wash materials).
+                session.Server.GiveCard("alice", "1", 10);
+                session.Server.GiveCard("alice", "1", 10);
+                session.Server.GiveCard("alice", "1", 0);
+                session.Server.GiveCard("alice", "1", 0);
+                // The target picker offers the deck's cards: a level-10 Iron Knight goes in for Marsh Lizard.
+                session.Send("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2", "click " + Loop + "CardElement_7",
+                    "click " + Loop + "CardElement_3", "click CardsRunesSet/btn_save", "wait 2", "click CardGroup/btn_back", "wait 1");
+                string output = session.Send("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/m_buttonEvolution", "wait 2",
+                    "click CardEvolutionWash/m_btnJinHua", "wait 1", "click " + Panel + "btn_evolution", "wait 1", "show");
+                Assert.Equal("Choose the card first.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send(LoginTests.Script(new[] { "click AlphaBoxPrefab", "click " + Panel + "btn_select_card", "wait 2" }, pick,
+                    new[] { "wait 1", "click " + Panel + "btn_select_material", "wait 2" }, pick, new[] { "wait 2", "click " + Panel + "btn_evolution", "wait 3", "show" }));
+                Assert.Equal("1008", session.Form("")["UserCardId2"]);
+                Assert.Equal("Fireball I", Session.Label(output, "StrengthenResult/m_ParentObj/m_EvolutionObj(Clone)/m_labelSkilE2"));
+
+                output = session.Send(LoginTests.Script(new[] { "click StrengthenResult/btn_back", "wait 1", "click CardEvolutionWash/m_btnXiLian", "wait 1", "click " + Panel + "btn_select_card", "wait 2" }, pick,
+                    new[] { "wait 1", "click " + Panel + "btn_select_material", "wait 2" }, pick, new[] { "wait 2", "click " + Panel + "btn_wash", "wait 3", "show" }));
+                Assert.Equal("1007", session.Form("Wash")["UserCardId1"]);
+                Assert.Equal("Fireball I", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilEl"));
+                Assert.Equal("Frost Bolt", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
+
+                // After one wash (GetSetSkillSetting's WashTime) the player chooses the skill in StrengthenSetSkill.
+                output = session.Send(LoginTests.Script(new[] { "click StrengthenResult/btn_back", "wait 1", "click " + Panel + "btn_select_material", "wait 2" }, pick,
+                    new[] { "wait 2", "click " + Panel + "btn_canSelectSkills", "wait 2", "show" }));
+                Assert.Equal("Rally", Session.Label(output, "StrengthenSetSkill/m_skillEle1/m_strName"));
+                output = session.Send("click StrengthenSetSkill/m_skillEle1", "click StrengthenSetSkill/btn_save", "wait 3", "show");
+                Assert.Equal("113", session.Form("SetSkill")["SkillId"]);
+                Assert.Equal("StrengthenResult", Session.TopWindow(output));
+                Assert.Equal("Rally", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
                 session.Close();
             }
         }
