@@ -35,6 +35,16 @@ namespace GameServerStandIns
                 case "evolution/Wash":
                 case "evolution/SetSkill":
                     return Evolve(player, form, op);
+                case "superwash/Default":
+                case "SeniorWash/Default":
+                    JsonObject wash = Load(folder + "/" + op);
+                    wash["data"]["Coins"] = (string)Info(player)["Coins"];
+                    wash["data"]["Cash"] = (string)Info(player)["Cash"];
+                    return wash.ToJsonString();
+                case "superwash/SelectCard":
+                    return Ok(new JsonObject { ["Cards"] = new JsonArray(Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Select(c => (JsonNode)new JsonObject { ["UserCardId"] = (string)c["UserCardId"] }).ToArray()) });
+                case "superwash/Wash":
+                    return SuperWash(player, form);
             }
             return null;
         }
@@ -226,6 +236,21 @@ namespace GameServerStandIns
                         cards[i] = card.DeepClone();
                 }
             }
+        }
+
+        /// <summary>Super-washes a card for the coins of superwash/WashCost: a new skill, one more super wash; coins and gems of the answer.</summary>
+        string SuperWash(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("UserCardId", out string id);
+            JsonObject card = UserCard(player, id);
+            if (card == null)
+                return Fail("No such card");
+            if (!Spend(Info(player), "Coins", Number(Load("superwash/WashCost")["data"]["Coins"])))
+                return Fail("Not enough coins");
+            card["SkillNew"] = "115";
+            Add(card, "SuperWashTime", 1);
+            SyncGroups(player, card);
+            return Ok(new JsonObject { ["SkillNew"] = "115", ["Coins"] = (string)Info(player)["Coins"], ["Cash"] = (string)Info(player)["Cash"] });
         }
     }
 }

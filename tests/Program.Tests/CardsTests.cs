@@ -306,5 +306,59 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void GrowthWindowSwitchesBetweenItsEnhanceEvolveWashAndSuperClearPanels()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/m_buttonEvolution", "wait 2", "show"));
+                Assert.Equal("CardEvolutionWash", Session.TopWindow(output));
+                Assert.Contains("CardEvolutionWash/m_objQiangHua\n", output.Replace("\r", ""));
+                Assert.Contains("CardEvolutionWash/m_btn_Arr0\n", output.Replace("\r", ""));
+                Assert.DoesNotContain("CardEvolutionWash/m_objJinHua", output);
+
+                output = session.Send("click CardEvolutionWash/m_btnJinHua", "wait 1", "show");
+                Assert.Contains("CardEvolutionWash/m_objJinHua/btn_evolution", output);
+                Assert.DoesNotContain("CardEvolutionWash/m_objQiangHua", output);
+                Assert.Contains("getcolor", session.Ops);
+                output = session.Send("click CardEvolutionWash/m_btnXiLian", "wait 1", "show");
+                Assert.Contains("CardEvolutionWash/m_objJinHua/btn_wash", output);
+                Assert.DoesNotContain("CardEvolutionWash/m_objJinHua/btn_evolution", output);
+                Assert.Contains("CardEvolutionWash/m_btn_Arr2\n", output.Replace("\r", ""));
+                output = session.Send("click CardEvolutionWash/m_btnChaoxi", "wait 1", "show");
+                Assert.Equal("5000", Session.Label(output, "CardEvolutionWash/m_objChaoxi/m_labelUserGold"));
+                Assert.DoesNotContain("CardEvolutionWash/m_objJinHua", output);
+                output = session.Send("click CardEvolutionWash/m_btnQiangHua", "wait 1", "show");
+                Assert.Contains("CardEvolutionWash/m_objQiangHua\n", output.Replace("\r", ""));
+                Assert.DoesNotContain("CardEvolutionWash/m_objChaoxi", output);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void SuperClearWashesAChosenCardAndStaysShutWithoutOne()
+        {
+            using (Session session = new Session())
+            {
+                const string Panel = "SuperClear/m_objChaoxi/";
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_super_clear", "wait 2",
+                    "click SuperClear/m_btnChaoxi", "wait 1", "click " + Panel + "m_pobjButtonClearon", "wait 1", "show"));
+                Assert.Equal("SuperClear", Session.TopWindow(output));
+                Assert.Equal("0", Session.Label(output, Panel + "m_labelGold"));
+                Assert.DoesNotContain("Wash", session.Ops);
+
+                output = session.Send("click " + Panel + "btn_select_card", "wait 2", "click SelectBase/list/loopPanel/m_parentGrid/CardElement_0", "click SelectBase/btn_ok", "wait 2", "show");
+                Assert.Equal("300", Session.Label(output, Panel + "m_labelGold"));
+                output = session.Send("click " + Panel + "m_pobjButtonClearon", "wait 3", "show");
+                Assert.Equal("1003", session.Form("Wash")["UserCardId"]);
+                Assert.Equal("StrengthenResult", Session.TopWindow(output));
+                Assert.Equal("Rebirth", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
+                Assert.Equal("4700", Session.Label(output, Panel + "m_labelUserGold"));
+                session.Close();
+            }
+        }
     }
 }
