@@ -43,6 +43,8 @@ namespace GameServerStandIns
                     return wash.ToJsonString();
                 case "superwash/SelectCard":
                     return Ok(new JsonObject { ["Cards"] = new JsonArray(Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Select(c => (JsonNode)new JsonObject { ["UserCardId"] = (string)c["UserCardId"] }).ToArray()) });
+                case "card/SaleCardRunes":
+                    return Sell(player, form);
                 case "superwash/Wash":
                     return SuperWash(player, form);
             }
@@ -251,6 +253,28 @@ namespace GameServerStandIns
             Add(card, "SuperWashTime", 1);
             SyncGroups(player, card);
             return Ok(new JsonObject { ["SkillNew"] = "115", ["Coins"] = (string)Info(player)["Coins"], ["Cash"] = (string)Info(player)["Cash"] });
+        }
+
+        /// <summary>Sells cards and runes outside the decks for their Price in coins; nothing chosen is refused.</summary>
+        string Sell(Player player, Dictionary<string, string> form)
+        {
+            string[] cardIds = form.GetValueOrDefault("Cards", "").Split('_', System.StringSplitOptions.RemoveEmptyEntries);
+            string[] runeIds = form.GetValueOrDefault("Runes", "").Split('_', System.StringSplitOptions.RemoveEmptyEntries);
+            JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
+            JsonArray runes = Own(player, "rune/GetUserRunes")["data"]["Runes"].AsArray();
+            JsonObject Rune(string id) => runes.OfType<JsonObject>().FirstOrDefault(r => (string)r["UserRuneId"] == id);
+            if (cardIds.Length + runeIds.Length == 0)
+                return Fail("Choose the cards or runes to sell");
+            if (cardIds.Any(id => UserCard(player, id) == null) || runeIds.Any(id => Rune(id) == null))
+                return Fail("No such card or rune");
+            int price = cardIds.Sum(id => Number(BaseCard((string)UserCard(player, id)["CardId"])["Price"]))
+                + runeIds.Sum(id => Number(Load("rune/GetAllRune")["data"]["Runes"].AsArray().First(r => (string)r["RuneId"] == (string)Rune(id)["RuneId"])["Price"]));
+            foreach (string id in cardIds)
+                cards.Remove(UserCard(player, id));
+            foreach (string id in runeIds)
+                runes.Remove(Rune(id));
+            Add(Info(player), "Coins", price);
+            return Ok(new JsonObject { ["Coins"] = price });
         }
     }
 }

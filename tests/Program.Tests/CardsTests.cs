@@ -360,5 +360,33 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void SellSellsAChosenCardForItsPriceAndAsksFirstForAFourStarCard()
+        {
+            using (Session session = new Session())
+            {
+                const string Panel = "SellInterface/SellInterface/";
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_sell", "wait 2",
+                    "click SellInterface/btn_sell", "wait 1", "click " + Panel + "btn_sell", "wait 2", "show"));
+                Assert.Equal("SellInterface", Session.TopWindow(output));
+                Assert.Equal("", session.Form("SaleCardRunes")["Cards"]);
+                Assert.Equal("Choose the cards or runes to sell", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                // The picker offers the cards outside the deck; Storm Hawk has four stars.
+                output = session.Send("click AlphaBoxPrefab", "click " + Panel + "btn_select_card", "wait 2", "show");
+                Assert.Equal("Storm Hawk", Session.Label(output, "SelectBase/list/loopPanel/m_parentGrid/CardElement_0/CardMiddle(Clone)/label_name"));
+                output = session.Send("click SelectBase/list/loopPanel/m_parentGrid/CardElement_0", "click SelectBase/btn_ok", "wait 2", "click " + Panel + "btn_sell", "wait 1", "show");
+                Assert.Equal("1600", Session.Label(output, Panel + "m_uilabPrice"));
+                Assert.Contains("AgreeCancelBoxPrefab/btn_sure", output);
+                Assert.Equal(1, session.Ops.Count(op => op == "SaleCardRunes"));
+                output = session.Send("click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("1006", session.Form("SaleCardRunes")["Cards"]);
+                Assert.Equal("6600", Session.Label(output, Panel + "m_uilabCoin"));
+                Assert.Equal("0", Session.Label(output, Panel + "m_uilabPrice"));
+                session.Close();
+            }
+        }
     }
 }
