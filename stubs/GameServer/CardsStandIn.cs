@@ -25,6 +25,28 @@ namespace GameServerStandIns
                     return Strengthen(player, form, op);
                 case "prop/ConsumeUserPropByType":
                     return ConsumeProp(player, form);
+                case "contractScreen/":
+                    return Load("contractScreen/Screen").ToJsonString();
+                case "contract/SelectCard":
+                    return Ok(new JsonObject { ["Cards"] = new JsonArray(ContractCards(player).Select(c => (JsonNode)new JsonObject { ["UserCardId"] = (string)c["UserCardId"] }).ToArray()) });
+                case "contract/Advance":
+                    return ContractAdvance(player, form);
+                case "evolution/":
+                case "evolution/Wash":
+                case "evolution/SetSkill":
+                    return Evolve(player, form, op);
+                case "superwash/Default":
+                case "SeniorWash/Default":
+                    JsonObject wash = Load(folder + "/" + op);
+                    wash["data"]["Coins"] = (string)Info(player)["Coins"];
+                    wash["data"]["Cash"] = (string)Info(player)["Cash"];
+                    return wash.ToJsonString();
+                case "superwash/SelectCard":
+                    return Ok(new JsonObject { ["Cards"] = new JsonArray(Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Select(c => (JsonNode)new JsonObject { ["UserCardId"] = (string)c["UserCardId"] }).ToArray()) });
+                case "card/SaleCardRunes":
+                    return Sell(player, form);
+                case "superwash/Wash":
+                    return SuperWash(player, form);
             }
             return null;
         }
@@ -60,7 +82,8 @@ namespace GameServerStandIns
                 JsonObject card = UserCard(player, id);
                 if (card == null)
                     return Fail("No such card");
-                cost += int.Parse((string)BaseCard((string)card["CardId"])["Cost"]);
+                if ((string)BaseCard((string)card["CardId"])["IsContract"] == "0")
+                    cost += int.Parse((string)BaseCard((string)card["CardId"])["Cost"]);
                 cards.Add(card.DeepClone());
             }
             if (cost > int.Parse((string)Info(player)["LeaderShip"]))
@@ -136,6 +159,122 @@ namespace GameServerStandIns
                 }
             }
             return Ok(new JsonObject { ["Award"] = award });
+        }
+
+        /// <summary>A test's own call: the logged-in player of this account gets a card of this kind at this level (a contract card with its contract condition).</summary>
+        public void GiveCard(string userName, string cardId, int level, string contractCondition = "0")
+        {
+            lock (m_objLock)
+            {
+                JsonArray cards = Own(m_dictPlayers[m_dictAccounts[userName].Uid], "card/GetUserCards")["data"]["Cards"].AsArray();
+                var card = (JsonObject)cards[0].DeepClone();
+                card["UserCardId"] = (1001 + cards.Count).ToString();
+                card["CardId"] = cardId;
+                card["Level"] = level.ToString();
+                card["Exp"] = BaseCard(cardId)["ExpArray"][level].ToString();
+                card["ContractCondition"] = contractCondition;
+                cards.Add(card);
+            }
+        }
+
+        IEnumerable<JsonObject> ContractCards(Player player)
+        {
+            return Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().OfType<JsonObject>().Where(c => (string)BaseCard((string)c["CardId"])["IsContract"] != "0");
+        }
+
+        /// <summary>Advances a contract card for the coins of contract/Default: it gets its new skill (SkillNew).</summary>
+        string ContractAdvance(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("UserCardId", out string id);
+            JsonObject card = ContractCards(player).FirstOrDefault(c => (string)c["UserCardId"] == id);
+            if (card == null)
+                return Fail("No such contract card");
+            if (!Spend(Info(player), "Coins", int.Parse((string)Load("contract/Default")["data"]["evolution"][0]["ConsumeValue"])))
+                return Fail("Not enough coins");
+            card["SkillNew"] = "104";
+            SyncGroups(player, card);
+            return Ok(new JsonObject { ["SkillNew"] = "104" });
+        }
+
+        /// <summary>
+        /// Evolves (evolution.php), washes or sets the skill of a card with a material card of its kind, which is used
+        /// up: evolving marks it evolved, a wash counts one more wash; the new skill is the preview's (evolve), the next
+        /// one (wash) or the chosen one. Evolve and wash cost the preview's coins, setting a skill the setting's gems.
+        /// </summary>
+        string Evolve(Player player, Dictionary<string, string> form, string op)
+        {
+            form.TryGetValue("UserCardId1", out string id);
+            form.TryGetValue("UserCardId2", out string materialId);
+            JsonObject card = UserCard(player, id);
+            JsonObject material = UserCard(player, materialId);
+            if (card == null || material == null || id == materialId || (string)material["CardId"] != (string)card["CardId"])
+                return Fail("Choose a card and a material card of its kind");
+            JsonNode preview = Load("evolution/Preview")["data"];
+            bool setSkill = op == "SetSkill";
+            if (!Spend(Info(player), setSkill ? "Cash" : "Coins", Number(setSkill ? Load("evolution/GetSetSkillSetting")["data"]["RefreshCash"] : preview["Coins"])))
+                return Fail(setSkill ? "Not enough gems" : "Not enough coins");
+            Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Remove(material);
+            string skill = setSkill ? form.GetValueOrDefault("SkillId", "") : (string)preview["SkillNew"];
+            if (op == "Wash")
+            {
+                skill = (Number(preview["SkillNew"]) + 2).ToString();
+                Add(card, "WashTime", 1);
+            }
+            card["Evolution"] = "1";
+            card["SkillNew"] = skill;
+            SyncGroups(player, card);
+            return Ok(new JsonObject { ["Coins"] = setSkill ? "0" : (string)preview["Coins"], ["SkillNew"] = skill, ["SkillLevel"] = (string)preview["SkillLevel"] });
+        }
+
+        /// <summary>The decks hold copies of their cards: a changed card is copied into them again.</summary>
+        void SyncGroups(Player player, JsonObject card)
+        {
+            foreach (JsonObject group in Own(player, "card/GetCardGroup")["data"]["Groups"].AsArray().OfType<JsonObject>())
+            {
+                JsonArray cards = group["Cards"].AsArray();
+                for (int i = 0; i < cards.Count; i++)
+                {
+                    if ((string)cards[i]["UserCardId"] == (string)card["UserCardId"])
+                        cards[i] = card.DeepClone();
+                }
+            }
+        }
+
+        /// <summary>Super-washes a card for the coins of superwash/WashCost: a new skill, one more super wash; coins and gems of the answer.</summary>
+        string SuperWash(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("UserCardId", out string id);
+            JsonObject card = UserCard(player, id);
+            if (card == null)
+                return Fail("No such card");
+            if (!Spend(Info(player), "Coins", Number(Load("superwash/WashCost")["data"]["Coins"])))
+                return Fail("Not enough coins");
+            card["SkillNew"] = "115";
+            Add(card, "SuperWashTime", 1);
+            SyncGroups(player, card);
+            return Ok(new JsonObject { ["SkillNew"] = "115", ["Coins"] = (string)Info(player)["Coins"], ["Cash"] = (string)Info(player)["Cash"] });
+        }
+
+        /// <summary>Sells cards and runes outside the decks for their Price in coins; nothing chosen is refused.</summary>
+        string Sell(Player player, Dictionary<string, string> form)
+        {
+            string[] cardIds = form.GetValueOrDefault("Cards", "").Split('_', System.StringSplitOptions.RemoveEmptyEntries);
+            string[] runeIds = form.GetValueOrDefault("Runes", "").Split('_', System.StringSplitOptions.RemoveEmptyEntries);
+            JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
+            JsonArray runes = Own(player, "rune/GetUserRunes")["data"]["Runes"].AsArray();
+            JsonObject Rune(string id) => runes.OfType<JsonObject>().FirstOrDefault(r => (string)r["UserRuneId"] == id);
+            if (cardIds.Length + runeIds.Length == 0)
+                return Fail("Choose the cards or runes to sell");
+            if (cardIds.Any(id => UserCard(player, id) == null) || runeIds.Any(id => Rune(id) == null))
+                return Fail("No such card or rune");
+            int price = cardIds.Sum(id => Number(BaseCard((string)UserCard(player, id)["CardId"])["Price"]))
+                + runeIds.Sum(id => Number(Load("rune/GetAllRune")["data"]["Runes"].AsArray().First(r => (string)r["RuneId"] == (string)Rune(id)["RuneId"])["Price"]));
+            foreach (string id in cardIds)
+                cards.Remove(UserCard(player, id));
+            foreach (string id in runeIds)
+                runes.Remove(Rune(id));
+            Add(Info(player), "Coins", price);
+            return Ok(new JsonObject { ["Coins"] = price });
         }
     }
 }

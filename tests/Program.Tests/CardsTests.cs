@@ -170,5 +170,223 @@ namespace Program.Tests
                 session.Close();
             }
         }
+        [Fact]
+        public void ContractSlotTakesAContractCardTheConditionButtonsFilterTheListAndTheDeckIsSaved()
+        {
+            using (Session session = new Session())
+            {
+                const string Condition = "ContractSet/m_interfaceCondition/m_grid/m_conditionInterface(Clone)/m_grid/condition_btn(Clone)";
+                const string ContractLoop = "ContractSet/loopPanel/m_parentCardLoop/CardElement_0";
+                // One contract slot opens at level 10 (ConCardLimit); the contract card's condition is skill 501 ("First strike").
+                session.Server.SetLevel("alice", 10);
+                session.Open();
+                session.Send(Login());
+                session.Server.GiveCard("alice", "11", 0, "501");
+                string output = session.Send("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_contract", "wait 2",
+                    "click ContractInterface/btn_set_contract", "wait 2", "click ContractSet/btn_condition", "wait 1", "show");
+                Assert.Equal("Oath Seraph", Session.Label(output, ContractLoop + "/CardMiddle(Clone)/label_name"));
+                Assert.Contains(Condition + "/btnText: label \"[6ddbff]First strike\"", output);
+                Assert.Contains(Condition + "/btnText: label \"[a6a6a6]Last stand\"", output);
+
+                // Unchoosing the only owned condition leaves no contract card; a condition no card has stays disabled.
+                output = session.Send("click " + Condition + "#1", "click " + Condition + "#0", "click ContractSet/m_interfaceCondition/btn_confirm", "wait 1", "show");
+                Assert.DoesNotContain(ContractLoop, output);
+                output = session.Send("click ContractSet/btn_condition", "wait 1", "show");
+                Assert.Contains(Condition + "/btnText: label \"[79bcd2]First strike\"", output);
+                Assert.Contains(Condition + "/btnText: label \"[a6a6a6]Last stand\"", output);
+                output = session.Send("click " + Condition + "#0", "click ContractSet/m_interfaceCondition/btn_confirm", "wait 1", "click " + ContractLoop, "show");
+                Assert.Equal("Oath Seraph", Session.Label(output, "ContractSet/m_UContractElements0/m_transCardParent/CardSmall(Clone)/label_name"));
+
+                output = session.Send("click ContractSet/btn_save", "wait 2", "show");
+                Assert.Equal("1001_1002_1003_1007", session.Form("SetCardGroup")["Cards"]);
+                Assert.Equal("ContractInterface", Session.TopWindow(output));
+                Assert.Equal("Oath Seraph", Session.Label(output, "ContractInterface/m_UContractElements0/m_transCardParent/CardSmall(Clone)/label_name"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void StrengthenRoomAdvancesAContractCardAndAsksForOneFirst()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login());
+                session.Server.GiveCard("alice", "11", 0, "501");
+                string output = session.Send("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_contract", "wait 2",
+                    "click ContractCard/m_objBtnJinjie", "wait 1", "show");
+                Assert.Equal("ContractCard", Session.TopWindow(output));
+                Assert.Equal("Choose the contract card to advance first.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click ContractCard/m_objChild_jinjie/btn_select_card", "wait 2",
+                    "click SelectConstract/list/loopPanel/m_parentGrid/CardElement_0", "click SelectConstract/btn_ok", "wait 2", "show");
+                Assert.Equal("/1000", Session.Label(output, "ContractCard/m_labNeedCoins"));
+                output = session.Send("click ContractCard/m_objBtnJinjie", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Equal("1007", session.Form("Advance")["UserCardId"]);
+                Assert.Equal("StrengthenResult", Session.TopWindow(output));
+                Assert.Equal("Slash II", Session.Label(output, "StrengthenResult/m_ParentObj/m_ContractObj(Clone)/m_labelSkilE2"));
+                Assert.Equal("4000", Session.Label(output, "ContractCard/m_labelGold"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void StrengthenRoomEnhancesADeckRuneWithAnotherRune()
+        {
+            using (Session session = new Session())
+            {
+                const string Select = "SelectBase/list/loopPanel/m_parentGrid/";
+                const string Result = "StrengthenResult/m_ParentObj/m_StrengthenRuneObj(Clone)/";
+                // The rune picker offers the deck's runes (its checkbox starts on them): at level 6 the deck's first rune slot opens.
+                session.Server.SetLevel("alice", 6);
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2",
+                    "click CardsRunesSet/m_EidtorRunesdBtn", "wait 2", "click " + Loop + "CardElement_0", "click CardsRunesSet/btn_save", "wait 2",
+                    "click CardGroup/btn_back", "wait 1", "click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_rune_strengthen", "wait 2",
+                    "click CardRuneMsg/btn_strengthen", "wait 1", "show"));
+                Assert.Equal("2003", session.Form("SetCardGroup")["Runes"]);
+                Assert.Equal("Choose the card or rune to strengthen first.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click CardRuneMsg/btn_select_card", "wait 2", "show");
+                Assert.Equal("Gale Blade", Session.Label(output, Select + "CardElement_0/RuneMiddle(Clone)/label_name"));
+                Assert.DoesNotContain(Select + "CardElement_1", output);
+                output = session.Send("click " + Select + "CardElement_0", "click SelectBase/btn_ok", "wait 1", "click CardRuneMsg/btn_select_material", "wait 2", "show");
+                Assert.Equal("Spring Water", Session.Label(output, Select + "CardElement_0/RuneMiddle(Clone)/label_name"));
+                output = session.Send("click " + Select + "CardElement_0", "click SelectBase/btn_ok", "wait 1", "click CardRuneMsg/btn_strengthen", "wait 3", "show");
+                Assert.Equal("2003", session.Form("Rune")["UserRuneId1"]);
+                Assert.Equal("2002", session.Form("Rune")["UserRuneId2"]);
+                Assert.Equal("StrengthenResult", Session.TopWindow(output));
+                Assert.Equal("60", Session.Label(output, Result + "m_labelExp"));
+                Assert.Equal("60/300", Session.Label(output, Result + "m_labeExpNum"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void StrengthenRoomEvolvesWashesAndSetsTheSkillOfAMaxLevelDeckCard()
+        {
+            using (Session session = new Session())
+            {
+                const string Panel = "CardEvolutionWash/m_objJinHua/";
+                const string Select = "SelectBase/list/loopPanel/m_parentGrid/CardElement_0";
+                string[] pick = { "click " + Select, "click SelectBase/btn_ok" };
+                session.Open();
+                session.Send(Login());
+                // Two Iron Knights at the max level 10 (the target and the evolve material) and two at level 0 (wash materials).
+                session.Server.GiveCard("alice", "1", 10);
+                session.Server.GiveCard("alice", "1", 10);
+                session.Server.GiveCard("alice", "1", 0);
+                session.Server.GiveCard("alice", "1", 0);
+                // The target picker offers the deck's cards: a level-10 Iron Knight goes in for Marsh Lizard.
+                session.Send("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2", "click " + Loop + "CardElement_7",
+                    "click " + Loop + "CardElement_3", "click CardsRunesSet/btn_save", "wait 2", "click CardGroup/btn_back", "wait 1");
+                string output = session.Send("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/m_buttonEvolution", "wait 2",
+                    "click CardEvolutionWash/m_btnJinHua", "wait 1", "click " + Panel + "btn_evolution", "wait 1", "show");
+                Assert.Equal("Choose the card first.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send(LoginTests.Script(new[] { "click AlphaBoxPrefab", "click " + Panel + "btn_select_card", "wait 2" }, pick,
+                    new[] { "wait 1", "click " + Panel + "btn_select_material", "wait 2" }, pick, new[] { "wait 2", "click " + Panel + "btn_evolution", "wait 3", "show" }));
+                Assert.Equal("1008", session.Form("")["UserCardId2"]);
+                Assert.Equal("Fireball I", Session.Label(output, "StrengthenResult/m_ParentObj/m_EvolutionObj(Clone)/m_labelSkilE2"));
+
+                output = session.Send(LoginTests.Script(new[] { "click StrengthenResult/btn_back", "wait 1", "click CardEvolutionWash/m_btnXiLian", "wait 1", "click " + Panel + "btn_select_card", "wait 2" }, pick,
+                    new[] { "wait 1", "click " + Panel + "btn_select_material", "wait 2" }, pick, new[] { "wait 2", "click " + Panel + "btn_wash", "wait 3", "show" }));
+                Assert.Equal("1007", session.Form("Wash")["UserCardId1"]);
+                Assert.Equal("Fireball I", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilEl"));
+                Assert.Equal("Frost Bolt", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
+
+                // After one wash (GetSetSkillSetting's WashTime) the player chooses the skill in StrengthenSetSkill.
+                output = session.Send(LoginTests.Script(new[] { "click StrengthenResult/btn_back", "wait 1", "click " + Panel + "btn_select_material", "wait 2" }, pick,
+                    new[] { "wait 2", "click " + Panel + "btn_canSelectSkills", "wait 2", "show" }));
+                Assert.Equal("Rally", Session.Label(output, "StrengthenSetSkill/m_skillEle1/m_strName"));
+                output = session.Send("click StrengthenSetSkill/m_skillEle1", "click StrengthenSetSkill/btn_save", "wait 3", "show");
+                Assert.Equal("113", session.Form("SetSkill")["SkillId"]);
+                Assert.Equal("StrengthenResult", Session.TopWindow(output));
+                Assert.Equal("Rally", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void GrowthWindowSwitchesBetweenItsEnhanceEvolveWashAndSuperClearPanels()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/m_buttonEvolution", "wait 2", "show"));
+                Assert.Equal("CardEvolutionWash", Session.TopWindow(output));
+                Assert.Contains("CardEvolutionWash/m_objQiangHua\n", output.Replace("\r", ""));
+                Assert.Contains("CardEvolutionWash/m_btn_Arr0\n", output.Replace("\r", ""));
+                Assert.DoesNotContain("CardEvolutionWash/m_objJinHua", output);
+
+                output = session.Send("click CardEvolutionWash/m_btnJinHua", "wait 1", "show");
+                Assert.Contains("CardEvolutionWash/m_objJinHua/btn_evolution", output);
+                Assert.DoesNotContain("CardEvolutionWash/m_objQiangHua", output);
+                Assert.Contains("getcolor", session.Ops);
+                output = session.Send("click CardEvolutionWash/m_btnXiLian", "wait 1", "show");
+                Assert.Contains("CardEvolutionWash/m_objJinHua/btn_wash", output);
+                Assert.DoesNotContain("CardEvolutionWash/m_objJinHua/btn_evolution", output);
+                Assert.Contains("CardEvolutionWash/m_btn_Arr2\n", output.Replace("\r", ""));
+                output = session.Send("click CardEvolutionWash/m_btnChaoxi", "wait 1", "show");
+                Assert.Equal("5000", Session.Label(output, "CardEvolutionWash/m_objChaoxi/m_labelUserGold"));
+                Assert.DoesNotContain("CardEvolutionWash/m_objJinHua", output);
+                output = session.Send("click CardEvolutionWash/m_btnQiangHua", "wait 1", "show");
+                Assert.Contains("CardEvolutionWash/m_objQiangHua\n", output.Replace("\r", ""));
+                Assert.DoesNotContain("CardEvolutionWash/m_objChaoxi", output);
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void SuperClearWashesAChosenCardAndStaysShutWithoutOne()
+        {
+            using (Session session = new Session())
+            {
+                const string Panel = "SuperClear/m_objChaoxi/";
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_super_clear", "wait 2",
+                    "click SuperClear/m_btnChaoxi", "wait 1", "click " + Panel + "m_pobjButtonClearon", "wait 1", "show"));
+                Assert.Equal("SuperClear", Session.TopWindow(output));
+                Assert.Equal("0", Session.Label(output, Panel + "m_labelGold"));
+                Assert.DoesNotContain("Wash", session.Ops);
+
+                output = session.Send("click " + Panel + "btn_select_card", "wait 2", "click SelectBase/list/loopPanel/m_parentGrid/CardElement_0", "click SelectBase/btn_ok", "wait 2", "show");
+                Assert.Equal("300", Session.Label(output, Panel + "m_labelGold"));
+                output = session.Send("click " + Panel + "m_pobjButtonClearon", "wait 3", "show");
+                Assert.Equal("1003", session.Form("Wash")["UserCardId"]);
+                Assert.Equal("StrengthenResult", Session.TopWindow(output));
+                Assert.Equal("Rebirth", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
+                Assert.Equal("4700", Session.Label(output, Panel + "m_labelUserGold"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void SellSellsAChosenCardForItsPriceAndAsksFirstForAFourStarCard()
+        {
+            using (Session session = new Session())
+            {
+                const string Panel = "SellInterface/SellInterface/";
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_sell", "wait 2",
+                    "click SellInterface/btn_sell", "wait 1", "click " + Panel + "btn_sell", "wait 2", "show"));
+                Assert.Equal("SellInterface", Session.TopWindow(output));
+                Assert.Equal("", session.Form("SaleCardRunes")["Cards"]);
+                Assert.Equal("Choose the cards or runes to sell", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                // The picker offers the cards outside the deck; Storm Hawk has four stars.
+                output = session.Send("click AlphaBoxPrefab", "click " + Panel + "btn_select_card", "wait 2", "show");
+                Assert.Equal("Storm Hawk", Session.Label(output, "SelectBase/list/loopPanel/m_parentGrid/CardElement_0/CardMiddle(Clone)/label_name"));
+                output = session.Send("click SelectBase/list/loopPanel/m_parentGrid/CardElement_0", "click SelectBase/btn_ok", "wait 2", "click " + Panel + "btn_sell", "wait 1", "show");
+                Assert.Equal("1600", Session.Label(output, Panel + "m_uilabPrice"));
+                Assert.Contains("AgreeCancelBoxPrefab/btn_sure", output);
+                Assert.Equal(1, session.Ops.Count(op => op == "SaleCardRunes"));
+                output = session.Send("click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("1006", session.Form("SaleCardRunes")["Cards"]);
+                Assert.Equal("6600", Session.Label(output, Panel + "m_uilabCoin"));
+                Assert.Equal("0", Session.Label(output, Panel + "m_uilabPrice"));
+                session.Close();
+            }
+        }
     }
 }
