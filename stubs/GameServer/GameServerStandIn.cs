@@ -267,6 +267,7 @@ namespace GameServerStandIns
                     return EvilWaveBuyTicket(player);
                 if (player != null && Cards(player, folder, op, form) is string cards)
                     return cards;
+                if (player != null && CardsEquip(player, folder, op, form) is string cardsEquip) return cardsEquip;
                 if (Tasks(player, folder, op, form) is string tasks)
                     return tasks;
                 if (HandleSocial(player, folder, op, form) is string social)

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    public class CardsTests
+    public partial class CardsTests
     {
         const string Loop = "CardsRunesSet/loopPanel/m_parentCardLoop/";
         const string DeckSlot = "CardGroup/m_UICardMain/m_UICardGroupElements{0}/m_transCardParent/CardSmall(Clone)/label_name";

@@ -1,0 +1,52 @@
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>The strengthen room's hero equipment, rune tower and exchange, fragments, card exchange and rule boxes (J12, part B).</summary>
+    public partial class CardsTests
+    {
+        const string EquipGrid = "SelectEquip/body/m_drgpanelItems/clip/m_gridItem/";
+
+        [Fact]
+        public void HeroEquipShowsResonancePutsOnArmourForgesAndAdvances()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_fragment", "wait 2",
+                    "click HeroEquip/m_objTiHuan0/skills0", "wait 1", "show"));
+                Assert.Equal("HeroEquip", Session.TopWindow(output));
+                Assert.Equal("[f39760]Bronze Sword", Session.Label(output, "HeroEquip/m_objTiHuan0/m_labelName"));
+                Assert.Equal("103", session.Form("Resonate")["SkillId"]);
+                Assert.Equal("[5a5a5a]Deals 60 extra damage when this card attacks.[-]", Session.Label(output, "SkillResonance/skill2/Desc"));
+
+                output = session.Send("click SkillResonance/btn_close", "click HeroEquip/m_sprSelectBtns1", "wait 1", "click " + EquipGrid + "001",
+                    "click SelectEquip/m_btn_TiHuan", "wait 2", "show");
+                Assert.Equal("3002_3001", session.Form("SetEquitGroup")["Cards"]);
+                Assert.Equal("HeroEquip", Session.TopWindow(output));
+                Assert.Equal("[f39760]Leather Mail", Session.Label(output, "HeroEquip/m_objTiHuan1/m_labelName"));
+
+                // Forging with no equipment chosen gets the code's message and sends nothing.
+                output = session.Send("click HeroEquip/btn_duanzhao", "wait 1", "click HeroEquip/m_btnDuanzhao", "wait 1", "show");
+                Assert.Equal("Choose an equipment first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("Forge", session.Ops);
+
+                output = session.Send("click AlphaBoxPrefab", "click HeroEquip/m_objDuanzhao/btn_select", "wait 1", "click " + EquipGrid + "001",
+                    "click SelectEquip/m_btn_XuanZeQueren_dz", "wait 2", "show");
+                Assert.Equal("+50[FFFFFF]/100", Session.Label(output, "HeroEquip/m_label_BloodValue"));
+                Assert.Equal("5000[FFFFFF] / 500", Session.Label(output, "HeroEquip/m_label_Gold"));
+                output = session.Send("click HeroEquip/m_btnDuanzhao", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Equal("Forged.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("MAX", Session.Label(output, "HeroEquip/m_label_Percent"));
+                Assert.Equal("4500[FFFFFF] / 500", Session.Label(output, "HeroEquip/m_label_Gold"));
+
+                output = session.Send("click AlphaBoxPrefab", "click HeroEquip/m_btnJinjie", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Equal("EquipAdvanced", Session.TopMessageBox(output));
+                Assert.Contains("EquipAdvanced/m_pobj_Equip_1/m_sprLevel: sprite wuqi1_icon", output);
+                Assert.Contains("EquipAdvanced/m_pobj_Equip_2/m_sprLevel: sprite wuqi2_icon", output);
+                Assert.Equal("+100[FFFFFF]/300", Session.Label(output, "HeroEquip/m_label_BloodValue"));
+                session.Close();
+            }
+        }
+    }
+}
