@@ -13,6 +13,8 @@ namespace GameServerStandIns
         /// <summary>The strengthen room's (part B) answer for this operation, or null when it is not one of them.</summary>
         string CardsEquip(Player player, string folder, string op, Dictionary<string, string> form)
         {
+            if (folder == "meditation")
+                return RuneTower(player, op, form);
             if (folder != "equip")
                 return null;
             form.TryGetValue("UserCardId", out string userCardId);
@@ -82,6 +84,82 @@ namespace GameServerStandIns
             }
             Own(player, "equip/EquipGroupInfo")["info"]["card"] = group;
             return Ok(new JsonObject());
+        }
+
+        /// <summary>
+        /// The rune tower (meditation.php): a muse with an unlocked character costs coins and finds the next of
+        /// data/meditation/NpcAwards.json (ten at most); Deal sells the junk for coins and keeps fragments and runes;
+        /// Exchange buys a rune (its Fragment count of fragments of its star) or a fragment of the next colour.
+        /// </summary>
+        string RuneTower(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonObject info = Info(player);
+            JsonObject tower = (JsonObject)Own(player, "meditation/Info")["data"];
+            JsonObject chips = (JsonObject)Own(player, "meditation/ExchangeList")["data"];
+            JsonObject rules = Load("meditation/NpcAwards");
+            JsonArray found = tower["AwardList"].AsArray();
+            switch (op)
+            {
+                case "Info":
+                    tower["Coins"] = info["Coins"].ToString();
+                    return Ok(tower.DeepClone());
+                case "Npc":
+                    form.TryGetValue("NpcId", out string npcId);
+                    if (!tower["NpcList"].AsArray().Any(n => n.ToString() == npcId))
+                        return Fail("This character is still locked");
+                    if (found.Count >= 10)
+                        return Fail("Sell what you found first");
+                    if (!Spend(info, "Coins", Number(rules["Price"])))
+                        return Fail("Not enough coins");
+                    JsonArray awards = rules["Awards"].AsArray();
+                    JsonNode item = awards[found.Count % awards.Count].DeepClone();
+                    found.Add(item.DeepClone());
+                    tower["Coins"] = info["Coins"].ToString();
+                    JsonObject answer = (JsonObject)tower.DeepClone();
+                    answer["AwardItem"] = item;
+                    return Ok(answer);
+                case "Deal":
+                    var sells = new JsonArray();
+                    var rewards = new JsonArray();
+                    foreach (JsonNode award in found)
+                    {
+                        string type = award["Type"].ToString(), value = award["Value"].ToString();
+                        if (type == "3")
+                            Add(info, "Coins", Number(rules["WastePrice"]));
+                        else if (type == "1")
+                            Add(chips, "Fragment_" + value, 1);
+                        else
+                            NewRune(player, value);
+                        (type == "3" ? sells : rewards).Add(new JsonObject { ["Type"] = type, ["Value"] = value, ["Num"] = 1 });
+                    }
+                    found.Clear();
+                    return Ok(new JsonObject { ["Coins"] = info["Coins"].ToString(), ["Sells"] = sells, ["Rewards"] = rewards });
+                case "ExchangeList":
+                    return Ok(chips.DeepClone());
+                case "Exchange":
+                    form.TryGetValue("RuneId", out string runeId);
+                    JsonNode rune = Load("rune/GetAllRune")["data"]["Runes"].AsArray().FirstOrDefault(r => r["RuneId"].ToString() == runeId);
+                    string colour = runeId == "99999" ? "4" : runeId == "99998" ? "3" : rune?["Color"].ToString();
+                    int price = runeId == "99999" ? 10 : runeId == "99998" ? 20 : rune == null ? 0 : Number(rune["Fragment"]);
+                    if (chips["Fragment_" + colour] == null || price == 0)
+                        return Fail("This cannot be exchanged");
+                    if (!Spend(chips, "Fragment_" + colour, price))
+                        return Fail("Not enough fragments");
+                    if (rune == null)
+                        Add(chips, "Fragment_" + (Number(colour) + 1), 1);
+                    else
+                        NewRune(player, runeId);
+                    return Ok(new JsonObject());
+            }
+            return null;
+        }
+
+        /// <summary>Gives the player a new rune of this kind at level 0.</summary>
+        void NewRune(Player player, string runeId)
+        {
+            JsonArray runes = Own(player, "rune/GetUserRunes")["data"]["Runes"].AsArray();
+            int id = runes.Select(r => Number(r["UserRuneId"])).DefaultIfEmpty(2000).Max() + 1;
+            runes.Add(new JsonObject { ["UserRuneId"] = id.ToString(), ["RuneId"] = runeId, ["Uid"] = "", ["Level"] = "0", ["Exp"] = "0" });
         }
     }
 }

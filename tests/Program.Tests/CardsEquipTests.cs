@@ -48,5 +48,45 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void RuneTowerMusesSellsTheJunkAndExchangesFragmentsForARune()
+        {
+            using (Session session = new Session())
+            {
+                const string Tower = "RuneTowerWindowPrefab/";
+                const string Result = "ShowHandleResultBoxPrefab/m_objGrid/";
+                session.Server.SetLevel("alice", 30);
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_inside_city", "wait 1", "click InnerCity/btn_parent/Btn_RuneStrengUI", "wait 2",
+                    "click " + Tower + "templesPage/btn_muse", "wait 1", "click " + Tower + "templesPage/btn_muse", "wait 1", "click " + Tower + "templesPage/btn_muse", "wait 1", "show"));
+                Assert.Equal("RuneTowerWindowPrefab", Session.TopWindow(output));
+                Assert.Equal("1", session.Form("Npc")["NpcId"]);
+                Assert.Contains(Tower + "templesPage/m_objPieces0/m_objWaste: sprite waste_1", output);
+                Assert.Contains(Tower + "templesPage/m_objPieces1/m_objWaste: sprite piece_3", output);
+                Assert.Equal("Ember Rain", Session.Label(output, Tower + "templesPage/m_objPieces2/m_strLabelName"));
+                Assert.Equal("3500", Session.Label(output, Tower + "m_labelCoins"));
+
+                output = session.Send("click " + Tower + "templesPage/btn_handle", "wait 2", "show");
+                Assert.Equal("ShowHandleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.Equal("[0000ff]Blue Fragment[-]\t[ffffff]* 1[-]", Session.Label(output, Result + "0_1/label"));
+                Assert.Equal("[ff00ff]Ember Rain[-]\t[ffffff]* 1[-]", Session.Label(output, Result + "0_2/label"));
+                Assert.Equal("[FFEB82]Coins gained:  300[-]", Session.Label(output, Result + "3_0/label"));
+                Assert.Equal("3800", Session.Label(output, Tower + "m_labelCoins"));
+
+                // Gale Blade costs 20 blue fragments: the player's 25 buy one, the 5 left are not enough.
+                output = session.Send("click ShowHandleResultBoxPrefab", "wait 1", "click " + Tower + "btn_exchange", "wait 1", "show");
+                Assert.Equal("26", Session.Label(output, Tower + "exchangePage/m_labChip1"));
+                Assert.Equal("Gale Blade", Session.Label(output, Tower + "exchangePage/panel/grid/003/m_LabelRuneName"));
+                output = session.Send("click " + Tower + "exchangePage/panel/grid/003/m_objBackground", "click " + Tower + "exchangePage/btn_exchange", "wait 1", "show");
+                Assert.Equal("3", session.Form("Exchange")["RuneId"]);
+                Assert.Contains(Tower + "exchangePage/m_objSuccessTip: [button]", output);
+                Assert.Equal("6", Session.Label(output, Tower + "exchangePage/m_labChip1"));
+                output = session.Send("click " + Tower + "exchangePage/m_objSuccessTip", "click " + Tower + "exchangePage/btn_exchange", "wait 1", "show");
+                Assert.Equal("Not enough fragments", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain(Tower + "exchangePage/m_objSuccessTip: [button]", output);
+                session.Close();
+            }
+        }
     }
 }
