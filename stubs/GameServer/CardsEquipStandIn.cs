@@ -15,6 +15,8 @@ namespace GameServerStandIns
         {
             if (folder == "meditation")
                 return RuneTower(player, op, form);
+            if (folder == "cardchip")
+                return CardChips(player, op, form);
             if (folder != "equip")
                 return null;
             form.TryGetValue("UserCardId", out string userCardId);
@@ -150,6 +152,67 @@ namespace GameServerStandIns
                     else
                         NewRune(player, runeId);
                     return Ok(new JsonObject());
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Card fragments (cardchip.php): CompositeChip makes a card of its own fragments (at least its SelfFragNeed)
+        /// topped up from the general fragments of its star (6001-6003) and pays its coins; DecCards breaks
+        /// cards of 4 stars or more into 5 of their own and 2 general fragments, within the day's allowance.
+        /// </summary>
+        string CardChips(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonObject answer = Own(player, "cardchip/GetCardChip");
+            JsonArray chips = answer["data"]["CardChips"].AsArray();
+            JsonNode Chip(string cardId) => chips.FirstOrDefault(c => c["CardId"].ToString() == cardId);
+            JsonObject dec = Own(player, "cardchip/GetDecInfo");
+            switch (op)
+            {
+                case "GetCardChip":
+                    return answer.ToJsonString();
+                case "CompositeChip":
+                    form.TryGetValue("ChipId", out string chipId);
+                    form.TryGetValue("IsSuper", out string isSuper);
+                    JsonNode chip = Chip(chipId ?? "");
+                    if (chip == null || Number(chip["ChipAmount"]) == 0)
+                        return Fail("This card cannot be composed");
+                    JsonNode general = Chip("600" + (Number(chip["Star"]) - 2));
+                    int own = Number(chip["ChipNum"]), need = Number(chip["ChipAmount"]), least = Number(BaseCard(chipId)["SelfFragNeed"]);
+                    int ownUsed = System.Math.Min(need, isSuper == "1" ? least : own);
+                    if (own < least || general == null || Number(general["ChipNum"]) < need - ownUsed)
+                        return Fail("Not enough fragments");
+                    if (!Spend(Info(player), "Coins", Number(chip["Coins"])))
+                        return Fail("Not enough coins");
+                    Add(chip, "ChipNum", -ownUsed);
+                    Add(general, "ChipNum", ownUsed - need);
+                    AddCard(player, chipId);
+                    return Ok(new JsonObject { ["CardId"] = chipId });
+                case "GetDecInfo":
+                    return dec.ToJsonString();
+                case "DecCards":
+                    form.TryGetValue("UserCardIds", out string ids);
+                    string[] cards = (ids ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries);
+                    if (cards.Length == 0 || cards.Length > Number(dec["info"]["DayDec"]) || cards.Any(id => UserCard(player, id) == null || Number(BaseCard(UserCard(player, id)["CardId"].ToString())["Color"]) < 4))
+                        return Fail("These cards cannot be decomposed");
+                    var got = new JsonObject();
+                    foreach (string id in cards)
+                    {
+                        JsonObject card = UserCard(player, id);
+                        string cardId = card["CardId"].ToString(), star = BaseCard(cardId)["Color"].ToString();
+                        if (Chip(cardId) == null)
+                            chips.Add(new JsonObject { ["CardId"] = cardId, ["ChipNum"] = "0", ["ChipAmount"] = BaseCard(cardId)["SelfFragNeed"].ToString(), ["Coins"] = "1000", ["Star"] = star });
+                        Add(Chip(cardId), "ChipNum", 5);
+                        Add(Chip("600" + (Number(star) - 2)), "ChipNum", 2);
+                        // The chip ids are numbers, as FragResult reads them (ToJson).
+                        got[id] = new JsonArray(
+                            new JsonObject { ["CardId"] = cardId, ["ChipId"] = Number(cardId), ["ChipNum"] = 5 },
+                            new JsonObject { ["CardId"] = cardId, ["ChipId"] = 6000 + Number(star) - 2, ["ChipNum"] = 2 });
+                        Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Remove(card);
+                    }
+                    Add(dec["info"], "decNum", cards.Length);
+                    Add(dec["info"], "DayDec", -cards.Length);
+                    return new JsonObject { ["status"] = 1, ["info"] = new JsonObject { ["num"] = cards.Length * 10, ["data"] = got } }.ToJsonString();
             }
             return null;
         }

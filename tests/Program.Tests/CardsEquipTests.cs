@@ -88,5 +88,51 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void FragmentsComposeACardAndDecomposeItIntoFragments()
+        {
+            using (Session session = new Session())
+            {
+                const string Chips = "FragCompose/panel/grid/m_FragMaterialCard(Clone)#";
+                session.Server.SetLevel("alice", 30);
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/m_buttonCompose", "wait 2", "show"));
+                Assert.Equal("FragCompose", Session.TopWindow(output));
+                Assert.Equal("20", Session.Label(output, "FragCompose/m_objFrag2"));
+                Assert.Contains("FragCompose/panel/grid/m_FragMaterialCard(Clone)/m_ChipNum: label \"45/[00ff00]40[-]/60\"", output);
+                Assert.Equal("12/[ff0000]30[-]/40", Session.Label(output, "FragCompose/panel/grid/m_FragMaterialCard(Clone)/m_ChipNum"));
+
+                // Shield Captain has 12 of the 30 own fragments it needs: compose sends nothing.
+                output = session.Send("click " + Chips + "4", "click FragCompose/btn_compose", "wait 1", "show");
+                Assert.Equal("1000", Session.Label(output, "FragCompose/m_objNeedCoin"));
+                Assert.Null(Session.TopMessageBox(output));
+                Assert.DoesNotContain("CompositeChip", session.Ops);
+
+                // Storm Hawk: 45 own fragments and 15 of the 4-star general ones, after the player agrees.
+                output = session.Send("click " + Chips + "3", "click FragCompose/btn_compose", "wait 1", "show");
+                Assert.Equal("Use 15 general fragments to make up the rest?", Session.Label(output, "AgreeCancelBoxPrefab/info"));
+                output = session.Send("click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Equal("7", session.Form("CompositeChip")["ChipId"]);
+                Assert.Equal("5", Session.Label(output, "FragCompose/m_objFrag2"));
+                Assert.Equal("3000", Session.Label(output, "FragCompose/m_objMyCoin"));
+
+                output = session.Send("click FragCompose/btn_back", "wait 1", "click StrengthenMainInterface/m_buttonDecompose", "wait 2", "click FragDecompose/btn_decompose", "wait 1", "show");
+                Assert.Equal("Choose the cards to decompose first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("Left today: 20", Session.Label(output, "FragDecompose/m_pobjReminNum"));
+                output = session.Send("click AlphaBoxPrefab", "click FragDecompose/btn_select", "wait 2", "click SelectBase/list/loopPanel/m_parentGrid/CardElement_0",
+                    "click SelectBase/btn_ok", "wait 1", "show");
+                Assert.Equal("Storm Hawk", Session.Label(output, "FragDecompose/m_DynamisObj_Card/panel/grid/000/m_labelName"));
+                output = session.Send("click FragDecompose/btn_decompose", "wait 3", "show");
+                Assert.Equal("FragResult", Session.TopWindow(output));
+                Assert.Equal("Left today: 19", Session.Label(output, "FragDecompose/m_pobjReminNum"));
+                Assert.Equal("5", Session.Label(output, "FragResult/panel/grid/001/m_LabelValue"));
+                Assert.Equal("2", Session.Label(output, "FragResult/panel/grid/002/m_LabelValue"));
+                output = session.Send("click FragResult/btn_detail", "wait 1", "show");
+                Assert.Equal("FragDetail", Session.TopWindow(output));
+                Assert.Equal(" Storm Hawk", Session.Label(output, "FragDetail/panel/grid/001/Items0/m_LabelValue"));
+                session.Close();
+            }
+        }
     }
 }
