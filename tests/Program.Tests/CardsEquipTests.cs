@@ -134,5 +134,34 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void CardExchangeComposesDecomposesAndSellsOnItsTabs()
+        {
+            using (Session session = new Session())
+            {
+                const string Exchange = "CardExchangeAll/";
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_inside_city", "wait 1", "click InnerCity/btn_parent/Btn_SellStoryUI", "wait 2", "show"));
+                Assert.Equal("CardExchangeAll", Session.TopWindow(output));
+                Assert.Equal("15", Session.Label(output, Exchange + "FragCompose/m_objFrag1"));
+                Assert.Contains(Exchange + "FragCompose/panel/grid/m_FragMaterialCard(Clone)/m_labelName: label \"Storm Hawk\"", output);
+                Assert.DoesNotContain(Exchange + "FragDecompose/btn_decompose", output);
+
+                output = session.Send("click " + Exchange + "btn_decompose_tab", "click " + Exchange + "FragDecompose/btn_decompose", "wait 1", "show");
+                Assert.Equal("Choose the cards to decompose first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                output = session.Send("click AlphaBoxPrefab", "click " + Exchange + "FragDecompose/btn_select", "wait 2", "click SelectBase/list/loopPanel/m_parentGrid/CardElement_0",
+                    "click SelectBase/btn_ok", "wait 1", "click " + Exchange + "FragDecompose/btn_decompose", "wait 3", "show");
+                Assert.Equal("1006", session.Form("DecCards")["UserCardIds"]);
+                Assert.Equal("FragResult", Session.TopWindow(output));
+                Assert.Equal("Left today: 19", Session.Label(output, Exchange + "FragDecompose/m_pobjReminNum"));
+
+                output = session.Send("click FragResult/btn_back", "wait 1", "click " + Exchange + "btn_sell_tab", "wait 1", "show");
+                Assert.Equal("CardExchangeAll", Session.TopWindow(output));
+                Assert.Equal("5000", Session.Label(output, Exchange + "SellInterface/m_uilabCoin"));
+                Assert.DoesNotContain(Exchange + "FragCompose/btn_compose", output);
+                session.Close();
+            }
+        }
     }
 }
