@@ -163,5 +163,30 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void StrengthenRoomRuleBoxesOpenAndClose()
+        {
+            using (Session session = new Session())
+            {
+                session.Server.SetLevel("alice", 30);
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_fragment", "wait 2",
+                    "click HeroEquip/btn_rule", "wait 1", "show"));
+                Assert.Equal("HeroEquipRule", Session.TopMessageBox(output));
+                output = session.Send("click HeroEquipRule/btn_close", "wait 1", "click HeroEquip/btn_close", "wait 1", "click StrengthenMainInterface/m_buttonDecompose", "wait 2",
+                    "click FragDecompose/btn_rule", "wait 1", "show");
+                Assert.Null(Session.TopMessageBox(output));
+                Assert.Contains("FragDecompose/rulsInfo/btn_close: [button]", output);
+                output = session.Send("click FragDecompose/rulsInfo/btn_close", "click FragDecompose/btn_back", "wait 1", "click StrengthenMainInterface/btn_back", "wait 1",
+                    "click MainInterface/btn_card_awakening", "wait 2", "click CardAwakening/btn_rule", "wait 1", "show");
+                Assert.DoesNotContain("FragDecompose/rulsInfo", output);
+                Assert.Equal("CardAwakeningRule", Session.TopMessageBox(output));
+                output = session.Send("click CardAwakeningRule/btn_close", "wait 1", "show");
+                Assert.Null(Session.TopMessageBox(output));
+                Assert.Equal("CardAwakening", Session.TopWindow(output));
+                session.Close();
+            }
+        }
     }
 }
