@@ -55,6 +55,41 @@ namespace GameServerStandIns
                         return Fail("Not enough coins");
                     equip["ForgeProcess"] = System.Math.Min(top, Number(equip["ForgeProcess"]) + ForgeStep).ToString();
                     return Ok(new JsonObject());
+                case "Terminate":
+                    // Smelting: the equipment (not worn) is gone and its Terminate value of dragon glass is paid.
+                    form.TryGetValue("UserCardIds", out string ids);
+                    JsonObject owned = (JsonObject)Own(player, "equip/UserEquip")["info"];
+                    JsonObject worn = (JsonObject)Own(player, "equip/EquipGroupInfo")["info"]["card"];
+                    string[] smelted = (ids ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries);
+                    if (smelted.Length == 0 || smelted.Any(id => owned[id] == null || worn[id] != null || owned[id]["Lock"]?.ToString() == "1"))
+                        return Fail("This equipment cannot be smelted");
+                    int glass = smelted.Sum(id => Number(BaseCard(owned[id]["CardId"].ToString())["Terminate"]));
+                    foreach (string id in smelted)
+                        owned.Remove(id);
+                    Add(Info(player), "DragonGlass", glass);
+                    return Ok(new JsonObject { ["num"] = glass });
+                case "Syn":
+                    // Crafting pays the recipe of equip/EquipSynList (coins and props) for a new piece of equipment.
+                    form.TryGetValue("EquipId", out string equipId);
+                    JsonNode recipe = Load("equip/EquipSynList")["info"]["data"][equipId ?? ""];
+                    if (recipe == null)
+                        return Fail("No such equipment");
+                    JsonArray props = Own(player, "prop/GetUserProps")["data"]["Props"].AsArray();
+                    JsonNode[] needs = recipe["Synthetise"].AsArray().Where(n => n["SynType"].ToString() == "10").ToArray();
+                    if (needs.Any(n => (props.FirstOrDefault(p => p["PropId"].ToString() == n["SynValue"].ToString())?["Cnt"] is JsonNode held ? Number(held) : 0) < Number(n["SynNum"])))
+                        return Fail("Not enough materials");
+                    if (!Spend(Info(player), "Coins", Number(recipe["Synthetise"].AsArray().First(n => n["SynType"].ToString() == "1")["SynValue"])))
+                        return Fail("Not enough coins");
+                    foreach (JsonNode need in needs)
+                        Add(props.First(p => p["PropId"].ToString() == need["SynValue"].ToString()), "Cnt", -Number(need["SynNum"]));
+                    JsonObject all = (JsonObject)Own(player, "equip/UserEquip")["info"];
+                    string newId = (all.Select(e => int.Parse(e.Key)).DefaultIfEmpty(3000).Max() + 1).ToString();
+                    all[newId] = new JsonObject
+                    {
+                        ["UserCardId"] = newId, ["CardId"] = recipe["CardId"].ToString(), ["EquipId"] = equipId, ["Level"] = "1",
+                        ["ForgeProcess"] = recipe["BaseBlood"].ToString(), ["SuppleSkill"] = "0", ["SkillNew"] = "0", ["Lock"] = "0",
+                    };
+                    return Ok(new JsonObject());
                 case "Advace":
                     // At the top of its range the equipment goes up a level.
                     if (equip == null || Number(equip["ForgeProcess"]) < int.Parse(ForgeRange(equip).Split('_')[1]))

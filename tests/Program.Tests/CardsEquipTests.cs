@@ -50,6 +50,38 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void HeroEquipSmeltsForDragonGlassAndCraftsOnlyWithItsMaterials()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_fragment", "wait 2",
+                    "click HeroEquip/btn_roulian", "wait 1", "click HeroEquip/m_objRoulian/btn_select", "wait 1", "click SelectEquip/btn_fangju", "click " + EquipGrid + "001",
+                    "click SelectEquip/m_btn_XuanZhong", "click SelectEquip/m_btn_XuanZeQueren", "wait 2", "show"));
+                Assert.Equal("[f39760]Leather Mail", Session.Label(output, "HeroEquip/m_DynamisObj_Card/panel/grid/000/m_labelName"));
+                Assert.Equal("20", Session.Label(output, "HeroEquip/m_label_longjinNum"));
+                output = session.Send("click HeroEquip/m_btnRoulian", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Equal("3002", session.Form("Terminate")["UserCardIds"]);
+                Assert.Equal("Smelted.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("20", Session.Label(output, "HeroEquip/m_label_UserlongjinNum"));
+
+                // The Jade Charm's recipe needs 5 Energy Potions and the player holds 2: the code refuses before sending.
+                output = session.Send("click AlphaBoxPrefab", "click HeroEquip/btn_zhuzhao", "wait 2", "click HeroEquip/m_objZhouzhao/btn_select", "wait 2",
+                    "click SelectEquip/btn_fujian", "click " + EquipGrid + "001", "click SelectEquip/m_btn_XuanZeQueren_zz", "wait 2", "click HeroEquip/m_btnZhuzhao", "wait 1", "show");
+                Assert.Equal("/5", Session.Label(output, "HeroEquip/m_gridItem/0/m_labNeedNum"));
+                Assert.Equal("You have none of this prop left.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("Syn", session.Ops);
+                output = session.Send("click AlphaBoxPrefab", "click HeroEquip/m_objZhouzhao/btn_select", "wait 2", "click SelectEquip/btn_wuqi", "click " + EquipGrid + "001",
+                    "click SelectEquip/m_btn_XuanZeQueren_zz", "wait 2", "click HeroEquip/m_btnZhuzhao", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Equal("1", session.Form("Syn")["EquipId"]);
+                Assert.Equal("Crafted.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("[00ff00]4000[ffffff]/1000", Session.Label(output, "HeroEquip/m_label_Zhuzhao_Gold"));
+                Assert.Equal("1", Session.Label(output, "HeroEquip/m_gridItem/0/m_labNum"));
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void RuneTowerMusesSellsTheJunkAndExchangesFragmentsForARune()
         {
             using (Session session = new Session())
