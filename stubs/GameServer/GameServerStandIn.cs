@@ -302,6 +302,8 @@ namespace GameServerStandIns
             Record(method, path, path.Substring(path.LastIndexOf('/') + 1), new Dictionary<string, string>(), new Dictionary<string, string>(), body);
             lock (m_objLock)
             {
+                if (path.StartsWith("/abyss/api/", StringComparison.Ordinal) && AbyssService(m_objLastPlayer, path.Substring("/abyss/api/".Length), body) is string abyss)
+                    return abyss;
                 return Load(path.Substring(1))?.ToJsonString();
             }
         }

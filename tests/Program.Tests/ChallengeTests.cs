@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    public class ChallengeTests
+    public partial class ChallengeTests
     {
         [Fact]
         public void EndlessPalaceRunOpensAFloorAndARoomPaysItsAward()

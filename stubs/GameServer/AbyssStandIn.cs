@@ -1,0 +1,197 @@
+// Part of the game-server stand-in (the game's server is not rebuilt): the crystal abyss's JSON service per player (a layer's run, its fights and blessings, giving up, the shop, the season's settlement).
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIns
+{
+    public partial class GameServerStandIn
+    {
+        /// <summary>A test's own call: the abyss season has ended, the next getAbyss brings its rank award to settle.</summary>
+        public void EndAbyssSeason()
+        {
+            lock (m_objLock)
+                Own(m_objLastPlayer, "abyss/api/getAbyss")["data"]["settle"] = Load("abyss/Settle");
+        }
+
+        /// <summary>
+        /// {BASE}/abyss/api/Op for the player: the season in the player's own abyss/api/getAbyss, a run
+        /// opened from data/abyss/Instance.json, the shop's goods in the player's own abyss/Cargo; null
+        /// for the operations answered from their files.
+        /// </summary>
+        string AbyssService(Player player, string op, string body)
+        {
+            if (player == null)
+                return null;
+            JsonObject season = (JsonObject)Own(player, "abyss/api/getAbyss")["data"];
+            JsonObject abyss = (JsonObject)season["abyss"];
+            JsonObject request = string.IsNullOrEmpty(body) || body == "null" ? new JsonObject() : JsonNode.Parse(body) as JsonObject ?? new JsonObject();
+            JsonObject run = abyss["layer_instance"] as JsonObject;
+            switch (op)
+            {
+                case "getAbyss":
+                    return AbyssOk(season.DeepClone());
+                case "getDynamicInfo":
+                    JsonObject dynamic = new JsonObject();
+                    foreach (string key in new[] { "energy", "buy_count", "next_energy_cost", "energy_restore", "consume_energy", "next_update_seconds", "energy_limit", "refresh_item_count", "refresh_stone_count", "next_refresh_cost", "item_limit", "itemid", "item_count" })
+                        dynamic[key] = abyss[key].DeepClone();
+                    return AbyssOk(dynamic);
+                case "enterLayer":
+                    if (run != null)
+                        return AbyssFail("Finish the open layer first.");
+                    if (Number(abyss["energy"]) < Number(abyss["consume_energy"]))
+                        return AbyssFail("Not enough energy.");
+                    abyss["energy"] = Number(abyss["energy"]) - Number(abyss["consume_energy"]);
+                    run = (JsonObject)Load("abyss/Instance")["instance"].DeepClone();
+                    run["level"] = Number(request["level"] ?? 0);
+                    abyss["layer_instance"] = run;
+                    return AbyssOk(new JsonObject { ["instance"] = run.DeepClone(), ["energy"] = abyss["energy"].DeepClone(), ["next_update_seconds"] = 0 });
+                case "startBattle":
+                    return AbyssFight(player, abyss, run, Number(request["stage"] ?? 0));
+                case "chossePlayerBuff":
+                case "refreshPlayerInsBuff":
+                    return AbyssBlessing(player, abyss, run, op, Number(request["index"] ?? request["type"] ?? 0));
+                case "closeInstance":
+                    if (run == null)
+                        return AbyssFail("No layer is open.");
+                    abyss["layer_instance"] = null;
+                    return AbyssOk(new JsonObject { ["layer_complete"] = AbyssComplete(2, run, 0) });
+                case "getCargo":
+                    return AbyssOk(Own(player, "abyss/Cargo")["data"].DeepClone());
+                case "buy":
+                    return AbyssBuy(player, abyss, Number(request["index"] ?? 0), Number(request["id"] ?? 0), Number(request["count"] ?? 0));
+                case "settlement":
+                    if (season["settle"] is not JsonObject settle)
+                        return AbyssFail("There is no award to receive.");
+                    season["settle"] = null;
+                    foreach (JsonNode award in (JsonArray)settle["awards"]["awards"])
+                        if (Number(award["AwardType"]) == 1)
+                            Add(Info(player), "Coins", Number(award["AwardValue"]));
+                    return AbyssOk(settle["awards"].DeepClone());
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// startBattle: the open layer's first stage not yet passed is fought (the battle record of
+        /// mapstage/EditUserMapStages, won). Its crystals add up; a stage with event 2 raises the first
+        /// enemy modifier by a level, one with event 1 offers the blessings; the last stage clears the
+        /// layer (its record passed, the next layer opened) and pays the crystals.
+        /// </summary>
+        string AbyssFight(Player player, JsonObject abyss, JsonObject run, int stageId)
+        {
+            JsonNode stage = run == null ? null : ((JsonArray)run["stages"]).FirstOrDefault(s => Number(s["stage_id"]) == stageId);
+            if (stage == null || (bool)stage["passed"])
+                return AbyssFail("This stage can't be fought.");
+            stage["passed"] = true;
+            run["number"] = Number(run["number"]) + 1;
+            run["base_abcrystal"] = Number(run["base_abcrystal"]) + Number(stage["base_abcrystal"]);
+            List<int> events = ((JsonArray)stage["event"]).Select(Number).ToList();
+            if (events.Contains(2))
+                run["modifiers_enemy"][0] = Number(run["modifiers_enemy"][0]) + 1;
+            if (events.Contains(1))
+                run["player_buff_options_with_state"] = Load("abyss/Instance")["blessings"].DeepClone();
+            JsonObject battle = (JsonObject)FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"])["data"].DeepClone();
+            battle["BattleId"] = "abyss-" + stageId;
+            battle["DefendPlayer"]["NickName"] = (string)stage["nickname"];
+            JsonObject result;
+            if (((JsonArray)run["stages"]).All(s => (bool)s["passed"]))
+            {
+                JsonObject records = (JsonObject)abyss["layer_records"]["records"];
+                string level = run["level"].ToString();
+                JsonObject cleared = (JsonObject)records[level].DeepClone();
+                cleared["state"] = 2;
+                cleared["best_record"] = Number(run["number"]);
+                records[level] = cleared;
+                JsonObject complete = AbyssComplete(1, run, Number(run["base_abcrystal"]));
+                complete["records"] = new JsonObject { [level] = cleared.DeepClone() };
+                abyss["abcrystal"] = Number(abyss["abcrystal"]) + Number(run["base_abcrystal"]);
+                abyss["abcrystal_week"] = Number(abyss["abcrystal_week"]) + Number(run["base_abcrystal"]);
+                abyss["layer_instance"] = null;
+                result = new JsonObject { ["layer_complete"] = complete, ["layer_instance"] = null, ["cur_layer"] = cleared.DeepClone() };
+            }
+            else
+                result = new JsonObject { ["layer_complete"] = new JsonObject { ["state"] = 3, ["awards"] = new JsonArray() }, ["layer_instance"] = run.DeepClone() };
+            return AbyssOk(new JsonObject { ["battle"] = battle, ["skin_data"] = new JsonObject(), ["deck"] = new JsonObject(), ["result"] = result });
+        }
+
+        /// <summary>
+        /// chossePlayerBuff takes the offered blessing at index (-1 gives them up); refreshPlayerInsBuff
+        /// (type 2, pray stones) offers other blessings for next_refresh_cost stones, each refresh
+        /// costing more; a player short of stones is refused.
+        /// </summary>
+        string AbyssBlessing(Player player, JsonObject abyss, JsonObject run, string op, int value)
+        {
+            if (run == null || run["player_buff_options_with_state"] is not JsonArray options)
+                return AbyssFail("No blessing is offered.");
+            if (op == "chossePlayerBuff")
+            {
+                ((JsonArray)run["ins_buff_player"]).Add(value < 0 ? -1 : Number(options[value]["id"]));
+                run["player_buff_options_with_state"] = null;
+                JsonObject chosen = new JsonObject { ["enhance_abcrystal"] = run["enhance_abcrystal"].DeepClone(), ["layer_instance"] = run.DeepClone(), ["nob_limits"] = abyss["nob_limits"].DeepClone() };
+                foreach (string key in new[] { "item_limit", "itemid", "item_count", "next_refresh_cost", "refresh_item_count", "refresh_stone_count" })
+                    chosen[key] = abyss[key].DeepClone();
+                return AbyssOk(chosen);
+            }
+            int cost = Number(abyss["next_refresh_cost"]);
+            if (!Spend(Info(player), "InoriStone", cost))
+                return AbyssFail("Not enough pray stones.");
+            run["player_buff_options_with_state"] = Load("abyss/Instance")["refreshed"].DeepClone();
+            abyss["refresh_stone_count"] = Number(abyss["refresh_stone_count"]) + 1;
+            abyss["next_refresh_cost"] = cost * 40;
+            JsonObject refreshed = new JsonObject
+            {
+                ["player_buff_options_with_state"] = run["player_buff_options_with_state"].DeepClone(), ["rate"] = 0, ["special_pool"] = false,
+                ["consume"] = new JsonObject { ["AwardType"] = 88, ["AwardValue"] = cost, ["AwardNum"] = 1 },
+            };
+            foreach (string key in new[] { "item_limit", "itemid", "item_count", "next_refresh_cost", "refresh_item_count", "refresh_stone_count" })
+                refreshed[key] = abyss[key].DeepClone();
+            return AbyssOk(refreshed);
+        }
+
+        /// <summary>buy: count of a shop good for its price in crystals (unit 0) or pray stones (unit 1), within its quantity.</summary>
+        string AbyssBuy(Player player, JsonObject abyss, int index, int id, int count)
+        {
+            JsonArray list = (JsonArray)Own(player, "abyss/Cargo")["data"]["list"];
+            JsonNode good = index < 1 || index > list.Count ? null : ((JsonArray)list[index - 1]["config"]["products"]).FirstOrDefault(p => Number(p["id"]) == id);
+            if (good == null || count < 1 || (Number(good["quantity"]) != 0 && Number(good["count"]) + count > Number(good["quantity"])))
+                return AbyssFail("This good can't be bought.");
+            int price = count * Number(good["price_raw"]);
+            bool crystals = Number(good["pricing_unit"]) == 0;
+            if (crystals ? Number(abyss["abcrystal"]) < price : !Spend(Info(player), "InoriStone", price))
+                return AbyssFail("Not enough crystals.");
+            if (crystals)
+                abyss["abcrystal"] = Number(abyss["abcrystal"]) - price;
+            good["count"] = Number(good["count"]) + count;
+            JsonObject item = (JsonObject)good["product"].DeepClone();
+            item["AwardValue"] = Number(item["AwardValue"]) * count;
+            if (Number(item["AwardType"]) == 1002)
+                abyss["energy"] = Number(abyss["energy"]) + Number(item["AwardValue"]);
+            else if (Number(item["AwardType"]) == 1)
+                Add(Info(player), "Coins", Number(item["AwardValue"]));
+            return AbyssOk(new JsonObject { ["items"] = new JsonArray { item }, ["consume"] = new JsonObject { ["AwardType"] = crystals ? 1001 : 88, ["AwardValue"] = price, ["AwardNum"] = 1 } });
+        }
+
+        /// <summary>A layer's end: state 1 cleared, 2 given up; the crystals of the run as its award.</summary>
+        static JsonObject AbyssComplete(int state, JsonObject run, int crystals)
+        {
+            return new JsonObject
+            {
+                ["state"] = state, ["new_record"] = false, ["first_pass"] = state == 1, ["fight_num"] = Number(run["number"]),
+                ["base_abcrystal"] = Number(run["base_abcrystal"]), ["enhance_abcrystal"] = 0, ["extra_abcrystal"] = 0,
+                ["loss_abcrystal"] = state == 1 ? 0 : Number(run["base_abcrystal"]), ["abcrystal_week_limit"] = 500,
+                ["awards"] = new JsonArray { new JsonObject { ["AwardType"] = 1001, ["AwardValue"] = crystals, ["AwardNum"] = 1 } },
+            };
+        }
+
+        static string AbyssOk(JsonNode data)
+        {
+            return new JsonObject { ["status"] = 0, ["message"] = "", ["data"] = data }.ToJsonString();
+        }
+
+        static string AbyssFail(string message)
+        {
+            return new JsonObject { ["status"] = 1, ["message"] = message }.ToJsonString();
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using Xunit;
+
+namespace Program.Tests
+{
+    public partial class ChallengeTests
+    {
+        [Fact]
+        public void CrystalAbyssRunFightsAStageTakesABlessingAndGivesUp()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_crystal_abyss", "wait 2", "click CrystalAbyssMain/m_LayerTempGrid/Level3", "click CrystalAbyssMain/btn_EnterAbyssConsume", "wait 2",
+                        "click CrystalAbyssMapUI/stages0", "wait 1", "show" }));
+                Assert.Equal("3/3", Session.Label(output, "CrystalAbyssMapUI/m_UseBattleCount"));
+                Assert.Equal("Layer 3-Crystal Warden", Session.Label(output, "CrystalAbyssBattleDetail/m_title"));
+                Assert.Equal("50/100", Session.Label(output, "CrystalAbyssMain/m_brawnNum"));
+
+                // The won stage raises an enemy modifier (event 2), then offers the blessings (event 1).
+                output = session.Send("click CrystalAbyssBattleDetail/btn_battle", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Contains(session.Server.Requests, r => r.Op == "startBattle" && r.Body.Contains("301"));
+                Assert.Equal("CrystalAbyssEnvironmentalChanges", Session.TopMessageBox(output));
+                Assert.Equal("Stone Skin II", Session.Label(output, "CrystalAbyssEnvironmentalChanges/m_disturbanceStatus0/new_grid/m_objImtemPrefab(Clone)/m_entryName"));
+
+                // Other blessings for 10 pray stones; the next offer costs more than the player holds: the code's own message.
+                output = session.Send("click CrystalAbyssEnvironmentalChanges/btn_close", "click CrystalAbyssEnvironmentalChanges/btn_close", "wait 1",
+                    "click CrystalAbyssBlessing/btn_refresh", "click CrystalAbyssPropConsumMsgBox/btn_right", "wait 1", "click CrystalAbyssBlessing/btn_refresh", "wait 1", "show");
+                Assert.Equal("Gale Blade II", Session.Label(output, "CrystalAbyssBlessing/Items0/m_title1"));
+                Assert.Equal("You don't have enough to offer other blessings.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click CrystalAbyssBlessing/Items0", "click CrystalAbyssBlessing/btn_select", "wait 1", "show");
+                Assert.Equal("CrystalAbyssMapUI", Session.TopWindow(output));
+                Assert.Equal("Gale Blade II", Session.Label(output, "CrystalAbyssMapUI/m_objAdditionGird/m_objAdditionObjPrefab(Clone)/m_entryName"));
+                Assert.Equal("20", Session.Label(output, "CrystalAbyssMapUI/m_CollectCrystalNum"));
+
+                output = session.Send("click CrystalAbyssMapUI/btn_give_up", "wait 1", "click CrystalAbyssGiveUp_MsgBox/btn_sure", "wait 2", "show");
+                Assert.Contains("closeInstance", session.Ops);
+                Assert.Equal("CrystalAbyssResult", Session.TopWindow(output));
+                Assert.Equal("20", Session.Label(output, "CrystalAbyssResult/m_retreatLoss"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void CrystalAbyssSeasonAwardChartDiaryAndShop()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick, new string[0]));
+                session.Server.EndAbyssSeason();
+                string output = session.Send("click MainInterface/btn_crystal_abyss", "wait 2", "show");
+                Assert.Equal("CrystalAbyssReceiveReward", Session.TopWindow(output));
+                Assert.Equal("The season is over: level 3, Realm One, rank 7.", Session.Label(output, "CrystalAbyssReceiveReward/m_tips"));
+
+                output = session.Send("click CrystalAbyssReceiveReward/btn_receive", "wait 2", "click CrystalAbyssMain/btn_billboard", "wait 1", "show");
+                Assert.Contains("settlement", session.Ops);
+                Assert.Equal("Layer 3", Session.Label(output, "CrystalAbyssMain/m_LayerTempGrid/Level3/m_title"));
+                Assert.Equal("Mira", Session.Label(output, "CrystalAbyssAdventureChart/m_gridList/m_prefabList(Clone)/m_name"));
+
+                output = session.Send("click CrystalAbyssAdventureChart/btn_close", "click CrystalAbyssMain/btn_diary", "wait 1", "show");
+                Assert.Equal("Discovered: 2/4", Session.Label(output, "CrystalAbyssDiary/m_Discovered_Text"));
+
+                // One energy for 10 of the 40 crystals.
+                output = session.Send("click CrystalAbyssDiary/btn_close", "click CrystalAbyssMain/btn_shop", "wait 2", "click CrystalAbyssShop/m_shopItemGrid/m_shopItemFour(Clone)/item0", "wait 1",
+                    "click CrystalAbyssShopExchang_MsgBox/btn_add", "click CrystalAbyssShopExchang_MsgBox/btn_right", "wait 2", "show");
+                Assert.Equal("Done. The items are in your bag.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("30", Session.Label(output, "CrystalAbyssShop/m_crystal"));
+                Assert.Equal("Left: 4", Session.Label(output, "CrystalAbyssShop/m_shopItemGrid/m_shopItemFour(Clone)/item0/mLabUpLimit"));
+                session.Close();
+            }
+        }
+    }
+}
