@@ -7,6 +7,9 @@ namespace GameServerStandIns
 {
     public partial class GameServerStandIn
     {
+        /// <summary>The season's values of a blessing refresh that chossePlayerBuff and refreshPlayerInsBuff hand back.</summary>
+        static readonly string[] AbyssRefreshKeys = { "item_limit", "itemid", "item_count", "next_refresh_cost", "refresh_item_count", "refresh_stone_count" };
+
         /// <summary>A test's own call: the abyss season has ended, the next getAbyss brings its rank award to settle.</summary>
         public void EndAbyssSeason()
         {
@@ -129,7 +132,7 @@ namespace GameServerStandIns
                 ((JsonArray)run["ins_buff_player"]).Add(value < 0 ? -1 : Number(options[value]["id"]));
                 run["player_buff_options_with_state"] = null;
                 JsonObject chosen = new JsonObject { ["enhance_abcrystal"] = run["enhance_abcrystal"].DeepClone(), ["layer_instance"] = run.DeepClone(), ["nob_limits"] = abyss["nob_limits"].DeepClone() };
-                foreach (string key in new[] { "item_limit", "itemid", "item_count", "next_refresh_cost", "refresh_item_count", "refresh_stone_count" })
+                foreach (string key in AbyssRefreshKeys)
                     chosen[key] = abyss[key].DeepClone();
                 return AbyssOk(chosen);
             }
@@ -144,7 +147,7 @@ namespace GameServerStandIns
                 ["player_buff_options_with_state"] = run["player_buff_options_with_state"].DeepClone(), ["rate"] = 0, ["special_pool"] = false,
                 ["consume"] = new JsonObject { ["AwardType"] = 88, ["AwardValue"] = cost, ["AwardNum"] = 1 },
             };
-            foreach (string key in new[] { "item_limit", "itemid", "item_count", "next_refresh_cost", "refresh_item_count", "refresh_stone_count" })
+            foreach (string key in AbyssRefreshKeys)
                 refreshed[key] = abyss[key].DeepClone();
             return AbyssOk(refreshed);
         }
