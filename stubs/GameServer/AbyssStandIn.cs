@@ -1,4 +1,4 @@
-// Part of the game-server stand-in (the game's server is not rebuilt): the crystal abyss's JSON service per player (a layer's run, its fights and blessings, giving up, the shop, the season's settlement).
+// Part of the game-server stand-in (the game's server is not rebuilt): the crystal abyss's JSON service per player (a layer's run, its fights and blessings, giving up, the shop, the season's settlement) and the evil wave's run (team recruitment, the map's blocks).
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -195,6 +195,48 @@ namespace GameServerStandIns
         static string AbyssFail(string message)
         {
             return new JsonObject { ["status"] = 1, ["message"] = message }.ToJsonString();
+        }
+
+        /// <summary>
+        /// evilWave.php for a run: EnterSelect spends a ticket and starts the team recruitment of the
+        /// player's own evilWave/EnterSelect, SelectCard takes one of the offered cards a round (the
+        /// last round ends the recruitment and opens the map), EnterBlock answers a block of
+        /// data/evilWave/Blocks.json; null for the other operations.
+        /// </summary>
+        string EvilWaveRun(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonObject game = (JsonObject)Own(player, "evilWave/EnterGame")["data"];
+            JsonObject select = (JsonObject)Own(player, "evilWave/EnterSelect")["data"];
+            switch (op)
+            {
+                case "EnterSelect":
+                    if ((string)game["UserStatus"] == "1" && !Spend(game, "UserTicket", 1))
+                        return Fail("You have no tickets left.");
+                    if ((string)game["UserStatus"] == "1")
+                        game["UserStatus"] = "2";
+                    return Ok(select.DeepClone());
+                case "SelectCard":
+                    if ((string)select["curRoundEnd"] == "True")
+                        return Fail("The recruitment is over.");
+                    ((JsonArray)select["SelectedCardIds"]).Add(form.TryGetValue("CardId", out string card) ? card : "");
+                    if (Number(select["curRound"]) < Number(select["allRound"]))
+                    {
+                        Add(select, "curRound", 1);
+                        select["OptionalCardIds"] = "4_5_6";
+                    }
+                    else
+                    {
+                        select["curRoundEnd"] = "True";
+                        game["UserStatus"] = "3";
+                    }
+                    return Ok(select.DeepClone());
+                case "EnterBlock":
+                    form.TryGetValue("CoordinateX", out string x);
+                    form.TryGetValue("CoordinateY", out string y);
+                    JsonNode block = Load("evilWave/Blocks")[x + "_" + y];
+                    return block == null ? Fail("Nothing is there.") : Ok(block.DeepClone());
+            }
+            return null;
         }
     }
 }

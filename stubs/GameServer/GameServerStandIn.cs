@@ -265,6 +265,8 @@ namespace GameServerStandIns
                     return DlcReceivePointAward(player, form);
                 if (folder == "evilWave" && op == "BuyTicket" && player != null)
                     return EvilWaveBuyTicket(player);
+                if (folder == "evilWave" && player != null && EvilWaveRun(player, op, form) is string evilWave)
+                    return evilWave;
                 if (player != null && Cards(player, folder, op, form) is string cards)
                     return cards;
                 if (Tasks(player, folder, op, form) is string tasks)

@@ -71,5 +71,36 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void EvilWaveRecruitsATeamAndOpensTheMapAndABlock()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_evil_wave", "wait 2", "click EvilWave/btn_add", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2",
+                        "click EvilWave/StartButtonObj", "wait 1", "click EvilWaveBuyOptionNew/btn_extend_card", "click EvilWaveBuyOptionNew/btn_right", "wait 1", "show" }));
+                // Extending the card pool takes 10 items; the player holds 5: the code's own message.
+                Assert.Equal("Not enough items. Go to the store to buy some!", Session.Label(output, "PropConsumeBoxPrefab/m_labContent"));
+                Assert.DoesNotContain("EnterSelect", session.Ops);
+
+                output = session.Send("click PropConsumeBoxPrefab/btn_left", "click EvilWave/StartButtonObj", "wait 1", "click EvilWaveBuyOptionNew/btn_right", "wait 2", "show");
+                Assert.Equal("TeamRecruitment", Session.TopWindow(output));
+                Assert.Equal("Iron Knight", Session.Label(output, "TeamRecruitment/m_animationCards0/CardMiddle(Clone)/label_name"));
+
+                output = session.Send("click TeamRecruitment/SelectCardBtn0", "wait 2", "click TeamRecruitment/SelectCardBtn1", "wait 2",
+                    "click TeamRecruitment/m_pobjRecruitmentCompleted/btn_start", "wait 2", "show");
+                Assert.Equal("2", session.Form("SelectCard")["round"]);
+                Assert.Equal("EvilWaveMap", Session.TopWindow(output));
+                Assert.Equal("Old Ruin", Session.Label(output, "EvilWaveMap/m_tileManager/tileRoot/tile_1_0/SmallTitle"));
+
+                output = session.Send("click EvilWaveMap/m_tileManager/tileRoot/tile_1_0/building", "wait 2", "show");
+                Assert.Equal("1", session.Form("EnterBlock")["CoordinateX"]);
+                Assert.Equal("A chest lies among the stones.", Session.Label(output, "EvilWaveSelectEvent/ExplainLabel"));
+                Assert.Contains("EvilWaveSelectEvent/ButtonsGrid/EventButton(Clone)/title: label \"Open the chest\"", output);
+                session.Close();
+            }
+        }
     }
 }
