@@ -1,4 +1,4 @@
-// Part of the game-server stand-in (the game's server is not rebuilt): the crystal abyss's JSON service per player (a layer's run, its fights and blessings, giving up, the shop, the season's settlement) and the evil wave's run (team recruitment, the map's blocks).
+// Part of the game-server stand-in (the game's server is not rebuilt): the crystal abyss's JSON service per player (a layer's run, its fights and blessings, giving up, the shop, the season's settlement) the evil wave's run (team recruitment, the map's blocks) and the ruin explorers' fights.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -237,6 +237,30 @@ namespace GameServerStandIns
                     return block == null ? Fail("Nothing is there.") : Ok(block.DeepClone());
             }
             return null;
+        }
+
+        /// <summary>
+        /// SecretLand.php?do=Fight: a mission's fight costs 10 energy of the player's own
+        /// SecretLand/Default and is won (the battle record of mapstage/EditUserMapStages against the
+        /// mission's gate): its points go to the player, two items are the award.
+        /// </summary>
+        string ExplorersFight(Player player, Dictionary<string, string> form)
+        {
+            JsonObject land = (JsonObject)Own(player, "SecretLand/Default")["data"];
+            form.TryGetValue("MissionId", out string mission);
+            JsonNode gate = land["GateConfig"][mission ?? ""];
+            if (gate == null)
+                return Fail("No such mission.");
+            if (!Spend(land, "Energy", 10))
+                return Fail("Not enough energy.");
+            Add(land, "ValidPoint", Number(gate["Point"]));
+            Add(land, "RankPoint", Number(gate["Point"]));
+            Add(land, "ThroughNum", 1);
+            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"]);
+            answer["data"]["BattleId"] = "explorers-" + mission;
+            answer["data"]["DefendPlayer"]["NickName"] = (string)gate["Name"];
+            answer["data"]["ExtData"] = new JsonObject { ["Bonus"] = new JsonObject { ["point"] = Number(gate["Point"]), ["award"] = new JsonArray { new JsonObject { ["AwardType"] = 10, ["AwardValue"] = 3001, ["AwardNum"] = 2 } } } };
+            return answer.ToJsonString();
         }
     }
 }

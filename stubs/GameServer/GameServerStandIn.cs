@@ -261,6 +261,8 @@ namespace GameServerStandIns
                     return Palace(player, op);
                 if (folder == "SecretLand" && op == "Exchange" && player != null)
                     return ExplorersExchange(player, form);
+                if (folder == "SecretLand" && op == "Fight" && player != null)
+                    return ExplorersFight(player, form);
                 if (folder == "seasonmapstagedlc" && op == "ReceivePointAward" && player != null)
                     return DlcReceivePointAward(player, form);
                 if (folder == "evilWave" && op == "BuyTicket" && player != null)

@@ -102,5 +102,25 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void RuinExplorersFightAMissionForItsPoints()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_secret_land", "wait 2", "click RuinExplorers/m_buttonBattle", "wait 12", "show" }));
+                Assert.Equal("1", session.Form("Fight")["MissionId"]);
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.Equal("10", Session.Label(output, "BattleResultBoxPrefab/m_pobjPoint_X"));
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("BonusShowBox", Session.TopMessageBox(output));
+                Assert.Equal("60", Session.Label(output, "RuinExplorers/m_labelPoint"));
+                Assert.Equal("110/200", Session.Label(output, "RuinExplorers/m_labelEmergy"));
+                session.Close();
+            }
+        }
     }
 }
