@@ -200,7 +200,9 @@ namespace GameServerStandIns
         /// <summary>
         /// evilWave.php for a run: EnterSelect spends a ticket and starts the team recruitment of the
         /// player's own evilWave/EnterSelect, SelectCard takes one of the offered cards a round (the
-        /// last round ends the recruitment and opens the map), EnterBlock answers a block of
+        /// last round ends the recruitment and opens the map), GetUserCardInfo lists the recruited
+        /// cards, Fight wins a combat block of the player's own evilWave/GetMapInfo with the chosen
+        /// cards (its coins and a trend value as the award), EnterBlock answers a block of
         /// data/evilWave/Blocks.json; null for the other operations.
         /// </summary>
         string EvilWaveRun(Player player, string op, Dictionary<string, string> form)
@@ -230,6 +232,26 @@ namespace GameServerStandIns
                         game["UserStatus"] = "3";
                     }
                     return Ok(select.DeepClone());
+                case "GetUserCardInfo":
+                    JsonArray cards = new JsonArray();
+                    foreach (JsonNode id in (JsonArray)select["SelectedCardIds"])
+                        cards.Add(new JsonObject { ["UserCardId"] = "80" + cards.Count, ["CardId"] = id.DeepClone(), ["SkillNew"] = "", ["WashTime"] = "0", ["Status"] = "1" });
+                    return Ok(new JsonObject { ["UserCards"] = cards });
+                case "Fight":
+                    form.TryGetValue("UserCards", out string fighters);
+                    if (string.IsNullOrEmpty(fighters))
+                        return Fail("Choose the cards that fight.");
+                    JsonNode fought = ((JsonArray)Own(player, "evilWave/GetMapInfo")["data"]["blocks"]).FirstOrDefault(b => b["x"].ToString() == form.GetValueOrDefault("CoordinateX") && b["y"].ToString() == form.GetValueOrDefault("CoordinateY"));
+                    if (fought == null || (string)fought["status"] != "2")
+                        return Fail("This block can't be fought.");
+                    fought["status"] = "3";
+                    JsonObject map = (JsonObject)Own(player, "evilWave/GetMapInfo")["data"];
+                    Add(map, "Integral", 50);
+                    AddCoins(player, 200);
+                    JsonObject battle = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"]);
+                    battle["data"]["BattleId"] = "evilwave-" + form.GetValueOrDefault("StepId");
+                    battle["data"]["ExtData"] = JsonNode.Parse("{\"extraEvIlAcation\": false, \"Awards\": {\"NorMalAward\": [{\"AwardType\": \"1\", \"AwardValue\": \"200\", \"AwardNum\": \"1\"}], \"SpecialAward\": [{\"AwardType\": \"14\", \"AwardValue\": \"1\", \"AwardNum\": \"1\"}]}}");
+                    return battle.ToJsonString();
                 case "EnterBlock":
                     form.TryGetValue("CoordinateX", out string x);
                     form.TryGetValue("CoordinateY", out string y);

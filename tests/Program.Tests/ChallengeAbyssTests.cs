@@ -73,7 +73,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void EvilWaveRecruitsATeamAndOpensTheMapAndABlock()
+        public void EvilWaveRecruitsATeamAndFightsABlockOfTheMap()
         {
             using (Session session = new Session())
             {
@@ -99,6 +99,25 @@ namespace Program.Tests
                 Assert.Equal("1", session.Form("EnterBlock")["CoordinateX"]);
                 Assert.Equal("A chest lies among the stones.", Session.Label(output, "EvilWaveSelectEvent/ExplainLabel"));
                 Assert.Contains("EvilWaveSelectEvent/ButtonsGrid/EventButton(Clone)/title: label \"Open the chest\"", output);
+
+                // A combat block: no card put in yet is the code's own tip, then a recruited card fights.
+                output = session.Send("click EvilWaveSelectEvent/btn_close", "wait 1", "click EvilWaveMap/m_tileManager/tileRoot/tile_0_1/building", "wait 2",
+                    "click EvilWaveCombatEvents/btn_fight", "wait 1", "show");
+                Assert.Equal("Ash Imp", Session.Label(output, "EvilWaveCombatEvents/Def_CardGrid/CardSocketPrefab(Clone)/CardSocketObj/EvilWaveCardHead(Clone)/label_name"));
+                Assert.Equal("Put at least one card into the fight.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("Fight", session.Ops);
+
+                output = session.Send("click AlphaBoxPrefab", "click EvilWaveCombatEvents/btn_select_cards", "wait 2", "click EvilWaveSelectedCard/SmallGrid/grid/000/m_objs0",
+                    "click EvilWaveSelectedCard/ConfirmButtonBg", "wait 1", "click EvilWaveCombatEvents/btn_fight", "wait 12", "show");
+                Assert.Equal("800", session.Form("Fight")["UserCards"]);
+                Assert.Equal("200", Session.Label(output, "EvilWaveAward/itemContent/AwardItemPrefab(Clone)/m_lblAwardCount"));
+
+                output = session.Send("click EvilWaveAward/btn_ok", "wait 1", "show");
+                Assert.Equal("Rising: The horde grows bolder.", Session.Label(output, "EvilWaveTrendValues/ContentGrid/ItemPrefab(Clone)"));
+
+                output = session.Send("click EvilWaveTrendValues/btn_ok", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("EvilWaveMap", Session.TopWindow(output));
+                Assert.Equal("50", Session.Label(output, "EvilWaveMap/IntegralLabel"));
                 session.Close();
             }
         }
