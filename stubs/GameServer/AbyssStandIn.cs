@@ -201,9 +201,10 @@ namespace GameServerStandIns
         /// evilWave.php for a run: EnterSelect spends a ticket and starts the team recruitment of the
         /// player's own evilWave/EnterSelect, SelectCard takes one of the offered cards a round (the
         /// last round ends the recruitment and opens the map), GetUserCardInfo lists the recruited
-        /// cards, Fight wins a combat block of the player's own evilWave/GetMapInfo with the chosen
-        /// cards (its coins and a trend value as the award), EnterBlock answers a block of
-        /// data/evilWave/Blocks.json; null for the other operations.
+        /// cards, RecruitCards takes a block's offered card for its tokens, Fight wins a combat block
+        /// of the player's own evilWave/GetMapInfo with the chosen cards (its coins and a trend value
+        /// as the award), EnterBlock answers a block of the player's own evilWave/Blocks; null for the
+        /// other operations.
         /// </summary>
         string EvilWaveRun(Player player, string op, Dictionary<string, string> form)
         {
@@ -252,10 +253,19 @@ namespace GameServerStandIns
                     battle["data"]["BattleId"] = "evilwave-" + form.GetValueOrDefault("StepId");
                     battle["data"]["ExtData"] = JsonNode.Parse("{\"extraEvIlAcation\": false, \"Awards\": {\"NorMalAward\": [{\"AwardType\": \"1\", \"AwardValue\": \"200\", \"AwardNum\": \"1\"}], \"SpecialAward\": [{\"AwardType\": \"14\", \"AwardValue\": \"1\", \"AwardNum\": \"1\"}]}}");
                     return battle.ToJsonString();
+                case "RecruitCards":
+                    JsonNode recruit = Own(player, "evilWave/Blocks")[form.GetValueOrDefault("CoordinateX") + "_" + form.GetValueOrDefault("CoordinateY")];
+                    JsonNode offer = recruit?["stepInfo"]?["RecruitInfo"]?[int.Parse(form.GetValueOrDefault("ChooseId") ?? "0")];
+                    JsonObject tokens = (JsonObject)Own(player, "evilWave/GetMapInfo")["data"];
+                    if (offer == null || (string)offer["Status"] != "1" || !Spend(tokens, "Tokens", Number(offer["Price"])))
+                        return Fail("This card can't be recruited.");
+                    ((JsonArray)select["SelectedCardIds"]).Add((string)offer["CardId"]);
+                    offer["Status"] = "2";
+                    return Ok(recruit.DeepClone());
                 case "EnterBlock":
                     form.TryGetValue("CoordinateX", out string x);
                     form.TryGetValue("CoordinateY", out string y);
-                    JsonNode block = Load("evilWave/Blocks")[x + "_" + y];
+                    JsonNode block = Own(player, "evilWave/Blocks")[x + "_" + y];
                     return block == null ? Fail("Nothing is there.") : Ok(block.DeepClone());
             }
             return null;

@@ -100,8 +100,14 @@ namespace Program.Tests
                 Assert.Equal("A chest lies among the stones.", Session.Label(output, "EvilWaveSelectEvent/ExplainLabel"));
                 Assert.Contains("EvilWaveSelectEvent/ButtonsGrid/EventButton(Clone)/title: label \"Open the chest\"", output);
 
+                // A recruit block: a card for 30 of the 100 tokens.
+                output = session.Send("click EvilWaveSelectEvent/btn_close", "wait 1", "click EvilWaveMap/m_tileManager/tileRoot/tile_-1_0/building", "wait 2",
+                    "click EvilWaveRecruitEvent/ContentGrid/ItemPrefab(Clone)/RecruitButton", "wait 2", "show");
+                Assert.Equal("Shield Captain joins your team.", Session.Label(output, "EvilWaveRecruitSuccess/CardName"));
+                Assert.Equal("70", Session.Label(output, "EvilWaveRecruitEvent/tokenLabel"));
+
                 // A combat block: no card put in yet is the code's own tip, then a recruited card fights.
-                output = session.Send("click EvilWaveSelectEvent/btn_close", "wait 1", "click EvilWaveMap/m_tileManager/tileRoot/tile_0_1/building", "wait 2",
+                output = session.Send("click EvilWaveRecruitSuccess/btn_ok", "click EvilWaveRecruitEvent/btn_close", "wait 1", "click EvilWaveMap/m_tileManager/tileRoot/tile_0_1/building", "wait 2",
                     "click EvilWaveCombatEvents/btn_fight", "wait 1", "show");
                 Assert.Equal("Ash Imp", Session.Label(output, "EvilWaveCombatEvents/Def_CardGrid/CardSocketPrefab(Clone)/CardSocketObj/EvilWaveCardHead(Clone)/label_name"));
                 Assert.Equal("Put at least one card into the fight.", Session.Label(output, "AlphaBoxPrefab/info"));
