@@ -201,7 +201,8 @@ namespace GameServerStandIns
         /// evilWave.php for a run: EnterSelect spends a ticket and starts the team recruitment of the
         /// player's own evilWave/EnterSelect, SelectCard takes one of the offered cards a round (the
         /// last round ends the recruitment and opens the map), GetUserCardInfo lists the recruited
-        /// cards, RecruitCards takes a block's offered card for its tokens, Fight wins a combat block
+        /// cards, RecruitCards takes a block's offered card for its tokens, AddFightCards (for items)
+        /// and SelectAddCard bring a support card into a combat block, Fight wins a combat block
         /// of the player's own evilWave/GetMapInfo with the chosen cards (its coins and a trend value
         /// as the award), EnterBlock answers a block of the player's own evilWave/Blocks; null for the
         /// other operations.
@@ -262,6 +263,29 @@ namespace GameServerStandIns
                     ((JsonArray)select["SelectedCardIds"]).Add((string)offer["CardId"]);
                     offer["Status"] = "2";
                     return Ok(recruit.DeepClone());
+                case "AddFightCards":
+                case "SelectAddCard":
+                    JsonNode combat = Own(player, "evilWave/Blocks")[form.GetValueOrDefault("CoordinateX") + "_" + form.GetValueOrDefault("CoordinateY")];
+                    JsonObject step = combat?["stepInfo"] as JsonObject;
+                    if (step == null || (string)step["AddCards"] != "True")
+                        return Fail("No support here.");
+                    if (op == "AddFightCards")
+                    {
+                        if (step["AddCardTimes"] != null || !Spend((JsonObject)Own(player, "evilWave/GetMapInfo")["data"], "PropNum", Number(step["AddCardsPropNum"])))
+                            return Fail("No support can be called.");
+                        step["AddCardTimes"] = "1";
+                        step["SelectAddCard"] = "0";
+                        step["ExtraCards"] = new JsonArray { "6_15_", "7_15_" };
+                    }
+                    else
+                    {
+                        JsonNode extra = step["ExtraCards"]?[int.Parse(form.GetValueOrDefault("ChooseId") ?? "0")];
+                        if (extra == null || (string)step["SelectAddCard"] != "0")
+                            return Fail("No support card to choose.");
+                        ((JsonArray)step["AtkCards"]).Add((string)extra);
+                        step["SelectAddCard"] = "1";
+                    }
+                    return Ok(combat.DeepClone());
                 case "EnterBlock":
                     form.TryGetValue("CoordinateX", out string x);
                     form.TryGetValue("CoordinateY", out string y);

@@ -113,7 +113,14 @@ namespace Program.Tests
                 Assert.Equal("Put at least one card into the fight.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.DoesNotContain("Fight", session.Ops);
 
-                output = session.Send("click AlphaBoxPrefab", "click EvilWaveCombatEvents/btn_select_cards", "wait 2", "click EvilWaveSelectedCard/SmallGrid/grid/000/m_objs0",
+                // A support card for 3 of the 5 items, chosen from two.
+                output = session.Send("click AlphaBoxPrefab", "click EvilWaveCombatEvents/SupportBtn", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2",
+                    "click EvilWaveSelectSupportCard/m_grid/00", "wait 2", "show");
+                Assert.Equal("0", session.Form("SelectAddCard")["ChooseId"]);
+                Assert.Contains("EvilWaveCombatEvents/My_CardGrid/CardSocketPrefab(Clone)/CardSocketObj/EvilWaveCardHead(Clone)/label_name: label \"Grove Healer\"", output);
+                Assert.Equal("2", Session.Label(output, "EvilWaveCombatEvents/PropNumLabel"));
+
+                output = session.Send("click EvilWaveCombatEvents/btn_select_cards", "wait 2", "click EvilWaveSelectedCard/SmallGrid/grid/000/m_objs0",
                     "click EvilWaveSelectedCard/ConfirmButtonBg", "wait 1", "click EvilWaveCombatEvents/btn_fight", "wait 12", "show");
                 Assert.Equal("800", session.Form("Fight")["UserCards"]);
                 Assert.Equal("200", Session.Label(output, "EvilWaveAward/itemContent/AwardItemPrefab(Clone)/m_lblAwardCount"));
