@@ -222,7 +222,7 @@ namespace GameServerStandIns
                 case "SelectCard":
                     if ((string)select["curRoundEnd"] == "True")
                         return Fail("The recruitment is over.");
-                    ((JsonArray)select["SelectedCardIds"]).Add(form.TryGetValue("CardId", out string card) ? card : "");
+                    ((JsonArray)select["SelectedCardIds"]).Add(EvilWaveCard(select, form.GetValueOrDefault("CardId") ?? ""));
                     if (Number(select["curRound"]) < Number(select["allRound"]))
                     {
                         Add(select, "curRound", 1);
@@ -235,10 +235,7 @@ namespace GameServerStandIns
                     }
                     return Ok(select.DeepClone());
                 case "GetUserCardInfo":
-                    JsonArray cards = new JsonArray();
-                    foreach (JsonNode id in (JsonArray)select["SelectedCardIds"])
-                        cards.Add(new JsonObject { ["UserCardId"] = "80" + cards.Count, ["CardId"] = id.DeepClone(), ["SkillNew"] = "", ["WashTime"] = "0", ["Status"] = "1" });
-                    return Ok(new JsonObject { ["UserCards"] = cards });
+                    return Ok(new JsonObject { ["UserCards"] = select["SelectedCardIds"].DeepClone() });
                 case "Fight":
                     form.TryGetValue("UserCards", out string fighters);
                     if (string.IsNullOrEmpty(fighters))
@@ -260,7 +257,7 @@ namespace GameServerStandIns
                     JsonObject tokens = (JsonObject)Own(player, "evilWave/GetMapInfo")["data"];
                     if (offer == null || (string)offer["Status"] != "1" || !Spend(tokens, "Tokens", Number(offer["Price"])))
                         return Fail("This card can't be recruited.");
-                    ((JsonArray)select["SelectedCardIds"]).Add((string)offer["CardId"]);
+                    ((JsonArray)select["SelectedCardIds"]).Add(EvilWaveCard(select, (string)offer["CardId"]));
                     offer["Status"] = "2";
                     return Ok(recruit.DeepClone());
                 case "AddFightCards":
@@ -317,6 +314,12 @@ namespace GameServerStandIns
             answer["data"]["DefendPlayer"]["NickName"] = (string)gate["Name"];
             answer["data"]["ExtData"] = new JsonObject { ["Bonus"] = new JsonObject { ["point"] = Number(gate["Point"]), ["award"] = new JsonArray { new JsonObject { ["AwardType"] = 10, ["AwardValue"] = 3001, ["AwardNum"] = 2 } } } };
             return answer.ToJsonString();
+        }
+
+        /// <summary>A card the evil wave's team takes: user card ids 800, 801, ... in the order taken.</summary>
+        static JsonObject EvilWaveCard(JsonObject select, string cardId)
+        {
+            return new JsonObject { ["UserCardId"] = "80" + ((JsonArray)select["SelectedCardIds"]).Count, ["CardId"] = cardId, ["SkillNew"] = "", ["WashTime"] = "0", ["Status"] = "1" };
         }
     }
 }

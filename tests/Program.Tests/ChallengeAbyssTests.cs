@@ -90,7 +90,11 @@ namespace Program.Tests
                 Assert.Equal("Iron Knight", Session.Label(output, "TeamRecruitment/m_animationCards0/CardMiddle(Clone)/label_name"));
 
                 output = session.Send("click TeamRecruitment/SelectCardBtn0", "wait 2", "click TeamRecruitment/SelectCardBtn1", "wait 2",
-                    "click TeamRecruitment/m_pobjRecruitmentCompleted/btn_start", "wait 2", "show");
+                    "click TeamRecruitment/btn_selected", "wait 2", "show");
+                Assert.Equal("Your team", Session.Label(output, "EvilWaveSelectedCard/m_TitleLabel"));
+                Assert.Equal("2/2", Session.Label(output, "EvilWaveSelectedCard/m_labelCount"));
+
+                output = session.Send("click EvilWaveSelectedCard/btn_close", "click TeamRecruitment/m_pobjRecruitmentCompleted/btn_start", "wait 2", "show");
                 Assert.Equal("2", session.Form("SelectCard")["round"]);
                 Assert.Equal("EvilWaveMap", Session.TopWindow(output));
                 Assert.Equal("Old Ruin", Session.Label(output, "EvilWaveMap/m_tileManager/tileRoot/tile_1_0/SmallTitle"));
