@@ -1,4 +1,4 @@
-// Part of the game-server stand-in (the game's server is not rebuilt): the crystal abyss's JSON service per player (a layer's run, its fights and blessings, giving up, the shop, the season's settlement) the evil wave's run (team recruitment, the map's blocks) and the ruin explorers' fights.
+// Part of the game-server stand-in (the game's server is not rebuilt): the crystal abyss's JSON service per player (a layer's run, its fights and blessings, giving up, the shop, the season's settlement), the evil wave's run (team recruitment, the map's blocks, their recruits and fights) and the ruin explorers' fights.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
