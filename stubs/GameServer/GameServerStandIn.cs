@@ -263,11 +263,16 @@ namespace GameServerStandIns
                     return ExplorersExchange(player, form);
                 if (folder == "seasonmapstagedlc" && (op == "ReceivePointAward" || op == "EditUserMapStages") && player != null)
                     return op == "EditUserMapStages" ? DlcStageFight(player, form) : DlcReceivePointAward(player, form);
+                if (folder == "SecretLand" && op == "Fight" && player != null)
+                    return ExplorersFight(player, form);
                 if (folder == "evilWave" && op == "BuyTicket" && player != null)
                     return EvilWaveBuyTicket(player);
+                if (folder == "evilWave" && player != null && EvilWaveRun(player, op, form) is string evilWave)
+                    return evilWave;
                 if (player != null && Cards(player, folder, op, form) is string cards)
                     return cards;
-                if (player != null && CardsEquip(player, folder, op, form) is string cardsEquip) return cardsEquip;
+                if (player != null && CardsEquip(player, folder, op, form) is string cardsEquip)
+                    return cardsEquip;
                 if (Tasks(player, folder, op, form) is string tasks)
                     return tasks;
                 if (HandleSocial(player, folder, op, form) is string social)
@@ -303,6 +308,8 @@ namespace GameServerStandIns
             Record(method, path, path.Substring(path.LastIndexOf('/') + 1), new Dictionary<string, string>(), new Dictionary<string, string>(), body);
             lock (m_objLock)
             {
+                if (path.StartsWith("/abyss/api/", StringComparison.Ordinal) && AbyssService(m_objLastPlayer, path.Substring("/abyss/api/".Length), body) is string abyss)
+                    return abyss;
                 return Load(path.Substring(1))?.ToJsonString();
             }
         }

@@ -1,0 +1,162 @@
+using Xunit;
+
+namespace Program.Tests
+{
+    public partial class ChallengeTests
+    {
+        [Fact]
+        public void CrystalAbyssRunFightsAStageTakesABlessingAndGivesUp()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_crystal_abyss", "wait 2", "click CrystalAbyssMain/m_LayerTempGrid/Level3", "click CrystalAbyssMain/btn_EnterAbyssConsume", "wait 2",
+                        "click CrystalAbyssMapUI/stages0", "wait 1", "show" }));
+                Assert.Equal("3/3", Session.Label(output, "CrystalAbyssMapUI/m_UseBattleCount"));
+                Assert.Equal("Layer 3-Crystal Warden", Session.Label(output, "CrystalAbyssBattleDetail/m_title"));
+                Assert.Equal("50/100", Session.Label(output, "CrystalAbyssMain/m_brawnNum"));
+
+                // The won stage raises an enemy modifier (event 2), then offers the blessings (event 1).
+                output = session.Send("click CrystalAbyssBattleDetail/btn_battle", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Contains(session.Server.Requests, r => r.Op == "startBattle" && r.Body.Contains("301"));
+                Assert.Equal("CrystalAbyssEnvironmentalChanges", Session.TopMessageBox(output));
+                Assert.Equal("Stone Skin II", Session.Label(output, "CrystalAbyssEnvironmentalChanges/m_disturbanceStatus0/new_grid/m_objImtemPrefab(Clone)/m_entryName"));
+
+                // Other blessings for 10 pray stones; the next offer costs more than the player holds: the code's own message.
+                output = session.Send("click CrystalAbyssEnvironmentalChanges/btn_close", "click CrystalAbyssEnvironmentalChanges/btn_close", "wait 1",
+                    "click CrystalAbyssBlessing/btn_refresh", "click CrystalAbyssPropConsumMsgBox/btn_right", "wait 1", "click CrystalAbyssBlessing/btn_refresh", "wait 1", "show");
+                Assert.Equal("Gale Blade II", Session.Label(output, "CrystalAbyssBlessing/Items0/m_title1"));
+                Assert.Equal("You don't have enough to offer other blessings.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                output = session.Send("click AlphaBoxPrefab", "click CrystalAbyssBlessing/Items0", "click CrystalAbyssBlessing/btn_select", "wait 1", "show");
+                Assert.Equal("CrystalAbyssMapUI", Session.TopWindow(output));
+                Assert.Equal("Gale Blade II", Session.Label(output, "CrystalAbyssMapUI/m_objAdditionGird/m_objAdditionObjPrefab(Clone)/m_entryName"));
+                Assert.Equal("20", Session.Label(output, "CrystalAbyssMapUI/m_CollectCrystalNum"));
+
+                output = session.Send("click CrystalAbyssMapUI/btn_give_up", "wait 1", "click CrystalAbyssGiveUp_MsgBox/btn_sure", "wait 2", "show");
+                Assert.Contains("closeInstance", session.Ops);
+                Assert.Equal("CrystalAbyssResult", Session.TopWindow(output));
+                Assert.Equal("20", Session.Label(output, "CrystalAbyssResult/m_retreatLoss"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void CrystalAbyssSeasonAwardChartDiaryAndShop()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick, new string[0]));
+                session.Server.EndAbyssSeason();
+                string output = session.Send("click MainInterface/btn_crystal_abyss", "wait 2", "show");
+                Assert.Equal("CrystalAbyssReceiveReward", Session.TopWindow(output));
+                Assert.Equal("The season is over: level 3, Realm One, rank 7.", Session.Label(output, "CrystalAbyssReceiveReward/m_tips"));
+
+                output = session.Send("click CrystalAbyssReceiveReward/btn_receive", "wait 2", "click CrystalAbyssMain/btn_billboard", "wait 1", "show");
+                Assert.Contains("settlement", session.Ops);
+                Assert.Equal("Layer 3", Session.Label(output, "CrystalAbyssMain/m_LayerTempGrid/Level3/m_title"));
+                Assert.Equal("Mira", Session.Label(output, "CrystalAbyssAdventureChart/m_gridList/m_prefabList(Clone)/m_name"));
+
+                output = session.Send("click CrystalAbyssAdventureChart/btn_close", "click CrystalAbyssMain/btn_diary", "wait 1", "show");
+                Assert.Equal("Discovered: 2/4", Session.Label(output, "CrystalAbyssDiary/m_Discovered_Text"));
+
+                // One energy for 10 of the 40 crystals.
+                output = session.Send("click CrystalAbyssDiary/btn_close", "click CrystalAbyssMain/btn_shop", "wait 2", "click CrystalAbyssShop/m_shopItemGrid/m_shopItemFour(Clone)/item0", "wait 1",
+                    "click CrystalAbyssShopExchang_MsgBox/btn_add", "click CrystalAbyssShopExchang_MsgBox/btn_right", "wait 2", "show");
+                Assert.Equal("Done. The items are in your bag.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("30", Session.Label(output, "CrystalAbyssShop/m_crystal"));
+                Assert.Equal("Left: 4", Session.Label(output, "CrystalAbyssShop/m_shopItemGrid/m_shopItemFour(Clone)/item0/mLabUpLimit"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void EvilWaveRecruitsATeamAndFightsABlockOfTheMap()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_evil_wave", "wait 2", "click EvilWave/btn_add", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2",
+                        "click EvilWave/StartButtonObj", "wait 1", "click EvilWaveBuyOptionNew/btn_extend_card", "click EvilWaveBuyOptionNew/btn_right", "wait 1", "show" }));
+                // Extending the card pool takes 10 items; the player holds 5: the code's own message.
+                Assert.Equal("Not enough items. Go to the store to buy some!", Session.Label(output, "PropConsumeBoxPrefab/m_labContent"));
+                Assert.DoesNotContain("EnterSelect", session.Ops);
+
+                output = session.Send("click PropConsumeBoxPrefab/btn_left", "click EvilWave/StartButtonObj", "wait 1", "click EvilWaveBuyOptionNew/btn_right", "wait 2", "show");
+                Assert.Equal("TeamRecruitment", Session.TopWindow(output));
+                Assert.Equal("Iron Knight", Session.Label(output, "TeamRecruitment/m_animationCards0/CardMiddle(Clone)/label_name"));
+
+                output = session.Send("click TeamRecruitment/SelectCardBtn0", "wait 2", "click TeamRecruitment/SelectCardBtn1", "wait 2",
+                    "click TeamRecruitment/btn_selected", "wait 2", "show");
+                Assert.Equal("Your team", Session.Label(output, "EvilWaveSelectedCard/m_TitleLabel"));
+                Assert.Equal("2/2", Session.Label(output, "EvilWaveSelectedCard/m_labelCount"));
+
+                output = session.Send("click EvilWaveSelectedCard/btn_close", "click TeamRecruitment/m_pobjRecruitmentCompleted/btn_start", "wait 2", "show");
+                Assert.Equal("2", session.Form("SelectCard")["round"]);
+                Assert.Equal("EvilWaveMap", Session.TopWindow(output));
+                Assert.Equal("Old Ruin", Session.Label(output, "EvilWaveMap/m_tileManager/tileRoot/tile_1_0/SmallTitle"));
+
+                output = session.Send("click EvilWaveMap/m_tileManager/tileRoot/tile_1_0/building", "wait 2", "show");
+                Assert.Equal("1", session.Form("EnterBlock")["CoordinateX"]);
+                Assert.Equal("A chest lies among the stones.", Session.Label(output, "EvilWaveSelectEvent/ExplainLabel"));
+                Assert.Contains("EvilWaveSelectEvent/ButtonsGrid/EventButton(Clone)/title: label \"Open the chest\"", output);
+
+                // A recruit block: a card for 30 of the 100 tokens.
+                output = session.Send("click EvilWaveSelectEvent/btn_close", "wait 1", "click EvilWaveMap/m_tileManager/tileRoot/tile_-1_0/building", "wait 2",
+                    "click EvilWaveRecruitEvent/ContentGrid/ItemPrefab(Clone)/RecruitButton", "wait 2", "show");
+                Assert.Equal("Shield Captain joins your team.", Session.Label(output, "EvilWaveRecruitSuccess/CardName"));
+                Assert.Equal("70", Session.Label(output, "EvilWaveRecruitEvent/tokenLabel"));
+
+                // A combat block: no card put in yet is the code's own tip, then a recruited card fights.
+                output = session.Send("click EvilWaveRecruitSuccess/btn_ok", "click EvilWaveRecruitEvent/btn_close", "wait 1", "click EvilWaveMap/m_tileManager/tileRoot/tile_0_1/building", "wait 2",
+                    "click EvilWaveCombatEvents/btn_fight", "wait 1", "show");
+                Assert.Equal("Ash Imp", Session.Label(output, "EvilWaveCombatEvents/Def_CardGrid/CardSocketPrefab(Clone)/CardSocketObj/EvilWaveCardHead(Clone)/label_name"));
+                Assert.Equal("Put at least one card into the fight.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("Fight", session.Ops);
+
+                // A support card for 3 of the 5 items, chosen from two.
+                output = session.Send("click AlphaBoxPrefab", "click EvilWaveCombatEvents/SupportBtn", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2",
+                    "click EvilWaveSelectSupportCard/m_grid/00", "wait 2", "show");
+                Assert.Equal("0", session.Form("SelectAddCard")["ChooseId"]);
+                Assert.Contains("EvilWaveCombatEvents/My_CardGrid/CardSocketPrefab(Clone)/CardSocketObj/EvilWaveCardHead(Clone)/label_name: label \"Grove Healer\"", output);
+                Assert.Equal("2", Session.Label(output, "EvilWaveCombatEvents/PropNumLabel"));
+
+                output = session.Send("click EvilWaveCombatEvents/btn_select_cards", "wait 2", "click EvilWaveSelectedCard/SmallGrid/grid/000/m_objs0",
+                    "click EvilWaveSelectedCard/ConfirmButtonBg", "wait 1", "click EvilWaveCombatEvents/btn_fight", "wait 12", "show");
+                Assert.Equal("800", session.Form("Fight")["UserCards"]);
+                Assert.Equal("200", Session.Label(output, "EvilWaveAward/itemContent/AwardItemPrefab(Clone)/m_lblAwardCount"));
+
+                output = session.Send("click EvilWaveAward/btn_ok", "wait 1", "show");
+                Assert.Equal("Rising: The horde grows bolder.", Session.Label(output, "EvilWaveTrendValues/ContentGrid/ItemPrefab(Clone)"));
+
+                output = session.Send("click EvilWaveTrendValues/btn_ok", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("EvilWaveMap", Session.TopWindow(output));
+                Assert.Equal("50", Session.Label(output, "EvilWaveMap/IntegralLabel"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void RuinExplorersFightAMissionForItsPoints()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_secret_land", "wait 2", "click RuinExplorers/m_buttonBattle", "wait 12", "show" }));
+                Assert.Equal("1", session.Form("Fight")["MissionId"]);
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.Equal("10", Session.Label(output, "BattleResultBoxPrefab/m_pobjPoint_X"));
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("BonusShowBox", Session.TopMessageBox(output));
+                Assert.Equal("60", Session.Label(output, "RuinExplorers/m_labelPoint"));
+                Assert.Equal("110/200", Session.Label(output, "RuinExplorers/m_labelEmergy"));
+                session.Close();
+            }
+        }
+    }
+}
