@@ -238,4 +238,9 @@ public class EvilWaveMap : UIWindow
     {
         UISystem.Instance.BackwardTo("GUI/EvilWave/EvilWave");
     }
+
+    public void OnClickMilitaryFunding()
+    {
+        UISystem.Instance.CreateWindow("GUI/EvilWave/MilitaryFunding");
+    }
 }

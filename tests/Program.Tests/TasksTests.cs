@@ -260,5 +260,33 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void EvilWaveMapsMilitaryFundingShowsTheDailyRewardCalendar()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_evil_wave", "wait 2", "click EvilWave/btn_add", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2",
+                    "click EvilWave/StartButtonObj", "wait 1", "click EvilWaveBuyOptionNew/btn_right", "wait 2", "click TeamRecruitment/SelectCardBtn0", "wait 2",
+                    "click TeamRecruitment/SelectCardBtn1", "wait 2", "click TeamRecruitment/m_pobjRecruitmentCompleted/btn_start", "wait 2",
+                    "click EvilWaveMap/btn_military_funding", "wait 1", "show");
+                Assert.Equal("MilitaryFunding", Session.TopWindow(output));
+                Assert.Contains("GetMapAwardByDay", session.Ops);
+                Assert.Equal("100", Session.Label(output, "MilitaryFunding/m_labGoldNum"));
+                // Day 2 of 7 (CurDays): day 1 is received, day 2 is today's, its tier's 500 coins shown.
+                Assert.Contains("MilitaryFunding/m_RewardDaysGrid/0/m_sprReceived", output);
+                Assert.Contains("MilitaryFunding/m_RewardDaysGrid/1/m_objAvailable", output);
+                Assert.Contains("MilitaryFunding/m_RewardDaysGrid/6: [button]", output);
+                Assert.Equal("500", Session.Label(output, "MilitaryFunding/m_RewardGrid/0/mLabNum"));
+
+                output = session.Send("click MilitaryFunding/m_RewardDaysGrid/6", "wait 1", "show");
+                Assert.Equal("2000", Session.Label(output, "MilitaryFunding/m_pobjAwardDetails/m_AwardGrid/0/mLabNum"));
+                output = session.Send("click MilitaryFunding/m_pobjAwardDetails/btn_close", "click MilitaryFunding/btn_close", "wait 1", "show");
+                Assert.Equal("EvilWaveMap", Session.TopWindow(output));
+                session.Close();
+            }
+        }
     }
 }
