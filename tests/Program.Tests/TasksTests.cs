@@ -288,5 +288,23 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void TheGameButtonOpensThePlaygroundPageTheStartConfigured()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_game", "wait 1", "show");
+                Assert.Equal("PlayGroundInterface", Session.TopWindow(output));
+                // The start points the playground at the server stand-in on this machine.
+                Assert.Contains(session.Errors, line => line.EndsWith("Application.OpenURL: " + session.Server.BaseUrl + "/"));
+
+                output = session.Send("click PlayGroundInterface/btn_back", "wait 1", "show");
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                session.Close();
+            }
+        }
     }
 }
