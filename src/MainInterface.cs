@@ -730,6 +730,11 @@ public class MainInterface : UIWindow
         UISystem.Instance.CreateWindow("GUI/PlayGround/PlayGroundInterface");
     }
 
+    void OnClickAdvertisement()
+    {
+        UISystem.Instance.CreateMessageBox("GUI/MainInterface/Advertisement", delegate (UIMessageBox box) { });
+    }
+
     void OnClickMysticMaze()
     {
         UISystem.Instance.CreateWindow("GUI/MysticMaze/MysticMazeUI", delegate (UIWindow layer) { });

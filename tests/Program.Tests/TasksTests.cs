@@ -306,5 +306,23 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void TheMainInterfacesAdvertisementButtonOpensTheBannerBox()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_advertisement", "wait 1", "show");
+                Assert.Equal("Advertisement", Session.TopMessageBox(output));
+                Assert.Contains("Advertisement/m_objBanner", output);
+
+                output = session.Send("click Advertisement/btn_close", "wait 1", "show");
+                Assert.Null(Session.TopMessageBox(output));
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                session.Close();
+            }
+        }
     }
 }
