@@ -121,4 +121,12 @@ public class friendPanelControl_blue : MonoBehaviour
     {
         PlayerInfo.ShowOther(m_strFriendId, true);
     }
+
+    void OnClickDetail()
+    {
+        UISystem.Instance.CreateWindow("GUI/Society/friend/FriendDetailInfo", (layer) =>
+        {
+            layer.GetComponent<FriendDetailInfo>().Init(m_objInterface, m_strFriendId);
+        });
+    }
 }

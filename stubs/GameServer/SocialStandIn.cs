@@ -250,8 +250,8 @@ namespace GameServerStandIns
             Info(player)["FriendApplyNum"] = Applys(player).Count.ToString();
             if (agree && !Has(Friends(player), applicant.Uid))
             {
-                Friends(player).Add(Row(applicant));
                 Friends(applicant).Add(Row(player));
+                Friends(player).Add(Row(applicant));
             }
             return Ok(new JsonObject());
         }

@@ -325,5 +325,38 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void AFriendRowsHeadOpensTheFriendsDetailsWhichChatsRemovesAndFights()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/m_pobjSocietyButton", "wait 2", "click FriendListInterface/m_objNoticeButton", "wait 1",
+                    "click FriendApplyInterface/m_objGrids/friendPanel_black_0", "click FriendApplyInterface/btn_agree", "wait 1",
+                    "click FriendApplyInterface/m_objGrids/friendPanel_black_0", "click FriendApplyInterface/btn_agree", "wait 1", "click AlphaBoxPrefab", "wait 2",
+                    "click FriendListInterface/m_objGrids/000/m_objHeaderPic", "wait 1", "show");
+                Assert.Equal("FriendDetailInfo", Session.TopWindow(output));
+                Assert.Equal("Bob", Session.Label(output, "FriendDetailInfo/m_objNameLabel"));
+                Assert.Equal("-", Session.Label(output, "FriendDetailInfo/m_objWinRageLabel"));
+                Assert.Equal("No legion", Session.Label(output, "FriendDetailInfo/m_objLegionName"));
+                Assert.Equal("1/20", Session.Label(output, "FriendDetailInfo/m_objFriends"));
+
+                output = session.Send("click FriendDetailInfo/btn_chat", "wait 1", "type " + Chat + "/m_pobjInput Hi Bob", "click " + Chat + "/btn_send", "wait 1",
+                    "click FriendDetailInfo/btn_delete", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("To Bob:", Session.Label(output, Chat + "/m_pobjPrefix"));
+                Assert.Contains(session.Server.ChatMessages, m => m.Destination == "20001" && m.Content == "Hi Bob");
+                Assert.Equal("20001", session.Form("DelFriend")["FUid"]);
+                Assert.Equal("FriendListInterface", Session.TopWindow(output));
+                Assert.Equal("1/20", Session.Label(output, "FriendListInterface/m_objLabelFriendCnt"));
+                Assert.Equal("Dan", Session.Label(output, "FriendListInterface/m_objGrids/000/m_objName"));
+
+                output = session.Send("click FriendListInterface/m_objGrids/000/m_objHeaderPic", "wait 1", "click FriendDetailInfo/btn_fight", "wait 1", "show");
+                Assert.Equal("BattleGround", Session.TopWindow(output));
+                Assert.Equal("20003", session.Form("FreeFight")["Competitor"]);
+                session.Close();
+            }
+        }
     }
 }
