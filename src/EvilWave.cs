@@ -649,6 +649,11 @@ public class EvilWave : UIWindow
         UISystem.Instance.CreateWindow("GUI/EvilWave/EvilWaveStore");
     }
 
+    void OnClickAdventure()
+    {
+        UISystem.Instance.CreateMessageBox("GUI/EvilWave/EvilWaveAdventureExperience", box => { });
+    }
+
     void OnRole()
     {
         UISystem.Instance.CreateMessageBox("GUI/CompettionSeason/CommonRole", layer =>

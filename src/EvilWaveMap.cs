@@ -238,4 +238,9 @@ public class EvilWaveMap : UIWindow
     {
         UISystem.Instance.BackwardTo("GUI/EvilWave/EvilWave");
     }
+
+    void OnClickAdventureEffect()
+    {
+        UISystem.Instance.CreateMessageBox("GUI/EvilWave/EvilWaveAdventureEffect", box => { });
+    }
 }

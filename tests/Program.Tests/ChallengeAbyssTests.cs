@@ -158,5 +158,34 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void EvilWaveRankAwardsAdventuresAndTheRunsAdventureEffects()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_evil_wave", "wait 2", "click EvilWave/btn_rank", "wait 1", "show" }));
+                Assert.Contains("RankAward", session.Ops);
+                Assert.Equal("12", Session.Label(output, "RankInterface/m_labelRank"));
+                Assert.Equal("2~20", Session.Label(output, "RankInterface/m_Cycle/m_objGrids/001/m_labelRankNum"));
+                Assert.Equal("x 3000", Session.Label(output, "RankInterface/m_Cycle/m_objGrids/001/m_lblAwardCount"));
+
+                output = session.Send("click RankInterface/btn_back", "click EvilWave/btn_adventure", "wait 1", "show");
+                Assert.Equal("EvilWaveAdventureExperience", Session.TopMessageBox(output));
+                Assert.Contains("EvilWaveAdventureExperience/chilParentGrid/childItemPrefab(Clone)/useTimeLabel: label \"Explored in 3 days\"", output);
+                Assert.Equal("Adventures found: 3", Session.Label(output, "EvilWaveAdventureExperience/exploredCountLabel"));
+
+                // The run's map lists the adventure effects the player holds.
+                output = session.Send("click EvilWaveAdventureExperience/btn_close", "click EvilWave/btn_add", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2",
+                    "click EvilWave/StartButtonObj", "wait 1", "click EvilWaveBuyOptionNew/btn_right", "wait 2", "click TeamRecruitment/SelectCardBtn0", "wait 2",
+                    "click TeamRecruitment/SelectCardBtn1", "wait 2", "click TeamRecruitment/m_pobjRecruitmentCompleted/btn_start", "wait 2",
+                    "click EvilWaveMap/btn_adventure_effect", "wait 1", "show");
+                Assert.Equal("Lucky Find", Session.Label(output, "EvilWaveAdventureEffect/m_objGrids/000/title"));
+                Assert.Contains("EvilWaveAdventureEffect/m_objGrids/001/stars: sprite xingxing1_di", output);
+                session.Close();
+            }
+        }
     }
 }
