@@ -243,4 +243,9 @@ public class EvilWaveMap : UIWindow
     {
         UISystem.Instance.CreateWindow("GUI/EvilWave/MilitaryFunding");
     }
+
+    void OnClickAdventureEffect()
+    {
+        UISystem.Instance.CreateMessageBox("GUI/EvilWave/EvilWaveAdventureEffect", box => { });
+    }
 }
