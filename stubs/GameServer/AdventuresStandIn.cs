@@ -114,6 +114,25 @@ namespace GameServerStandIns
                 Add(goods, "RemainTimes", -1);
                 return Done(new JsonObject { ["EvidenceGlory"] = Number(goods["Price"]) });
             }
+            if (folder == "pve" && op == "SetUserCardGroup")
+            {
+                JsonObject lineup = Own(player, "pve/GetUserCardGroup");
+                form.TryGetValue("CardIds", out string fightCards);
+                form.TryGetValue("RuneIds", out string fightRunes);
+                foreach (JsonNode card in lineup["data"].AsArray())
+                    card["fight"] = (fightCards ?? "").Split('_').Contains(card["UserCardId"].ToString()) ? "1" : "0";
+                foreach (JsonNode rune in lineup["runeData"].AsArray())
+                    rune["fight"] = (fightRunes ?? "").Split('_').Contains(rune["UserRuneId"].ToString()) ? "1" : "0";
+                return Done(null);
+            }
+            if (folder == "pve" && op == "ReliveCard" && form.TryGetValue("UserCardId", out string fallen))
+            {
+                JsonObject lineup = Own(player, "pve/GetUserCardGroup");
+                if (!Spend(Info(player), "Cash", Number(lineup["reviviExpand"])))
+                    return Fail("Not enough gems.");
+                lineup["data"].AsArray().First(c => c["UserCardId"].ToString() == fallen)["alive"] = "1";
+                return Done(null);
+            }
             return null;
         }
 

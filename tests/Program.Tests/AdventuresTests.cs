@@ -217,5 +217,34 @@ namespace Program.Tests
                 session.Close();
             }
         }
+            [Fact]
+        public void StarExpeditionCardsAndRunesForTheTeam()
+        {
+            using (Session session = new Session())
+            {
+                session.Server.SetLevel("alice", 10);
+                session.Open();
+                string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_star_expedition", "wait 1", "click StarExpeditionInterface/m_beigin", "wait 2",
+                    "click StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "click StarExpeditionCreaTeam/btn_save", "wait 1",
+                    "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2",
+                    "click StarExpeditionInterface/m_cardsConfig", "wait 1", "click StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "show" }));
+                Assert.Equal("StarExpeditionCardsRunesSet", Session.TopWindow(output));
+                Assert.Equal("Forest Archer", Session.Label(output, "StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0/CardMiddle(Clone)/label_name"));
+                Assert.DoesNotContain("m_UICardPlaceElements0/m_transCardParent/CardHead(Clone)", output);
+                Assert.Equal("0", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_uilabNowCost"));
+
+                output = session.Send("click StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_1", "wait 1", "click StarExpeditionCardsRunesSet/m_EidtorRunesdBtn", "wait 1",
+                    "click StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "click StarExpeditionCardsRunesSet/btn_save", "wait 1", "show");
+                Assert.Equal("1001", session.Form("SetUserCardGroup")["CardIds"]);
+                Assert.Equal("2003", session.Form("SetUserCardGroup")["RuneIds"]);
+                Assert.Equal("StarExpeditionInterface", Session.TopWindow(output));
+
+                output = session.Send("click StarExpeditionInterface/m_cardsConfig", "wait 1", "show");
+                Assert.Equal("Iron Knight", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_UICardPlaceElements0/m_transCardParent/CardHead(Clone)/label_name"));
+                Assert.Equal("Gale Blade", Session.Label(output, "StarExpeditionCardsRunesSet/m_UIRunePlaceMain/m_UIRunePlaceElements0/m_transRuneParent/RuneHead(Clone)/label_name"));
+                Assert.Equal("2", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_uilabNowCost"));
+                session.Close();
+            }
+        }
     }
 }
