@@ -60,6 +60,16 @@ namespace Start
                     EngineLoop.Step();
                     return "";
                 }
+                case "tap":
+                {
+                    GameObject target = parts.Length > 1 ? FindPath(line.Substring(4).Trim()) : null;
+                    if (target == null)
+                    {
+                        return "no active object " + line.Substring(3).Trim();
+                    }
+                    Tap(target);
+                    return "";
+                }
                 case "type":
                 {
                     GameObject target = parts.Length > 1 ? FindPath(parts[1]) : null;
@@ -81,8 +91,34 @@ namespace Start
                     return "";
                 }
                 default:
-                    return "unknown command " + parts[0] + " (show, click PATH, type PATH TEXT, wait SECONDS, quit)";
+                    return "unknown command " + parts[0] + " (show, click PATH, tap PATH, type PATH TEXT, wait SECONDS, quit)";
             }
+        }
+
+        /// <summary>
+        /// The pointer pressed and released over target's position, as a finger or mouse makes it: the frame after
+        /// the press answers Input.GetMouseButtonDown(0) at target's screen position, the next one GetMouseButtonUp(0);
+        /// the UI's event receiver under the pointer (the nearest object from target upward with a collider, as
+        /// NGUI's ray finds it) gets OnPress(true) on the way down, OnPress(false) and OnClick on the way up.
+        /// </summary>
+        void Tap(GameObject target)
+        {
+            Camera camera = UICamera.currentCamera;
+            Vector3 world = target.transform.position;
+            Input.Press(camera != null ? camera.WorldToScreenPoint(world) : world);
+            Transform receiver = target.transform;
+            while (receiver != null && receiver != Camera() && receiver.GetComponents<Collider>().Length == 0)
+            {
+                receiver = receiver.parent;
+            }
+            bool pressed = receiver != null && receiver != Camera() && UICamera.Press(receiver.gameObject);
+            EngineLoop.Step();
+            Input.Release();
+            if (pressed)
+            {
+                UICamera.Release(receiver.gameObject);
+            }
+            EngineLoop.Step();
         }
 
         /// <summary>

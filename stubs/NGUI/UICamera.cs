@@ -1,4 +1,4 @@
-// Replacement for NGUI (outside UI library that can't be had here): UICamera, the UI event source; the host taps an object with UICamera.Click.
+// Replacement for NGUI (outside UI library that can't be had here): UICamera, the UI event source; the host taps an object with UICamera.Click (or presses and releases the pointer on it: Press, Release).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -76,6 +76,15 @@ public class UICamera : MonoBehaviour
     /// </summary>
     public static bool Click(GameObject go)
     {
+        if (!Press(go))
+            return false;
+        Release(go);
+        return true;
+    }
+
+    /// <summary>Host entry: the pointer goes down on go (false when a tap can't reach it): go gets OnPress(true) and becomes the selected object.</summary>
+    public static bool Press(GameObject go)
+    {
         if (!CanTap(go))
             return false;
         s_listCameras.RemoveAll(c => c == null);
@@ -95,11 +104,16 @@ public class UICamera : MonoBehaviour
 
         go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
         selectedObject = go;
+        return true;
+    }
+
+    /// <summary>Host entry: the pointer comes up on go after Press: OnPress(false), then OnClick while go is active.</summary>
+    public static void Release(GameObject go)
+    {
         if (go != null)
             go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
         if (go != null && go.activeInHierarchy)
             go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-        return true;
     }
 
     /// <summary>Whether a tap can reach go: active, no switched-off collider, no disabled UIButton.</summary>

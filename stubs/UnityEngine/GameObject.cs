@@ -12,6 +12,8 @@ namespace UnityEngine
         internal bool m_bPrefab;
         internal bool m_bPlaceholder;
         internal int m_nPlaceholderDepth;
+        // Components the prefab says this placeholder has none of (`child+-Component`): GetComponent answers null for them.
+        internal List<Type> m_listAbsent;
         internal bool m_bDontDestroy;
         internal bool m_bDying;
         readonly Transform m_transform;
@@ -272,7 +274,7 @@ namespace UnityEngine
         Component FindOrAdd(Type type)
         {
             Component c = FindComponent(type);
-            if (c == null && m_bPlaceholder && Resources.CanAddToPlaceholder(type))
+            if (c == null && m_bPlaceholder && Resources.CanAddToPlaceholder(type) && (m_listAbsent == null || !m_listAbsent.Contains(type)))
                 c = AddComponent(type);
             return c;
         }

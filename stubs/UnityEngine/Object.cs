@@ -191,6 +191,7 @@ namespace UnityEngine
             go.m_bActiveSelf = src.m_bActiveSelf;
             go.m_bPlaceholder = src.m_bPlaceholder;
             go.m_nPlaceholderDepth = src.m_nPlaceholderDepth;
+            go.m_listAbsent = src.m_listAbsent;
             go.transform.CopyLocal(src.transform);
             map[src] = go;
             map[src.transform] = go.transform;

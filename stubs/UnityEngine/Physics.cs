@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (the engine is not rebuilt): colliders that keep their values; there is no physics world, so nothing is ever hit.
+// Stand-in for UnityEngine (the engine is not rebuilt): colliders that keep their values; there is no physics world, so no ray hits anything (a 2D collider answers OverlapPoint at its own position).
 namespace UnityEngine
 {
     public struct Ray
@@ -45,7 +45,19 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public virtual bool OverlapPoint(Vector2 point) => false;
+        /// <summary>World units around the collider object's position that count as inside.</summary>
+        const float Radius = 0.01f;
+
+        /// <summary>
+        /// A placeholder collider has no shape (its prefab's points are missing): a point within a small
+        /// radius of the collider object's own world position is inside; a collider switched off or on an
+        /// inactive object holds none.
+        /// </summary>
+        public virtual bool OverlapPoint(Vector2 point)
+        {
+            Vector3 p = transform.position;
+            return isActiveAndEnabled && (point.x - p.x) * (point.x - p.x) + (point.y - p.y) * (point.y - p.y) <= Radius * Radius;
+        }
     }
 
     public class PolygonCollider2D : Collider2D

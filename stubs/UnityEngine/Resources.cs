@@ -240,9 +240,13 @@ namespace UnityEngine
                 // `child+Component`: the component sits on that child (a label's own script).
                 int plus = token.IndexOf('+');
                 GameObject holder = plus < 0 ? go : go.transform.Find(token.Substring(0, plus)).gameObject;
-                Type t = FindType(token.Substring(plus + 1));
+                // `child+-Component`: the prefab's child has no such component (a script the code only looks for).
+                bool absent = token.Substring(plus + 1).StartsWith("-");
+                Type t = FindType(token.Substring(plus + 1).TrimStart('-'));
                 if (t == null || !typeof(Component).IsAssignableFrom(t))
                     Debug.LogWarning("prefabs.txt: unknown component " + token + " on " + path);
+                else if (absent)
+                    (holder.m_listAbsent ?? (holder.m_listAbsent = new List<Type>())).Add(t);
                 else if (holder.FindComponent(t) == null)
                     holder.AddComponent(t);
             }
@@ -333,6 +337,12 @@ namespace UnityEngine
                 if (type.IsPrimitive || type == typeof(string) || type.IsEnum)
                 {
                     value = type.IsEnum ? Enum.Parse(type, path) : Convert.ChangeType(path, type, System.Globalization.CultureInfo.InvariantCulture);
+                }
+                else if (type == typeof(Vector3))
+                {
+                    // A position or scale as the prefab holds it: `x,y,z` (a child's `localPosition:400,0,0`).
+                    string[] xyz = path.Split(',');
+                    value = new Vector3(float.Parse(xyz[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xyz[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xyz[2], System.Globalization.CultureInfo.InvariantCulture));
                 }
                 else if (typeof(Object).IsAssignableFrom(type) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
                 {

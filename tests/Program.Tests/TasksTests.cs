@@ -260,5 +260,27 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void OutCityDistrictTappedOpensItsMapAndALockedOneStays()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string districts = "OutCityUI/mapView/mapListParent/";
+                // A locked district is passed over by the press: the window stays.
+                string output = session.Send("click MainInterface/btn_out_city", "wait 2", "tap " + districts + "map2/content/area", "wait 1", "show");
+                Assert.Equal("OutCityUI", Session.TopWindow(output));
+
+                output = session.Send("tap " + districts + "map1/content/area", "wait 2", "show");
+                Assert.Equal("MapUI", Session.TopWindow(output));
+                Assert.Equal("Green Valley", Session.Label(output, "MapUI/m_pobjLabelName"));
+
+                output = session.Send("click MapUI/btn_back", "wait 1", "tap " + districts + "point_dlc/content/area", "wait 2", "show");
+                Assert.Equal("DreamWarDLC", Session.TopWindow(output));
+                session.Close();
+            }
+        }
     }
 }
