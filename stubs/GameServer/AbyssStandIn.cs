@@ -321,5 +321,31 @@ namespace GameServerStandIns
         {
             return new JsonObject { ["UserCardId"] = "80" + ((JsonArray)select["SelectedCardIds"]).Count, ["CardId"] = cardId, ["SkillNew"] = "", ["WashTime"] = "0", ["Status"] = "1" };
         }
+
+        // ---- Evil wave: a select event's choice (the pointer helper's block) ----
+
+        /// <summary>
+        /// evilWave.php?do=BlockActions: a choice of a select block of the player's own evilWave/Blocks
+        /// (ChooseId, its "choose" entry; the fifth '_' field is the next step). The block is done in the
+        /// player's own evilWave/GetMapInfo; an "award" choice gives 150 coins, shown as the event's award;
+        /// no step follows, so the client goes back to the map.
+        /// </summary>
+        string EvilWaveBlockActions(Player player, Dictionary<string, string> form)
+        {
+            string x = form.GetValueOrDefault("CoordinateX");
+            string y = form.GetValueOrDefault("CoordinateY");
+            JsonNode choice = Own(player, "evilWave/Blocks")[x + "_" + y]?["stepInfo"]?["choose"]?[form.GetValueOrDefault("ChooseId") ?? ""];
+            JsonNode block = ((JsonArray)Own(player, "evilWave/GetMapInfo")["data"]["blocks"]).FirstOrDefault(b => b["x"].ToString() == x && b["y"].ToString() == y);
+            if (choice == null || block == null || (string)block["status"] != "2")
+                return Fail("This choice can't be taken.");
+            block["status"] = "3";
+            JsonObject answer = new JsonObject();
+            if (((string)choice).Split('_')[4] == "award")
+            {
+                AddCoins(player, 150);
+                answer["award"] = new JsonObject { ["NorMalAward"] = new JsonArray { new JsonObject { ["AwardType"] = "1", ["AwardValue"] = "150", ["AwardNum"] = "1" } } };
+            }
+            return Ok(answer);
+        }
     }
 }

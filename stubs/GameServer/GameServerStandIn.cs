@@ -267,6 +267,8 @@ namespace GameServerStandIns
                     return ExplorersFight(player, form);
                 if (folder == "evilWave" && op == "BuyTicket" && player != null)
                     return EvilWaveBuyTicket(player);
+                if (folder == "evilWave" && op == "BlockActions" && player != null)
+                    return EvilWaveBlockActions(player, form);
                 if (folder == "evilWave" && player != null && EvilWaveRun(player, op, form) is string evilWave)
                     return evilWave;
                 if (player != null && Cards(player, folder, op, form) is string cards)

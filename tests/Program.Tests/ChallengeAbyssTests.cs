@@ -158,5 +158,32 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void EvilWaveSelectEventChoiceTakenByThePointerGivesItsAward()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_evil_wave", "wait 2", "click EvilWave/btn_add", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2",
+                        "click EvilWave/StartButtonObj", "wait 1", "click EvilWaveBuyOptionNew/btn_right", "wait 2", "click TeamRecruitment/SelectCardBtn0", "wait 2",
+                        "click TeamRecruitment/SelectCardBtn1", "wait 2", "click TeamRecruitment/m_pobjRecruitmentCompleted/btn_start", "wait 2",
+                        "click EvilWaveMap/m_tileManager/tileRoot/tile_1_0/building", "wait 2", "show" }));
+                Assert.Equal("EvilWaveSelectEvent", Session.TopWindow(output));
+                Assert.Contains("EvilWaveMap/m_tileManager/tileRoot/tile_1_0/tipSprite", output);
+
+                // The choice is taken by a press over its collider ("Open the chest", the first button).
+                output = session.Send("tap EvilWaveSelectEvent/ButtonsGrid/EventButton(Clone)", "wait 2", "show");
+                Assert.Equal("1", session.Form("BlockActions")["ChooseId"]);
+                Assert.Equal("150", Session.Label(output, "EvilWaveAward/itemContent/AwardItemPrefab(Clone)/m_lblAwardCount"));
+
+                output = session.Send("click EvilWaveAward/btn_ok", "wait 2", "show");
+                Assert.Equal("EvilWaveMap", Session.TopWindow(output));
+                Assert.DoesNotContain("EvilWaveMap/m_tileManager/tileRoot/tile_1_0/tipSprite", output);
+                Assert.Single(session.Ops, "BlockActions");
+                session.Close();
+            }
+        }
     }
 }
