@@ -47,6 +47,9 @@ namespace GameServerStandIns
                     return Sell(player, form);
                 case "superwash/Wash":
                     return SuperWash(player, form);
+                case "awakingCard/GetUserAwakingCard":
+                case "awakingCard/UpgradeUserAwakingCard":
+                    return Awaken(player, form, op == "UpgradeUserAwakingCard");
             }
             return null;
         }
@@ -275,6 +278,38 @@ namespace GameServerStandIns
                 runes.Remove(Rune(id));
             Add(Info(player), "Coins", price);
             return Ok(new JsonObject { ["Coins"] = price });
+        }
+
+        /// <summary>
+        /// Previews or awakens a card of awakingCard/GetAwakingCard with a second one of its kind at the same awakening
+        /// level, which is used up: the slot of the config's Order takes the next NewSkill, the level goes up by one, the
+        /// config's Coins are paid. The answer holds the old and new skill and level.
+        /// </summary>
+        string Awaken(Player player, Dictionary<string, string> form, bool upgrade)
+        {
+            JsonObject card = UserCard(player, form.GetValueOrDefault(upgrade ? "awakingUserCardId" : "userCardId", ""));
+            JsonNode config = card == null ? null : Load("awakingCard/GetAwakingCard")["data"]["AwakingCardInfos"][(string)card["CardId"]];
+            int level = card == null ? 0 : Number(card["AwakingLevel"] ?? "0");
+            if (config == null || level >= config["Order"].AsArray().Count)
+                return Fail("This card cannot awaken");
+            string slot = (string)config["Order"][level];
+            string oldSkill = (string)card["NewSkill" + slot];
+            if (string.IsNullOrEmpty(oldSkill))
+                oldSkill = (string)BaseCard((string)card["CardId"])[slot == "1" ? "Skill" : "LockSkill" + (Number(slot) - 1)];
+            string newSkill = (string)config["NewSkill" + (level + 1)];
+            if (upgrade)
+            {
+                JsonObject material = UserCard(player, form.GetValueOrDefault("delUserCardId", ""));
+                if (material == null || material == card || (string)material["CardId"] != (string)card["CardId"] || Number(material["AwakingLevel"] ?? "0") != level)
+                    return Fail("Choose a material card of its kind and awakening level");
+                if (!Spend(Info(player), "Coins", Number(config["Coins"])))
+                    return Fail("Not enough coins");
+                Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Remove(material);
+                card["NewSkill" + slot] = newSkill;
+                card["AwakingLevel"] = (level + 1).ToString();
+                SyncGroups(player, card);
+            }
+            return Ok(new JsonObject { ["oldSkill"] = oldSkill, ["newSkill"] = newSkill, ["oldAwakingLevel"] = level.ToString(), ["newAwakingLevel"] = (level + 1).ToString() });
         }
     }
 }

@@ -388,5 +388,53 @@ namespace Program.Tests
                 session.Close();
             }
         }
-    }
+    
+
+        [Fact]
+        public void AwakeningAwakensAMaxLevelCardWithAnotherOfItsKindAndAsksForTheMaterialFirst()
+        {
+            using (Session session = new Session())
+            {
+                const string Select = "SelectBase/list/loopPanel/m_parentGrid/CardElement_0";
+                session.Open();
+                session.Send(Login());
+                // Two Iron Knights at the max level 10, awakening level 0: the card of GetAwakingCard and its material.
+                session.Server.GiveCard("alice", "1", 10);
+                session.Server.GiveCard("alice", "1", 10);
+                // The target picker offers the deck's cards: one goes in for Marsh Lizard.
+                session.Send("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2", "click " + Loop + "CardElement_5",
+                    "click " + Loop + "CardElement_0", "click CardsRunesSet/btn_save", "wait 2", "click CardGroup/btn_back", "wait 1");
+                string output = session.Send("click MainInterface/btn_card_awakening", "wait 2", "click CardAwakening/btn_select_card", "wait 2", "show");
+                Assert.Equal("10", Session.Label(output, Select + "/CardMiddle(Clone)/label_level"));
+                output = session.Send("click " + Select, "click SelectBase/btn_ok", "wait 1", "click CardAwakening/btn_awaken", "wait 1", "show");
+                Assert.Contains("CardAwakening/m_CardparentLeft/CardElement_1008", output);
+                Assert.Equal("Choose the material card first.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                // The material picker offers the other Iron Knight, outside the deck; the preview changes nothing.
+                output = session.Send("click AlphaBoxPrefab", "click CardAwakening/btn_select_material", "wait 2", "click " + Select, "click SelectBase/btn_ok", "wait 1",
+                    "click CardAwakening/btn_preview", "wait 2", "show");
+                Assert.Contains("CardAwakening/m_CardparentRight/CardElement_1007", output);
+                Assert.Equal("Slash II", Session.Label(output, "StrengthenResult/m_ParentObj/m_CardAwakeningObj(Clone)/m_labelNewSkill"));
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "click CardAwakening/btn_awaken", "wait 1", "show");
+                Assert.Equal("Awaken Iron Knight? The material card is used up.", Session.Label(output, "AgreeCancelBoxPrefab/info"));
+                Assert.DoesNotContain("UpgradeUserAwakingCard", session.Ops);
+                output = session.Send("click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Equal("1008", session.Form("UpgradeUserAwakingCard")["awakingUserCardId"]);
+                Assert.Equal("1007", session.Form("UpgradeUserAwakingCard")["delUserCardId"]);
+                Assert.Equal("StrengthenResult", Session.TopWindow(output));
+                const string Result = "StrengthenResult/m_ParentObj/m_CardAwakeningObj(Clone)/";
+                Assert.Equal("0", Session.Label(output, Result + "m_labelOldLevel"));
+                Assert.Equal("1", Session.Label(output, Result + "m_labelNewLevel"));
+                Assert.Equal("Guard I", Session.Label(output, Result + "m_labelOldSkill"));
+                Assert.Equal("Slash II", Session.Label(output, Result + "m_labelNewSkill"));
+
+                // The material is used up: the card can awaken on, but no card of its kind and level is left for it.
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "click CardAwakening/btn_select_card", "wait 2", "click " + Select, "click SelectBase/btn_ok", "wait 1",
+                    "click CardAwakening/btn_select_material", "wait 2", "show");
+                Assert.Equal("SelectBase", Session.TopWindow(output));
+                Assert.DoesNotContain(Select, output);
+                session.Close();
+            }
+        }
+}
 }
