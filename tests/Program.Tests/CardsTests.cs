@@ -436,5 +436,36 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void RuneTowerStrengthenTabEnhancesADeckRuneAndItsSellTabSellsARune()
+        {
+            using (Session session = new Session())
+            {
+                const string Tower = "RuneTowerWindowPrefab/";
+                const string Select = "SelectBase/list/loopPanel/m_parentGrid/CardElement_0";
+                // The tower opens at level 21; its strengthen tab is the CardRuneMsg panel for runes (the deck's runes as targets).
+                session.Server.SetLevel("alice", 21);
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2",
+                    "click CardsRunesSet/m_EidtorRunesdBtn", "wait 2", "click " + Loop + "CardElement_0", "click CardsRunesSet/btn_save", "wait 2",
+                    "click CardGroup/btn_back", "wait 1", "click MainInterface/btn_inside_city", "wait 1", "click InnerCity/btn_parent/Btn_RuneStrengUI", "wait 2",
+                    "click " + Tower + "btn_strength", "wait 1", "click " + Tower + "strengthPage/btn_strengthen", "wait 1", "show"));
+                Assert.Equal("Choose the card or rune to strengthen first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                output = session.Send("click AlphaBoxPrefab", "click " + Tower + "strengthPage/btn_select_card", "wait 2", "click " + Select, "click SelectBase/btn_ok", "wait 1",
+                    "click " + Tower + "strengthPage/btn_select_material", "wait 2", "click " + Select, "click SelectBase/btn_ok", "wait 1", "click " + Tower + "strengthPage/btn_strengthen", "wait 3", "show");
+                Assert.Equal("2003", session.Form("Rune")["UserRuneId1"]);
+                Assert.Equal("2002", session.Form("Rune")["UserRuneId2"]);
+                Assert.Equal("StrengthenResult", Session.TopWindow(output));
+                Assert.Equal("60/300", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenRuneObj(Clone)/m_labeExpNum"));
+                Assert.Equal("4940", Session.Label(output, Tower + "m_labelCoins"));
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "click " + Tower + "btn_sell", "wait 2", "click " + Tower + "sellPage/btn_select_rune", "wait 2", "show");
+                Assert.Equal("Stone Skin", Session.Label(output, Select + "/RuneMiddle(Clone)/label_name"));
+                output = session.Send("click " + Select, "click SelectBase/btn_ok", "wait 2", "click " + Tower + "sellPage/btn_sell", "wait 2", "show");
+                Assert.Equal("2001", session.Form("SaleCardRunes")["Runes"]);
+                Assert.Equal("5090", Session.Label(output, Tower + "sellPage/m_uilabCoin"));
+                session.Close();
+            }
+        }
 }
 }
