@@ -347,5 +347,34 @@ namespace GameServerStandIns
             }
             return Ok(answer);
         }
+
+        // ---- Evil wave: the select event's way on to the next map, all maps passed (the clearance) ----
+
+        /// <summary>
+        /// evilWave.php?do=BlockActions for a choice whose next step is "NextMap": the block is done in
+        /// the player's own evilWave/GetMapInfo and, as the stand-in has one map, all maps are passed
+        /// (AllMapsPassed in the answer's body): 300 coins are the clearance award. evilWave.php?do=Reset
+        /// ends the run (the player's own evilWave/EnterGame back to its start). Other operations: null.
+        /// </summary>
+        string EvilWaveClearance(Player player, string op, Dictionary<string, string> form)
+        {
+            if (op == "Reset")
+            {
+                Own(player, "evilWave/EnterGame")["data"]["UserStatus"] = "1";
+                return Ok(new JsonObject());
+            }
+            string x = form.GetValueOrDefault("CoordinateX");
+            string y = form.GetValueOrDefault("CoordinateY");
+            JsonNode choice = Own(player, "evilWave/Blocks")[x + "_" + y]?["stepInfo"]?["choose"]?[form.GetValueOrDefault("ChooseId") ?? ""];
+            if (op != "BlockActions" || choice == null || ((string)choice).Split('_')[4] != "NextMap")
+                return null;
+            JsonNode block = ((JsonArray)Own(player, "evilWave/GetMapInfo")["data"]["blocks"]).FirstOrDefault(b => b["x"].ToString() == x && b["y"].ToString() == y);
+            if (block == null || (string)block["status"] != "2")
+                return Fail("This choice can't be taken.");
+            block["status"] = "3";
+            AddCoins(player, 300);
+            JsonObject award = new JsonObject { ["NorMalAward"] = new JsonArray { new JsonObject { ["AwardType"] = "1", ["AwardValue"] = "300", ["AwardNum"] = "1" } } };
+            return new JsonObject { ["status"] = 1, ["AllMapsPassed"] = "1", ["data"] = new JsonObject { ["award"] = award } }.ToJsonString();
+        }
     }
 }

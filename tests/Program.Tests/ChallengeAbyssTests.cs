@@ -195,10 +195,7 @@ namespace Program.Tests
             {
                 session.Open();
                 string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
-                    new[] { "click MainInterface/btn_evil_wave", "wait 2", "click EvilWave/btn_add", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2",
-                        "click EvilWave/StartButtonObj", "wait 1", "click EvilWaveBuyOptionNew/btn_right", "wait 2", "click TeamRecruitment/SelectCardBtn0", "wait 2",
-                        "click TeamRecruitment/SelectCardBtn1", "wait 2", "click TeamRecruitment/m_pobjRecruitmentCompleted/btn_start", "wait 2",
-                        "click EvilWaveMap/m_tileManager/tileRoot/tile_1_0/building", "wait 2", "show" }));
+                    TheSelectEventOfTheMap, new[] { "show" }));
                 Assert.Equal("EvilWaveSelectEvent", Session.TopWindow(output));
                 Assert.Contains("EvilWaveMap/m_tileManager/tileRoot/tile_1_0/tipSprite", output);
 
@@ -211,6 +208,32 @@ namespace Program.Tests
                 Assert.Equal("EvilWaveMap", Session.TopWindow(output));
                 Assert.DoesNotContain("EvilWaveMap/m_tileManager/tileRoot/tile_1_0/tipSprite", output);
                 Assert.Single(session.Ops, "BlockActions");
+                session.Close();
+            }
+        }
+
+        /// <summary>A ticket bought, the team recruited, the run's map and the select block tile_1_0 entered.</summary>
+        static readonly string[] TheSelectEventOfTheMap = { "click MainInterface/btn_evil_wave", "wait 2", "click EvilWave/btn_add", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2",
+            "click EvilWave/StartButtonObj", "wait 1", "click EvilWaveBuyOptionNew/btn_right", "wait 2", "click TeamRecruitment/SelectCardBtn0", "wait 2",
+            "click TeamRecruitment/SelectCardBtn1", "wait 2", "click TeamRecruitment/m_pobjRecruitmentCompleted/btn_start", "wait 2",
+            "click EvilWaveMap/m_tileManager/tileRoot/tile_1_0/building", "wait 2" };
+
+        [Fact]
+        public void EvilWaveSelectEventWayOnClearsTheMapsAndResetsTheRun()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    TheSelectEventOfTheMap, new[] { "tap EvilWaveSelectEvent/ButtonsGrid/EventButton(Clone)#2", "wait 2", "show" }));
+                // The third choice leads on to the next map; all maps are passed: the clearance award.
+                Assert.Equal("3", session.Form("BlockActions")["ChooseId"]);
+                Assert.Equal("EvilWaveClearance", Session.TopMessageBox(output));
+                Assert.Equal("300", Session.Label(output, "EvilWaveClearance/itemContent/AwardItemPrefab(Clone)/m_lblAwardCount"));
+
+                output = session.Send("click EvilWaveClearance/btn_ok", "wait 2", "show");
+                Assert.Single(session.Ops, "Reset");
+                Assert.Equal("EvilWave", Session.TopWindow(output));
                 session.Close();
             }
         }
