@@ -467,5 +467,20 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void InnerCityCardRuneBuildingListsTheCardsAndOpensTheGrowthWindow()
+        {
+            using (Session session = new Session())
+            {
+                session.Server.SetLevel("alice", 7);
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_inside_city", "wait 1", "click InnerCity/btn_parent/Btn_CardRuneUI", "wait 2", "show"));
+                System.IO.File.WriteAllText("/tmp/awk1.txt", output);
+                Assert.Equal("UISelectCardWindow", Session.TopWindow(output));
+                Assert.Equal("Iron Knight", Session.Label(output, "UISelectCardWindow/panel/grid/000/cardObj5/m_cardObj/label_name"));
+                session.Close();
+            }
+        }
 }
 }
