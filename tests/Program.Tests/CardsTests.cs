@@ -479,6 +479,12 @@ namespace Program.Tests
                 System.IO.File.WriteAllText("/tmp/awk1.txt", output);
                 Assert.Equal("UISelectCardWindow", Session.TopWindow(output));
                 Assert.Equal("Iron Knight", Session.Label(output, "UISelectCardWindow/panel/grid/000/cardObj5/m_cardObj/label_name"));
+                output = session.Send("click UISelectCardWindow/panel/grid/000/cardObj1", "wait 2", "show");
+                System.IO.File.WriteAllText("/tmp/awk2.txt", output + string.Join("\n", session.Errors));
+                Assert.Equal("UICardGrowthWindow", Session.TopWindow(output));
+                Assert.Equal("Shield Captain", Session.Label(output, "UICardGrowthWindow/m_cardObject/label_name"));
+                Assert.Equal("220", Session.Label(output, "UICardGrowthWindow/m_pagelist0/m_labAtk"));
+                Assert.Equal("5000", Session.Label(output, "UICardGrowthWindow/m_labelCoins"));
                 session.Close();
             }
         }
