@@ -473,14 +473,13 @@ namespace Program.Tests
         {
             using (Session session = new Session())
             {
+                // The building opens from level 7; the select window lists the cards once the camps are loaded.
                 session.Server.SetLevel("alice", 7);
                 session.Open();
                 string output = session.Send(Login("click MainInterface/btn_inside_city", "wait 1", "click InnerCity/btn_parent/Btn_CardRuneUI", "wait 2", "show"));
-                System.IO.File.WriteAllText("/tmp/awk1.txt", output);
                 Assert.Equal("UISelectCardWindow", Session.TopWindow(output));
                 Assert.Equal("Iron Knight", Session.Label(output, "UISelectCardWindow/panel/grid/000/cardObj5/m_cardObj/label_name"));
                 output = session.Send("click UISelectCardWindow/panel/grid/000/cardObj1", "wait 2", "show");
-                System.IO.File.WriteAllText("/tmp/awk2.txt", output + string.Join("\n", session.Errors));
                 Assert.Equal("UICardGrowthWindow", Session.TopWindow(output));
                 Assert.Equal("Shield Captain", Session.Label(output, "UICardGrowthWindow/m_cardObject/label_name"));
                 Assert.Equal("220", Session.Label(output, "UICardGrowthWindow/m_pagelist0/m_labAtk"));
