@@ -467,5 +467,25 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void InnerCityCardRuneBuildingListsTheCardsAndOpensTheGrowthWindow()
+        {
+            using (Session session = new Session())
+            {
+                // The building opens from level 7; the select window lists the cards once the camps are loaded.
+                session.Server.SetLevel("alice", 7);
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_inside_city", "wait 1", "click InnerCity/btn_parent/Btn_CardRuneUI", "wait 2", "show"));
+                Assert.Equal("UISelectCardWindow", Session.TopWindow(output));
+                Assert.Equal("Iron Knight", Session.Label(output, "UISelectCardWindow/panel/grid/000/cardObj5/m_cardObj/label_name"));
+                output = session.Send("click UISelectCardWindow/panel/grid/000/cardObj1", "wait 2", "show");
+                Assert.Equal("UICardGrowthWindow", Session.TopWindow(output));
+                Assert.Equal("Shield Captain", Session.Label(output, "UICardGrowthWindow/m_cardObject/label_name"));
+                Assert.Equal("220", Session.Label(output, "UICardGrowthWindow/m_pagelist0/m_labAtk"));
+                Assert.Equal("5000", Session.Label(output, "UICardGrowthWindow/m_labelCoins"));
+                session.Close();
+            }
+        }
 }
 }
