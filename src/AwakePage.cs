@@ -213,7 +213,7 @@ public class AwakePage : MonoBehaviour
         {       
             // Both slots are single views; if Props or LimitProps holds several entries, only the
             // last one stays on screen.
-            foreach (DictionaryEntry item in m_stageItemlist[m_curSelect].m_washCardInfo.Props)//道具
+            foreach (DictionaryEntry item in (IDictionary)m_stageItemlist[m_curSelect].m_washCardInfo.Props)//道具
             {
                 string limit="";
                 if (CardGrowthWindow.m_strengAndWashData.UserProp.ContainsKey(item.Key.ToString()))
@@ -236,7 +236,7 @@ public class AwakePage : MonoBehaviour
             // stages.
             if (m_stageItemlist[m_curSelect].m_washCardInfo.LimitProps == null)
                 return;
-            foreach (DictionaryEntry item in m_stageItemlist[m_curSelect].m_washCardInfo.LimitProps) //限定道具
+            foreach (DictionaryEntry item in (IDictionary)m_stageItemlist[m_curSelect].m_washCardInfo.LimitProps) //限定道具
             {
                 string limit;
                 if (CardGrowthWindow.m_strengAndWashData.UserProp.ContainsKey(item.Key.ToString()))
@@ -284,7 +284,7 @@ public class AwakePage : MonoBehaviour
             int i = 0;
             // One slot per chip entry; m_awardItem has two slots, so more than two chip kinds
             // would go out of range.
-            foreach (DictionaryEntry item in CardGrowthWindow.m_strengAndWashData.UserCardChip)
+            foreach (DictionaryEntry item in (IDictionary)CardGrowthWindow.m_strengAndWashData.UserCardChip)
             {
                 m_awardItem[i].gameObject.SetActive(true);
                 m_awardItem[i].Init(item.Key.ToString(), item.Value.ToString(), haveNum.ToString(), false, null);
@@ -506,14 +506,14 @@ public class AwakePage : MonoBehaviour
 
                             if (m_awardItem[1].m_confirm.activeSelf)
                             {
-                                foreach (DictionaryEntry item in m_stageItemlist[m_curSelect].m_washCardInfo.LimitProps)
+                                foreach (DictionaryEntry item in (IDictionary)m_stageItemlist[m_curSelect].m_washCardInfo.LimitProps)
                                 {
                                     CardGrowthWindow.m_strengAndWashData.UserPropOnValueChange(item.Key.ToString(), -int.Parse(item.Value.ToString()));
                                 }
                             }
                             else
                             {
-                                foreach (DictionaryEntry item in m_stageItemlist[m_curSelect].m_washCardInfo.Props)
+                                foreach (DictionaryEntry item in (IDictionary)m_stageItemlist[m_curSelect].m_washCardInfo.Props)
                                 {
                                     CardGrowthWindow.m_strengAndWashData.UserPropOnValueChange(item.Key.ToString(), -int.Parse(item.Value.ToString()));
                                 }

@@ -484,8 +484,12 @@ namespace Program.Tests
                 Assert.Equal("Shield Captain", Session.Label(output, "UICardGrowthWindow/m_cardObject/label_name"));
                 Assert.Equal("220", Session.Label(output, "UICardGrowthWindow/m_pagelist0/m_labAtk"));
                 Assert.Equal("5000", Session.Label(output, "UICardGrowthWindow/m_labelCoins"));
+                // The awake tab lists the card's own chips held and needed (its loops over the answer's objects).
+                output = session.Send("click UICardGrowthWindow/btn_awake", "wait 1", "show");
+                Assert.Equal("12", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNum"));
+                Assert.Equal("/1", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNeedNum"));
                 session.Close();
             }
         }
-}
+    }
 }
