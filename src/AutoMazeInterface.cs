@@ -251,7 +251,7 @@ public class AutoMazeInterface : UIWindow
 
             if (result["Clear"].Contains("SecondDropProp"))
             {
-                foreach (DictionaryEntry item in result["Clear"]["SecondDropProp"])
+                foreach (DictionaryEntry item in (IDictionary)result["Clear"]["SecondDropProp"])
                 {
                     JsonData t = item.Value as JsonData;
 

@@ -152,7 +152,7 @@ public class AutoMazeResult : MonoBehaviour
                 }
                 // Assumes every PropId is in PropDataBase; unlike the card lookups there is no
                 // null check.
-                foreach (DictionaryEntry item in prop)
+                foreach (DictionaryEntry item in (IDictionary)prop)
                 {
                     JsonData t = item.Value as JsonData;
                     PropData data = Singleton<PropDataBase>.Instance.GetPropDataForID(t["PropId"].ToString());

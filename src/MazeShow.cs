@@ -308,7 +308,7 @@ public class MazeShow : UIWindow
                         }
                         if (result["Award"].Contains("SecondDropProp"))
                         {
-                            foreach (DictionaryEntry kvp in result["Award"]["SecondDropProp"])
+                            foreach (DictionaryEntry kvp in (IDictionary)result["Award"]["SecondDropProp"])
                             {
                                 JsonData Prop = (kvp.Value as JsonData);
                                 BonusShow.AddBonus("Prop_" + Prop["PropId"] + "&" + Prop["Num"]);
@@ -347,7 +347,7 @@ public class MazeShow : UIWindow
                             }
                             if (result["Clear"].Contains("SecondDropProp"))
                             {
-                                foreach (DictionaryEntry kvp in result["Clear"]["SecondDropProp"])
+                                foreach (DictionaryEntry kvp in (IDictionary)result["Clear"]["SecondDropProp"])
                                 {
                                     JsonData Prop = (kvp.Value as JsonData);
                                     BonusShow.AddBonus("Prop_" + Prop["PropId"] + "&" + Prop["Num"]);
