@@ -376,5 +376,28 @@ namespace GameServerStandIns
             JsonObject award = new JsonObject { ["NorMalAward"] = new JsonArray { new JsonObject { ["AwardType"] = "1", ["AwardValue"] = "300", ["AwardNum"] = "1" } } };
             return new JsonObject { ["status"] = 1, ["AllMapsPassed"] = "1", ["data"] = new JsonObject { ["award"] = award } }.ToJsonString();
         }
+
+        // ---- Evil wave: the select event's skill meditation (WashCardSkill) ----
+
+        /// <summary>
+        /// evilWave.php?do=WashCardSkill for a select block's "meditate" choice: the team card UserCardId
+        /// of the player's own evilWave/EnterSelect takes a new skill (Mend I, or Fireball I where it
+        /// already has Mend I) in place of its own one; with OldCardSkill (the meditate window's cancel)
+        /// the card gets that skill back. The answer holds oldSkill and newSkill. Other operations: null.
+        /// </summary>
+        string EvilWaveWashCardSkill(Player player, string op, Dictionary<string, string> form)
+        {
+            if (op != "WashCardSkill")
+                return null;
+            JsonObject card = ((JsonArray)Own(player, "evilWave/EnterSelect")["data"]["SelectedCardIds"]).OfType<JsonObject>()
+                .FirstOrDefault(c => (string)c["UserCardId"] == form.GetValueOrDefault("UserCardId"));
+            if (card == null)
+                return Fail("This card can't meditate.");
+            string oldSkill = (string)card["SkillNew"] != "" ? (string)card["SkillNew"] : (string)BaseCard((string)card["CardId"])?["Skill"] ?? "";
+            string newSkill = form.GetValueOrDefault("OldCardSkill") ?? (oldSkill == "105" ? "108" : "105");
+            card["SkillNew"] = newSkill;
+            Add(card, "WashTime", 1);
+            return Ok(new JsonObject { ["oldSkill"] = oldSkill, ["newSkill"] = newSkill });
+        }
     }
 }

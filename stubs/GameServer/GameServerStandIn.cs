@@ -271,6 +271,8 @@ namespace GameServerStandIns
                     return clearance;
                 if (folder == "evilWave" && op == "BlockActions" && player != null)
                     return EvilWaveBlockActions(player, form);
+                if (folder == "evilWave" && player != null && EvilWaveWashCardSkill(player, op, form) is string meditate)
+                    return meditate;
                 if (folder == "evilWave" && player != null && EvilWaveRun(player, op, form) is string evilWave)
                     return evilWave;
                 if (player != null && Cards(player, folder, op, form) is string cards)

@@ -237,5 +237,28 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void EvilWaveSelectEventMeditationChangesACardsSkill()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    TheSelectEventOfTheMap, new[] { "tap EvilWaveSelectEvent/ButtonsGrid/EventButton(Clone)#3", "wait 2", "click EvilWaveSelectedCard/SmallGrid/grid/000/m_objs0",
+                    "click EvilWaveSelectedCard/ConfirmButtonBg", "wait 2", "show" }));
+                // The fourth choice meditates: the team's first card (Iron Knight) washes its skill Guard I into Mend I.
+                Assert.Equal("800", session.Form("WashCardSkill")["UserCardId"]);
+                Assert.Equal("EvilWaveSkillMeditate", Session.TopWindow(output));
+                Assert.Equal("Guard I", Session.Label(output, "EvilWaveSkillMeditate/OldSkillName"));
+                Assert.Equal("Mend I", Session.Label(output, "EvilWaveSkillMeditate/NewSkillName"));
+
+                // Cancel washes the old skill back and returns to the select event.
+                output = session.Send("click EvilWaveSkillMeditate/btn_cancel", "wait 2", "show");
+                Assert.Equal("101", session.Form("WashCardSkill")["OldCardSkill"]);
+                Assert.Equal("EvilWaveSelectEvent", Session.TopWindow(output));
+                session.Close();
+            }
+        }
     }
 }
