@@ -50,6 +50,9 @@ namespace GameServerStandIns
                 case "awakingCard/GetUserAwakingCard":
                 case "awakingCard/UpgradeUserAwakingCard":
                     return Awaken(player, form, op == "UpgradeUserAwakingCard");
+                case "strengandwash/CardWash":
+                case "strengandwash/CardEnhancement":
+                    return CardAwake(player, form, op == "CardEnhancement");
             }
             return null;
         }
@@ -310,6 +313,40 @@ namespace GameServerStandIns
                 SyncGroups(player, card);
             }
             return Ok(new JsonObject { ["oldSkill"] = oldSkill, ["newSkill"] = newSkill, ["oldAwakingLevel"] = level.ToString(), ["newAwakingLevel"] = (level + 1).ToString() });
+        }
+
+        // The card growth window's awake tab: the chip wash and the stage enhancement.
+
+        /// <summary>
+        /// Washes a card (the conf's WashNormalFirst, or WashNormalLast once washed: its chips and coins; the card takes
+        /// skill 110) or enhances it to the stage Level (the stage's Props, or LimitProps for Type 2, and its coins; the
+        /// card takes the stage's Skill). The answer holds the new skill and the coins and cash spent, as AwakePage takes them.
+        /// </summary>
+        string CardAwake(Player player, Dictionary<string, string> form, bool enhance)
+        {
+            JsonObject card = UserCard(player, form.GetValueOrDefault("UserCardId", ""));
+            if (card == null)
+                return Fail("No such card");
+            JsonNode conf = Own(player, "strengandwash/GetStrengAndWashConf")["data"];
+            bool washed = (string)card["SkillNew"] != "0" && (string)card["SkillNew"] != "";
+            JsonNode cost = enhance ? conf["EnhancementSkill"].AsArray().ElementAtOrDefault(Number(form.GetValueOrDefault("Level", "0")) - 1)
+                : conf["WashConf"][washed ? "WashNormalLast" : "WashNormalFirst"];
+            if (cost == null || (enhance && !washed))
+                return Fail("This stage cannot be enhanced");
+            JsonNode held = enhance ? conf["UserProp"] : conf["UserCardChip"];
+            Dictionary<string, int> needs = enhance ? cost[form.GetValueOrDefault("Type", "") == "2" ? "LimitProps" : "Props"].AsObject().ToDictionary(p => p.Key, p => Number(p.Value))
+                : held.AsObject().ToDictionary(p => p.Key, p => Number(cost["Chips"]));
+            if (needs.Any(n => held[n.Key] == null || Number(held[n.Key]) < n.Value))
+                return Fail(enhance ? "Not enough props" : "Not enough chips");
+            if (!Spend(Info(player), "Coins", Number(cost["Coins"])))
+                return Fail("Not enough coins");
+            foreach (KeyValuePair<string, int> need in needs)
+                Add(held, need.Key, -need.Value);
+            card["SkillNew"] = enhance ? (string)cost["Skill"] : "110";
+            if (!enhance)
+                Add(card, "WashTime", 1);
+            SyncGroups(player, card);
+            return Ok(new JsonObject { ["SkillNew"] = (string)card["SkillNew"], ["WashTime"] = (string)card["WashTime"], ["Coins"] = Number(cost["Coins"]), ["Cash"] = 0 });
         }
     }
 }

@@ -488,6 +488,13 @@ namespace Program.Tests
                 output = session.Send("click UICardGrowthWindow/btn_awake", "wait 1", "show");
                 Assert.Equal("12", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNum"));
                 Assert.Equal("/1", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNeedNum"));
+                // The wash spends the chip and 500 coins and gives the card a new skill; the page moves on to stage 1's props.
+                output = session.Send("click UICardGrowthWindow/m_pagelist1/m_awakeBtnBottom", "wait 1", "show");
+                Assert.Equal("Frost Bolt", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_washSucceedSkillName"));
+                Assert.Equal("4500", Session.Label(output, "UICardGrowthWindow/m_labelCoins"));
+                Assert.Equal("20", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNum"));
+                Assert.Equal("/2", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNeedNum"));
+                Assert.Equal("1000", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_coins"));
                 session.Close();
             }
         }
