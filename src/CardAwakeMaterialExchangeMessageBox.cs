@@ -56,7 +56,7 @@ public class CardAwakeMaterialExchangeMessageBox : UIMessageBox
             
         var i = 0;
         m_itemList = new List<CardAwakeMaterial>();
-        foreach (System.Collections.DictionaryEntry item in res.Data)
+        foreach (System.Collections.DictionaryEntry item in (IDictionary)res.Data)
         {
             GameObject itemClone = Instantiate(m_itemPrefab.gameObject) as GameObject;
             itemClone.transform.name = i.ToString();
