@@ -53,6 +53,8 @@ namespace GameServerStandIns
                 case "strengandwash/CardWash":
                 case "strengandwash/CardEnhancement":
                     return CardAwake(player, form, op == "CardEnhancement");
+                case "strengandwash/ChangePropById":
+                    return ChangeProp(player, form);
             }
             return null;
         }
@@ -347,6 +349,19 @@ namespace GameServerStandIns
                 Add(card, "WashTime", 1);
             SyncGroups(player, card);
             return Ok(new JsonObject { ["SkillNew"] = (string)card["SkillNew"], ["WashTime"] = (string)card["WashTime"], ["Coins"] = Number(cost["Coins"]), ["Cash"] = 0 });
+        }
+
+        /// <summary>Exchanges Num times Old of the prop PropNeedId for Num times New of PropChangeId, at GetPropChangeInfoById's ratio.</summary>
+        string ChangeProp(Player player, Dictionary<string, string> form)
+        {
+            JsonNode held = Own(player, "strengandwash/GetStrengAndWashConf")["data"]["UserProp"];
+            string need = form.GetValueOrDefault("PropNeedId", ""), change = form.GetValueOrDefault("PropChangeId", "");
+            JsonNode ratio = Load("strengandwash/GetPropChangeInfoById")["data"][need];
+            int num = int.TryParse(form.GetValueOrDefault("Num", ""), out int n) ? n : 0;
+            if (ratio == null || num <= 0 || held[change] == null || !Spend(held, need, num * Number(ratio["Old"])))
+                return Fail("Not enough props");
+            Add(held, change, num * Number(ratio["New"]));
+            return Ok(new JsonObject());
         }
     }
 }
