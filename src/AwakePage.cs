@@ -487,7 +487,7 @@ public class AwakePage : MonoBehaviour
                     true, "", confirm,
             (ret) =>
             {
-                if (ret == (int)UIMessageBox.BoxState.Confirm)
+                if (ret == 2)
                 {
                     m_awakeBtnBottom.transform.GetComponent<UIButtonMessage>().enabled = false;
                     // The form is reused after the dialog, so it holds UserCardId, Level and, for

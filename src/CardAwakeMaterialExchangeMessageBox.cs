@@ -206,7 +206,7 @@ public class CardAwakeMaterialExchangeMessageBox : UIMessageBox
                     false, "", "",
                     (ret) =>
                     {
-                        if (ret == (int)UIMessageBox.BoxState.Confirm)
+                        if (ret == 2)
                         {
                             WWWForm form = new WWWForm();
                             form.AddField("PropChangeId", m_item["AwardValue"].ToString());

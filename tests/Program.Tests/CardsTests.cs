@@ -499,6 +499,15 @@ namespace Program.Tests
                 output = session.Send("click UICardGrowthWindow/m_pagelist1/m_awardItem0", "wait 1", "click PropDetailBoxPrefab/m_buttonState2", "wait 1", "show");
                 Assert.Equal("1:2", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_labExchangeRatio"));
                 Assert.Equal("5", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_grid/0/m_awardItem/mLabNum"));
+                // Each confirm box's right button ("Use") sends the request, its left one cancels.
+                output = session.Send("click UICardAwakeMaterialExchangeMessageBox/m_sprAddBtn", "click UICardAwakeMaterialExchangeMessageBox/btn_buy", "wait 1",
+                    "click PropConsumeBoxPrefab/btn_left", "wait 1", "click UICardAwakeMaterialExchangeMessageBox/btn_buy", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
+                Assert.Single(session.Ops, "ChangePropById");
+                Assert.Equal("Done. The items are in your bag.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("22", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNum"));
+                output = session.Send("click AlphaBoxPrefab", "click UICardGrowthWindow/m_pagelist1/m_awakeBtnBottom", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
+                Assert.Equal("Slash II", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awakeSucceedSkillName"));
+                Assert.Equal("3500", Session.Label(output, "UICardGrowthWindow/m_labelCoins"));
                 session.Close();
             }
         }
