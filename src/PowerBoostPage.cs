@@ -97,8 +97,8 @@ public class PowerBoostPage : MonoBehaviour {
 
 		if(cardMessage!=null)
 		{
-			// Base health is read from AttackArray as shown, with the same clamp.
-			int baseHp = CardGrowthWindow.m_cardinfo.AttackArray[Mathf.Clamp(CardGrowthWindow.m_userCardInfo.Level, 0, CardGrowthWindow.m_cardinfo.AttackArray.Length-1)];
+			// Base health is read from HpArray, with the same clamp.
+			int baseHp = CardGrowthWindow.m_cardinfo.HpArray[Mathf.Clamp(CardGrowthWindow.m_userCardInfo.Level, 0, CardGrowthWindow.m_cardinfo.HpArray.Length-1)];
 
 			int curLv = int.Parse(cardMessage["HpInfo"]["CurLv"].ToJson().Replace("\"",""));
 			int nextLv = int.Parse(cardMessage["HpInfo"]["NextLv"].ToJson().Replace("\"",""));

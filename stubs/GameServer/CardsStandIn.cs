@@ -1,4 +1,5 @@
 // Part of the game-server stand-in (not rebuilt): the operations of the cards area that change a player's decks, cards, runes and props.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -55,6 +56,9 @@ namespace GameServerStandIns
                     return CardAwake(player, form, op == "CardEnhancement");
                 case "strengandwash/ChangePropById":
                     return ChangeProp(player, form);
+                case "force/GetUserCardForce":
+                case "force/UpgradeCardForce":
+                    return CardForce(player, form, op == "UpgradeCardForce");
             }
             return null;
         }
@@ -169,7 +173,7 @@ namespace GameServerStandIns
             return Ok(new JsonObject { ["Award"] = award });
         }
 
-        /// <summary>A test's own call: the logged-in player of this account gets a card of this kind at this level (a contract card with its contract condition).</summary>
+        /// <summary>A test's own call: the logged-in player of this account gets a card of this kind at this level (evolved above level 10; a contract card with its contract condition).</summary>
         public void GiveCard(string userName, string cardId, int level, string contractCondition = "0")
         {
             lock (m_objLock)
@@ -180,6 +184,7 @@ namespace GameServerStandIns
                 card["CardId"] = cardId;
                 card["Level"] = level.ToString();
                 card["Exp"] = BaseCard(cardId)["ExpArray"][level].ToString();
+                card["Evolution"] = level > 10 ? "1" : "0";
                 card["ContractCondition"] = contractCondition;
                 cards.Add(card);
             }
@@ -362,6 +367,47 @@ namespace GameServerStandIns
                 return Fail("Not enough props");
             Add(held, change, num * Number(ratio["New"]));
             return Ok(new JsonObject());
+        }
+
+        /// <summary>
+        /// A card's power levels (force.php): its attack and health levels are where its AddAtk and AddHp stand in the
+        /// steps of force/GetForces for its kind; a level up (type 0 attack, 1 health) costs the step's coins and
+        /// Enhancement Stones (2001), up to level 10.
+        /// </summary>
+        string CardForce(Player player, Dictionary<string, string> form, bool upgrade)
+        {
+            JsonObject card = UserCard(player, form.GetValueOrDefault("userCardId", ""));
+            JsonNode steps = card == null ? null : Load("force/GetForces")["data"][(string)card["CardId"]];
+            if (steps == null)
+                return Fail("No such card");
+            JsonObject info = Info(player);
+            JsonObject stone = Own(player, "prop/GetUserProps")["data"]["Props"].AsArray().OfType<JsonObject>().First(p => (string)p["PropId"] == "2001");
+            var answer = new JsonObject { ["Coins"] = (string)info["Coins"], ["Cash"] = (string)info["Cash"] };
+            foreach (string kind in new[] { "Atk", "Hp" })
+            {
+                List<int> values = steps[kind].AsArray().Select(v => (int)v).ToList();
+                int level = Math.Max(0, values.IndexOf(Number(card["Add" + kind])));
+                int next = Math.Min(level + 1, values.Count - 1);
+                int coins = level == next ? 0 : (int)steps["Coins"][level], stones = level == next ? 0 : (int)steps["Stones"][level];
+                if (upgrade && form.GetValueOrDefault("type", "") == (kind == "Atk" ? "0" : "1"))
+                {
+                    if (level == next)
+                        return Fail("This card's power is at its top level");
+                    if (Number(info["Coins"]) < coins || !Spend(stone, "Cnt", stones))
+                        return Fail("Not enough coins or Enhancement Stones");
+                    Spend(info, "Coins", coins);
+                    card["Add" + kind] = values[next].ToString();
+                    SyncGroups(player, card);
+                    return Ok(new JsonObject { ["Level"] = next, ["Atk"] = Number(card["AddAtk"]), ["HP"] = Number(card["AddHp"]) });
+                }
+                answer[kind + "Info"] = new JsonObject
+                {
+                    ["CurLv"] = level, ["NextLv"] = next, ["Cur" + kind] = values[level], ["Next" + kind] = values[next],
+                    ["Coins"] = coins, ["Cash"] = 0,
+                    ["Props"] = new JsonArray(new JsonObject { ["PropId"] = 2001, ["HaveNum"] = (string)stone["Cnt"], ["NeedNum"] = stones })
+                };
+            }
+            return upgrade ? Fail("No such power type") : Ok(answer);
         }
     }
 }

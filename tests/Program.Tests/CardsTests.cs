@@ -508,6 +508,51 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "click UICardGrowthWindow/m_pagelist1/m_awakeBtnBottom", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
                 Assert.Equal("Slash II", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awakeSucceedSkillName"));
                 Assert.Equal("3500", Session.Label(output, "UICardGrowthWindow/m_labelCoins"));
+                // The power tab: the health step shows the card's own health (700) and its bonus, the level up spends 500 coins and a stone.
+                output = session.Send("click UICardGrowthWindow/btn_power_boost", "wait 1", "click UICardGrowthWindow/m_pagelist2/btn_hp", "show");
+                Assert.Equal("700", Session.Label(output, "UICardGrowthWindow/m_pagelist2/m_hpPageProp_2/m_propertyValue_1"));
+                Assert.Equal("760", Session.Label(output, "UICardGrowthWindow/m_pagelist2/m_hpPageProp_2/m_propertyValue_2"));
+                output = session.Send("click UICardGrowthWindow/m_pagelist2/m_objBtnUpgrade", "wait 3", "show");
+                Assert.Equal("1", session.Form("UpgradeCardForce")["type"]);
+                Assert.Equal("StrengthenResult", Session.TopWindow(output));
+                Assert.Equal("760", Session.Label(output, "UICardGrowthWindow/m_cardObject/label_hp"));
+                Assert.Equal("3000", Session.Label(output, "UICardGrowthWindow/m_labelCoins"));
+                Assert.Equal("19", Session.Label(output, "UICardGrowthWindow/m_pagelist2/itemList0/m_labNum"));
+                session.Close();
+            }
+        }
+        [Fact]
+        public void PowerPromoteRaisesAnEvolvedCardsAttackForCoinsAndStones()
+        {
+            using (Session session = new Session())
+            {
+                const string Panel = "EnhanceCard/m_objErwei/";
+                session.Open();
+                session.Send(Login());
+                session.Server.GiveCard("alice", "1", 15);
+                // The picker offers the deck's cards: the evolved level-15 Iron Knight goes in for Marsh Lizard.
+                session.Send("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2", "click " + Loop + "CardElement_4",
+                    "click " + Loop + "CardElement_0", "click CardsRunesSet/btn_save", "wait 2", "click CardGroup/btn_back", "wait 1");
+                string output = session.Send("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_power_promote", "wait 2",
+                    "click EnhanceCard/m_btnErwei", "wait 2", "click " + Panel + "btn_select_card", "wait 2", "show");
+                // Only a card from level 15 with power steps (force.php?do=GetForces) is offered.
+                Assert.Equal("15", Session.Label(output, "SelectBase/list/loopPanel/m_parentGrid/CardElement_0/CardMiddle(Clone)/label_level"));
+                Assert.DoesNotContain("m_parentGrid/CardElement_1", output);
+                output = session.Send("click SelectBase/list/loopPanel/m_parentGrid/CardElement_0", "click SelectBase/btn_ok", "wait 2", "click " + Panel + "btn_hp", "show");
+                Assert.Equal("750", Session.Label(output, Panel + "m_labCurValue"));
+                Assert.Equal("780", Session.Label(output, Panel + "m_labNextValue"));
+                output = session.Send("click " + Panel + "btn_atk", "show");
+                Assert.Equal("Lv.0", Session.Label(output, Panel + "m_labCurLv"));
+                Assert.Equal("/500", Session.Label(output, Panel + "m_labNeedCoins"));
+                Assert.Equal("20", Session.Label(output, Panel + "m_gridItem/0/m_labNum"));
+
+                output = session.Send("click " + Panel + "m_objBtnUpgrade", "wait 3", "show");
+                Assert.Equal("0", session.Form("UpgradeCardForce")["type"]);
+                Assert.Equal("StrengthenResult", Session.TopWindow(output));
+                Assert.Equal("Lv.1", Session.Label(output, "StrengthenResult/m_ParentObj/m_EnhanceCardObj(Clone)/m_labelLevel2"));
+                Assert.Equal("260", Session.Label(output, "StrengthenResult/m_ParentObj/m_EnhanceCardObj(Clone)/m_labelAttack2"));
+                Assert.Equal("4500", Session.Label(output, Panel + "m_labHaveCions"));
+                Assert.Equal("19", Session.Label(output, Panel + "m_gridItem/0/m_labNum"));
                 session.Close();
             }
         }
