@@ -88,6 +88,7 @@ public class EvilWaveRevertEventHandle : EvilWaveEventHandleBase
         if (cardWindow != null)
         {
             cardWindow.ReInitButton();
+            OnRefershSelectEventWindow();
         }
         UISystem.Instance.OnLoadOK(selectCardBox.gameObject);
     }
@@ -96,8 +97,8 @@ public class EvilWaveRevertEventHandle : EvilWaveEventHandleBase
     /// </summary>
     public override void OnRefershSelectEventWindow()
     {
-        // This runs when the select window comes back to the top, and shows the tip once per
-        // successful revert.
+        // This runs when the select window is back on top (the box closed, or another window
+        // left), and shows the tip once per successful revert.
         if (RevertSuccess == true)
         {
             UISystem.Instance.CreateMessageBox("GUI/EvilWave/MapEvent/RevertTipBox", box =>

@@ -204,8 +204,8 @@ namespace GameServerStandIns
         /// cards, RecruitCards takes a block's offered card for its tokens, AddFightCards (for items)
         /// and SelectAddCard bring a support card into a combat block, Fight wins a combat block
         /// of the player's own evilWave/GetMapInfo with the chosen cards (its coins and a trend value
-        /// as the award), EnterBlock answers a block of the player's own evilWave/Blocks; null for the
-        /// other operations.
+        /// as the award; the team's cards that fought are tired), EnterBlock answers a block of the
+        /// player's own evilWave/Blocks; null for the other operations.
         /// </summary>
         string EvilWaveRun(Player player, string op, Dictionary<string, string> form)
         {
@@ -245,6 +245,12 @@ namespace GameServerStandIns
                         return Fail("This block can't be fought.");
                     fought["status"] = "3";
                     JsonObject map = (JsonObject)Own(player, "evilWave/GetMapInfo")["data"];
+                    // The team's cards that fought are tired (fallen: Status 0) until a select block revives them.
+                    foreach (JsonObject tired in ((JsonArray)select["SelectedCardIds"]).OfType<JsonObject>().Where(c => (string)c["Status"] == "1" && fighters.Split('_').Contains((string)c["UserCardId"])))
+                    {
+                        tired["Status"] = "0";
+                        Add(map, "EnableCardCount", -1);
+                    }
                     Add(map, "Integral", 50);
                     AddCoins(player, 200);
                     JsonObject battle = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"]);
@@ -398,6 +404,32 @@ namespace GameServerStandIns
             card["SkillNew"] = newSkill;
             Add(card, "WashTime", 1);
             return Ok(new JsonObject { ["oldSkill"] = oldSkill, ["newSkill"] = newSkill });
+        }
+
+        // ---- Evil wave: the select event's revival of a tired card (ChangeUserCardStatus) ----
+
+        /// <summary>
+        /// evilWave.php?do=ChangeUserCardStatus for a select block's "revert" choice: the tired team card
+        /// UserCardId of the player's own evilWave/EnterSelect lives again (Status 1, the map's
+        /// EnableCardCount up by one) for the step's NeedCoins tokens of the player's own
+        /// evilWave/GetMapInfo. The answer's stepInfo is the block, which stays open. Other operations: null.
+        /// </summary>
+        string EvilWaveRevert(Player player, string op, Dictionary<string, string> form)
+        {
+            if (op != "ChangeUserCardStatus")
+                return null;
+            JsonNode section = Own(player, "evilWave/Blocks")[form.GetValueOrDefault("CoordinateX") + "_" + form.GetValueOrDefault("CoordinateY")];
+            JsonNode choice = section?["stepInfo"]?["choose"]?[form.GetValueOrDefault("ChooseId") ?? ""];
+            JsonObject card = ((JsonArray)Own(player, "evilWave/EnterSelect")["data"]["SelectedCardIds"]).OfType<JsonObject>()
+                .FirstOrDefault(c => (string)c["UserCardId"] == form.GetValueOrDefault("UserCardId") && (string)c["Status"] != "1");
+            if (choice == null || ((string)choice).Split('_')[4] != "revert" || card == null)
+                return Fail("This card can't be revived.");
+            JsonObject map = (JsonObject)Own(player, "evilWave/GetMapInfo")["data"];
+            if (!Spend(map, "Tokens", Number(section["stepInfo"]["NeedCoins"])))
+                return Fail("Not enough tokens.");
+            card["Status"] = "1";
+            Add(map, "EnableCardCount", 1);
+            return Ok(new JsonObject { ["stepInfo"] = section.DeepClone() });
         }
     }
 }

@@ -273,6 +273,8 @@ namespace GameServerStandIns
                     return EvilWaveBlockActions(player, form);
                 if (folder == "evilWave" && player != null && EvilWaveWashCardSkill(player, op, form) is string meditate)
                     return meditate;
+                if (folder == "evilWave" && player != null && EvilWaveRevert(player, op, form) is string revert)
+                    return revert;
                 if (folder == "evilWave" && player != null && EvilWaveRun(player, op, form) is string evilWave)
                     return evilWave;
                 if (player != null && Cards(player, folder, op, form) is string cards)

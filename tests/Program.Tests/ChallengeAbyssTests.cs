@@ -260,5 +260,33 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void EvilWaveSelectEventRevivesACardTiredByAFight()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                // The team's first card fights the combat block and is tired; then back to the select block.
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick, TheSelectEventOfTheMap, new[] { "click EvilWaveSelectEvent/btn_close", "wait 1",
+                    "click EvilWaveMap/m_tileManager/tileRoot/tile_0_1/building", "wait 2", "click EvilWaveCombatEvents/btn_select_cards", "wait 2",
+                    "click EvilWaveSelectedCard/SmallGrid/grid/000/m_objs0", "click EvilWaveSelectedCard/ConfirmButtonBg", "wait 1", "click EvilWaveCombatEvents/btn_fight", "wait 12",
+                    "click EvilWaveAward/btn_ok", "wait 1", "click EvilWaveTrendValues/btn_ok", "click BattleResultBoxPrefab/btn_sure", "wait 2",
+                    "click EvilWaveMap/m_tileManager/tileRoot/tile_1_0/building", "wait 2", "tap EvilWaveSelectEvent/ButtonsGrid/EventButton(Clone)#4", "wait 2", "show" }));
+                // The fifth choice revives a tired card (10 tokens): the box lists the one tired card.
+                Assert.Equal("1/1", Session.Label(output, "EvilWaveSelectedCard/m_labelCount"));
+
+                output = session.Send("click EvilWaveSelectedCard/SmallGrid/grid/000/m_objs0", "click EvilWaveSelectedCard/ConfirmButtonBg", "wait 2", "show");
+                Assert.Equal(session.Form("Fight")["UserCards"], session.Form("ChangeUserCardStatus")["UserCardId"]);
+                Assert.Equal("RevertTipBox", Session.TopMessageBox(output));
+                Assert.Equal("90", Session.Label(output, "EvilWaveSelectEvent/TokenLabel"));
+
+                // The tip closes on a tap; the card lives again, so the box has no tired card left.
+                output = session.Send("click RevertTipBox", "wait 1", "tap EvilWaveSelectEvent/ButtonsGrid/EventButton(Clone)#4", "wait 2", "show");
+                Assert.Equal("0/0", Session.Label(output, "EvilWaveSelectedCard/m_labelCount"));
+                Assert.Single(session.Ops, "ChangeUserCardStatus");
+                session.Close();
+            }
+        }
     }
 }
