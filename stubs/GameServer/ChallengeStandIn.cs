@@ -1,4 +1,4 @@
-// Part of the game-server stand-in (the game's server is not rebuilt): the endless palace's run, fights and shops, the ruin explorers' exchange, the DLC points awards and stage fights and the evil wave's tickets, per player.
+// Part of the game-server stand-in (the game's server is not rebuilt): the endless palace's run, fights and shops, the ruin explorers' exchange, the DLC points awards and stage fights and the evil wave's tickets and guide, per player.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -92,6 +92,13 @@ namespace GameServerStandIns
             game["UserTicket"] = (int.Parse(game["UserTicket"].ToString()) + 1).ToString();
             ticket["buyCounts"] = (int.Parse(ticket["buyCounts"].ToString()) + 1).ToString();
             return new JsonObject { ["status"] = 1, ["data"] = ticket.DeepClone() }.ToJsonString();
+        }
+
+        /// <summary>evilWave.php?do=SetNoviceGuide: the player's own evilWave/EnterGame keeps the guide's state (1: seen).</summary>
+        string EvilWaveSetNoviceGuide(Player player, Dictionary<string, string> form)
+        {
+            Own(player, "evilWave/EnterGame")["data"]["NoviceGuide"] = form.GetValueOrDefault("NoviceGuide", "1");
+            return Ok(new JsonObject());
         }
     
         /// <summary>

@@ -267,6 +267,8 @@ namespace GameServerStandIns
                     return ExplorersFight(player, form);
                 if (folder == "evilWave" && op == "BuyTicket" && player != null)
                     return EvilWaveBuyTicket(player);
+                if (folder == "evilWave" && op == "SetNoviceGuide" && player != null)
+                    return EvilWaveSetNoviceGuide(player, form);
                 if (folder == "evilWave" && player != null && EvilWaveClearance(player, op, form) is string clearance)
                     return clearance;
                 if (folder == "evilWave" && op == "BlockActions" && player != null)

@@ -288,5 +288,34 @@ namespace Program.Tests
                 session.Close();
             }
         }
+        [Fact]
+        public void EvilWaveGuideTurnsItsPagesAndFinishingItIsKept()
+        {
+            // A player who has not seen the evil wave's guide yet.
+            using (Session session = BattleTests.Start(data =>
+            {
+                string game = System.IO.Path.Combine(data, "evilWave", "EnterGame.json");
+                System.IO.File.WriteAllText(game, System.IO.File.ReadAllText(game).Replace("\"NoviceGuide\": \"1\"", "\"NoviceGuide\": \"0\""));
+            }))
+            {
+                const string Guide = "EvilWaveGUide/";
+                string output = session.Send("click MainInterface/btn_evil_wave", "wait 2", "click EvilWave/StartButtonObj", "wait 1", "show");
+                Assert.Equal("EvilWaveGUide", Session.TopMessageBox(output));
+                Assert.Equal("Lead your team over the evil wave's map: each block is a fight, a recruit or a choice.", Session.Label(output, Guide + "m_LabGuideTips"));
+                output = session.Send("click " + Guide + "m_TexNextStepState1", "click " + Guide + "m_TexPrevState1", "show");
+                Assert.Equal("Lead your team over the evil wave's map: each block is a fight, a recruit or a choice.", Session.Label(output, Guide + "m_LabGuideTips"));
+                Assert.DoesNotContain(Guide + "m_TexPrevState1", output);
+                output = session.Send("click " + Guide + "m_TexNextStepState1", "click " + Guide + "m_TexNextStepState1", "show");
+                Assert.Equal("Clear the map for its award, then go on to the next one.", Session.Label(output, Guide + "m_LabGuideTips"));
+                Assert.Equal("Finish", Session.Label(output, Guide + "m_LabNextStep"));
+
+                // Finishing is kept by the server: the start goes on to the ticket check.
+                output = session.Send("click " + Guide + "m_TexNextStepState0", "wait 2", "click EvilWave/StartButtonObj", "wait 1", "show");
+                Assert.Equal("1", session.Form("SetNoviceGuide")["NoviceGuide"]);
+                Assert.Equal("You have no tickets left.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("EvilWaveGUide", output);
+                session.Close();
+            }
+        }
     }
 }
