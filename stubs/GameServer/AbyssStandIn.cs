@@ -389,7 +389,8 @@ namespace GameServerStandIns
         /// evilWave.php?do=WashCardSkill for a select block's "meditate" choice: the team card UserCardId
         /// of the player's own evilWave/EnterSelect takes a new skill (Mend I, or Fireball I where it
         /// already has Mend I) in place of its own one; with OldCardSkill (the meditate window's cancel)
-        /// the card gets that skill back. The answer holds oldSkill and newSkill. Other operations: null.
+        /// the card gets that skill back. A meditation is paid from the player's own evilWave/GetMapInfo
+        /// (tokens, and items when paid by item). The answer holds oldSkill and newSkill. Other operations: null.
         /// </summary>
         string EvilWaveWashCardSkill(Player player, string op, Dictionary<string, string> form)
         {
@@ -399,6 +400,17 @@ namespace GameServerStandIns
                 .FirstOrDefault(c => (string)c["UserCardId"] == form.GetValueOrDefault("UserCardId"));
             if (card == null)
                 return Fail("This card can't meditate.");
+            if (form.GetValueOrDefault("OldCardSkill") == null)
+            {
+                // The step's NeedCoins tokens (and the config's WashSkillNum items when paid by item); the next one costs StepValue's second part more.
+                JsonNode step = Own(player, "evilWave/Blocks")[form.GetValueOrDefault("CoordinateX") + "_" + form.GetValueOrDefault("CoordinateY")]?["stepInfo"];
+                JsonObject map = (JsonObject)Own(player, "evilWave/GetMapInfo")["data"];
+                int items = form.GetValueOrDefault("StrengByProp") == "1" ? Number(Load("evilWave/GetEvilWaveCfg")["data"]["WashSkillNum"]) : 0;
+                if (step == null || Number(map["PropNum"]) < items || !Spend(map, "Tokens", Number(step["NeedCoins"])))
+                    return Fail("Not enough tokens or items.");
+                Add(map, "PropNum", -items);
+                Add(step, "NeedCoins", int.Parse(((string)step["StepValue"]).Split('_')[1]));
+            }
             string oldSkill = (string)card["SkillNew"] != "" ? (string)card["SkillNew"] : (string)BaseCard((string)card["CardId"])?["Skill"] ?? "";
             string newSkill = form.GetValueOrDefault("OldCardSkill") ?? (oldSkill == "105" ? "108" : "105");
             card["SkillNew"] = newSkill;
