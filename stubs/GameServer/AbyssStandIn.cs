@@ -258,7 +258,7 @@ namespace GameServerStandIns
                     battle["data"]["ExtData"] = JsonNode.Parse("{\"extraEvIlAcation\": false, \"Awards\": {\"NorMalAward\": [{\"AwardType\": \"1\", \"AwardValue\": \"200\", \"AwardNum\": \"1\"}], \"SpecialAward\": [{\"AwardType\": \"14\", \"AwardValue\": \"1\", \"AwardNum\": \"1\"}]}}");
                     return battle.ToJsonString();
                 case "RecruitCards":
-                    JsonNode recruit = Own(player, "evilWave/Blocks")[form.GetValueOrDefault("CoordinateX") + "_" + form.GetValueOrDefault("CoordinateY")];
+                    JsonNode recruit = EvilWaveBlock(player, form);
                     JsonNode offer = recruit?["stepInfo"]?["RecruitInfo"]?[int.Parse(form.GetValueOrDefault("ChooseId") ?? "0")];
                     JsonObject tokens = (JsonObject)Own(player, "evilWave/GetMapInfo")["data"];
                     if (offer == null || (string)offer["Status"] != "1" || !Spend(tokens, "Tokens", Number(offer["Price"])))
@@ -268,7 +268,7 @@ namespace GameServerStandIns
                     return Ok(recruit.DeepClone());
                 case "AddFightCards":
                 case "SelectAddCard":
-                    JsonNode combat = Own(player, "evilWave/Blocks")[form.GetValueOrDefault("CoordinateX") + "_" + form.GetValueOrDefault("CoordinateY")];
+                    JsonNode combat = EvilWaveBlock(player, form);
                     JsonObject step = combat?["stepInfo"] as JsonObject;
                     if (step == null || (string)step["AddCards"] != "True")
                         return Fail("No support here.");
@@ -290,9 +290,7 @@ namespace GameServerStandIns
                     }
                     return Ok(combat.DeepClone());
                 case "EnterBlock":
-                    form.TryGetValue("CoordinateX", out string x);
-                    form.TryGetValue("CoordinateY", out string y);
-                    JsonNode block = Own(player, "evilWave/Blocks")[x + "_" + y];
+                    JsonNode block = EvilWaveBlock(player, form);
                     return block == null ? Fail("Nothing is there.") : Ok(block.DeepClone());
             }
             return null;
@@ -340,7 +338,7 @@ namespace GameServerStandIns
         {
             string x = form.GetValueOrDefault("CoordinateX");
             string y = form.GetValueOrDefault("CoordinateY");
-            JsonNode choice = Own(player, "evilWave/Blocks")[x + "_" + y]?["stepInfo"]?["choose"]?[form.GetValueOrDefault("ChooseId") ?? ""];
+            JsonNode choice = EvilWaveChoice(player, form);
             JsonNode block = ((JsonArray)Own(player, "evilWave/GetMapInfo")["data"]["blocks"]).FirstOrDefault(b => b["x"].ToString() == x && b["y"].ToString() == y);
             if (choice == null || block == null || (string)block["status"] != "2")
                 return Fail("This choice can't be taken.");
@@ -371,7 +369,7 @@ namespace GameServerStandIns
             }
             string x = form.GetValueOrDefault("CoordinateX");
             string y = form.GetValueOrDefault("CoordinateY");
-            JsonNode choice = Own(player, "evilWave/Blocks")[x + "_" + y]?["stepInfo"]?["choose"]?[form.GetValueOrDefault("ChooseId") ?? ""];
+            JsonNode choice = EvilWaveChoice(player, form);
             if (op != "BlockActions" || choice == null || ((string)choice).Split('_')[4] != "NextMap")
                 return null;
             JsonNode block = ((JsonArray)Own(player, "evilWave/GetMapInfo")["data"]["blocks"]).FirstOrDefault(b => b["x"].ToString() == x && b["y"].ToString() == y);
@@ -403,7 +401,7 @@ namespace GameServerStandIns
             if (form.GetValueOrDefault("OldCardSkill") == null)
             {
                 // The step's NeedCoins tokens (and the config's WashSkillNum items when paid by item); the next one costs StepValue's second part more.
-                JsonNode step = Own(player, "evilWave/Blocks")[form.GetValueOrDefault("CoordinateX") + "_" + form.GetValueOrDefault("CoordinateY")]?["stepInfo"];
+                JsonNode step = EvilWaveBlock(player, form)?["stepInfo"];
                 JsonObject map = (JsonObject)Own(player, "evilWave/GetMapInfo")["data"];
                 int items = form.GetValueOrDefault("StrengByProp") == "1" ? Number(Load("evilWave/GetEvilWaveCfg")["data"]["WashSkillNum"]) : 0;
                 if (step == null || Number(map["PropNum"]) < items || !Spend(map, "Tokens", Number(step["NeedCoins"])))
@@ -430,8 +428,8 @@ namespace GameServerStandIns
         {
             if (op != "ChangeUserCardStatus")
                 return null;
-            JsonNode section = Own(player, "evilWave/Blocks")[form.GetValueOrDefault("CoordinateX") + "_" + form.GetValueOrDefault("CoordinateY")];
-            JsonNode choice = section?["stepInfo"]?["choose"]?[form.GetValueOrDefault("ChooseId") ?? ""];
+            JsonNode section = EvilWaveBlock(player, form);
+            JsonNode choice = EvilWaveChoice(player, form);
             JsonObject card = ((JsonArray)Own(player, "evilWave/EnterSelect")["data"]["SelectedCardIds"]).OfType<JsonObject>()
                 .FirstOrDefault(c => (string)c["UserCardId"] == form.GetValueOrDefault("UserCardId") && (string)c["Status"] != "1");
             if (choice == null || ((string)choice).Split('_')[4] != "revert" || card == null)
@@ -442,6 +440,18 @@ namespace GameServerStandIns
             card["Status"] = "1";
             Add(map, "EnableCardCount", 1);
             return Ok(new JsonObject { ["stepInfo"] = section.DeepClone() });
+        }
+
+        /// <summary>The block of the player's own evilWave/Blocks at the form's CoordinateX and CoordinateY, or null.</summary>
+        JsonNode EvilWaveBlock(Player player, Dictionary<string, string> form)
+        {
+            return Own(player, "evilWave/Blocks")[form.GetValueOrDefault("CoordinateX") + "_" + form.GetValueOrDefault("CoordinateY")];
+        }
+
+        /// <summary>The form's choice (ChooseId) of that block's step, or null.</summary>
+        JsonNode EvilWaveChoice(Player player, Dictionary<string, string> form)
+        {
+            return EvilWaveBlock(player, form)?["stepInfo"]?["choose"]?[form.GetValueOrDefault("ChooseId") ?? ""];
         }
     }
 }

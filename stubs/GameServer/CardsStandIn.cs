@@ -73,6 +73,12 @@ namespace GameServerStandIns
             return Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().OfType<JsonObject>().FirstOrDefault(c => (string)c["UserCardId"] == userCardId);
         }
 
+        /// <summary>The player's held prop of this id (its Cnt), or null when the player has none.</summary>
+        JsonNode UserProp(Player player, string propId)
+        {
+            return Own(player, "prop/GetUserProps")["data"]["Props"].AsArray().FirstOrDefault(p => p["PropId"].ToString() == propId);
+        }
+
         JsonObject BaseCard(string cardId)
         {
             return Load("card/GetAllCard")["data"]["Cards"].AsArray().OfType<JsonObject>().FirstOrDefault(c => (string)c["CardId"] == cardId);
@@ -152,7 +158,7 @@ namespace GameServerStandIns
             form.TryGetValue("PropIdConsume", out string propId);
             form.TryGetValue("PropNumConsume", out string num);
             int count = int.TryParse(num, out int n) ? n : 0;
-            JsonObject held = Own(player, "prop/GetUserProps")["data"]["Props"].AsArray().OfType<JsonObject>().FirstOrDefault(p => (string)p["PropId"] == propId);
+            JsonNode held = UserProp(player, propId);
             if (held == null || count < 1 || int.Parse((string)held["Cnt"]) < count)
                 return Fail("Not enough of this prop");
             held["Cnt"] = (int.Parse((string)held["Cnt"]) - count).ToString();
@@ -381,7 +387,7 @@ namespace GameServerStandIns
             if (steps == null)
                 return Fail("No such card");
             JsonObject info = Info(player);
-            JsonObject stone = Own(player, "prop/GetUserProps")["data"]["Props"].AsArray().OfType<JsonObject>().First(p => (string)p["PropId"] == "2001");
+            JsonNode stone = UserProp(player, "2001");
             var answer = new JsonObject { ["Coins"] = (string)info["Coins"], ["Cash"] = (string)info["Cash"] };
             foreach (string kind in new[] { "Atk", "Hp" })
             {

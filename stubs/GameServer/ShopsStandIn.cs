@@ -218,10 +218,9 @@ namespace GameServerStandIns
         /// <summary>Adds count props of this id to the player's props.</summary>
         void AddProp(Player player, string propId, int count)
         {
-            JsonArray props = (JsonArray)Own(player, "prop/GetUserProps")["data"]["Props"];
-            JsonNode prop = props.FirstOrDefault(p => p["PropId"].ToString() == propId);
+            JsonNode prop = UserProp(player, propId);
             if (prop == null)
-                props.Add(new JsonObject { ["PropId"] = propId, ["Cnt"] = count.ToString() });
+                ((JsonArray)Own(player, "prop/GetUserProps")["data"]["Props"]).Add(new JsonObject { ["PropId"] = propId, ["Cnt"] = count.ToString() });
             else
                 prop["Cnt"] = (Value(prop["Cnt"]) + count).ToString();
         }
@@ -544,7 +543,7 @@ namespace GameServerStandIns
         {
             if (propId == "88")
                 return Value(Info(player)["InoriStone"]);
-            JsonNode prop = ((JsonArray)Own(player, "prop/GetUserProps")["data"]["Props"]).FirstOrDefault(p => p["PropId"].ToString() == propId);
+            JsonNode prop = UserProp(player, propId);
             return prop == null ? 0 : Value(prop["Cnt"]);
         }
 
