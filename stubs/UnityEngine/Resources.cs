@@ -68,7 +68,11 @@ namespace UnityEngine
                 return null;
             Type type = systemTypeInstance ?? typeof(Object);
             path = path.Replace('\\', '/');
-            GameObject prefab = Prefab(path);
+            // A line naming only an asset type (`PATH Texture2D`) is art the code loads untyped: its blank asset of that type.
+            Type art = ArtLine(path);
+            if (art != null && type.IsAssignableFrom(art))
+                type = art;
+            GameObject prefab = art == null ? Prefab(path) : null;
             if (prefab != null)
             {
                 if (type.IsInstanceOfType(prefab))
@@ -187,6 +191,17 @@ namespace UnityEngine
                 for (int i = 1; i < parts.Length; i++)
                     tokens.Add(parts[i]);
             }
+        }
+
+        static Type ArtLine(string path)
+        {
+            if (s_dictLines == null)
+                ReadLines();
+            List<string> tokens;
+            if (!s_dictLines.TryGetValue(path, out tokens) || tokens.Count != 1)
+                return null;
+            Type t = FindType(tokens[0]);
+            return t != null && typeof(Object).IsAssignableFrom(t) && !typeof(Component).IsAssignableFrom(t) && !typeof(GameObject).IsAssignableFrom(t) ? t : null;
         }
 
         static GameObject Prefab(string path)
