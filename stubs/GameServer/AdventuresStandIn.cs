@@ -13,24 +13,8 @@ namespace GameServerStandIns
         {
             if (player == null)
                 return null;
-            if (folder == "dungeon" && op == "Sweep")
-            {
-                Own(player, "dungeon/GetUserDungeon")["data"]["UserDungeon"]["RaidsStatus"] = "1";
-                JsonObject answer = Load("dungeon/Sweep");
-                Add(Info(player), "Coins", Number(answer["data"]["Award"]["Coins"]));
-                return answer.ToJsonString();
-            }
-            if (folder == "dungeon" && op == "BuyBuffer" && form.TryGetValue("BuffId", out string buffId))
-            {
-                JsonNode dungeon = Own(player, "dungeon/GetUserDungeon")["data"];
-                JsonNode offers = Own(player, "dungeon/Buffer")["data"];
-                JsonNode buff = offers["Buffers"].AsArray().First(b => b["BuffId"].ToString() == buffId);
-                Add(dungeon["UserDungeon"], "Anger", -Number(buff["Anger"]));
-                dungeon["BuffId"] = buffId;
-                dungeon["Content"] = buff["Content"].ToString();
-                offers["DisableBuff"].AsArray().Add(buffId);
-                return Done(new JsonObject { ["DisableBuff"] = offers["DisableBuff"].DeepClone() });
-            }
+            if (folder == "dungeon")
+                return Dungeon(player, op, form);
             if (folder == "pve" && op == "SetUserCardOption" && form.TryGetValue("CardIds", out string cardIds))
             {
                 JsonNode expedition = Own(player, "pve/Default");
@@ -132,6 +116,107 @@ namespace GameServerStandIns
                     return Fail("Not enough gems.");
                 lineup["data"].AsArray().First(c => c["UserCardId"].ToString() == fallen)["alive"] = "1";
                 return Done(null);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The dungeon: a floor's fight (won, as its record plays: the floor reached rises and its coins, exp and rage
+        /// are kept), the sweep (its exp, and the level info the sweep box reads), rage buffs bought with rage and
+        /// refreshed (a cooldown, cleared for gems), rage and revivals bought for gems, and the records of the floor
+        /// asked; null lets the data file answer.
+        /// </summary>
+        string Dungeon(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonNode dungeon = Own(player, "dungeon/GetUserDungeon")["data"];
+            JsonNode user = dungeon["UserDungeon"];
+            JsonNode offers = Own(player, "dungeon/Buffer")["data"];
+            JsonObject info = Info(player);
+            form.TryGetValue("Layer", out string layer);
+            switch (op)
+            {
+                case "Sweep":
+                {
+                    user["RaidsStatus"] = "1";
+                    JsonObject answer = Load("dungeon/Sweep");
+                    Add(info, "Coins", Number(answer["data"]["Award"]["Coins"]));
+                    Add(info, "Exp", Number(answer["data"]["Award"]["Exp"]));
+                    Add(user, "Anger", Number(answer["data"]["Award"]["Anger"]));
+                    answer["data"]["UserLevelInfo"] = new JsonObject { ["Level"] = info["Level"].ToString(), ["Exp"] = info["Exp"].ToString(), ["PrevExp"] = info["PrevExp"].ToString(), ["NextExp"] = info["NextExp"].ToString() };
+                    return answer.ToJsonString();
+                }
+                case "BuyBuffer":
+                {
+                    form.TryGetValue("BuffId", out string buffId);
+                    JsonNode buff = offers["Buffers"].AsArray().First(b => b["BuffId"].ToString() == buffId);
+                    if (!Spend(user, "Anger", Number(buff["Anger"])))
+                        return Fail("Not enough rage.");
+                    dungeon["BuffId"] = buffId;
+                    dungeon["Content"] = buff["Content"].ToString();
+                    offers["DisableBuff"].AsArray().Add(buffId);
+                    return Done(new JsonObject { ["DisableBuff"] = offers["DisableBuff"].DeepClone() });
+                }
+                case "RefreshBuffer":
+                {
+                    // The next three of the pool are offered, and the next refresh waits CdTime seconds.
+                    JsonArray pool = offers["Pool"].AsArray();
+                    int first = pool.IndexOf(pool.First(b => b["BuffId"].ToString() == offers["Buffers"][2]["BuffId"].ToString())) + 1;
+                    offers["Buffers"] = new JsonArray(Enumerable.Range(first, 3).Select(i => pool[i % pool.Count].DeepClone()).ToArray());
+                    offers["BufferCd"] = offers["CdTime"].ToString();
+                    offers["DisableBuff"] = new JsonArray();
+                    return Ok(offers.DeepClone());
+                }
+                case "ClearBufferCd":
+                {
+                    int cash = (Number(offers["BufferCd"]) + Number(offers["CdTime"]) - 1) / Number(offers["CdTime"]) * Number(offers["CdCash"]);
+                    if (!Spend(info, "Cash", cash))
+                        return Fail("Not enough gems.");
+                    offers["BufferCd"] = "0";
+                    return Done(new JsonObject { ["Cash"] = cash });
+                }
+                case "BuyAnger":
+                {
+                    if (!Spend(info, "Cash", Number(offers["AngerCash"])))
+                        return Fail("Not enough gems.");
+                    Add(user, "Anger", Number(offers["AngerNum"]));
+                    return Done(new JsonObject { ["Cash"] = Number(offers["AngerCash"]), ["Anger"] = user["Anger"].ToString() });
+                }
+                case "BuyResurrection":
+                {
+                    int cash = Number(dungeon["RCash"]);
+                    if (!Spend(info, "Cash", cash))
+                        return Fail("Not enough gems.");
+                    Add(user, "Resurrection", 1);
+                    Add(dungeon, "RCash", cash);
+                    return Done(new JsonObject { ["Cash"] = cash, ["NextCash"] = dungeon["RCash"].ToString() });
+                }
+                case "GetStrategy":
+                    return Ok(new JsonArray(Load("dungeon/GetStrategy")["data"].AsArray().Where(r => r["Layer"].ToString() == layer).Select(r => r.DeepClone()).ToArray()));
+                case "Fight":
+                {
+                    // A floor is open up to the one after the floor reached; no floor chosen fights that one.
+                    int floor = string.IsNullOrEmpty(layer) || layer == "0" ? Number(user["CurrentLayer"]) + 1 : int.Parse(layer);
+                    if (floor > Number(user["CurrentLayer"]) + 1)
+                        return Fail("This floor is not open yet.");
+                    JsonObject answer = Load("dungeon/Fight");
+                    JsonNode award = answer["data"]["ExtData"]["Award"];
+                    award["Coins"] = (Number(award["Coins"]) * floor / 4).ToString();
+                    award["Exp"] = (Number(award["Exp"]) * floor / 4).ToString();
+                    Add(info, "Coins", Number(award["Coins"]));
+                    Add(info, "Exp", Number(award["Exp"]));
+                    Add(user, "Anger", Number(award["Anger"]));
+                    if (floor > Number(user["CurrentLayer"]))
+                        user["CurrentLayer"] = floor.ToString();
+                    answer["data"]["ExtData"]["User"] = new JsonObject { ["Level"] = info["Level"].ToString(), ["Exp"] = info["Exp"].ToString(), ["PrevExp"] = info["PrevExp"].ToString(), ["NextExp"] = info["NextExp"].ToString() };
+                    JsonObject keeper = (JsonObject)answer["data"]["DefendPlayer"];
+                    keeper["Uid"] = "dungeon-" + floor;
+                    keeper["NickName"] = "Floor " + floor + " Keeper";
+                    keeper["Level"] = (floor / 2).ToString();
+                    answer["data"]["BattleId"] = "dungeon-" + floor;
+                    // A manual fight's next step (FightManual) plays the rest of this record.
+                    player.Own["dungeon/FightManual"] = (JsonObject)answer.DeepClone();
+                    return answer.ToJsonString();
+                }
             }
             return null;
         }

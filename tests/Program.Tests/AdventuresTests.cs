@@ -34,8 +34,12 @@ namespace Program.Tests
 
                 output = session.Send("click BattleMain/btn_anger", "wait 1", "click AngerMain/btn_exchange1", "wait 1", "show");
                 Assert.Equal("1", session.Form("BuyBuffer")["BuffId"]);
-                Assert.Equal("20", Session.Label(output, "AngerMain/m_labelAnger"));
+                Assert.Equal("29", Session.Label(output, "AngerMain/m_labelAnger"));
                 Assert.Contains("AngerMain/btn_exchange1/m_spriteBtn1: sprite black", output);
+
+                output = session.Send("click AngerMain/btn_exchange3", "wait 1", "show", "click AlphaBoxPrefab");
+                Assert.Equal("Not enough rage.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("29", Session.Label(output, "AngerMain/m_labelAnger"));
 
                 output = session.Send("click AngerMain/btn_back", "wait 1", "click BattleMain/btn_history", "wait 1", "show");
                 Assert.Equal("4", session.Form("GetStrategy")["Layer"]);
@@ -52,6 +56,7 @@ namespace Program.Tests
 
                 output = session.Send("click BattleMain/btn_back", "wait 1", "click DungeonMain/m_objBtnHistory", "wait 1",
                     "show", "click TodayRank/btn_award", "wait 1", "show", "click RankAward/btn_back", "click TodayRank/btn_history", "wait 1", "show");
+                Assert.Equal("5", Session.Label(output, "DungeonMain/m_labelCurFloor"));
                 Assert.Equal("Rowan", Session.Label(output, "TodayRank/m_Cycle/m_objGrids/000/m_labelName"));
                 Assert.Equal("2-10", Session.Label(output, "RankAward/m_Cycle/m_objGrids/001/m_labelRank"));
                 Assert.Equal("HistoryRank", Session.TopWindow(output));
