@@ -15,39 +15,8 @@ namespace GameServerStandIns
                 return null;
             if (folder == "dungeon")
                 return Dungeon(player, op, form);
-            if (folder == "pve" && op == "SetUserCardOption" && form.TryGetValue("CardIds", out string cardIds))
-            {
-                JsonNode expedition = Own(player, "pve/Default");
-                expedition["openstatus"] = "1";
-                expedition["CardGroupStatus"] = "1";
-                Add(expedition, "ticketNum", -1);
-                expedition["data"]["FourNum"] = cardIds.Split('_').Length.ToString();
-                expedition["data"]["FourAliveNum"] = cardIds.Split('_').Length.ToString();
-                return Done(null);
-            }
-            if (folder == "pve" && op == "Fight")
-            {
-                Add(Own(player, "pve/Default")["data"], "ThroughMissionNum", 1);
-                return null;
-            }
-            if (folder == "pve" && op == "Exchange" && form.TryGetValue("GoodsId", out string goodsId))
-            {
-                JsonObject awards = Own(player, "pve/GetAwardInfo");
-                JsonNode goods = awards["data"].AsArray().First(g => g["goodsId"].ToString() == goodsId);
-                Add(awards, "Point", -Number(goods["point"]));
-                Add(goods, "buyTimes", -1);
-                if (goods["AwardType"].ToString() == "1")
-                    Add(Info(player), "Coins", Number(goods["AwardValue"]));
-                return Done(null);
-            }
-            if (folder == "pve" && op == "BuyOccult" && form.TryGetValue("OccultId", out string occultId))
-            {
-                JsonNode goods = Own(player, "pve/GetOccult")["data"].AsArray().First(g => g["OccultId"].ToString() == occultId);
-                if (!Spend(Info(player), "Cash", Number(goods["price"])))
-                    return Fail("Not enough gems.");
-                Add(goods, "validNum", -1);
-                return Done(null);
-            }
+            if (folder == "pve")
+                return Expedition(player, op, form);
             if (folder == "Journey" && op == "ClearCDTime")
             {
                 JsonNode boss = Own(player, "Journey/GetUserJourneyInfo")["data"]["userJourneyInfo"];
@@ -98,24 +67,119 @@ namespace GameServerStandIns
                 Add(goods, "RemainTimes", -1);
                 return Done(new JsonObject { ["EvidenceGlory"] = Number(goods["Price"]) });
             }
-            if (folder == "pve" && op == "SetUserCardGroup")
+            return null;
+        }
+
+        /// <summary>
+        /// The star expedition: the team made (SetUserCardOption: its cards, all alive, become the lineup, a ticket spent;
+        /// with preCard 1, or by setPreCard, also the preset), the lineup's fighters and revivals, a mission's fight
+        /// against its enemy (GetEnemy: the mission reached; a win passes it, adds its points and takes its damage from
+        /// the team's HP; GetRecord and ManualFight play that fight again), the award exchange (refused below its points
+        /// or with no exchanges left), the secret store and the reset; null lets the data file answer.
+        /// </summary>
+        string Expedition(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonObject expedition = Own(player, "pve/Default");
+            JsonObject lineup = Own(player, "pve/GetUserCardGroup");
+            JsonObject awards = Own(player, "pve/GetAwardInfo");
+            JsonArray missions = Load("pve/GetEnemy")["Missions"].AsArray();
+            JsonNode mission = missions[Math.Min(Number(expedition["data"]["ThroughMissionNum"]), missions.Count - 1)];
+            form.TryGetValue("CardIds", out string cardIds);
+            string[] chosen = (cardIds ?? "").Split('_', StringSplitOptions.RemoveEmptyEntries);
+            JsonArray preset = new JsonArray(chosen.Select(id => (JsonNode)new JsonObject { ["UserCardId"] = id }).ToArray());
+            switch (op)
             {
-                JsonObject lineup = Own(player, "pve/GetUserCardGroup");
-                form.TryGetValue("CardIds", out string fightCards);
-                form.TryGetValue("RuneIds", out string fightRunes);
-                foreach (JsonNode card in lineup["data"].AsArray())
-                    card["fight"] = (fightCards ?? "").Split('_').Contains(card["UserCardId"].ToString()) ? "1" : "0";
-                foreach (JsonNode rune in lineup["runeData"].AsArray())
-                    rune["fight"] = (fightRunes ?? "").Split('_').Contains(rune["UserRuneId"].ToString()) ? "1" : "0";
-                return Done(null);
-            }
-            if (folder == "pve" && op == "ReliveCard" && form.TryGetValue("UserCardId", out string fallen))
-            {
-                JsonObject lineup = Own(player, "pve/GetUserCardGroup");
-                if (!Spend(Info(player), "Cash", Number(lineup["reviviExpand"])))
-                    return Fail("Not enough gems.");
-                lineup["data"].AsArray().First(c => c["UserCardId"].ToString() == fallen)["alive"] = "1";
-                return Done(null);
+                case "SetUserCardOption":
+                    expedition["openstatus"] = "1";
+                    expedition["CardGroupStatus"] = "1";
+                    Add(expedition, "ticketNum", -1);
+                    expedition["data"]["FourNum"] = chosen.Length.ToString();
+                    expedition["data"]["FourAliveNum"] = chosen.Length.ToString();
+                    lineup["data"] = new JsonArray(chosen.Select(id => (JsonNode)new JsonObject { ["UserCardId"] = id, ["fight"] = "0", ["alive"] = "1" }).ToArray());
+                    if (form.TryGetValue("preCard", out string keep) && keep == "1")
+                        expedition["preCardGroup"] = preset;
+                    return Done(null);
+                case "setPreCard":
+                    expedition["preCardGroup"] = preset;
+                    return Done(null);
+                case "GetCardGroup":
+                    return lineup.ToJsonString();
+                case "SetUserCardGroup":
+                {
+                    form.TryGetValue("RuneIds", out string fightRunes);
+                    foreach (JsonNode card in lineup["data"].AsArray())
+                        card["fight"] = chosen.Contains(card["UserCardId"].ToString()) ? "1" : "0";
+                    foreach (JsonNode rune in lineup["runeData"].AsArray())
+                        rune["fight"] = (fightRunes ?? "").Split('_').Contains(rune["UserRuneId"].ToString()) ? "1" : "0";
+                    return Done(null);
+                }
+                case "ReliveCard":
+                {
+                    form.TryGetValue("UserCardId", out string fallen);
+                    if (!Spend(Info(player), "Cash", Number(lineup["reviviExpand"])))
+                        return Fail("Not enough gems.");
+                    lineup["data"].AsArray().First(c => c["UserCardId"].ToString() == fallen)["alive"] = "1";
+                    return Done(null);
+                }
+                case "GetEnemy":
+                {
+                    JsonObject answer = (JsonObject)mission.DeepClone();
+                    answer["status"] = 1;
+                    return answer.ToJsonString();
+                }
+                case "Fight":
+                {
+                    JsonNode state = expedition["data"];
+                    if (Number(state["ThroughMissionNum"]) >= missions.Count)
+                        return Fail("Every mission of the expedition is passed.");
+                    JsonObject answer = Load("pve/Fight");
+                    JsonObject enemy = (JsonObject)answer["data"]["DefendPlayer"];
+                    enemy["NickName"] = mission["NickName"].ToString();
+                    enemy["Level"] = mission["Level"].ToString();
+                    enemy["Cards"][0]["CardId"] = mission["Card"][0]["CardId"].ToString();
+                    Add(state, "ThroughMissionNum", 1);
+                    expedition["MissionNum"] = state["ThroughMissionNum"].ToString();
+                    state["SurplusHp"] = Math.Max(0, Number(state["SurplusHp"]) - Number(mission["Damage"])).ToString();
+                    Add(expedition, "CurrentPoint", Number(mission["AwardPoint"]));
+                    awards["Point"] = expedition["CurrentPoint"].ToString();
+                    player.Own["pve/GetRecord"] = (JsonObject)answer.DeepClone();
+                    player.Own["pve/ManualFight"] = (JsonObject)answer.DeepClone();
+                    return answer.ToJsonString();
+                }
+                case "Exchange":
+                {
+                    form.TryGetValue("GoodsId", out string goodsId);
+                    JsonNode goods = awards["data"].AsArray().First(g => g["goodsId"].ToString() == goodsId);
+                    if (Number(goods["buyTimes"]) <= 0)
+                        return Fail("No exchanges of this award are left.");
+                    if (!Spend(awards, "Point", Number(goods["point"])))
+                        return Fail("Not enough points.");
+                    expedition["CurrentPoint"] = awards["Point"].ToString();
+                    Add(goods, "buyTimes", -1);
+                    if (goods["AwardType"].ToString() == "1")
+                        Add(Info(player), "Coins", Number(goods["AwardValue"]));
+                    return Done(null);
+                }
+                case "BuyOccult":
+                {
+                    form.TryGetValue("OccultId", out string occultId);
+                    JsonNode goods = Own(player, "pve/GetOccult")["data"].AsArray().First(g => g["OccultId"].ToString() == occultId);
+                    if (!Spend(Info(player), "Cash", Number(goods["price"])))
+                        return Fail("Not enough gems.");
+                    Add(goods, "validNum", -1);
+                    return Done(null);
+                }
+                case "ResetPve":
+                {
+                    // The expedition starts over (a new team, the first mission, full HP); tickets, points and the preset stay.
+                    JsonObject fresh = Load("pve/Default");
+                    foreach (string key in new[] { "ticketNum", "CurrentPoint", "preCardGroup" })
+                        fresh[key] = expedition[key].DeepClone();
+                    player.Own["pve/Default"] = fresh;
+                    player.Own.Remove("pve/GetUserCardGroup");
+                    player.Own.Remove("pve/GetRecord");
+                    return Done(null);
+                }
             }
             return null;
         }

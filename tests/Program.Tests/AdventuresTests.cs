@@ -93,6 +93,8 @@ namespace Program.Tests
                 Assert.Equal("70", Session.Label(output, "StarExpeditionjiangli/m_diamonds"));
                 Assert.Contains("StarExpeditionjiangli/m_shopList/m_shopitemPrefab(Clone)/const_xn: label \"2 left\"", output);
                 Assert.Equal("7000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                output = session.Send("click StarExpeditionjiangli/m_shopList/m_shopitemPrefab(Clone)#1/buy", "wait 1", "show", "click AlphaBoxPrefab");
+                Assert.Equal("Not enough points.", Session.Label(output, "AlphaBoxPrefab/info"));
 
                 output = session.Send("click StarExpeditionjiangli/btn_close", "wait 1", "click StarExpeditionInterface/btn_ranking", "wait 1", "show",
                     "click StarExpeditionRanking/btn_back", "wait 1", "click StarExpeditionInterface/m_beigin", "wait 2", "show");
@@ -121,6 +123,8 @@ namespace Program.Tests
                 output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
                 Assert.Equal("StarExpeditionInterface", Session.TopWindow(output));
                 Assert.Equal("1", Session.Label(output, "StarExpeditionInterface/state/m_stateName"));
+                Assert.Equal("2600/3000", Session.Label(output, "StarExpeditionInterface/m_labelHP"));
+                Assert.Equal("100", Session.Label(output, "StarExpeditionInterface/m_BP"));
                 session.Close();
             }
         }
@@ -234,20 +238,19 @@ namespace Program.Tests
                     "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2",
                     "click StarExpeditionInterface/m_cardsConfig", "wait 1", "click StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "show" }));
                 Assert.Equal("StarExpeditionCardsRunesSet", Session.TopWindow(output));
-                Assert.Equal("Forest Archer", Session.Label(output, "StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0/CardMiddle(Clone)/label_name"));
-                Assert.DoesNotContain("m_UICardPlaceElements0/m_transCardParent/CardHead(Clone)", output);
-                Assert.Equal("0", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_uilabNowCost"));
+                Assert.Equal("Storm Hawk", Session.Label(output, "StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0/CardMiddle(Clone)/label_name"));
+                Assert.DoesNotContain("CardElement_1", output);
 
-                output = session.Send("click StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_1", "wait 1", "click StarExpeditionCardsRunesSet/m_EidtorRunesdBtn", "wait 1",
+                output = session.Send("click StarExpeditionCardsRunesSet/m_EidtorRunesdBtn", "wait 1",
                     "click StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "click StarExpeditionCardsRunesSet/btn_save", "wait 1", "show");
-                Assert.Equal("1001", session.Form("SetUserCardGroup")["CardIds"]);
+                Assert.Equal("1006", session.Form("SetUserCardGroup")["CardIds"]);
                 Assert.Equal("2003", session.Form("SetUserCardGroup")["RuneIds"]);
                 Assert.Equal("StarExpeditionInterface", Session.TopWindow(output));
 
                 output = session.Send("click StarExpeditionInterface/m_cardsConfig", "wait 1", "show");
-                Assert.Equal("Iron Knight", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_UICardPlaceElements0/m_transCardParent/CardHead(Clone)/label_name"));
+                Assert.Equal("Storm Hawk", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_UICardPlaceElements0/m_transCardParent/CardHead(Clone)/label_name"));
                 Assert.Equal("Gale Blade", Session.Label(output, "StarExpeditionCardsRunesSet/m_UIRunePlaceMain/m_UIRunePlaceElements0/m_transRuneParent/RuneHead(Clone)/label_name"));
-                Assert.Equal("2", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_uilabNowCost"));
+                Assert.Equal("12", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_uilabNowCost"));
                 session.Close();
             }
         }
