@@ -17,16 +17,8 @@ namespace GameServerStandIns
                 return Dungeon(player, op, form);
             if (folder == "pve")
                 return Expedition(player, op, form);
-            if (folder == "Journey" && op == "ClearCDTime")
-            {
-                JsonNode boss = Own(player, "Journey/GetUserJourneyInfo")["data"]["userJourneyInfo"];
-                int block = Number(boss["clear_cd_time"]["time"]);
-                int cash = (Number(boss["CDTime"]) + block - 1) / block * Number(boss["clear_cd_time"]["cash"]);
-                if (!Spend(Info(player), "Cash", cash))
-                    return Fail("Not enough gems.");
-                boss["CDTime"] = "0";
-                return Done(new JsonObject { ["Cash"] = cash });
-            }
+            if (folder == "Journey")
+                return Journey(player, op, form);
             if (folder == "NewBoss" && op == "ExchangeGian" && form.TryGetValue("GianId", out string gainId))
             {
                 JsonNode info = Info(player);
@@ -66,6 +58,94 @@ namespace GameServerStandIns
                 Own(player, "NewBoss/Default")["data"]["EvidenceGlory"] = store["EvidenceGlory"].ToString();
                 Add(goods, "RemainTimes", -1);
                 return Done(new JsonObject { ["EvidenceGlory"] = Number(goods["Price"]) });
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The journey: the boss asked (GetUserJourneyInfo, JourneyFight by userJourneyId, from the boss list), its fight
+        /// (a win catches it: HP 0, its award open; the points and coins won are kept; a boss caught or fled is refused),
+        /// the cooldown cleared for gems, a friend's contribution collected once, and the player's own row in the rank;
+        /// null lets the data file answer.
+        /// </summary>
+        string Journey(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonNode status = Own(player, "Journey/GetUserJourneysStatus")["data"]["journeyList"];
+            JsonNode detail = Own(player, "Journey/GetUserJourneyInfo")["data"]["userJourneyInfo"];
+            form.TryGetValue("userJourneyId", out string bossId);
+            JsonNode boss = status["journeyList"].AsArray().FirstOrDefault(b => b["UserJourneyId"].ToString() == bossId);
+            switch (op)
+            {
+                case "GetUserJourneyInfo":
+                {
+                    if (boss == null)
+                        return Fail("No such boss.");
+                    JsonObject info = (JsonObject)detail.DeepClone();
+                    foreach (string key in new[] { "UserJourneyId", "JourneyName", "Grade", "Level", "Status", "FleeTime", "HPCurrent", "HPCount" })
+                        info[key] = boss[key].ToString();
+                    info["JourneyBigAvatar"] = info["JourneyBigAvatar"].ToString().Replace("701", bossId);
+                    return Ok(new JsonObject { ["userJourneyInfo"] = info });
+                }
+                case "JourneyFight":
+                {
+                    if (boss == null || boss["Status"].ToString() != "1" || Number(boss["FleeTime"]) <= 0)
+                        return Fail("This boss can no longer be fought.");
+                    JsonObject answer = Load("Journey/JourneyFight");
+                    JsonNode award = answer["data"]["ExtData"]["Award"];
+                    JsonObject enemy = (JsonObject)answer["data"]["DefendPlayer"];
+                    enemy["Uid"] = "journey-" + bossId;
+                    enemy["NickName"] = boss["JourneyName"].ToString();
+                    enemy["Level"] = boss["Level"].ToString();
+                    answer["data"]["BattleId"] = "journey-" + bossId;
+                    boss["HPCurrent"] = "0";
+                    boss["Status"] = "2";
+                    boss["enableAward"] = "1";
+                    boss["LastAttackerName"] = player.NickName;
+                    Add(status, "userPoints", Number(award["attackPoint"]));
+                    Own(player, "Journey/GetRankRewardList")["data"]["point"] = status["userPoints"].ToString();
+                    Add(Info(player), "Coins", Number(award["Coins"]));
+                    detail["CDTime"] = detail["max_cd_time"].ToString();
+                    return answer.ToJsonString();
+                }
+                case "GetJourneyPointReward":
+                {
+                    if (boss == null || boss["enableAward"].ToString() != "1")
+                        return Fail("No kill points to collect from this boss.");
+                    JsonObject answer = Load("Journey/GetJourneyPointReward");
+                    answer["data"]["bossInfo"] = new JsonObject { ["Grade"] = boss["Grade"].ToString(), ["NickName"] = boss["JourneyName"].ToString() };
+                    boss["enableAward"] = "0";
+                    Add(status, "userPoints", Number(answer["data"]["pointAward"]["totalPoint"]));
+                    Own(player, "Journey/GetRankRewardList")["data"]["point"] = status["userPoints"].ToString();
+                    return answer.ToJsonString();
+                }
+                case "ClearCDTime":
+                {
+                    int block = Number(detail["clear_cd_time"]["time"]);
+                    int cash = (Number(detail["CDTime"]) + block - 1) / block * Number(detail["clear_cd_time"]["cash"]);
+                    if (!Spend(Info(player), "Cash", cash))
+                        return Fail("Not enough gems.");
+                    detail["CDTime"] = "0";
+                    return Done(new JsonObject { ["Cash"] = cash });
+                }
+                case "GetContributePoints":
+                {
+                    form.TryGetValue("friendUid", out string friendUid);
+                    JsonNode friend = Own(player, "Journey/GetFriendContributeList")["data"]["friendPointsList"].AsArray().FirstOrDefault(f => f["friendId"].ToString() == friendUid);
+                    if (friend == null)
+                        return Fail("No contribution from this player.");
+                    int point = Number(friend["contributePoint"]);
+                    friend["contributePoint"] = "0";
+                    Add(status, "userPoints", point);
+                    Own(player, "Journey/GetRankRewardList")["data"]["point"] = status["userPoints"].ToString();
+                    return Done(new JsonObject { ["point"] = point, ["achievedPointsTarget"] = new JsonArray() });
+                }
+                case "GetMyRandList":
+                {
+                    JsonObject info = Info(player);
+                    JsonArray ranks = (JsonArray)Load("Journey/GetRandList")["data"]["rankList"];
+                    ranks.Add(new JsonObject { ["uid"] = player.Uid, ["nickName"] = player.NickName, ["level"] = info["Level"].ToString(), ["point"] = status["userPoints"].ToString(), ["rank"] = status["userPointRank"].ToString(), ["avatar"] = info["Avatar"].ToString(), ["sex"] = player.Sex });
+                    return Ok(new JsonObject { ["rankList"] = ranks.DeepClone() });
+                }
             }
             return null;
         }

@@ -172,6 +172,13 @@ namespace Program.Tests
                 output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
                 Assert.Equal("JourneyInterface", Session.TopWindow(output));
                 Assert.Equal("5500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.Equal("[ff0000]0[-]/10000", Session.Label(output, "JourneyInterface/m_Thieveparent/Thieve_0/m_labelAttack"));
+                Assert.Equal("475", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
+
+                output = session.Send("click JourneyInterface/m_Thieveparent/Thieve_1", "click JourneyInterface/btn_detail", "wait 1", "click JourneyShow/btn_fight", "wait 2", "show");
+                Assert.Equal("702", session.Form("GetUserJourneyInfo")["userJourneyId"]);
+                Assert.Equal("[00ff00]Ash Wyrm", Session.Label(output, "JourneyShow/m_strIDThieveType"));
+                Assert.Equal("This boss can no longer be fought.", Session.Label(output, "AlphaBoxPrefab/info"));
                 session.Close();
             }
         }
