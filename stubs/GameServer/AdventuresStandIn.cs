@@ -19,45 +19,145 @@ namespace GameServerStandIns
                 return Expedition(player, op, form);
             if (folder == "Journey")
                 return Journey(player, op, form);
-            if (folder == "NewBoss" && op == "ExchangeGian" && form.TryGetValue("GianId", out string gainId))
+            if (folder == "NewBoss" || folder == "bosstower")
+                return Devil(player, folder, op, form);
+            return null;
+        }
+
+        /// <summary>
+        /// The devil trials, new (NewBoss: glory, guardian medals) and old (bosstower: trial coins, trial stones): a fight
+        /// or sweep spends a medal (stone) and sends each team with cards against the boss (each card takes 300 of its
+        /// HP; at 0 the next floor's boss comes), keeping the coins, exp and glory (trial coins) won; buffs bought for gems
+        /// and refreshed (a cooldown, cleared for gems); medals (stones) bought for gems; the teams saved; the shop's
+        /// cards paid with glory (trial coins) reach the player's cards; null lets the data file answer.
+        /// </summary>
+        string Devil(Player player, string folder, string op, Dictionary<string, string> form)
+        {
+            string coin = folder == "NewBoss" ? "EvidenceGlory" : "TrialCoins";
+            string stone = folder == "NewBoss" ? "GuardianMedal" : "TrialStone";
+            JsonNode trial = Own(player, folder + "/Default")["data"];
+            JsonNode gains = Own(player, folder + "/GetGain")["data"];
+            JsonNode store = Own(player, folder + "/Store")["data"];
+            JsonObject info = Info(player);
+            switch (op)
             {
-                JsonNode info = Info(player);
-                JsonNode gains = Own(player, "NewBoss/GetGain")["data"];
-                JsonNode gain = gains["UserGain"].AsArray().First(g => g["GainId"].ToString() == gainId);
-                if (!Spend(info, "Cash", Number(gain["Price"])))
-                    return Fail("Not enough gems.");
-                gains["Cash"] = info["Cash"].ToString();
-                gain["IsBuy"] = "1";
-                gains["CurrentGain"] = new JsonObject { ["GainId"] = gainId, ["GainName"] = gain["GainName"].ToString() };
-                Own(player, "NewBoss/Default")["data"]["CurrentGain"] = gains["CurrentGain"].DeepClone();
-                return Done(new JsonObject { ["CurrentGain"] = gains["CurrentGain"].DeepClone(), ["Cash"] = Number(gain["Price"]) });
-            }
-            if (folder == "NewBoss" && op == "SetUserCardGroup" && form.TryGetValue("GroupType", out string group))
-            {
-                JsonArray owned = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
-                JsonNode team = Own(player, "NewBoss/Default")["data"]["CardGroup"][group];
-                form.TryGetValue("CardIds", out string teamCards);
-                form.TryGetValue("RuneIds", out string teamRunes);
-                team["Cards"] = new JsonArray((teamCards ?? "").Split('_', StringSplitOptions.RemoveEmptyEntries)
-                    .Select(id => (JsonNode)new JsonObject { ["UserCardId"] = id, ["CardId"] = owned.First(c => c["UserCardId"].ToString() == id)["CardId"].ToString() }).ToArray());
-                team["Runes"] = new JsonArray((teamRunes ?? "").Split('_', StringSplitOptions.RemoveEmptyEntries)
-                    .Select(id => (JsonNode)new JsonObject { ["UserRuneId"] = id }).ToArray());
-                return Done(new JsonObject());
-            }
-            if (folder == "NewBoss" && op == "Fight")
-            {
-                Add(Own(player, "NewBoss/Default")["data"], "EvidenceGlory", Number(Load("NewBoss/Fight")["data"][0]["data"]["ExtData"]["Award"]["EvidenceGlory"]));
-                return null;
-            }
-            if (folder == "NewBoss" && op == "BuyGoods" && form.TryGetValue("GoodsId", out string cardId))
-            {
-                JsonNode store = Own(player, "NewBoss/Store")["data"];
-                JsonNode goods = store["StoreCards"].AsArray().First(g => g["CardId"].ToString() == cardId);
-                if (!Spend(store, "EvidenceGlory", Number(goods["Price"])))
-                    return Fail("Not enough glory evidence.");
-                Own(player, "NewBoss/Default")["data"]["EvidenceGlory"] = store["EvidenceGlory"].ToString();
-                Add(goods, "RemainTimes", -1);
-                return Done(new JsonObject { ["EvidenceGlory"] = Number(goods["Price"]) });
+                case "GetGain":
+                {
+                    // A refresh offers the next gains of the pool and waits RefreshCd seconds.
+                    if (form.TryGetValue("Type", out string type) && type == "Refresh")
+                    {
+                        JsonArray pool = gains["Pool"].AsArray();
+                        int first = pool.IndexOf(pool.First(g => g["GainId"].ToString() == gains["UserGain"][gains["UserGain"].AsArray().Count - 1]["GainId"].ToString())) + 1;
+                        gains["UserGain"] = new JsonArray(Enumerable.Range(first, 2).Select(i => pool[i % pool.Count].DeepClone()).ToArray());
+                        gains["RefreshTime"] = gains["RefreshCd"].ToString();
+                    }
+                    gains["Cash"] = info["Cash"].ToString();
+                    return Ok(gains.DeepClone());
+                }
+                case "BuyTime":
+                    if (!Spend(info, "Cash", Number(gains["RefreshCost"])))
+                        return Fail("Not enough gems.");
+                    gains["RefreshTime"] = "0";
+                    return Done(new JsonObject { ["Cash"] = Number(gains["RefreshCost"]) });
+                case "ExchangeGian":
+                {
+                    form.TryGetValue("GianId", out string gainId);
+                    JsonNode gain = gains["UserGain"].AsArray().First(g => g["GainId"].ToString() == gainId);
+                    if (!Spend(info, "Cash", Number(gain["Price"])))
+                        return Fail("Not enough gems.");
+                    gains["Cash"] = info["Cash"].ToString();
+                    gain["IsBuy"] = "1";
+                    gains["CurrentGain"] = new JsonObject { ["GainId"] = gainId, ["GainName"] = gain["GainName"].ToString() };
+                    trial["CurrentGain"] = gains["CurrentGain"].DeepClone();
+                    return Done(new JsonObject { ["CurrentGain"] = gains["CurrentGain"].DeepClone(), ["Cash"] = Number(gain["Price"]) });
+                }
+                case "BuyTrialStone":
+                    if (!Spend(info, "Cash", Number(trial["Price"])))
+                        return Fail("Not enough gems.");
+                    Add(trial, stone, 1);
+                    Add(trial, "Price", 10);
+                    return Done(new JsonObject { ["TrialStone"] = trial[stone].ToString(), ["Price"] = trial["Price"].ToString() });
+                case "SetUserCardGroup":
+                {
+                    form.TryGetValue("GroupType", out string group);
+                    JsonArray owned = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
+                    JsonNode team = trial["CardGroup"][group];
+                    form.TryGetValue("CardIds", out string teamCards);
+                    form.TryGetValue("RuneIds", out string teamRunes);
+                    team["Cards"] = new JsonArray((teamCards ?? "").Split('_', StringSplitOptions.RemoveEmptyEntries)
+                        .Select(id => (JsonNode)new JsonObject { ["UserCardId"] = id, ["CardId"] = owned.First(c => c["UserCardId"].ToString() == id)["CardId"].ToString() }).ToArray());
+                    team["Runes"] = new JsonArray((teamRunes ?? "").Split('_', StringSplitOptions.RemoveEmptyEntries)
+                        .Select(id => (JsonNode)new JsonObject { ["UserRuneId"] = id }).ToArray());
+                    return Done(new JsonObject());
+                }
+                case "Store":
+                    store[coin] = trial[coin].ToString();
+                    return null;
+                case "BuyGoods":
+                {
+                    form.TryGetValue("GoodsId", out string goodsId);
+                    form.TryGetValue("GoodsType", out string goodsType);
+                    JsonNode goods = goodsType == "1"
+                        ? store["StoreProps"].AsArray().First(g => g["PropId"].ToString() == goodsId)
+                        : store["StoreCards"].AsArray().First(g => g["CardId"].ToString() == goodsId);
+                    if (Number(goods["RemainTimes"]) <= 0)
+                        return Fail("None of these are left.");
+                    if (!Spend(trial, coin, Number(goods["Price"])))
+                        return Fail(folder == "NewBoss" ? "Not enough glory evidence." : "Not enough trial coins.");
+                    store[coin] = trial[coin].ToString();
+                    Add(goods, "RemainTimes", -1);
+                    if (goodsType != "1" && goods["Type"].ToString() == "0")
+                    {
+                        JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
+                        JsonObject card = (JsonObject)cards[0].DeepClone();
+                        card["UserCardId"] = (cards.Max(c => Number(c["UserCardId"])) + 1).ToString();
+                        card["CardId"] = goodsId;
+                        card["Level"] = "0";
+                        card["Exp"] = "0";
+                        card["Evolution"] = "0";
+                        cards.Add(card);
+                    }
+                    return Done(new JsonObject { [coin] = Number(goods["Price"]) });
+                }
+                case "Fight":
+                case "Sweep":
+                {
+                    JsonNode[] teams = trial["CardGroup"].AsObject().Select(g => g.Value).Where(g => g["Cards"].AsArray().Count > 0).ToArray();
+                    if (teams.Length == 0)
+                        return Fail("Put cards into a team first.");
+                    if (!Spend(trial, stone, 1))
+                        return Fail(folder == "NewBoss" ? "No guardian medals left." : "No trial stones left.");
+                    JsonNode boss = trial["CurrentBoss"];
+                    JsonArray battles = new JsonArray();
+                    JsonObject total = new JsonObject { ["Coins"] = 0, ["Exp"] = 0, [coin] = 0 };
+                    foreach (JsonNode team in teams)
+                    {
+                        JsonObject battle = (JsonObject)Load(folder + "/Fight")["data"][0].DeepClone();
+                        JsonNode record = battle["data"];
+                        JsonObject devil = (JsonObject)record["DefendPlayer"];
+                        devil["NickName"] = BaseCard(boss["BossCardId"].ToString())["CardName"].ToString();
+                        devil["Level"] = trial["CurrentLayer"].ToString();
+                        devil["Cards"][0]["CardId"] = boss["BossCardId"].ToString();
+                        record["BattleId"] = folder + "-" + trial["CurrentLayer"];
+                        Add(boss, "BossCurrentHp", -300 * team["Cards"].AsArray().Count);
+                        if (Number(boss["BossCurrentHp"]) <= 0)
+                        {
+                            Add(trial, "CurrentLayer", 1);
+                            boss["BossCurrentHp"] = boss["BossHp"].ToString();
+                        }
+                        JsonNode award = record["ExtData"]["Award"];
+                        foreach (string key in new[] { "Coins", "Exp", coin })
+                            total[key] = Number(total[key]) + Number(award[key]);
+                        Add(info, "Coins", Number(award["Coins"]));
+                        Add(info, "Exp", Number(award["Exp"]));
+                        Add(trial, coin, Number(award[coin]));
+                        record["ExtData"]["User"] = new JsonObject { ["Level"] = info["Level"].ToString(), ["Exp"] = info["Exp"].ToString(), ["PrevExp"] = info["PrevExp"].ToString(), ["NextExp"] = info["NextExp"].ToString() };
+                        battles.Add(battle);
+                    }
+                    if (op == "Fight")
+                        return Ok(battles);
+                    return Ok(new JsonObject { ["Award"] = total, ["UserLevelInfo"] = battles[battles.Count - 1]["data"]["ExtData"]["User"].DeepClone() });
+                }
             }
             return null;
         }

@@ -225,6 +225,8 @@ namespace Program.Tests
                 output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
                 Assert.Equal("DevilTrialsInterface", Session.TopWindow(output));
                 Assert.Equal("220", Session.Label(output, "DevilTrialsInterface/tex_ryzzNum"));
+                Assert.Equal("3600/6000", Session.Label(output, "DevilTrialsInterface/txt_powerValue"));
+                Assert.Equal("2", Session.Label(output, "DevilTrialsInterface/txt_medalNum"));
 
                 output = session.Send("click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_devil_trials", "wait 1", "show");
                 Assert.Contains("Default", session.Server.Requests.Where(r => r.Path == "/bosstower.php").Select(r => r.Op));
