@@ -75,9 +75,7 @@ namespace GameServerStandIns
             Pay(info, bonus);
 
             JsonObject answer = FightRecord(Load(win ? "mapstage/EditUserMapStages" : "mapstage/EditUserMapStages_lost"), player.Uid, player.NickName, (string)info["Level"]);
-            JsonObject defender = (JsonObject)answer["data"]["DefendPlayer"];
-            defender["NickName"] = (string)stage["FightName"];
-            defender["Level"] = (string)level["HeroLevel"];
+            FightDefender(answer, "stage", (string)stage["FightName"], (string)level["HeroLevel"], (string)level["CardList"]);
             answer["data"]["ExtData"] = new JsonObject
             {
                 ["StarUp"] = starUp, ["Bonus"] = bonus, ["FirstBonusWin"] = first,
@@ -140,22 +138,88 @@ namespace GameServerStandIns
         {
             JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"]);
             JsonNode opponent = Load("record/GetFightRecord")["data"]["FightRecords"][1];
-            JsonObject defender = (JsonObject)answer["data"]["DefendPlayer"];
-            defender["Uid"] = (string)opponent["Uid"];
-            defender["NickName"] = (string)opponent["NickName"];
-            defender["Level"] = (string)opponent["Level"];
+            FightDefender(answer, (string)opponent["Uid"], (string)opponent["NickName"], (string)opponent["Level"]);
             answer["data"]["BattleId"] = "record-1";
             return answer.ToJsonString();
         }
 
-        /// <summary>A battle record file with the attacking player's uid, nick and level filled in.</summary>
-        static JsonObject FightRecord(JsonObject battle, string uid, string nick, string level)
+        /// <summary>
+        /// A battle record file with the attacking side as the request names it: uid, nick and level, and when the uid is a
+        /// player's, that player's deck in use (DefaultGroupId) in the card and rune slots (atk_1.., atk_rune_1..).
+        /// </summary>
+        JsonObject FightRecord(JsonObject battle, string uid, string nick, string level)
         {
-            JsonObject attacker = (JsonObject)battle["data"]["AttackPlayer"];
-            attacker["Uid"] = uid;
-            attacker["NickName"] = nick;
-            attacker["Level"] = level;
+            FightSide(battle, "AttackPlayer", uid, nick, level, null);
             return battle;
+        }
+
+        /// <summary>
+        /// The record's defending side: uid, nick and level, and its cards, "CardId&amp;Level" joined by "_" (a card without
+        /// "&amp;Level" is at level 0; def_1..), or, when cards is null and the uid is a player's, that player's deck in use.
+        /// </summary>
+        JsonObject FightDefender(JsonObject battle, string uid, string nick, string level, string cards = null)
+        {
+            FightSide(battle, "DefendPlayer", uid, nick, level, cards);
+            return battle;
+        }
+
+        /// <summary>
+        /// Fills one side of a record. The rounds stay the file's script: what they say of a card or rune slot the sides
+        /// don't hold is dropped.
+        /// </summary>
+        void FightSide(JsonObject battle, string side, string uid, string nick, string level, string cardList)
+        {
+            JsonObject fighter = (JsonObject)battle["data"][side];
+            string prefix = side == "AttackPlayer" ? "atk_" : "def_";
+            fighter["Uid"] = uid;
+            fighter["NickName"] = nick;
+            fighter["Level"] = level;
+            var cards = new List<(string CardId, string UserCardId, int Level, int AddAtk, int AddHp, string Evolution)>();
+            var runes = new List<(string RuneId, string UserRuneId, string Level)>();
+            if (cardList != null)
+            {
+                foreach (string[] card in cardList.Split('_', StringSplitOptions.RemoveEmptyEntries).Select(c => c.Split('&')))
+                    cards.Add((card[0], "0", card.Length > 1 ? int.Parse(card[1]) : 0, 0, 0, "0"));
+            }
+            else if (uid != null && m_dictPlayers.TryGetValue(uid, out Player player))
+            {
+                JsonObject info = Info(player);
+                fighter["Avatar"] = (string)info["Avatar"];
+                fighter["Sex"] = player.Sex;
+                JsonObject group = Group(player, (string)info["DefaultGroupId"]);
+                foreach (JsonNode card in (JsonArray)group?["Cards"] ?? new JsonArray())
+                    cards.Add(((string)card["CardId"], (string)card["UserCardId"], Number(card["Level"]), Number(card["AddAtk"] ?? "0"), Number(card["AddHp"] ?? "0"), (string)card["Evolution"]));
+                foreach (JsonNode rune in (JsonArray)group?["Runes"] ?? new JsonArray())
+                    runes.Add(((string)rune["RuneId"], (string)rune["UserRuneId"], (string)rune["Level"]));
+            }
+            else
+                return;
+            var slots = new JsonArray();
+            foreach (var card in cards)
+            {
+                JsonObject basis = BaseCard(card.CardId);
+                int at = Math.Min(card.Level, basis["AttackArray"].AsArray().Count - 1);
+                slots.Add(new JsonObject
+                {
+                    ["UUID"] = prefix + (slots.Count + 1), ["CardId"] = card.CardId, ["UserCardId"] = card.UserCardId, ["Level"] = card.Level.ToString(),
+                    ["Attack"] = (Number(basis["AttackArray"][at]) + card.AddAtk).ToString(), ["HP"] = (Number(basis["HpArray"][at]) + card.AddHp).ToString(),
+                    ["Wait"] = (string)basis["Wait"], ["Evolution"] = card.Evolution,
+                });
+            }
+            fighter["Cards"] = slots;
+            fighter["Runes"] = new JsonArray(runes.Select((r, i) => (JsonNode)new JsonObject { ["UUID"] = prefix + "rune_" + (i + 1), ["RuneId"] = r.RuneId, ["UserRuneId"] = r.UserRuneId, ["Level"] = r.Level }).ToArray());
+            var held = new HashSet<string> { "atk", "def" };
+            foreach (string name in new[] { "AttackPlayer", "DefendPlayer" })
+            {
+                foreach (JsonNode slot in ((JsonArray)battle["data"][name]["Cards"]).Concat((JsonArray)battle["data"][name]["Runes"]))
+                    held.Add((string)slot["UUID"]);
+            }
+            foreach (JsonNode round in (JsonArray)battle["data"]["Battle"])
+            {
+                JsonArray opps = (JsonArray)round["Opps"];
+                foreach (JsonNode opp in opps.Where(o => (o["UUID"] != null && !held.Contains((string)o["UUID"])) || ((JsonArray)o["Target"] ?? new JsonArray()).Any(t => !held.Contains((string)t))).ToList())
+                    opps.Remove(opp);
+            }
         }
 
         JsonObject StageData(string stageId, out string mapId)
@@ -289,7 +353,11 @@ namespace GameServerStandIns
             Pay(info, bonus);
             JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)info["Level"]);
             answer["data"]["BattleId"] = "maze-1";
-            answer["data"]["DefendPlayer"]["NickName"] = mapId == "100" ? "Tower Guard" : (string)MazeStage(mapId)?["FightName"] ?? "Maze Guard";
+            // The guard fights with the cards of the map's lord (its stage of Type 2) at the level of this floor.
+            JsonArray lord = (JsonArray)((JsonArray)MapData(mapId)?["MapStageDetails"])?.LastOrDefault(s => (string)s["Type"] == "2")?["Levels"];
+            JsonNode guard = lord?[Math.Min(layer, lord.Count) - 1];
+            string name = mapId == "100" ? "Tower Guard" : (string)MazeStage(mapId)?["FightName"];
+            FightDefender(answer, "maze", string.IsNullOrEmpty(name) ? (string)MazeStage(mapId)?["Name"] + " Guard" : name, (string)guard?["HeroLevel"] ?? (layer + 1).ToString(), (string)guard?["CardList"]);
             answer["data"]["ExtData"] = new JsonObject
             {
                 ["User"] = new JsonObject { ["Exp"] = (string)info["Exp"], ["PrevExp"] = (string)info["PrevExp"], ["NextExp"] = (string)info["NextExp"], ["Level"] = (string)info["Level"] },
@@ -375,7 +443,8 @@ namespace GameServerStandIns
                     if (!win)
                         run["Died"] = "1";
                     answer = FightRecord(Load(win ? "mapstage/EditUserMapStages" : "mapstage/EditUserMapStages_lost"), player.Uid, player.NickName, (string)Info(player)["Level"]);
-                    answer["data"]["DefendPlayer"]["NickName"] = (string)Load("towerdup/InTower")["data"]["Monster"][site.ToString()]?["NpcName"] ?? "Tower Imp";
+                    JsonNode monster = Load("towerdup/InTower")["data"]["Monster"][site.ToString()];
+                    FightDefender(answer, "tower", (string)monster?["NpcName"] ?? "Tower Imp", (string)monster?["HeroLevel"] ?? "3", (string)monster?["CardList"]);
                     answer["data"]["ExtData"] = new JsonObject
                     {
                         ["Uid"] = player.Uid, ["IsDie"] = !win, ["NpcSite"] = site, ["NpcCd"] = 1, ["IsFinish"] = win && boss ? 1 : 0,
