@@ -72,7 +72,8 @@ namespace GameServerStandIns
             }
             foreach (string b in Bonuses((string)level[win ? "BonusWin" : "BonusLose"]))
                 bonus.Add(b);
-            Pay(info, bonus);
+            Pay(player, bonus);
+            Pay(player, first);
 
             JsonObject answer = FightRecord(Load(win ? "mapstage/EditUserMapStages" : "mapstage/EditUserMapStages_lost"), player.Uid, player.NickName, (string)info["Level"]);
             FightDefender(answer, "stage", (string)stage["FightName"], (string)level["HeroLevel"], (string)level["CardList"]);
@@ -237,7 +238,7 @@ namespace GameServerStandIns
             return null;
         }
 
-        // "Coins_100,Exp_10" as a list; coins and exp go to the player's values.
+        // "Coins_100,Exp_10,Cash_10,Prop_2001&2" as a list; coins, exp and gems go to the player's values, props to the player's props.
         static IEnumerable<string> Bonuses(string list)
         {
             return (list ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
@@ -248,9 +249,16 @@ namespace GameServerStandIns
             foreach (JsonNode b in bonus)
             {
                 string[] parts = ((string)b).Split('_');
-                if (parts[0] == "Coins" || parts[0] == "Exp")
+                if (parts[0] == "Coins" || parts[0] == "Exp" || parts[0] == "Cash")
                     info[parts[0]] = (int.Parse(info[parts[0]].ToString()) + int.Parse(parts[1])).ToString();
             }
+        }
+
+        void Pay(Player player, JsonArray bonus)
+        {
+            Pay(Info(player), bonus);
+            foreach (string[] prop in bonus.Select(b => ((string)b).Split('_', '&')).Where(b => b[0] == "Prop"))
+                AddProp(player, prop[1], int.Parse(prop[2]));
         }
 
         /// <summary>
