@@ -164,6 +164,12 @@ namespace GameServerStandIns
             return battle;
         }
 
+        /// <summary>The player of this uid (a logged-in or held player), or null.</summary>
+        Player PlayerOf(string uid)
+        {
+            return m_dictPlayers.Values.FirstOrDefault(p => p.Uid == uid);
+        }
+
         /// <summary>
         /// Fills one side of a record. The rounds stay the file's script: what they say of a card or rune slot the sides
         /// don't hold is dropped.
@@ -182,7 +188,7 @@ namespace GameServerStandIns
                 foreach (string[] card in cardList.Split('_', StringSplitOptions.RemoveEmptyEntries).Select(c => c.Split('&')))
                     cards.Add((card[0], "0", card.Length > 1 ? int.Parse(card[1]) : 0, 0, 0, "0"));
             }
-            else if (uid != null && m_dictPlayers.TryGetValue(uid, out Player player))
+            else if (PlayerOf(uid) is Player player)
             {
                 JsonObject info = Info(player);
                 fighter["Avatar"] = (string)info["Avatar"];
