@@ -16,24 +16,110 @@ namespace GameServerStandIns
             if (folder == "record" && op == "GetFightRecord")
                 return FightRecords(player);
             if (folder == "record" && op == "GetFightBattle")
-                return FightBattle(player);
+                return FightBattle(player, form.GetValueOrDefault("BattleId", ""));
+            if (folder == "arena" && op == "FreeFight")
+                return FreeFight(player, form.GetValueOrDefault("Competitor", ""));
             if (folder == "maze")
                 return Maze(player, op, form);
             if (folder == "towerdup")
                 return CoopMaze(player, op, form);
-            if (folder != "mapstage")
+            if (folder != "mapstage" && folder != "mapstagehard")
                 return null;
             form.TryGetValue("MapStageDetailId", out string stageId);
             switch (op)
             {
                 case "EditUserMapStages":
-                    return StageFight(player, stageId);
+                    return folder == "mapstage" ? StageFight(player, stageId) : null;
                 case "Explore":
-                    return StageSweep(player, stageId);
+                    return folder == "mapstage" ? StageSweep(player, stageId) : null;
+                case "GetStrategy":
+                    return Strategies(folder, stageId, form.GetValueOrDefault("Star", "0"));
                 case "GetStrategyBattle":
-                    return FightRecord(Load("mapstage/EditUserMapStages"), "strategy", "Rowan", "5").ToJsonString();
+                    return StrategyBattle(folder, stageId, form.GetValueOrDefault("Star", "0"));
+                case "GetMapAwardInfos":
+                    return StageAwards(folder, stageId, form.GetValueOrDefault("Level", "1"));
+                case "ClearMonster":
+                    return folder == "mapstage" ? ClearMonster(player) : null;
+                case "SetMapHardState":
+                    return SetMapHardState(player, form.GetValueOrDefault("MapStageId", ""));
             }
             return null;
+        }
+
+        /// <summary>A stage level of the map data of folder (mapstage or mapstagehard): its star-th level (from 0), the last one past the end.</summary>
+        JsonNode StageLevel(string folder, string stageId, string star, out JsonObject stage)
+        {
+            stage = ((JsonArray)Load(folder + "/GetMapStageALL")["data"]).SelectMany(m => (JsonArray)m["MapStageDetails"]).OfType<JsonObject>().FirstOrDefault(s => (string)s["MapStageDetailId"] == stageId);
+            JsonArray levels = (JsonArray)stage?["Levels"];
+            return levels == null || levels.Count == 0 ? null : levels[Math.Clamp(int.TryParse(star, out int n) ? n : 0, 0, levels.Count - 1)];
+        }
+
+        /// <summary>A stage's strategies: the players of GetStrategy.json who beat the stage at this star, each replaying it (GetStrategyBattle).</summary>
+        string Strategies(string folder, string stageId, string star)
+        {
+            if (StageLevel(folder, stageId, star, out _) == null)
+                return Fail("No such stage");
+            JsonObject answer = Load("mapstage/GetStrategy");
+            foreach (JsonNode strategy in (JsonArray)answer["data"])
+                strategy["Url"] = folder + ".php?do=GetStrategyBattle&MapStageDetailId=" + stageId + "&Star=" + star;
+            return answer.ToJsonString();
+        }
+
+        /// <summary>A strategy's battle: its player against the stage asked, at the star's level.</summary>
+        string StrategyBattle(string folder, string stageId, string star)
+        {
+            JsonNode level = StageLevel(folder, stageId, star, out JsonObject stage);
+            if (level == null)
+                return Fail("No such stage");
+            JsonNode strategy = Load("mapstage/GetStrategy")["data"][0];
+            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), "strategy", (string)strategy["NickName"], (string)strategy["Level"]);
+            return FightDefender(answer, "stage", (string)stage["FightName"], (string)level["HeroLevel"], (string)level["CardList"]).ToJsonString();
+        }
+
+        /// <summary>The awards of a stage's level (1 to 3) as the reward preview lists them: its win bonus and first-win bonus (coins 1, gems 2, props 10).</summary>
+        string StageAwards(string folder, string stageId, string level)
+        {
+            JsonNode data = StageLevel(folder, stageId, ((int.TryParse(level, out int n) ? n : 1) - 1).ToString(), out _);
+            if (data == null)
+                return Fail("No such stage");
+            var awards = new JsonArray();
+            foreach (string[] b in Bonuses((string)data["BonusWin"] + "," + (string)data["FirstBonusWin"]).Select(b => b.Split('_', '&')))
+            {
+                if (b[0] == "Coins" || b[0] == "Cash")
+                    awards.Add(new JsonObject { ["AwardType"] = b[0] == "Coins" ? "1" : "2", ["AwardValue"] = b[1] });
+                else if (b[0] == "Prop")
+                    awards.Add(new JsonObject { ["AwardType"] = "10", ["AwardValue"] = b[1], ["AwardNum"] = b[2] });
+            }
+            return Ok(new JsonObject { ["Award"] = awards });
+        }
+
+        /// <summary>Clears the monsters that came back to the player's stages (CounterAttackTime): each pays its level's sweep bonus.</summary>
+        string ClearMonster(Player player)
+        {
+            var bonus = new JsonArray();
+            foreach (JsonNode mine in (JsonArray)Own(player, "mapstage/GetUserMapStages")["data"])
+            {
+                if ((string)mine["CounterAttackTime"] == "0")
+                    continue;
+                mine["CounterAttackTime"] = "0";
+                foreach (string b in Bonuses((string)StageLevel("mapstage", (string)mine["MapStageDetailId"], "0", out _)?["BonusExplore"]))
+                    bonus.Add(b);
+            }
+            Pay(player, bonus);
+            int Sum(string kind) => bonus.Select(b => ((string)b).Split('_')).Where(b => b[0] == kind).Sum(b => int.Parse(b[1]));
+            return Ok(new JsonObject { ["Coins"] = Sum("Coins"), ["Exp"] = Sum("Exp") });
+        }
+
+        /// <summary>Opens a map's nightmare for its Coin (GetMapHardState); too few coins are refused.</summary>
+        string SetMapHardState(Player player, string mapId)
+        {
+            JsonNode state = ((JsonArray)Own(player, "mapstagehard/GetMapHardState")["data"]).FirstOrDefault(m => (string)m["MapStageId"] == mapId);
+            if (state == null || (string)state["Status"] == "1")
+                return Fail("This map's nightmare cannot be opened.");
+            if (!Spend(Info(player), "Coins", Number(state["Coin"])))
+                return Fail("Not enough coins.");
+            state["Status"] = "1";
+            return Ok(new JsonObject { ["Coin"] = (string)state["Coin"] });
         }
 
         /// <summary>
@@ -120,27 +206,73 @@ namespace GameServerStandIns
             }.ToJsonString();
         }
 
-        /// <summary>The fight records: the player's own line first (nick, level, avatar), then the past battles to replay.</summary>
+        /// <summary>The fights of a player against another player (FightDefender with a player's uid, all digits), in the order fought: when, and the record to replay.</summary>
+        readonly List<(long Time, JsonObject Battle)> m_listFights = new List<(long Time, JsonObject Battle)>();
+
+        /// <summary>
+        /// The fight records: the player's own line first (nick, level, avatar, fights and wins), then the player's fights
+        /// against other players, the latest first, each with the opponent's fights and wins against the player and its replay.
+        /// </summary>
         string FightRecords(Player player)
         {
             JsonObject answer = Load("record/GetFightRecord");
             JsonObject info = Info(player);
-            JsonNode me = answer["data"]["FightRecords"][0];
+            JsonArray rows = (JsonArray)answer["data"]["FightRecords"];
+            JsonNode me = rows[0];
+            rows.Clear();
+            var mine = new List<(int Id, long Time, JsonNode Other, bool Won)>();
+            for (int i = 0; i < m_listFights.Count; i++)
+            {
+                JsonNode data = m_listFights[i].Battle["data"];
+                bool attacker = (string)data["AttackPlayer"]["Uid"] == player.Uid;
+                if (attacker || (string)data["DefendPlayer"]["Uid"] == player.Uid)
+                    mine.Add((i + 1, m_listFights[i].Time, data[attacker ? "DefendPlayer" : "AttackPlayer"], (Number(data["Win"]) == 1) == attacker));
+            }
             me["Uid"] = player.Uid;
             me["NickName"] = player.NickName;
             me["Level"] = (string)info["Level"];
             me["Avatar"] = (string)info["Avatar"];
             me["Sex"] = player.Sex;
+            me["Total"] = mine.Count.ToString();
+            me["Win"] = mine.Count(f => f.Won).ToString();
+            rows.Add(me);
+            foreach (var fight in Enumerable.Reverse(mine))
+            {
+                var against = mine.Where(f => (string)f.Other["Uid"] == (string)fight.Other["Uid"]).ToList();
+                rows.Add(new JsonObject
+                {
+                    ["Uid"] = (string)fight.Other["Uid"], ["Time"] = fight.Time.ToString(), ["NickName"] = (string)fight.Other["NickName"], ["Level"] = (string)fight.Other["Level"],
+                    ["Avatar"] = (string)fight.Other["Avatar"], ["Sex"] = (string)fight.Other["Sex"], ["Total"] = against.Count.ToString(), ["Win"] = against.Count(f => f.Won).ToString(),
+                    ["IsWin"] = fight.Won ? "1" : "0", ["Type"] = "3", ["Url"] = "record.php?do=GetFightBattle&BattleId=" + fight.Id,
+                });
+            }
             return answer.ToJsonString();
         }
 
-        /// <summary>The past battle of the fight records: the player against the listed opponent.</summary>
-        string FightBattle(Player player)
+        /// <summary>The fight of the records asked (BattleId) to replay, as it was fought.</summary>
+        string FightBattle(Player player, string battleId)
         {
-            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"]);
-            JsonNode opponent = Load("record/GetFightRecord")["data"]["FightRecords"][1];
-            FightDefender(answer, (string)opponent["Uid"], (string)opponent["NickName"], (string)opponent["Level"]);
-            answer["data"]["BattleId"] = "record-1";
+            if (!int.TryParse(battleId, out int id) || id < 1 || id > m_listFights.Count)
+                return Fail("No such battle");
+            JsonObject answer = (JsonObject)m_listFights[id - 1].Battle.DeepClone();
+            answer["data"]["BattleId"] = "record-" + id;
+            return answer.ToJsonString();
+        }
+
+        /// <summary>A free fight against the competitor asked (its uid: a competitor of arena/GetCompetitors or a player the stand-in holds).</summary>
+        string FreeFight(Player player, string uid)
+        {
+            JsonNode rival = Load("arena/GetCompetitors")["data"]["Competitors"].AsArray().FirstOrDefault(c => (string)c["Uid"] == uid);
+            Player other = PlayerOf(uid);
+            if (rival == null && other == null)
+                return Fail("No such player");
+            JsonObject answer = FightRecord(Load("arena/FreeFight"), player.Uid, player.NickName, (string)Info(player)["Level"]);
+            FightDefender(answer, uid, (string)rival?["NickName"] ?? other.NickName, (string)rival?["Level"] ?? (string)Info(other)["Level"]);
+            if (rival != null && other == null)
+            {
+                answer["data"]["DefendPlayer"]["Avatar"] = (string)rival["Avatar"];
+                answer["data"]["DefendPlayer"]["Sex"] = (string)rival["Sex"];
+            }
             return answer.ToJsonString();
         }
 
@@ -181,6 +313,8 @@ namespace GameServerStandIns
             fighter["Uid"] = uid;
             fighter["NickName"] = nick;
             fighter["Level"] = level;
+            if (side == "DefendPlayer" && uid != null && uid.All(char.IsDigit) && PlayerOf((string)battle["data"]["AttackPlayer"]["Uid"]) != null)
+                m_listFights.Add((DateTimeOffset.UtcNow.ToUnixTimeSeconds(), battle));
             var cards = new List<(string CardId, string UserCardId, int Level, int AddAtk, int AddHp, string Evolution)>();
             var runes = new List<(string RuneId, string UserRuneId, string Level)>();
             if (cardList != null)
@@ -284,7 +418,20 @@ namespace GameServerStandIns
                     show["data"]["Name"] = (string)MazeStage(mapId)?["Name"];
                     show["data"]["Layer"] = Number(state["Layer"]);
                     show["data"]["Clear"] = Number(state["Clear"]);
+                    show["data"]["ClearStatus"] = (string)state["ClearStatus"] ?? (string)show["data"]["ClearStatus"];
                     return show.ToJsonString();
+                case "BuyClear":
+                    if (!Spend(Info(player), "Cash", Number(Load("maze/Show")["data"]["ClearCash"])))
+                        return Fail("Not enough gems.");
+                    MazeState(player, mapId)["ClearStatus"] = "1";
+                    return Ok(new JsonObject());
+                case "ManualBattle":
+                    // The rest of the player's last maze fight: no more rounds, its result.
+                    if (!player.Own.TryGetValue("maze/_fight", out JsonObject last))
+                        return Fail("No maze fight");
+                    JsonObject rest = (JsonObject)last.DeepClone();
+                    rest["data"]["Battle"] = new JsonArray();
+                    return rest.ToJsonString();
                 case "Info":
                     return MazeFloor(player, mapId, layer);
                 case "MysticMazeInfo":
@@ -316,6 +463,14 @@ namespace GameServerStandIns
             if (mapId != "100")
                 data["TotalLayer"] = (string)MapData(mapId)?["MazeCount"] ?? "1";
             JsonArray items = (JsonArray)data["Map"]["Items"];
+            if (mapId != "100")
+            {
+                // Each map's floors lay their items out in their own places: the file's floor turned by the map and the floor.
+                int turn = ((Number(mapId ?? "2") - 2) * 5 + (Number(layer ?? "1") - 1) * 11) % 32;
+                JsonNode[] laid = items.Select(i => i.DeepClone()).ToArray();
+                for (int i = 0; i < laid.Length; i++)
+                    items[(i + turn + 32) % 32] = laid[i];
+            }
             foreach (JsonNode index in (JsonArray)MazeState(player, mapId)["Won"][layer] ?? new JsonArray())
             {
                 int item = Number(items[Number(index)]);
@@ -378,6 +533,7 @@ namespace GameServerStandIns
                 ["Award"] = new JsonObject { ["Coins"] = 50, ["Exp"] = 5, ["CardId"] = 0 },
                 ["Clear"] = new JsonObject { ["IsClear"] = clear ? 1 : 0, ["Coins"] = clear ? 100 : 0, ["CardId"] = 0 },
             };
+            player.Own["maze/_fight"] = (JsonObject)answer.DeepClone();
             return answer.ToJsonString();
         }
 
@@ -439,7 +595,7 @@ namespace GameServerStandIns
                 case "InTower":
                     answer = Load("towerdup/InTower");
                     if (form.TryGetValue("uids", out string uids))
-                        run = player.Own["towerdup/_run"] = new JsonObject { ["Site"] = "9", ["Died"] = "0", ["Uids"] = uids };
+                        run = player.Own["towerdup/_run"] = new JsonObject { ["Site"] = "9", ["Died"] = "0", ["Uids"] = uids, ["Start"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(), ["Won"] = "0" };
                     var heroes = new JsonArray();
                     foreach (string uid in ((string)run["Uids"]).Split('_'))
                         heroes.Add(new JsonObject { ["Uid"] = uid, ["NickName"] = uid == player.Uid ? player.NickName : HeldName(uid), ["Level"] = uid == player.Uid ? (string)Info(player)["Level"] : "10", ["AvatarLv"] = 0, ["IsDie"] = false });
@@ -456,6 +612,8 @@ namespace GameServerStandIns
                     bool win = !boss || run["Died"].ToString() == "1";
                     if (!win)
                         run["Died"] = "1";
+                    else
+                        run["Won"] = (Number(run["Won"] ?? "0") + 1).ToString();
                     answer = FightRecord(Load(win ? "mapstage/EditUserMapStages" : "mapstage/EditUserMapStages_lost"), player.Uid, player.NickName, (string)Info(player)["Level"]);
                     JsonNode monster = Load("towerdup/InTower")["data"]["Monster"][site.ToString()];
                     FightDefender(answer, "tower", (string)monster?["NpcName"] ?? "Tower Imp", (string)monster?["HeroLevel"] ?? "3", (string)monster?["CardList"]);
@@ -474,6 +632,19 @@ namespace GameServerStandIns
                     if (!now)
                         run["Site"] = "9";
                     return Ok(new JsonObject { ["Uid"] = player.Uid, ["Sta"] = 100, ["NewSite"] = Number(run["Site"]), ["Stance"] = CoopStance(Number(run["Site"]), player.Uid) });
+                }
+                case "Award":
+                {
+                    // The run's result: its time since entering, 300 points a monster beaten, 100 fewer for a death;
+                    // one climb of the tower fewer left today.
+                    JsonNode tower = ((JsonArray)Own(player, "towerdup/Show")["data"]["towers"]).FirstOrDefault(t => t["id"].ToString() == form.GetValueOrDefault("did", "1"));
+                    if (tower == null || Number(tower["remnum"]) <= 0)
+                        return Fail("No climbs of this tower are left today.");
+                    tower["remnum"] = Number(tower["remnum"]) - 1;
+                    answer = Load("towerdup/Award");
+                    answer["data"]["UseTime"] = (int)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - long.Parse((string)run["Start"] ?? DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString()));
+                    answer["data"]["Score"] = Math.Max(0, 300 * Number(run["Won"] ?? "0") - 100 * Number(run["Died"]));
+                    return answer.ToJsonString();
                 }
             }
             return null;

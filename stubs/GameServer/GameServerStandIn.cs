@@ -291,7 +291,7 @@ namespace GameServerStandIns
                     return adventures;
                 if (Arena(player, folder, op, form) is string arena)
                     return arena;
-                if (Battle(player, folder, op, form) is string battle)
+                if (Battle(player, folder, op, q.Concat(form).GroupBy(p => p.Key).ToDictionary(g => g.Key, g => g.Last().Value)) is string battle)
                     return battle;
                 if (Shops(player, folder, op, form) is string shops)
                     return shops;

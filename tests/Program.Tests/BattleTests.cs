@@ -123,18 +123,24 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void FightRecordsListAPastBattleAndReplayIt()
+        public void FightRecordsListThePlayersOwnFightAndReplayIt()
         {
             using (Session session = Start())
             {
                 string output = session.Send("click MainInterface/btn_fight_records", "wait 2", "show");
                 Assert.Equal("Menu_FightRecords", Session.TopWindow(output));
-                Assert.Equal("Rowan", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelName"));
-                Assert.Equal("58%", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelRate"));
+                Assert.Equal("0", Session.Label(output, "Menu_FightRecords/m_objCnt"));
+                Assert.DoesNotContain("Menu_FightRecords/m_objGrids/000000", output);
+
+                session.Send("click Menu_FightRecords/btn_back", "wait 1", "click MainInterface/btn_arena", "wait 1", "click Arena/btn_free_battle", "wait 1",
+                    "click FreeBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click FreeBattle/btn_back", "wait 1", "click Arena/btn_back", "wait 1");
+                output = session.Send("click MainInterface/btn_fight_records", "wait 2", "show");
+                Assert.Equal("Orvin", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelName"));
+                Assert.Equal("100%", Session.Label(output, "Menu_FightRecords/m_objRate"));
 
                 output = session.Send("click Menu_FightRecords/m_objGrids/000000/btn_play", "wait 12", "show");
-                Assert.Contains("GetFightBattle", session.Ops);
-                Assert.Equal("Lv.5 Rowan", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                Assert.Equal("1", session.Server.Requests.Last(r => r.Op == "GetFightBattle").Query["BattleId"]);
+                Assert.Equal("Lv.2 Orvin", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
 
                 output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
@@ -323,7 +329,7 @@ namespace Program.Tests
                 Assert.Equal("2", session.Form("Revive")["type"]);
                 Assert.Equal("CoopMazeResultBox", Session.TopMessageBox(output));
                 Assert.Contains("CoopMazeResultBox/objPopVictory", output);
-                Assert.Equal("860", Session.Label(output, "CoopMazeResultBox/labelScore"));
+                Assert.Equal("200", Session.Label(output, "CoopMazeResultBox/labelScore"));
 
                 output = session.Send("click CoopMazeResultBox/btn_sure", "wait 2", "show");
                 Assert.Equal("CoopMazeHall", Session.TopWindow(output));
