@@ -134,10 +134,8 @@ namespace GameServerStandIns
                     {
                         JsonObject battle = (JsonObject)Load(folder + "/Fight")["data"][0].DeepClone();
                         JsonNode record = battle["data"];
-                        JsonObject devil = (JsonObject)record["DefendPlayer"];
-                        devil["NickName"] = BaseCard(boss["BossCardId"].ToString())["CardName"].ToString();
-                        devil["Level"] = trial["CurrentLayer"].ToString();
-                        devil["Cards"][0]["CardId"] = boss["BossCardId"].ToString();
+                        FightSide(battle, "AttackPlayer", player.Uid, player.NickName, info["Level"].ToString(), TeamCards(player, team["Cards"].AsArray().Select(c => c["UserCardId"].ToString())));
+                        FightDefender(battle, folder + "-" + trial["CurrentLayer"], BaseCard(boss["BossCardId"].ToString())["CardName"].ToString(), trial["CurrentLayer"].ToString(), boss["BossCardId"] + "&" + Math.Min(Number(trial["CurrentLayer"]), 10));
                         record["BattleId"] = folder + "-" + trial["CurrentLayer"];
                         Add(boss, "BossCurrentHp", -300 * team["Cards"].AsArray().Count);
                         if (Number(boss["BossCurrentHp"]) <= 0)
@@ -192,10 +190,8 @@ namespace GameServerStandIns
                         return Fail("This boss can no longer be fought.");
                     JsonObject answer = Load("Journey/JourneyFight");
                     JsonNode award = answer["data"]["ExtData"]["Award"];
-                    JsonObject enemy = (JsonObject)answer["data"]["DefendPlayer"];
-                    enemy["Uid"] = "journey-" + bossId;
-                    enemy["NickName"] = boss["JourneyName"].ToString();
-                    enemy["Level"] = boss["Level"].ToString();
+                    FightRecord(answer, player.Uid, player.NickName, Info(player)["Level"].ToString());
+                    FightDefender(answer, "journey-" + bossId, boss["JourneyName"].ToString(), boss["Level"].ToString(), boss["JourneyAvatar"] + "&" + Math.Min(Number(boss["Level"]) / 2, 10));
                     answer["data"]["BattleId"] = "journey-" + bossId;
                     boss["HPCurrent"] = "0";
                     boss["Status"] = "2";
@@ -313,10 +309,9 @@ namespace GameServerStandIns
                     if (Number(state["ThroughMissionNum"]) >= missions.Count)
                         return Fail("Every mission of the expedition is passed.");
                     JsonObject answer = Load("pve/Fight");
-                    JsonObject enemy = (JsonObject)answer["data"]["DefendPlayer"];
-                    enemy["NickName"] = mission["NickName"].ToString();
-                    enemy["Level"] = mission["Level"].ToString();
-                    enemy["Cards"][0]["CardId"] = mission["Card"][0]["CardId"].ToString();
+                    string[] fighters = lineup["data"].AsArray().Where(c => c["fight"].ToString() == "1").Select(c => c["UserCardId"].ToString()).ToArray();
+                    FightSide(answer, "AttackPlayer", player.Uid, player.NickName, Info(player)["Level"].ToString(), TeamCards(player, fighters.Length > 0 ? fighters : lineup["data"].AsArray().Select(c => c["UserCardId"].ToString())));
+                    FightDefender(answer, "pve-" + state["ThroughMissionNum"], mission["NickName"].ToString(), mission["Level"].ToString(), string.Join("_", mission["Card"].AsArray().Select(c => c["CardId"] + "&" + c["Level"])));
                     Add(state, "ThroughMissionNum", 1);
                     expedition["MissionNum"] = state["ThroughMissionNum"].ToString();
                     state["SurplusHp"] = Math.Max(0, Number(state["SurplusHp"]) - Number(mission["Damage"])).ToString();
@@ -452,10 +447,9 @@ namespace GameServerStandIns
                     if (floor > Number(user["CurrentLayer"]))
                         user["CurrentLayer"] = floor.ToString();
                     answer["data"]["ExtData"]["User"] = new JsonObject { ["Level"] = info["Level"].ToString(), ["Exp"] = info["Exp"].ToString(), ["PrevExp"] = info["PrevExp"].ToString(), ["NextExp"] = info["NextExp"].ToString() };
-                    JsonObject keeper = (JsonObject)answer["data"]["DefendPlayer"];
-                    keeper["Uid"] = "dungeon-" + floor;
-                    keeper["NickName"] = "Floor " + floor + " Keeper";
-                    keeper["Level"] = (floor / 2).ToString();
+                    // The keeper's cards grow with the floor: a Marsh Lizard and, from floor 5, an Ash Imp, a level each 5 floors.
+                    FightRecord(answer, player.Uid, player.NickName, info["Level"].ToString());
+                    FightDefender(answer, "dungeon-" + floor, "Floor " + floor + " Keeper", (floor / 2).ToString(), "3&" + Math.Min(floor / 5, 10) + (floor >= 5 ? "_4&" + Math.Min(floor / 5, 10) : ""));
                     answer["data"]["BattleId"] = "dungeon-" + floor;
                     // A manual fight's next step (FightManual) plays the rest of this record.
                     player.Own["dungeon/FightManual"] = (JsonObject)answer.DeepClone();
@@ -463,6 +457,12 @@ namespace GameServerStandIns
                 }
             }
             return null;
+        }
+
+        /// <summary>The player's cards of these ids as a fight side's card list ("CardId&amp;Level" joined by "_").</summary>
+        string TeamCards(Player player, IEnumerable<string> userCardIds)
+        {
+            return string.Join("_", userCardIds.Select(id => UserCard(player, id)).Where(c => c != null).Select(c => c["CardId"] + "&" + c["Level"]));
         }
 
         static string Done(JsonObject data)

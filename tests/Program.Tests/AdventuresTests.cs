@@ -49,6 +49,8 @@ namespace Program.Tests
                 Assert.Equal("4", session.Form("Fight")["Layer"]);
                 Assert.Contains("BattleResultBoxPrefab/m_pobjWinMark", output);
                 Assert.Equal("800", Session.Label(output, "BattleResultBoxPrefab/m_pobjLabelCoins"));
+                Assert.Equal("Lv.2 Floor 4 Keeper", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                Assert.Equal("Iron Knight", Session.Label(output, "BattleGround/Myself/m_pobjBattleList/atk_1/locatorCardObject/CardSmall(Clone)/label_name"));
 
                 output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
                 Assert.Equal("BattleMain", Session.TopWindow(output));
