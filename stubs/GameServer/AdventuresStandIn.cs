@@ -149,7 +149,7 @@ namespace GameServerStandIns
                         Add(info, "Coins", Number(award["Coins"]));
                         Add(info, "Exp", Number(award["Exp"]));
                         Add(trial, coin, Number(award[coin]));
-                        record["ExtData"]["User"] = new JsonObject { ["Level"] = info["Level"].ToString(), ["Exp"] = info["Exp"].ToString(), ["PrevExp"] = info["PrevExp"].ToString(), ["NextExp"] = info["NextExp"].ToString() };
+                        record["ExtData"]["User"] = LevelInfo(info);
                         battles.Add(battle);
                     }
                     if (op == "Fight")
@@ -381,7 +381,7 @@ namespace GameServerStandIns
                     Add(info, "Coins", Number(answer["data"]["Award"]["Coins"]));
                     Add(info, "Exp", Number(answer["data"]["Award"]["Exp"]));
                     Add(user, "Anger", Number(answer["data"]["Award"]["Anger"]));
-                    answer["data"]["UserLevelInfo"] = new JsonObject { ["Level"] = info["Level"].ToString(), ["Exp"] = info["Exp"].ToString(), ["PrevExp"] = info["PrevExp"].ToString(), ["NextExp"] = info["NextExp"].ToString() };
+                    answer["data"]["UserLevelInfo"] = LevelInfo(info);
                     return answer.ToJsonString();
                 }
                 case "BuyBuffer":
@@ -430,7 +430,18 @@ namespace GameServerStandIns
                     return Done(new JsonObject { ["Cash"] = cash, ["NextCash"] = dungeon["RCash"].ToString() });
                 }
                 case "GetStrategy":
+                    dungeon["StrategyLayer"] = layer;
                     return Ok(new JsonArray(Load("dungeon/GetStrategy")["data"].AsArray().Where(r => r["Layer"].ToString() == layer).Select(r => r.DeepClone()).ToArray()));
+                case "GetStrategyBattle":
+                {
+                    // A floor record replays the fight of the floor listed last, its first recorder against the keeper.
+                    string floor = dungeon["StrategyLayer"]?.ToString() ?? "4";
+                    JsonNode recorder = Load("dungeon/GetStrategy")["data"].AsArray().FirstOrDefault(r => r["Layer"].ToString() == floor);
+                    if (recorder == null)
+                        return Fail("No record of this floor.");
+                    JsonObject answer = FightRecord(Load("dungeon/Fight"), "strategy", recorder["NickName"].ToString(), recorder["Level"].ToString());
+                    return Keeper(answer, int.Parse(floor)).ToJsonString();
+                }
                 case "Fight":
                 {
                     // A floor is open up to the one after the floor reached; no floor chosen fights that one.
@@ -446,10 +457,8 @@ namespace GameServerStandIns
                     Add(user, "Anger", Number(award["Anger"]));
                     if (floor > Number(user["CurrentLayer"]))
                         user["CurrentLayer"] = floor.ToString();
-                    answer["data"]["ExtData"]["User"] = new JsonObject { ["Level"] = info["Level"].ToString(), ["Exp"] = info["Exp"].ToString(), ["PrevExp"] = info["PrevExp"].ToString(), ["NextExp"] = info["NextExp"].ToString() };
-                    // The keeper's cards grow with the floor: a Marsh Lizard and, from floor 5, an Ash Imp, a level each 5 floors.
-                    FightRecord(answer, player.Uid, player.NickName, info["Level"].ToString());
-                    FightDefender(answer, "dungeon-" + floor, "Floor " + floor + " Keeper", (floor / 2).ToString(), "3&" + Math.Min(floor / 5, 10) + (floor >= 5 ? "_4&" + Math.Min(floor / 5, 10) : ""));
+                    answer["data"]["ExtData"]["User"] = LevelInfo(info);
+                    Keeper(FightRecord(answer, player.Uid, player.NickName, info["Level"].ToString()), floor);
                     answer["data"]["BattleId"] = "dungeon-" + floor;
                     // A manual fight's next step (FightManual) plays the rest of this record.
                     player.Own["dungeon/FightManual"] = (JsonObject)answer.DeepClone();
@@ -459,10 +468,22 @@ namespace GameServerStandIns
             return null;
         }
 
+        /// <summary>The floor's keeper on a dungeon fight's defending side: a Marsh Lizard and, from floor 5, an Ash Imp, a level each 5 floors.</summary>
+        JsonObject Keeper(JsonObject battle, int floor)
+        {
+            return FightDefender(battle, "dungeon-" + floor, "Floor " + floor + " Keeper", (floor / 2).ToString(), "3&" + Math.Min(floor / 5, 10) + (floor >= 5 ? "_4&" + Math.Min(floor / 5, 10) : ""));
+        }
+
         /// <summary>The player's cards of these ids as a fight side's card list ("CardId&amp;Level" joined by "_").</summary>
         string TeamCards(Player player, IEnumerable<string> userCardIds)
         {
             return string.Join("_", userCardIds.Select(id => UserCard(player, id)).Where(c => c != null).Select(c => c["CardId"] + "&" + c["Level"]));
+        }
+
+        /// <summary>The player's level and exp as a fight's or sweep's answer gives them back (User, UserLevelInfo).</summary>
+        static JsonObject LevelInfo(JsonObject info)
+        {
+            return new JsonObject { ["Level"] = info["Level"].ToString(), ["Exp"] = info["Exp"].ToString(), ["PrevExp"] = info["PrevExp"].ToString(), ["NextExp"] = info["NextExp"].ToString() };
         }
 
         static string Done(JsonObject data)
