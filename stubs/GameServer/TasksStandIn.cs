@@ -19,6 +19,8 @@ namespace GameServerStandIns
                     return DailyTaskPoint(player, form);
                 case "activitydaily/ExchangeReward":
                     return DailyTaskChest(player, form);
+                case "activitydaily/Refresh":
+                    return DailyTaskRefresh(player, form);
                 case "noviceTasks/GetUserTaskStatus":
                 case "noviceTasks/UserTaskByStage":
                     return NewbieTasks(player, op);
@@ -49,6 +51,26 @@ namespace GameServerStandIns
             tasks.Remove(task);
             data["UserPoint"]["Now"] = (int.Parse((string)data["UserPoint"]["Now"]) + int.Parse((string)task["Point"])).ToString();
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["Point"] = (string)task["Point"] } }.ToJsonString();
+        }
+
+        // A task is swapped, for its refresh price in gems, for the first task of the pool (Refresh.json) not on the list; too few gems are refused.
+        string DailyTaskRefresh(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("ActivityId", out string id);
+            JsonArray tasks = (JsonArray)Own(player, "activitydaily/Init")["data"]["UserActivity"];
+            JsonNode task = tasks.FirstOrDefault(t => (string)t["ActivityId"] == id);
+            if (task == null)
+                return Fail("This task can't be refreshed.");
+            JsonNode info = Info(player);
+            int price = Value(task["Refresh"]["Cash"]);
+            if (Value(info["Cash"]) < price)
+                return Fail("Not enough gems.");
+            JsonNode fresh = ((JsonArray)Load("activitydaily/Refresh")["data"]["UserActivity"]).FirstOrDefault(t => !tasks.Any(u => (string)u["Type"] == (string)t["Type"]));
+            if (fresh == null)
+                return Fail("There is no other task today.");
+            info["Cash"] = (Value(info["Cash"]) - price).ToString();
+            tasks[tasks.IndexOf(task)] = fresh.DeepClone();
+            return Ok(fresh.DeepClone());
         }
 
         // A reached chest's goods (coins, gems) go to the player once.

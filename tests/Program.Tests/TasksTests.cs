@@ -44,8 +44,13 @@ namespace Program.Tests
                 output = session.Send("click DailytaskAward/btn_confirm", "click " + Task + "/mReset", "wait 1", "click TwoOPTCloseableBoxPrefab/m_btnLeft", "wait 1", "show");
                 Assert.Equal("Not enough diamonds.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.DoesNotContain("Refresh", session.Ops);
+                // The dungeon task's refresh (10 of the 100 gems) swaps it for a new task.
+                output = session.Send("click AlphaBoxPrefab", "click " + Task + "#1/mReset", "wait 1", "click TwoOPTCloseableBoxPrefab/m_btnLeft", "wait 2", "show");
+                Assert.Equal("3", session.Form("Refresh")["ActivityId"]);
+                Assert.Contains(Task + "/mLabDes: label \"Buy energy once\"", output);
+                Assert.DoesNotContain("Clear a dungeon floor", output);
 
-                output = session.Send("click AlphaBoxPrefab", "click " + Task + "/mBtns0", "wait 2", "show");
+                output = session.Send("click " + Task + "/mBtns0", "wait 2", "show");
                 Assert.Equal("OutCityUI", Session.TopWindow(output));
 
                 output = session.Send("click OutCityUI/btn_ret", "wait 1", "click Dailytasks/btn_return", "wait 1", "click MainInterface/m_objOpenUpWasteland", "wait 1", "show");
