@@ -35,6 +35,8 @@ namespace GameServerStandIns
                     return EditFresh(player, form);
                 case "user/AwardSalary":
                     return SalaryAward(player);
+                case "kanban/":
+                    return Load("kanban/Menu").ToJsonString();
             }
             return null;
         }

@@ -142,11 +142,27 @@ namespace Program.Tests
                 output = session.Send("click NewMenuSet/m_btnCityStting", "wait 1", "show").Replace("\r", "");
                 Assert.Contains("NewMenuSet/m_btnCityStting/m_pobjPanel\n", output);
                 Assert.DoesNotContain("NewMenuSet/m_btnSystemStting/m_pobjPanel\n", output);
+                // The city tab lists kanban.php's cities: a locked one shows its unlock item, New Year is kept for the main interface.
+                string city = "NewMenuSet/m_btnCityStting/m_pobjPanel/";
+                output = session.Send("click " + city + "m_objUIGrid/m_cityBtnPrefab(Clone)#2", "wait 1", "show");
+                Assert.Contains(city + "m_FailedLabel_zh/Texture", output);
+                Assert.Contains(city + "m_objUIGrid/m_cityBtnPrefab(Clone)/m_pobjLabel: label \"New Year\"", output);
+                session.Send("click " + city + "m_objUIGrid/m_cityBtnPrefab(Clone)#1", "click " + city + "btn_save", "wait 1", "click AlphaBoxPrefab");
+                // The cover-card tab (listed last to first): Sela is locked by her ticket, Mira is chosen and saved.
+                string block = "NewMenuSet/m_btnBlockStting/m_pobjPanel/";
+                output = session.Send("click NewMenuSet/m_btnBlockStting", "wait 2", "click " + block + "m_objUIGrid/m_objBlockPrefab(Clone)", "wait 1", "show");
+                Assert.Equal("Cover Card Ticket", Session.Label(output, block + "m_objPropId"));
+                Assert.Contains(block + "m_btnUnlock: [button]", output);
+                output = session.Send("click " + block + "m_objUIGrid/m_objBlockPrefab(Clone)#2", "wait 1", "click " + block + "m_btnSave", "wait 1", "click AlphaBoxPrefab", "show");
+                Assert.Equal("Mira keeps watch over the gate.", Session.Label(output, block + "m_objTalkLabel"));
+                Assert.Contains("MainInterface/m_objKanban9", output);
                 session.Send("click NewMenuSet/m_btnSystemStting", "wait 1");
                 session.Send("click " + panel + "m_pobjAutoBattleOn", "wait 1");
                 string prefs = File.ReadAllText(Path.Combine(session.Folder, "persistent", "PlayerPrefs.json"));
                 Assert.Contains("\"BGMVolume\":0.3", prefs);
                 Assert.Matches("_AutoBattle\":1", prefs);
+                Assert.Matches("NewMenu_KanbanKey\":\"4\"", prefs);
+                Assert.Matches("_KanBanID\":\"9\"", prefs);
 
                 output = session.Send("click NewMenuSet/btn_help", "wait 1", "click Menu_Help/m_objListGrids/0001/m_objButton", "wait 1", "show");
                 Assert.Equal("Energy", Session.Label(output, "Menu_Help/m_objTitle"));
