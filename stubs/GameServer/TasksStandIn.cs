@@ -35,6 +35,9 @@ namespace GameServerStandIns
                     return EditFresh(player, form);
                 case "user/AwardSalary":
                     return SalaryAward(player);
+                case "mapstage/EditUserMapStages":
+                case "mapstage/Battle":
+                    return GuideBattle(player, op, form);
                 case "kanban/":
                     return Load("kanban/Menu").ToJsonString();
             }
@@ -175,6 +178,43 @@ namespace GameServerStandIns
                 info["FreshStep"] = new JsonObject();
             info["FreshStep"][parts[0]] = parts[1];
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["FreshStep"] = fresh } }.ToJsonString();
+        }
+
+        // The first guide's battle (guide 1 not done, a manual stage fight that is won): the stage's fight is played in the parts of
+        // mapstage/GuideBattle.json, each manual turn (mapstage.php?do=Battle) answering the next one with the card the player sent in.
+        string GuideBattle(Player player, string op, Dictionary<string, string> form)
+        {
+            player.Own.TryGetValue("mapstage/GuideBattleFight", out JsonObject fight);
+            if (op == "EditUserMapStages")
+            {
+                JsonNode step = Info(player)["FreshStep"]?["1"];
+                form.TryGetValue("isManual", out string manual);
+                if ((step != null && int.Parse((string)step) >= 21) || manual != "1")
+                    return null;
+                fight = JsonNode.Parse(Battle(player, "mapstage", op, form)) as JsonObject;
+                if (fight["data"]?["Win"]?.ToString() != "1")
+                    return fight.ToJsonString();
+                fight["Part"] = 0;
+                player.Own["mapstage/GuideBattleFight"] = fight;
+            }
+            else if (fight == null)
+                return null;
+            JsonArray parts = (JsonArray)Load("mapstage/GuideBattle")["data"]["Parts"];
+            int part = (int)fight["Part"];
+            form.TryGetValue("stage", out string chosen);
+            if (part == 1)
+                fight["Card"] = (chosen ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).FirstOrDefault() ?? "atk_1";
+            string card = (string)fight["Card"] ?? "";
+            var answer = (JsonObject)fight["data"].DeepClone();
+            answer["Battle"] = JsonNode.Parse(parts[part].ToJsonString().Replace("{CARD}", card));
+            if (part + 1 < parts.Count)
+            {
+                answer["Win"] = 0;
+                fight["Part"] = part + 1;
+            }
+            else
+                player.Own.Remove("mapstage/GuideBattleFight");
+            return Ok(answer);
         }
 
         // The waiting awards (coins, gems) all go to the player at once; with none waiting the take is refused.

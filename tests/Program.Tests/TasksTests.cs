@@ -176,24 +176,29 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>A session for a player who has seen no guide yet: the data's user info without guide steps.</summary>
+        static Session NewPlayer()
+        {
+            Session session = new Session();
+            string data = Path.Combine(session.Folder, "server-data");
+            foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*.json", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(data, Path.GetRelativePath(session.Server.DataRoot, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            string info = Path.Combine(data, "user", "GetUserinfo.json");
+            File.WriteAllText(info, Regex.Replace(File.ReadAllText(info), "\"FreshStep\": \\{[^}]*\\}", "\"FreshStep\": {}"));
+            session.Server.DataRoot = data;
+            session.Open();
+            return session;
+        }
+
         [Fact]
         public void NewPlayersGuideTalksPointsAtTheMapAndSkippingEndsIt()
         {
-            using (Session session = new Session())
+            using (Session session = NewPlayer())
             {
-                // A player who has seen no guide yet: the data's user info without guide steps.
-                string data = Path.Combine(session.Folder, "server-data");
-                foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*.json", SearchOption.AllDirectories))
-                {
-                    string copy = Path.Combine(data, Path.GetRelativePath(session.Server.DataRoot, file));
-                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                    File.Copy(file, copy);
-                }
-                string info = Path.Combine(data, "user", "GetUserinfo.json");
-                File.WriteAllText(info, Regex.Replace(File.ReadAllText(info), "\"FreshStep\": \\{[^}]*\\}", "\"FreshStep\": {}"));
-                session.Server.DataRoot = data;
-
-                session.Open();
                 string output = session.Send(Login.Concat(new[] { "show" }).ToArray());
                 Assert.Equal("Welcome, commander. The forest beyond the city needs us.", Session.Label(output, "White_Dialog/m_objContent"));
                 output = session.Send("click White_Dialog", "wait 1", "show");
@@ -205,6 +210,32 @@ namespace Program.Tests
                 output = session.Send("click Map_Dialog/Skip/Buy_Btn", "wait 1", "show");
                 Assert.DoesNotContain("Map_Dialog", output);
                 Assert.Equal(new[] { "1_21", "2_17" }, session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]).OrderBy(s => s).ToArray());
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void ANewPlayerFollowingTheGuidesPointerPlaysTheGuideBattleToTheGuidesEnd()
+        {
+            using (Session session = NewPlayer())
+            {
+                session.Send(Login);
+                string output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click MainInterface/btn_map", "wait 2", "show");
+                Assert.Contains("Map_SelectorUI_Dialog", output);
+                output = session.Send("click MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "show");
+                Assert.Equal("Who walks into my forest? Turn back, or my pack will hunt you down!", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click White_Dialog", "wait 1",
+                    "click MapUI/Map_1/m_pobjContent/1", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 3", "click Battle_Mid_Dialog", "wait 3", "click Battle_Card_Dialog", "wait 4", "show");
+                // The guide battle's first part ends on the player's turn: both cards wait, ready.
+                Assert.Equal("This card is ready.", Session.Label(output, "Battle_Card_Dialog/m_objContent"));
+                output = session.Send("click Battle_Card_Dialog", "wait 1", "click BattleGround/Myself/m_pobjWaitingList/atk_2", "wait 3", "show");
+                Assert.Equal("Now tap the battle button to begin the round.", Session.Label(output, "Battle_Card2_Dialog/m_strlabelContent"));
+                output = session.Send("click BattleGround/m_pobjManualButton", "wait 3", "click Battle_Card3_Dialog", "wait 3", "click Battle_Card3_Dialog", "wait 3", "click Battle_Card3_Dialog", "wait 4", "show");
+                Assert.Equal("atk_2,", session.Form("Battle")["stage"]);
+                Assert.Equal("40", Session.Label(output, "BattleGround/Opponent/m_pobjLabelHP"));
+                output = session.Send("click Battle_Card5_Dialog", "wait 2", "click BattleGround/m_pobjManualButton", "wait 8", "show");
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.Contains("1_21", session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]));
                 session.Close();
             }
         }
