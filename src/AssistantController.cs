@@ -276,7 +276,8 @@ public class AssistantController : MonoBehaviour
         if (!MainInterface.Instace.isTopWindow) return;
         if (!welcome)
         {
-            if(MainInterface.Instace.m_YourWife.CurrentID == "10")
+            // The welcome waits for the interaction config, which arrives after the model is shown.
+            if(MainInterface.Instace.m_YourWife.CurrentID == "10" && ScenesDic.Count > 0)
             {
                 welcome = true;
                 // The first scene comes from the user's InitKanBanType; if the config lacks it,

@@ -40,6 +40,8 @@ namespace GameServerStandIns
                     return GuideBattle(player, op, form);
                 case "kanban/":
                     return Load("kanban/Menu").ToJsonString();
+                case "kanban/KanBanConf":
+                    return PosterGirlMood(player, form);
             }
             return null;
         }
@@ -215,6 +217,15 @@ namespace GameServerStandIns
             else
                 player.Own.Remove("mapstage/GuideBattleFight");
             return Ok(answer);
+        }
+
+        // The poster girl's mood, as the client reports it once it has risen, is kept in the user info; the answer is her talk again.
+        string PosterGirlMood(Player player, Dictionary<string, string> form)
+        {
+            if (!form.TryGetValue("Mood", out string mood) || !int.TryParse(mood, out _))
+                return Fail("Bad mood.");
+            Info(player)["moodValue"] = mood;
+            return Load("kanban/Interaction").ToJsonString();
         }
 
         // The waiting awards (coins, gems) all go to the player at once; with none waiting the take is refused.

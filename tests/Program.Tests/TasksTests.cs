@@ -246,8 +246,19 @@ namespace Program.Tests
             using (Session session = new Session())
             {
                 session.Open();
-                session.Send(Login);
-                string output = session.Send("click MainInterface/btn_inside_city", "wait 1", "show");
+                // The poster girl (kanban Interaction) welcomes the player with two choices; a choice and a tap on her head play their scenes.
+                string girl = "MainInterface/m_pobjLive2D/";
+                string output = session.Send(Login.Concat(new[] { "show" }).ToArray());
+                Assert.Equal("Good morning, commander! What shall we do today?", Session.Label(output, "MainInterface/m_YourWife/m_objTalkParent/m_labTalk"));
+                Assert.Equal("Just a chat, Irene.", Session.Label(output, girl + "m_Lab_Btn1"));
+                output = session.Send("click " + girl + "m_pobj_Btn1", "wait 5", "show");
+                Assert.Equal("I like our talks, commander.", Session.Label(output, "MainInterface/m_YourWife/m_objTalkParent/m_labTalk"));
+                output = session.Send("click " + girl + "head", "wait 3", "show");
+                Assert.Equal("H-hey! Not the hair!", Session.Label(output, "MainInterface/m_YourWife/m_objTalkParent/m_labTalk"));
+                // Her mood rose past 10 (5 for the chat, 8 for the tap): it is reported.
+                Assert.Equal("13", session.Form("KanBanConf")["Mood"]);
+
+                output = session.Send("click MainInterface/btn_inside_city", "wait 1", "show");
                 Assert.Equal("InnerCity", Session.TopWindow(output));
                 Assert.Contains("InnerCity/btn_namelist/Btn_ArenaUI: label", output);
                 output = session.Send("click InnerCity/btn_parent/Btn_ArenaUI", "wait 1", "show");
