@@ -72,8 +72,24 @@ namespace GameServerStandIns
         string SendPhoneCode(Dictionary<string, string> para)
         {
             para.TryGetValue("telephone", out string phone);
-            m_dictPhoneCodes[phone ?? ""] = m_objCodeRandom.Next(100000, 1000000).ToString();
+            NewPhoneCode(phone ?? "");
             return PassportAnswer("0", "code sent");
+        }
+
+        /// <summary>Makes and keeps a code for the phone; no SMS is sent, so it is written to the output for the player to read.</summary>
+        void NewPhoneCode(string phone)
+        {
+            m_dictPhoneCodes[phone] = m_objCodeRandom.Next(100000, 1000000).ToString();
+            Console.WriteLine("code for " + phone + ": " + m_dictPhoneCodes[phone]);
+        }
+
+        /// <summary>guestCheckTelephoneCode: the right code binds the phone to the guest's account (named, or the one its udid made).</summary>
+        string GuestBindTelephone(Dictionary<string, string> para)
+        {
+            para.TryGetValue("udid", out string udid);
+            if (!para.TryGetValue("userName", out string name) || !m_dictAccounts.ContainsKey(name ?? ""))
+                para["userName"] = "guest_" + (udid ?? "").Replace(":", "");
+            return BindTelephone(para);
         }
 
         bool TakePhoneCode(Dictionary<string, string> para, out string phone)
@@ -162,7 +178,7 @@ namespace GameServerStandIns
             para.TryGetValue("newPassword", out string pwd);
             if (name == null || !m_dictBoundPhones.TryGetValue(name, out string phone))
                 return PassportAnswer("90401", "no phone bound");
-            m_dictPhoneCodes[phone] = m_objCodeRandom.Next(100000, 1000000).ToString();
+            NewPhoneCode(phone);
             m_dictAskedPasswords[name] = pwd;
             return PassportAnswer("0", "code sent");
         }
@@ -273,7 +289,7 @@ namespace GameServerStandIns
             Account account = NamedAccount(para);
             if (account == null || !m_dictBoundPhones.TryGetValue(account.UserName, out string phone))
                 return PassportAnswer("90401", "no phone bound");
-            m_dictPhoneCodes[phone] = m_objCodeRandom.Next(100000, 1000000).ToString();
+            NewPhoneCode(phone);
             para.TryGetValue("newEmail", out string email);
             m_dictAskedEmails[account.UserName] = email ?? "";
             return PassportAnswer("0", "code sent");

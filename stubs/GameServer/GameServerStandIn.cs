@@ -41,6 +41,7 @@ namespace GameServerStandIns
             public string Uid;
             public string NickName = "";
             public string Sex = "0";
+            public string UserName = "";
             public readonly Dictionary<string, JsonObject> Own = new Dictionary<string, JsonObject>();
         }
 
@@ -186,6 +187,8 @@ namespace GameServerStandIns
                 string sid = ctx.Request.Cookies["sid"]?.Value;
                 string path = "/" + string.Join("/", ctx.Request.Url.AbsolutePath.Split('/', StringSplitOptions.RemoveEmptyEntries));
                 text = Handle(ctx.Request.HttpMethod, path, ctx.Request.Url.Query, body, ref sid);
+                if (path.EndsWith(".php", StringComparison.OrdinalIgnoreCase))
+                    text = WithServerTime(text);
                 if (text == null)
                 {
                     status = 404;
@@ -211,6 +214,15 @@ namespace GameServerStandIns
             catch (Exception)
             {
             }
+        }
+
+        /// <summary>A game operation's successful answer carries the server time ("servertime": year-month-day-hour-minute-second), which the client's clock takes.</summary>
+        static string WithServerTime(string text)
+        {
+            if (text == null || !text.StartsWith("{", StringComparison.Ordinal) || !(JsonNode.Parse(text) is JsonObject answer) || answer["status"]?.ToString() != "1")
+                return text;
+            answer["servertime"] = DateTime.Now.ToString("yyyy-M-d-H-m-s");
+            return answer.ToJsonString();
         }
 
         /// <summary>Answers one request; null means 404. Public so tests can call it without HTTP.</summary>
@@ -304,6 +316,7 @@ namespace GameServerStandIns
                     info["Uid"] = player.Uid;
                     info["NickName"] = player.NickName;
                     info["Sex"] = player.Sex;
+                    info["UserName"] = player.UserName;
                 }
                 return answer.ToJsonString();
             }
@@ -337,6 +350,7 @@ namespace GameServerStandIns
                 player = new Player { Uid = (++m_n32NextId).ToString() };
                 m_dictPlayers[account.Uid] = player;
             }
+            player.UserName = account.UserName;
             sid = Guid.NewGuid().ToString("N");
             m_dictSessions[sid] = player;
             m_objLastPlayer = player;
@@ -395,6 +409,8 @@ namespace GameServerStandIns
                         return TelephoneLogin(para);
                     case "checkTelephoneCode":
                         return BindTelephone(para);
+                    case "guestCheckTelephoneCode":
+                        return GuestBindTelephone(para);
                     case "forgetPwd":
                         return ForgetPassword(para);
                     case "changePwd":

@@ -23,7 +23,8 @@ namespace UnityEngine.Networking
             DataProcessingError
         }
 
-        static readonly HttpClient s_client = new HttpClient(new HttpClientHandler { UseCookies = false }) { Timeout = Timeout.InfiniteTimeSpan };
+        // Cookies are kept for the program's run, as Unity's web requests keep them, so a server's session tells players apart.
+        static readonly HttpClient s_client = new HttpClient(new HttpClientHandler { UseCookies = true, CookieContainer = new CookieContainer() }) { Timeout = Timeout.InfiniteTimeSpan };
 
         static int s_nInFlight;
 
