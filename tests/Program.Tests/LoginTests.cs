@@ -175,6 +175,39 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TwoStartsAgainstOneServerAreTwoPlayersWhoChatAndSeeTheServerTime()
+        {
+            using (Session session = new Session())
+            using (Session second = new Session(session))
+            {
+                session.Open();
+                second.Open();
+                string output = session.Send(Script(Consent, Register, SetNick, new[] { "show" }));
+                string alice = Session.Label(output, "MainInterface/m_pobjNameLabel");
+                output = second.Send(Script(Consent, Register.Select(c => c.Replace(" alice", " brian")).ToArray(), SetNick, new[] { "show" }));
+                string brian = Session.Label(output, "MainInterface/m_pobjNameLabel");
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.NotEqual(alice, brian);
+
+                session.Send("click MainInterface/m_pobjChatHints", "wait 1", "click ChatUI(Clone)/m_pobjButtons1",
+                    "type ChatUI(Clone)/m_pobjInput Hello brian", "click ChatUI(Clone)/btn_send", "wait 1");
+                output = second.Send("wait 1", "click MainInterface/m_pobjChatHints", "wait 1", "click ChatUI(Clone)/m_pobjButtons1", "wait 1", "show");
+                Assert.Contains(alice + " : Hello brian", Session.Label(output, "ChatUI(Clone)/m_pobjGrid/Message(Clone)/text"));
+
+                // Each start's session is its own player: a name one takes is refused to the other.
+                string[] rename = { "click MainInterface/btn_avatar", "wait 2", "click PlayerInfo/m_objBtnChangeName", "wait 1", "type PlayerInfo/m_objChangeNamePrefab(Clone)/m_input Zara",
+                    "click PlayerInfo/m_objChangeNamePrefab(Clone)/m_AvailableButton", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show" };
+                Assert.Equal("Lv.1 Zara", Session.Label(session.Send(rename), "PlayerInfo/m_labPlayerName"));
+                Assert.Equal("该昵称不可用，请换一个", Session.Label(second.Send(new[] { "click ChatUI(Clone)/btn_close", "wait 1" }.Concat(rename).ToArray()), "AlphaBoxPrefab/info"));
+
+                output = second.Send("click AlphaBoxPrefab", "click PlayerInfo/btn_close", "wait 1", "click MainInterface/m_pobjActivityButton", "wait 2", "show");
+                Assert.StartsWith(System.DateTime.Now.ToString("yyyy/"), Session.Label(output, "ActiveInterface/SeverTime"));
+                session.Close();
+                second.Close();
+            }
+        }
+
+        [Fact]
         public void PhoneCodeLoginAWrongCodeIsRefused()
         {
             using (Session session = new Session())

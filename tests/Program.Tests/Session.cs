@@ -19,7 +19,7 @@ namespace Program.Tests
     {
         const string Mark = "mark";
 
-        public readonly GameServerStandIn Server = new GameServerStandIn();
+        public readonly GameServerStandIn Server;
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "program-tests-" + Guid.NewGuid().ToString("N"));
         /// <summary>Extra start options, e.g. --platform Android.</summary>
         public readonly List<string> Options = new List<string>();
@@ -29,9 +29,20 @@ namespace Program.Tests
         Process m_process;
         BlockingCollection<string> m_lines;
 
+        readonly bool m_bOwnServer;
+
         public Session()
         {
+            Server = new GameServerStandIn();
             m_strUrl = Server.Start();
+            m_bOwnServer = true;
+        }
+
+        /// <summary>A second start against another session's server: a second player at once.</summary>
+        public Session(Session other)
+        {
+            Server = other.Server;
+            m_strUrl = other.m_strUrl;
         }
 
         /// <summary>Writes the config.cfg that GameClient reads at start.</summary>
@@ -175,7 +186,10 @@ namespace Program.Tests
                 m_process.Kill(true);
                 m_process.Dispose();
             }
-            Server.Stop();
+            if (m_bOwnServer)
+            {
+                Server.Stop();
+            }
             try
             {
                 Directory.Delete(Folder, true);
