@@ -345,7 +345,7 @@ public class Menu_Mail : UIWindow
             return;
         }
         // Keyed by id, so the same mail cannot be queued twice. The value tells whether the mail
-        // is unread and must be marked read before it can be deleted.
+        // is read already and can be deleted at once; an unread one is marked read first.
         Dictionary<string, bool> pendings = new Dictionary<string, bool>();
         for (int num = 0; num < mailList.Count; num++)
         {
@@ -359,7 +359,7 @@ public class Menu_Mail : UIWindow
                     {
                         // Mails without an id are all queued under the one key "", and only the
                         // first of them is kept.
-                        pendings.Add(id, mailData.Data["Status"].ToString() == "0");
+                        pendings.Add(id, mailData.Data["Status"].ToString() != "0");
                     }
                 }
             }

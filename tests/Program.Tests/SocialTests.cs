@@ -81,15 +81,19 @@ namespace Program.Tests
             {
                 session.Open();
                 session.Send(Login);
-                string output = session.Send("click MainInterface/btn_mail", "wait 2", "click Menu_Mail/m_objMailRecordList/m_objGrids/000", "wait 1", "show");
-                Assert.Equal("Welcome", Session.Label(output, "Menu_Mail/m_objDetailObj/m_objTitle"));
-                Assert.Equal("1", session.Form("ReadTicket")["TicketPostId"]);
+                // A ticked unread mail is read (its coins taken) before the batch deletes it.
+                string output = session.Send("click MainInterface/btn_mail", "wait 2", "click Menu_Mail/m_objMailRecordList/m_objGrids/000/m_pobjSelected",
+                    "click Menu_Mail/m_objButtonDeleteAll", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal(new[] { "ReadTicket", "DelTicket" }, session.Server.Requests.Where(r => r.Op.EndsWith("Ticket") && r.Op != "GetTicket").Select(r => r.Op));
+                Assert.Equal("2026-01-02 Maintenance", Session.Label(output, "Menu_Mail/m_objMailRecordList/m_objGrids/000/m_objRecordName"));
+
+                output = session.Send("click Menu_Mail/m_objMailRecordList/m_objGrids/000", "wait 1", "show");
+                Assert.Equal("Maintenance", Session.Label(output, "Menu_Mail/m_objDetailObj/m_objTitle"));
 
                 output = session.Send("click Menu_Mail/m_objButtonDelete", "wait 1", "show", "click Menu_Mail/btn_back", "wait 1",
                     "click MainInterface/btn_avatar", "wait 2", "click PlayerInfo/btn_close", "wait 2", "show");
-                Assert.Equal("2026-01-02 Maintenance", Session.Label(output, "Menu_Mail/m_objMailRecordList/m_objGrids/000/m_objRecordName"));
-                Assert.DoesNotContain("Menu_Mail/m_objMailRecordList/m_objGrids/001", output);
-                Assert.Equal("1", session.Form("DelTicket")["TicketPostId"]);
+                Assert.DoesNotContain("Menu_Mail/m_objMailRecordList/m_objGrids/000", output);
+                Assert.Equal("2", session.Form("DelTicket")["TicketPostId"]);
                 Assert.Equal("5500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 session.Close();
             }
