@@ -34,12 +34,13 @@ namespace GameServerStandIns
         }
 
         /// <summary>
-        /// br.php: Start (the invited side, uid1 the inviter, uid2 itself) and Info (by battle id) answer the
-        /// same battle record, the inviter attacking and moving first; null for other operations.
+        /// br.php: Start (the invited side, uid1 the inviter, uid2 itself), Info and FightInfo (by battle id, a side
+        /// joining or rejoining it) and Start2 (a manual turn, by battle id) answer the same battle record, the
+        /// inviter attacking and moving first; null for other operations.
         /// </summary>
         string LiveBattle(string folder, string op, Dictionary<string, string> form)
         {
-            if (folder != "br" || (op != "Start" && op != "Info"))
+            if (folder != "br" || (op != "Start" && op != "Info" && op != "Start2" && op != "FightInfo"))
                 return null;
             string battleId;
             if (op == "Start")
@@ -53,11 +54,11 @@ namespace GameServerStandIns
             Player defender = m_dictPlayers.Values.FirstOrDefault(p => p.Uid == uids[2]);
             if (attacker == null || defender == null)
                 return Fail("No such player");
-            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), attacker.Uid, attacker.NickName, "1");
+            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), attacker.Uid, attacker.NickName, Info(attacker)["Level"].ToString());
             JsonObject defend = (JsonObject)answer["data"]["DefendPlayer"];
             defend["Uid"] = defender.Uid;
             defend["NickName"] = defender.NickName;
-            defend["Level"] = "1";
+            defend["Level"] = Info(defender)["Level"].ToString();
             answer["data"]["BattleId"] = battleId;
             answer["data"]["FirstUid"] = attacker.Uid;
             answer["data"]["ExtData"] = new JsonObject();

@@ -43,8 +43,13 @@ namespace GameServerStandIns
                 m_bOthersAdded = true;
                 foreach (JsonNode other in Load("friend/Players")["data"].AsArray())
                     if (!m_dictPlayers.Values.Any(p => p.Uid == other["Uid"].ToString()))
+                    {
                         AddPlayer(other["Uid"].ToString(), other["NickName"].ToString());
+                        Info(m_dictPlayers[other["Uid"].ToString()])["Level"] = other["Level"].ToString();
+                    }
             }
+            if (op == "GetLevelRank")
+                return LevelRank(player);
             if (folder == "ranks" && op != "Default" && Load("ranks/" + op) is JsonObject ranks)
             {
                 ranks["data"]["UserRank"]["NickName"] = player.NickName;
@@ -103,7 +108,21 @@ namespace GameServerStandIns
                         AddMember(player, applicant, "4");
                     return Ok(new JsonObject());
                 case "legion/Apply":
-                    return Ok(new JsonObject());
+                case "legion/Buy":
+                case "legion/Shop":
+                case "legion/ClearBuyTime":
+                case "legion/Donate":
+                case "legion/Resources":
+                case "legion/Exit":
+                case "legion/Slogan":
+                case "legion/Emblem":
+                case "legion/UpEmblem":
+                case "legion/Transfer":
+                case "legion/Out":
+                case "legion/ApplyDuty":
+                case "legion/Resign":
+                case "legion/Search":
+                    return Legion(player, op, form);
                 case "friend/Apply":
                     return ApplyFriend(player, Other(form, "FUid"));
                 case "friend/DisposeFriendApply":
@@ -187,6 +206,182 @@ namespace GameServerStandIns
             list["MyInfo"] = new JsonObject { ["Duty"] = "1", ["Honor"] = "0", ["Contribute"] = "0" };
             AddMember(player, player, "1");
             return Ok(new JsonObject());
+        }
+
+        /// <summary>
+        /// The legion's own operations: an application goes to the head's list (Bob heads Iron Wolves); the shop sells a card for
+        /// its honour price (the card's Glory) and then cools down; a donation of gems or coins raises a technology (or the funds)
+        /// and gives honour and contribution at GetSetting's scales; the head sets the slogan and badge, hands over or puts out a
+        /// member; a member asks for the next duty up or resigns to the lowest; leaving empties the player's legion.
+        /// </summary>
+        string Legion(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonNode setting = Load("legion/GetSetting")["data"];
+            var list = (JsonObject)Own(player, "legion/GetLegions")["data"];
+            var mine = list["MyLegion"] as JsonObject;
+            var me = list["MyInfo"] as JsonObject;
+            var shop = (JsonObject)Own(player, "legion/Shop")["data"];
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            int cooling = (int)Math.Max(0, (shop["BuyUntil"] == null ? 0 : (long)shop["BuyUntil"]) - now);
+            form.TryGetValue("Coins", out string coinText);
+            int.TryParse(coinText, out int coins);
+            if (op == "Search")
+            {
+                form.TryGetValue("KeyWord", out string key);
+                return Ok(new JsonObject { ["LegionInfos"] = new JsonArray(list["LegionInfos"].AsArray().Where(l => l["Name"].ToString().Contains(key ?? "", StringComparison.OrdinalIgnoreCase)).Select(l => l.DeepClone()).ToArray()) });
+            }
+            if (op == "Apply")
+            {
+                form.TryGetValue("LegionId", out string legionId);
+                JsonNode legion = list["LegionInfos"].AsArray().FirstOrDefault(l => l["LegionId"].ToString() == legionId);
+                Player head = legion == null ? null : m_dictPlayers.Values.FirstOrDefault(p => p.NickName == legion["HeadName"].ToString());
+                if (head == null || head == player)
+                    return Fail("No such legion");
+                var applys = (JsonArray)Own(head, "legion/ApplyList")["data"]["Applys"];
+                if (Has(applys, player.Uid))
+                    return Fail("You have applied to this legion already.");
+                JsonObject row = Row(player);
+                row["LastLoginDate"] = "2026-01-01 00:00:00";
+                applys.Add(row);
+                return Ok(new JsonObject());
+            }
+            if (mine == null || mine.Count == 0)
+                return Fail("You are not in a legion.");
+            var members = (JsonArray)Own(player, "legion/GetMember")["data"]["Members"];
+            var userLegion = (JsonObject)Own(player, "legion/GetUserLegion")["data"];
+            string duty = me["Duty"].ToString();
+            Player member = Other(form, op == "Transfer" ? "TransferUid" : "OutUid");
+            if ((op == "Slogan" || op == "Emblem" || op == "UpEmblem" || op == "Transfer" || op == "Out") && duty != "1")
+                return Fail("Only the head of the legion can do that.");
+            if ((op == "Transfer" || op == "Out") && (member == null || member == player || !Has(members, member.Uid)))
+                return Fail("No such member");
+            switch (op)
+            {
+                case "Shop":
+                    var answer = (JsonObject)shop.DeepClone();
+                    answer["BuyTime"] = cooling.ToString();
+                    answer.Remove("BuyUntil");
+                    return Ok(answer);
+                case "Buy":
+                    form.TryGetValue("CardId", out string cardId);
+                    if (!shop["CardIds"].AsArray().Any(c => c.ToString() == cardId))
+                        return Fail("No such card in the shop");
+                    if (cooling > 0)
+                        return Fail("The legion shop is cooling down.");
+                    if (!Spend(me, "Honor", Number(BaseCard(cardId)["Glory"])))
+                        return Fail("Not enough honour.");
+                    AddCard(player, cardId);
+                    shop["BuyUntil"] = now + Number(setting["shop_clear_user_cd_add"]) * 60;
+                    return Ok(new JsonObject { ["BuyTime"] = (Number(setting["shop_clear_user_cd_add"]) * 60).ToString(), ["Honor"] = me["Honor"].ToString() });
+                case "ClearBuyTime":
+                    // The client's price: each started block of shop_clear_user_cd_time minutes costs shop_clear_user_cd_cash gems.
+                    int minutes = (cooling + 59) / 60, block = Number(setting["shop_clear_user_cd_time"]);
+                    int cash = (minutes + block - 1) / block * Number(setting["shop_clear_user_cd_cash"]);
+                    if (cooling == 0)
+                        return Fail("The legion shop is not cooling down.");
+                    if (!Spend(Info(player), "Cash", cash))
+                        return Fail("Not enough gems.");
+                    shop["BuyUntil"] = now;
+                    return Ok(new JsonObject { ["Cash"] = cash.ToString() });
+                case "Donate":
+                case "Resources":
+                    form.TryGetValue("Type", out string type);
+                    int gems = type == "1" ? 100 : type == "2" ? 20 : 0;
+                    if (gems == 0 && (coins <= 0 || coins > Number(setting["conis_contribute_limit"])))
+                        return Fail("That many coins cannot be donated.");
+                    if (!Spend(Info(player), gems > 0 ? "Cash" : "Coins", gems > 0 ? gems : coins))
+                        return Fail(gems > 0 ? "Not enough gems." : "Not enough coins.");
+                    int honour = gems > 0 ? gems * Number(setting["honor_scale_cash"]) : coins / Number(setting["honor_scale_coins"]);
+                    int contribute = gems > 0 ? gems * Number(setting["contribute_scale_cash"]) : coins / Number(setting["contribute_scale_coins"]);
+                    Add(me, "Honor", honour);
+                    Add(me, "Contribute", contribute);
+                    Add(mine, "Contribute1", contribute);
+                    if (op == "Resources")
+                        Add(mine, "Resources", coins);
+                    else
+                    {
+                        form.TryGetValue("TechType", out string techType);
+                        JsonNode tech = Own(player, "legion/GetTech")["data"]["Techs"][techType ?? ""];
+                        if (tech == null)
+                            return Fail("No such technology");
+                        // Progress "done/100": each full hundred raises the technology a level.
+                        int done = int.Parse(tech["Progress"].ToString().Split('/')[0]) + contribute;
+                        Add(tech, "Level", done / 100);
+                        tech["Progress"] = done % 100 + "/100";
+                    }
+                    return Ok(new JsonObject { ["Honor"] = me["Honor"].ToString() });
+                case "Slogan":
+                    form.TryGetValue("Slogan", out string slogan);
+                    mine["Slogan"] = slogan ?? "";
+                    break;
+                case "Emblem":
+                    form.TryGetValue("Emblem", out string emblem);
+                    mine["Emblem"] = emblem ?? "1";
+                    break;
+                case "UpEmblem":
+                    JsonNode step = setting["Emblem"][mine["EmblemLevel"].ToString()];
+                    if (step == null)
+                        return Fail("The badge is at its top level.");
+                    if (members.Count < Number(step["Member"]) || Number(mine["Contribute1"]) < Number(step["Contribute"]) || Number(me["Honor"]) < Number(step["Honor"]))
+                        return Fail("The legion does not meet the badge's requirements yet.");
+                    if (!Spend(Info(player), "Cash", Number(step["Cash"])))
+                        return Fail("Not enough gems.");
+                    Add(mine, "EmblemLevel", 1);
+                    list["LegionInfos"].AsArray().First(l => l["LegionId"].ToString() == mine["LegionId"].ToString())["EmblemLevel"] = mine["EmblemLevel"].ToString();
+                    return Ok(new JsonObject { ["Cash"] = step["Cash"].ToString() });
+                case "Transfer":
+                    members.First(m => m["Uid"].ToString() == member.Uid)["Duty"] = "1";
+                    duty = "2";
+                    mine["HeadName"] = member.NickName;
+                    break;
+                case "Out":
+                    Remove(members, member.Uid);
+                    break;
+                case "ApplyDuty":
+                    if (int.Parse(duty) <= 2)
+                        return Fail("Only the head can hand over the legion.");
+                    duty = (int.Parse(duty) - 1).ToString();
+                    break;
+                case "Resign":
+                    duty = "5";
+                    break;
+                case "Exit":
+                    list["MyLegion"] = new JsonObject();
+                    list["MyInfo"] = new JsonObject();
+                    if (members.Count == 1)
+                        list["LegionInfos"].AsArray().Remove(list["LegionInfos"].AsArray().First(l => l["LegionId"].ToString() == mine["LegionId"].ToString()));
+                    list["Count"] = list["LegionInfos"].AsArray().Count.ToString();
+                    members.Clear();
+                    userLegion["LegionId"] = 0;
+                    userLegion["LegionName"] = "";
+                    userLegion["Duty"] = 0;
+                    return Ok(new JsonObject());
+            }
+            me["Duty"] = duty;
+            userLegion["Duty"] = int.Parse(duty);
+            if (members.FirstOrDefault(m => m["Uid"].ToString() == player.Uid) is JsonNode self)
+                self["Duty"] = duty;
+            mine["MemberCount"] = members.Count + "/20";
+            JsonNode listed = list["LegionInfos"].AsArray().FirstOrDefault(l => l["LegionId"].ToString() == mine["LegionId"].ToString());
+            if (listed != null)
+                foreach (string key in new[] { "Slogan", "Emblem", "HeadName", "MemberCount" })
+                    listed[key] = mine[key].ToString();
+            return Ok(new JsonObject());
+        }
+
+        /// <summary>The level rank of every player the stand-in holds, highest level first (the earlier one first on a tie); UserRank is the player's own row.</summary>
+        string LevelRank(Player player)
+        {
+            var rows = new JsonArray();
+            JsonNode mine = null;
+            foreach (Player p in m_dictPlayers.Values.Where(p => p.NickName.Length > 0).OrderByDescending(p => Number(Info(p)["Level"])))
+            {
+                var row = new JsonObject { ["Uid"] = p.Uid, ["NickName"] = p.NickName, ["Rank"] = (rows.Count + 1).ToString(), ["Score"] = Info(p)["Level"].ToString(), ["Avatar"] = Info(p)["Avatar"].ToString(), ["Sex"] = p.Sex };
+                if (p == player)
+                    mine = row.DeepClone();
+                rows.Add(row);
+            }
+            return Ok(new JsonObject { ["RankList"] = rows, ["UserRank"] = mine });
         }
 
         /// <summary>A member of the player's legion as its member list shows one (duty 1 heads it).</summary>

@@ -30,7 +30,7 @@ namespace Program.Tests
                 Assert.True(session.Server.AnswerLiveBattle("20001", true));
                 output = session.Send("wait 2", "show");
                 Assert.Equal("BattleGround", Session.TopWindow(output));
-                Assert.Equal("Lv.1 Bob", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                Assert.Equal("Lv.12 Bob", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
                 Assert.DoesNotContain("LoadingBoxCountdownPrefab(Clone)", output);
                 Assert.StartsWith("live-", session.Form("Info")["battleid"]);
 

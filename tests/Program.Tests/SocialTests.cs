@@ -129,7 +129,7 @@ namespace Program.Tests
 
                 output = session.Send("click FriendListInterface/m_objGrids/000", "wait 2", "click PlayerInfo/m_objBtnsIsOthers/m_objBtnAddToBlackList",
                     "click PlayerInfo/m_objBtnsIsOthers/m_objBtnDelFriend", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
-                Assert.Equal("Lv.1 Bob", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                Assert.Equal("Lv.12 Bob", Session.Label(output, "PlayerInfo/m_labPlayerName"));
                 Assert.Contains("PlayerInfo/m_objBtnsIsOthers/m_objBtnRemoveFromBlackList: [button]", output);
                 Assert.Contains("PlayerInfo/m_objBtnsIsOthers/m_objBtnAddFriend: [button]", output);
                 Assert.Equal("20001", session.Form("DelFriend")["FUid"]);
@@ -180,6 +180,20 @@ namespace Program.Tests
                 Assert.Equal("20003", session.Form("Handle")["ApplyUid"]);
                 Assert.Equal("Red Hawks", Session.Label(output, "LegionTab/m_objLegionTechInterface/m_objLegionName"));
                 Assert.Equal("Iron Knight", Session.Label(output, "LegionTab/m_objLegionTechInterface/m_objLegionShopPrefab(Clone)/m_objGrids/000000/locatorCardObject/CardSmall(Clone)/label_name"));
+
+                // A donation of 20 gems to a technology gives 200 honour; a card bought for its 100 honour starts the shop's cool-down.
+                const string Tech = "LegionTab/m_objLegionTechInterface", Shop = Tech + "/m_objLegionShopPrefab(Clone)";
+                output = session.Send("click " + Shop + "/btn_back", "click " + Tech + "/m_objGrids/000001", "click " + Tech + "/btn_donate", "wait 1",
+                    "click " + Tech + "/m_objDateTypeWindowPrefabe(Clone)/btn_type2", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "click AlphaBoxPrefab",
+                    "click " + Tech + "/m_objDateTypeWindowPrefabe(Clone)/btn_close", "wait 2", "click " + Tech + "/btn_shop", "wait 2",
+                    "click " + Shop + "/m_objGrids/000000/btn_exchange", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2", "click AlphaBoxPrefab",
+                    "click " + Shop + "/m_objGrids/000001/btn_exchange", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("2", session.Form("Donate")["Type"]);
+                Assert.Equal("200", Session.Label(output, Tech + "/m_objLevelContribute"));
+                Assert.Equal("100", Session.Label(output, Shop + "/m_objGrids/000000/m_objCardHonour"));
+                Assert.Equal("100", Session.Label(output, Shop + "/m_objHonour"));
+                Assert.StartsWith("09:", Session.Label(output, Shop + "/m_objCountDown"));
+                Assert.Equal("The legion shop is cooling down.", Session.Label(output, "AlphaBoxPrefab/info"));
                 session.Close();
             }
         }
@@ -201,7 +215,7 @@ namespace Program.Tests
 
                 output = session.Send("click " + Chat + "/m_pobjGrid/Message(Clone)/link0", "wait 2", "click PlayerInfo/m_objBtnsIsOthers/btn_chat", "wait 1",
                     "type " + Chat + "/m_pobjInput Hi Bob", "click " + Chat + "/btn_send", "wait 1", "show");
-                Assert.Equal("Lv.1 Bob", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                Assert.Equal("Lv.12 Bob", Session.Label(output, "PlayerInfo/m_labPlayerName"));
                 Assert.Contains(session.Server.ChatMessages, m => m.Destination == "20001" && m.Content == "Hi Bob");
                 Assert.Equal("【Private】Bob : " + GameServerStandIns.ChatStandIn.AwayLine, Session.Label(output, Chat + "/m_pobjGrid/Message(Clone)/text"));
 
@@ -232,6 +246,7 @@ namespace Program.Tests
                 Assert.Equal("Eve", Session.Label(output, "RankMain/m_gridList/3/m_labName"));
                 Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "RankMain/m_labName"));
                 Assert.Equal("5", Session.Label(output, "RankMain/m_labRank"));
+                Assert.Equal("1", Session.Label(output, "RankMain/m_labValue"));
 
                 output = session.Send("click RankMain/m_gridType/1", "wait 1", "click RankMain/btn_tips", "wait 1", "show", "click RankRule/btn_close", "wait 1",
                     "click RankMain/m_gridList/0/m_objHead/head1", "wait 2", "show");
@@ -239,7 +254,14 @@ namespace Program.Tests
                 Assert.Equal("[ffffff]Arena", Session.Label(output, "RankMain/m_gridType/1/m_labName"));
                 Assert.Equal("Carol", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head1/m_labName"));
                 Assert.Equal("PlayerInfo", Session.TopWindow(output));
-                Assert.Equal("Lv.1 Carol", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                Assert.Equal("Lv.9 Carol", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+
+                // The player's own row follows the player's level: raised to 20, first.
+                session.Server.SetLevel("alice", 20);
+                output = session.Send("click PlayerInfo/btn_close", "wait 1", "click RankMain/btn_close", "wait 1", "click MainInterface/btn_worship", "wait 2", "show");
+                Assert.Equal("1", Session.Label(output, "RankMain/m_labRank"));
+                Assert.Equal("20", Session.Label(output, "RankMain/m_labValue"));
+                Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "RankMain/m_gridList/0/m_objHead/head1/m_labName"));
                 session.Close();
             }
         }
@@ -319,8 +341,8 @@ namespace Program.Tests
                 string output = session.Send("click MainInterface/btn_arena", "wait 2", "click Arena/btn_legions_battle", "wait 2", "click LegionsBattle/btn_records",
                     "click LegionsBattle/m_objMapData1/m_btnRecord", "wait 2", "click LegionBattleRecords/m_Cycle/m_objGrids/000/btn_play", "wait 12", "show");
                 Assert.Contains("FightBattle", session.Ops);
-                Assert.Equal("Lv.1 Carol", Session.Label(output, "BattleGround/Myself/m_pobjLabelNickName"));
-                Assert.Equal("Lv.1 Bob", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                Assert.Equal("Lv.9 Carol", Session.Label(output, "BattleGround/Myself/m_pobjLabelNickName"));
+                Assert.Equal("Lv.12 Bob", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.Contains("BattleResultBoxPrefab/m_pobjLoseMark", output);
 
