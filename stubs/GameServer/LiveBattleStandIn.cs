@@ -54,11 +54,8 @@ namespace GameServerStandIns
             Player defender = m_dictPlayers.Values.FirstOrDefault(p => p.Uid == uids[2]);
             if (attacker == null || defender == null)
                 return Fail("No such player");
-            JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), attacker.Uid, attacker.NickName, Info(attacker)["Level"].ToString());
-            JsonObject defend = (JsonObject)answer["data"]["DefendPlayer"];
-            defend["Uid"] = defender.Uid;
-            defend["NickName"] = defender.NickName;
-            defend["Level"] = Info(defender)["Level"].ToString();
+            JsonObject answer = FightDefender(FightRecord(Load("mapstage/EditUserMapStages"), attacker.Uid, attacker.NickName, Info(attacker)["Level"].ToString()),
+                defender.Uid, defender.NickName, Info(defender)["Level"].ToString());
             answer["data"]["BattleId"] = battleId;
             answer["data"]["FirstUid"] = attacker.Uid;
             answer["data"]["ExtData"] = new JsonObject();

@@ -171,6 +171,12 @@ namespace GameServerStandIns
                     return null;
                 case "legionattack/FightBattle":
                     return LegionFightBattle();
+                case "arena/FreeFight":
+                    // A fight with a player the stand-in holds (a friend's, a rank entry's): the record names that player; the arena's own opponents are the arena's.
+                    Player rival = Other(form, "Competitor");
+                    if (rival == null || rival == player)
+                        return null;
+                    return FightDefender(FightRecord(Load("arena/FreeFight"), player.Uid, player.NickName, Info(player)["Level"].ToString()), rival.Uid, rival.NickName, Info(rival)["Level"].ToString()).ToJsonString();
                 case "fenergy/SendFEnergy":
                 case "fenergy/GetFEnergy":
                     form.TryGetValue("Fid", out string fid);
@@ -571,10 +577,8 @@ namespace GameServerStandIns
             JsonNode fight = Load("legionattack/GetFightRecords")["data"]["legionFightInfo"][0];
             Player attacker = m_dictPlayers.Values.First(p => p.NickName == fight["attackNickName"].ToString());
             Player defender = m_dictPlayers.Values.First(p => p.NickName == fight["defendNickName"].ToString());
-            JsonObject answer = FightRecord(Load(fight["Win"].ToString() == "1" ? "mapstage/EditUserMapStages" : "mapstage/EditUserMapStages_lost"), attacker.Uid, attacker.NickName, Info(attacker)["Level"].ToString());
-            answer["data"]["DefendPlayer"]["Uid"] = defender.Uid;
-            answer["data"]["DefendPlayer"]["NickName"] = defender.NickName;
-            answer["data"]["DefendPlayer"]["Level"] = Info(defender)["Level"].ToString();
+            JsonObject answer = FightDefender(FightRecord(Load(fight["Win"].ToString() == "1" ? "mapstage/EditUserMapStages" : "mapstage/EditUserMapStages_lost"), attacker.Uid, attacker.NickName, Info(attacker)["Level"].ToString()),
+                defender.Uid, defender.NickName, Info(defender)["Level"].ToString());
             answer["data"]["BattleId"] = "legion-1";
             return answer.ToJsonString();
         }

@@ -134,8 +134,10 @@ namespace Program.Tests
                 Assert.Contains("PlayerInfo/m_objBtnsIsOthers/m_objBtnAddFriend: [button]", output);
                 Assert.Equal("20001", session.Form("DelFriend")["FUid"]);
 
-                session.Send("click PlayerInfo/m_objBtnsIsOthers/m_objBtnFight", "wait 1");
-                Assert.True(session.Ops.Contains("FreeFight") || session.Errors.Any(e => e.Contains("\"GUI/Battle/BattleGround\"")), "the fight was not asked for");
+                // The fight plays a record against the chosen player.
+                output = session.Send("click PlayerInfo/m_objBtnsIsOthers/m_objBtnFight", "wait 2", "show");
+                Assert.Equal("20001", session.Form("FreeFight")["Competitor"]);
+                Assert.Equal("Lv.12 Bob", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
                 session.Close();
             }
         }
