@@ -14,11 +14,15 @@ namespace GameServerStandIns
     /// as 1003. An accepting confirm (1004) brings both sides the confirm notify (1005); the invited client
     /// then starts the battle (br.php?do=Start) and syncs its id (1006): the other side gets 1007 NOT_EXIST
     /// with that id (it fetches the same record with br.php?do=Info), the syncing side 1007 UNION. Play
-    /// finish, operate finish, user control and chat go to both sides (1009, 1011, 1013, 1016); a held
-    /// opponent answers each play and operate finish with its own. Battle ids are "live-ATTACKER-DEFENDER".
+    /// finish, user control and chat go to both sides (1009, 1013, 1016), an operate finish to the opponent
+    /// (1011); a held opponent answers each play finish with its own, and with its operate finish when its
+    /// turn is next (it plays it). Battle ids are "live-ATTACKER-DEFENDER".
     /// </summary>
     public partial class ChatStandIn
     {
+        /// <summary>The server's answer whether the held opponent (second) of a client (first) plays its turn now (its round given out).</summary>
+        public Func<string, string, bool> HeldLiveTurn;
+
         /// <summary>How long an invite stays open, in seconds (the ack's and the notify's expire time).</summary>
         public int InviteSeconds = 10;
 
@@ -148,9 +152,16 @@ namespace GameServerStandIns
                 {
                     var notify = new MemoryStream();
                     notify.Write(body);
-                    Send(session, (ushort)(type + 1), notify.ToArray());
+                    // An operate finish goes to the opponent only: the side that played its turn has its round already.
+                    if (type != 1010)
+                        Send(session, (ushort)(type + 1), notify.ToArray());
                     if (opponent != null && !SendTo(opponent, (ushort)(type + 1), notify.ToArray()) && type == 1008)
+                    {
                         Send(session, (ushort)(type + 1), Strings(opponent));
+                        // The held opponent plays its own turn when its round is next: it has operated.
+                        if (HeldLiveTurn != null && HeldLiveTurn(session.Uid, opponent))
+                            Send(session, 1011, Strings(opponent));
+                    }
                     break;
                 }
                 case 1014:

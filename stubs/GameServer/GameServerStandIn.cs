@@ -83,7 +83,7 @@ namespace GameServerStandIns
         /// <summary>Starts HTTP on 127.0.0.1 (a free port when 0) and chat on another free port; returns the base URL without a trailing slash.</summary>
         public string Start(int port = 0)
         {
-            m_objChat = new ChatStandIn { AwayName = HeldName };
+            m_objChat = new ChatStandIn { AwayName = HeldName, HeldLiveTurn = HeldLiveTurn };
             m_objChat.Start();
             for (int attempt = 0; ; attempt++)
             {
@@ -267,7 +267,7 @@ namespace GameServerStandIns
                     return PassportLogin(form, ref sid);
                 if (folder == "user" && op == "EditNickName")
                     return EditNickName(player, form);
-                if (LiveBattle(folder, op, form) is string live)
+                if (LiveBattle(folder, op, form, player) is string live)
                     return live;
                 if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat" || op == "Fight" || op == "SaveSelectedUserHoly" || op == "BuyHoly" || op == "buy"))
                     return Palace(player, op, form);

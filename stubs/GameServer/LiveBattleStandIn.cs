@@ -33,12 +33,23 @@ namespace GameServerStandIns
             get { return m_objChat.LiveMessages; }
         }
 
+        /// <summary>A live battle's rounds given out so far (one at a time, as each side plays its turn), and how many each side has been sent.</summary>
+        class LiveRun
+        {
+            public int Released = 1;
+            public readonly Dictionary<string, int> Served = new Dictionary<string, int>();
+        }
+
+        readonly Dictionary<string, LiveRun> m_dictLiveRuns = new Dictionary<string, LiveRun>();
+
         /// <summary>
-        /// br.php: Start (the invited side, uid1 the inviter, uid2 itself), Info and FightInfo (by battle id, a side
-        /// joining or rejoining it) and Start2 (a manual turn, by battle id) answer the same battle record, the
-        /// inviter attacking and moving first; null for other operations.
+        /// br.php, a battle played round by round (the record's rounds, the inviter attacking and moving first): Start (the
+        /// invited side, uid1 the inviter, uid2 itself) and Info (by battle id) send a side the rounds given out since it was
+        /// last sent some, its first time the first round; Start2 is a side's turn played (by hand or by auto control): the next
+        /// round is given out; FightInfo (a side joining again) the rounds so far and the current round. Win is the record's
+        /// once its last round is out, else 0 (the battle goes on). Null for other operations.
         /// </summary>
-        string LiveBattle(string folder, string op, Dictionary<string, string> form)
+        string LiveBattle(string folder, string op, Dictionary<string, string> form, Player player)
         {
             if (folder != "br" || (op != "Start" && op != "Info" && op != "Start2" && op != "FightInfo"))
                 return null;
@@ -56,10 +67,60 @@ namespace GameServerStandIns
                 return Fail("No such player");
             JsonObject answer = FightDefender(FightRecord(Load("mapstage/EditUserMapStages"), attacker.Uid, attacker.NickName, Info(attacker)["Level"].ToString()),
                 defender.Uid, defender.NickName, Info(defender)["Level"].ToString());
+            JsonArray rounds = answer["data"]["Battle"].AsArray();
+            if (!m_dictLiveRuns.TryGetValue(battleId, out LiveRun run))
+                m_dictLiveRuns[battleId] = run = new LiveRun();
+            if (op == "Start2")
+            {
+                if (run.Released >= rounds.Count || LiveRoundSide(battleId, rounds, run.Released) != player?.Uid)
+                    return Fail("It is not your turn.");
+                run.Released++;
+            }
+            string uid = player?.Uid ?? "";
+            int from = op == "FightInfo" ? 0 : run.Served.GetValueOrDefault(uid);
+            run.Served[uid] = run.Released;
+            answer["data"]["Battle"] = new JsonArray(rounds.Skip(from).Take(run.Released - from).Select(r => r.DeepClone()).ToArray());
+            if (run.Released < rounds.Count)
+            {
+                // The battle goes on: the turn ends with both sides' cards tidied (OP_TidyCard), as the next turn expects them.
+                answer["data"]["Win"] = 0;
+                if (answer["data"]["Battle"].AsArray().LastOrDefault() is JsonNode last)
+                    last["Opps"].AsArray().Add(new JsonObject { ["Opp"] = 1060 });
+            }
             answer["data"]["BattleId"] = battleId;
             answer["data"]["FirstUid"] = attacker.Uid;
+            answer["data"]["round"] = run.Released;
             answer["data"]["ExtData"] = new JsonObject();
             return answer.ToJsonString();
+        }
+
+        /// <summary>The uid of the side whose round this is (the record's isAttack: the inviter's, else the invited one's).</summary>
+        static string LiveRoundSide(string battleId, JsonArray rounds, int round)
+        {
+            return battleId.Split('-')[rounds[round - 1]["isAttack"].ToString() == "1" ? 1 : 2];
+        }
+
+        /// <summary>
+        /// The chat stand-in's question when a client's playback is done: when the round given out last is the held player's
+        /// (not the battle's last), the held player plays its turn (the next round is given out) and true is answered, so
+        /// the client is told the held side has operated.
+        /// </summary>
+        bool HeldLiveTurn(string clientUid, string heldUid)
+        {
+            lock (m_objLock)
+            {
+                foreach (var (battleId, run) in m_dictLiveRuns)
+                {
+                    if (battleId != "live-" + clientUid + "-" + heldUid && battleId != "live-" + heldUid + "-" + clientUid)
+                        continue;
+                    JsonArray rounds = Load("mapstage/EditUserMapStages")["data"]["Battle"].AsArray();
+                    if (run.Released >= rounds.Count || LiveRoundSide(battleId, rounds, run.Released) != heldUid)
+                        return false;
+                    run.Released++;
+                    return true;
+                }
+            }
+            return false;
         }
     }
 }

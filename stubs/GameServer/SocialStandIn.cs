@@ -88,6 +88,10 @@ namespace GameServerStandIns
                     if (md5 == words["data"]["WordInfo"]["md5"].ToJsonString())
                         return Ok(new JsonObject { ["Type"] = "1", ["WordInfo"] = "False" });
                     return null;
+                case "ticket/SetTicket":
+                    // A letter to the game's staff from the mail window: taken when it says something.
+                    form.TryGetValue("Content", out string letter);
+                    return string.IsNullOrWhiteSpace(letter) ? Fail("Write your message first.") : Ok(new JsonObject());
                 case "ticket/ReadTicket":
                 case "ticket/DelTicket":
                     return Ticket(player, op == "DelTicket", form);

@@ -34,17 +34,25 @@ namespace Program.Tests
                 Assert.DoesNotContain("LoadingBoxCountdownPrefab(Clone)", output);
                 Assert.StartsWith("live-", session.Form("Info")["battleid"]);
 
+                // The player's line in the battle.
+                session.Send("click BattleGround/m_pobjButtonChat", "wait 1", "type BattleGround/m_pobjChatInput/input Have fun", "click BattleGround/m_pobjChatInput/btn_send");
+                output = session.Send("wait 1", "show");
+                Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1015);
+                Assert.Equal("Have fun", Session.Label(output, "BattleGround/Myself/ChatBox/m_pobjText"));
+
+                // The battle goes round by round: the first round shown, the player's turn is played by hand (br.php?do=Start2
+                // gives out Bob's round), Bob plays his own and the player's next round comes (br.php?do=Info).
+                output = session.Send("wait 3", "click BattleGround/m_pobjManualButton", "wait 4", "show");
+                Assert.Equal(session.Form("Info")["battleid"], session.Form("Start2")["battleid"]);
+                Assert.Equal(2, session.Ops.Count(o => o == "Info"));
+                Assert.Equal("BattleGround", Session.TopWindow(output));
+
                 // Auto control (the server's user-control notify) and Bob's line in the battle.
                 Assert.True(session.Server.LiveBattleChat("20001", "Good luck"));
                 output = session.Send("click BattleGround/m_pobjManagedButton", "wait 1", "show");
                 Assert.DoesNotContain("BattleGround/m_pobjManagedButton:", output);
                 Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1012);
                 Assert.Equal("Good luck", Session.Label(output, "BattleGround/Opponent/ChatBox/m_pobjText"));
-
-                session.Send("click BattleGround/m_pobjButtonChat", "wait 1", "type BattleGround/m_pobjChatInput/input Have fun", "click BattleGround/m_pobjChatInput/btn_send");
-                output = session.Send("wait 1", "show");
-                Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1015);
-                Assert.Equal("Have fun", Session.Label(output, "BattleGround/Myself/ChatBox/m_pobjText"));
 
                 output = session.Send("wait 7", "show");
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
@@ -75,8 +83,10 @@ namespace Program.Tests
                 Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1006);
                 Assert.DoesNotContain("LoadingBoxCountdownPrefab(Clone)", output);
 
-                output = session.Send("wait 10", "show");
+                // Bob's round first, then the player's turns under auto control.
+                output = session.Send("click BattleGround/m_pobjManagedButton", "wait 10", "show");
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.Equal(2, session.Ops.Count(o => o == "Start2"));
                 session.Close();
             }
         }
