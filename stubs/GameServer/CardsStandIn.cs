@@ -23,19 +23,38 @@ namespace GameServerStandIns
                     return Ok(new JsonObject());
                 case "streng/Card":
                 case "streng/Rune":
-                    return Strengthen(player, form, op);
+                case "streng/CardPreview":
+                case "streng/RunePreview":
+                    return Strengthen(player, form, op.Replace("Preview", ""), op.EndsWith("Preview"));
                 case "prop/ConsumeUserPropByType":
                     return ConsumeProp(player, form);
+                case "prop/GetUserFixedPropInfo":
+                    // A gift bag's own contents (data/prop/GiftBags.json).
+                    JsonNode bag = Load("prop/GiftBags")[form.GetValueOrDefault("PropId", "")];
+                    return bag == null ? Fail("This prop is not a gift bag") : Ok(bag.DeepClone());
                 case "contractScreen/":
                     return Load("contractScreen/Screen").ToJsonString();
                 case "contract/SelectCard":
-                    return Ok(new JsonObject { ["Cards"] = new JsonArray(ContractCards(player).Select(c => (JsonNode)new JsonObject { ["UserCardId"] = (string)c["UserCardId"] }).ToArray()) });
+                    // The contract cards to advance (type 1: no advanced skill yet), to rebuild (type 2: with one) or to dismiss (type 2, group 1: outside the decks).
+                    bool advanced(JsonObject c) => !new[] { "0", "", null }.Contains((string)c["SkillNew"]);
+                    bool wanted(JsonObject c) => form.GetValueOrDefault("group", "") == "1" ? !InDeck(player, (string)c["UserCardId"]) : form.GetValueOrDefault("type", "1") == "2" ? advanced(c) : !advanced(c);
+                    return Ok(new JsonObject { ["Cards"] = new JsonArray(ContractCards(player).Where(wanted).Select(c => (JsonNode)new JsonObject { ["UserCardId"] = (string)c["UserCardId"] }).ToArray()) });
+                case "contract/GetTermConCer":
+                case "contract/Terminate":
+                    return ContractTerminate(player, form, op == "Terminate");
+                case "contract/Exchange":
+                    return ContractExchange(player, form);
                 case "contract/Advance":
-                    return ContractAdvance(player, form);
+                case "contract/Wash":
+                    return ContractAdvance(player, form, op == "Wash");
                 case "evolution/":
                 case "evolution/Wash":
                 case "evolution/SetSkill":
                     return Evolve(player, form, op);
+                case "evolution/Preview":
+                case "evolution/GetSKills":
+                case "evolution/RefreshSkills":
+                    return EvolvePreview(player, form, op);
                 case "superwash/Default":
                 case "SeniorWash/Default":
                     JsonObject wash = Load(folder + "/" + op);
@@ -43,17 +62,32 @@ namespace GameServerStandIns
                     wash["data"]["Cash"] = (string)Info(player)["Cash"];
                     return wash.ToJsonString();
                 case "superwash/SelectCard":
+                case "SeniorWash/SelectCard":
                     return Ok(new JsonObject { ["Cards"] = new JsonArray(Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Select(c => (JsonNode)new JsonObject { ["UserCardId"] = (string)c["UserCardId"] }).ToArray()) });
+                case "card/LockCard":
+                    // A card (or a piece of equipment) locked or unlocked.
+                    string lockId = form.GetValueOrDefault("UserCardId", "");
+                    JsonObject lockedCard = UserCard(player, lockId);
+                    JsonNode locked = (JsonNode)lockedCard ?? Own(player, "equip/UserEquip")["info"][lockId];
+                    if (locked == null)
+                        return Fail("No such card");
+                    locked["Lock"] = form.GetValueOrDefault("Lock", "0") == "1" ? "1" : "0";
+                    if (lockedCard != null)
+                        SyncGroups(player, lockedCard);
+                    return Ok(new JsonObject());
                 case "card/SaleCardRunes":
                     return Sell(player, form);
                 case "superwash/Wash":
-                    return SuperWash(player, form);
+                case "SeniorWash/Wash":
+                    return SuperWash(player, form, folder);
                 case "awakingCard/GetUserAwakingCard":
                 case "awakingCard/UpgradeUserAwakingCard":
                     return Awaken(player, form, op == "UpgradeUserAwakingCard");
                 case "strengandwash/CardWash":
                 case "strengandwash/CardEnhancement":
                     return CardAwake(player, form, op == "CardEnhancement");
+                case "strengandwash/StrengCard":
+                    return StrengCard(player, form);
                 case "strengandwash/ChangePropById":
                     return ChangeProp(player, form);
                 case "force/GetUserCardForce":
@@ -123,9 +157,10 @@ namespace GameServerStandIns
     
         /// <summary>
         /// Enhances a card (or rune) with materials of its kind: the materials are used up, their base and
-        /// own exp go to it (its level from its ExpArray), and the same number of coins is paid.
+        /// own exp go to it (its level from its ExpArray), and the same number of coins is paid. A preview answers the
+        /// same and changes nothing.
         /// </summary>
-        string Strengthen(Player player, Dictionary<string, string> form, string kind)
+        string Strengthen(Player player, Dictionary<string, string> form, string kind, bool preview)
         {
             JsonArray owned = Own(player, kind == "Card" ? "card/GetUserCards" : "rune/GetUserRunes")["data"][kind + "s"].AsArray();
             JsonArray bases = Load(kind == "Card" ? "card/GetAllCard" : "rune/GetAllRune")["data"][kind + "s"].AsArray();
@@ -142,11 +177,13 @@ namespace GameServerStandIns
             int coins = int.Parse((string)info["Coins"]);
             if (coins < gained)
                 return Fail("Not enough coins");
+            int exp = int.Parse((string)target["Exp"]) + gained;
+            int level = Base(target)["ExpArray"].AsArray().Count(e => (int)e <= exp) - 1;
+            if (preview)
+                return Ok(new JsonObject { ["Coins"] = gained, ["Exp"] = exp, [kind + "Level"] = level });
             info["Coins"] = (coins - gained).ToString();
             foreach (string id in ids)
                 owned.Remove(Mine(id));
-            int exp = int.Parse((string)target["Exp"]) + gained;
-            int level = Base(target)["ExpArray"].AsArray().Count(e => (int)e <= exp) - 1;
             target["Exp"] = exp.ToString();
             target["Level"] = level.ToString();
             return Ok(new JsonObject { ["Coins"] = gained, ["Exp"] = exp, [kind + "Level"] = level });
@@ -165,17 +202,10 @@ namespace GameServerStandIns
             JsonNode info = Info(player);
             if (propId == "1001")
                 info["Energy"] = (int.Parse((string)info["Energy"]) + 30 * count).ToString();
-            var award = new JsonArray();
-            if (Load("prop/GetAllProp")["data"]["Props"].AsArray().Any(p => (string)p["PropId"] == propId && (string)p["Type"] == "200"))
-            {
-                // A gift bag opens into the fixed awards of prop.php?do=GetUserFixedPropInfo; coins (AwardType 1) are paid.
-                foreach (JsonNode a in Load("prop/GetUserFixedPropInfo")["data"]["FixedAward"].AsArray())
-                {
-                    award.Add(a.DeepClone());
-                    if ((string)a["AwardType"] == "1")
-                        info["Coins"] = (int.Parse((string)info["Coins"]) + int.Parse((string)a["AwardValue"]) * count).ToString();
-                }
-            }
+            // A gift bag opens into its own fixed awards (data/prop/GiftBags.json), coins and gems paid once a bag.
+            var award = (JsonArray)(Load("prop/GiftBags")[propId]?["FixedAward"]?.DeepClone() ?? new JsonArray());
+            for (int i = 0; i < count; i++)
+                Give(player, award);
             return Ok(new JsonObject { ["Award"] = award });
         }
 
@@ -196,29 +226,116 @@ namespace GameServerStandIns
             }
         }
 
+        bool InDeck(Player player, string userCardId)
+        {
+            return Own(player, "card/GetCardGroup")["data"]["Groups"].AsArray().Any(g => ((string)g["UserCardIds"] ?? "").Split('_').Contains(userCardId));
+        }
+
         IEnumerable<JsonObject> ContractCards(Player player)
         {
             return Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().OfType<JsonObject>().Where(c => (string)BaseCard((string)c["CardId"])["IsContract"] != "0");
         }
 
-        /// <summary>Advances a contract card for the coins of contract/Default: it gets its new skill (SkillNew).</summary>
-        string ContractAdvance(Player player, Dictionary<string, string> form)
+        /// <summary>
+        /// Dismisses contract cards outside the decks (GetTermConCer only counts): each gives ten contract certificates
+        /// (ConCertificate) a star and is gone.
+        /// </summary>
+        string ContractTerminate(Player player, Dictionary<string, string> form, bool terminate)
+        {
+            string[] ids = form.GetValueOrDefault("UserCardIds", "").Split('_', StringSplitOptions.RemoveEmptyEntries);
+            JsonObject[] cards = ids.Select(id => ContractCards(player).FirstOrDefault(c => (string)c["UserCardId"] == id)).ToArray();
+            if (cards.Length == 0 || cards.Any(c => c == null) || ids.Any(id => InDeck(player, id)))
+                return Fail("Choose contract cards outside your decks");
+            int num = cards.Sum(c => 10 * Number(BaseCard((string)c["CardId"])["Color"]));
+            if (terminate)
+            {
+                foreach (JsonObject card in cards)
+                    Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Remove(card);
+                Add(Info(player), "ConCertificate", num);
+            }
+            return Ok(new JsonObject { ["num"] = num });
+        }
+
+        /// <summary>Buys a good of the contract shop (contract/ExGoods) for its ExchangeSpend of contract certificates: coins, gems, a prop or a contract card.</summary>
+        string ContractExchange(Player player, Dictionary<string, string> form)
+        {
+            JsonNode good = Load("contract/ExGoods")["data"]["info"].AsArray().FirstOrDefault(g => g["goodsId"].ToString() == form.GetValueOrDefault("GoodsId", ""));
+            if (good == null)
+                return Fail("No such good");
+            if (!Spend(Info(player), "ConCertificate", Number(good["ExchangeSpend"])))
+                return Fail("Not enough contract certificates");
+            string type = good["ExchangeType"].ToString(), value = good["ExchangeValue"].ToString();
+            if (type == "1" || type == "2")
+                Give(player, new JsonArray(new JsonObject { ["AwardType"] = type, ["AwardValue"] = value }));
+            else if (type == "10")
+                AddProp(player, value, Number(good["ExchangeNum"]));
+            else
+            {
+                AddCard(player, value);
+                JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
+                cards[cards.Count - 1]["ContractCondition"] = good["ContractCondition"]?.ToString() ?? "0";
+            }
+            return Ok(new JsonObject());
+        }
+
+        /// <summary>Advances a contract card for the coins of contract/Default, or rebuilds (washes) it for the coins and gems of contract/WashMaterial: it gets its new skill (SkillNew).</summary>
+        string ContractAdvance(Player player, Dictionary<string, string> form, bool wash)
         {
             form.TryGetValue("UserCardId", out string id);
             JsonObject card = ContractCards(player).FirstOrDefault(c => (string)c["UserCardId"] == id);
             if (card == null)
                 return Fail("No such contract card");
-            if (!Spend(Info(player), "Coins", int.Parse((string)Load("contract/Default")["data"]["evolution"][0]["ConsumeValue"])))
-                return Fail("Not enough coins");
-            card["SkillNew"] = "104";
+            JsonNode cost = Load("contract/WashMaterial")["data"];
+            int coins = wash ? Number(cost["Coins"]) : int.Parse((string)Load("contract/Default")["data"]["evolution"][0]["ConsumeValue"]);
+            if (Number(Info(player)["Coins"]) < coins || !Spend(Info(player), "Cash", wash ? Number(cost["Cash"]) : 0))
+                return Fail("Not enough coins or gems");
+            Spend(Info(player), "Coins", coins);
+            card["SkillNew"] = NewSkill(card, 0);
+            if (wash)
+                Add(card, "WashTime", 1);
             SyncGroups(player, card);
-            return Ok(new JsonObject { ["SkillNew"] = "104" });
+            return Ok(new JsonObject { ["SkillNew"] = (string)card["SkillNew"] });
+        }
+
+        /// <summary>
+        /// The skill a card gets at a change (evolve, wash, super wash, contract advance): of the card skills of
+        /// card/GetAllSkill (ids below 300) that its kind doesn't hold (Skill, LockSkill1, LockSkill2) and it doesn't hold
+        /// now, the one its kind's id and its washes and super washes so far (and step more) count to.
+        /// </summary>
+        string NewSkill(JsonObject card, int step)
+        {
+            JsonObject kind = BaseCard((string)card["CardId"]);
+            string[] held = { (string)kind["Skill"], (string)kind["LockSkill1"], (string)kind["LockSkill2"], (string)card["SkillNew"] };
+            List<string> skills = Load("card/GetAllSkill")["data"]["Skills"].AsArray().Select(k => (string)k["SkillId"]).Where(id => Number(id) < 300 && !held.Contains(id)).ToList();
+            return skills[(Number(card["CardId"]) + Number(card["WashTime"]) + Number(card["SuperWashTime"]) + step) % skills.Count];
+        }
+
+        /// <summary>The three skills offered to choose from (evolution.php GetSKills; RefreshSkills offers the next three, kept in the card's SkillOffer).</summary>
+        string[] OfferedSkills(JsonObject card)
+        {
+            int offer = Number(card["SkillOffer"] ?? "0");
+            return Enumerable.Range(1 + 3 * offer, 3).Select(step => NewSkill(card, step)).ToArray();
+        }
+
+        /// <summary>Evolution's preview (the coins and the skill that an evolve or wash of this card gives) and the set-skill offers.</summary>
+        string EvolvePreview(Player player, Dictionary<string, string> form, string op)
+        {
+            JsonObject card = UserCard(player, form.GetValueOrDefault(op == "Preview" ? "UserCardId1" : "UserCardId", ""));
+            if (card == null)
+                return Fail("No such card");
+            if (op == "RefreshSkills")
+                card["SkillOffer"] = (Number(card["SkillOffer"] ?? "0") + 1).ToString();
+            if (op != "Preview")
+                return Ok(new JsonObject { ["SkillNews"] = new JsonArray(OfferedSkills(card).Select(id => (JsonNode)id).ToArray()) });
+            JsonObject preview = (JsonObject)Load("evolution/Preview")["data"];
+            preview["SkillNew"] = NewSkill(card, 0);
+            return Ok(preview);
         }
 
         /// <summary>
         /// Evolves (evolution.php), washes or sets the skill of a card with a material card of its kind, which is used
-        /// up: evolving marks it evolved, a wash counts one more wash; the new skill is the preview's (evolve), the next
-        /// one (wash) or the chosen one. Evolve and wash cost the preview's coins, setting a skill the setting's gems.
+        /// up: evolving marks it evolved, a wash counts one more wash; the new skill is the preview's (NewSkill) or one of
+        /// the offered ones. Evolve and wash cost the preview's coins, setting a skill the setting's gems.
         /// </summary>
         string Evolve(Player player, Dictionary<string, string> form, string op)
         {
@@ -230,15 +347,14 @@ namespace GameServerStandIns
                 return Fail("Choose a card and a material card of its kind");
             JsonNode preview = Load("evolution/Preview")["data"];
             bool setSkill = op == "SetSkill";
+            if (setSkill && !OfferedSkills(card).Contains(form.GetValueOrDefault("SkillId", "")))
+                return Fail("Choose one of the offered skills");
             if (!Spend(Info(player), setSkill ? "Cash" : "Coins", Number(setSkill ? Load("evolution/GetSetSkillSetting")["data"]["RefreshCash"] : preview["Coins"])))
                 return Fail(setSkill ? "Not enough gems" : "Not enough coins");
             Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Remove(material);
-            string skill = setSkill ? form.GetValueOrDefault("SkillId", "") : (string)preview["SkillNew"];
+            string skill = setSkill ? form.GetValueOrDefault("SkillId", "") : NewSkill(card, 0);
             if (op == "Wash")
-            {
-                skill = (Number(preview["SkillNew"]) + 2).ToString();
                 Add(card, "WashTime", 1);
-            }
             card["Evolution"] = "1";
             card["SkillNew"] = skill;
             SyncGroups(player, card);
@@ -259,19 +375,21 @@ namespace GameServerStandIns
             }
         }
 
-        /// <summary>Super-washes a card for the coins of superwash/WashCost: a new skill, one more super wash; coins and gems of the answer.</summary>
-        string SuperWash(Player player, Dictionary<string, string> form)
+        /// <summary>Super-washes (superwash, or SeniorWash: high) a card for the coins and gems of its WashCost: a new skill, one more (high) super wash; coins and gems of the answer.</summary>
+        string SuperWash(Player player, Dictionary<string, string> form, string kind)
         {
             form.TryGetValue("UserCardId", out string id);
             JsonObject card = UserCard(player, id);
             if (card == null)
                 return Fail("No such card");
-            if (!Spend(Info(player), "Coins", Number(Load("superwash/WashCost")["data"]["Coins"])))
-                return Fail("Not enough coins");
-            card["SkillNew"] = "115";
-            Add(card, "SuperWashTime", 1);
+            JsonNode cost = Load(kind + "/WashCost")["data"];
+            if (Number(Info(player)["Coins"]) < Number(cost["Coins"]) || !Spend(Info(player), "Cash", Number(cost["Cash"])))
+                return Fail("Not enough coins or gems");
+            Spend(Info(player), "Coins", Number(cost["Coins"]));
+            card["SkillNew"] = NewSkill(card, 0);
+            Add(card, kind == "SeniorWash" ? "SeniorWashTimes" : "SuperWashTime", 1);
             SyncGroups(player, card);
-            return Ok(new JsonObject { ["SkillNew"] = "115", ["Coins"] = (string)Info(player)["Coins"], ["Cash"] = (string)Info(player)["Cash"] });
+            return Ok(new JsonObject { ["SkillNew"] = (string)card["SkillNew"], ["Coins"] = (string)Info(player)["Coins"], ["Cash"] = (string)Info(player)["Cash"] });
         }
 
         /// <summary>Sells cards and runes outside the decks for their Price in coins; nothing chosen is refused.</summary>
@@ -332,7 +450,7 @@ namespace GameServerStandIns
 
         /// <summary>
         /// Washes a card (the conf's WashNormalFirst, or WashNormalLast once washed: its chips and coins; the card takes
-        /// skill 110) or enhances it to the stage Level (the stage's Props, or LimitProps for Type 2, and its coins; the
+        /// its NewSkill) or enhances it to the stage Level (the stage's Props, or LimitProps for Type 2, and its coins; the
         /// card takes the stage's Skill). The answer holds the new skill and the coins and cash spent, as AwakePage takes them.
         /// </summary>
         string CardAwake(Player player, Dictionary<string, string> form, bool enhance)
@@ -355,11 +473,29 @@ namespace GameServerStandIns
                 return Fail("Not enough coins");
             foreach (KeyValuePair<string, int> need in needs)
                 Add(held, need.Key, -need.Value);
-            card["SkillNew"] = enhance ? (string)cost["Skill"] : "110";
+            card["SkillNew"] = enhance ? (string)cost["Skill"] : NewSkill(card, 0);
             if (!enhance)
                 Add(card, "WashTime", 1);
             SyncGroups(player, card);
             return Ok(new JsonObject { ["SkillNew"] = (string)card["SkillNew"], ["WashTime"] = (string)card["WashTime"], ["Coins"] = Number(cost["Coins"]), ["Cash"] = 0 });
+        }
+
+        /// <summary>The growth window's strengthen page: a card goes up AddLevel levels (to the top of its ExpArray at most) for the coins of the conf's StrengConf, one entry a level reached.</summary>
+        string StrengCard(Player player, Dictionary<string, string> form)
+        {
+            JsonObject card = UserCard(player, form.GetValueOrDefault("UserCardId", ""));
+            int add = int.TryParse(form.GetValueOrDefault("AddLevel", ""), out int n) ? n : 0;
+            JsonArray exp = card == null ? null : BaseCard((string)card["CardId"])["ExpArray"].AsArray();
+            int level = card == null ? 0 : Number(card["Level"]);
+            JsonArray conf = Own(player, "strengandwash/GetStrengAndWashConf")["data"]["StrengConf"].AsArray();
+            if (card == null || add < 1 || level + add >= exp.Count || level + add > conf.Count)
+                return Fail("This card cannot go up so many levels");
+            if (!Spend(Info(player), "Coins", Enumerable.Range(level, add).Sum(i => (int)conf[i])))
+                return Fail("Not enough coins");
+            card["Level"] = (level + add).ToString();
+            card["Exp"] = exp[level + add].ToString();
+            SyncGroups(player, card);
+            return Ok(new JsonObject { ["CardLevel"] = level + add, ["UserCardId"] = (string)card["UserCardId"] });
         }
 
         /// <summary>Exchanges Num times Old of the prop PropNeedId for Num times New of PropChangeId, at GetPropChangeInfoById's ratio.</summary>
