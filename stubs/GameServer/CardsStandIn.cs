@@ -61,6 +61,13 @@ namespace GameServerStandIns
                     wash["data"]["Coins"] = (string)Info(player)["Coins"];
                     wash["data"]["Cash"] = (string)Info(player)["Cash"];
                     return wash.ToJsonString();
+                case "superwash/WashCost":
+                case "SeniorWash/WashCost":
+                    // The price and the card's own count of (high) super washes.
+                    JsonObject washCost = Load(folder + "/" + op);
+                    string washes = folder == "superwash" ? "SuperWashTime" : "SeniorWashTimes";
+                    washCost["data"][washes] = (string)UserCard(player, form.GetValueOrDefault("UserCardId", ""))?[washes] ?? "0";
+                    return washCost.ToJsonString();
                 case "superwash/SelectCard":
                 case "SeniorWash/SelectCard":
                     return Ok(new JsonObject { ["Cards"] = new JsonArray(Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Select(c => (JsonNode)new JsonObject { ["UserCardId"] = (string)c["UserCardId"] }).ToArray()) });
@@ -86,6 +93,15 @@ namespace GameServerStandIns
                 case "strengandwash/CardWash":
                 case "strengandwash/CardEnhancement":
                     return CardAwake(player, form, op == "CardEnhancement");
+                case "SoulFetters/GetSoulFettersCfg":
+                    return Ok(new JsonObject { ["Coins"] = (string)Info(player)["Coins"], ["Cash"] = (string)Info(player)["Cash"] });
+                case "GodGrace/GetGodGraceCfg":
+                    return Ok(new JsonObject());
+                case "SoulFetters/GetUserCardSoulFetters":
+                case "SoulFetters/UpgradeCardSoulFetters":
+                case "GodGrace/GetUserCardGodGrace":
+                case "GodGrace/UpgradeCardGodGrace":
+                    return SoulRelease(player, form, folder, op.StartsWith("Upgrade"));
                 case "strengandwash/StrengCard":
                     return StrengCard(player, form);
                 case "strengandwash/ChangePropById":
@@ -496,6 +512,54 @@ namespace GameServerStandIns
             card["Exp"] = exp[level + add].ToString();
             SyncGroups(player, card);
             return Ok(new JsonObject { ["CardLevel"] = level + add, ["UserCardId"] = (string)card["UserCardId"] });
+        }
+
+        /// <summary>
+        /// A card's soul release (data/SoulFetters/Release.json: its coins, gems and Enhancement Stones, 2001): the soul
+        /// binding of a card of soul mark 1 (isSoulFetters) needs a held card of each other kind of its race (RelationCards,
+        /// "kind_held") and gives mark 2, a tenth more attack and health (AddAtk, AddHp of the answer); a card of mark 2
+        /// then takes a god-grace camp (GodGrace/GodGraceCamps, camp 0 being none) other than its own.
+        /// </summary>
+        string SoulRelease(Player player, Dictionary<string, string> form, string kind, bool upgrade)
+        {
+            JsonObject card = UserCard(player, form.GetValueOrDefault("userCardId", ""));
+            if (card == null)
+                return Fail("No such card");
+            JsonObject baseCard = BaseCard((string)card["CardId"]);
+            JsonNode cost = Load("SoulFetters/Release")[kind];
+            JsonNode stone = UserProp(player, "2001");
+            var info = new JsonObject
+            {
+                ["Coins"] = Number(cost["Coins"]), ["Cash"] = Number(cost["Cash"]),
+                ["Props"] = new JsonArray(new JsonObject { ["PropId"] = 2001, ["HaveNum"] = stone == null ? "0" : (string)stone["Cnt"], ["NeedNum"] = Number(cost["Stones"]) }),
+            };
+            int level = Number(card["Level"]), mark = Number(card["isSoulFetters"] ?? "0");
+            int attack = (int)baseCard["AttackArray"][level], hp = (int)baseCard["HpArray"][level];
+            string[] related = Load("card/GetAllCard")["data"]["Cards"].AsArray().Where(c => (string)c["Race"] == (string)baseCard["Race"] && (string)c["CardId"] != (string)baseCard["CardId"] && (string)c["IsContract"] == "0")
+                .Select(c => (string)c["CardId"] + "_" + (Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Any(u => (string)u["CardId"] == (string)c["CardId"]) ? "1" : "0")).ToArray();
+            if (kind == "SoulFetters")
+            {
+                info["AddAtk"] = attack / 10;
+                info["AddHp"] = hp / 10;
+                info["RelationCards"] = new JsonArray(related.Select(r => (JsonNode)r).ToArray());
+            }
+            else
+                info["Camps"] = new JsonArray(Load("GodGrace/GodGraceCamps")["data"].AsArray().Select(c => (string)c["CampId"]).Where(c => c != "0").Select(c => (JsonNode)c).ToArray());
+            if (!upgrade)
+                return Ok(kind == "SoulFetters" ? new JsonObject { ["Attack"] = attack, ["HP"] = hp, ["AtkHpInfo"] = info } : new JsonObject { ["cardGraceInfo"] = info });
+            string camp = form.GetValueOrDefault("Camp", "");
+            if (kind == "SoulFetters" ? mark != 1 || related.Any(r => r.EndsWith("_0")) : mark != 2 || !info["Camps"].AsArray().Any(c => (string)c == camp) || camp == (string)card["GodGraceCamp"])
+                return Fail(kind == "SoulFetters" ? "Hold a card of each related kind to bind this card's soul" : "Choose another camp for this card");
+            if (Number(Info(player)["Coins"]) < Number(cost["Coins"]) || Number(Info(player)["Cash"]) < Number(cost["Cash"]) || stone == null || !Spend(stone, "Cnt", Number(cost["Stones"])))
+                return Fail("Not enough coins, gems or Enhancement Stones");
+            Spend(Info(player), "Coins", Number(cost["Coins"]));
+            Spend(Info(player), "Cash", Number(cost["Cash"]));
+            if (kind == "SoulFetters")
+                card["isSoulFetters"] = "2";
+            else
+                card["GodGraceCamp"] = camp;
+            SyncGroups(player, card);
+            return Ok(new JsonObject());
         }
 
         /// <summary>Exchanges Num times Old of the prop PropNeedId for Num times New of PropChangeId, at GetPropChangeInfoById's ratio.</summary>
