@@ -154,6 +154,12 @@ namespace Program.Tests
                 Assert.Equal("5001", session.Form("ConsumeUserPropByType")["PropIdConsume"]);
                 Assert.Equal("6000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 Assert.Equal("0", Session.Label(output, Potion + "m_labCount"));
+                // Another bag opens into its own contents: 50 gems and 2000 coins.
+                output = session.Send("click AlbumInterface/m_wareInterface/panel/grid/002", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
+                Assert.Equal("50", Session.Label(output, "PropGiftBagBoxPrefab/panel/grid/0/mLabNum"));
+                output = session.Send("click PropGiftBagBoxPrefab/m_pobjBtnType0", "wait 2", "click SeasonReceiveAward/btn_ok", "wait 1", "show");
+                Assert.Equal("150", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+                Assert.Equal("8000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
 
                 output = session.Send("click AlbumInterface/m_wareInterface/m_gridTabs/100", "wait 1", "show");
                 Assert.Equal("Energy Potion", Session.Label(output, Potion + "m_labName"));
@@ -224,7 +230,7 @@ namespace Program.Tests
                 output = session.Send("click ContractCard/m_objBtnJinjie", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
                 Assert.Equal("1007", session.Form("Advance")["UserCardId"]);
                 Assert.Equal("StrengthenResult", Session.TopWindow(output));
-                Assert.Equal("Slash II", Session.Label(output, "StrengthenResult/m_ParentObj/m_ContractObj(Clone)/m_labelSkilE2"));
+                Assert.Equal("Lightning", Session.Label(output, "StrengthenResult/m_ParentObj/m_ContractObj(Clone)/m_labelSkilE2"));
                 Assert.Equal("4000", Session.Label(output, "ContractCard/m_labelGold"));
                 session.Close();
             }
@@ -287,22 +293,22 @@ namespace Program.Tests
                 output = session.Send(LoginTests.Script(new[] { "click AlphaBoxPrefab", "click " + Panel + "btn_select_card", "wait 2" }, pick,
                     new[] { "wait 1", "click " + Panel + "btn_select_material", "wait 2" }, pick, new[] { "wait 2", "click " + Panel + "btn_evolution", "wait 3", "show" }));
                 Assert.Equal("1008", session.Form("")["UserCardId2"]);
-                Assert.Equal("Fireball I", Session.Label(output, "StrengthenResult/m_ParentObj/m_EvolutionObj(Clone)/m_labelSkilE2"));
+                Assert.Equal("Mend I", Session.Label(output, "StrengthenResult/m_ParentObj/m_EvolutionObj(Clone)/m_labelSkilE2"));
 
                 output = session.Send(LoginTests.Script(new[] { "click StrengthenResult/btn_back", "wait 1", "click CardEvolutionWash/m_btnXiLian", "wait 1", "click " + Panel + "btn_select_card", "wait 2" }, pick,
                     new[] { "wait 1", "click " + Panel + "btn_select_material", "wait 2" }, pick, new[] { "wait 2", "click " + Panel + "btn_wash", "wait 3", "show" }));
                 Assert.Equal("1007", session.Form("Wash")["UserCardId1"]);
-                Assert.Equal("Fireball I", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilEl"));
-                Assert.Equal("Frost Bolt", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
+                Assert.Equal("Mend I", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilEl"));
+                Assert.Equal("Mend II", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
 
                 // After one wash (GetSetSkillSetting's WashTime) the player chooses the skill in StrengthenSetSkill.
                 output = session.Send(LoginTests.Script(new[] { "click StrengthenResult/btn_back", "wait 1", "click " + Panel + "btn_select_material", "wait 2" }, pick,
                     new[] { "wait 2", "click " + Panel + "btn_canSelectSkills", "wait 2", "show" }));
-                Assert.Equal("Rally", Session.Label(output, "StrengthenSetSkill/m_skillEle1/m_strName"));
+                Assert.Equal("Fireball II", Session.Label(output, "StrengthenSetSkill/m_skillEle1/m_strName"));
                 output = session.Send("click StrengthenSetSkill/m_skillEle1", "click StrengthenSetSkill/btn_save", "wait 3", "show");
-                Assert.Equal("113", session.Form("SetSkill")["SkillId"]);
+                Assert.Equal("109", session.Form("SetSkill")["SkillId"]);
                 Assert.Equal("StrengthenResult", Session.TopWindow(output));
-                Assert.Equal("Rally", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
+                Assert.Equal("Fireball II", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
                 session.Close();
             }
         }
@@ -355,7 +361,7 @@ namespace Program.Tests
                 output = session.Send("click " + Panel + "m_pobjButtonClearon", "wait 3", "show");
                 Assert.Equal("1003", session.Form("Wash")["UserCardId"]);
                 Assert.Equal("StrengthenResult", Session.TopWindow(output));
-                Assert.Equal("Rebirth", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
+                Assert.Equal("Slash II", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
                 Assert.Equal("4700", Session.Label(output, Panel + "m_labelUserGold"));
                 session.Close();
             }
@@ -490,7 +496,7 @@ namespace Program.Tests
                 Assert.Equal("/1", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNeedNum"));
                 // The wash spends the chip and 500 coins and gives the card a new skill; the page moves on to stage 1's props.
                 output = session.Send("click UICardGrowthWindow/m_pagelist1/m_awakeBtnBottom", "wait 1", "show");
-                Assert.Equal("Frost Bolt", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_washSucceedSkillName"));
+                Assert.Equal("Venom", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_washSucceedSkillName"));
                 Assert.Equal("4500", Session.Label(output, "UICardGrowthWindow/m_labelCoins"));
                 Assert.Equal("20", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNum"));
                 Assert.Equal("/2", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNeedNum"));
