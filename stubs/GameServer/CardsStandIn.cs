@@ -343,7 +343,7 @@ namespace GameServerStandIns
                 card["SkillOffer"] = (Number(card["SkillOffer"] ?? "0") + 1).ToString();
             if (op != "Preview")
                 return Ok(new JsonObject { ["SkillNews"] = new JsonArray(OfferedSkills(card).Select(id => (JsonNode)id).ToArray()) });
-            JsonObject preview = (JsonObject)Load("evolution/Preview")["data"];
+            JsonObject preview = (JsonObject)Load("evolution/Preview")["data"].DeepClone();
             preview["SkillNew"] = NewSkill(card, 0);
             return Ok(preview);
         }
