@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine (the engine is not rebuilt): animators and animations record what they are told to play; nothing plays.
+// Stand-in for UnityEngine (the engine is not rebuilt): animators and animations record what they are told to play; an animator's state
+// keeps time over its blank clip's length; nothing is posed or drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -31,21 +32,41 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
+        /// <summary>Length of every state's clip: the art is blank here (long enough for the frames that the pray draw waits for).</summary>
+        internal const float DefaultLength = 5f;
+
         readonly Dictionary<string, object> m_dicParameters = new Dictionary<string, object>();
         string m_strState;
-        readonly AnimationClip m_clip = new AnimationClip();
+        readonly AnimationClip m_clip = new AnimationClip { length = DefaultLength };
+        float m_fSpeed = 1f;
+        float m_fPlayed;
+        float m_fSince = Time.time;
 
-        public float speed { get; set; } = 1f;
+        public float speed
+        {
+            get { return m_fSpeed; }
+            set { Played(); m_fSpeed = value; }
+        }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
             m_strState = stateName;
+            m_fPlayed = normalizedTime * m_clip.length;
+            m_fSince = Time.time;
+        }
+
+        // Seconds of the state's clip played so far: game time since the state began, times the speed it had.
+        float Played()
+        {
+            m_fPlayed += (Time.time - m_fSince) * m_fSpeed;
+            m_fSince = Time.time;
+            return m_fPlayed;
         }
 
         public void SetBool(string name, bool value) => m_dicParameters[name] = value;
         public void SetTrigger(string name) => m_dicParameters[name] = true;
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_strName = m_strState };
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_strName = m_strState, normalizedTime = Played() / m_clip.length };
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new[] { new AnimatorClipInfo { clip = m_clip } };
     }

@@ -216,6 +216,9 @@ namespace UnityEngine
                 int slash = method.LastIndexOf('/');
                 GameObject to = slash < 0 ? go : go.transform.Find(method.Substring(0, slash)).gameObject;
                 method = method.Substring(slash + 1);
+                // `child=Method@OnPress` (or @OnRelease): sent on that trigger of the button's message in place of the click.
+                string trigger = method.IndexOf('@') < 0 ? null : method.Substring(method.IndexOf('@') + 1);
+                method = trigger == null ? method : method.Substring(0, method.IndexOf('@'));
                 if (collider != null && button.FindComponent(collider) == null)
                     button.AddComponent(collider);
                 if (message != null)
@@ -224,6 +227,8 @@ namespace UnityEngine
                     {
                         message.GetField("target")?.SetValue(c, to);
                         message.GetField("functionName")?.SetValue(c, method);
+                        if (trigger != null)
+                            message.GetField("trigger")?.SetValue(c, Enum.Parse(message.GetField("trigger").FieldType, trigger));
                     });
                 }
             }
