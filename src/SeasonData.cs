@@ -115,7 +115,7 @@ public class SeasonData : Singleton<SeasonData>
     public Dictionary<string, JsonData> DLC_MapStageData = new Dictionary<string, JsonData>();
 
     public MapDataBase.MapData SeasonMapData;
-    private Dictionary<string, MapDataBase.StageData> MapStageDic;
+    private Dictionary<string, MapDataBase.StageData> MapStageDic = new Dictionary<string, MapDataBase.StageData>();
     private JsonData UserStageData;
     private Dictionary<string, UserStage> UserStageDic;
 

@@ -1,4 +1,5 @@
 // Part of the game-server stand-in (not rebuilt): the arena area's operations that change a player's values (rank fights and their purchase, cooldowns, tournament sign-up and deck, rank season decks, arena-king skills, deck and extra cards, season point awards), and a test's own settings (level, month card, thieves found, the arena king's schedule).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -66,8 +67,8 @@ namespace GameServerStandIns
             }
             if (folder == "arenaking" && op == "EnterGame" && m_dictArenaKingSchedules.TryGetValue(account.UserName, out string schedule))
                 Own(player, "arenaking/EnterGame")["data"]["Schedule"] = schedule;
-            if (folder == "arena" && op == "GetThieves" && m_setThiefFinders.Contains(account.UserName))
-                return Load("arena/GetThieves_found").ToJsonString();
+            if (folder == "arena" && op == "GetThieves" && m_setThiefFinders.Remove(account.UserName))
+                Own(player, "arena/GetThieves")["data"]["Thieves"] = Load("arena/GetThieves_found")["data"]["Thieves"].DeepClone();
             if (folder == "arena" && (op == "RankFight" || op == "BuyRankTime"))
             {
                 JsonObject info = Info(player);
@@ -82,8 +83,10 @@ namespace GameServerStandIns
                 if (op == "BuyRankTime")
                     info["Cash"] = (cash - price).ToString();
             }
-            if (folder == "arena" && (op == "RankFight" || op == "FreeFight"))
-                Own(player, op == "RankFight" ? "arena/GetRankCompetitors" : "arena/GetCompetitors")["data"]["Countdown"] = 600;
+            if (ArenaFight(player, folder, op, form) is string fight)
+                return fight;
+            if (ArenaTimes(player, folder, op, form) is string counts)
+                return counts;
             if (folder == "melee" && op == "Apply" && form.TryGetValue("type", out string type))
                 Own(player, "melee/GetInfo")["data"][type == "1" ? "coins" : "cash"]["isApply"] = "2";
             if (folder == "seasonmapstage" && op == "ReceivePointAward" && form.TryGetValue("ReceivePoint", out string point))
@@ -91,8 +94,15 @@ namespace GameServerStandIns
                 JsonObject awards = (JsonObject)Own(player, "seasonmapstage/PointAward")["data"];
                 if (!(awards["Receive"] is JsonObject receive))
                     awards["Receive"] = receive = new JsonObject { ["Received"] = new JsonArray() };
-                ((JsonArray)receive["Received"]).Add(point);
+                JsonArray received = (JsonArray)receive["Received"];
+                if (awards["PointAward"][point] == null || received.Any(r => r.ToString() == point) || Number(awards["UserPoints"]) < int.Parse(point))
+                    return Fail("This award can't be taken.");
+                received.Add(point);
                 awards["NoReceive"] = "False";
+                // Gold and gems are paid to the player's values.
+                foreach (JsonNode item in (JsonArray)awards["PointAward"][point])
+                    if (item["AwardType"].ToString() == "1" || item["AwardType"].ToString() == "2")
+                        Add(Info(player), item["AwardType"].ToString() == "1" ? "Coins" : "Cash", Number(item["AwardValue"]));
             }
             if (folder == "melee" && (op == "ResetCardGroupAll" || op == "SetCardGroup"))
                 return TournamentDeck(player, op, form);
@@ -182,6 +192,313 @@ namespace GameServerStandIns
                     cards[(cards.Count + 1).ToString()] = new JsonObject { ["CardId"] = form["CardId"], ["NewSkill"] = "" };
                     return Ok(0);
             }
+        }
+
+        readonly Dictionary<string, DateTime> m_dictCooldowns = new Dictionary<string, DateTime>();
+
+        /// <summary>Seconds left of the player's cooldown of this kind; a start (in seconds, 0 to clear it) sets it anew first.</summary>
+        int Cooldown(Player player, string kind, int? start = null)
+        {
+            string key = player.Uid + "/" + kind;
+            if (start != null)
+                m_dictCooldowns[key] = DateTime.UtcNow.AddSeconds(start.Value);
+            return m_dictCooldowns.TryGetValue(key, out DateTime end) ? Math.Max(0, (int)Math.Ceiling((end - DateTime.UtcNow).TotalSeconds)) : 0;
+        }
+
+        /// <summary>Clears a cooldown for gems: price for each started unit (in seconds) of what is left, as the client counts it; the answer's Cash is what was spent.</summary>
+        string BuyCooldown(Player player, string kind, int unit, int price)
+        {
+            int cash = (Cooldown(player, kind) + unit - 1) / unit * price;
+            if (!Spend(Info(player), "Cash", cash))
+                return Fail("Not enough gems.");
+            Cooldown(player, kind, 0);
+            return Ok(new JsonObject { ["Cash"] = cash.ToString() });
+        }
+
+        /// <summary>
+        /// The lists and counts that a cooldown, a purchase or a fight count changes: the rank, free, season, thief and boss cooldowns shown
+        /// as their lists are read, and their purchases; the season's fights bought with pray stones; the arena king's fights bought, deck
+        /// chosen or reset, and the player's own rank; the boss's level raised; the rank users (the rank list's top).
+        /// </summary>
+        string ArenaTimes(Player player, string folder, string op, Dictionary<string, string> form)
+        {
+            if (folder != "arena" && folder != "seasonArena" && folder != "arenaking" && folder != "boss")
+                return null;
+            JsonObject home = (JsonObject)Own(player, "seasonArena/GetHomePage")["data"];
+            JsonObject king = (JsonObject)Own(player, "arenaking/GetOpponent")["data"]["UserFightInfo"];
+            JsonObject boss = (JsonObject)Own(player, "boss/GetBoss")["data"];
+            JsonObject info = Info(player);
+            switch (folder + "/" + op)
+            {
+                case "arena/GetRankCompetitors":
+                    Own(player, "arena/GetRankCompetitors")["data"]["Countdown"] = Cooldown(player, "rank");
+                    return null;
+                case "arena/GetCompetitors":
+                    Own(player, "arena/GetCompetitors")["data"]["Countdown"] = Cooldown(player, "free");
+                    return null;
+                case "arena/GetThieves":
+                    Own(player, "arena/GetThieves")["data"]["Countdown"] = Cooldown(player, "thief").ToString();
+                    return null;
+                case "seasonArena/GetHomePage":
+                    home["UserRank"]["ClearTime"] = Cooldown(player, "season").ToString();
+                    return null;
+                case "boss/GetBoss":
+                    boss["CanFightTime"] = Cooldown(player, "boss").ToString();
+                    boss["Cash"] = info["Cash"].ToString();
+                    boss["Coins"] = info["Coins"].ToString();
+                    return null;
+                case "arenaking/EnterArenaHall":
+                    Own(player, "arenaking/EnterArenaHall")["data"]["UserFightInfo"] = king.DeepClone();
+                    return null;
+                case "arena/BuyTime":
+                    return BuyCooldown(player, "rank", 60, 1);
+                case "arena/BuyFreeTime":
+                    return BuyCooldown(player, "free", 60, 5);
+                case "arena/BuyThievesTime":
+                    return BuyCooldown(player, "thief", 600, 5);
+                case "boss/BuyTime":
+                    return BuyCooldown(player, "boss", 60, 10);
+                case "seasonArena/BuyFreeTime":
+                    return BuyCooldown(player, "season", 60, Number(home["ClearTimeCash"]));
+                case "seasonArena/BuyRankTime":
+                    if (!Spend(info, "InoriStone", Number(home["BuyTimeStone"])))
+                        return Fail("Not enough pray stones.");
+                    Add(home["UserRank"], "RankTimes", 1);
+                    return Ok(new JsonObject { ["RankTimes"] = home["UserRank"]["RankTimes"].ToString() });
+                case "arena/GetRankUsers":
+                    return Own(player, "arena/GetRank").ToJsonString();
+                case "arenaking/BuyBattles":
+                    if (!Spend(info, "Cash", Number(king["BuyBattlesCash"])))
+                        return Fail("Not enough gems.");
+                    Add(king, "FightCount", 1);
+                    Add(king, "BuyBattlesCash", 100);
+                    return Ok(new JsonObject { ["NextCash"] = king["BuyBattlesCash"].ToString() });
+                case "arenaking/SwitchGroup":
+                    JsonObject hall = (JsonObject)Own(player, "arenaking/EnterArenaHall")["data"];
+                    if (hall["Groups"][form["GroupId"]] == null)
+                        return Fail("No such deck.");
+                    hall["DefaultGroupId"] = form["GroupId"];
+                    return Ok(new JsonObject());
+                case "arenaking/ResetCard":
+                    if (!Spend(info, "Cash", Number(king["ResetCash"])))
+                        return Fail("Not enough gems.");
+                    Own(player, "arenaking/EnterGame")["data"]["Schedule"] = "2";
+                    Own(player, "arenaking/EnterSelect")["data"]["SelectedCardIds"] = "";
+                    return Ok(new JsonObject());
+                case "arenaking/GetMyRank":
+                    JsonObject me = new JsonObject
+                    {
+                        ["Opponent"] = "", ["OUid"] = player.Uid, ["NickName"] = player.NickName, ["Avatar"] = info["Avatar"].ToString(), ["Sex"] = player.Sex, ["Flag"] = "0",
+                        ["WinRate"] = (Number(king["Win"]) * 100 / (Number(king["Win"]) + Number(king["Lose"]))).ToString(),
+                    };
+                    foreach (string key in new[] { "Rank", "WarZone", "Score", "NextWarZone" })
+                        me[key] = king[key].ToString();
+                    return Ok(new JsonObject { ["Ranks"] = new JsonArray(me) });
+                case "boss/GetRanks":
+                    JsonObject ranks = (JsonObject)Load("boss/GetRanks")["data"].DeepClone();
+                    JsonArray users = (JsonArray)ranks["RankUsers"];
+                    users.Add(new JsonObject
+                    {
+                        ["Uid"] = player.Uid, ["NickName"] = player.NickName, ["Level"] = info["Level"].ToString(), ["Rank"] = ranks["Rank"].ToString(),
+                        ["Sex"] = player.Sex, ["Avatar"] = info["Avatar"].ToString(), ["Honor"] = boss["MyHonor"].ToString(),
+                    });
+                    int start = form.TryGetValue("StartRank", out string from) ? int.Parse(from) : 1;
+                    ranks["RankUsers"] = new JsonArray(users.Where(u => Number(u["Rank"]) >= start).Select(u => u.DeepClone()).ToArray());
+                    return Ok(ranks);
+                case "boss/BreakLevel":
+                    return Ok(BossBreak(boss));
+                case "boss/Upgrade":
+                    JsonObject breach = BossBreak(boss);
+                    if (Number(info["Coins"]) < Number(breach["Coins"]) || !Spend(info, "Cash", Number(breach["Cash"])))
+                        return Fail("Not enough coins or gems.");
+                    Add(info, "Coins", -Number(breach["Coins"]));
+                    boss["LevelInfo"] = breach["After"].DeepClone();
+                    return Ok(new JsonObject());
+            }
+            return null;
+        }
+
+        /// <summary>The boss breach's next step: its level, damage and attack bonuses one step up, for 1000 coins and 10 gems a level.</summary>
+        static JsonObject BossBreak(JsonObject boss)
+        {
+            JsonNode before = boss["LevelInfo"];
+            int level = Number(before["Level"]);
+            return new JsonObject
+            {
+                ["Before"] = before.DeepClone(),
+                ["After"] = new JsonObject { ["Level"] = (level + 1).ToString(), ["HpMax"] = (Number(before["HpMax"]) + 5).ToString(), ["AtkAdd"] = (Number(before["AtkAdd"]) + 5).ToString() },
+                ["Coins"] = (level * 1000).ToString(),
+                ["Cash"] = (level * 10).ToString(),
+            };
+        }
+
+        readonly HashSet<string> m_setBossJoined = new HashSet<string>();
+        readonly Dictionary<string, int> m_dictSweeps = new Dictionary<string, int>();
+
+        /// <summary>
+        /// The fights of the arena area against the opponent the request names (the rank list's CompetitorRank, the free list's Competitor,
+        /// the arena king's Opponent, the revenge list's Opponent, the thief's UserThievesId, the boss the player joined), and what each
+        /// changes: the rank taken from a better-ranked opponent, season points and fights, arena-king points, rank and fights, the thief's
+        /// HP and last attacker, the boss's HP and the player's honour, the cooldowns and the coins won.
+        /// </summary>
+        string ArenaFight(Player player, string folder, string op, Dictionary<string, string> form)
+        {
+            JsonObject answer;
+            JsonNode rival;
+            switch (folder + "/" + op)
+            {
+                case "arena/RankFight":
+                    JsonObject rank = (JsonObject)Own(player, "arena/GetRankCompetitors")["data"];
+                    rival = ((JsonArray)rank["Competitors"]).FirstOrDefault(c => c["Rank"].ToString() == form["CompetitorRank"]);
+                    if (rival == null)
+                        return Fail("No such opponent.");
+                    Cooldown(player, "rank", 600);
+                    answer = Rival(player, "arena/RankFight", rival["Uid"], rival["NickName"], rival["Level"]);
+                    Overtake(rank, rival);
+                    Own(player, "arena/GetRankAwardInfo")["data"]["Rank"] = rank["Rank"].ToString();
+                    Add(rival, "Lose", 1);
+                    break;
+                case "arena/FreeFight":
+                    // The free list's opponent, else another player the stand-in holds (a friend's or a player's info fight).
+                    rival = ((JsonArray)Own(player, "arena/GetCompetitors")["data"]["Competitors"]).FirstOrDefault(c => c["Uid"].ToString() == form["Competitor"]);
+                    Player held = m_dictPlayers.Values.FirstOrDefault(p => p.Uid == form["Competitor"]);
+                    if (rival == null && held == null)
+                        return Fail("No such opponent.");
+                    if (rival != null && Cooldown(player, "free") > 0)
+                        return Fail("The free battle is cooling down.");
+                    if (rival != null)
+                        Cooldown(player, "free", 600);
+                    answer = rival != null ? Rival(player, "arena/FreeFight", rival["Uid"], rival["NickName"], rival["Level"])
+                        : Rival(player, "arena/FreeFight", held.Uid, held.NickName, Info(held)["Level"]);
+                    player.Own["arena/FreeFightManual"] = (JsonObject)answer.DeepClone();
+                    break;
+                case "seasonArena/RankFight":
+                    JsonObject home = (JsonObject)Own(player, "seasonArena/GetHomePage")["data"];
+                    rival = ((JsonArray)home["Competitors"]).FirstOrDefault(c => c["Rank"].ToString() == form["CompetitorRank"]);
+                    if (rival == null)
+                        return Fail("No such opponent.");
+                    if (Number(home["UserRank"]["RankTimes"]) <= 0)
+                        return Fail("No season fights left today.");
+                    Add(home["UserRank"], "RankTimes", -1);
+                    Add(home["UserRank"], "RankPoints", 20);
+                    Add(rival, "RankPoints", -20);
+                    Cooldown(player, "season", 600);
+                    answer = Rival(player, "seasonArena/RankFight", rival["Uid"], rival["NickName"], rival["Level"]);
+                    Overtake((JsonObject)home["UserRank"], rival);
+                    break;
+                case "arenaking/Fight":
+                case "arenaking/FightRevenge":
+                    JsonObject king = (JsonObject)Own(player, "arenaking/GetOpponent")["data"]["UserFightInfo"];
+                    IEnumerable<JsonNode> rivals = op == "Fight" ? ((JsonObject)Own(player, "arenaking/GetOpponent")["data"]["Opponents"]).Select(o => o.Value)
+                        : (JsonArray)Own(player, "arenaking/RevengeList")["data"];
+                    rival = rivals.FirstOrDefault(o => o["Opponent"].ToString() == form["Opponent"]);
+                    if (rival == null)
+                        return Fail("No such opponent.");
+                    if (Number(king["FightCount"]) <= 0)
+                        return Fail("No fights left. Buy more with gems.");
+                    answer = Rival(player, "arenaking/" + op, rival["OUid"] ?? rival["Opponent"], rival["NickName"], rival["Level"]);
+                    Add(king, "FightCount", -1);
+                    Add(king, "Win", 1);
+                    Add(king, "Score", Number(answer["data"]["ExtData"]["Award"]["attackPoint"]));
+                    if (op == "FightRevenge")
+                        rival["IsWin"] = "1";
+                    else
+                        Overtake(king, rival);
+                    break;
+                case "boss/Fight":
+                    if (Cooldown(player, "boss") > 0)
+                        return new JsonObject { ["status"] = 0, ["type"] = 7, ["message"] = "The boss fight is cooling down." }.ToJsonString();
+                    m_setBossJoined.Add(player.Uid);
+                    return Ok(new JsonObject { ["CanFightTime"] = Cooldown(player, "boss", 60).ToString() });
+                case "boss/GetStatus":
+                    return Ok(new JsonObject { ["Status"] = m_setBossJoined.Contains(player.Uid) ? "2" : "0" });
+                case "boss/GetFightData":
+                    if (!m_setBossJoined.Remove(player.Uid))
+                        return Fail("Join the boss fight first.");
+                    JsonObject boss = (JsonObject)Own(player, "boss/GetBoss")["data"];
+                    answer = Rival(player, "boss/GetFightData", "boss", null, null);
+                    JsonNode award = answer["data"]["ExtData"]["Award"];
+                    boss["Boss"]["BossCurrentHp"] = Math.Max(0, Number(boss["Boss"]["BossCurrentHp"]) - Number(award["Honor"]) * 100).ToString();
+                    Add(boss, "MyHonor", Number(award["Honor"]));
+                    break;
+                case "arena/ThievesFight":
+                case "arena/GetThievesInfo":
+                case "arena/AwardThieves":
+                    JsonNode thief = ((JsonArray)Own(player, "arena/GetThieves")["data"]["Thieves"]).FirstOrDefault(t => t["UserThievesId"].ToString() == form["UserThievesId"]);
+                    if (thief == null)
+                        return Fail("This thief is gone.");
+                    if (op == "AwardThieves" && Number(thief["HPCurrent"]) > 0)
+                        return Fail("The thief is not caught yet.");
+                    if (op != "ThievesFight")
+                        return Ok(new JsonObject { ["ThievesInfo"] = thief.DeepClone(), ["Countdown"] = Cooldown(player, "thief").ToString() });
+                    if (Number(thief["HPCurrent"]) <= 0)
+                        return Fail("This thief is caught already.");
+                    if (Cooldown(player, "thief") > 0)
+                        return Fail("The thief hunt is cooling down.");
+                    Cooldown(player, "thief", 600);
+                    answer = Rival(player, "arena/ThievesFight", thief["UserThievesId"], thief["Type"].ToString() == "1" ? "Mystic thief" : "Elite thief", thief["ThievesId"]);
+                    thief["HPCurrent"] = Math.Max(0, Number(thief["HPCurrent"]) - 2000).ToString();
+                    foreach (string who in new[] { "LastAttacker", "MaxAttack" })
+                    {
+                        thief[who + "Uid"] = player.Uid;
+                        thief[who + "Name"] = player.NickName;
+                    }
+                    if (Number(thief["HPCurrent"]) > 0)
+                        answer["data"]["Win"] = 2;
+                    else
+                        thief["Status"] = "2";
+                    break;
+                default:
+                    return null;
+            }
+            if (answer["data"]["ExtData"]["Award"]["Coins"] is JsonNode coins)
+                Add(Info(player), "Coins", Number(coins));
+            return answer.ToJsonString();
+        }
+
+        /// <summary>A won fight against a better-ranked opponent: the two ranks change places.</summary>
+        static void Overtake(JsonObject mine, JsonNode rival)
+        {
+            string rank = mine["Rank"].ToString();
+            if (Number(rival["Rank"]) >= Number(rank))
+                return;
+            mine["Rank"] = rival["Rank"].ToString();
+            rival["Rank"] = rank;
+        }
+
+        /// <summary>A fight's battle record: the player against the named opponent (the file's own opponent where none is named).</summary>
+        JsonObject Rival(Player player, string file, JsonNode uid, JsonNode name, JsonNode level)
+        {
+            JsonObject answer = FightRecord(Load(file), player.Uid, player.NickName, Info(player)["Level"].ToString());
+            JsonObject defender = (JsonObject)answer["data"]["DefendPlayer"];
+            defender["Uid"] = uid.ToString();
+            if (name != null)
+            {
+                defender["NickName"] = name.ToString();
+                defender["Level"] = level.ToString();
+            }
+            return answer;
+        }
+
+        /// <summary>
+        /// A stage sweep's answer: every second sweep of a player meets a thief (a new one of the thief data's kinds in turn, at full HP,
+        /// found by the player), who joins the player's thief list and opens the thief's window.
+        /// </summary>
+        JsonObject ThiefMet(Player player, JsonObject data)
+        {
+            m_dictSweeps[player.Uid] = m_dictSweeps.TryGetValue(player.Uid, out int sweeps) ? sweeps + 1 : 1;
+            if (m_dictSweeps[player.Uid] % 2 != 0)
+                return data;
+            JsonArray kinds = (JsonArray)Load("arena/GetThieves_found")["data"]["Thieves"];
+            JsonNode thief = kinds[m_dictSweeps[player.Uid] / 2 % kinds.Count].DeepClone();
+            thief["UserThievesId"] = (60000 + m_n32NextId++).ToString();
+            thief["Uid"] = player.Uid;
+            thief["NickName"] = player.NickName;
+            thief["HPCurrent"] = thief["HPCount"].ToString();
+            ((JsonArray)Own(player, "arena/GetThieves")["data"]["Thieves"]).Add(thief);
+            data["ThievesInfo"] = thief.DeepClone();
+            data["Countdown"] = Cooldown(player, "thief").ToString();
+            return data;
         }
     }
 }

@@ -117,7 +117,7 @@ namespace GameServerStandIns
             return new JsonObject
             {
                 ["status"] = 1,
-                ["data"] = new JsonObject { ["Bonus"] = bonus, ["Exp"] = (string)info["Exp"], ["PrevExp"] = (string)info["PrevExp"], ["NextExp"] = (string)info["NextExp"], ["UserLevel"] = (string)info["Level"] },
+                ["data"] = ThiefMet(player, new JsonObject { ["Bonus"] = bonus, ["Exp"] = (string)info["Exp"], ["PrevExp"] = (string)info["PrevExp"], ["NextExp"] = (string)info["NextExp"], ["UserLevel"] = (string)info["Level"] }),
             }.ToJsonString();
         }
 
