@@ -369,7 +369,7 @@ namespace GameServerStandIns
                     if (rival != null)
                         Cooldown(player, "free", 600);
                     answer = rival != null ? Rival(player, "arena/FreeFight", rival["Uid"], rival["NickName"], rival["Level"])
-                        : Rival(player, "arena/FreeFight", held.Uid, held.NickName, Info(held)["Level"]);
+                        : FightDefender(FightRecord(Load("arena/FreeFight"), player.Uid, player.NickName, Info(player)["Level"].ToString()), held.Uid, held.NickName, Info(held)["Level"].ToString());
                     player.Own["arena/FreeFightManual"] = (JsonObject)answer.DeepClone();
                     break;
                 case "seasonArena/RankFight":
@@ -383,7 +383,7 @@ namespace GameServerStandIns
                     Add(home["UserRank"], "RankPoints", 20);
                     Add(rival, "RankPoints", -20);
                     Cooldown(player, "season", 600);
-                    answer = Rival(player, "seasonArena/RankFight", rival["Uid"], rival["NickName"], rival["Level"]);
+                    answer = Rival(player, "seasonArena/RankFight", rival["Uid"], rival["NickName"], rival["Level"], rival["DEFCardIds"].ToString());
                     Overtake((JsonObject)home["UserRank"], rival);
                     break;
                 case "arenaking/Fight":
@@ -466,18 +466,16 @@ namespace GameServerStandIns
             rival["Rank"] = rank;
         }
 
-        /// <summary>A fight's battle record: the player against the named opponent (the file's own opponent where none is named).</summary>
-        JsonObject Rival(Player player, string file, JsonNode uid, JsonNode name, JsonNode level)
+        /// <summary>
+        /// A fight's battle record: the player's deck in use against the named opponent (the file's own opponent where none is named),
+        /// with the opponent's cards ("CardId&amp;Level" joined by "_"), else the file's.
+        /// </summary>
+        JsonObject Rival(Player player, string file, JsonNode uid, JsonNode name, JsonNode level, string cards = null)
         {
             JsonObject answer = FightRecord(Load(file), player.Uid, player.NickName, Info(player)["Level"].ToString());
-            JsonObject defender = (JsonObject)answer["data"]["DefendPlayer"];
-            defender["Uid"] = uid.ToString();
-            if (name != null)
-            {
-                defender["NickName"] = name.ToString();
-                defender["Level"] = level.ToString();
-            }
-            return answer;
+            JsonNode defender = answer["data"]["DefendPlayer"];
+            cards ??= string.Join("_", ((JsonArray)defender["Cards"]).Select(c => c["CardId"] + "&" + c["Level"]));
+            return FightDefender(answer, uid.ToString(), (name ?? defender["NickName"]).ToString(), (level ?? defender["Level"]).ToString(), cards);
         }
 
         /// <summary>
