@@ -28,15 +28,13 @@ public class ExplorersController {
         get {
             return m_tempJsondata["Energy"].ToString();
         }
-        // This setter is empty, so SetEnergy's assignment to Energy has no effect.
-        protected set { }
+        protected set { m_tempJsondata["Energy"] = value; }
     }
     public int EnergyTimes {
         get {
             return int.Parse(m_tempJsondata["EnergyTimes"].ToString());
         }
-        // This setter is empty too, so EnergyTimes always comes from the last decoded JSON.
-        protected set { }
+        protected set { m_tempJsondata["EnergyTimes"] = value.ToString(); }
     }
     /// <summary>
     /// 多久后开启战斗

@@ -299,7 +299,7 @@ namespace GameServerStandIns
         /// <summary>
         /// SecretLand.php?do=Fight: a mission's fight costs 10 energy of the player's own
         /// SecretLand/Default and is won (the battle record of mapstage/EditUserMapStages against the
-        /// mission's gate): its points go to the player, two items are the award.
+        /// mission's gate): its points go to the player, two items are the award; the missions cleared reach it.
         /// </summary>
         string ExplorersFight(Player player, Dictionary<string, string> form)
         {
@@ -312,7 +312,7 @@ namespace GameServerStandIns
                 return Fail("Not enough energy.");
             Add(land, "ValidPoint", Number(gate["Point"]));
             Add(land, "RankPoint", Number(gate["Point"]));
-            Add(land, "ThroughNum", 1);
+            land["ThroughNum"] = System.Math.Max(Number(land["ThroughNum"]), int.Parse(mission)).ToString();
             JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"]);
             answer["data"]["BattleId"] = "explorers-" + mission;
             answer["data"]["DefendPlayer"]["NickName"] = (string)gate["Name"];

@@ -37,22 +37,36 @@ namespace GameServerStandIns
         }
 
         /// <summary>
-        /// SecretLand.php?do=Exchange: the goods of the player's own SecretLand/GetExchange cost its
-        /// points; a good with no exchanges left, or too few points, is refused.
+        /// SecretLand.php: the goods of the player's own SecretLand/GetExchange cost the points that the
+        /// missions' fights add (ValidPoint of the player's own SecretLand/Default), which GetExchange
+        /// answers as its point; a good with no exchanges left, or too few points, is refused; a prop
+        /// good goes to the player's props. BuyEnergy fills the energy to 200 for the day's price in gems,
+        /// while purchases are left.
         /// </summary>
-        string ExplorersExchange(Player player, Dictionary<string, string> form)
+        string ExplorersExchange(Player player, string op, Dictionary<string, string> form)
         {
+            JsonObject land = (JsonObject)Own(player, "SecretLand/Default")["data"];
+            if (op == "BuyEnergy")
+            {
+                if (Number(land["EnergyTimes"]) <= 0)
+                    return Fail("No energy purchases are left today.");
+                if (!Spend(Info(player), "Cash", Number(land["Price"])))
+                    return Fail("Not enough gems.");
+                land["Energy"] = "200";
+                Add(land, "EnergyTimes", -1);
+                return Ok(new JsonObject { ["Energy"] = "200", ["EnergyTimes"] = land["EnergyTimes"].ToString(), ["Price"] = land["Price"].ToString() });
+            }
             JsonObject shop = Own(player, "SecretLand/GetExchange");
+            shop["point"] = land["ValidPoint"].ToString();
+            if (op == "GetExchange")
+                return shop.ToJsonString();
             form.TryGetValue("GoodsId", out string id);
-            JsonObject goods = null;
-            foreach (JsonNode node in (JsonArray)shop["data"])
-                if (node["goodsId"].ToString() == id)
-                    goods = (JsonObject)node;
-            int point = int.Parse(shop["point"].ToString());
-            if (goods == null || goods["times"].ToString() == "0" || point < int.Parse(goods["point"].ToString()))
+            JsonNode goods = ((JsonArray)shop["data"]).FirstOrDefault(g => g["goodsId"].ToString() == id);
+            if (goods == null || goods["times"].ToString() == "0" || !Spend(land, "ValidPoint", Number(goods["point"])))
                 return Fail("This exchange is not possible");
-            shop["point"] = (point - int.Parse(goods["point"].ToString())).ToString();
-            goods["times"] = (int.Parse(goods["times"].ToString()) - 1).ToString();
+            Add(goods, "times", -1);
+            if (goods["AwardType"].ToString() == "10")
+                AddProp(player, goods["AwardValue"].ToString(), Number(goods["AwardNum"]));
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
         }
 

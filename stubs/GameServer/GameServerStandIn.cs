@@ -259,8 +259,8 @@ namespace GameServerStandIns
                     return live;
                 if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat" || op == "Fight" || op == "SaveSelectedUserHoly" || op == "BuyHoly" || op == "buy"))
                     return Palace(player, op, form);
-                if (folder == "SecretLand" && op == "Exchange" && player != null)
-                    return ExplorersExchange(player, form);
+                if (folder == "SecretLand" && (op == "Exchange" || op == "GetExchange" || op == "BuyEnergy") && player != null)
+                    return ExplorersExchange(player, op, form);
                 if (folder == "seasonmapstagedlc" && (op == "ReceivePointAward" || op == "EditUserMapStages") && player != null)
                     return op == "EditUserMapStages" ? DlcStageFight(player, form) : DlcReceivePointAward(player, form);
                 if (folder == "SecretLand" && op == "Fight" && player != null)

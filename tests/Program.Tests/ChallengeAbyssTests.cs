@@ -155,6 +155,12 @@ namespace Program.Tests
                 Assert.Equal("BonusShowBox", Session.TopMessageBox(output));
                 Assert.Equal("60", Session.Label(output, "RuinExplorers/m_labelPoint"));
                 Assert.Equal("110/200", Session.Label(output, "RuinExplorers/m_labelEmergy"));
+
+                // Mission 2 is open now and chosen; the player picks mission 1 again, and the exchange spends the points fights add.
+                output = session.Send("click BonusShowBox", "wait 2", "click RuinExplorers/m_scriptContent/m_btns0", "wait 1", "click RuinExplorers/btn_exchange", "wait 1", "show");
+                Assert.Equal("1", session.Form("SetMission")["MissionId"]);
+                Assert.Contains("RuinExplorers/m_scriptContent/m_btns0/m_objCurrentSelect", output);
+                Assert.Equal("60", Session.Label(output, "ExplorersPointExchange/m_diamonds"));
                 session.Close();
             }
         }

@@ -47,12 +47,13 @@ namespace Program.Tests
             {
                 session.Open();
                 string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
-                    new[] { "click MainInterface/btn_secret_land", "wait 2", "click RuinExplorers/btn_buy_energy", "wait 1", "show" }));
+                    new[] { "click MainInterface/btn_secret_land", "wait 2", "click RuinExplorers/btn_buy_energy", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1",
+                        "click RuinExplorers/btn_buy_energy", "wait 1", "show" }));
                 Assert.Equal("RuinExplorers", Session.TopWindow(output));
-                Assert.Equal("120/200", Session.Label(output, "RuinExplorers/m_labelEmergy"));
+                Assert.Equal("200/200", Session.Label(output, "RuinExplorers/m_labelEmergy"));
                 Assert.Equal("1", session.Form("SetMission")["MissionId"]);
                 Assert.Equal("No energy purchases are left today.", Session.Label(output, "AlphaBoxPrefab/info"));
-                Assert.DoesNotContain("BuyEnergy", session.Ops);
+                Assert.Single(session.Ops, op => op == "BuyEnergy");
 
                 output = session.Send("click AlphaBoxPrefab", "click RuinExplorers/btn_exchange", "wait 1", "click ExplorersPointExchange/m_shopList/m_shopitemPrefab(Clone)/btn_buy", "wait 1", "show");
                 Assert.Equal("1", session.Form("Exchange")["GoodsId"]);
