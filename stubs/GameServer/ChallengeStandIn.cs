@@ -40,7 +40,7 @@ namespace GameServerStandIns
         /// SecretLand.php: the goods of the player's own SecretLand/GetExchange cost the points that the
         /// missions' fights add (ValidPoint of the player's own SecretLand/Default), which GetExchange
         /// answers as its point; a good with no exchanges left, or too few points, is refused; a prop
-        /// good goes to the player's props. BuyEnergy fills the energy to 200 for the day's price in gems,
+        /// good goes to the player. BuyEnergy fills the energy to 200 for the day's price in gems,
         /// while purchases are left.
         /// </summary>
         string ExplorersExchange(Player player, string op, Dictionary<string, string> form)
@@ -65,19 +65,28 @@ namespace GameServerStandIns
             if (goods == null || goods["times"].ToString() == "0" || !Spend(land, "ValidPoint", Number(goods["point"])))
                 return Fail("This exchange is not possible");
             Add(goods, "times", -1);
-            if (goods["AwardType"].ToString() == "10")
-                AddProp(player, goods["AwardValue"].ToString(), Number(goods["AwardNum"]));
+            PassGive(player, goods);
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
         }
 
         /// <summary>
-        /// seasonmapstagedlc.php?do=ReceivePointAward: a points award of the player's own
-        /// seasonmapstagedlc/PointAward is taken once, when the player's points reach it; its coins
-        /// go to the player.
+        /// seasonmapstagedlc.php?do=PointAward: the player's own seasonmapstagedlc/PointAward, its UserPoints
+        /// the points that the stage fights add (the point of the player's own GetUserMapStages).
+        /// </summary>
+        JsonObject DlcPointAward(Player player)
+        {
+            JsonObject award = Own(player, "seasonmapstagedlc/PointAward");
+            award["data"]["UserPoints"] = Own(player, "seasonmapstagedlc/GetUserMapStages")["point"].ToString();
+            return award;
+        }
+
+        /// <summary>
+        /// seasonmapstagedlc.php?do=ReceivePointAward: a points award of DlcPointAward is taken once,
+        /// when the player's points reach it; its award goes to the player.
         /// </summary>
         string DlcReceivePointAward(Player player, Dictionary<string, string> form)
         {
-            JsonObject data = (JsonObject)Own(player, "seasonmapstagedlc/PointAward")["data"];
+            JsonObject data = (JsonObject)DlcPointAward(player)["data"];
             form.TryGetValue("ReceivePoint", out string point);
             if (data["Receive"] is not JsonArray)
                 data["Receive"] = new JsonArray();
@@ -88,9 +97,68 @@ namespace GameServerStandIns
             received.Add(point);
             JsonArray award = (JsonArray)data["PointAward"][point].DeepClone();
             foreach (JsonNode item in award)
-                if (item["AwardType"].ToString() == "1")
-                    AddCoins(player, int.Parse(item["AwardValue"].ToString()));
+                PassGive(player, item);
             return new JsonObject { ["status"] = 1, ["data"] = award }.ToJsonString();
+        }
+
+        /// <summary>
+        /// seasonmapstagedlc.php: GetAchieveAward counts the player's stars of GetUserMapStages (stages with 1, 2,
+        /// 3 stars, all stars) and points into userMapAchieve and each achievement's status (1 not reached, 2 to
+        /// take, 3 taken); ReceiveAchieveAward gives a reached achievement's award once; ReceiveRankAward gives
+        /// the rank tier's award once the chapter's ranking allows it (ReceiveStatus 1); GetMapAwardInfos
+        /// (also seasonmapstage.php) lists the coins a stage's level pays (BonusWin, FirstBonusWin).
+        /// </summary>
+        string DlcAwards(Player player, string folder, string op, Dictionary<string, string> form)
+        {
+            if (op == "GetMapAwardInfos")
+            {
+                form.TryGetValue("MapStageDetailId", out string id);
+                form.TryGetValue("Level", out string level);
+                JsonNode stage = ((JsonArray)Load(folder + "/GetMapStageALL")["data"]).SelectMany(m => (JsonArray)m["MapStageDetails"]).FirstOrDefault(d => d["MapStageDetailId"].ToString() == id);
+                JsonNode levelData = stage == null ? null : ((JsonArray)stage["Levels"]).FirstOrDefault(l => l["Level"].ToString() == level);
+                if (levelData == null)
+                    return Fail("No such stage");
+                var coins = Bonuses(levelData["BonusWin"] + "," + levelData["FirstBonusWin"]).Where(b => b.StartsWith("Coins_"));
+                return Ok(new JsonObject { ["Award"] = new JsonArray(coins.Select(b => (JsonNode)new JsonObject { ["AwardType"] = "1", ["AwardValue"] = b.Substring(6) }).ToArray()) });
+            }
+            if (op == "ReceiveRankAward")
+            {
+                JsonObject rank = (JsonObject)Own(player, "seasonmapstagedlc/RankAward")["data"];
+                JsonNode tier = ((JsonArray)rank["RankAward"]).FirstOrDefault(t => Number(t["start"]) <= Number(rank["UserRank"]) && Number(rank["UserRank"]) <= Number(t["end"]));
+                if (rank["ReceiveStatus"].ToString() != "1" || tier == null)
+                    return Fail("There is no rank award to take.");
+                rank["ReceiveStatus"] = "2";
+                foreach (JsonNode item in (JsonArray)tier["RankAward"])
+                    PassGive(player, item);
+                return Ok(tier["RankAward"].DeepClone());
+            }
+            JsonObject achieve = (JsonObject)Own(player, "seasonmapstagedlc/GetAchieveAward")["data"];
+            JsonObject mine = Own(player, "seasonmapstagedlc/GetUserMapStages");
+            int[] stars = ((JsonObject)mine["data"]).Select(s => Number(s.Value["FinishedStage"])).ToArray();
+            JsonNode counts = achieve["userMapAchieve"];
+            for (int n = 1; n <= 3; n++)
+                counts["Star" + n] = stars.Count(s => s >= n).ToString();
+            counts["AllStar"] = stars.Sum().ToString();
+            counts["PointsByOneMap"] = mine["point"].ToString();
+            JsonArray list = (JsonArray)achieve["AchieveAward"], status = (JsonArray)achieve["UserAchieveStatus"];
+            for (int i = 0; i < list.Count; i++)
+            {
+                string type = list[i]["Type"].ToString();
+                string count = type == "1" ? "Star" + list[i]["Cond1"] : type == "2" ? "AllStar" : "PointsByOneMap";
+                int target = Number(list[i][type == "1" ? "Cond2" : "Cond1"]);
+                if (status[i].ToString() != "3")
+                    status[i] = Number(counts[count]) >= target ? "2" : "1";
+            }
+            if (op == "GetAchieveAward")
+                return Own(player, "seasonmapstagedlc/GetAchieveAward").ToJsonString();
+            form.TryGetValue("AchieveId", out string achieveId);
+            int index = list.ToList().FindIndex(a => a["Id"].ToString() == achieveId);
+            if (index < 0 || status[index].ToString() != "2")
+                return Fail("This achievement's award can't be taken.");
+            status[index] = "3";
+            foreach (JsonNode item in (JsonArray)list[index]["AchieveAward"])
+                PassGive(player, item);
+            return Ok(list[index]["AchieveAward"].DeepClone());
         }
 
         /// <summary>

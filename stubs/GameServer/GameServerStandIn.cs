@@ -261,8 +261,10 @@ namespace GameServerStandIns
                     return Palace(player, op, form);
                 if (folder == "SecretLand" && (op == "Exchange" || op == "GetExchange" || op == "BuyEnergy") && player != null)
                     return ExplorersExchange(player, op, form);
-                if (folder == "seasonmapstagedlc" && (op == "ReceivePointAward" || op == "EditUserMapStages") && player != null)
-                    return op == "EditUserMapStages" ? DlcStageFight(player, form) : DlcReceivePointAward(player, form);
+                if (folder == "seasonmapstagedlc" && (op == "ReceivePointAward" || op == "EditUserMapStages" || op == "PointAward") && player != null)
+                    return op == "EditUserMapStages" ? DlcStageFight(player, form) : op == "PointAward" ? DlcPointAward(player).ToJsonString() : DlcReceivePointAward(player, form);
+                if ((folder == "seasonmapstagedlc" && (op == "GetAchieveAward" || op == "ReceiveAchieveAward" || op == "ReceiveRankAward") || folder.StartsWith("seasonmapstage") && op == "GetMapAwardInfos") && player != null)
+                    return DlcAwards(player, folder, op, form);
                 if (folder == "SecretLand" && op == "Fight" && player != null)
                     return ExplorersFight(player, form);
                 if (folder == "evilWave" && op == "BuyTicket" && player != null)

@@ -220,6 +220,15 @@ namespace Program.Tests
                 Assert.Equal("5150", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 output = session.Send("click SeasonMapUI/btn_cardgroup", "wait 2", "show");
                 Assert.Equal("CardGroup", Session.TopWindow(output));
+
+                // The points the win added are the points awards' count; the cleared stage reaches an achievement, taken once.
+                output = session.Send("click CardGroup/btn_back", "wait 1", "click SeasonMapUI/btn_close", "wait 1", "click DreamWarDLC/m_ChapterGroup/m_Btn_IntegralAward", "wait 1", "show");
+                Assert.Contains("PointsAwardDLC/m_gridList/m_prefabList(Clone)/m_Range: label \"160/300\"", output);
+                output = session.Send("click PointsAwardDLC/btn_close", "click DreamWarDLC/m_ChapterGroup/m_Btn_AchievementAward", "wait 1",
+                    "click AchievementAwardDLC/m_gridList/m_prefabList(Clone)/m_obj_receive", "wait 2", "show");
+                Assert.Equal("1", session.Form("ReceiveAchieveAward")["AchieveId"]);
+                Assert.Equal("x1000", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labCount"));
+                Assert.Equal("6150", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 session.Close();
             }
         }
