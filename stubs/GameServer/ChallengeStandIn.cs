@@ -9,7 +9,10 @@ namespace GameServerStandIns
     {
         /// <summary>
         /// palace.php: Risk spends a ticket and opens the first floor of data/palace/Risk.json in the
-        /// player's own palace/Default; Reset ends the run; NoCombat pays a room's coins and holy power.
+        /// player's own palace/Default; Reset ends the run; NoCombat takes the named room of the floor
+        /// for its action points and pays its coins and holy power; Skip passes a room that is not a
+        /// boss's, with no award; BuyItem buys tickets (9001), life (9002) or action points (9003) for
+        /// their price in gems, up to the most held.
         /// </summary>
         string Palace(Player player, string op, Dictionary<string, string> form)
         {
@@ -27,10 +30,30 @@ namespace GameServerStandIns
                     home.Remove("CurrentLayer");
                     return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
                 case "NoCombat":
+                case "Skip":
+                    form.TryGetValue(op == "Skip" ? "senceId" : "SenceId", out string id);
+                    JsonArray rooms = (JsonArray)home["CurrentLayer"]?["currentSence"];
+                    int index = rooms == null ? -1 : rooms.ToList().FindIndex(r => r?["Id"]?.ToString() == id);
+                    if (index < 0 || op == "Skip" && rooms[index]["IsBoss"]?.ToString() == "1")
+                        return Fail("This room can't be entered");
+                    if (op == "NoCombat" && !Spend(home["InitPower"]["ActionPower"], "Now", Number(rooms[index]["ActionPower"])))
+                        return Fail("Not enough action points");
+                    rooms[index] = new JsonObject();
+                    if (op == "Skip")
+                        return Ok(new JsonObject());
                     JsonObject answer = Load("palace/NoCombat");
                     AddCoins(player, int.Parse(answer["data"]["Awards"]["Coins"].ToString()));
                     Add(home["InitPower"]["HolySpirit"], "Now", Number(answer["data"]["Awards"]["HolyPower"]));
                     return answer.ToJsonString();
+                case "BuyItem":
+                    form.TryGetValue("buyType", out string type);
+                    JsonNode item = home["InitPower"][type == "9001" ? "Ticket" : type == "9002" ? "LifePiont" : type == "9003" ? "ActionPower" : ""];
+                    if (item == null || Number(item["Now"]) >= Number(item["Max"]))
+                        return Fail("You already hold as many as you can");
+                    if (!Spend(Info(player), "Cash", Number(item["Price"])))
+                        return Fail("Not enough gems");
+                    item["Now"] = System.Math.Min(Number(item["Now"]) + Number(item["BuyNum"]), Number(item["Max"])).ToString();
+                    return Ok(new JsonObject());
                 default:
                     return PalaceRoomOrShop(player, home, op, form);
             }
@@ -186,7 +209,7 @@ namespace GameServerStandIns
         /// <summary>
         /// palace.php: Fight wins a fight room of the floor (the shared battle record, its action points
         /// spent, 300 coins and 20 holy power, the room gone from the floor); SaveSelectedUserHoly keeps the
-        /// chosen holy items; BuyHoly buys a relic temple's holy item for holy power; buy pays a palace shop
+        /// chosen holy items; BuyHoly buys a relic temple's holy items (Charge a forge's) for holy power; buy pays a palace shop
         /// good with coins or holy power.
         /// </summary>
         string PalaceRoomOrShop(Player player, JsonObject home, string op, Dictionary<string, string> form)
@@ -214,11 +237,16 @@ namespace GameServerStandIns
                     home["Holy"] = new JsonArray((chosen ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries).Select(h => (JsonNode)h).ToArray());
                     return Ok(new JsonObject());
                 case "BuyHoly":
-                    form.TryGetValue("PropId", out string holy);
-                    JsonNode offer = Load("palace/NoCombat")["data"]["HolyStore"]["Holy"][holy ?? ""];
-                    if (offer == null || !Spend(power["HolySpirit"], "Now", Number(offer["Price"])))
+                case "Charge":
+                    bool buy = op == "BuyHoly";
+                    form.TryGetValue(buy ? "PropId" : "HolyId", out string holy);
+                    string[] holies = (holy ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries);
+                    JsonNode offers = Load("palace/NoCombat")["data"][buy ? "HolyStore" : "HolyCharge"]?["Holy"];
+                    if (holies.Length == 0 || holies.Any(h => offers?[h] == null)
+                        || !Spend(power["HolySpirit"], "Now", holies.Sum(h => Number(offers[h][buy ? "Price" : "ChargePrice"]))))
                         return Fail("Not enough holy power");
-                    Own(player, "palace/GetHoly")["data"][holy] = new JsonObject { ["status"] = "1" };
+                    foreach (string h in holies)
+                        Own(player, "palace/GetHoly")["data"][h] = new JsonObject { ["status"] = "1" };
                     return Ok(new JsonObject());
                 case "buy":
                     form.TryGetValue("AwardValue", out string value);

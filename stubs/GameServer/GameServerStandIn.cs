@@ -257,7 +257,7 @@ namespace GameServerStandIns
                     return EditNickName(player, form);
                 if (LiveBattle(folder, op, form) is string live)
                     return live;
-                if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat" || op == "Fight" || op == "SaveSelectedUserHoly" || op == "BuyHoly" || op == "buy"))
+                if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat" || op == "Fight" || op == "SaveSelectedUserHoly" || op == "BuyHoly" || op == "buy" || op == "BuyItem" || op == "Skip" || op == "Charge"))
                     return Palace(player, op, form);
                 if (folder == "SecretLand" && (op == "Exchange" || op == "GetExchange" || op == "BuyEnergy") && player != null)
                     return ExplorersExchange(player, op, form);

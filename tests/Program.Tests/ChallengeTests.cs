@@ -33,8 +33,18 @@ namespace Program.Tests
                 Assert.Equal("PalaceLevelAward", Session.TopMessageBox(output));
                 Assert.Contains("PalaceLevelAward/mGird/mItemPre(Clone)/m_labCount: label \"x200\"", output);
                 Assert.Equal("5200", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.Equal("17/20", Session.Label(output, "UIEndlessPalace/mLab_ActionPower"));
 
-                output = session.Send("click PalaceLevelAward/btn_ok", "click UIEndlessPalace/btn_rank", "wait 1", "show");
+                // A room skipped leaves the floor; the palace opened again keeps the tickets, gems and action points.
+                output = session.Send("click PalaceLevelAward/btn_ok", "click UIEndlessPalace/mLevelParents2/Level2/mSkipBtn", "wait 2", "click UIEndlessPalace/btn_close", "wait 1",
+                    "click MainInterface/btn_infinite_palace", "wait 2", "show");
+                Assert.Equal("103", session.Form("Skip")["senceId"]);
+                Assert.DoesNotContain("UIEndlessPalace/mLevelParents2/Level2", output);
+                Assert.Equal("3/3", Session.Label(output, "UIEndlessPalace/mLab_Ticket"));
+                Assert.Equal("17/20", Session.Label(output, "UIEndlessPalace/mLab_ActionPower"));
+                Assert.Equal("80", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+
+                output = session.Send("click UIEndlessPalace/btn_rank", "wait 1", "show");
                 Assert.Equal("Mira", Session.Label(output, "PalaceRank/mList/m_objGrids/000/m_labelName"));
                 session.Close();
             }
