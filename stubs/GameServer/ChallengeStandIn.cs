@@ -199,6 +199,30 @@ namespace GameServerStandIns
             return new JsonObject { ["status"] = 1, ["data"] = ticket.DeepClone() }.ToJsonString();
         }
 
+        /// <summary>
+        /// evilWave.php: GetStore lists the goods of the player's own evilWave/GetStore with the map's points
+        /// (Integral of the player's own GetMapInfo); BuyGoods sells one for its points (buyTimes 0: no limit),
+        /// its award to the player; a good with no buys left, or too few points, is refused.
+        /// </summary>
+        string EvilWaveStore(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonObject store = Own(player, "evilWave/GetStore");
+            JsonObject map = (JsonObject)Own(player, "evilWave/GetMapInfo")["data"];
+            if (op == "GetStore")
+            {
+                store["Integral"] = map["Integral"].ToString();
+                return store.ToJsonString();
+            }
+            JsonNode goods = ((JsonArray)store["data"]).FirstOrDefault(g => g["goodsId"].ToString() == form.GetValueOrDefault("GoodsId"));
+            if (goods == null || Number(goods["buyTimes"]) > 0 && Number(goods["HaveBuyTimes"]) >= Number(goods["buyTimes"]))
+                return Fail("No buys of this good are left.");
+            if (!Spend(map, "Integral", Number(goods["point"])))
+                return Fail("Not enough points.");
+            Add(goods, "HaveBuyTimes", 1);
+            PassGive(player, goods);
+            return Ok(new JsonObject());
+        }
+
         /// <summary>evilWave.php?do=SetNoviceGuide: the player's own evilWave/EnterGame keeps the guide's state (1: seen).</summary>
         string EvilWaveSetNoviceGuide(Player player, Dictionary<string, string> form)
         {

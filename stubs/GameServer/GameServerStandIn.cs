@@ -271,6 +271,8 @@ namespace GameServerStandIns
                     return EvilWaveBuyTicket(player);
                 if (folder == "evilWave" && op == "SetNoviceGuide" && player != null)
                     return EvilWaveSetNoviceGuide(player, form);
+                if (folder == "evilWave" && (op == "GetStore" || op == "BuyGoods") && player != null)
+                    return EvilWaveStore(player, op, form);
                 if (folder == "evilWave" && player != null && EvilWaveClearance(player, op, form) is string clearance)
                     return clearance;
                 if (folder == "evilWave" && op == "BlockActions" && player != null)

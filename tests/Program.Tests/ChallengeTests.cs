@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Program.Tests
@@ -114,6 +115,31 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "click EvilWave/btn_add", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2", "show");
                 Assert.Contains("BuyTicket", session.Ops);
                 Assert.Equal("1/", Session.Label(output, "EvilWave/m_labCurrentNum"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void EvilWaveStoreSellsGoodsForTheMapsPoints()
+        {
+            using (Session session = BattleTests.Start(data =>
+            {
+                string map = Path.Combine(data, "evilWave", "GetMapInfo.json");
+                File.WriteAllText(map, File.ReadAllText(map).Replace("\"Integral\": \"0\"", "\"Integral\": \"70\""));
+            }))
+            {
+                string output = session.Send("click MainInterface/btn_evil_wave", "wait 2", "click EvilWave/btn_store", "wait 1",
+                    "click EvilWaveStore/m_shopList/m_shopitemPrefab(Clone)#1/buy", "wait 2", "show");
+                Assert.Equal("2", session.Form("BuyGoods")["GoodsId"]);
+                Assert.Equal("30", Session.Label(output, "EvilWaveStore/m_labIntegral"));
+                Assert.Contains("EvilWaveStore/m_shopList/m_shopitemPrefab(Clone)/m_lblAwardCount: label \"x2\"", output);
+
+                // Gold for the last 30 points; the good of 200 points can't be bought with none left.
+                output = session.Send("click EvilWaveStore/m_shopList/m_shopitemPrefab(Clone)/buy", "wait 2", "click EvilWaveStore/m_shopList/m_shopitemPrefab(Clone)#2/buy", "wait 1", "show");
+                Assert.Equal("0", Session.Label(output, "EvilWaveStore/m_labIntegral"));
+                Assert.Contains("EvilWaveStore/m_shopList/m_shopitemPrefab(Clone)/const_xn: label \"1 left\"", output);
+                Assert.Equal("5500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.Equal(2, session.Ops.Count(op => op == "BuyGoods"));
                 session.Close();
             }
         }
