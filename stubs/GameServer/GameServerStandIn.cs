@@ -269,18 +269,22 @@ namespace GameServerStandIns
                     return EditNickName(player, form);
                 if (LiveBattle(folder, op, form, player) is string live)
                     return live;
-                if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat" || op == "Fight" || op == "SaveSelectedUserHoly" || op == "BuyHoly" || op == "buy"))
+                if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat" || op == "Fight" || op == "SaveSelectedUserHoly" || op == "BuyHoly" || op == "buy" || op == "BuyItem" || op == "Skip" || op == "Charge"))
                     return Palace(player, op, form);
-                if (folder == "SecretLand" && op == "Exchange" && player != null)
-                    return ExplorersExchange(player, form);
-                if (folder == "seasonmapstagedlc" && (op == "ReceivePointAward" || op == "EditUserMapStages") && player != null)
-                    return op == "EditUserMapStages" ? DlcStageFight(player, form) : DlcReceivePointAward(player, form);
+                if (folder == "SecretLand" && (op == "Exchange" || op == "GetExchange" || op == "BuyEnergy") && player != null)
+                    return ExplorersExchange(player, op, form);
+                if (folder == "seasonmapstagedlc" && (op == "ReceivePointAward" || op == "EditUserMapStages" || op == "PointAward") && player != null)
+                    return op == "EditUserMapStages" ? DlcStageFight(player, form) : op == "PointAward" ? DlcPointAward(player).ToJsonString() : DlcReceivePointAward(player, form);
+                if ((folder == "seasonmapstagedlc" && (op == "GetAchieveAward" || op == "ReceiveAchieveAward" || op == "ReceiveRankAward") || folder.StartsWith("seasonmapstage") && op == "GetMapAwardInfos") && player != null)
+                    return DlcAwards(player, folder, op, form);
                 if (folder == "SecretLand" && op == "Fight" && player != null)
                     return ExplorersFight(player, form);
                 if (folder == "evilWave" && op == "BuyTicket" && player != null)
                     return EvilWaveBuyTicket(player);
                 if (folder == "evilWave" && op == "SetNoviceGuide" && player != null)
                     return EvilWaveSetNoviceGuide(player, form);
+                if (folder == "evilWave" && (op == "GetStore" || op == "BuyGoods") && player != null)
+                    return EvilWaveStore(player, op, form);
                 if (folder == "evilWave" && player != null && EvilWaveClearance(player, op, form) is string clearance)
                     return clearance;
                 if (folder == "evilWave" && op == "BlockActions" && player != null)

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Program.Tests
@@ -33,8 +34,18 @@ namespace Program.Tests
                 Assert.Equal("PalaceLevelAward", Session.TopMessageBox(output));
                 Assert.Contains("PalaceLevelAward/mGird/mItemPre(Clone)/m_labCount: label \"x200\"", output);
                 Assert.Equal("5200", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.Equal("17/20", Session.Label(output, "UIEndlessPalace/mLab_ActionPower"));
 
-                output = session.Send("click PalaceLevelAward/btn_ok", "click UIEndlessPalace/btn_rank", "wait 1", "show");
+                // A room skipped leaves the floor; the palace opened again keeps the tickets, gems and action points.
+                output = session.Send("click PalaceLevelAward/btn_ok", "click UIEndlessPalace/mLevelParents2/Level2/mSkipBtn", "wait 2", "click UIEndlessPalace/btn_close", "wait 1",
+                    "click MainInterface/btn_infinite_palace", "wait 2", "show");
+                Assert.Equal("103", session.Form("Skip")["senceId"]);
+                Assert.DoesNotContain("UIEndlessPalace/mLevelParents2/Level2", output);
+                Assert.Equal("3/3", Session.Label(output, "UIEndlessPalace/mLab_Ticket"));
+                Assert.Equal("17/20", Session.Label(output, "UIEndlessPalace/mLab_ActionPower"));
+                Assert.Equal("80", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+
+                output = session.Send("click UIEndlessPalace/btn_rank", "wait 1", "show");
                 Assert.Equal("Mira", Session.Label(output, "PalaceRank/mList/m_objGrids/000/m_labelName"));
                 session.Close();
             }
@@ -47,12 +58,13 @@ namespace Program.Tests
             {
                 session.Open();
                 string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
-                    new[] { "click MainInterface/btn_secret_land", "wait 2", "click RuinExplorers/btn_buy_energy", "wait 1", "show" }));
+                    new[] { "click MainInterface/btn_secret_land", "wait 2", "click RuinExplorers/btn_buy_energy", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1",
+                        "click RuinExplorers/btn_buy_energy", "wait 1", "show" }));
                 Assert.Equal("RuinExplorers", Session.TopWindow(output));
-                Assert.Equal("120/200", Session.Label(output, "RuinExplorers/m_labelEmergy"));
+                Assert.Equal("200/200", Session.Label(output, "RuinExplorers/m_labelEmergy"));
                 Assert.Equal("1", session.Form("SetMission")["MissionId"]);
                 Assert.Equal("No energy purchases are left today.", Session.Label(output, "AlphaBoxPrefab/info"));
-                Assert.DoesNotContain("BuyEnergy", session.Ops);
+                Assert.Single(session.Ops, op => op == "BuyEnergy");
 
                 output = session.Send("click AlphaBoxPrefab", "click RuinExplorers/btn_exchange", "wait 1", "click ExplorersPointExchange/m_shopList/m_shopitemPrefab(Clone)/btn_buy", "wait 1", "show");
                 Assert.Equal("1", session.Form("Exchange")["GoodsId"]);
@@ -103,6 +115,31 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "click EvilWave/btn_add", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2", "show");
                 Assert.Contains("BuyTicket", session.Ops);
                 Assert.Equal("1/", Session.Label(output, "EvilWave/m_labCurrentNum"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void EvilWaveStoreSellsGoodsForTheMapsPoints()
+        {
+            using (Session session = BattleTests.Start(data =>
+            {
+                string map = Path.Combine(data, "evilWave", "GetMapInfo.json");
+                File.WriteAllText(map, File.ReadAllText(map).Replace("\"Integral\": \"0\"", "\"Integral\": \"70\""));
+            }))
+            {
+                string output = session.Send("click MainInterface/btn_evil_wave", "wait 2", "click EvilWave/btn_store", "wait 1",
+                    "click EvilWaveStore/m_shopList/m_shopitemPrefab(Clone)#1/buy", "wait 2", "show");
+                Assert.Equal("2", session.Form("BuyGoods")["GoodsId"]);
+                Assert.Equal("30", Session.Label(output, "EvilWaveStore/m_labIntegral"));
+                Assert.Contains("EvilWaveStore/m_shopList/m_shopitemPrefab(Clone)/m_lblAwardCount: label \"x2\"", output);
+
+                // Gold for the last 30 points; the good of 200 points can't be bought with none left.
+                output = session.Send("click EvilWaveStore/m_shopList/m_shopitemPrefab(Clone)/buy", "wait 2", "click EvilWaveStore/m_shopList/m_shopitemPrefab(Clone)#2/buy", "wait 1", "show");
+                Assert.Equal("0", Session.Label(output, "EvilWaveStore/m_labIntegral"));
+                Assert.Contains("EvilWaveStore/m_shopList/m_shopitemPrefab(Clone)/const_xn: label \"1 left\"", output);
+                Assert.Equal("5500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.Equal(2, session.Ops.Count(op => op == "BuyGoods"));
                 session.Close();
             }
         }
@@ -219,6 +256,15 @@ namespace Program.Tests
                 Assert.Equal("5150", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 output = session.Send("click SeasonMapUI/btn_cardgroup", "wait 2", "show");
                 Assert.Equal("CardGroup", Session.TopWindow(output));
+
+                // The points the win added are the points awards' count; the cleared stage reaches an achievement, taken once.
+                output = session.Send("click CardGroup/btn_back", "wait 1", "click SeasonMapUI/btn_close", "wait 1", "click DreamWarDLC/m_ChapterGroup/m_Btn_IntegralAward", "wait 1", "show");
+                Assert.Contains("PointsAwardDLC/m_gridList/m_prefabList(Clone)/m_Range: label \"160/300\"", output);
+                output = session.Send("click PointsAwardDLC/btn_close", "click DreamWarDLC/m_ChapterGroup/m_Btn_AchievementAward", "wait 1",
+                    "click AchievementAwardDLC/m_gridList/m_prefabList(Clone)/m_obj_receive", "wait 2", "show");
+                Assert.Equal("1", session.Form("ReceiveAchieveAward")["AchieveId"]);
+                Assert.Equal("x1000", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labCount"));
+                Assert.Equal("6150", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 session.Close();
             }
         }
