@@ -44,8 +44,13 @@ namespace Program.Tests
                 output = session.Send("click DailytaskAward/btn_confirm", "click " + Task + "/mReset", "wait 1", "click TwoOPTCloseableBoxPrefab/m_btnLeft", "wait 1", "show");
                 Assert.Equal("Not enough diamonds.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.DoesNotContain("Refresh", session.Ops);
+                // The dungeon task's refresh (10 of the 100 gems) swaps it for a new task.
+                output = session.Send("click AlphaBoxPrefab", "click " + Task + "#1/mReset", "wait 1", "click TwoOPTCloseableBoxPrefab/m_btnLeft", "wait 2", "show");
+                Assert.Equal("3", session.Form("Refresh")["ActivityId"]);
+                Assert.Contains(Task + "/mLabDes: label \"Buy energy once\"", output);
+                Assert.DoesNotContain("Clear a dungeon floor", output);
 
-                output = session.Send("click AlphaBoxPrefab", "click " + Task + "/mBtns0", "wait 2", "show");
+                output = session.Send("click " + Task + "/mBtns0", "wait 2", "show");
                 Assert.Equal("OutCityUI", Session.TopWindow(output));
 
                 output = session.Send("click OutCityUI/btn_ret", "wait 1", "click Dailytasks/btn_return", "wait 1", "click MainInterface/m_objOpenUpWasteland", "wait 1", "show");
@@ -137,11 +142,27 @@ namespace Program.Tests
                 output = session.Send("click NewMenuSet/m_btnCityStting", "wait 1", "show").Replace("\r", "");
                 Assert.Contains("NewMenuSet/m_btnCityStting/m_pobjPanel\n", output);
                 Assert.DoesNotContain("NewMenuSet/m_btnSystemStting/m_pobjPanel\n", output);
+                // The city tab lists kanban.php's cities: a locked one shows its unlock item, New Year is kept for the main interface.
+                string city = "NewMenuSet/m_btnCityStting/m_pobjPanel/";
+                output = session.Send("click " + city + "m_objUIGrid/m_cityBtnPrefab(Clone)#2", "wait 1", "show");
+                Assert.Contains(city + "m_FailedLabel_zh/Texture", output);
+                Assert.Contains(city + "m_objUIGrid/m_cityBtnPrefab(Clone)/m_pobjLabel: label \"New Year\"", output);
+                session.Send("click " + city + "m_objUIGrid/m_cityBtnPrefab(Clone)#1", "click " + city + "btn_save", "wait 1", "click AlphaBoxPrefab");
+                // The cover-card tab (listed last to first): Sela is locked by her ticket, Mira is chosen and saved.
+                string block = "NewMenuSet/m_btnBlockStting/m_pobjPanel/";
+                output = session.Send("click NewMenuSet/m_btnBlockStting", "wait 2", "click " + block + "m_objUIGrid/m_objBlockPrefab(Clone)", "wait 1", "show");
+                Assert.Equal("Cover Card Ticket", Session.Label(output, block + "m_objPropId"));
+                Assert.Contains(block + "m_btnUnlock: [button]", output);
+                output = session.Send("click " + block + "m_objUIGrid/m_objBlockPrefab(Clone)#2", "wait 1", "click " + block + "m_btnSave", "wait 1", "click AlphaBoxPrefab", "show");
+                Assert.Equal("Mira keeps watch over the gate.", Session.Label(output, block + "m_objTalkLabel"));
+                Assert.Contains("MainInterface/m_objKanban9", output);
                 session.Send("click NewMenuSet/m_btnSystemStting", "wait 1");
                 session.Send("click " + panel + "m_pobjAutoBattleOn", "wait 1");
                 string prefs = File.ReadAllText(Path.Combine(session.Folder, "persistent", "PlayerPrefs.json"));
                 Assert.Contains("\"BGMVolume\":0.3", prefs);
                 Assert.Matches("_AutoBattle\":1", prefs);
+                Assert.Matches("NewMenu_KanbanKey\":\"4\"", prefs);
+                Assert.Matches("_KanBanID\":\"9\"", prefs);
 
                 output = session.Send("click NewMenuSet/btn_help", "wait 1", "click Menu_Help/m_objListGrids/0001/m_objButton", "wait 1", "show");
                 Assert.Equal("Energy", Session.Label(output, "Menu_Help/m_objTitle"));
@@ -155,24 +176,29 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>A session for a player who has seen no guide yet: the data's user info without guide steps.</summary>
+        static Session NewPlayer()
+        {
+            Session session = new Session();
+            string data = Path.Combine(session.Folder, "server-data");
+            foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*.json", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(data, Path.GetRelativePath(session.Server.DataRoot, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            string info = Path.Combine(data, "user", "GetUserinfo.json");
+            File.WriteAllText(info, Regex.Replace(File.ReadAllText(info), "\"FreshStep\": \\{[^}]*\\}", "\"FreshStep\": {}"));
+            session.Server.DataRoot = data;
+            session.Open();
+            return session;
+        }
+
         [Fact]
         public void NewPlayersGuideTalksPointsAtTheMapAndSkippingEndsIt()
         {
-            using (Session session = new Session())
+            using (Session session = NewPlayer())
             {
-                // A player who has seen no guide yet: the data's user info without guide steps.
-                string data = Path.Combine(session.Folder, "server-data");
-                foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*.json", SearchOption.AllDirectories))
-                {
-                    string copy = Path.Combine(data, Path.GetRelativePath(session.Server.DataRoot, file));
-                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                    File.Copy(file, copy);
-                }
-                string info = Path.Combine(data, "user", "GetUserinfo.json");
-                File.WriteAllText(info, Regex.Replace(File.ReadAllText(info), "\"FreshStep\": \\{[^}]*\\}", "\"FreshStep\": {}"));
-                session.Server.DataRoot = data;
-
-                session.Open();
                 string output = session.Send(Login.Concat(new[] { "show" }).ToArray());
                 Assert.Equal("Welcome, commander. The forest beyond the city needs us.", Session.Label(output, "White_Dialog/m_objContent"));
                 output = session.Send("click White_Dialog", "wait 1", "show");
@@ -189,13 +215,50 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ANewPlayerFollowingTheGuidesPointerPlaysTheGuideBattleToTheGuidesEnd()
+        {
+            using (Session session = NewPlayer())
+            {
+                session.Send(Login);
+                string output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click MainInterface/btn_map", "wait 2", "show");
+                Assert.Contains("Map_SelectorUI_Dialog", output);
+                output = session.Send("click MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "show");
+                Assert.Equal("Who walks into my forest? Turn back, or my pack will hunt you down!", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click White_Dialog", "wait 1",
+                    "click MapUI/Map_1/m_pobjContent/1", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 3", "click Battle_Mid_Dialog", "wait 3", "click Battle_Card_Dialog", "wait 4", "show");
+                // The guide battle's first part ends on the player's turn: both cards wait, ready.
+                Assert.Equal("This card is ready.", Session.Label(output, "Battle_Card_Dialog/m_objContent"));
+                output = session.Send("click Battle_Card_Dialog", "wait 1", "click BattleGround/Myself/m_pobjWaitingList/atk_2", "wait 3", "show");
+                Assert.Equal("Now tap the battle button to begin the round.", Session.Label(output, "Battle_Card2_Dialog/m_strlabelContent"));
+                output = session.Send("click BattleGround/m_pobjManualButton", "wait 3", "click Battle_Card3_Dialog", "wait 3", "click Battle_Card3_Dialog", "wait 3", "click Battle_Card3_Dialog", "wait 4", "show");
+                Assert.Equal("atk_2,", session.Form("Battle")["stage"]);
+                Assert.Equal("40", Session.Label(output, "BattleGround/Opponent/m_pobjLabelHP"));
+                output = session.Send("click Battle_Card5_Dialog", "wait 2", "click BattleGround/m_pobjManualButton", "wait 8", "show");
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.Contains("1_21", session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]));
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void InnerCityBuildingsOutCityDistrictsAndThePosterGirlBackground()
         {
             using (Session session = new Session())
             {
                 session.Open();
-                session.Send(Login);
-                string output = session.Send("click MainInterface/btn_inside_city", "wait 1", "show");
+                // The poster girl (kanban Interaction) welcomes the player with two choices; a choice and a tap on her head play their scenes.
+                string girl = "MainInterface/m_pobjLive2D/";
+                string output = session.Send(Login.Concat(new[] { "show" }).ToArray());
+                Assert.Equal("Good morning, commander! What shall we do today?", Session.Label(output, "MainInterface/m_YourWife/m_objTalkParent/m_labTalk"));
+                Assert.Equal("Just a chat, Irene.", Session.Label(output, girl + "m_Lab_Btn1"));
+                output = session.Send("click " + girl + "m_pobj_Btn1", "wait 5", "show");
+                Assert.Equal("I like our talks, commander.", Session.Label(output, "MainInterface/m_YourWife/m_objTalkParent/m_labTalk"));
+                output = session.Send("click " + girl + "head", "wait 3", "show");
+                Assert.Equal("H-hey! Not the hair!", Session.Label(output, "MainInterface/m_YourWife/m_objTalkParent/m_labTalk"));
+                // Her mood rose past 10 (5 for the chat, 8 for the tap): it is reported.
+                Assert.Equal("13", session.Form("KanBanConf")["Mood"]);
+
+                output = session.Send("click MainInterface/btn_inside_city", "wait 1", "show");
                 Assert.Equal("InnerCity", Session.TopWindow(output));
                 Assert.Contains("InnerCity/btn_namelist/Btn_ArenaUI: label", output);
                 output = session.Send("click InnerCity/btn_parent/Btn_ArenaUI", "wait 1", "show");
