@@ -40,7 +40,7 @@ namespace UnityEngine
         readonly AnimationClip m_clip = new AnimationClip { length = DefaultLength };
         float m_fSpeed = 1f;
         float m_fPlayed;
-        float m_fSince = Time.time;
+        float m_fSince = -1f;
 
         public float speed
         {
@@ -55,9 +55,12 @@ namespace UnityEngine
             m_fSince = Time.time;
         }
 
-        // Seconds of the state's clip played so far: game time since the state began, times the speed it had.
+        // Seconds of the state's clip played so far: game time since the state began (the animator's first use: a copy of a
+        // prefab starts its own time), times the speed it had.
         float Played()
         {
+            if (m_fSince < 0f)
+                m_fSince = Time.time;
             m_fPlayed += (Time.time - m_fSince) * m_fSpeed;
             m_fSince = Time.time;
             return m_fPlayed;
