@@ -1158,7 +1158,7 @@ public class UIStoreNew : UIWindow
 			if (Gtype.Contains("fixed"))
 			{
 				JsonData gFixed = Gtype["fixed"];
-				foreach (DictionaryEntry de in gFixed)
+				foreach (DictionaryEntry de in (IDictionary)gFixed)
 				{
 					string gFKey = de.Key as string;
 					JsonData gFValue = gFixed[gFKey];
@@ -1171,7 +1171,7 @@ public class UIStoreNew : UIWindow
 					else if (gFKey == "4" || gFKey == "5" || gFKey == "7" || gFKey == "10")
 					{
 
-						foreach (DictionaryEntry de1 in gFValue)
+						foreach (DictionaryEntry de1 in (IDictionary)gFValue)
 						{
 							string gF1Key = de1.Key as string; //是谁
 							JsonData gF1Value = gFValue[gF1Key]; //数量
@@ -1207,7 +1207,7 @@ public class UIStoreNew : UIWindow
 					else if (gFKey == "89"){
 						for(int k=0;k<gFValue.Count;k++)
 						{
-							foreach (DictionaryEntry de1 in gFValue[k])
+							foreach (DictionaryEntry de1 in (IDictionary)gFValue[k])
 							{
 								NewIcon(gFKey, de1.Value.ToString(),de1.Key.ToString());
 							}
@@ -1218,7 +1218,7 @@ public class UIStoreNew : UIWindow
 			if (Gtype.Contains("random"))
 			{
 				JsonData gRandom = Gtype["random"];
-				foreach (DictionaryEntry de in gRandom)
+				foreach (DictionaryEntry de in (IDictionary)gRandom)
 				{
 					string gRdKey =de.Key as string;
 					var ids = gRandom[gRdKey]["ids"].ToString().Split('_');
