@@ -166,6 +166,7 @@ public static class BattlePassController
             info.LevelAward.MaxInfo = bought.MaxInfo;
             UserData.Instance.Info.InoriStone -= bought.stoneConsume;
             SetReceivedLevels();
+            Trigger(eventName.updateCurrency);
             Trigger(eventName.updateBonusLevel);
             Trigger(eventName.updateBattlePassBonusPage);
             Trigger(eventName.checkRedPointForBonus);
