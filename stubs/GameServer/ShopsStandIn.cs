@@ -8,6 +8,8 @@ namespace GameServerStandIns
 {
     public partial class GameServerStandIn
     {
+        readonly Random m_objDrawRandom = new Random();
+
         /// <summary>Answers the shops' operations that change the player's values; null for any other.</summary>
         string Shops(Player player, string folder, string op, Dictionary<string, string> form)
         {
@@ -20,7 +22,7 @@ namespace GameServerStandIns
                 case "Inori/BuyPackage":
                     return PrayDraw(player, form);
                 case "Inori/ReceivePurchaseAward":
-                    return PrayReceive(player);
+                    return PrayReceive(player, form);
                 case "InoriExchange/GetUserCurInfo":
                     return CurrencyInfo(player);
                 case "InoriExchange/ExchangeStone":
@@ -35,6 +37,14 @@ namespace GameServerStandIns
                     return PtExchange(player, form);
                 case "shop/Buy":
                     return StoreBuy(player, form);
+                case "shop/GetWelfare":
+                    return Own(player, "shop/GetWelfare").ToJsonString();
+                case "shop/RecieveAward":
+                    return WelfareReceive(player, form);
+                case "Inori/GetReceivePurchaseRecord":
+                    return player.Own.TryGetValue("Inori/_drawn", out JsonObject drawn) ? Ok(drawn["data"].DeepClone()) : Fail("Nothing to receive.");
+                case "devoteMazeActivity/GetActStatus":
+                    return ChopShopGoods(player).ToJsonString();
                 case "devoteMazeActivity/GetReward":
                     return ChopShopExchange(player);
                 case "exchangeStores/GetStores":
@@ -47,6 +57,8 @@ namespace GameServerStandIns
                     return CapsuleChoose(player, form);
                 case "gachapon/RandUserAward":
                     return CapsuleTurn(player);
+                case "gachapon/Reset":
+                    return CapsuleReset(player);
             }
             return null;
         }
@@ -73,14 +85,18 @@ namespace GameServerStandIns
             answer["data"]["InoriStone"] = Info(player)["InoriStone"].ToString();
             answer["data"]["Ticket"] = Info(player)["Ticket"].ToString();
             answer["data"]["Points"] = Own(player, "InoriStore/GetStores")["data"]["Points"].ToString();
+            answer["data"]["AwardInfoType"] = player.Own.ContainsKey("Inori/_drawn") ? "2" : "1";
             return answer.ToJsonString();
         }
 
-        /// <summary>One draw (TenTimesBatch 0) or ten (1): tickets first, else stones; the results wait to be received.</summary>
+        /// <summary>One draw (TenTimesBatch 0) or ten (1) of the pool that Type names: tickets first, else stones; the results wait to be received.</summary>
         string PrayDraw(Player player, Dictionary<string, string> form)
         {
             bool ten = form.TryGetValue("TenTimesBatch", out string batch) && batch == "1";
             int count = ten ? 10 : 1;
+            form.TryGetValue("Type", out string type);
+            if (!(Load("Inori/BuyPackage_pool")["data"][type ?? ""] is JsonArray pool))
+                return Fail("This pool is not open.");
             JsonObject info = Info(player);
             int cost = Value(Own(player, "Inori/GetInoriInfo")["data"]["Cost"]) * count;
             if (Value(info["Ticket"]) >= count)
@@ -90,8 +106,7 @@ namespace GameServerStandIns
             else
                 return Fail("Not enough pray stones.");
 
-            JsonArray pool = (JsonArray)Load("Inori/BuyPackage_pool")["data"];
-            JsonArray drawn = new JsonArray(pool.Take(count).Select(n => n.DeepClone()).ToArray());
+            JsonArray drawn = new JsonArray(Enumerable.Range(0, count).Select(i => PrayPick(pool).DeepClone()).ToArray());
             JsonArray history = (JsonArray)Own(player, "Inori/GetHistory")["data"];
             foreach (JsonNode item in drawn)
             {
@@ -104,26 +119,64 @@ namespace GameServerStandIns
             return new JsonObject { ["status"] = 1, ["data"] = drawn, ["isTenTimesBatch"] = ten }.ToJsonString();
         }
 
-        /// <summary>The last draw's results as awards: cards join the player's cards, props and runes are listed.</summary>
-        string PrayReceive(Player player)
+        /// <summary>One result of the pool at its rarity's rate of GetInoriDetails' RateInfo, shared by the pool's results of that rarity.</summary>
+        JsonNode PrayPick(JsonArray pool)
+        {
+            JsonNode rates = Load("Inori/GetInoriDetails")["data"]["RateInfo"];
+            double[] weights = pool.Select(n => double.Parse(rates[n["RairtyId"].ToString()].ToString().TrimEnd('%')) / pool.Count(m => m["RairtyId"].ToString() == n["RairtyId"].ToString())).ToArray();
+            double roll = m_objDrawRandom.NextDouble() * weights.Sum();
+            int i = 0;
+            while (i < pool.Count - 1 && (roll -= weights[i]) >= 0)
+                i++;
+            return pool[i];
+        }
+
+        /// <summary>
+        /// The last draw's results as awards. A result (numbered from 1) is broken down when the saved setting
+        /// (GetUserRarityAvailable: rarity to kinds) names its rarity and kind and the player did not keep it
+        /// (unDecompose), or when the player marked it (Decompose); its points (1000, 200, 50, 20, 5 by rarity,
+        /// as the client counts them) go to the pray points. Cards, runes and props kept join the player's own.
+        /// </summary>
+        string PrayReceive(Player player, Dictionary<string, string> form)
         {
             JsonArray awards = new JsonArray();
+            int points = 0;
             if (player.Own.Remove("Inori/_drawn", out JsonObject drawn))
             {
-                foreach (JsonNode item in (JsonArray)drawn["data"])
+                JsonNode setting = Own(player, "Inori/GetUserRarityAvailable")["data"]["userRarityAvailable"];
+                string[] marked = form.TryGetValue("Decompose", out string d) ? d.Split('_') : new string[0];
+                string[] kept = form.TryGetValue("unDecompose", out string u) ? u.Split('_') : new string[0];
+                JsonArray items = (JsonArray)drawn["data"];
+                for (int i = 0; i < items.Count; i++)
                 {
+                    JsonNode item = items[i];
                     string type = item["Type"].ToString();
                     string id = item["ProductId"].ToString();
-                    if (type == "1")
+                    string rarity = item["RairtyId"].ToString();
+                    bool byDefault = setting[rarity] is JsonArray kinds && kinds.Any(k => k.ToString() == type);
+                    if (marked.Contains((i + 1).ToString()) || (byDefault && !kept.Contains((i + 1).ToString())))
+                        points += new[] { 0, 1000, 200, 50, 20, 5 }[int.Parse(rarity)];
+                    else if (type == "1")
                     {
                         awards.Add(new JsonObject { ["AwardType"] = "4", ["AwardValue"] = id });
                         AddCard(player, id);
                     }
                     else if (type == "2")
+                    {
                         awards.Add(new JsonObject { ["AwardType"] = "5", ["AwardValue"] = id });
+                        NewRune(player, id);
+                    }
                     else
+                    {
                         awards.Add(new JsonObject { ["AwardType"] = "10", ["AwardValue"] = id, ["AwardNum"] = item["Num"].ToString() });
+                        AddProp(player, id, Value(item["Num"]));
+                    }
                 }
+            }
+            if (points > 0)
+            {
+                Add(Own(player, "InoriStore/GetStores")["data"], "Points", points);
+                awards.Add(new JsonObject { ["AwardType"] = "10", ["AwardValue"] = "9001", ["AwardNum"] = points.ToString() });
             }
             return new JsonObject { ["status"] = 1, ["data"] = awards }.ToJsonString();
         }
@@ -170,6 +223,7 @@ namespace GameServerStandIns
         {
             JsonObject answer = Own(player, "gachapon/Default");
             answer["data"]["InoriStone"] = Info(player)["InoriStone"].ToString();
+            answer["data"]["PropInfo"]["Num"] = ExchangeHeld(player, CapsuleCoin).ToString();
             return answer.ToJsonString();
         }
 
@@ -185,22 +239,53 @@ namespace GameServerStandIns
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["AwardId"] = id } }.ToJsonString();
         }
 
-        /// <summary>One turn for UserNextStoneConsume stones: the first prize not yet got, then the grand prize.</summary>
+        /// <summary>The capsule coin: the prop that the machine's prizes give and the exchange store takes (CapsuleToy, UIExchangeStore).</summary>
+        const string CapsuleCoin = "529";
+
+        /// <summary>
+        /// One turn for UserNextStoneConsume stones and UserNextPropConsume capsule coins: a prize not yet got, at
+        /// random, then the grand prize; the prize is given.
+        /// </summary>
         string CapsuleTurn(Player player)
         {
             JsonNode data = Own(player, "gachapon/Default")["data"];
             JsonObject info = Info(player);
-            int cost = Value(data["UserNextStoneConsume"]);
+            int cost = Value(data["UserNextStoneConsume"]), coins = Value(data["UserNextPropConsume"]);
+            if (data["UserCurRoundInfo"]["selectFinalAward"] == null)
+                return Fail("Choose a grand prize.");
             if (Value(info["InoriStone"]) < cost)
                 return Fail("Not enough pray stones.");
+            if (ExchangeHeld(player, CapsuleCoin) < coins)
+                return Fail("Not enough capsule coins.");
             info["InoriStone"] = (Value(info["InoriStone"]) - cost).ToString();
-            KeyValuePair<string, JsonNode> next = ((JsonObject)data["AcTivityInfo"]["RandomAward"]).FirstOrDefault(a => a.Value["Get"].ToString() != "1");
+            AddProp(player, CapsuleCoin, -coins);
+            var left = ((JsonObject)data["AcTivityInfo"]["RandomAward"]).Where(a => a.Value["Get"].ToString() != "1").ToList();
+            KeyValuePair<string, JsonNode> next = left.Count == 0 ? default : left[m_objDrawRandom.Next(left.Count)];
             string awardId = next.Key ?? "Final";
+            JsonNode prize = next.Value ?? data["UserCurRoundInfo"]["FinalAwardInfo"];
             if (next.Key != null)
                 next.Value["Get"] = "1";
             else
+            {
                 data["UserCurRoundInfo"]["GetFinalAward"] = "1";
-            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["AwardId"] = awardId, ["CurRoundOver"] = next.Key == null ? "1" : "0", ["UserNextPropConsume"] = data["UserNextPropConsume"].ToString(), ["UserNextStoneConsume"] = cost.ToString() } }.ToJsonString();
+                if (data["UserCurRoundInfo"]["selectFinalAward"].ToString() != "3")
+                    data["AcTivityInfo"]["FinalAward"][data["UserCurRoundInfo"]["selectFinalAward"].ToString()]["Get"] = "1";
+            }
+            PassGive(player, prize);
+            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["AwardId"] = awardId, ["CurRoundOver"] = next.Key == null ? "1" : "0", ["UserNextPropConsume"] = coins.ToString(), ["UserNextStoneConsume"] = cost.ToString() } }.ToJsonString();
+        }
+
+        /// <summary>A new round: every prize back, no grand prize chosen; ResetConsume stones unless the grand prize was got.</summary>
+        string CapsuleReset(Player player)
+        {
+            JsonNode data = Own(player, "gachapon/Default")["data"];
+            int cost = data["UserCurRoundInfo"]["GetFinalAward"] == null ? Value(data["ResetConsume"]) : 0;
+            if (!Spend(Info(player), "InoriStone", cost))
+                return Fail("Not enough pray stones.");
+            foreach (var award in (JsonObject)data["AcTivityInfo"]["RandomAward"])
+                award.Value["Get"] = "0";
+            data["UserCurRoundInfo"] = new JsonObject();
+            return Ok(new JsonObject());
         }
     
         /// <summary>A new card of this id among the player's cards.</summary>
@@ -284,8 +369,8 @@ namespace GameServerStandIns
     
         /// <summary>
         /// A card pack of shop/GetGoods (GoodsId; TenTimesBatch 1: ten cards for TenTimesBatchCost),
-        /// paid in the currency its price names; the cards join the player's cards. Card ids come
-        /// round from the pack's Content cards: data/shop/Buy_cards.json.
+        /// paid in the currency its price names; the cards join the player's cards. Each card is drawn
+        /// at random from the pack's Content cards: data/shop/Buy_cards.json.
         /// </summary>
         string StoreBuy(Player player, Dictionary<string, string> form)
         {
@@ -304,13 +389,29 @@ namespace GameServerStandIns
                 info[field] = (Value(info[field]) - cost).ToString();
             }
             JsonArray cards = (JsonArray)Load("shop/Buy_cards")["data"][good["GoodsId"].ToString()];
-            List<string> ids = Enumerable.Range(0, ten ? 10 : 1).Select(i => cards[i % cards.Count].ToString()).ToList();
+            List<string> ids = Enumerable.Range(0, ten ? 10 : 1).Select(i => cards[m_objDrawRandom.Next(cards.Count)].ToString()).ToList();
             foreach (string id in ids)
                 AddCard(player, id);
             JsonObject answer = new JsonObject { ["status"] = 1, ["data"] = string.Join("_", ids) };
             if (Load("shop/Buy_cards")["chips"][good["GoodsId"].ToString()] is JsonArray chips)
                 answer["chips"] = string.Join("_", chips.Select(c => c.ToString()));
             return answer.ToJsonString();
+        }
+
+        /// <summary>
+        /// A recharge welfare's awards (GetWelfare's PayWelfare by id), once it is reached (Get 1: recharged; purchases
+        /// answer unpaid, so never here); its AwardTypes as the first-pay panel reads them: 1 card, 2 rune, 3 ticket, 4 gold, 5 gems.
+        /// </summary>
+        string WelfareReceive(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("id", out string id);
+            JsonNode welfare = ((JsonArray)Own(player, "shop/GetWelfare")["data"]["PayWelfare"]).FirstOrDefault(w => w["Id"].ToString() == id);
+            if (welfare == null || welfare["Get"].ToString() != "1")
+                return Fail("Recharge to reach this award before taking it.");
+            welfare["Get"] = "2";
+            foreach (JsonNode award in (JsonArray)welfare["Award"])
+                PassGive(player, new JsonObject { ["AwardType"] = new[] { 0, 4, 5, 3, 1, 2 }[Value(award["AwardType"])], ["AwardValue"] = award["AwardValue"].ToString() });
+            return Ok(new JsonObject { ["Award"] = welfare["Award"].DeepClone() });
         }
     
         /// <summary>
@@ -370,7 +471,7 @@ namespace GameServerStandIns
             return new JsonObject { ["status"] = 0, ["message"] = "", ["data"] = data }.ToJsonString();
         }
 
-        /// <summary>Gives one award of the pass (AwardType 1 gold, 2 gems, 4 card, 10 prop) to the player.</summary>
+        /// <summary>Gives one award (AwardType 1 gold, 2 gems, 3 tickets, 4 card, 5 rune, 10 prop, 88 pray stones) to the player.</summary>
         void PassGive(Player player, JsonNode award)
         {
             JsonObject info = Info(player);
@@ -383,8 +484,17 @@ namespace GameServerStandIns
                 case 2:
                     info["Cash"] = (Value(info["Cash"]) + value).ToString();
                     break;
+                case 3:
+                    info["Ticket"] = (Value(info["Ticket"]) + value).ToString();
+                    break;
                 case 4:
                     AddCard(player, value.ToString());
+                    break;
+                case 5:
+                    NewRune(player, value.ToString());
+                    break;
+                case 88:
+                    info["InoriStone"] = (Value(info["InoriStone"]) + value).ToString();
                     break;
                 case 10:
                     AddProp(player, value.ToString(), award["AwardNum"] == null ? 1 : Value(award["AwardNum"]));
@@ -484,13 +594,25 @@ namespace GameServerStandIns
             return PassAnswer(new JsonObject { ["roleinfo"] = all["roleinfo"].DeepClone(), ["store"] = all["stores"].DeepClone(), ["awards"] = awards });
         }
     
+        /// <summary>The chop shop's state, its goods counted as the player holds them (num, and num times the good's point).</summary>
+        JsonObject ChopShopGoods(Player player)
+        {
+            JsonObject answer = Own(player, "devoteMazeActivity/GetActStatus");
+            foreach (JsonNode good in (JsonArray)answer["data"]["actStatus"]["goods"])
+            {
+                good["num"] = ExchangeHeld(player, good["PropId"].ToString()).ToString();
+                good["totalPoint"] = (Value(good["num"]) * Value(good["point"])).ToString();
+            }
+            return answer;
+        }
+
         /// <summary>
         /// The chop shop takes all the goods it lists for their points; every reward step the new
         /// total reaches (status 3, not reached) is given (status 1, got) and named in actStatus.reward.
         /// </summary>
         string ChopShopExchange(Player player)
         {
-            JsonNode status = Own(player, "devoteMazeActivity/GetActStatus")["data"]["actStatus"];
+            JsonNode status = ChopShopGoods(player)["data"]["actStatus"];
             JsonArray goods = (JsonArray)status["goods"];
             int gained = goods.Sum(g => Value(g["totalPoint"]));
             if (gained == 0)

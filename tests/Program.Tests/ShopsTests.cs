@@ -22,19 +22,28 @@ namespace Program.Tests
                 Assert.Equal("Use 150 for this pray?", Session.Label(output, "PropConsumeBoxPrefab/m_labContent"));
                 Assert.Equal("PrayDrawCard", Session.TopWindow(output));
                 Assert.Equal("0", session.Form("BuyPackage")["TenTimesBatch"]);
-                Assert.Contains("PrayDrawCard/m_grid/2/m_StarNumManager", output);
+                Assert.Contains("PrayDrawCard/m_grid/2/", output);
 
+                output = session.Send("click PrayDrawCard/m_pobjDecomposeSetting", "wait 1", "click DecomposeSetting/btn_all", "click DecomposeSetting/btn_apply", "wait 1", "show");
+                string points = Session.Label(output, "PrayDrawCard/m_labDecomposePoint");
+                Assert.NotEqual("0", points);
                 output = session.Send("click PrayDrawCard/m_pobjBtn0/bg", "wait 1", "click PrayResult_Tips_MsgBox/btn_right", "wait 2", "show");
                 Assert.Equal("SeasonReceiveAward", Session.TopMessageBox(output));
-                Assert.Equal("Shield Captain", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
+                Assert.Equal("Pray Points", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
+                Assert.Equal("x" + points, Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labCount"));
 
                 output = session.Send("click SeasonReceiveAward/btn_ok", "wait 1", "click Pray/btn_history", "wait 1", "show");
                 Assert.Equal("150", Session.Label(output, "Pray/m_labNewCurrency"));
-                Assert.Equal("Shield Captain*1", Session.Label(output, "PrayHistory/m_grid/0/m_labInformation1"));
+                Assert.Matches(@"\*[0-9]+$", Session.Label(output, "PrayHistory/m_grid/0/m_labInformation1"));
 
-                output = session.Send("click PrayHistory/btn_close", "click Pray/btn_ten", "wait 1", "show");
+                output = session.Send("click PrayHistory/btn_close", "click Pray/btn_once", "wait 1", "click PropConsumeBoxPrefab/m_checkBtn", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
+                Assert.DoesNotContain("PrayDrawCard/m_pobjBtn0/bg", output);
+                output = session.Send("click PrayDrawCard/m_pobjContinueBtn", "wait 5", "click PrayDrawCard/m_pobjBtn0/bg", "wait 1", "click PrayResult_Tips_MsgBox/btn_right", "wait 2", "show");
+                Assert.Equal("SeasonReceiveAward", Session.TopMessageBox(output));
+
+                output = session.Send("click SeasonReceiveAward/btn_ok", "wait 1", "click Pray/btn_ten", "wait 1", "show");
                 Assert.Equal("Not enough items. Go to the store to buy some!", Session.Label(output, "PropConsumeBoxPrefab/m_labContent"));
-                Assert.Single(session.Ops, op => op == "BuyPackage");
+                Assert.Equal(2, session.Ops.Count(op => op == "BuyPackage"));
                 session.Close();
             }
         }
@@ -66,7 +75,7 @@ namespace Program.Tests
                 output = session.Send(LoginTests.Script(new[] { "click AlphaBoxPrefab", "click CurrencyExchangeWindowPrefab/btn_close", "wait 1", "click MainInterface/btn_capsule_toy", "wait 2",
                     "click CapsuleToyWindow/m_lottery1", "click CapsuleToyWindow/m_selectAwardPage/1", "click CapsuleToyWindow/m_selectAwardPage/btn_confirm", "wait 1", "click CapsuleToyWindow/btn_check" },
                     turn, new[] { "show" }));
-                Assert.Equal("Enhancement Stone", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
+                Assert.Contains(Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"), new[] { "Enhancement Stone", "Energy Potion", "Marsh Lizard", "Great Enhancement Stone", "Card Fragment", "Spring Water", "Pray Ticket", "Ash Imp" });
                 Assert.Equal("300", Session.Label(output, "CapsuleToyWindow/m_inoriStone"));
                 Assert.Equal("2", session.Form("SelectFinalAward")["FinalId"]);
 
@@ -91,7 +100,7 @@ namespace Program.Tests
                 output = session.Send("click UIStoreNew/m_gridItem/002/btn_buy", "wait 1", "click Store_MsgBox/btn_purchaseOneTime", "wait 3", "show");
                 Assert.Equal("UIStoreContinueBuy", Session.TopWindow(output));
                 Assert.Equal("2", session.Form("Buy")["GoodsId"]);
-                Assert.Equal("Grove Healer", Session.Label(output, "UIStoreContinueBuy/m_UIGrid/m_StoreCard(Clone)/m_labelName"));
+                Assert.Contains(Session.Label(output, "UIStoreContinueBuy/m_UIGrid/m_StoreCard(Clone)/m_labelName"), new[] { "Grove Healer", "Storm Hawk", "Ash Imp" });
                 Assert.Equal("20", Session.Label(output, "UIStoreContinueBuy/m_labelCash"));
 
                 output = session.Send("click UIStoreContinueBuy/btn_continue", "wait 1", "show");
@@ -193,6 +202,7 @@ namespace Program.Tests
                 output = session.Send("click SeasonReceiveAward/btn_ok", "click BattlePass/m_bonusPage/btn_buy_level", "wait 1", "click BuyBattlePassLevelMessageBox/btn_add", "wait 1",
                     "click BuyBattlePassLevelMessageBox/btn_buy", "wait 2", "show");
                 Assert.Equal("3", Session.Label(output, "BattlePass/m_bonusPage/m_battlePassLevel"));
+                Assert.Equal("250", Session.Label(output, "BattlePass/m_lab_InoriStone"));
                 Assert.Equal("Bought.", Session.Label(output, "AlphaBoxPrefab/info"));
 
                 output = session.Send("click AlphaBoxPrefab", "click BattlePass/btn_shop", "wait 1", "click BattlePass/m_shopPage/m_grid/Product_0/btn_exchange", "wait 1",
