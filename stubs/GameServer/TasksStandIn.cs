@@ -19,6 +19,8 @@ namespace GameServerStandIns
                     return DailyTaskPoint(player, form);
                 case "activitydaily/ExchangeReward":
                     return DailyTaskChest(player, form);
+                case "activitydaily/Refresh":
+                    return DailyTaskRefresh(player, form);
                 case "noviceTasks/GetUserTaskStatus":
                 case "noviceTasks/UserTaskByStage":
                     return NewbieTasks(player, op);
@@ -33,6 +35,13 @@ namespace GameServerStandIns
                     return EditFresh(player, form);
                 case "user/AwardSalary":
                     return SalaryAward(player);
+                case "mapstage/EditUserMapStages":
+                case "mapstage/Battle":
+                    return GuideBattle(player, op, form);
+                case "kanban/":
+                    return Load("kanban/Menu").ToJsonString();
+                case "kanban/KanBanConf":
+                    return PosterGirlMood(player, form);
             }
             return null;
         }
@@ -49,6 +58,26 @@ namespace GameServerStandIns
             tasks.Remove(task);
             data["UserPoint"]["Now"] = (int.Parse((string)data["UserPoint"]["Now"]) + int.Parse((string)task["Point"])).ToString();
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["Point"] = (string)task["Point"] } }.ToJsonString();
+        }
+
+        // A task is swapped, for its refresh price in gems, for the first task of the pool (Refresh.json) not on the list; too few gems are refused.
+        string DailyTaskRefresh(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("ActivityId", out string id);
+            JsonArray tasks = (JsonArray)Own(player, "activitydaily/Init")["data"]["UserActivity"];
+            JsonNode task = tasks.FirstOrDefault(t => (string)t["ActivityId"] == id);
+            if (task == null)
+                return Fail("This task can't be refreshed.");
+            JsonNode info = Info(player);
+            int price = Value(task["Refresh"]["Cash"]);
+            if (Value(info["Cash"]) < price)
+                return Fail("Not enough gems.");
+            JsonNode fresh = ((JsonArray)Load("activitydaily/Refresh")["data"]["UserActivity"]).FirstOrDefault(t => !tasks.Any(u => (string)u["Type"] == (string)t["Type"]));
+            if (fresh == null)
+                return Fail("There is no other task today.");
+            info["Cash"] = (Value(info["Cash"]) - price).ToString();
+            tasks[tasks.IndexOf(task)] = fresh.DeepClone();
+            return Ok(fresh.DeepClone());
         }
 
         // A reached chest's goods (coins, gems) go to the player once.
@@ -151,6 +180,52 @@ namespace GameServerStandIns
                 info["FreshStep"] = new JsonObject();
             info["FreshStep"][parts[0]] = parts[1];
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["FreshStep"] = fresh } }.ToJsonString();
+        }
+
+        // The first guide's battle (guide 1 not done, a manual stage fight that is won): the stage's fight is played in the parts of
+        // mapstage/GuideBattle.json, each manual turn (mapstage.php?do=Battle) answering the next one with the card the player sent in.
+        string GuideBattle(Player player, string op, Dictionary<string, string> form)
+        {
+            player.Own.TryGetValue("mapstage/GuideBattleFight", out JsonObject fight);
+            if (op == "EditUserMapStages")
+            {
+                JsonNode step = Info(player)["FreshStep"]?["1"];
+                form.TryGetValue("isManual", out string manual);
+                if ((step != null && int.Parse((string)step) >= 21) || manual != "1")
+                    return null;
+                fight = JsonNode.Parse(Battle(player, "mapstage", op, form)) as JsonObject;
+                if (fight["data"]?["Win"]?.ToString() != "1")
+                    return fight.ToJsonString();
+                fight["Part"] = 0;
+                player.Own["mapstage/GuideBattleFight"] = fight;
+            }
+            else if (fight == null)
+                return null;
+            JsonArray parts = (JsonArray)Load("mapstage/GuideBattle")["data"]["Parts"];
+            int part = (int)fight["Part"];
+            form.TryGetValue("stage", out string chosen);
+            if (part == 1)
+                fight["Card"] = (chosen ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).FirstOrDefault() ?? "atk_1";
+            string card = (string)fight["Card"] ?? "";
+            var answer = (JsonObject)fight["data"].DeepClone();
+            answer["Battle"] = JsonNode.Parse(parts[part].ToJsonString().Replace("{CARD}", card));
+            if (part + 1 < parts.Count)
+            {
+                answer["Win"] = 0;
+                fight["Part"] = part + 1;
+            }
+            else
+                player.Own.Remove("mapstage/GuideBattleFight");
+            return Ok(answer);
+        }
+
+        // The poster girl's mood, as the client reports it once it has risen, is kept in the user info; the answer is her talk again.
+        string PosterGirlMood(Player player, Dictionary<string, string> form)
+        {
+            if (!form.TryGetValue("Mood", out string mood) || !int.TryParse(mood, out _))
+                return Fail("Bad mood.");
+            Info(player)["moodValue"] = mood;
+            return Load("kanban/Interaction").ToJsonString();
         }
 
         // The waiting awards (coins, gems) all go to the player at once; with none waiting the take is refused.
