@@ -41,11 +41,12 @@ namespace UnityEngine
         float m_fSpeed = 1f;
         float m_fPlayed;
         float m_fSince = -1f;
+        bool m_bDriven;
 
         public float speed
         {
             get { return m_fSpeed; }
-            set { Played(); m_fSpeed = value; }
+            set { Played(); m_fSpeed = value; m_bDriven = true; }
         }
 
         public void Play(string stateName, int layer, float normalizedTime)
@@ -53,13 +54,15 @@ namespace UnityEngine
             m_strState = stateName;
             m_fPlayed = normalizedTime * m_clip.length;
             m_fSince = Time.time;
+            m_bDriven = true;
         }
 
         // Seconds of the state's clip played so far: game time since the state began (the animator's first use: a copy of a
-        // prefab starts its own time), times the speed it had.
+        // prefab starts its own time), times the speed it had. The blank controller has no default state of its own: the
+        // time runs once the code plays a state or sets the speed; one that only sets parameters stays at 0.
         float Played()
         {
-            if (m_fSince < 0f)
+            if (m_fSince < 0f || !m_bDriven)
                 m_fSince = Time.time;
             m_fPlayed += (Time.time - m_fSince) * m_fSpeed;
             m_fSince = Time.time;
