@@ -61,6 +61,11 @@ namespace GameServerStandIns
                     return PlayerInfoOf(player, form);
                 case "user/ChangeNick":
                     return ChangeNick(player, form);
+                case "user/TryChangeNick":
+                    // A name the sensitive-word list refuses counts as one of the day's tries.
+                    JsonNode tries = Own(player, "user/GetChangeNickCash")["data"];
+                    Add(tries, "TryChangeByDay", 1);
+                    return Ok(new JsonObject { ["MaxTryTimes"] = tries["MaxTryTimes"].ToString(), ["TryChangeByDay"] = tries["TryChangeByDay"].ToString() });
                 case "peruser/SelectCard":
                     return SelectDisplayCards(player, form);
                 case "user/SetGlory":
