@@ -94,9 +94,10 @@ namespace GameServerStandIns
                 run["modifiers_enemy"][0] = Number(run["modifiers_enemy"][0]) + 1;
             if (events.Contains(1))
                 run["player_buff_options_with_state"] = Load("abyss/Instance")["blessings"].DeepClone();
-            JsonObject battle = (JsonObject)FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"])["data"].DeepClone();
+            JsonObject record = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"]);
+            JsonObject battle = (JsonObject)FightDefender(record, "abyss", (string)stage["nickname"], stage["enemy_herolevel"].ToString(),
+                string.Join("_", ((JsonArray)stage["enemy_cards"]).Select(c => c["CardId"] + "&" + stage["enemy_herolevel"])))["data"].DeepClone();
             battle["BattleId"] = "abyss-" + stageId;
-            battle["DefendPlayer"]["NickName"] = (string)stage["nickname"];
             JsonObject result;
             if (((JsonArray)run["stages"]).All(s => (bool)s["passed"]))
             {
@@ -254,6 +255,10 @@ namespace GameServerStandIns
                     Add(map, "Integral", 50);
                     AddCoins(player, 200);
                     JsonObject battle = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"]);
+                    // The block's enemy ("CardId_Level_Skill" cards) is the defending side.
+                    JsonNode enemy = EvilWaveBlock(player, form)?["stepInfo"];
+                    string[][] defenders = ((JsonArray)enemy?["DefCards"] ?? new JsonArray()).Select(c => ((string)c).Split('_')).ToArray();
+                    FightDefender(battle, "evilwave", (string)enemy?["StepName"] ?? "", defenders.Length > 0 ? defenders[0][1] : "1", string.Join("_", defenders.Select(c => c[0] + "&" + c[1])));
                     battle["data"]["BattleId"] = "evilwave-" + form.GetValueOrDefault("StepId");
                     battle["data"]["ExtData"] = JsonNode.Parse("{\"extraEvIlAcation\": false, \"Awards\": {\"NorMalAward\": [{\"AwardType\": \"1\", \"AwardValue\": \"200\", \"AwardNum\": \"1\"}], \"SpecialAward\": [{\"AwardType\": \"14\", \"AwardValue\": \"1\", \"AwardNum\": \"1\"}]}}");
                     return battle.ToJsonString();
@@ -315,7 +320,7 @@ namespace GameServerStandIns
             land["ThroughNum"] = System.Math.Max(Number(land["ThroughNum"]), int.Parse(mission)).ToString();
             JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"]);
             answer["data"]["BattleId"] = "explorers-" + mission;
-            answer["data"]["DefendPlayer"]["NickName"] = (string)gate["Name"];
+            FightDefender(answer, "explorers", (string)gate["Name"], (string)gate["Level"], string.Join("_", ((JsonArray)gate["Card"]).Select(c => c["CardId"] + "&" + c["Level"])));
             answer["data"]["ExtData"] = new JsonObject { ["Bonus"] = new JsonObject { ["point"] = Number(gate["Point"]), ["award"] = new JsonArray { new JsonObject { ["AwardType"] = 10, ["AwardValue"] = 3001, ["AwardNum"] = 2 } } } };
             return answer.ToJsonString();
         }

@@ -250,7 +250,9 @@ namespace GameServerStandIns
                     JsonObject info = Info(player);
                     JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)info["Level"]);
                     answer["data"]["BattleId"] = "palace-1";
-                    answer["data"]["DefendPlayer"]["NickName"] = rooms[index]["Name"].ToString();
+                    JsonNode npc = rooms[index]["Npc"];
+                    FightDefender(answer, "palace", rooms[index]["Name"].ToString(), (string)npc?["Difficulty"] ?? "1",
+                        npc == null ? null : string.Join("_", npc["Cards"].ToString().Split(',').Select(c => c.Split('_')).Select(c => c[0] + "&" + c[1])));
                     answer["data"]["ExtData"] = new JsonObject { ["Awards"] = new JsonObject { ["Coins"] = "300", ["HolyPower"] = "20" } };
                     rooms[index] = new JsonObject();
                     AddCoins(player, 300);
@@ -315,7 +317,7 @@ namespace GameServerStandIns
             Pay(info, bonus);
             Pay(info, first);
             JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)info["Level"]);
-            answer["data"]["DefendPlayer"]["NickName"] = stage["FightName"].ToString();
+            FightDefender(answer, "stage", stage["FightName"].ToString(), (string)level["HeroLevel"], (string)level["CardList"]);
             answer["data"]["ExtData"] = new JsonObject
             {
                 ["StarUp"] = star < levels.Count ? 1 : 0, ["Bonus"] = bonus, ["FirstBonusWin"] = first,
