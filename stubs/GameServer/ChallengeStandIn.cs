@@ -267,7 +267,7 @@ namespace GameServerStandIns
                     bool buy = op == "BuyHoly";
                     form.TryGetValue(buy ? "PropId" : "HolyId", out string holy);
                     string[] holies = (holy ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries);
-                    JsonNode offers = Load("palace/NoCombat")["data"][buy ? "HolyStore" : "HolyCharge"]?["Holy"];
+                    JsonNode offers = (Load("palace/NoCombat")["data"][buy ? "HolyStore" : "HolyCharge"] as JsonObject)?["Holy"];
                     if (holies.Length == 0 || holies.Any(h => offers?[h] == null)
                         || !Spend(power["HolySpirit"], "Now", holies.Sum(h => Number(offers[h][buy ? "Price" : "ChargePrice"]))))
                         return Fail("Not enough holy power");
