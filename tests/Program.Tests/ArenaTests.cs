@@ -30,6 +30,12 @@ namespace Program.Tests
                 Assert.Equal("1", Session.Label(output, "RankBattle/m_objBattleCnt"));
                 Assert.Equal(1, session.Ops.Count(op => op == "BuyRankTime"));
 
+                output = session.Send("click RankBattle/m_objGrids/001", "click RankBattle/btn_fight", "wait 3", "show", "wait 9", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("119", session.Form("RankFight")["CompetitorRank"]);
+                Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.12 Milla\"", output);
+                Assert.Equal("119", Session.Label(output, "RankBattle/m_objMyRank"));
+                Assert.Equal("120", Session.Label(output, "RankBattle/m_objGrids/001/m_labelRank"));
+
                 output = session.Send("click RankBattle/btn_back", "click Arena/btn_free_battle", "wait 1", "show");
                 Assert.Equal("FreeBattle", Session.TopWindow(output));
                 Assert.Equal("Sela", Session.Label(output, "FreeBattle/m_objGrids/001/m_labelName"));
@@ -77,6 +83,14 @@ namespace Program.Tests
                 Assert.Equal("5", Session.Label(output, "RankBattleSeason/m_objBattleCnt"));
                 Assert.Equal("Kaede", Session.Label(output, "RankBattleSeasionList/scroll/grid/000/m_labelName"));
                 Assert.Equal("1", session.Form("GetRank")["Type"]);
+
+                output = session.Send("click RankBattleSeasionList/btn_back", "click RankBattleSeason/m_objGrids/001", "click RankBattleSeason/btn_fight", "wait 3", "show", "wait 9",
+                    "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("42", session.Form("RankFight")["CompetitorRank"]);
+                Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.18 Gorm\"", output);
+                Assert.Equal("4", Session.Label(output, "RankBattleSeason/m_objBattleCnt"));
+                Assert.Equal("1020", Session.Label(output, "RankBattleSeason/m_MyRankInfo/m_objRankPoints"));
+                Assert.Equal("42", Session.Label(output, "RankBattleSeason/m_MyRankInfo/m_labelRank"));
                 session.Close();
             }
         }
@@ -99,7 +113,17 @@ namespace Program.Tests
                 Assert.Equal("X5000", Session.Label(output, "GetOpponent/m_Value"));
                 Assert.Contains("GetOpponent/m_gridParent/_2/m_objSelect", output);
 
-                output = session.Send("click GetOpponent/btn_rank", "wait 1", "click ArenakingRank/btn_all_war_zones", "wait 1", "click ArenakingAllWarZone/btn_awards", "wait 1", "show");
+                output = session.Send("click GetOpponent/m_gridParent/_3", "click GetOpponent/btn_fight", "wait 3", "show", "wait 9", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("30003", session.Form("Fight")["Opponent"]);
+                Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.17 Irek\"", output);
+                Assert.Equal("132", Session.Label(output, "GetOpponent/m_labelCurPoint"));
+
+                output = session.Send("click GetOpponent/btn_rank", "wait 1", "click ArenakingRank/btn_all_war_zones", "wait 1", "click ArenakingAllWarZone/btn_war_zone_rank", "wait 1",
+                    "click ArenakingRank/btn_all_war_zones", "wait 1", "click ArenakingAllWarZone/zones/grid/jjc2", "wait 1", "show");
+                Assert.Equal("Silver zone", Session.Label(output, "ArenakingRank/m_warZone"));
+                Assert.DoesNotContain(session.Errors, e => e.Contains("NullReferenceException"));
+
+                output = session.Send("click ArenakingRank/btn_all_war_zones", "wait 1", "click ArenakingAllWarZone/btn_awards", "wait 1", "show");
                 Assert.Equal("Kaede", Session.Label(output, "ArenakingRank/m_DynamisObj/m_objGrids/000/m_labelName"));
                 Assert.Equal("1~10", Session.Label(output, "ArenakingRankAwards/m_Rankparent/000/m_labelRankNum"));
                 Assert.Contains("OpenZoneInfo", session.Ops);
@@ -107,6 +131,10 @@ namespace Program.Tests
                 output = session.Send("click ArenakingRankAwards/btn_back", "click ArenakingAllWarZone/btn_back", "click ArenakingRank/btn_back", "click GetOpponent/btn_revenge", "wait 1", "show");
                 Assert.Equal("ArenakingRevengeList", Session.TopWindow(output));
                 Assert.Equal("Hald", Session.Label(output, "ArenakingRevengeList/m_DynamisObj/m_objGrids/000/m_labelName"));
+
+                output = session.Send("click ArenakingRevengeList/m_DynamisObj/m_objGrids/000", "wait 3", "show");
+                Assert.Equal("30002", session.Form("FightRevenge")["Opponent"]);
+                Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.20 Hald\"", output);
                 session.Close();
             }
         }
@@ -123,8 +151,12 @@ namespace Program.Tests
                 Assert.Equal("120", Session.Label(output, "BossWar/m_labelMyHonor"));
                 Assert.Equal("Auto battle is for month card holders.", Session.Label(output, "AlphaBoxPrefab/info"));
 
-                output = session.Send("click AlphaBoxPrefab", "click BossWar/btn_ranking", "wait 1", "click BossWarRanks/btn_awards", "wait 1", "show");
+                output = session.Send("click AlphaBoxPrefab", "click BossWar/btn_ranking", "wait 1", "show");
                 Assert.Equal("Kaede", Session.Label(output, "BossWarRanks/m_Rankparent/Rank_0/m_labelName"));
+
+                output = session.Send("click BossWarRanks/btn_mine", "wait 1", "click BossWarRanks/btn_awards", "wait 1", "show");
+                Assert.Equal("12", session.Form("GetRanks")["StartRank"]);
+                Assert.Equal("120", Session.Label(output, "BossWarRanks/m_Rankparent/Rank_0/m_labelHonor"));
                 Assert.Equal("0-100", Session.Label(output, "BossHonorAwards/m_Rankparent/0000000003/m_labelRankNum"));
 
                 output = session.Send("click BossHonorAwards/btn_back", "click BossWarRanks/btn_back", "wait 1", "click BossWar/btn_fight", "wait 1", "show");
@@ -169,6 +201,17 @@ namespace Program.Tests
                 Assert.Contains("ThievesFight", session.Ops);
                 Assert.Equal("BattleGround", Session.TopWindow(output));
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.20 Elite thief\"", output);
+
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("3000/5000", Session.Label(output, "ThieveList/m_Thieveparent/Thieve_1/m_labelAttack"));
+
+                // A player meets a thief on a stage sweep (every second one): its window opens with the thief at full HP.
+                output = session.Send("click ThieveList/btn_back", "click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map1", "wait 2",
+                    "click MapUI/Map_1/m_pobjContent/1", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click BonusShowBox", "wait 2",
+                    "click StageUI/btn_close", "wait 1", "click MapUI/Map_1/m_pobjContent/1", "wait 2", "click StageUI/m_pobjButtonExplore", "wait 2", "click BonusShowBox", "click StageUI/m_pobjButtonExplore", "wait 2", "show");
+                Assert.Equal("ThieveWar", Session.TopWindow(output));
+                Assert.Equal("5000/5000", Session.Label(output, "ThieveWar/m_labelAttack"));
                 session.Close();
             }
         }
@@ -183,6 +226,8 @@ namespace Program.Tests
                 string output = session.Send("click MainInterface/btn_compettion_season", "wait 1", "click CompettionSeason/m_objSeasonChallenge/btn_role", "wait 1", "show");
                 Assert.Equal("Season of Embers", Session.Label(output, "CompettionSeason/m_objSeasonChallenge/m_Title"));
                 Assert.Equal("Clear season stages to earn season points.", Session.Label(output, "CommonRole/m_labRule"));
+                Assert.Equal("150", Session.Label(output, "CompettionSeason/m_objSeasonChallenge/SeasonPoint"));
+                Assert.DoesNotContain(session.Errors, e => e.Contains("NullReferenceException"));
 
                 output = session.Send("click CommonRole/btn_close", "click CompettionSeason/btn_cooperation_power", "wait 1", "click CompettionSeason/m_objCooperationPower/m_gridItem/1/btn_preview", "wait 1", "show");
                 Assert.Equal("Dawn oath", Session.Label(output, "SeasonCampPreview/m_gridItem/1/m_labelName"));
@@ -201,6 +246,14 @@ namespace Program.Tests
                 Assert.Equal("100", session.Form("ReceivePointAward")["ReceivePoint"]);
                 Assert.Equal("x5000", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labCount"));
                 Assert.Contains("CompettionSeason/m_objSeasonAwards/m_gridItem/1/m_Received", output);
+                Assert.Equal("10000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+
+                // The camp deck box from the deck's user info, and a deck card's season skills from its details.
+                output = session.Send("click SeasonReceiveAward/btn_ok", "click CompettionSeason/btn_close", "wait 1", "click MainInterface/btn_cardgroup", "wait 2",
+                    "click CardGroup/m_UICardUserInfo/btn_cooperation_power", "wait 2", "show", "click CardGroupSeasonCamp/btn_close", "wait 1",
+                    "click CardGroup/m_UICardMain/m_UICardGroupElements2", "wait 2", "click CardRuneDetailsWindowPrefab/btn_seasonCardSkill", "wait 1", "show");
+                Assert.Equal("Twilight bond", Session.Label(output, "CardGroupSeasonCamp/m_gridItem/2/m_labelName"));
+                Assert.Equal("Lightning", Session.Label(output, "FightCooperationPower/m_grid/1/m_labSkillName"));
                 session.Close();
             }
         }
