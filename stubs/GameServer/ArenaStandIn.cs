@@ -436,16 +436,18 @@ namespace GameServerStandIns
                     if (Cooldown(player, "thief") > 0)
                         return Fail("The thief hunt is cooling down.");
                     Cooldown(player, "thief", 600);
-                    answer = Rival(player, "arena/ThievesFight", thief["UserThievesId"], thief["Type"].ToString() == "1" ? "Mystic thief" : "Elite thief", thief["ThievesId"]);
+                    // A thief left with HP wins: the fight plays the lost battle, with the thief fight's awards.
                     thief["HPCurrent"] = Math.Max(0, Number(thief["HPCurrent"]) - 2000).ToString();
+                    bool caught = Number(thief["HPCurrent"]) == 0;
+                    answer = Rival(player, caught ? "arena/ThievesFight" : "mapstage/EditUserMapStages_lost", thief["UserThievesId"],
+                        thief["Type"].ToString() == "1" ? "Mystic thief" : "Elite thief", thief["ThievesId"]);
+                    answer["data"]["ExtData"] = Load("arena/ThievesFight")["data"]["ExtData"].DeepClone();
                     foreach (string who in new[] { "LastAttacker", "MaxAttack" })
                     {
                         thief[who + "Uid"] = player.Uid;
                         thief[who + "Name"] = player.NickName;
                     }
-                    if (Number(thief["HPCurrent"]) > 0)
-                        answer["data"]["Win"] = 2;
-                    else
+                    if (caught)
                         thief["Status"] = "2";
                     break;
                 default:
