@@ -34,8 +34,12 @@ namespace Program.Tests
 
                 output = session.Send("click BattleMain/btn_anger", "wait 1", "click AngerMain/btn_exchange1", "wait 1", "show");
                 Assert.Equal("1", session.Form("BuyBuffer")["BuffId"]);
-                Assert.Equal("20", Session.Label(output, "AngerMain/m_labelAnger"));
+                Assert.Equal("29", Session.Label(output, "AngerMain/m_labelAnger"));
                 Assert.Contains("AngerMain/btn_exchange1/m_spriteBtn1: sprite black", output);
+
+                output = session.Send("click AngerMain/btn_exchange3", "wait 1", "show", "click AlphaBoxPrefab");
+                Assert.Equal("Not enough rage.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("29", Session.Label(output, "AngerMain/m_labelAnger"));
 
                 output = session.Send("click AngerMain/btn_back", "wait 1", "click BattleMain/btn_history", "wait 1", "show");
                 Assert.Equal("4", session.Form("GetStrategy")["Layer"]);
@@ -52,6 +56,7 @@ namespace Program.Tests
 
                 output = session.Send("click BattleMain/btn_back", "wait 1", "click DungeonMain/m_objBtnHistory", "wait 1",
                     "show", "click TodayRank/btn_award", "wait 1", "show", "click RankAward/btn_back", "click TodayRank/btn_history", "wait 1", "show");
+                Assert.Equal("5", Session.Label(output, "DungeonMain/m_labelCurFloor"));
                 Assert.Equal("Rowan", Session.Label(output, "TodayRank/m_Cycle/m_objGrids/000/m_labelName"));
                 Assert.Equal("2-10", Session.Label(output, "RankAward/m_Cycle/m_objGrids/001/m_labelRank"));
                 Assert.Equal("HistoryRank", Session.TopWindow(output));
@@ -88,6 +93,8 @@ namespace Program.Tests
                 Assert.Equal("70", Session.Label(output, "StarExpeditionjiangli/m_diamonds"));
                 Assert.Contains("StarExpeditionjiangli/m_shopList/m_shopitemPrefab(Clone)/const_xn: label \"2 left\"", output);
                 Assert.Equal("7000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                output = session.Send("click StarExpeditionjiangli/m_shopList/m_shopitemPrefab(Clone)#1/buy", "wait 1", "show", "click AlphaBoxPrefab");
+                Assert.Equal("Not enough points.", Session.Label(output, "AlphaBoxPrefab/info"));
 
                 output = session.Send("click StarExpeditionjiangli/btn_close", "wait 1", "click StarExpeditionInterface/btn_ranking", "wait 1", "show",
                     "click StarExpeditionRanking/btn_back", "wait 1", "click StarExpeditionInterface/m_beigin", "wait 2", "show");
@@ -116,6 +123,8 @@ namespace Program.Tests
                 output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
                 Assert.Equal("StarExpeditionInterface", Session.TopWindow(output));
                 Assert.Equal("1", Session.Label(output, "StarExpeditionInterface/state/m_stateName"));
+                Assert.Equal("2600/3000", Session.Label(output, "StarExpeditionInterface/m_labelHP"));
+                Assert.Equal("100", Session.Label(output, "StarExpeditionInterface/m_BP"));
                 session.Close();
             }
         }
@@ -163,6 +172,13 @@ namespace Program.Tests
                 output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
                 Assert.Equal("JourneyInterface", Session.TopWindow(output));
                 Assert.Equal("5500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.Equal("[ff0000]0[-]/10000", Session.Label(output, "JourneyInterface/m_Thieveparent/Thieve_0/m_labelAttack"));
+                Assert.Equal("475", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
+
+                output = session.Send("click JourneyInterface/m_Thieveparent/Thieve_1", "click JourneyInterface/btn_detail", "wait 1", "click JourneyShow/btn_fight", "wait 2", "show");
+                Assert.Equal("702", session.Form("GetUserJourneyInfo")["userJourneyId"]);
+                Assert.Equal("[00ff00]Ash Wyrm", Session.Label(output, "JourneyShow/m_strIDThieveType"));
+                Assert.Equal("This boss can no longer be fought.", Session.Label(output, "AlphaBoxPrefab/info"));
                 session.Close();
             }
         }
@@ -209,6 +225,8 @@ namespace Program.Tests
                 output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
                 Assert.Equal("DevilTrialsInterface", Session.TopWindow(output));
                 Assert.Equal("220", Session.Label(output, "DevilTrialsInterface/tex_ryzzNum"));
+                Assert.Equal("3600/6000", Session.Label(output, "DevilTrialsInterface/txt_powerValue"));
+                Assert.Equal("2", Session.Label(output, "DevilTrialsInterface/txt_medalNum"));
 
                 output = session.Send("click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_devil_trials", "wait 1", "show");
                 Assert.Contains("Default", session.Server.Requests.Where(r => r.Path == "/bosstower.php").Select(r => r.Op));
@@ -229,20 +247,19 @@ namespace Program.Tests
                     "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2",
                     "click StarExpeditionInterface/m_cardsConfig", "wait 1", "click StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "show" }));
                 Assert.Equal("StarExpeditionCardsRunesSet", Session.TopWindow(output));
-                Assert.Equal("Forest Archer", Session.Label(output, "StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0/CardMiddle(Clone)/label_name"));
-                Assert.DoesNotContain("m_UICardPlaceElements0/m_transCardParent/CardHead(Clone)", output);
-                Assert.Equal("0", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_uilabNowCost"));
+                Assert.Equal("Storm Hawk", Session.Label(output, "StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0/CardMiddle(Clone)/label_name"));
+                Assert.DoesNotContain("CardElement_1", output);
 
-                output = session.Send("click StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_1", "wait 1", "click StarExpeditionCardsRunesSet/m_EidtorRunesdBtn", "wait 1",
+                output = session.Send("click StarExpeditionCardsRunesSet/m_EidtorRunesdBtn", "wait 1",
                     "click StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "click StarExpeditionCardsRunesSet/btn_save", "wait 1", "show");
-                Assert.Equal("1001", session.Form("SetUserCardGroup")["CardIds"]);
+                Assert.Equal("1006", session.Form("SetUserCardGroup")["CardIds"]);
                 Assert.Equal("2003", session.Form("SetUserCardGroup")["RuneIds"]);
                 Assert.Equal("StarExpeditionInterface", Session.TopWindow(output));
 
                 output = session.Send("click StarExpeditionInterface/m_cardsConfig", "wait 1", "show");
-                Assert.Equal("Iron Knight", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_UICardPlaceElements0/m_transCardParent/CardHead(Clone)/label_name"));
+                Assert.Equal("Storm Hawk", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_UICardPlaceElements0/m_transCardParent/CardHead(Clone)/label_name"));
                 Assert.Equal("Gale Blade", Session.Label(output, "StarExpeditionCardsRunesSet/m_UIRunePlaceMain/m_UIRunePlaceElements0/m_transRuneParent/RuneHead(Clone)/label_name"));
-                Assert.Equal("2", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_uilabNowCost"));
+                Assert.Equal("12", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_uilabNowCost"));
                 session.Close();
             }
         }
