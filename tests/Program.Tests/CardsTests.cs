@@ -172,7 +172,7 @@ namespace Program.Tests
 
                 output = session.Send("click AlphaBoxPrefab", "click " + Potion.TrimEnd('/'), "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 1", "show");
                 Assert.Equal("You have none of this prop left.", Session.Label(output, "AlphaBoxPrefab/info"));
-                Assert.Equal(2, session.Ops.Count(op => op == "ConsumeUserPropByType"));
+                Assert.Equal(3, session.Ops.Count(op => op == "ConsumeUserPropByType"));
                 session.Close();
             }
         }
