@@ -162,7 +162,7 @@ namespace Program.Tests
                 Assert.Equal("2", Session.Label(output, "FragResult/panel/grid/002/m_LabelValue"));
                 output = session.Send("click FragResult/btn_detail", "wait 1", "show");
                 Assert.Equal("FragDetail", Session.TopWindow(output));
-                Assert.Equal(" Storm Hawk", Session.Label(output, "FragDetail/panel/grid/001/Items0/m_LabelValue"));
+                Assert.Equal("Card Storm Hawk", Session.Label(output, "FragDetail/panel/grid/001/Items0/m_LabelValue"));
                 session.Close();
             }
         }

@@ -503,7 +503,7 @@ namespace Program.Tests
                 Assert.Equal("1000", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_coins"));
                 // The prop's exchange box offers 2002 (5 held) at 1:2.
                 output = session.Send("click UICardGrowthWindow/m_pagelist1/m_awardItem0", "wait 1", "click PropDetailBoxPrefab/m_buttonState2", "wait 1", "show");
-                Assert.Equal("1:2", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_labExchangeRatio"));
+                Assert.Equal("Ratio: 1:2", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_labExchangeRatio"));
                 Assert.Equal("5", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_grid/0/m_awardItem/mLabNum"));
                 // Each confirm box's right button ("Use") sends the request, its left one cancels.
                 output = session.Send("click UICardAwakeMaterialExchangeMessageBox/m_sprAddBtn", "click UICardAwakeMaterialExchangeMessageBox/btn_buy", "wait 1",
