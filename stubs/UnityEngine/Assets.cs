@@ -19,9 +19,13 @@ namespace UnityEngine
         public virtual int width { get; set; }
         public virtual int height { get; set; }
         public TextureWrapMode wrapMode { get; set; }
+
+        // What a camera's render painted into it (Camera.Render), the last on top, over the clear colour.
+        internal readonly System.Collections.Generic.List<(Rect Area, Color Color)> m_listPainted = new System.Collections.Generic.List<(Rect Area, Color Color)>();
+        internal Color m_colClear = Color.clear;
     }
 
-    // Holds its size; nothing is decoded or drawn, so pixels read as clear.
+    // Holds its size; nothing is decoded, so pixels read as clear, but those read from a camera's render (ReadPixels).
     public class Texture2D : Texture
     {
         public Texture2D() : this(2, 2)
@@ -49,10 +53,24 @@ namespace UnityEngine
             return true;
         }
 
-        public Color GetPixel(int x, int y) => Color.clear;
+        public Color GetPixel(int x, int y)
+        {
+            for (int i = m_listPainted.Count - 1; i >= 0; i--)
+            {
+                Rect area = m_listPainted[i].Area;
+                if (x >= area.x && x <= area.x + area.width && y >= area.y && y <= area.y + area.height)
+                    return m_listPainted[i].Color;
+            }
+            return m_colClear;
+        }
 
+        // Takes what the active render texture holds.
         public void ReadPixels(Rect source, int destX, int destY)
         {
+            m_listPainted.Clear();
+            m_colClear = RenderTexture.active?.m_colClear ?? Color.clear;
+            if (RenderTexture.active != null)
+                m_listPainted.AddRange(RenderTexture.active.m_listPainted);
         }
 
         public void Apply()

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (the engine is not rebuilt): cameras, renderers, materials and shaders that keep their values; nothing draws.
+// Stand-in for UnityEngine (the engine is not rebuilt): cameras, renderers, materials and shaders that keep their values; nothing draws but a camera's render into a texture (coloured textures as rectangles).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -49,6 +49,7 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => m_dicFloats[name] = value;
         public void SetVector(string name, Vector4 value) => SetColor(name, value);
         public void SetColor(string name, Color value) => m_dicColors[name] = value;
+        internal bool HasColor(string name) => m_dicColors.ContainsKey(name);
         public Color GetColor(string name) => m_dicColors.TryGetValue(name, out Color v) ? v : Color.white;
         public void SetTexture(string name, Texture value) => m_dicTextures[name] = value;
         public Texture GetTexture(string name) => m_dicTextures.TryGetValue(name, out Texture v) ? v : null;
@@ -99,8 +100,26 @@ namespace UnityEngine
         public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
         public Ray ScreenPointToRay(Vector3 position) => new Ray(position, Vector3.forward);
 
+        /// <summary>
+        /// Into a target texture, paints the active textures (UITexture) on the layers the camera sees whose material has
+        /// a colour set: each its rectangle where it stands from the camera (world and screen are one space) in that colour,
+        /// over the clear colour.
+        /// Nothing else draws.
+        /// </summary>
         public void Render()
         {
+            if (targetTexture == null)
+                return;
+            targetTexture.m_listPainted.Clear();
+            targetTexture.m_colClear = clearFlags == CameraClearFlags.SolidColor ? backgroundColor : Color.clear;
+            foreach (UITexture texture in FindObjectsOfType<UITexture>())
+            {
+                if (texture.enabled && texture.gameObject.activeInHierarchy && (cullingMask & (1 << texture.gameObject.layer)) != 0 && texture.material.HasColor("_Color"))
+                {
+                    Bounds b = NGUIMath.CalculateAbsoluteWidgetBounds(texture.transform);
+                    targetTexture.m_listPainted.Add((new Rect(b.min.x - transform.position.x, b.min.y - transform.position.y, b.size.x, b.size.y), texture.material.color));
+                }
+            }
         }
     }
 

@@ -8,7 +8,7 @@ namespace Program.Tests
     {
         static readonly string[] OpenStage1 =
         {
-            "click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map1", "wait 2",
+            "click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2",
             "click MapUI/Map_1/m_pobjContent/1", "wait 2",
         };
 
@@ -172,7 +172,7 @@ namespace Program.Tests
         {
             using (Session session = Start(ClearedToStage7))
             {
-                string output = session.Send("click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
                     "click MapUI/Map_2/m_pobjContent/13", "wait 2", "click MazeUI/m_pobjMazeButton", "wait 2", "show");
                 Assert.Equal("MazeShow", Session.TopWindow(output));
                 Assert.Equal("1/3", Session.Label(output, "MazeShow/m_pobjLabelFloor"));
@@ -181,6 +181,7 @@ namespace Program.Tests
 
                 output = session.Send("click MazeShow/m_pobjMaze/m_pobjBricks/brick_02", "wait 12", "show");
                 Assert.Equal("2", session.Form("Battle")["ItemIndex"]);
+                Assert.Equal("Lv.8 Ash Maze Guard", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
                 Assert.Equal("50", Session.Label(output, "BattleResultBoxPrefab/m_pobjLabelCoins"));
 
                 output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 3", "show");
@@ -232,7 +233,7 @@ namespace Program.Tests
                 string output = session.Send("click MainInterface/btn_map", "wait 2", "show");
                 Assert.Contains("MapSelectorUI/world_map_1(Clone)/map2/content/icon_lock", output);
 
-                output = session.Send("click MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "click MapUI/Map_1/m_pobjContent/4", "wait 2",
+                output = session.Send("tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "click MapUI/Map_1/m_pobjContent/4", "wait 2",
                     "click StageUI/m_pobjButtonBattle", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click BonusShowBox", "wait 4", "show");
                 Assert.Contains("AwardClear", session.Ops);
                 Assert.Equal("2.Ash Hills", Session.Label(output, "MapSelectorUI/world_map_1(Clone)/map2/mapName"));
@@ -279,7 +280,7 @@ namespace Program.Tests
         {
             using (Session session = Start(ClearedToStage7))
             {
-                string output = session.Send("click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
                     "click MapUI/Map_2/m_pobjContent/14", "wait 2", "show");
                 Assert.Equal("Twin Tower", Session.Label(output, "CoopMazePortalInterface/Content/Grid/List/Portal 1/Contents/Name"));
                 Assert.Equal("Clear the Twin Tower", Session.Label(output, "CoopMazePortalInterface/Content/Grid/List/Portal 2/Remains/Count"));
@@ -319,7 +320,9 @@ namespace Program.Tests
 
                 // A step left, then down into the tower lord: the first fight is lost and the hero dies.
                 output = session.Send("click CoopMazeRulesBox/btn_close", "click CoopMazeMain/Map/MoveIndicator/Left", "wait 2",
-                    "click CoopMazeMain/Map/MoveIndicator/Down", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 3", "show");
+                    "click CoopMazeMain/Map/MoveIndicator/Down", "wait 12", "show");
+                Assert.Equal("Lv.12 Tower Lord", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 3", "show");
                 Assert.Equal("8", session.Form("Move")["nseat"]);
                 Assert.Equal("18", session.Form("Battle")["siteid"]);
                 Assert.Equal("Revive at the entrance for free, or here for 20 gems?", Session.Label(output, "CoopMazeReviveMessageBox/labelTitle"));

@@ -143,7 +143,7 @@ namespace Program.Tests
                 "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 6).Select(i =>
                     "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"" + (i <= 4 ? 1 : 2) + "\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}")))
             {
-                string output = session.Send("click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map2", "wait 2", "show");
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map2", "wait 2", "show");
                 Assert.Equal("Ember Well", Session.Label(output, "MapUI/Map_2/m_pobjContent/10/m_pobjName"));
 
                 output = session.Send("click MapUI/Map_2/m_pobjContent/10", "wait 2", "click StageUI/btn_close", "wait 2", "show");

@@ -228,7 +228,7 @@ namespace Program.Tests
                 "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 4).Select(i =>
                     "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"1\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}")))
             {
-                string output = session.Send("click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
                     "click MapUI/Map_2/m_pobjContent/5", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 3", "show");
                 Assert.Equal("BattleDescription", Session.TopMessageBox(output));
                 Assert.Equal("Mend I", Session.Label(output, "BattleDescription/mLabSkillName"));
