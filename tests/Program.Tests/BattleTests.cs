@@ -104,11 +104,22 @@ namespace Program.Tests
         [Fact]
         public void AStageWithAStrongerHeroIsLostWithFailTipsAndOpensNothing()
         {
-            using (Session session = Start())
+            // The deck in use without Iron Knight: the fight's own side is that deck, Forest Archer first.
+            using (Session session = Start(data =>
+            {
+                string decks = Path.Combine(data, "card", "GetCardGroup.json");
+                var groups = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(decks));
+                groups["data"]["Groups"][0]["Cards"].AsArray().RemoveAt(0);
+                groups["data"]["Groups"][0]["UserCardIds"] = "1002_1003";
+                File.WriteAllText(decks, groups.ToJsonString());
+            }))
             {
                 session.Send(LoginTests.Script(OpenStage1, WinStage1));
                 string output = session.Send("click StageUI/btn_close", "wait 1", "click MapUI/Map_1/m_pobjContent/2", "wait 2",
-                    "click StageUI/m_pobjButtonBattle", "wait 10", "show");
+                    "click StageUI/m_pobjButtonBattle", "wait 3", "show");
+                Assert.Matches("/atk_1/locatorCardObject/Card\\w+\\(Clone\\)/label_name: label \"Forest Archer\"", output);
+                Assert.Equal("Lv.3 Old Bridge", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                output = session.Send("wait 7", "show");
                 Assert.Contains("BattleResultBoxPrefab/m_pobjLoseMark", output);
                 Assert.Equal("20", Session.Label(output, "BattleResultBoxPrefab/m_pobjLabelCoins"));
 
