@@ -347,6 +347,8 @@ namespace Program.Tests
 
                 output = session.Send("click CoopMazeResultBox/btn_sure", "wait 2", "show");
                 Assert.Equal("CoopMazeHall", Session.TopWindow(output));
+                output = session.Send("click CoopMazeHall/btn_back", "wait 2", "show");
+                Assert.Equal("2", Session.Label(output, "CoopMazePortalInterface/Content/Grid/List/Portal 1/Remains/Count"));
             }
         }
     }
