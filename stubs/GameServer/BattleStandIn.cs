@@ -463,14 +463,11 @@ namespace GameServerStandIns
             if (mapId != "100")
                 data["TotalLayer"] = (string)MapData(mapId)?["MazeCount"] ?? "1";
             JsonArray items = (JsonArray)data["Map"]["Items"];
-            if (mapId != "100")
-            {
-                // Each map's floors lay their items out in their own places: the file's floor turned by the map and the floor.
-                int turn = ((Number(mapId ?? "2") - 2) * 5 + (Number(layer ?? "1") - 1) * 11) % 32;
-                JsonNode[] laid = items.Select(i => i.DeepClone()).ToArray();
-                for (int i = 0; i < laid.Length; i++)
-                    items[(i + turn + 32) % 32] = laid[i];
-            }
+            // Each maze's floors lay their items out in their own places: the file's floor turned by the map and the floor.
+            int turn = ((mapId == "100" ? 0 : (Number(mapId ?? "2") - 2) * 5) + (Number(layer ?? "1") - 1) * 11) % 32;
+            JsonNode[] laid = items.Select(i => i.DeepClone()).ToArray();
+            for (int i = 0; i < laid.Length; i++)
+                items[(i + turn + 32) % 32] = laid[i];
             foreach (JsonNode index in (JsonArray)MazeState(player, mapId)["Won"][layer] ?? new JsonArray())
             {
                 int item = Number(items[Number(index)]);
