@@ -41,6 +41,7 @@ namespace GameServerStandIns
             public string Uid;
             public string NickName = "";
             public string Sex = "0";
+            public string UserName = "";
             public readonly Dictionary<string, JsonObject> Own = new Dictionary<string, JsonObject>();
         }
 
@@ -82,7 +83,7 @@ namespace GameServerStandIns
         /// <summary>Starts HTTP on 127.0.0.1 (a free port when 0) and chat on another free port; returns the base URL without a trailing slash.</summary>
         public string Start(int port = 0)
         {
-            m_objChat = new ChatStandIn { AwayName = HeldName };
+            m_objChat = new ChatStandIn { AwayName = HeldName, HeldLiveTurn = HeldLiveTurn };
             m_objChat.Start();
             for (int attempt = 0; ; attempt++)
             {
@@ -186,6 +187,8 @@ namespace GameServerStandIns
                 string sid = ctx.Request.Cookies["sid"]?.Value;
                 string path = "/" + string.Join("/", ctx.Request.Url.AbsolutePath.Split('/', StringSplitOptions.RemoveEmptyEntries));
                 text = Handle(ctx.Request.HttpMethod, path, ctx.Request.Url.Query, body, ref sid);
+                if (path.EndsWith(".php", StringComparison.OrdinalIgnoreCase))
+                    text = WithServerTime(text);
                 if (text == null)
                 {
                     status = 404;
@@ -211,6 +214,15 @@ namespace GameServerStandIns
             catch (Exception)
             {
             }
+        }
+
+        /// <summary>A game operation's successful answer carries the server time ("servertime": year-month-day-hour-minute-second), which the client's clock takes.</summary>
+        static string WithServerTime(string text)
+        {
+            if (text == null || !text.StartsWith("{", StringComparison.Ordinal) || !(JsonNode.Parse(text) is JsonObject answer) || answer["status"]?.ToString() != "1")
+                return text;
+            answer["servertime"] = DateTime.Now.ToString("yyyy-M-d-H-m-s");
+            return answer.ToJsonString();
         }
 
         /// <summary>Answers one request; null means 404. Public so tests can call it without HTTP.</summary>
@@ -255,20 +267,24 @@ namespace GameServerStandIns
                     return PassportLogin(form, ref sid);
                 if (folder == "user" && op == "EditNickName")
                     return EditNickName(player, form);
-                if (LiveBattle(folder, op, form) is string live)
+                if (LiveBattle(folder, op, form, player) is string live)
                     return live;
-                if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat" || op == "Fight" || op == "SaveSelectedUserHoly" || op == "BuyHoly" || op == "buy"))
+                if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat" || op == "Fight" || op == "SaveSelectedUserHoly" || op == "BuyHoly" || op == "buy" || op == "BuyItem" || op == "Skip" || op == "Charge"))
                     return Palace(player, op, form);
-                if (folder == "SecretLand" && op == "Exchange" && player != null)
-                    return ExplorersExchange(player, form);
-                if (folder == "seasonmapstagedlc" && (op == "ReceivePointAward" || op == "EditUserMapStages") && player != null)
-                    return op == "EditUserMapStages" ? DlcStageFight(player, form) : DlcReceivePointAward(player, form);
+                if (folder == "SecretLand" && (op == "Exchange" || op == "GetExchange" || op == "BuyEnergy") && player != null)
+                    return ExplorersExchange(player, op, form);
+                if (folder == "seasonmapstagedlc" && (op == "ReceivePointAward" || op == "EditUserMapStages" || op == "PointAward") && player != null)
+                    return op == "EditUserMapStages" ? DlcStageFight(player, form) : op == "PointAward" ? DlcPointAward(player).ToJsonString() : DlcReceivePointAward(player, form);
+                if ((folder == "seasonmapstagedlc" && (op == "GetAchieveAward" || op == "ReceiveAchieveAward" || op == "ReceiveRankAward") || folder.StartsWith("seasonmapstage") && op == "GetMapAwardInfos") && player != null)
+                    return DlcAwards(player, folder, op, form);
                 if (folder == "SecretLand" && op == "Fight" && player != null)
                     return ExplorersFight(player, form);
                 if (folder == "evilWave" && op == "BuyTicket" && player != null)
                     return EvilWaveBuyTicket(player);
                 if (folder == "evilWave" && op == "SetNoviceGuide" && player != null)
                     return EvilWaveSetNoviceGuide(player, form);
+                if (folder == "evilWave" && (op == "GetStore" || op == "BuyGoods") && player != null)
+                    return EvilWaveStore(player, op, form);
                 if (folder == "evilWave" && player != null && EvilWaveClearance(player, op, form) is string clearance)
                     return clearance;
                 if (folder == "evilWave" && op == "BlockActions" && player != null)
@@ -304,6 +320,7 @@ namespace GameServerStandIns
                     info["Uid"] = player.Uid;
                     info["NickName"] = player.NickName;
                     info["Sex"] = player.Sex;
+                    info["UserName"] = player.UserName;
                 }
                 return answer.ToJsonString();
             }
@@ -337,6 +354,7 @@ namespace GameServerStandIns
                 player = new Player { Uid = (++m_n32NextId).ToString() };
                 m_dictPlayers[account.Uid] = player;
             }
+            player.UserName = account.UserName;
             sid = Guid.NewGuid().ToString("N");
             m_dictSessions[sid] = player;
             m_objLastPlayer = player;
@@ -395,6 +413,8 @@ namespace GameServerStandIns
                         return TelephoneLogin(para);
                     case "checkTelephoneCode":
                         return BindTelephone(para);
+                    case "guestCheckTelephoneCode":
+                        return GuestBindTelephone(para);
                     case "forgetPwd":
                         return ForgetPassword(para);
                     case "changePwd":

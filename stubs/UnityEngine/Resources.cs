@@ -68,7 +68,11 @@ namespace UnityEngine
                 return null;
             Type type = systemTypeInstance ?? typeof(Object);
             path = path.Replace('\\', '/');
-            GameObject prefab = Prefab(path);
+            // A line naming only an asset type (`PATH Texture2D`) is art the code loads untyped: its blank asset of that type.
+            Type art = ArtLine(path);
+            if (art != null && type.IsAssignableFrom(art))
+                type = art;
+            GameObject prefab = art == null ? Prefab(path) : null;
             if (prefab != null)
             {
                 if (type.IsInstanceOfType(prefab))
@@ -189,6 +193,17 @@ namespace UnityEngine
             }
         }
 
+        static Type ArtLine(string path)
+        {
+            if (s_dictLines == null)
+                ReadLines();
+            List<string> tokens;
+            if (!s_dictLines.TryGetValue(path, out tokens) || tokens.Count != 1)
+                return null;
+            Type t = FindType(tokens[0]);
+            return t != null && typeof(Object).IsAssignableFrom(t) && !typeof(Component).IsAssignableFrom(t) && !typeof(GameObject).IsAssignableFrom(t) ? t : null;
+        }
+
         static GameObject Prefab(string path)
         {
             if (s_dictLines == null)
@@ -216,6 +231,9 @@ namespace UnityEngine
                 int slash = method.LastIndexOf('/');
                 GameObject to = slash < 0 ? go : go.transform.Find(method.Substring(0, slash)).gameObject;
                 method = method.Substring(slash + 1);
+                // `child=Method@OnPress` (or @OnRelease): sent on that trigger of the button's message in place of the click.
+                string trigger = method.IndexOf('@') < 0 ? null : method.Substring(method.IndexOf('@') + 1);
+                method = trigger == null ? method : method.Substring(0, method.IndexOf('@'));
                 if (collider != null && button.FindComponent(collider) == null)
                     button.AddComponent(collider);
                 if (message != null)
@@ -224,6 +242,8 @@ namespace UnityEngine
                     {
                         message.GetField("target")?.SetValue(c, to);
                         message.GetField("functionName")?.SetValue(c, method);
+                        if (trigger != null)
+                            message.GetField("trigger")?.SetValue(c, Enum.Parse(message.GetField("trigger").FieldType, trigger));
                     });
                 }
             }
