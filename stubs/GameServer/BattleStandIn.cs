@@ -17,8 +17,6 @@ namespace GameServerStandIns
                 return FightRecords(player);
             if (folder == "record" && op == "GetFightBattle")
                 return FightBattle(player, form.GetValueOrDefault("BattleId", ""));
-            if (folder == "arena" && op == "FreeFight")
-                return FreeFight(player, form.GetValueOrDefault("Competitor", ""));
             if (folder == "maze")
                 return Maze(player, op, form);
             if (folder == "towerdup")
@@ -256,23 +254,6 @@ namespace GameServerStandIns
                 return Fail("No such battle");
             JsonObject answer = (JsonObject)m_listFights[id - 1].Battle.DeepClone();
             answer["data"]["BattleId"] = "record-" + id;
-            return answer.ToJsonString();
-        }
-
-        /// <summary>A free fight against the competitor asked (its uid: a competitor of arena/GetCompetitors or a player the stand-in holds).</summary>
-        string FreeFight(Player player, string uid)
-        {
-            JsonNode rival = Load("arena/GetCompetitors")["data"]["Competitors"].AsArray().FirstOrDefault(c => (string)c["Uid"] == uid);
-            Player other = PlayerOf(uid);
-            if (rival == null && other == null)
-                return Fail("No such player");
-            JsonObject answer = FightRecord(Load("arena/FreeFight"), player.Uid, player.NickName, (string)Info(player)["Level"]);
-            FightDefender(answer, uid, (string)rival?["NickName"] ?? other.NickName, (string)rival?["Level"] ?? (string)Info(other)["Level"]);
-            if (rival != null && other == null)
-            {
-                answer["data"]["DefendPlayer"]["Avatar"] = (string)rival["Avatar"];
-                answer["data"]["DefendPlayer"]["Sex"] = (string)rival["Sex"];
-            }
             return answer.ToJsonString();
         }
 

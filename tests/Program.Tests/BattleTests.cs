@@ -151,7 +151,7 @@ namespace Program.Tests
 
                 output = session.Send("click Menu_FightRecords/m_objGrids/000000/btn_play", "wait 12", "show");
                 Assert.Equal("1", session.Server.Requests.Last(r => r.Op == "GetFightBattle").Query["BattleId"]);
-                Assert.Equal("Lv.2 Orvin", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                Assert.Equal("Lv.7 Dan", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
 
                 output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "show");

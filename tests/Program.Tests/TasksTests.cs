@@ -222,7 +222,7 @@ namespace Program.Tests
                 session.Send(Login);
                 string output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click MainInterface/btn_map", "wait 2", "show");
                 Assert.Contains("Map_SelectorUI_Dialog", output);
-                output = session.Send("click MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "show");
+                output = session.Send("tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "show");
                 Assert.Equal("Who walks into my forest? Turn back, or my pack will hunt you down!", Session.Label(output, "White_Dialog/m_objContent"));
                 output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click White_Dialog", "wait 1",
                     "click MapUI/Map_1/m_pobjContent/1", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 3", "click Battle_Mid_Dialog", "wait 3", "click Battle_Card_Dialog", "wait 4", "show");
