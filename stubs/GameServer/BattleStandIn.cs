@@ -17,8 +17,6 @@ namespace GameServerStandIns
                 return FightRecords(player);
             if (folder == "record" && op == "GetFightBattle")
                 return FightBattle(player, form.GetValueOrDefault("BattleId", ""));
-            if (folder == "arena" && op == "FreeFight")
-                return FreeFight(player, form.GetValueOrDefault("Competitor", ""));
             if (folder == "maze")
                 return Maze(player, op, form);
             if (folder == "towerdup")
@@ -259,23 +257,6 @@ namespace GameServerStandIns
             return answer.ToJsonString();
         }
 
-        /// <summary>A free fight against the competitor asked (its uid: a competitor of arena/GetCompetitors or a player the stand-in holds).</summary>
-        string FreeFight(Player player, string uid)
-        {
-            JsonNode rival = Load("arena/GetCompetitors")["data"]["Competitors"].AsArray().FirstOrDefault(c => (string)c["Uid"] == uid);
-            Player other = PlayerOf(uid);
-            if (rival == null && other == null)
-                return Fail("No such player");
-            JsonObject answer = FightRecord(Load("arena/FreeFight"), player.Uid, player.NickName, (string)Info(player)["Level"]);
-            FightDefender(answer, uid, (string)rival?["NickName"] ?? other.NickName, (string)rival?["Level"] ?? (string)Info(other)["Level"]);
-            if (rival != null && other == null)
-            {
-                answer["data"]["DefendPlayer"]["Avatar"] = (string)rival["Avatar"];
-                answer["data"]["DefendPlayer"]["Sex"] = (string)rival["Sex"];
-            }
-            return answer.ToJsonString();
-        }
-
         /// <summary>
         /// A battle record file with the attacking side as the request names it: uid, nick and level, and when the uid is a
         /// player's, that player's deck in use (DefaultGroupId) in the card and rune slots (atk_1.., atk_rune_1..).
@@ -463,14 +444,11 @@ namespace GameServerStandIns
             if (mapId != "100")
                 data["TotalLayer"] = (string)MapData(mapId)?["MazeCount"] ?? "1";
             JsonArray items = (JsonArray)data["Map"]["Items"];
-            if (mapId != "100")
-            {
-                // Each map's floors lay their items out in their own places: the file's floor turned by the map and the floor.
-                int turn = ((Number(mapId ?? "2") - 2) * 5 + (Number(layer ?? "1") - 1) * 11) % 32;
-                JsonNode[] laid = items.Select(i => i.DeepClone()).ToArray();
-                for (int i = 0; i < laid.Length; i++)
-                    items[(i + turn + 32) % 32] = laid[i];
-            }
+            // Each maze's floors lay their items out in their own places: the file's floor turned by the map and the floor.
+            int turn = ((mapId == "100" ? 0 : (Number(mapId ?? "2") - 2) * 5) + (Number(layer ?? "1") - 1) * 11) % 32;
+            JsonNode[] laid = items.Select(i => i.DeepClone()).ToArray();
+            for (int i = 0; i < laid.Length; i++)
+                items[(i + turn + 32) % 32] = laid[i];
             foreach (JsonNode index in (JsonArray)MazeState(player, mapId)["Won"][layer] ?? new JsonArray())
             {
                 int item = Number(items[Number(index)]);

@@ -222,7 +222,7 @@ namespace Program.Tests
                 session.Send(Login);
                 string output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click MainInterface/btn_map", "wait 2", "show");
                 Assert.Contains("Map_SelectorUI_Dialog", output);
-                output = session.Send("click MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "show");
+                output = session.Send("tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "show");
                 Assert.Equal("Who walks into my forest? Turn back, or my pack will hunt you down!", Session.Label(output, "White_Dialog/m_objContent"));
                 output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click White_Dialog", "wait 1",
                     "click MapUI/Map_1/m_pobjContent/1", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 3", "click Battle_Mid_Dialog", "wait 3", "click Battle_Card_Dialog", "wait 4", "show");
@@ -291,7 +291,7 @@ namespace Program.Tests
                 "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 4).Select(i =>
                     "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"1\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}")))
             {
-                string output = session.Send("click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
                     "click MapUI/Map_2/m_pobjContent/5", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 3", "show");
                 Assert.Equal("BattleDescription", Session.TopMessageBox(output));
                 Assert.Equal("Mend I", Session.Label(output, "BattleDescription/mLabSkillName"));
