@@ -245,6 +245,8 @@ namespace GameServerStandIns
                     if (fought == null || (string)fought["status"] != "2")
                         return Fail("This block can't be fought.");
                     fought["status"] = "3";
+                    // The team's cards that fight are the attacking side.
+                    string team = string.Join("_", ((JsonArray)select["SelectedCardIds"]).OfType<JsonObject>().Where(c => fighters.Split('_').Contains((string)c["UserCardId"])).Select(c => (string)c["CardId"]));
                     JsonObject map = (JsonObject)Own(player, "evilWave/GetMapInfo")["data"];
                     // The team's cards that fought are tired (fallen: Status 0) until a select block revives them.
                     foreach (JsonObject tired in ((JsonArray)select["SelectedCardIds"]).OfType<JsonObject>().Where(c => (string)c["Status"] == "1" && fighters.Split('_').Contains((string)c["UserCardId"])))
@@ -254,7 +256,7 @@ namespace GameServerStandIns
                     }
                     Add(map, "Integral", 50);
                     AddCoins(player, 200);
-                    JsonObject battle = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"]);
+                    JsonObject battle = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"], team);
                     // The block's enemy ("CardId_Level_Skill" cards) is the defending side.
                     JsonNode enemy = EvilWaveBlock(player, form)?["stepInfo"];
                     string[][] defenders = ((JsonArray)enemy?["DefCards"] ?? new JsonArray()).Select(c => ((string)c).Split('_')).ToArray();

@@ -259,11 +259,12 @@ namespace GameServerStandIns
 
         /// <summary>
         /// A battle record file with the attacking side as the request names it: uid, nick and level, and when the uid is a
-        /// player's, that player's deck in use (DefaultGroupId) in the card and rune slots (atk_1.., atk_rune_1..).
+        /// player's, that player's deck in use (DefaultGroupId) in the card and rune slots (atk_1.., atk_rune_1..); cards, as
+        /// FightDefender takes them, name a team that fights in place of the deck.
         /// </summary>
-        JsonObject FightRecord(JsonObject battle, string uid, string nick, string level)
+        JsonObject FightRecord(JsonObject battle, string uid, string nick, string level, string cards = null)
         {
-            FightSide(battle, "AttackPlayer", uid, nick, level, null);
+            FightSide(battle, "AttackPlayer", uid, nick, level, cards);
             return battle;
         }
 
