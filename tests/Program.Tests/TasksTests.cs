@@ -85,6 +85,14 @@ namespace Program.Tests
                 Assert.Equal("ActiveInterface", Session.TopWindow(output));
                 Assert.Contains("ActiveInterface/Announcement/m_activity/m_objUIGrid/0001", output);
                 Assert.Contains("ActivityInfo", session.Ops);
+                // The consumption tab: the spending campaigns of rebate.php (range, then quota), the first one's current tier shown.
+                string spending = "ActiveInterface/ConsumptiveCourtesy/";
+                output = session.Send("click ActiveInterface/Button_ConsumptiveCourtesy", "wait 2", "show");
+                Assert.Equal("Every 100 gems", Session.Label(output, spending + "m_list/00002/m_nameLabel"));
+                Assert.Equal("2000", Session.Label(output, spending + "ConsumeContent/m_grid/ConsumePrefable(Clone)/m_parentTransform/award0/m_LabelValue"));
+                output = session.Send("click " + spending + "m_list/00002/m_btn", "wait 1", "show");
+                Assert.Equal("Available: 3", Session.Label(output, spending + "QuotaContent/m_grid/ConsumePrefable(Clone)/m_rightLabel"));
+                session.Send("click ActiveInterface/Button_Announcement", "wait 1");
 
                 output = session.Send("click ActiveInterface/Announcement/m_tabBtns1", "wait 1", "show");
                 Assert.Equal("UserSignAwardBoxPrefab", Session.TopMessageBox(output));
