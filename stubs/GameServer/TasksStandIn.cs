@@ -26,6 +26,8 @@ namespace GameServerStandIns
                     return NewbieTasks(player, op);
                 case "noviceTasks/UserTaskReceive":
                     return NewbieTaskAward(player, form);
+                case "noviceTasks/UserNewTask":
+                    return NewbieNextStage(player, form);
                 case "achievement/GetAchievementReward":
                 case "achievement/GetAllReward":
                     return AchievementAward(player, form);
@@ -93,10 +95,21 @@ namespace GameServerStandIns
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
         }
 
-        // The newbie tasks run for a week and a half hour from now (the time the client counts down to).
+        // The newbie tasks run for a week and a half hour from now (the time the client counts down to); the achievement task is
+        // finished once an achievement's reward has been taken.
         string NewbieTasks(Player player, string op)
         {
             JsonObject answer = Own(player, "noviceTasks/" + op);
+            bool achieved = ((JsonArray)Own(player, "achievement/GetUserAchievement")["data"]["Achievement"]).Any(a => (string)a["IsReward"] == "1");
+            foreach (JsonNode task in (JsonArray)Own(player, "noviceTasks/UserTaskByStage")["data"]["stageTask"])
+            {
+                if (achieved && (string)task["TargetAddress"] == "Achievement" && (string)task["TaskStatus"] == "0")
+                {
+                    task["CurrentNum"] = (string)task["TaskNum"];
+                    task["TaskStatus"] = "1";
+                    Own(player, "noviceTasks/GetUserTaskStatus")["data"]["HaveUserAward"] = "True";
+                }
+            }
             answer["data"]["UserTaskTime"] = (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 7 * 86400 + 1800).ToString();
             return answer.ToJsonString();
         }
@@ -126,6 +139,20 @@ namespace GameServerStandIns
             if (!tasks.Any(t => (string)t["TaskStatus"] == "1"))
                 Own(player, "noviceTasks/GetUserTaskStatus")["data"]["HaveUserAward"] = "False";
             return Load("noviceTasks/UserTaskReceive").ToJsonString();
+        }
+
+        // The next newbie stage (UserNewTask.json) starts once this stage's award is taken; before that it is refused.
+        string NewbieNextStage(Player player, Dictionary<string, string> form)
+        {
+            JsonObject data = (JsonObject)Own(player, "noviceTasks/UserTaskByStage")["data"];
+            string stage = (string)data["stageId"];
+            JsonNode next = Load("noviceTasks/UserNewTask")["data"]["Stages"][(int.Parse(stage) + 1).ToString()];
+            if (!form.TryGetValue("StageId", out string id) || id != stage || next == null || !((JsonArray)data["Received"]["stageReceived"]).Any(s => (string)s == stage))
+                return Fail("The next stage is not open yet.");
+            data["stageId"] = (int.Parse(stage) + 1).ToString();
+            foreach (var kv in next.AsObject())
+                data[kv.Key] = kv.Value.DeepClone();
+            return Ok(new JsonObject { ["stageId"] = (string)data["stageId"] });
         }
 
         // A reached achievement's reward (one, or all reached ones) is taken once; none reached and untaken is refused.

@@ -70,6 +70,12 @@ namespace Program.Tests
                 Assert.Contains("Menu_Achievement/m_objListGrids/0000101/m_objRecieced", output);
                 output = session.Send("click Menu_Achievement/m_claimReward", "wait 1", "show");
                 Assert.Equal("There is no achievement award to take.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                // The achievement task is done now: its award, the stage's award, then the next stage (its conditions met).
+                output = session.Send("click AlphaBoxPrefab", "click Menu_Achievement/btn_back", "wait 1", "click NewbieTask/m_gridItem/0/mBtns1", "wait 1", "click SeasonReceiveAward/m_Cancel",
+                    "click NewbieTask/mBtnbgs1", "wait 1", "click SeasonReceiveAward/m_Cancel", "click NewbieTask/m_pobjUnlock/m_btnStartStage", "wait 2", "show");
+                Assert.Equal("1", session.Form("UserNewTask")["StageId"]);
+                Assert.Equal("Stage 2", Session.Label(output, "NewbieTask/m_labStage"));
                 session.Close();
             }
         }
