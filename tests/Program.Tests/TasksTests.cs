@@ -70,6 +70,12 @@ namespace Program.Tests
                 Assert.Contains("Menu_Achievement/m_objListGrids/0000101/m_objRecieced", output);
                 output = session.Send("click Menu_Achievement/m_claimReward", "wait 1", "show");
                 Assert.Equal("There is no achievement award to take.", Session.Label(output, "AlphaBoxPrefab/info"));
+
+                // The achievement task is done now: its award, the stage's award, then the next stage (its conditions met).
+                output = session.Send("click AlphaBoxPrefab", "click Menu_Achievement/btn_back", "wait 1", "click NewbieTask/m_gridItem/0/mBtns1", "wait 1", "click SeasonReceiveAward/m_Cancel",
+                    "click NewbieTask/mBtnbgs1", "wait 1", "click SeasonReceiveAward/m_Cancel", "click NewbieTask/m_pobjUnlock/m_btnStartStage", "wait 2", "show");
+                Assert.Equal("1", session.Form("UserNewTask")["StageId"]);
+                Assert.Equal("Stage 2", Session.Label(output, "NewbieTask/m_labStage"));
                 session.Close();
             }
         }
@@ -85,6 +91,14 @@ namespace Program.Tests
                 Assert.Equal("ActiveInterface", Session.TopWindow(output));
                 Assert.Contains("ActiveInterface/Announcement/m_activity/m_objUIGrid/0001", output);
                 Assert.Contains("ActivityInfo", session.Ops);
+                // The consumption tab: the spending campaigns of rebate.php (range, then quota), the first one's current tier shown.
+                string spending = "ActiveInterface/ConsumptiveCourtesy/";
+                output = session.Send("click ActiveInterface/Button_ConsumptiveCourtesy", "wait 2", "show");
+                Assert.Equal("Every 100 gems", Session.Label(output, spending + "m_list/00002/m_nameLabel"));
+                Assert.Equal("2000", Session.Label(output, spending + "ConsumeContent/m_grid/ConsumePrefable(Clone)/m_parentTransform/award0/m_LabelValue"));
+                output = session.Send("click " + spending + "m_list/00002/m_btn", "wait 1", "show");
+                Assert.Equal("Available: 3", Session.Label(output, spending + "QuotaContent/m_grid/ConsumePrefable(Clone)/m_rightLabel"));
+                session.Send("click ActiveInterface/Button_Announcement", "wait 1");
 
                 output = session.Send("click ActiveInterface/Announcement/m_tabBtns1", "wait 1", "show");
                 Assert.Equal("UserSignAwardBoxPrefab", Session.TopMessageBox(output));
