@@ -195,7 +195,7 @@ namespace GameServerStandIns
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["lastingLoginReward"] = new JsonObject { [key] = (string)day["value"] } } }.ToJsonString();
         }
 
-        // The guide's progress: FreshStep "guide_step" is kept in the player's user info.
+        // The guide's progress: FreshStep "guide_step" is kept in the player's user info (granting its step's cards, if any).
         string EditFresh(Player player, Dictionary<string, string> form)
         {
             form.TryGetValue("FreshStep", out string fresh);
@@ -206,7 +206,17 @@ namespace GameServerStandIns
             if (info["FreshStep"] is not JsonObject)
                 info["FreshStep"] = new JsonObject();
             info["FreshStep"][parts[0]] = parts[1];
-            return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["FreshStep"] = fresh } }.ToJsonString();
+            var data = new JsonObject { ["FreshStep"] = fresh };
+            // A guide's edit point grants the cards of user/EditFresh.json for its step; the answer names their new user card ids.
+            var cards = new List<string>();
+            foreach (JsonNode card in Load("user/EditFresh")["data"][fresh]?["Cards"]?.AsArray() ?? new JsonArray())
+            {
+                AddCard(player, (string)card);
+                cards.Add((string)Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Last()["UserCardId"]);
+            }
+            if (cards.Count > 0)
+                data["Cards"] = string.Join("_", cards);
+            return Ok(data);
         }
 
         // The first guide's battle (guide 1 not done, a manual stage fight that is won): the stage's fight is played in the parts of

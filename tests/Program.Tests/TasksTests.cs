@@ -250,6 +250,29 @@ namespace Program.Tests
                 output = session.Send("click Battle_Card5_Dialog", "wait 2", "click BattleGround/m_pobjManualButton", "wait 8", "show");
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.Contains("1_21", session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]));
+
+                // The second guide (the deck): Medis's nine lines on the map, her card (EditFresh 2_10 grants it), the deck window.
+                output = session.Send(new[] { "click BattleResultBoxPrefab/btn_sure", "wait 3", "click BonusShowBox", "wait 2" }
+                    .Concat(Enumerable.Repeat(new[] { "click White_Dialog", "wait 1" }, 9).SelectMany(c => c)).Concat(new[] { "wait 1", "show" }).ToArray());
+                Assert.Equal("You got a new card!", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelTitle"));
+                Assert.Equal("Marsh Lizard", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp"));
+                string cards = "CardsRunesSet/loopPanel/m_parentCardLoop/";
+                output = session.Send("click BonusShowBox", "wait 1", "click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2",
+                    "click " + cards + "CardElement_4", "wait 1", "show");
+                Assert.Contains("Cards_Runes_Cancel_Dialog", output);
+                // The old Marsh Lizard is out; the granted one, which the pointer centres, goes in, and the deck is saved.
+                output = session.Send("click " + cards + "CardElement_0", "wait 1", "click CardsRunesSet/btn_save", "wait 2", "click CardGroup/btn_back", "wait 2",
+                    "click MapUI/Map_1/m_pobjContent/2", "wait 2", "show");
+                string[] deck = session.Form("SetCardGroup")["Cards"].Split('_');
+                Assert.Equal(3, deck.Length);
+                Assert.Contains("1001", deck);
+                Assert.Contains("1002", deck);
+                Assert.DoesNotContain("1003", deck);
+                Assert.Contains("Battle_Dialog", output);
+                output = session.Send("click StageUI/m_pobjButtonBattle", "wait 2", "show");
+                Assert.Equal("BattleGround", Session.TopWindow(output));
+                Assert.DoesNotContain("Battle_Dialog", output);
+                Assert.Contains("2_17", session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]));
                 session.Close();
             }
         }
