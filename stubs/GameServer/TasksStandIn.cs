@@ -44,6 +44,14 @@ namespace GameServerStandIns
                     return Load("kanban/Menu").ToJsonString();
                 case "kanban/KanBanConf":
                     return PosterGirlMood(player, form);
+                case "collectCard/CollectInfo":
+                case "collectCard/CollectDetail":
+                    return CardCollection(player, op, form);
+                case "collectCard/Exchange":
+                    return CardCollectionExchange(player, form);
+                case "cardExchange/":
+                case "cardExchange/Exchange":
+                    return CardExchange(player, op, form);
             }
             return null;
         }
@@ -284,6 +292,93 @@ namespace GameServerStandIns
                 if (key != null)
                     info[key] = (int.Parse((string)info[key]) + int.Parse((string)good["AwardValue"])).ToString();
             }
+        }
+
+        /// <summary>How many cards of this card id the player owns.</summary>
+        int OwnedCards(Player player, string cardId)
+        {
+            return Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Count(c => (string)c["CardId"] == cardId);
+        }
+
+        /// <summary>Takes count cards of this card id from the player's cards, the last got first.</summary>
+        void SpendCards(Player player, string cardId, int count)
+        {
+            JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
+            foreach (JsonNode card in cards.Where(c => (string)c["CardId"] == cardId).Reverse().Take(count).ToList())
+                cards.Remove(card);
+        }
+
+        // The card collections (CollectInfo.json): each counts the materials the player owns enough of (HavedCount of
+        // TotalCount); CollectDetail lists one collection's materials with the cards owned of each.
+        string CardCollection(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonArray list = (JsonArray)Own(player, "collectCard/CollectInfo")["data"];
+            foreach (JsonNode entry in list)
+            {
+                int haved = entry["Materials"].AsArray().Count(m => OwnedCards(player, (string)m["MaterialCardId"]) >= Value(m["Num"]));
+                entry["HavedCount"] = haved.ToString();
+                entry["GetCount"] = haved == Value(entry["TotalCount"]) && (string)entry["RemainCount"] != "0" ? "1" : "0";
+            }
+            if (op == "CollectInfo")
+                return Ok(list.DeepClone());
+            form.TryGetValue("ActivityId", out string id);
+            JsonNode collection = list.FirstOrDefault(e => (string)e["ActivityId"] == id);
+            if (collection == null)
+                return Fail("There is no such collection.");
+            return Ok(new JsonArray(collection["Materials"].AsArray().Select(m => (JsonNode)new JsonObject { ["MaterialCardId"] = (string)m["MaterialCardId"], ["HavedCount"] = OwnedCards(player, (string)m["MaterialCardId"]).ToString(), ["TotalCount"] = (string)m["Num"] }).ToArray()));
+        }
+
+        // A collection's exchange spends its material cards and gives its card; too few cards or no exchange left is refused.
+        string CardCollectionExchange(Player player, Dictionary<string, string> form)
+        {
+            form.TryGetValue("ActivityId", out string id);
+            JsonNode collection = ((JsonArray)Own(player, "collectCard/CollectInfo")["data"]).FirstOrDefault(e => (string)e["ActivityId"] == id);
+            if (collection == null || (string)collection["RemainCount"] == "0")
+                return Fail("No exchange is left.");
+            JsonArray materials = collection["Materials"].AsArray();
+            if (materials.Any(m => OwnedCards(player, (string)m["MaterialCardId"]) < Value(m["Num"])))
+                return Fail("Not enough cards.");
+            foreach (JsonNode material in materials)
+                SpendCards(player, (string)material["MaterialCardId"], Value(material["Num"]));
+            AddCard(player, (string)collection["CollectCardId"]);
+            if ((string)collection["RemainCount"] != "-1")
+                collection["RemainCount"] = (Value(collection["RemainCount"]) - 1).ToString();
+            collection["ExchangeCount"] = (Value(collection["ExchangeCount"]) + 1).ToString();
+            return Ok(new JsonObject());
+        }
+
+        // The card exchanges (cardExchange/List.json, asked for with no do): each condition counts the player's cards
+        // (CollectNum), status 1 once all are met. Exchange spends the cards and gives the chosen goods (coins, gems or a card).
+        string CardExchange(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonArray list = (JsonArray)Own(player, "cardExchange/List")["data"];
+            foreach (JsonNode entry in list)
+            {
+                foreach (JsonNode condition in entry["Condition"].AsArray())
+                {
+                    condition["CollectNum"] = OwnedCards(player, (string)condition["CardId"]).ToString();
+                    condition["status"] = Value(condition["CollectNum"]) >= Value(condition["Num"]) ? "1" : "0";
+                }
+                entry["status"] = entry["Condition"].AsArray().All(c => (string)c["status"] == "1") ? "1" : "0";
+            }
+            if (op == "")
+                return Ok(list.DeepClone());
+            form.TryGetValue("ActivityId", out string id);
+            form.TryGetValue("goodsId", out string goodsId);
+            JsonNode exchange = list.FirstOrDefault(e => (string)e["ActivityId"] == id);
+            JsonNode goods = exchange?["ExchangeList"].AsArray().FirstOrDefault(g => (string)g["goodsId"] == goodsId);
+            if (goods == null || Value(exchange["RemainTimes"]) <= 0)
+                return Fail("No exchange is left.");
+            if ((string)exchange["status"] != "1")
+                return Fail("Not enough cards.");
+            foreach (JsonNode condition in exchange["Condition"].AsArray())
+                SpendCards(player, (string)condition["CardId"], Value(condition["Num"]));
+            if ((string)goods["AwardType"] == "4")
+                AddCard(player, (string)goods["AwardValue"]);
+            else
+                Give(player, new JsonArray(goods.DeepClone()));
+            exchange["RemainTimes"] = (Value(exchange["RemainTimes"]) - 1).ToString();
+            return Ok(new JsonObject());
         }
     }
 }
