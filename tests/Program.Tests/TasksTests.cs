@@ -98,7 +98,20 @@ namespace Program.Tests
                 Assert.Equal("2000", Session.Label(output, spending + "ConsumeContent/m_grid/ConsumePrefable(Clone)/m_parentTransform/award0/m_LabelValue"));
                 output = session.Send("click " + spending + "m_list/00002/m_btn", "wait 1", "show");
                 Assert.Equal("Available: 3", Session.Label(output, spending + "QuotaContent/m_grid/ConsumePrefable(Clone)/m_rightLabel"));
-                session.Send("click ActiveInterface/Button_Announcement", "wait 1");
+                // The recharge-rebate tab: a single-recharge gift's rows; no recharge is made, so nothing is sent or taken.
+                string rebate = "ActiveInterface/RechargeAndRebate/";
+                output = session.Send("click ActiveInterface/Button_RechargeRebate", "wait 1", "show");
+                Assert.Equal("Single recharge gift", Session.Label(output, rebate + "m_list/00000/m_nameLabel"));
+                Assert.Equal("[65faff]300", Session.Label(output, rebate + "m_parent/m_singlePen/m_grid/PenPrefab(Clone)/m_countLabel"));
+                // The exchange tab: a card collection spends the player's cards 4 and 7 for the card; a card exchange short of cards is refused
+                // (the first click into the card exchanges selects their first row, as the code does).
+                string exchange = "ActiveInterface/CenterContent/";
+                output = session.Send("click ActiveInterface/Button_ExchangeReward", "wait 2", "click " + exchange + "RewardContent/btn_exchange", "wait 2", "show");
+                Assert.Equal("Sky Paladin", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp"));
+                Assert.Equal("0", Session.Label(output, exchange + "m_materialGrid/000001/m_nowHave"));
+                output = session.Send("click BonusShowBox", "wait 1", "click " + exchange + "m_grid/000#1", "wait 1", "click " + exchange + "m_grid/001#1", "wait 1", "click " + exchange + "CardExchangeReward/m_receiveButton", "wait 1", "show");
+                Assert.Equal("Collect the cards to exchange.", Session.Label(output, "AlphaBoxPrefab/info"));
+                session.Send("click AlphaBoxPrefab", "click ActiveInterface/Button_Announcement", "wait 1");
 
                 output = session.Send("click ActiveInterface/Announcement/m_tabBtns1", "wait 1", "show");
                 Assert.Equal("UserSignAwardBoxPrefab", Session.TopMessageBox(output));
