@@ -49,6 +49,9 @@ namespace GameServerStandIns
                     return CardCollection(player, op, form);
                 case "collectCard/Exchange":
                     return CardCollectionExchange(player, form);
+                case "collectCard/FindExchangeContract":
+                case "collectCard/ExchangeContract":
+                    return ContractExchange(player, op, form);
                 case "cardExchange/":
                 case "cardExchange/Exchange":
                     return CardExchange(player, op, form);
@@ -378,6 +381,47 @@ namespace GameServerStandIns
             else
                 Give(player, new JsonArray(goods.DeepClone()));
             exchange["RemainTimes"] = (Value(exchange["RemainTimes"]) - 1).ToString();
+            return Ok(new JsonObject());
+        }
+
+        // The contract exchanges (FindExchangeContract.json): the player's cards of each condition (cardNum) and, per exchange,
+        // the owned cards of its card and old contract (UserCardInfo). ExchangeContract spends the condition's cards and gives
+        // the chosen card the new contract; a card that doesn't fit, no exchange left or too few cards are refused.
+        string ContractExchange(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonArray list = (JsonArray)Own(player, "collectCard/FindExchangeContract")["data"];
+            JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
+            foreach (JsonNode entry in list)
+            {
+                JsonObject owned = new JsonObject();
+                foreach (JsonNode condition in entry["Condition"].AsArray())
+                    owned[(string)condition["CardId"]] = OwnedCards(player, (string)condition["CardId"]).ToString();
+                entry["cardNum"] = owned;
+                entry["UserCardInfo"] = new JsonArray(entry["Exchange"].AsArray().Select(e => (JsonNode)new JsonObject
+                {
+                    ["CardId"] = (string)e["CardId"],
+                    ["ContractCondition"] = (string)e["ContractCondition"],
+                    ["UserCardId"] = new JsonArray(cards.Where(c => (string)c["CardId"] == (string)e["CardId"] && (string)c["ContractCondition"] == (string)e["ContractCondition"]).Select(c => (JsonNode)new JsonObject { ["0"] = (string)c["UserCardId"] }).ToArray())
+                }).ToArray());
+            }
+            if (op == "FindExchangeContract")
+                return Ok(list.DeepClone());
+            form.TryGetValue("ActivityId", out string id);
+            form.TryGetValue("UserCardId", out string userCardId);
+            form.TryGetValue("ContractCondition", out string contract);
+            JsonNode activity = list.FirstOrDefault(e => (string)e["ActivityId"] == id);
+            JsonNode card = cards.FirstOrDefault(c => (string)c["UserCardId"] == userCardId);
+            JsonNode exchange = activity?["Exchange"].AsArray().FirstOrDefault(e => card != null && (string)e["CardId"] == (string)card["CardId"] && (string)e["ContractCondition"] == (string)card["ContractCondition"] && (string)e["ExchangeCondition"] == contract);
+            if (exchange == null || (string)activity["times"] == "0")
+                return Fail("This card can't take that contract.");
+            JsonArray conditions = activity["Condition"].AsArray();
+            if (conditions.Any(c => OwnedCards(player, (string)c["CardId"]) < Value(c["Num"])))
+                return Fail("Not enough cards.");
+            foreach (JsonNode condition in conditions)
+                SpendCards(player, (string)condition["CardId"], Value(condition["Num"]));
+            card["ContractCondition"] = contract;
+            if (Value(activity["times"]) > 0)
+                activity["times"] = (Value(activity["times"]) - 1).ToString();
             return Ok(new JsonObject());
         }
     }
