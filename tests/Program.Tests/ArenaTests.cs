@@ -207,7 +207,7 @@ namespace Program.Tests
                 Assert.Equal("3000/5000", Session.Label(output, "ThieveList/m_Thieveparent/Thieve_1/m_labelAttack"));
 
                 // A player meets a thief on a stage sweep (every second one): its window opens with the thief at full HP.
-                output = session.Send("click ThieveList/btn_back", "click MainInterface/btn_map", "wait 2", "click MapSelectorUI/world_map_1(Clone)/map1", "wait 2",
+                output = session.Send("click ThieveList/btn_back", "click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2",
                     "click MapUI/Map_1/m_pobjContent/1", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click BonusShowBox", "wait 2",
                     "click StageUI/btn_close", "wait 1", "click MapUI/Map_1/m_pobjContent/1", "wait 2", "click StageUI/m_pobjButtonExplore", "wait 2", "click BonusShowBox", "click StageUI/m_pobjButtonExplore", "wait 2", "show");
                 Assert.Equal("ThieveWar", Session.TopWindow(output));
