@@ -99,10 +99,8 @@ namespace GameServerStandIns
                     return Fail("This award can't be taken.");
                 received.Add(point);
                 awards["NoReceive"] = "False";
-                // Gold and gems are paid to the player's values.
                 foreach (JsonNode item in (JsonArray)awards["PointAward"][point])
-                    if (item["AwardType"].ToString() == "1" || item["AwardType"].ToString() == "2")
-                        Add(Info(player), item["AwardType"].ToString() == "1" ? "Coins" : "Cash", Number(item["AwardValue"]));
+                    PassGive(player, item);
             }
             if (folder == "melee" && (op == "ResetCardGroupAll" || op == "SetCardGroup"))
                 return TournamentDeck(player, op, form);

@@ -386,10 +386,7 @@ namespace GameServerStandIns
                 return Fail("Not enough cards.");
             foreach (JsonNode condition in exchange["Condition"].AsArray())
                 SpendCards(player, (string)condition["CardId"], Value(condition["Num"]));
-            if ((string)goods["AwardType"] == "4")
-                AddCard(player, (string)goods["AwardValue"]);
-            else
-                Give(player, new JsonArray(goods.DeepClone()));
+            PassGive(player, goods);
             exchange["RemainTimes"] = (Value(exchange["RemainTimes"]) - 1).ToString();
             return Ok(new JsonObject());
         }
