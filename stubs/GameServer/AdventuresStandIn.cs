@@ -251,7 +251,7 @@ namespace GameServerStandIns
         /// with preCard 1, or by setPreCard, also the preset), the lineup's fighters and revivals, a mission's fight
         /// against its enemy (GetEnemy: the mission reached; a win passes it, adds its points and takes its damage from
         /// the team's HP; GetRecord and ManualFight play that fight again), the award exchange (refused below its points
-        /// or with no exchanges left), the secret store and the reset; null lets the data file answer.
+        /// or with no exchanges left; each award paid by its type), the secret store and the reset; null lets the data file answer.
         /// </summary>
         string Expedition(Player player, string op, Dictionary<string, string> form)
         {
@@ -331,8 +331,7 @@ namespace GameServerStandIns
                         return Fail("Not enough points.");
                     expedition["CurrentPoint"] = awards["Point"].ToString();
                     Add(goods, "buyTimes", -1);
-                    if (goods["AwardType"].ToString() == "1")
-                        Add(Info(player), "Coins", Number(goods["AwardValue"]));
+                    PassGive(player, goods);
                     return Done(null);
                 }
                 case "BuyOccult":

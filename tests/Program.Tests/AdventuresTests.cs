@@ -127,6 +127,16 @@ namespace Program.Tests
                 Assert.Equal("1", Session.Label(output, "StarExpeditionInterface/state/m_stateName"));
                 Assert.Equal("2600/3000", Session.Label(output, "StarExpeditionInterface/m_labelHP"));
                 Assert.Equal("100", Session.Label(output, "StarExpeditionInterface/m_BP"));
+
+                // The fight's points pay for the card award; after a reset the next team creation lists it among the player's cards.
+                string team = "StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/";
+                output = session.Send("click StarExpeditionInterface/btn_awards", "wait 1", "click StarExpeditionjiangli/m_shopList/m_shopitemPrefab(Clone)#1/buy", "wait 1", "show",
+                    "click StarExpeditionjiangli/btn_close", "click StarExpeditionInterface/btn_reset", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2",
+                    "click StarExpeditionInterface/m_beigin", "wait 2", "show");
+                Assert.Equal("0", Session.Label(output, "StarExpeditionjiangli/m_diamonds"));
+                Assert.Equal("Sold out", Session.Label(output, "StarExpeditionjiangli/m_shopList/m_shopitemPrefab(Clone)/const_xn"));
+                Assert.Equal("Shield Captain", Session.Label(output, team + "CardElement_0/CardMiddle(Clone)/label_name"));
+                Assert.Equal("Shield Captain", Session.Label(output, team + "CardElement_2/CardMiddle(Clone)/label_name"));
                 session.Close();
             }
         }
