@@ -132,11 +132,15 @@ namespace Program.Tests
                 string team = "StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/";
                 output = session.Send("click StarExpeditionInterface/btn_awards", "wait 1", "click StarExpeditionjiangli/m_shopList/m_shopitemPrefab(Clone)#1/buy", "wait 1", "show",
                     "click StarExpeditionjiangli/btn_close", "click StarExpeditionInterface/btn_reset", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2",
-                    "click StarExpeditionInterface/m_beigin", "wait 2", "show");
+                    "click StarExpeditionInterface/m_beigin", "wait 2", "click " + team + "CardElement_1", "wait 1", "click StarExpeditionCreaTeam/btn_unequip_all", "wait 1", "show");
                 Assert.Equal("0", Session.Label(output, "StarExpeditionjiangli/m_diamonds"));
                 Assert.Equal("Sold out", Session.Label(output, "StarExpeditionjiangli/m_shopList/m_shopitemPrefab(Clone)/const_xn"));
                 Assert.Equal("Shield Captain", Session.Label(output, team + "CardElement_0/CardMiddle(Clone)/label_name"));
                 Assert.Equal("Shield Captain", Session.Label(output, team + "CardElement_2/CardMiddle(Clone)/label_name"));
+                // Unequip all empties the team and builds the list again from the same card template.
+                Assert.Equal("(0/2)", Session.Label(output, "StarExpeditionCreaTeam/m_card4starCount"));
+                Assert.Equal("Storm Hawk", Session.Label(output, team + "CardElement_1/CardMiddle(Clone)/label_name"));
+                Assert.DoesNotContain("Exception", output);
                 session.Close();
             }
         }
