@@ -8,11 +8,12 @@ namespace GameServerStandIns
     public partial class GameServerStandIn
     {
         /// <summary>
-        /// palace.php: Risk spends a ticket and opens the first floor of data/palace/Risk.json in the
+        /// palace.php: Risk spends a ticket and opens the first floor of data/palace/Layers.json in the
         /// player's own palace/Default; Reset ends the run; NoCombat takes the named room of the floor
         /// for its action points and pays its coins and holy power; Skip passes a room that is not a
-        /// boss's, with no award; BuyItem buys tickets (9001), life (9002) or action points (9003) for
-        /// their price in gems, up to the most held.
+        /// boss's, with no award; a floor whose rooms are all taken leads to the next (PalaceRoomTaken);
+        /// BuyItem buys tickets (9001), life (9002) or action points (9003) for their price in gems,
+        /// up to the most held.
         /// </summary>
         string Palace(Player player, string op, Dictionary<string, string> form)
         {
@@ -23,9 +24,8 @@ namespace GameServerStandIns
                 case "Risk":
                     if (!Spend(ticket, "Now", 1))
                         return Fail("No palace ticket left");
-                    JsonObject risk = Load("palace/Risk");
-                    home["CurrentLayer"] = risk["data"]["CurrentLayer"].DeepClone();
-                    return risk.ToJsonString();
+                    home["CurrentLayer"] = Load("palace/Layers")["data"][0].DeepClone();
+                    return Ok(new JsonObject { ["CurrentLayer"] = home["CurrentLayer"].DeepClone() });
                 case "Reset":
                     home.Remove("CurrentLayer");
                     return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
@@ -38,7 +38,7 @@ namespace GameServerStandIns
                         return Fail("This room can't be entered");
                     if (op == "NoCombat" && !Spend(home["InitPower"]["ActionPower"], "Now", Number(rooms[index]["ActionPower"])))
                         return Fail("Not enough action points");
-                    rooms[index] = new JsonObject();
+                    PalaceRoomTaken(home, rooms, index);
                     if (op == "Skip")
                         return Ok(new JsonObject());
                     JsonObject answer = Load("palace/NoCombat");
@@ -57,6 +57,24 @@ namespace GameServerStandIns
                 default:
                     return PalaceRoomOrShop(player, home, op, form);
             }
+        }
+
+        /// <summary>
+        /// A room of the run's floor is taken (left empty, as the client reads a room gone); once the floor's
+        /// rooms are all taken the run goes on to the next floor of data/palace/Layers.json, and past the
+        /// last floor the run is over.
+        /// </summary>
+        void PalaceRoomTaken(JsonObject home, JsonArray rooms, int index)
+        {
+            rooms[index] = new JsonObject();
+            if (rooms.Any(r => r is JsonObject room && room.Count > 0))
+                return;
+            int next = Number(home["CurrentLayer"]["layerId"]) + 1;
+            JsonNode floor = ((JsonArray)Load("palace/Layers")["data"]).FirstOrDefault(l => Number(l["layerId"]) == next);
+            if (floor == null)
+                home.Remove("CurrentLayer");
+            else
+                home["CurrentLayer"] = floor.DeepClone();
         }
 
         /// <summary>
@@ -254,7 +272,7 @@ namespace GameServerStandIns
                     FightDefender(answer, "palace", rooms[index]["Name"].ToString(), (string)npc?["Difficulty"] ?? "1",
                         npc == null ? null : string.Join("_", npc["Cards"].ToString().Split(',').Select(c => c.Split('_')).Select(c => c[0] + "&" + c[1])));
                     answer["data"]["ExtData"] = new JsonObject { ["Awards"] = new JsonObject { ["Coins"] = "300", ["HolyPower"] = "20" } };
-                    rooms[index] = new JsonObject();
+                    PalaceRoomTaken(home, rooms, index);
                     AddCoins(player, 300);
                     Add(power["HolySpirit"], "Now", 20);
                     return answer.ToJsonString();

@@ -45,6 +45,15 @@ namespace Program.Tests
                 Assert.Equal("17/20", Session.Label(output, "UIEndlessPalace/mLab_ActionPower"));
                 Assert.Equal("80", Session.Label(output, "MainInterface/m_pobjGemLabel"));
 
+                // The floor's last room taken: floor 2 comes with its own rooms, its boss's room without a skip.
+                output = session.Send("click UIEndlessPalace/mLevelParents0/Level0/mSkipBtn", "wait 2", "show");
+                Assert.Equal("101", session.Form("Skip")["senceId"]);
+                Assert.Equal("2", Session.Label(output, "UIEndlessPalace/mLab_Stage"));
+                Assert.Equal("Scorched Ground", Session.Label(output, "UIEndlessPalace/mLevelParents0/Level0/mGird/mKeywordPre(Clone)/mLabName"));
+                Assert.Contains("UIEndlessPalace/mLevelParents1/Level1/mSkipBtn: [button]", output);
+                Assert.Contains("UIEndlessPalace/mLevelParents2/Level2/mCardIcon", output);
+                Assert.DoesNotContain("UIEndlessPalace/mLevelParents2/Level2/mSkipBtn", output);
+
                 output = session.Send("click UIEndlessPalace/btn_rank", "wait 1", "show");
                 Assert.Equal("Mira", Session.Label(output, "PalaceRank/mList/m_objGrids/000/m_labelName"));
                 session.Close();
