@@ -277,7 +277,7 @@ namespace UnityEngine
                 if (open > 0 && token.IndexOf('=') < 0)
                     FillArrayField(go, token.Substring(0, open), int.Parse(token.Substring(open + 1, close - open - 1)), token.Substring(close + 1).TrimStart('/'));
                 int colon = token.IndexOf(':');
-                if (colon > 0 && token.IndexOf('=') < 0)
+                if (colon > 0 && token.IndexOf('=') < 0 && open < 0)
                     LinkField(go, token.Substring(0, colon), token.Substring(colon + 1));
                 // `-field`: the root's field stays null, as a prefab leaves it empty for the code to set.
                 if (token.StartsWith("-"))
@@ -287,10 +287,13 @@ namespace UnityEngine
         }
 
         // `field[N]` on a prefab line: the root's (or `child/field[N]`: that child's) array or list field gets N placeholder children (field0, field1, ...; an object of that name that another token made below it, the nearest first, is reused);
-        // `field[N]/inner`: the elements are each such child's own child `inner` (a sprite inside its own button).
+        // `field[N]/inner`: the elements are each such child's own child `inner` (a sprite inside its own button);
+        // `field[N]:other/inner`: the elements are the child `inner` of the same-numbered children of another array field (other0, other1, ...; a row's own mark).
         static void FillArrayField(GameObject go, string name, int count, string inner)
         {
             go = FieldOwner(go, ref name);
+            string rows = inner.StartsWith(":") ? inner.Substring(1).Split('/')[0] : name;
+            inner = inner.StartsWith(":") ? inner.Substring(rows.Length + 1).TrimStart('/') : inner;
             foreach (Component c in go.GetComponents<Component>())
             {
                 FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
@@ -301,7 +304,7 @@ namespace UnityEngine
                 for (int i = 0; i < count; i++)
                 {
                     // An object of that name that another token of the line made (`field0=Method`, `a/field1+UILabel`) is that element.
-                    Transform child = FindMade(go.transform, name + i) ?? MakePlaceholderChild(go.transform, name + i, true);
+                    Transform child = FindMade(go.transform, rows + i) ?? MakePlaceholderChild(go.transform, rows + i, true);
                     if (inner.Length > 0)
                         child = child.Find(inner);
                     values.SetValue(element == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(element), i);

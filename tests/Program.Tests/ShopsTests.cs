@@ -24,7 +24,12 @@ namespace Program.Tests
                 Assert.Equal("0", session.Form("BuyPackage")["TenTimesBatch"]);
                 Assert.Contains("PrayDrawCard/m_grid/2/", output);
 
-                output = session.Send("click PrayDrawCard/m_pobjDecomposeSetting", "wait 1", "click DecomposeSetting/btn_all", "click DecomposeSetting/btn_apply", "wait 1", "show");
+                // The saved setting (rarity 5, cards and items) with its two kinds taken off leaves a rarity alone: refused.
+                output = session.Send("click PrayDrawCard/m_pobjDecomposeSetting", "wait 1", "click DecomposeSetting/m_pobjItems5", "click DecomposeSetting/m_pobjItems8", "click DecomposeSetting/btn_apply", "wait 1", "show");
+                Assert.Contains("DecomposeSetting/m_pobjItems4/select", output);
+                Assert.Contains("DecomposeSetting/m_pobjItems5/di", output);
+                Assert.Equal("Choose at least one rarity and one kind.", Session.Label(output, "AlphaBoxPrefab/info"));
+                output = session.Send("click AlphaBoxPrefab", "click DecomposeSetting/btn_all", "click DecomposeSetting/btn_apply", "wait 1", "show");
                 string points = Session.Label(output, "PrayDrawCard/m_labDecomposePoint");
                 Assert.NotEqual("0", points);
                 output = session.Send("click PrayDrawCard/m_pobjBtn0/bg", "wait 1", "click PrayResult_Tips_MsgBox/btn_right", "wait 2", "show");
