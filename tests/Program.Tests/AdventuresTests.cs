@@ -155,8 +155,12 @@ namespace Program.Tests
                 Assert.Equal("1~3", Session.Label(output, "JourneyLegionAwardInterface/panel/m_objGrids/000/m_labelRankNum"));
 
                 output = session.Send("click JourneyLegionAwardInterface/btn_return", "click JourneyRankInterface/btn_back", "wait 1", "click JourneyInterface/btn_friend_contribution", "wait 1", "show",
-                    "click FriendContribution/btn_back", "wait 1", "click JourneyInterface/btn_detail", "wait 1", "click JourneyShow/btn_rules", "wait 1", "show");
+                    "click FriendContribution/m_objGrids/00000/btn_point", "wait 2", "show", "click BonusShowBox", "wait 2",
+                    "click FriendContribution/btn_back", "wait 1", "show", "click JourneyInterface/btn_detail", "wait 1", "click JourneyShow/btn_rules", "wait 1", "show");
                 Assert.Equal("15", Session.Label(output, "FriendContribution/m_objGrids/00000/m_labelContributePoitn"));
+                Assert.Equal("20002", session.Form("GetContributePoints")["friendUid"]);
+                Assert.Equal("X15", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Point_Title(Clone)/m_pobjLabelCoins"));
+                Assert.Equal("455", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
                 Assert.Equal("8000/10000", Session.Label(output, "JourneyShow/m_labelAttack"));
                 Assert.Equal("Ash Imp", Session.Label(output, "JourneyShow/JourneyRule(Clone)/m_ItemGrid/001/m_strlabelHint"));
 
@@ -175,7 +179,7 @@ namespace Program.Tests
                 Assert.Equal("JourneyInterface", Session.TopWindow(output));
                 Assert.Equal("5500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 Assert.Equal("[ff0000]0[-]/10000", Session.Label(output, "JourneyInterface/m_Thieveparent/Thieve_0/m_labelAttack"));
-                Assert.Equal("475", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
+                Assert.Equal("490", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
 
                 output = session.Send("click JourneyInterface/m_Thieveparent/Thieve_1", "click JourneyInterface/btn_detail", "wait 1", "click JourneyShow/btn_fight", "wait 2", "show");
                 Assert.Equal("702", session.Form("GetUserJourneyInfo")["userJourneyId"]);
