@@ -232,9 +232,20 @@ namespace Program.Tests
                 Assert.Equal("DevilTrialsInterface", Session.TopWindow(output));
                 Assert.Equal("220", Session.Label(output, "DevilTrialsInterface/tex_ryzzNum"));
                 Assert.Equal("3600/6000", Session.Label(output, "DevilTrialsInterface/txt_powerValue"));
-                Assert.Equal("2", Session.Label(output, "DevilTrialsInterface/txt_medalNum"));
+                Assert.Equal("2", Session.Label(output, "DevilTrialsInterface/m_obj_medal/txt_medalNum"));
 
-                output = session.Send("click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_devil_trials", "wait 1", "show");
+                // Guardian medals bought for gems at the price the server gives next (20, then 30): with 70 gems the third (40) is refused.
+                output = session.Send("click DevilTrialsInterface/m_obj_medal", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("3", Session.Label(output, "DevilTrialsInterface/m_obj_medal/txt_medalNum"));
+                Assert.Equal("50", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+                output = session.Send("click DevilTrialsInterface/m_obj_medal", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1",
+                    "click DevilTrialsInterface/m_obj_medal", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("4", Session.Label(output, "DevilTrialsInterface/m_obj_medal/txt_medalNum"));
+                Assert.Equal("20", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+                Assert.Equal("Not enough gems.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal(3, session.Server.Requests.Count(r => r.Path == "/NewBoss.php" && r.Op == "BuyTrialStone"));
+
+                output = session.Send("click AlphaBoxPrefab", "click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_devil_trials", "wait 1", "show");
                 Assert.Contains("Default", session.Server.Requests.Where(r => r.Path == "/bosstower.php").Select(r => r.Op));
                 Assert.Equal("240", Session.Label(output, "DevilTrialsInterface/txt_slzzNum"));
                 Assert.Equal("Bone Warlock", Session.Label(output, "DevilTrialsInterface/txt_devilName"));
