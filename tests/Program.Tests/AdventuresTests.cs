@@ -169,8 +169,12 @@ namespace Program.Tests
                 Assert.Equal("1~3", Session.Label(output, "JourneyLegionAwardInterface/panel/m_objGrids/000/m_labelRankNum"));
 
                 output = session.Send("click JourneyLegionAwardInterface/btn_return", "click JourneyRankInterface/btn_back", "wait 1", "click JourneyInterface/btn_friend_contribution", "wait 1", "show",
-                    "click FriendContribution/btn_back", "wait 1", "click JourneyInterface/btn_detail", "wait 1", "click JourneyShow/btn_rules", "wait 1", "show");
+                    "click FriendContribution/m_objGrids/00000/btn_point", "wait 2", "show", "click BonusShowBox", "wait 2",
+                    "click FriendContribution/btn_back", "wait 1", "show", "click JourneyInterface/btn_detail", "wait 1", "click JourneyShow/btn_rules", "wait 1", "show");
                 Assert.Equal("15", Session.Label(output, "FriendContribution/m_objGrids/00000/m_labelContributePoitn"));
+                Assert.Equal("20002", session.Form("GetContributePoints")["friendUid"]);
+                Assert.Equal("X15", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Point_Title(Clone)/m_pobjLabelCoins"));
+                Assert.Equal("455", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
                 Assert.Equal("8000/10000", Session.Label(output, "JourneyShow/m_labelAttack"));
                 Assert.Equal("Ash Imp", Session.Label(output, "JourneyShow/JourneyRule(Clone)/m_ItemGrid/001/m_strlabelHint"));
 
@@ -189,7 +193,7 @@ namespace Program.Tests
                 Assert.Equal("JourneyInterface", Session.TopWindow(output));
                 Assert.Equal("5500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 Assert.Equal("[ff0000]0[-]/10000", Session.Label(output, "JourneyInterface/m_Thieveparent/Thieve_0/m_labelAttack"));
-                Assert.Equal("475", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
+                Assert.Equal("490", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
 
                 output = session.Send("click JourneyInterface/m_Thieveparent/Thieve_1", "click JourneyInterface/btn_detail", "wait 1", "click JourneyShow/btn_fight", "wait 2", "show");
                 Assert.Equal("702", session.Form("GetUserJourneyInfo")["userJourneyId"]);
@@ -242,9 +246,20 @@ namespace Program.Tests
                 Assert.Equal("DevilTrialsInterface", Session.TopWindow(output));
                 Assert.Equal("220", Session.Label(output, "DevilTrialsInterface/tex_ryzzNum"));
                 Assert.Equal("3600/6000", Session.Label(output, "DevilTrialsInterface/txt_powerValue"));
-                Assert.Equal("2", Session.Label(output, "DevilTrialsInterface/txt_medalNum"));
+                Assert.Equal("2", Session.Label(output, "DevilTrialsInterface/m_obj_medal/txt_medalNum"));
 
-                output = session.Send("click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_devil_trials", "wait 1", "show");
+                // Guardian medals bought for gems at the price the server gives next (20, then 30): with 70 gems the third (40) is refused.
+                output = session.Send("click DevilTrialsInterface/m_obj_medal", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("3", Session.Label(output, "DevilTrialsInterface/m_obj_medal/txt_medalNum"));
+                Assert.Equal("50", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+                output = session.Send("click DevilTrialsInterface/m_obj_medal", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1",
+                    "click DevilTrialsInterface/m_obj_medal", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("4", Session.Label(output, "DevilTrialsInterface/m_obj_medal/txt_medalNum"));
+                Assert.Equal("20", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+                Assert.Equal("Not enough gems.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal(3, session.Server.Requests.Count(r => r.Path == "/NewBoss.php" && r.Op == "BuyTrialStone"));
+
+                output = session.Send("click AlphaBoxPrefab", "click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_devil_trials", "wait 1", "show");
                 Assert.Contains("Default", session.Server.Requests.Where(r => r.Path == "/bosstower.php").Select(r => r.Op));
                 Assert.Equal("240", Session.Label(output, "DevilTrialsInterface/txt_slzzNum"));
                 Assert.Equal("Bone Warlock", Session.Label(output, "DevilTrialsInterface/txt_devilName"));
