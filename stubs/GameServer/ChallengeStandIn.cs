@@ -61,8 +61,8 @@ namespace GameServerStandIns
 
         /// <summary>
         /// A room of the run's floor is taken (left empty, as the client reads a room gone); once the floor's
-        /// rooms are all taken the run goes on to the next floor of data/palace/Layers.json, and past the
-        /// last floor the run is over.
+        /// rooms are all taken the run goes on to the next floor of data/palace/Layers.json; past the last
+        /// floor of the data the palace goes on with the last floor's rooms under the next floor's number.
         /// </summary>
         void PalaceRoomTaken(JsonObject home, JsonArray rooms, int index)
         {
@@ -70,11 +70,10 @@ namespace GameServerStandIns
             if (rooms.Any(r => r is JsonObject room && room.Count > 0))
                 return;
             int next = Number(home["CurrentLayer"]["layerId"]) + 1;
-            JsonNode floor = ((JsonArray)Load("palace/Layers")["data"]).FirstOrDefault(l => Number(l["layerId"]) == next);
-            if (floor == null)
-                home.Remove("CurrentLayer");
-            else
-                home["CurrentLayer"] = floor.DeepClone();
+            JsonArray floors = (JsonArray)Load("palace/Layers")["data"];
+            JsonNode floor = (floors.FirstOrDefault(l => Number(l["layerId"]) == next) ?? floors[floors.Count - 1]).DeepClone();
+            floor["layerId"] = next.ToString();
+            home["CurrentLayer"] = floor;
         }
 
         /// <summary>
