@@ -366,7 +366,7 @@ namespace GameServerStandIns
                         return Fail("The free battle is cooling down.");
                     if (rival != null)
                         Cooldown(player, "free", 600);
-                    answer = rival != null ? Rival(player, "arena/FreeFight", rival["Uid"], rival["NickName"], rival["Level"])
+                    answer = rival != null ? Rival(player, "arena/FreeFight", rival["Uid"], rival["NickName"], rival["Level"], rival["DEFCardIds"].ToString())
                         : FightDefender(FightRecord(Load("arena/FreeFight"), player.Uid, player.NickName, Info(player)["Level"].ToString()), held.Uid, held.NickName, Info(held)["Level"].ToString());
                     player.Own["arena/FreeFightManual"] = (JsonObject)answer.DeepClone();
                     break;

@@ -40,6 +40,19 @@ namespace Program.Tests
                 Assert.Equal("FreeBattle", Session.TopWindow(output));
                 Assert.Equal("Sela", Session.Label(output, "FreeBattle/m_objGrids/001/m_labelName"));
 
+                // The row chosen is the opponent: Sela with her own cards; the free-battle cool-down then holds a second fight until it is bought off.
+                output = session.Send("click FreeBattle/m_objGrids/001", "click FreeBattle/btn_fight", "wait 3", "show", "wait 9", "click BattleResultBoxPrefab/btn_sure", "wait 2",
+                    "click FreeBattle/btn_fight", "wait 1", "show");
+                Assert.Equal("40002", session.Form("FreeFight")["Competitor"]);
+                Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.1 Sela\"", output);
+                Assert.Contains("BattleGround/Opponent/m_pobjWaitingList/def_1/locatorCardObject/CardHead(Clone)/label_name: label \"Ash Imp\"", output);
+                Assert.Equal("Still cooling down. Please wait.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal(1, session.Ops.Count(op => op == "FreeFight"));
+
+                output = session.Send("click AlphaBoxPrefab", "click FreeBattle/btn_buy_time", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Contains("BuyFreeTime", session.Ops);
+                Assert.Equal("00:00:00", Session.Label(output, "FreeBattle/m_labelCDTime/m_labelTimeTxt"));
+
                 output = session.Send("click FreeBattle/btn_back", "click Arena/btn_melee", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1", "show");
                 Assert.Equal("Kaede", Session.Label(output, "TournamentMainInterface/m_labelNameCoin"));
                 Assert.Equal("The tournament opens at level 15.", Session.Label(output, "AlphaBoxPrefab/info"));

@@ -146,12 +146,12 @@ namespace Program.Tests
                 session.Send("click Menu_FightRecords/btn_back", "wait 1", "click MainInterface/btn_arena", "wait 1", "click Arena/btn_free_battle", "wait 1",
                     "click FreeBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click FreeBattle/btn_back", "wait 1", "click Arena/btn_back", "wait 1");
                 output = session.Send("click MainInterface/btn_fight_records", "wait 2", "show");
-                Assert.Equal("Dan", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelName"));
+                Assert.Equal("Orvin", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelName"));
                 Assert.Equal("100%", Session.Label(output, "Menu_FightRecords/m_objRate"));
 
                 output = session.Send("click Menu_FightRecords/m_objGrids/000000/btn_play", "wait 12", "show");
                 Assert.Equal("1", session.Server.Requests.Last(r => r.Op == "GetFightBattle").Query["BattleId"]);
-                Assert.Equal("Lv.7 Dan", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                Assert.Equal("Lv.2 Orvin", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
 
                 output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
