@@ -284,14 +284,18 @@ namespace GameServerStandIns
                     Own(player, "arenaking/EnterSelect")["data"]["SelectedCardIds"] = "";
                     return Ok(new JsonObject());
                 case "arenaking/GetMyRank":
-                    JsonObject me = new JsonObject
-                    {
-                        ["Opponent"] = "", ["OUid"] = player.Uid, ["NickName"] = player.NickName, ["Avatar"] = info["Avatar"].ToString(), ["Sex"] = player.Sex, ["Flag"] = "0",
-                        ["WinRate"] = (Number(king["Win"]) * 100 / (Number(king["Win"]) + Number(king["Lose"]))).ToString(),
-                    };
-                    foreach (string key in new[] { "Rank", "WarZone", "Score", "NextWarZone" })
-                        me[key] = king[key].ToString();
-                    return Ok(new JsonObject { ["Ranks"] = new JsonArray(me) });
+                    return Ok(new JsonObject { ["Ranks"] = new JsonArray(KingRow(player)) });
+                case "arenaking/WarZoneRank":
+                case "arenaking/MyWarZoneRank":
+                    // A zone's ranks (the player's own zone where none is named): the zone's players of the data, the opponents and the player
+                    // at the ranks their fights left them, from StartRank on, Amount of them.
+                    string zone = form.TryGetValue("ZoneId", out string zoneId) ? zoneId : king["WarZone"].ToString();
+                    IEnumerable<JsonNode> zoneRows = ((JsonArray)Load("arenaking/WarZoneRank")["data"]["Ranks"])
+                        .Concat(((JsonObject)Own(player, "arenaking/GetOpponent")["data"]["Opponents"]).Select(o => o.Value)).Append(KingRow(player));
+                    int first = form.TryGetValue("StartRank", out string startRank) ? int.Parse(startRank) : 1;
+                    int amount = form.TryGetValue("Amount", out string count) ? int.Parse(count) : 10;
+                    return Ok(new JsonObject { ["Ranks"] = new JsonArray(zoneRows.Where(r => r["WarZone"].ToString() == zone && Number(r["Rank"]) >= first)
+                        .OrderBy(r => Number(r["Rank"])).Take(amount).Select(r => r.DeepClone()).ToArray()) });
                 case "boss/GetRanks":
                     JsonObject ranks = (JsonObject)Load("boss/GetRanks")["data"].DeepClone();
                     JsonArray users = (JsonArray)ranks["RankUsers"];
@@ -314,6 +318,20 @@ namespace GameServerStandIns
                     return Ok(new JsonObject());
             }
             return null;
+        }
+
+        /// <summary>The player's own arena-king rank row: rank, zone, points and win rate as the fights left them.</summary>
+        JsonObject KingRow(Player player)
+        {
+            JsonObject king = (JsonObject)Own(player, "arenaking/GetOpponent")["data"]["UserFightInfo"];
+            JsonObject me = new JsonObject
+            {
+                ["Opponent"] = "", ["OUid"] = player.Uid, ["NickName"] = player.NickName, ["Avatar"] = Info(player)["Avatar"].ToString(), ["Sex"] = player.Sex, ["Flag"] = "0",
+                ["WinRate"] = (Number(king["Win"]) * 100 / (Number(king["Win"]) + Number(king["Lose"]))).ToString(),
+            };
+            foreach (string key in new[] { "Rank", "WarZone", "Score", "NextWarZone" })
+                me[key] = king[key].ToString();
+            return me;
         }
 
         /// <summary>The boss breach's next step: its level, damage and attack bonuses one step up, for 1000 coins and 10 gems a level.</summary>

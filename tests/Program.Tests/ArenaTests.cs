@@ -126,18 +126,26 @@ namespace Program.Tests
                 Assert.Equal("X5000", Session.Label(output, "GetOpponent/m_Value"));
                 Assert.Contains("GetOpponent/m_gridParent/_2/m_objSelect", output);
 
-                output = session.Send("click GetOpponent/m_gridParent/_3", "click GetOpponent/btn_fight", "wait 3", "show", "wait 9", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
-                Assert.Equal("30003", session.Form("Fight")["Opponent"]);
-                Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.17 Irek\"", output);
+                output = session.Send("click GetOpponent/m_gridParent/_1", "click GetOpponent/btn_fight", "wait 3", "show", "wait 9", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("30001", session.Form("Fight")["Opponent"]);
+                Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.24 Vesna\"", output);
                 Assert.Equal("132", Session.Label(output, "GetOpponent/m_labelCurPoint"));
+                Assert.Equal("36", Session.Label(output, "GetOpponent/m_gridParent/_1/m_labelRank"));
 
-                output = session.Send("click GetOpponent/btn_rank", "wait 1", "click ArenakingRank/btn_all_war_zones", "wait 1", "click ArenakingAllWarZone/btn_war_zone_rank", "wait 1",
+                // The player's zone ranks as the fight left them: the player took Vesna's 30, she is at 36.
+                output = session.Send("click GetOpponent/btn_rank", "wait 1", "show");
+                Assert.Equal("30", Session.Label(output, "ArenakingRank/m_DynamisObj/m_objGrids/001/m_labelRank"));
+                Assert.Equal("Vesna", Session.Label(output, "ArenakingRank/m_DynamisObj/m_objGrids/002/m_labelName"));
+                Assert.Equal("36", Session.Label(output, "ArenakingRank/m_DynamisObj/m_objGrids/002/m_labelRank"));
+
+                output = session.Send("click ArenakingRank/btn_all_war_zones", "wait 1", "click ArenakingAllWarZone/btn_war_zone_rank", "wait 1",
                     "click ArenakingRank/btn_all_war_zones", "wait 1", "click ArenakingAllWarZone/zones/grid/jjc2", "wait 1", "show");
                 Assert.Equal("Silver zone", Session.Label(output, "ArenakingRank/m_warZone"));
                 Assert.DoesNotContain(session.Errors, e => e.Contains("NullReferenceException"));
 
                 output = session.Send("click ArenakingRank/btn_all_war_zones", "wait 1", "click ArenakingAllWarZone/btn_awards", "wait 1", "show");
-                Assert.Equal("Kaede", Session.Label(output, "ArenakingRank/m_DynamisObj/m_objGrids/000/m_labelName"));
+                Assert.Equal("Brannoc", Session.Label(output, "ArenakingRank/m_DynamisObj/m_objGrids/000/m_labelName"));
+                Assert.Equal("2", session.Server.Requests.Last(r => r.Op == "WarZoneRank").Form["ZoneId"]);
                 Assert.Equal("1~10", Session.Label(output, "ArenakingRankAwards/m_Rankparent/000/m_labelRankNum"));
                 Assert.Contains("OpenZoneInfo", session.Ops);
 
