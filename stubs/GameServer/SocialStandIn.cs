@@ -389,7 +389,7 @@ namespace GameServerStandIns
         {
             var rows = new JsonArray();
             JsonNode mine = null;
-            foreach (Player p in m_dictPlayers.Values.Where(p => p.NickName.Length > 0).OrderByDescending(p => Number(Info(p)["Level"])))
+            foreach (Player p in ByLevel())
             {
                 var row = new JsonObject { ["Uid"] = p.Uid, ["NickName"] = p.NickName, ["Rank"] = (rows.Count + 1).ToString(), ["Score"] = Info(p)["Level"].ToString(), ["Avatar"] = Info(p)["Avatar"].ToString(), ["Sex"] = p.Sex };
                 if (p == player)
@@ -397,6 +397,12 @@ namespace GameServerStandIns
                 rows.Add(row);
             }
             return Ok(new JsonObject { ["RankList"] = rows, ["UserRank"] = mine });
+        }
+
+        /// <summary>The players the level rank lists, highest level first (the earlier one first on a tie).</summary>
+        List<Player> ByLevel()
+        {
+            return m_dictPlayers.Values.Where(p => p.NickName.Length > 0).OrderByDescending(p => Number(Info(p)["Level"])).ToList();
         }
 
         /// <summary>A member of the player's legion as its member list shows one (duty 1 heads it).</summary>
@@ -547,6 +553,7 @@ namespace GameServerStandIns
             data["Avatar"] = info["Avatar"].ToString();
             data["UserLevel"] = info["Level"].ToString();
             data["UserGlory"]["defaultGlory"] = info["UserGlory"]["defaultGlory"].ToString();
+            data["UserRank"] = (ByLevel().IndexOf(target) + 1).ToString();
             return answer.ToJsonString();
         }
 

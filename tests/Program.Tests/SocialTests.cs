@@ -257,6 +257,7 @@ namespace Program.Tests
                 Assert.Equal("Carol", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head1/m_labName"));
                 Assert.Equal("PlayerInfo", Session.TopWindow(output));
                 Assert.Equal("Lv.9 Carol", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                Assert.Equal("2", Session.Label(output, "PlayerInfo/m_labLevelRank"));
 
                 // The player's own row follows the player's level: raised to 20, first.
                 session.Server.SetLevel("alice", 20);
@@ -264,6 +265,9 @@ namespace Program.Tests
                 Assert.Equal("1", Session.Label(output, "RankMain/m_labRank"));
                 Assert.Equal("20", Session.Label(output, "RankMain/m_labValue"));
                 Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "RankMain/m_gridList/0/m_objHead/head1/m_labName"));
+
+                output = session.Send("click RankMain/btn_close", "wait 1", "click MainInterface/btn_avatar", "wait 2", "show");
+                Assert.Equal("1", Session.Label(output, "PlayerInfo/m_labLevelRank"));
                 session.Close();
             }
         }
