@@ -114,7 +114,7 @@ namespace GameServerStandIns
                         return Fail("No such application");
                     Remove(applys, applicant.Uid);
                     if (form.TryGetValue("Type", out string handle) && handle == "1")
-                        AddMember(player, applicant, "4");
+                        AddMember(player, applicant, "5");
                     return Ok(new JsonObject());
                 case "legion/Apply":
                 case "legion/Buy":

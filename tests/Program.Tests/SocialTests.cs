@@ -173,12 +173,15 @@ namespace Program.Tests
                 Assert.Equal("Red Hawks", Session.Label(output, "LegionTab/m_objLegionMyLegionInterface/m_objLegionName"));
                 Assert.Equal("1/20", Session.Label(output, "LegionTab/m_objLegionMyLegionInterface/m_objMembers"));
 
-                output = session.Send("click LegionTab/m_objLegionListButton", "wait 1", "click LegionTab/m_objApplyButton", "wait 2",
+                output = session.Send("click LegionTab/m_objLegionListButton", "wait 1", "click LegionTab/m_objApplyButton", "wait 2", "show",
                     "click LegionTab/m_objLegionApplyInterface/m_objGrids/LegionApply0", "click LegionTab/m_objLegionApplyInterface/m_objAgreeButton", "wait 2",
                     "click LegionTab/m_objLegionMemberButton", "wait 2", "show",
                     "click LegionTab/m_objTechButton", "wait 2", "click LegionTab/m_objLegionTechInterface/btn_shop", "wait 2", "show");
                 Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "LegionTab/m_objLegionMemberInterface/m_objGrids/00000/m_objName"));
                 Assert.Equal("Dan", Session.Label(output, "LegionTab/m_objLegionMemberInterface/m_objGrids/00001/m_objName"));
+                // An accepted applicant joins with the lowest duty, at the level he has everywhere.
+                Assert.Equal("Member", Session.Label(output, "LegionTab/m_objLegionMemberInterface/m_objGrids/00001/m_objDuty"));
+                Assert.Equal("7", Session.Label(output, "LegionTab/m_objLegionApplyInterface/m_objGrids/LegionApply0/m_objLevel"));
                 Assert.Equal("20003", session.Form("Handle")["ApplyUid"]);
                 Assert.Equal("Red Hawks", Session.Label(output, "LegionTab/m_objLegionTechInterface/m_objLegionName"));
                 Assert.Equal("Iron Knight", Session.Label(output, "LegionTab/m_objLegionTechInterface/m_objLegionShopPrefab(Clone)/m_objGrids/000000/locatorCardObject/CardSmall(Clone)/label_name"));
