@@ -430,17 +430,22 @@ namespace GameServerStandIns
                     return Done(new JsonObject { ["Cash"] = cash, ["NextCash"] = dungeon["RCash"].ToString() });
                 }
                 case "GetStrategy":
-                    dungeon["StrategyLayer"] = layer;
-                    return Ok(new JsonArray(Load("dungeon/GetStrategy")["data"].AsArray().Where(r => r["Layer"].ToString() == layer).Select(r => r.DeepClone()).ToArray()));
+                {
+                    // Each record row of the floor asked names its own record (its place in the records) in its Url.
+                    JsonArray records = Load("dungeon/GetStrategy")["data"].AsArray();
+                    foreach (JsonNode record in records)
+                        record["Url"] = "dungeon.php?do=GetStrategyBattle&id=" + (records.IndexOf(record) + 1);
+                    return Ok(new JsonArray(records.Where(r => r["Layer"].ToString() == layer).Select(r => r.DeepClone()).ToArray()));
+                }
                 case "GetStrategyBattle":
                 {
-                    // A floor record replays the fight of the floor listed last, its first recorder against the keeper.
-                    string floor = dungeon["StrategyLayer"]?.ToString() ?? "4";
-                    JsonNode recorder = Load("dungeon/GetStrategy")["data"].AsArray().FirstOrDefault(r => r["Layer"].ToString() == floor);
+                    // A floor record replays the record its row named: its recorder against the keeper of its floor.
+                    JsonArray records = Load("dungeon/GetStrategy")["data"].AsArray();
+                    JsonNode recorder = int.TryParse(form.GetValueOrDefault("id"), out int id) && id >= 1 && id <= records.Count ? records[id - 1] : null;
                     if (recorder == null)
-                        return Fail("No record of this floor.");
+                        return Fail("No such record.");
                     JsonObject answer = FightRecord(Load("dungeon/Fight"), "strategy", recorder["NickName"].ToString(), recorder["Level"].ToString());
-                    return Keeper(answer, int.Parse(floor)).ToJsonString();
+                    return Keeper(answer, int.Parse(recorder["Layer"].ToString())).ToJsonString();
                 }
                 case "Fight":
                 {

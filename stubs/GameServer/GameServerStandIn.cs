@@ -303,11 +303,13 @@ namespace GameServerStandIns
                     return tasks;
                 if (HandleSocial(player, folder, op, form) is string social)
                     return social;
-                if (Adventures(player, folder, op, form) is string adventures)
+                // A record's Url names what it replays in its query: the battles and adventures read the query with the form.
+                Dictionary<string, string> asked = q.Concat(form).GroupBy(p => p.Key).ToDictionary(g => g.Key, g => g.Last().Value);
+                if (Adventures(player, folder, op, asked) is string adventures)
                     return adventures;
                 if (Arena(player, folder, op, form) is string arena)
                     return arena;
-                if (Battle(player, folder, op, q.Concat(form).GroupBy(p => p.Key).ToDictionary(g => g.Key, g => g.Last().Value)) is string battle)
+                if (Battle(player, folder, op, asked) is string battle)
                     return battle;
                 if (Shops(player, folder, op, form) is string shops)
                     return shops;

@@ -56,7 +56,13 @@ namespace Program.Tests
                 Assert.Equal("BattleMain", Session.TopWindow(output));
                 Assert.Equal("5800", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
 
-                output = session.Send("click BattleMain/btn_back", "wait 1", "click DungeonMain/m_objBtnHistory", "wait 1",
+                // Floor 5's records: Tamsin's row replays her own record, not Mira's.
+                output = session.Send("click BattleMain/btn_history", "wait 1", "click Records/m_pobjGrid/RecordItem(Clone)#1", "wait 3", "show");
+                Assert.Equal("3", session.Server.Requests.Last(r => r.Op == "GetStrategyBattle").Query["id"]);
+                Assert.Equal("Lv.60 Tamsin", Session.Label(output, "BattleGround/Myself/m_pobjLabelNickName"));
+                Assert.Equal("Lv.2 Floor 5 Keeper", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+
+                output = session.Send("wait 9", "click BattleResultBoxPrefab/btn_sure", "wait 1", "click Records/btn_return", "click BattleMain/btn_back", "wait 1", "click DungeonMain/m_objBtnHistory", "wait 1",
                     "show", "click TodayRank/btn_award", "wait 1", "show", "click RankAward/btn_back", "click TodayRank/btn_history", "wait 1", "show");
                 Assert.Equal("5", Session.Label(output, "DungeonMain/m_labelCurFloor"));
                 Assert.Equal("Rowan", Session.Label(output, "TodayRank/m_Cycle/m_objGrids/000/m_labelName"));
