@@ -40,6 +40,19 @@ namespace Program.Tests
                 Assert.Equal("FreeBattle", Session.TopWindow(output));
                 Assert.Equal("Sela", Session.Label(output, "FreeBattle/m_objGrids/001/m_labelName"));
 
+                // The row chosen is the opponent: Sela with her own cards; the free-battle cool-down then holds a second fight until it is bought off.
+                output = session.Send("click FreeBattle/m_objGrids/001", "click FreeBattle/btn_fight", "wait 3", "show", "wait 9", "click BattleResultBoxPrefab/btn_sure", "wait 2",
+                    "click FreeBattle/btn_fight", "wait 1", "show");
+                Assert.Equal("40002", session.Form("FreeFight")["Competitor"]);
+                Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.1 Sela\"", output);
+                Assert.Contains("BattleGround/Opponent/m_pobjWaitingList/def_1/locatorCardObject/CardHead(Clone)/label_name: label \"Ash Imp\"", output);
+                Assert.Equal("Still cooling down. Please wait.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal(1, session.Ops.Count(op => op == "FreeFight"));
+
+                output = session.Send("click AlphaBoxPrefab", "click FreeBattle/btn_buy_time", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Contains("BuyFreeTime", session.Ops);
+                Assert.Equal("00:00:00", Session.Label(output, "FreeBattle/m_labelCDTime/m_labelTimeTxt"));
+
                 output = session.Send("click FreeBattle/btn_back", "click Arena/btn_melee", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1", "show");
                 Assert.Equal("Kaede", Session.Label(output, "TournamentMainInterface/m_labelNameCoin"));
                 Assert.Equal("The tournament opens at level 15.", Session.Label(output, "AlphaBoxPrefab/info"));
@@ -113,18 +126,26 @@ namespace Program.Tests
                 Assert.Equal("X5000", Session.Label(output, "GetOpponent/m_Value"));
                 Assert.Contains("GetOpponent/m_gridParent/_2/m_objSelect", output);
 
-                output = session.Send("click GetOpponent/m_gridParent/_3", "click GetOpponent/btn_fight", "wait 3", "show", "wait 9", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
-                Assert.Equal("30003", session.Form("Fight")["Opponent"]);
-                Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.17 Irek\"", output);
+                output = session.Send("click GetOpponent/m_gridParent/_1", "click GetOpponent/btn_fight", "wait 3", "show", "wait 9", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("30001", session.Form("Fight")["Opponent"]);
+                Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.24 Vesna\"", output);
                 Assert.Equal("132", Session.Label(output, "GetOpponent/m_labelCurPoint"));
+                Assert.Equal("36", Session.Label(output, "GetOpponent/m_gridParent/_1/m_labelRank"));
 
-                output = session.Send("click GetOpponent/btn_rank", "wait 1", "click ArenakingRank/btn_all_war_zones", "wait 1", "click ArenakingAllWarZone/btn_war_zone_rank", "wait 1",
+                // The player's zone ranks as the fight left them: the player took Vesna's 30, she is at 36.
+                output = session.Send("click GetOpponent/btn_rank", "wait 1", "show");
+                Assert.Equal("30", Session.Label(output, "ArenakingRank/m_DynamisObj/m_objGrids/001/m_labelRank"));
+                Assert.Equal("Vesna", Session.Label(output, "ArenakingRank/m_DynamisObj/m_objGrids/002/m_labelName"));
+                Assert.Equal("36", Session.Label(output, "ArenakingRank/m_DynamisObj/m_objGrids/002/m_labelRank"));
+
+                output = session.Send("click ArenakingRank/btn_all_war_zones", "wait 1", "click ArenakingAllWarZone/btn_war_zone_rank", "wait 1",
                     "click ArenakingRank/btn_all_war_zones", "wait 1", "click ArenakingAllWarZone/zones/grid/jjc2", "wait 1", "show");
                 Assert.Equal("Silver zone", Session.Label(output, "ArenakingRank/m_warZone"));
                 Assert.DoesNotContain(session.Errors, e => e.Contains("NullReferenceException"));
 
                 output = session.Send("click ArenakingRank/btn_all_war_zones", "wait 1", "click ArenakingAllWarZone/btn_awards", "wait 1", "show");
-                Assert.Equal("Kaede", Session.Label(output, "ArenakingRank/m_DynamisObj/m_objGrids/000/m_labelName"));
+                Assert.Equal("Brannoc", Session.Label(output, "ArenakingRank/m_DynamisObj/m_objGrids/000/m_labelName"));
+                Assert.Equal("2", session.Server.Requests.Last(r => r.Op == "WarZoneRank").Form["ZoneId"]);
                 Assert.Equal("1~10", Session.Label(output, "ArenakingRankAwards/m_Rankparent/000/m_labelRankNum"));
                 Assert.Contains("OpenZoneInfo", session.Ops);
 
