@@ -15,7 +15,7 @@ namespace Program.Tests
         static readonly string[] WinStage1 =
         {
             "click StageUI/m_pobjButtonBattle", "wait 12", "show", "click BattleResultBoxPrefab/btn_sure", "wait 2",
-            "click BonusShowBox", "wait 2", "show",
+            "click BonusShowBox", "wait 0.5", "show",
         };
 
         // A session whose server data a test changes first (editData gets the copy's folder).
@@ -61,6 +61,7 @@ namespace Program.Tests
                 Assert.Equal("1", session.Form("EditUserMapStages")["MapStageDetailId"]);
                 Assert.Equal("StageUI", Session.TopWindow(output));
                 Assert.Equal("Old Bridge", Session.Label(output, "MapUI/Map_1/m_pobjContent/2/m_pobjName"));
+                Assert.Equal("New stage unlocked: Old Bridge", Session.Label(output, "NoticeUI(Clone)/m_pobjNoticeLabel"));
                 Assert.Equal("28/30", Session.Label(output, "MainInterface/label_energy"));
                 Assert.Equal("5100", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
 
