@@ -144,6 +144,9 @@ namespace Program.Tests
                 output = session.Send("click " + Row + "m_objs0", "wait 2", "show");
                 Assert.Equal("CardRuneDetailsWindowPrefab", Session.TopWindow(output));
                 Assert.Equal("Iron Knight", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                // The row's third collected card (its fourth slot) opens its own details.
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click " + Row + "m_objs3", "wait 2", "show");
+                Assert.Equal("Forest Archer", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
 
                 output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click AlbumInterface/btn_warehouse", "wait 2", "show");
                 Assert.Equal("Starter Gift Bag", Session.Label(output, Potion + "m_labName"));
