@@ -33,7 +33,7 @@ namespace GameServerStandIns
                 case "GetStrategy":
                     return Strategies(folder, stageId, form.GetValueOrDefault("Star", "0"));
                 case "GetStrategyBattle":
-                    return StrategyBattle(folder, stageId, form.GetValueOrDefault("Star", "0"));
+                    return StrategyBattle(folder, stageId, form.GetValueOrDefault("Star", "0"), form.GetValueOrDefault("id", "1"));
                 case "GetMapAwardInfos":
                     return StageAwards(folder, stageId, form.GetValueOrDefault("Level", "1"));
                 case "ClearMonster":
@@ -58,18 +58,20 @@ namespace GameServerStandIns
             if (StageLevel(folder, stageId, star, out _) == null)
                 return Fail("No such stage");
             JsonObject answer = Load("mapstage/GetStrategy");
-            foreach (JsonNode strategy in (JsonArray)answer["data"])
-                strategy["Url"] = folder + ".php?do=GetStrategyBattle&MapStageDetailId=" + stageId + "&Star=" + star;
+            JsonArray strategies = (JsonArray)answer["data"];
+            foreach (JsonNode strategy in strategies)
+                strategy["Url"] = folder + ".php?do=GetStrategyBattle&MapStageDetailId=" + stageId + "&Star=" + star + "&id=" + (strategies.IndexOf(strategy) + 1);
             return answer.ToJsonString();
         }
 
-        /// <summary>A strategy's battle: its player against the stage asked, at the star's level.</summary>
-        string StrategyBattle(string folder, string stageId, string star)
+        /// <summary>A strategy's battle: the player of the row its Url names (id, from 1) against the stage asked, at the star's level.</summary>
+        string StrategyBattle(string folder, string stageId, string star, string id)
         {
             JsonNode level = StageLevel(folder, stageId, star, out JsonObject stage);
-            if (level == null)
+            JsonArray strategies = (JsonArray)Load("mapstage/GetStrategy")["data"];
+            JsonNode strategy = int.TryParse(id, out int n) && n >= 1 && n <= strategies.Count ? strategies[n - 1] : null;
+            if (level == null || strategy == null)
                 return Fail("No such stage");
-            JsonNode strategy = Load("mapstage/GetStrategy")["data"][0];
             JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), "strategy", (string)strategy["NickName"], (string)strategy["Level"]);
             return FightDefender(answer, "stage", (string)stage["FightName"], (string)level["HeroLevel"], (string)level["CardList"]).ToJsonString();
         }

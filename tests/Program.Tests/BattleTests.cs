@@ -79,11 +79,12 @@ namespace Program.Tests
             using (Session session = Start())
             {
                 string output = session.Send(LoginTests.Script(OpenStage1, new[] { "click StageUI/btn_record", "wait 2", "show" }));
-                Assert.Equal("Rowan", Session.Label(output, "StageRecord/m_pobjGrid/ButtonStageRecord(Clone)/m_pobjName"));
+                Assert.Contains("StageRecord/m_pobjGrid/ButtonStageRecord(Clone)/m_pobjName: label \"Rowan\"", output);
 
-                output = session.Send("click StageRecord/m_pobjGrid/ButtonStageRecord(Clone)", "wait 4", "show");
+                // The second row replays its own strategy.
+                output = session.Send("click StageRecord/m_pobjGrid/ButtonStageRecord(Clone)#1", "wait 4", "show");
                 Assert.Equal("BattleGround", Session.TopWindow(output));
-                Assert.Equal("Lv.5 Rowan", Session.Label(output, "BattleGround/Myself/m_pobjLabelNickName"));
+                Assert.Equal("Lv.8 Wren", Session.Label(output, "BattleGround/Myself/m_pobjLabelNickName"));
                 Assert.Equal("Lv.2 Valley Gate", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
                 Assert.Equal("Forest Archer", Session.Label(output, "BattleGround/Myself/m_pobjWaitingList/atk_2/locatorCardObject/CardHead(Clone)/label_name"));
                 Assert.Null(Session.TopMessageBox(output));
