@@ -70,6 +70,20 @@ namespace Start
                     Tap(target);
                     return "";
                 }
+                case "drag":
+                {
+                    string[] args = line.Substring(4).Trim().Split(' ');
+                    float dx = 0f, dy = 0f;
+                    bool moved = args.Length >= 3 && float.TryParse(args[args.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
+                        && float.TryParse(args[args.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out dy);
+                    GameObject target = moved ? FindPath(string.Join(" ", args, 0, args.Length - 2)) : null;
+                    if (target == null)
+                    {
+                        return moved ? "no active object " + string.Join(" ", args, 0, args.Length - 2) : "drag PATH DX DY";
+                    }
+                    Drag(target, dx, dy);
+                    return "";
+                }
                 case "type":
                 {
                     GameObject target = parts.Length > 1 ? FindPath(parts[1]) : null;
@@ -91,7 +105,7 @@ namespace Start
                     return "";
                 }
                 default:
-                    return "unknown command " + parts[0] + " (show, click PATH, tap PATH, type PATH TEXT, wait SECONDS, quit)";
+                    return "unknown command " + parts[0] + " (show, click PATH, tap PATH, drag PATH DX DY, type PATH TEXT, wait SECONDS, quit)";
             }
         }
 
@@ -103,6 +117,44 @@ namespace Start
         /// </summary>
         void Tap(GameObject target)
         {
+            GameObject receiver = PressOn(target);
+            EngineLoop.Step();
+            Input.Release();
+            if (receiver != null)
+            {
+                UICamera.Release(receiver);
+            }
+            EngineLoop.Step();
+        }
+
+        /// <summary>
+        /// The pointer pressed over target as in Tap, moved by dx, dy screen pixels in five frames (the receiver gets
+        /// OnDrag with each step's move) and released there: OnPress(false), and no OnClick after a drag.
+        /// </summary>
+        void Drag(GameObject target, float dx, float dy)
+        {
+            const int steps = 5;
+            GameObject receiver = PressOn(target);
+            EngineLoop.Step();
+            for (int i = 0; i < steps; i++)
+            {
+                if (receiver != null)
+                {
+                    UICamera.Drag(receiver, new Vector2(dx / steps, dy / steps));
+                }
+                EngineLoop.Step();
+            }
+            Input.Release();
+            if (receiver != null)
+            {
+                UICamera.Release(receiver, false);
+            }
+            EngineLoop.Step();
+        }
+
+        /// <summary>The pointer goes down at target's screen position; the event receiver under it, if a press reaches one, gets OnPress(true) and is returned.</summary>
+        GameObject PressOn(GameObject target)
+        {
             Camera camera = UICamera.currentCamera;
             Vector3 world = target.transform.position;
             Input.Press(camera != null ? camera.WorldToScreenPoint(world) : world);
@@ -111,14 +163,7 @@ namespace Start
             {
                 receiver = receiver.parent;
             }
-            bool pressed = receiver != null && receiver != Camera() && UICamera.Press(receiver.gameObject);
-            EngineLoop.Step();
-            Input.Release();
-            if (pressed)
-            {
-                UICamera.Release(receiver.gameObject);
-            }
-            EngineLoop.Step();
+            return receiver != null && receiver != Camera() && UICamera.Press(receiver.gameObject) ? receiver.gameObject : null;
         }
 
         /// <summary>

@@ -134,13 +134,21 @@ namespace GameServerStandIns
             return Load("card/GetAllCard")["data"]["Cards"].AsArray().OfType<JsonObject>().FirstOrDefault(c => (string)c["CardId"] == cardId);
         }
 
-        /// <summary>Saves a deck's cards and runes; a deck whose cost passes the player's LeaderShip is refused.</summary>
+        /// <summary>
+        /// Saves a deck's cards and runes; a deck whose cost passes the player's LeaderShip is refused. With no GroupId
+        /// it is a new deck (its Name and Type, 1 the defence deck) under the next free id, which the answer names.
+        /// </summary>
         string SetCardGroup(Player player, Dictionary<string, string> form)
         {
             form.TryGetValue("GroupId", out string groupId);
             form.TryGetValue("Cards", out string cardIds);
             form.TryGetValue("Runes", out string runeIds);
-            JsonObject group = Group(player, groupId);
+            JsonArray groups = Own(player, "card/GetCardGroup")["data"]["Groups"].AsArray();
+            JsonObject group = string.IsNullOrEmpty(groupId) ? new JsonObject
+            {
+                ["GroupId"] = groupId = (groups.Select(g => Number(g["GroupId"])).DefaultIfEmpty(0).Max() + 1).ToString(),
+                ["Name"] = form.GetValueOrDefault("Name", ""), ["Type"] = form.GetValueOrDefault("Type", "0") == "1" ? "1" : "0",
+            } : Group(player, groupId);
             if (group == null)
                 return Fail("No such deck");
             var cards = new JsonArray();
@@ -164,6 +172,8 @@ namespace GameServerStandIns
                     return Fail("No such rune");
                 runes.Add(rune.DeepClone());
             }
+            if (group.Parent == null)
+                groups.Add(group);
             group["UserCardIds"] = cardIds ?? "";
             group["UserRuneIds"] = runeIds ?? "";
             group["Cards"] = cards;

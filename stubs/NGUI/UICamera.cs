@@ -1,4 +1,4 @@
-// Replacement for NGUI (outside UI library that can't be had here): UICamera, the UI event source; the host taps an object with UICamera.Click (or presses and releases the pointer on it: Press, Release).
+// Replacement for NGUI (outside UI library that can't be had here): UICamera, the UI event source; the host taps an object with UICamera.Click (or presses the pointer on it, drags and releases it: Press, Drag, Release).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -107,12 +107,21 @@ public class UICamera : MonoBehaviour
         return true;
     }
 
-    /// <summary>Host entry: the pointer comes up on go after Press: OnPress(false), then OnClick while go is active.</summary>
-    public static void Release(GameObject go)
+    /// <summary>Host entry: the pressed pointer moves by delta screen pixels: the pressed object gets OnDrag(delta).</summary>
+    public static void Drag(GameObject go, Vector2 delta)
+    {
+        if (currentTouch != null)
+            currentTouch.pos += delta;
+        if (go != null && go.activeInHierarchy)
+            go.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+    }
+
+    /// <summary>Host entry: the pointer comes up on go after Press: OnPress(false), then OnClick while go is active (not after a drag: click false).</summary>
+    public static void Release(GameObject go, bool click = true)
     {
         if (go != null)
             go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-        if (go != null && go.activeInHierarchy)
+        if (click && go != null && go.activeInHierarchy)
             go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
     }
 

@@ -335,6 +335,19 @@ public class UIDraggablePanel : MonoBehaviour
         }
     }
 
+    /// <summary>The touch on the content moved by delta screen pixels: the content follows it along the panel's axes (scale).</summary>
+    public void Drag(Vector2 delta)
+    {
+        if (!enabled || !gameObject.activeInHierarchy)
+            return;
+        UIRoot root = NGUITools.FindInParents<UIRoot>(gameObject);
+        Transform space = root != null ? root.transform : transform.parent;
+        Vector3 units = (Vector3)delta * (root != null ? root.pixelSizeAdjustment : 1f);
+        Vector3 move = transform.parent != null ? transform.parent.InverseTransformPoint(space.TransformPoint(units)) - transform.parent.InverseTransformPoint(space.TransformPoint(Vector3.zero)) : units;
+        m_momentum = new Vector3(move.x * scale.x, move.y * scale.y, move.z * scale.z);
+        MoveRelative(m_momentum);
+    }
+
     /// <summary>A touch went down (true) or up (false) on the content.</summary>
     public void Press(bool pressed)
     {
@@ -354,7 +367,7 @@ public class UIDraggablePanel : MonoBehaviour
     }
 }
 
-/// <summary>Passes presses on the content to the draggable panel (the nearest one above when not set).</summary>
+/// <summary>Passes presses and drags on the content to the draggable panel (the nearest one above when not set).</summary>
 public class UIDragPanelContents : MonoBehaviour
 {
     UIDraggablePanel m_panel;
@@ -374,6 +387,12 @@ public class UIDragPanelContents : MonoBehaviour
     {
         if (enabled && draggablePanel != null)
             draggablePanel.Press(pressed);
+    }
+
+    protected void OnDrag(Vector2 delta)
+    {
+        if (enabled && draggablePanel != null)
+            draggablePanel.Drag(delta);
     }
 }
 

@@ -57,6 +57,41 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DeckBoxIsDraggedToANewDeckTheDefenceDeckAndTheDeckInUseOfTheNextFight()
+        {
+            const string Entry = "SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)#";
+            using (Session session = new Session())
+            {
+                // From level 15 the box lists the defence deck, deck 1 (in use, centred) and "New deck"; only the centred entry takes a click.
+                session.Server.SetLevel("alice", 15);
+                session.Open();
+                session.Send(Login("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_change_group", "wait 1", "click " + Entry + "2", "wait 1"));
+                Assert.DoesNotContain("SetDefalutGroup", session.Ops);
+                string output = session.Send("drag " + Entry + "1 0 300", "wait 1", "click " + Entry + "2", "wait 1",
+                    "type SelectGroupBoxPrefab/namePanel/m_inputChangeName Hawks", "click SelectGroupBoxPrefab/namePanel/btn_ok", "wait 2",
+                    "click " + Loop + "CardElement_2", "click " + Loop + "CardElement_4", "click CardsRunesSet/btn_save", "wait 2", "show");
+                Assert.False(session.Form("SetCardGroup").ContainsKey("GroupId"));
+                Assert.Equal("2", session.Form("SetDefalutGroup")["GroupId"]);
+                Assert.Equal("Ash Imp", Session.Label(output, string.Format(DeckSlot, 0)));
+
+                // The defence deck, two entries up: its box, then its cards saved as type 1.
+                output = session.Send("click CardGroup/btn_change_group", "wait 1", "drag " + Entry + "2 0 -600", "wait 1", "click " + Entry + "0", "wait 1",
+                    "click AlphaBoxPrefab", "wait 2", "click " + Loop + "CardElement_1", "click CardsRunesSet/btn_save", "wait 2", "show");
+                Assert.Equal("1", session.Form("SetCardGroup")["Type"]);
+                Assert.Equal("Shield Captain", Session.Label(output, string.Format(DeckSlot, 0)));
+
+                // Hawks chosen as the deck in use: its cards go into the next fight.
+                output = session.Send("click CardGroup/btn_change_group", "wait 1", "show", "drag " + Entry + "0 0 600", "wait 1", "click " + Entry + "2", "wait 2",
+                    "click CardGroup/btn_back", "wait 1", "click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2",
+                    "click MapUI/Map_1/m_pobjContent/1", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 2", "show");
+                Assert.Equal("Hawks", Session.Label(output, "SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)"));
+                Assert.Equal("2", session.Form("SetDefalutGroup")["GroupId"]);
+                Assert.Equal("Ash Imp", Session.Label(output, "BattleGround/Myself/m_pobjWaitingList/atk_1/locatorCardObject/CardHead(Clone)/label_name"));
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void DeckOverItsCostTurnsTheCostRedAndIsNotSaved()
         {
             using (Session session = new Session())
