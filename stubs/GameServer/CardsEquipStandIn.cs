@@ -200,7 +200,7 @@ namespace GameServerStandIns
         {
             JsonObject answer = Own(player, "cardchip/GetCardChip");
             JsonArray chips = answer["data"]["CardChips"].AsArray();
-            JsonNode Chip(string cardId) => chips.FirstOrDefault(c => c["CardId"].ToString() == cardId);
+            JsonNode Chip(string cardId) => CardChip(player, cardId);
             JsonObject dec = Own(player, "cardchip/GetDecInfo");
             switch (op)
             {

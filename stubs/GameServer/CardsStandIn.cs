@@ -102,6 +102,12 @@ namespace GameServerStandIns
                 case "GodGrace/GetUserCardGodGrace":
                 case "GodGrace/UpgradeCardGodGrace":
                     return SoulRelease(player, form, folder, op.StartsWith("Upgrade"));
+                case "strengandwash/GetStrengAndWashConf":
+                    // The conf with the player's chips of the asked card's kind (its fragments of cardchip.php).
+                    JsonObject washConf = (JsonObject)Own(player, "strengandwash/GetStrengAndWashConf").DeepClone();
+                    string chipKind = form.GetValueOrDefault("CardId", "");
+                    washConf["data"]["UserCardChip"] = new JsonObject { [chipKind] = (string)CardChip(player, chipKind)?["ChipNum"] ?? "0" };
+                    return washConf.ToJsonString();
                 case "strengandwash/StrengCard":
                     return StrengCard(player, form);
                 case "strengandwash/ChangePropById":
@@ -127,6 +133,12 @@ namespace GameServerStandIns
         JsonNode UserProp(Player player, string propId)
         {
             return Own(player, "prop/GetUserProps")["data"]["Props"].AsArray().FirstOrDefault(p => p["PropId"].ToString() == propId);
+        }
+
+        /// <summary>The player's fragments (chips) of this card kind (cardchip/GetCardChip: its ChipNum), or null when the player has none.</summary>
+        JsonNode CardChip(Player player, string cardId)
+        {
+            return Own(player, "cardchip/GetCardChip")["data"]["CardChips"].AsArray().FirstOrDefault(c => c["CardId"].ToString() == cardId);
         }
 
         JsonObject BaseCard(string cardId)
@@ -475,7 +487,7 @@ namespace GameServerStandIns
         // The card growth window's awake tab: the chip wash and the stage enhancement.
 
         /// <summary>
-        /// Washes a card (the conf's WashNormalFirst, or WashNormalLast once washed: its chips and coins; the card takes
+        /// Washes a card (the conf's WashNormalFirst, or WashNormalLast once washed: its chips of the card's kind and coins; the card takes
         /// its NewSkill) or enhances it to the stage Level (the stage's Props, or LimitProps for Type 2, and its coins; the
         /// card takes the stage's Skill). The answer holds the new skill and the coins and cash spent, as AwakePage takes them.
         /// </summary>
@@ -490,10 +502,10 @@ namespace GameServerStandIns
                 : conf["WashConf"][washed ? "WashNormalLast" : "WashNormalFirst"];
             if (cost == null || (enhance && !washed))
                 return Fail("This stage cannot be enhanced");
-            JsonNode held = enhance ? conf["UserProp"] : conf["UserCardChip"];
+            JsonNode held = enhance ? conf["UserProp"] : CardChip(player, (string)card["CardId"]);
             Dictionary<string, int> needs = enhance ? cost[form.GetValueOrDefault("Type", "") == "2" ? "LimitProps" : "Props"].AsObject().ToDictionary(p => p.Key, p => Number(p.Value))
-                : held.AsObject().ToDictionary(p => p.Key, p => Number(cost["Chips"]));
-            if (needs.Any(n => held[n.Key] == null || Number(held[n.Key]) < n.Value))
+                : new Dictionary<string, int> { ["ChipNum"] = Number(cost["Chips"]) };
+            if (held == null || needs.Any(n => held[n.Key] == null || Number(held[n.Key]) < n.Value))
                 return Fail(enhance ? "Not enough props" : "Not enough chips");
             if (!Spend(Info(player), "Coins", Number(cost["Coins"])))
                 return Fail("Not enough coins");

@@ -559,6 +559,11 @@ namespace Program.Tests
                 Assert.Equal("760", Session.Label(output, "UICardGrowthWindow/m_cardObject/label_hp"));
                 Assert.Equal("3000", Session.Label(output, "UICardGrowthWindow/m_labelCoins"));
                 Assert.Equal("19", Session.Label(output, "UICardGrowthWindow/m_pagelist2/itemList0/m_labNum"));
+                // Storm Hawk's awake page lists its own chips (45), not Shield Captain's.
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "click UICardGrowthWindow/btn_close", "wait 2", "click UISelectCardWindow/panel/grid/000/cardObj0", "wait 2",
+                    "click UICardGrowthWindow/btn_awake", "wait 1", "show");
+                Assert.Equal("Storm Hawk", Session.Label(output, "UICardGrowthWindow/m_cardObject/label_name"));
+                Assert.Equal("45", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNum"));
                 session.Close();
             }
         }
