@@ -374,6 +374,14 @@ namespace Program.Tests
                 output = session.Send("click CardEvolutionWash/m_btnQiangHua", "wait 1", "show");
                 Assert.Contains("CardEvolutionWash/m_objQiangHua\n", output.Replace("\r", ""));
                 Assert.DoesNotContain("CardEvolutionWash/m_objChaoxi", output);
+                // The soul release tab: the binding panel, and the god-grace one behind its button, each with its picker and its button.
+                const string Soul = "CardEvolutionWash/m_objSoulReleasei/";
+                output = session.Send("click CardEvolutionWash/m_btnSoulRelease", "wait 2", "click " + Soul + "m_pobjSoulSworn/btn_bind", "wait 1", "show");
+                Assert.Equal("Choose the card or rune to strengthen first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                output = session.Send("click AlphaBoxPrefab", "click " + Soul + "m_pobjGracefromGod_btn", "wait 1", "click " + Soul + "m_pobjGraceFromGod/btn_select_card", "wait 2", "show");
+                Assert.Equal("SelectBase", Session.TopWindow(output));
+                Assert.Contains(Soul + "m_pobjGraceFromGod/btn_grace", output);
+                Assert.DoesNotContain(Soul + "m_pobjSoulSworn/", output);
                 session.Close();
             }
         }
