@@ -115,6 +115,7 @@ namespace GameServerStandIns
                         card["Level"] = "0";
                         card["Exp"] = "0";
                         card["Evolution"] = "0";
+                        card["isSoulFetters"] = "0";
                         cards.Add(card);
                     }
                     return Done(new JsonObject { [coin] = Number(goods["Price"]) });

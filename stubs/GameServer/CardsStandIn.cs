@@ -254,12 +254,13 @@ namespace GameServerStandIns
             {
                 JsonArray cards = Own(m_dictPlayers[m_dictAccounts[userName].Uid], "card/GetUserCards")["data"]["Cards"].AsArray();
                 var card = (JsonObject)cards[0].DeepClone();
-                card["UserCardId"] = (1001 + cards.Count).ToString();
+                card["UserCardId"] = (cards.Max(c => Number(c["UserCardId"])) + 1).ToString();
                 card["CardId"] = cardId;
                 card["Level"] = level.ToString();
                 card["Exp"] = BaseCard(cardId)["ExpArray"][level].ToString();
                 card["Evolution"] = level > 10 ? "1" : "0";
                 card["ContractCondition"] = contractCondition;
+                card["isSoulFetters"] = "0";
                 cards.Add(card);
             }
         }
@@ -539,7 +540,7 @@ namespace GameServerStandIns
         /// <summary>
         /// A card's soul release (data/SoulFetters/Release.json: its coins, gems and Enhancement Stones, 2001): the soul
         /// binding of a card of soul mark 1 (isSoulFetters) needs a held card of each other kind of its race (RelationCards,
-        /// "kind_held") and gives mark 2, a tenth more attack and health (AddAtk, AddHp of the answer); a card of mark 2
+        /// "kind_held") and gives mark 2 and a tenth more attack and health (AddAtk, AddHp of the answer), kept on the card; a card of mark 2
         /// then takes a god-grace camp (GodGrace/GodGraceCamps, camp 0 being none) other than its own.
         /// </summary>
         string SoulRelease(Player player, Dictionary<string, string> form, string kind, bool upgrade)
@@ -556,7 +557,7 @@ namespace GameServerStandIns
                 ["Props"] = new JsonArray(new JsonObject { ["PropId"] = 2001, ["HaveNum"] = stone == null ? "0" : (string)stone["Cnt"], ["NeedNum"] = Number(cost["Stones"]) }),
             };
             int level = Number(card["Level"]), mark = Number(card["isSoulFetters"] ?? "0");
-            int attack = (int)baseCard["AttackArray"][level], hp = (int)baseCard["HpArray"][level];
+            int attack = (int)baseCard["AttackArray"][level] + Number(card["AddAtk"] ?? "0"), hp = (int)baseCard["HpArray"][level] + Number(card["AddHp"] ?? "0");
             string[] related = Load("card/GetAllCard")["data"]["Cards"].AsArray().Where(c => (string)c["Race"] == (string)baseCard["Race"] && (string)c["CardId"] != (string)baseCard["CardId"] && (string)c["IsContract"] == "0")
                 .Select(c => (string)c["CardId"] + "_" + (Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Any(u => (string)u["CardId"] == (string)c["CardId"]) ? "1" : "0")).ToArray();
             if (kind == "SoulFetters")
@@ -577,7 +578,14 @@ namespace GameServerStandIns
             Spend(Info(player), "Coins", Number(cost["Coins"]));
             Spend(Info(player), "Cash", Number(cost["Cash"]));
             if (kind == "SoulFetters")
+            {
+                // The bound tenth stays on the card's bonus (AddAtk, AddHp), as the box shows it; SoulAtk and SoulHp keep it apart from the power levels.
                 card["isSoulFetters"] = "2";
+                card["SoulAtk"] = (attack / 10).ToString();
+                card["SoulHp"] = (hp / 10).ToString();
+                card["AddAtk"] = (Number(card["AddAtk"] ?? "0") + attack / 10).ToString();
+                card["AddHp"] = (Number(card["AddHp"] ?? "0") + hp / 10).ToString();
+            }
             else
                 card["GodGraceCamp"] = camp;
             SyncGroups(player, card);
@@ -598,7 +606,7 @@ namespace GameServerStandIns
         }
 
         /// <summary>
-        /// A card's power levels (force.php): its attack and health levels are where its AddAtk and AddHp stand in the
+        /// A card's power levels (force.php): its attack and health levels are where its AddAtk and AddHp (less a soul binding's SoulAtk, SoulHp) stand in the
         /// steps of force/GetForces for its kind; a level up (type 0 attack, 1 health) costs the step's coins and
         /// Enhancement Stones (2001), up to level 10.
         /// </summary>
@@ -614,7 +622,8 @@ namespace GameServerStandIns
             foreach (string kind in new[] { "Atk", "Hp" })
             {
                 List<int> values = steps[kind].AsArray().Select(v => (int)v).ToList();
-                int level = Math.Max(0, values.IndexOf(Number(card["Add" + kind])));
+                int soul = Number(card["Soul" + kind] ?? "0");
+                int level = Math.Max(0, values.IndexOf(Number(card["Add" + kind]) - soul));
                 int next = Math.Min(level + 1, values.Count - 1);
                 int coins = level == next ? 0 : (int)steps["Coins"][level], stones = level == next ? 0 : (int)steps["Stones"][level];
                 if (upgrade && form.GetValueOrDefault("type", "") == (kind == "Atk" ? "0" : "1"))
@@ -624,7 +633,7 @@ namespace GameServerStandIns
                     if (Number(info["Coins"]) < coins || !Spend(stone, "Cnt", stones))
                         return Fail("Not enough coins or Enhancement Stones");
                     Spend(info, "Coins", coins);
-                    card["Add" + kind] = values[next].ToString();
+                    card["Add" + kind] = (values[next] + soul).ToString();
                     SyncGroups(player, card);
                     return Ok(new JsonObject { ["Level"] = next, ["Atk"] = Number(card["AddAtk"]), ["HP"] = Number(card["AddHp"]) });
                 }

@@ -297,6 +297,8 @@ namespace GameServerStandIns
             card["CardId"] = cardId;
             card["Level"] = "0";
             card["Exp"] = "0";
+            card["Evolution"] = "0";
+            card["isSoulFetters"] = "0";
             cards.Add(card);
         }
 

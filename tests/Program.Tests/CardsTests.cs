@@ -349,12 +349,15 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void GrowthWindowSwitchesBetweenItsEnhanceEvolveWashAndSuperClearPanels()
+        public void GrowthWindowSwitchesBetweenItsEnhanceEvolveWashAndSuperClearPanelsAndBindsASoul()
         {
             using (Session session = new Session())
             {
                 session.Open();
-                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/m_buttonEvolution", "wait 2", "show"));
+                // The level-15 Iron Knight of soul mark 1 goes into the deck for the level-1 one: the soul picker offers the deck's cards.
+                string output = session.Send(Login("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2", "click " + Loop + "CardElement_5",
+                    "click " + Loop + "CardElement_6", "click CardsRunesSet/btn_save", "wait 2", "click CardGroup/btn_back", "wait 1",
+                    "click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/m_buttonEvolution", "wait 2", "show"));
                 Assert.Equal("CardEvolutionWash", Session.TopWindow(output));
                 Assert.Contains("CardEvolutionWash/m_objQiangHua\n", output.Replace("\r", ""));
                 Assert.Contains("CardEvolutionWash/m_btn_Arr0\n", output.Replace("\r", ""));
@@ -382,6 +385,22 @@ namespace Program.Tests
                 Assert.Equal("SelectBase", Session.TopWindow(output));
                 Assert.Contains(Soul + "m_pobjGraceFromGod/btn_grace", output);
                 Assert.DoesNotContain(Soul + "m_pobjSoulSworn/", output);
+
+                // Binding its soul needs a card of each other kind of its race: without Sky Paladin the stand-in refuses.
+                output = session.Send("click SelectBase/btn_ok", "wait 1", "click " + Soul + "m_pobjSoulSworn_btn", "wait 1", "click " + Soul + "m_pobjSoulSworn/btn_select_card", "wait 2",
+                    "click SelectBase/list/loopPanel/m_parentGrid/CardElement_0", "click SelectBase/btn_ok", "wait 2", "click " + Soul + "m_pobjSoulSworn/btn_bind", "wait 2", "show");
+                Assert.Equal("2000", Session.Label(output, Soul + "m_labelGold"));
+                Assert.Equal("Hold a card of each related kind to bind this card's soul", Session.Label(output, "AlphaBoxPrefab/info"));
+                session.Server.GiveCard("alice", "9", 0);
+                output = session.Send("click AlphaBoxPrefab", "click " + Soul + "m_pobjSoulSworn/btn_bind", "wait 5", "show");
+                Assert.Equal("250", Session.Label(output, "StrengthenResult/m_ParentObj/m_SoulReleaseObj(Clone)/m_labelAtkFormer"));
+                Assert.Equal("275", Session.Label(output, "StrengthenResult/m_ParentObj/m_SoulReleaseObj(Clone)/m_labelAtkPresent"));
+                // The bound tenth stays on the card: its fight has attack 275 and health 825.
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "click CardEvolutionWash/btn_close", "wait 1", "click StrengthenMainInterface/btn_back", "wait 1",
+                    "click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "click MapUI/Map_1/m_pobjContent/1", "wait 2",
+                    "click StageUI/m_pobjButtonBattle", "wait 2", "show");
+                Assert.Equal("275", Session.Label(output, "BattleGround/Myself/m_pobjWaitingList/atk_1/locatorCardObject/CardHead(Clone)/label_atk"));
+                Assert.Equal("825", Session.Label(output, "BattleGround/Myself/m_pobjWaitingList/atk_1/locatorCardObject/CardHead(Clone)/label_hp"));
                 session.Close();
             }
         }
