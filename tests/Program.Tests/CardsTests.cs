@@ -57,6 +57,41 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DeckBoxIsDraggedToANewDeckTheDefenceDeckAndTheDeckInUseOfTheNextFight()
+        {
+            const string Entry = "SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)#";
+            using (Session session = new Session())
+            {
+                // From level 15 the box lists the defence deck, deck 1 (in use, centred) and "New deck"; only the centred entry takes a click.
+                session.Server.SetLevel("alice", 15);
+                session.Open();
+                session.Send(Login("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_change_group", "wait 1", "click " + Entry + "2", "wait 1"));
+                Assert.DoesNotContain("SetDefalutGroup", session.Ops);
+                string output = session.Send("drag " + Entry + "1 0 300", "wait 1", "click " + Entry + "2", "wait 1",
+                    "type SelectGroupBoxPrefab/namePanel/m_inputChangeName Hawks", "click SelectGroupBoxPrefab/namePanel/btn_ok", "wait 2",
+                    "click " + Loop + "CardElement_2", "click " + Loop + "CardElement_4", "click CardsRunesSet/btn_save", "wait 2", "show");
+                Assert.False(session.Form("SetCardGroup").ContainsKey("GroupId"));
+                Assert.Equal("2", session.Form("SetDefalutGroup")["GroupId"]);
+                Assert.Equal("Ash Imp", Session.Label(output, string.Format(DeckSlot, 0)));
+
+                // The defence deck, two entries up: its box, then its cards saved as type 1.
+                output = session.Send("click CardGroup/btn_change_group", "wait 1", "drag " + Entry + "2 0 -600", "wait 1", "click " + Entry + "0", "wait 1",
+                    "click AlphaBoxPrefab", "wait 2", "click " + Loop + "CardElement_1", "click CardsRunesSet/btn_save", "wait 2", "show");
+                Assert.Equal("1", session.Form("SetCardGroup")["Type"]);
+                Assert.Equal("Shield Captain", Session.Label(output, string.Format(DeckSlot, 0)));
+
+                // Hawks chosen as the deck in use: its cards go into the next fight.
+                output = session.Send("click CardGroup/btn_change_group", "wait 1", "show", "drag " + Entry + "0 0 600", "wait 1", "click " + Entry + "2", "wait 2",
+                    "click CardGroup/btn_back", "wait 1", "click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2",
+                    "click MapUI/Map_1/m_pobjContent/1", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 2", "show");
+                Assert.Equal("Hawks", Session.Label(output, "SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)"));
+                Assert.Equal("2", session.Form("SetDefalutGroup")["GroupId"]);
+                Assert.Equal("Ash Imp", Session.Label(output, "BattleGround/Myself/m_pobjWaitingList/atk_1/locatorCardObject/CardHead(Clone)/label_name"));
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void DeckOverItsCostTurnsTheCostRedAndIsNotSaved()
         {
             using (Session session = new Session())
@@ -317,12 +352,15 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void GrowthWindowSwitchesBetweenItsEnhanceEvolveWashAndSuperClearPanels()
+        public void GrowthWindowSwitchesBetweenItsEnhanceEvolveWashAndSuperClearPanelsAndBindsASoul()
         {
             using (Session session = new Session())
             {
                 session.Open();
-                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/m_buttonEvolution", "wait 2", "show"));
+                // The level-15 Iron Knight of soul mark 1 goes into the deck for the level-1 one: the soul picker offers the deck's cards.
+                string output = session.Send(Login("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2", "click " + Loop + "CardElement_5",
+                    "click " + Loop + "CardElement_6", "click CardsRunesSet/btn_save", "wait 2", "click CardGroup/btn_back", "wait 1",
+                    "click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/m_buttonEvolution", "wait 2", "show"));
                 Assert.Equal("CardEvolutionWash", Session.TopWindow(output));
                 Assert.Contains("CardEvolutionWash/m_objQiangHua\n", output.Replace("\r", ""));
                 Assert.Contains("CardEvolutionWash/m_btn_Arr0\n", output.Replace("\r", ""));
@@ -342,6 +380,30 @@ namespace Program.Tests
                 output = session.Send("click CardEvolutionWash/m_btnQiangHua", "wait 1", "show");
                 Assert.Contains("CardEvolutionWash/m_objQiangHua\n", output.Replace("\r", ""));
                 Assert.DoesNotContain("CardEvolutionWash/m_objChaoxi", output);
+                // The soul release tab: the binding panel, and the god-grace one behind its button, each with its picker and its button.
+                const string Soul = "CardEvolutionWash/m_objSoulReleasei/";
+                output = session.Send("click CardEvolutionWash/m_btnSoulRelease", "wait 2", "click " + Soul + "m_pobjSoulSworn/btn_bind", "wait 1", "show");
+                Assert.Equal("Choose the card or rune to strengthen first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                output = session.Send("click AlphaBoxPrefab", "click " + Soul + "m_pobjGracefromGod_btn", "wait 1", "click " + Soul + "m_pobjGraceFromGod/btn_select_card", "wait 2", "show");
+                Assert.Equal("SelectBase", Session.TopWindow(output));
+                Assert.Contains(Soul + "m_pobjGraceFromGod/btn_grace", output);
+                Assert.DoesNotContain(Soul + "m_pobjSoulSworn/", output);
+
+                // Binding its soul needs a card of each other kind of its race: without Sky Paladin the stand-in refuses.
+                output = session.Send("click SelectBase/btn_ok", "wait 1", "click " + Soul + "m_pobjSoulSworn_btn", "wait 1", "click " + Soul + "m_pobjSoulSworn/btn_select_card", "wait 2",
+                    "click SelectBase/list/loopPanel/m_parentGrid/CardElement_0", "click SelectBase/btn_ok", "wait 2", "click " + Soul + "m_pobjSoulSworn/btn_bind", "wait 2", "show");
+                Assert.Equal("2000", Session.Label(output, Soul + "m_labelGold"));
+                Assert.Equal("Hold a card of each related kind to bind this card's soul", Session.Label(output, "AlphaBoxPrefab/info"));
+                session.Server.GiveCard("alice", "9", 0);
+                output = session.Send("click AlphaBoxPrefab", "click " + Soul + "m_pobjSoulSworn/btn_bind", "wait 5", "show");
+                Assert.Equal("250", Session.Label(output, "StrengthenResult/m_ParentObj/m_SoulReleaseObj(Clone)/m_labelAtkFormer"));
+                Assert.Equal("275", Session.Label(output, "StrengthenResult/m_ParentObj/m_SoulReleaseObj(Clone)/m_labelAtkPresent"));
+                // The bound tenth stays on the card: its fight has attack 275 and health 825.
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "click CardEvolutionWash/btn_close", "wait 1", "click StrengthenMainInterface/btn_back", "wait 1",
+                    "click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "click MapUI/Map_1/m_pobjContent/1", "wait 2",
+                    "click StageUI/m_pobjButtonBattle", "wait 2", "show");
+                Assert.Equal("275", Session.Label(output, "BattleGround/Myself/m_pobjWaitingList/atk_1/locatorCardObject/CardHead(Clone)/label_atk"));
+                Assert.Equal("825", Session.Label(output, "BattleGround/Myself/m_pobjWaitingList/atk_1/locatorCardObject/CardHead(Clone)/label_hp"));
                 session.Close();
             }
         }
@@ -527,6 +589,11 @@ namespace Program.Tests
                 Assert.Equal("760", Session.Label(output, "UICardGrowthWindow/m_cardObject/label_hp"));
                 Assert.Equal("3000", Session.Label(output, "UICardGrowthWindow/m_labelCoins"));
                 Assert.Equal("19", Session.Label(output, "UICardGrowthWindow/m_pagelist2/itemList0/m_labNum"));
+                // Storm Hawk's awake page lists its own chips (45), not Shield Captain's.
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "click UICardGrowthWindow/btn_close", "wait 2", "click UISelectCardWindow/panel/grid/000/cardObj0", "wait 2",
+                    "click UICardGrowthWindow/btn_awake", "wait 1", "show");
+                Assert.Equal("Storm Hawk", Session.Label(output, "UICardGrowthWindow/m_cardObject/label_name"));
+                Assert.Equal("45", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNum"));
                 session.Close();
             }
         }
