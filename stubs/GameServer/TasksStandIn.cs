@@ -52,6 +52,9 @@ namespace GameServerStandIns
                 case "collectCard/FindExchangeContract":
                 case "collectCard/ExchangeContract":
                     return ContractExchange(player, op, form);
+                case "collectCard/FindExchangeCard":
+                case "collectCard/ExchangeSkill":
+                    return SkillExchange(player, op, form);
                 case "cardExchange/":
                 case "cardExchange/Exchange":
                     return CardExchange(player, op, form);
@@ -400,10 +403,7 @@ namespace GameServerStandIns
             JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
             foreach (JsonNode entry in list)
             {
-                JsonObject owned = new JsonObject();
-                foreach (JsonNode condition in entry["Condition"].AsArray())
-                    owned[(string)condition["CardId"]] = OwnedCards(player, (string)condition["CardId"]).ToString();
-                entry["cardNum"] = owned;
+                CountConditionCards(player, entry);
                 entry["UserCardInfo"] = new JsonArray(entry["Exchange"].AsArray().Select(e => (JsonNode)new JsonObject
                 {
                     ["CardId"] = (string)e["CardId"],
@@ -421,14 +421,67 @@ namespace GameServerStandIns
             JsonNode exchange = activity?["Exchange"].AsArray().FirstOrDefault(e => card != null && (string)e["CardId"] == (string)card["CardId"] && (string)e["ContractCondition"] == (string)card["ContractCondition"] && (string)e["ExchangeCondition"] == contract);
             if (exchange == null || (string)activity["times"] == "0")
                 return Fail("This card can't take that contract.");
-            JsonArray conditions = activity["Condition"].AsArray();
-            if (conditions.Any(c => OwnedCards(player, (string)c["CardId"]) < Value(c["Num"])))
+            if (!TakeExchange(player, activity))
                 return Fail("Not enough cards.");
+            card["ContractCondition"] = contract;
+            return Ok(new JsonObject());
+        }
+
+        /// <summary>The player's cards of each of an exchange's conditions (its cardNum, by card id).</summary>
+        void CountConditionCards(Player player, JsonNode entry)
+        {
+            JsonObject owned = new JsonObject();
+            foreach (JsonNode condition in entry["Condition"].AsArray())
+                owned[(string)condition["CardId"]] = OwnedCards(player, (string)condition["CardId"]).ToString();
+            entry["cardNum"] = owned;
+        }
+
+        /// <summary>Spends the cards of an exchange's conditions and counts one exchange off its times (-1: unlimited); false, and nothing spent, when the player has too few.</summary>
+        bool TakeExchange(Player player, JsonNode entry)
+        {
+            JsonArray conditions = entry["Condition"].AsArray();
+            if (conditions.Any(c => OwnedCards(player, (string)c["CardId"]) < Value(c["Num"])))
+                return false;
             foreach (JsonNode condition in conditions)
                 SpendCards(player, (string)condition["CardId"], Value(condition["Num"]));
-            card["ContractCondition"] = contract;
-            if (Value(activity["times"]) > 0)
-                activity["times"] = (Value(activity["times"]) - 1).ToString();
+            if (Value(entry["times"]) > 0)
+                entry["times"] = (Value(entry["times"]) - 1).ToString();
+            return true;
+        }
+
+        // The skill exchanges (FindExchangeCard.json): the player's cards of each condition (cardNum) and, per exchange, the
+        // owned cards of its kinds with their washes and skill (UserCardInfo). ExchangeSkill gives the chosen card one of its
+        // kind's skills on offer for the condition's cards; a card of another kind, skill or too few washes, a skill not on
+        // offer, no exchange left or too few cards are refused.
+        string SkillExchange(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonArray list = (JsonArray)Own(player, "collectCard/FindExchangeCard")["data"];
+            JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
+            foreach (JsonNode entry in list)
+            {
+                CountConditionCards(player, entry);
+                string[] kinds = entry["Exchange"].AsObject().Select(e => (string)e.Value[0]["CardId"]).ToArray();
+                entry["UserCardInfo"] = new JsonArray(cards.Where(c => kinds.Contains((string)c["CardId"])).Select(c => (JsonNode)new JsonObject
+                {
+                    ["ActivityId"] = (string)entry["ActivityId"], ["UserCardId"] = (string)c["UserCardId"], ["CardId"] = (string)c["CardId"],
+                    ["WashTime"] = (string)c["WashTime"], ["SkillNew"] = (string)c["SkillNew"]
+                }).ToArray());
+            }
+            if (op == "FindExchangeCard")
+                return Ok(list.DeepClone());
+            form.TryGetValue("ActivityId", out string id);
+            form.TryGetValue("UserCardId", out string userCardId);
+            form.TryGetValue("SkillNew", out string skill);
+            JsonNode activity = list.FirstOrDefault(e => (string)e["ActivityId"] == id);
+            JsonObject card = UserCard(player, userCardId);
+            JsonArray rows = activity?["Exchange"].AsObject().Select(e => e.Value.AsArray()).FirstOrDefault(r => card != null && (string)r[0]["CardId"] == (string)card["CardId"]);
+            if (rows == null || (string)activity["times"] == "0" || !rows.Any(r => (string)r["ExchangeSkill"] == skill)
+                || (string)rows[0]["SkillNew"] != "0" && (string)rows[0]["SkillNew"] != (string)card["SkillNew"] || Value(card["WashTime"]) < Value(rows[0]["WashTime"]))
+                return Fail("This card can't take that skill.");
+            if (!TakeExchange(player, activity))
+                return Fail("Not enough cards.");
+            card["SkillNew"] = skill;
+            SyncGroups(player, card);
             return Ok(new JsonObject());
         }
     }

@@ -111,15 +111,24 @@ namespace Program.Tests
                 output = session.Send("click ActiveInterface/Button_ExchangeReward", "wait 2", "click " + exchange + "RewardContent/btn_exchange", "wait 2", "show");
                 Assert.Equal("Sky Paladin", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp"));
                 Assert.Equal("0", Session.Label(output, exchange + "m_materialGrid/000001/m_nowHave"));
-                output = session.Send("click BonusShowBox", "wait 1", "click " + exchange + "m_grid/000#2", "wait 1", "click " + exchange + "m_grid/001#1", "wait 1", "click " + exchange + "CardExchangeReward/m_receiveButton", "wait 1", "show");
+                output = session.Send("click BonusShowBox", "wait 1", "click " + exchange + "m_grid/000#3", "wait 1", "click " + exchange + "m_grid/001#1", "wait 1", "click " + exchange + "CardExchangeReward/m_receiveButton", "wait 1", "show");
                 Assert.Equal("Collect the cards to exchange.", Session.Label(output, "AlphaBoxPrefab/info"));
                 // The contract exchange: the Oath Seraph of contract 501 chosen in the picker takes contract 502 for one card 8.
-                output = session.Send("click AlphaBoxPrefab", "click " + exchange + "m_grid/000#1", "wait 1", "click " + exchange + "ContractExchange/m_grid/m_exchangeCardPrefab(Clone)/m_btn", "wait 2",
+                output = session.Send("click AlphaBoxPrefab", "click " + exchange + "m_grid/000#2", "wait 1", "click " + exchange + "ContractExchange/m_grid/m_exchangeCardPrefab(Clone)/m_btn", "wait 2",
                     "click ExchangeContractDetail/btn_card", "wait 2", "click SelectConstract/list/loopPanel/m_parentGrid/CardElement_0", "click SelectConstract/btn_ok", "wait 2",
                     "click ExchangeContractDetail/btn_exchange", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
                 Assert.Equal("502", session.Form("ExchangeContract")["ContractCondition"]);
                 Assert.Equal("0", Session.Label(output, exchange + "ContractExchange/m_materilGrid/0/m_nowHave"));
-                session.Send("click AlphaBoxPrefab", "click ActiveInterface/Button_Announcement", "wait 1");
+                // The skill exchange: the player's Iron Knight takes Thorns for one card 3; the same exchange again, with no card 3 left, is refused.
+                output = session.Send("click AlphaBoxPrefab", "click " + exchange + "m_grid/000#1", "wait 1", "click " + exchange + "SkillReward/m_grid/m_exchangeCardPrefab(Clone)/m_btn", "wait 2",
+                    "click ExchangeSkillDetail/btn_card", "wait 2", "click SelectBase/list/loopPanel/m_parentGrid/CardElement_0", "click SelectBase/btn_ok", "wait 2",
+                    "click ExchangeSkillDetail/m_skillEle0", "click ExchangeSkillDetail/btn_exchange", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("Skill exchanged.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("111", session.Form("ExchangeSkill")["SkillNew"]);
+                Assert.Equal("You can exchange 1 more times.", Session.Label(output, exchange + "SkillReward/m_rewardCount"));
+                output = session.Send("click AlphaBoxPrefab", "click ExchangeSkillDetail/btn_exchange", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("The skill exchange failed.", Session.Label(output, "AlphaBoxPrefab/info"));
+                session.Send("click AlphaBoxPrefab#1", "click AlphaBoxPrefab", "click ExchangeSkillDetail/btn_back", "wait 1", "click ActiveInterface/Button_Announcement", "wait 1");
 
                 output = session.Send("click ActiveInterface/Announcement/m_tabBtns1", "wait 1", "show");
                 Assert.Equal("UserSignAwardBoxPrefab", Session.TopMessageBox(output));
