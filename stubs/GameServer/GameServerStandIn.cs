@@ -43,6 +43,8 @@ namespace GameServerStandIns
             public string Sex = "0";
             public string UserName = "";
             public readonly Dictionary<string, JsonObject> Own = new Dictionary<string, JsonObject>();
+            /// <summary>What the player has spent so far of each spending currency (CountSpending).</summary>
+            public readonly Dictionary<string, int> Spent = new Dictionary<string, int>();
         }
 
         static readonly string[] RefusedNickWords = { "admin", "gm" };
@@ -225,8 +227,20 @@ namespace GameServerStandIns
             return answer.ToJsonString();
         }
 
-        /// <summary>Answers one request; null means 404. Public so tests can call it without HTTP.</summary>
+        /// <summary>Answers one request; null means 404. Public so tests can call it without HTTP. What the request's player spends in it is counted (CountSpending).</summary>
         public string Handle(string method, string path, string query, string body, ref string sid)
+        {
+            lock (m_objLock)
+            {
+                Player player = sid != null && m_dictSessions.TryGetValue(sid, out Player known) ? known : m_objLastPlayer;
+                int[] held = Held(player);
+                string text = HandleRequest(method, path, query, body, ref sid);
+                CountSpending(player, held);
+                return text;
+            }
+        }
+
+        string HandleRequest(string method, string path, string query, string body, ref string sid)
         {
             if (path.EndsWith("/httpService.do", StringComparison.OrdinalIgnoreCase))
                 return HandlePassport(method, path, body);

@@ -58,6 +58,9 @@ namespace GameServerStandIns
                 case "cardExchange/":
                 case "cardExchange/Exchange":
                     return CardExchange(player, op, form);
+                case "rebate/RangeConsume":
+                case "rebate/QuotaConsume":
+                    return Rebates(player, op);
             }
             return null;
         }
@@ -483,6 +486,70 @@ namespace GameServerStandIns
             card["SkillNew"] = skill;
             SyncGroups(player, card);
             return Ok(new JsonObject());
+        }
+
+        /// <summary>The currencies whose spending the spending rebates count (the groups of rebate/RangeConsume): gems and pray stones.</summary>
+        static readonly string[] SpendingCurrencies = { "Cash", "InoriStone" };
+
+        /// <summary>What the player holds of each spending currency (null: no player yet).</summary>
+        int[] Held(Player player)
+        {
+            return player == null ? null : SpendingCurrencies.Select(c => Value(Info(player)[c])).ToArray();
+        }
+
+        /// <summary>
+        /// What an operation took of each spending currency (what it leaves less than the player held before) joins the player's
+        /// spending count. The spending rebates that the count reaches pay their awards: a range campaign's tier (rebate/RangeConsume,
+        /// its Content) once the count reaches the tier's first Num, a quota campaign (rebate/QuotaConsume, gems) once for each of its
+        /// Amount spent, while they have times left.
+        /// </summary>
+        void CountSpending(Player player, int[] held)
+        {
+            for (int i = 0; held != null && i < SpendingCurrencies.Length; i++)
+            {
+                string currency = SpendingCurrencies[i];
+                int before = player.Spent.GetValueOrDefault(currency);
+                int now = before + held[i] - Value(Info(player)[currency]);
+                if (now <= before)
+                    continue;
+                player.Spent[currency] = now;
+                foreach (JsonNode campaign in ((JsonObject)Own(player, "rebate/RangeConsume")["data"][currency]).Select(c => c.Value))
+                {
+                    JsonArray tiers = JsonNode.Parse((string)campaign["Content"]).AsArray();
+                    foreach (JsonNode tier in tiers.Where(t => Value(t["times"]) > 0 && before < Value(t["Num"][0]) && now >= Value(t["Num"][0])))
+                    {
+                        foreach (KeyValuePair<string, JsonNode> reward in tier["Reward"].AsArray().SelectMany(r => r.AsObject()))
+                            PassGive(player, new JsonObject { ["AwardType"] = reward.Key, ["AwardValue"] = reward.Value.ToString() });
+                        tier["times"] = Value(tier["times"]) - 1;
+                    }
+                    campaign["Content"] = tiers.ToJsonString();
+                }
+                foreach (JsonNode quota in currency == "Cash" ? ((JsonObject)Own(player, "rebate/QuotaConsume")["data"]).Select(q => q.Value) : Enumerable.Empty<JsonNode>())
+                {
+                    int times = Value(quota["times"]), amount = Value(quota["Amount"]);
+                    int due = Math.Min(now / amount - before / amount, times < 0 ? int.MaxValue : times);
+                    for (int k = 0; k < due; k++)
+                        foreach (JsonNode award in JsonNode.Parse((string)quota["Award"]).AsArray())
+                            PassGive(player, award);
+                    if (times > 0)
+                        quota["times"] = (times - due).ToString();
+                }
+            }
+        }
+
+        /// <summary>The spending rebates: each range campaign's pay is the player's spending count of its group's currency.</summary>
+        string Rebates(Player player, string op)
+        {
+            JsonObject answer = Own(player, "rebate/" + op);
+            if (op == "RangeConsume")
+            {
+                foreach (KeyValuePair<string, JsonNode> group in (JsonObject)answer["data"])
+                {
+                    foreach (KeyValuePair<string, JsonNode> campaign in (JsonObject)group.Value)
+                        campaign.Value["pay"] = player.Spent.GetValueOrDefault(group.Key).ToString();
+                }
+            }
+            return answer.ToJsonString();
         }
     }
 }

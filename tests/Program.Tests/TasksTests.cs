@@ -87,15 +87,22 @@ namespace Program.Tests
             {
                 session.Open();
                 session.Send(Login);
+                // 10 gems spent first, on the dungeon task's refresh: the spending campaigns count them.
+                session.Send("click MainInterface/btn_task", "wait 1", "click " + Task + "#2/mReset", "wait 1", "click TwoOPTCloseableBoxPrefab/m_btnLeft", "wait 2", "click Dailytasks/btn_return", "wait 1");
                 string output = session.Send("click MainInterface/m_pobjActivityButton", "wait 2", "show");
                 Assert.Equal("ActiveInterface", Session.TopWindow(output));
                 Assert.Contains("ActiveInterface/Announcement/m_activity/m_objUIGrid/0001", output);
                 Assert.Contains("ActivityInfo", session.Ops);
                 // The consumption tab: the spending campaigns of rebate.php (range, then quota), the first one's current tier shown.
+                // The gem campaign counts the 10 gems (of 200); the quota of every 100 gems is not reached.
                 string spending = "ActiveInterface/ConsumptiveCourtesy/";
                 output = session.Send("click ActiveInterface/Button_ConsumptiveCourtesy", "wait 2", "show");
                 Assert.Equal("Every 100 gems", Session.Label(output, spending + "m_list/00002/m_nameLabel"));
+                Assert.Equal("0", Session.Label(output, spending + "ConsumeContent/ProgressBar/m_nowHave"));
                 Assert.Equal("2000", Session.Label(output, spending + "ConsumeContent/m_grid/ConsumePrefable(Clone)/m_parentTransform/award0/m_LabelValue"));
+                output = session.Send("click " + spending + "m_list/00001/m_btn", "wait 1", "show");
+                Assert.Equal("10", Session.Label(output, spending + "ConsumeContent/ProgressBar/m_nowHave"));
+                Assert.Equal("200", Session.Label(output, spending + "ConsumeContent/ProgressBar/m_Totalneed"));
                 output = session.Send("click " + spending + "m_list/00002/m_btn", "wait 1", "show");
                 Assert.Equal("Available: 3", Session.Label(output, spending + "QuotaContent/m_grid/ConsumePrefable(Clone)/m_rightLabel"));
                 // The recharge-rebate tab: a single-recharge gift's rows; no recharge is made, so nothing is sent or taken.
@@ -128,7 +135,15 @@ namespace Program.Tests
                 Assert.Equal("You can exchange 1 more times.", Session.Label(output, exchange + "SkillReward/m_rewardCount"));
                 output = session.Send("click AlphaBoxPrefab", "click ExchangeSkillDetail/btn_exchange", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
                 Assert.Equal("The skill exchange failed.", Session.Label(output, "AlphaBoxPrefab/info"));
-                session.Send("click AlphaBoxPrefab#1", "click AlphaBoxPrefab", "click ExchangeSkillDetail/btn_back", "wait 1", "click ActiveInterface/Button_Announcement", "wait 1");
+                session.Send("click AlphaBoxPrefab#1", "click AlphaBoxPrefab", "click ExchangeSkillDetail/btn_back", "wait 1");
+                // 150 pray stones spent on a draw (after the exchanges: the draw may give any card): the pray stone campaign's first tier
+                // (from 100, 2000 coins) is paid, the second (from 300) is current.
+                output = session.Send("click ActiveInterface/btn_close", "wait 1", "click MainInterface/btn_pray", "wait 2", "click Pray/btn_once", "click PropConsumeBoxPrefab/m_checkBtn", "click PropConsumeBoxPrefab/btn_right", "wait 2",
+                    "click PrayDrawCard/m_pobjBtn0/bg", "click PrayResult_Tips_MsgBox/btn_right", "wait 2", "click SeasonReceiveAward/m_Cancel", "click Pray/btn_close", "wait 1",
+                    "click MainInterface/m_pobjActivityButton", "wait 2", "click ActiveInterface/Button_ConsumptiveCourtesy", "wait 2", "show");
+                Assert.Equal("150", Session.Label(output, spending + "ConsumeContent/ProgressBar/m_nowHave"));
+                Assert.Equal("300", Session.Label(output, spending + "ConsumeContent/ProgressBar/m_Totalneed"));
+                session.Send("click ActiveInterface/Button_Announcement", "wait 1");
 
                 output = session.Send("click ActiveInterface/Announcement/m_tabBtns1", "wait 1", "show");
                 Assert.Equal("UserSignAwardBoxPrefab", Session.TopMessageBox(output));
@@ -156,7 +171,8 @@ namespace Program.Tests
                 Assert.Equal("x500", Session.Label(output, "AwardInterface/m_gridItem/001/m_labCount"));
                 output = session.Send("click AwardInterface/m_objBoxView/btn_sure", "wait 1", "show");
                 Assert.Equal("MainInterface", Session.TopWindow(output));
-                Assert.Equal("6500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                // 5000, the pray stone campaign's 2000, the lasting login's 1000 and the hint's 500.
+                Assert.Equal("8500", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 Assert.DoesNotContain("MainInterface/m_objAward\n", output.Replace("\r", ""));
 
                 output = session.Send("click MainInterface/btn_news", "wait 2", "show");
