@@ -52,9 +52,15 @@ namespace GameServerStandIns
                 case "collectCard/FindExchangeContract":
                 case "collectCard/ExchangeContract":
                     return ContractExchange(player, op, form);
+                case "collectCard/FindExchangeCard":
+                case "collectCard/ExchangeSkill":
+                    return SkillExchange(player, op, form);
                 case "cardExchange/":
                 case "cardExchange/Exchange":
                     return CardExchange(player, op, form);
+                case "rebate/RangeConsume":
+                case "rebate/QuotaConsume":
+                    return Rebates(player, op);
             }
             return null;
         }
@@ -400,10 +406,7 @@ namespace GameServerStandIns
             JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
             foreach (JsonNode entry in list)
             {
-                JsonObject owned = new JsonObject();
-                foreach (JsonNode condition in entry["Condition"].AsArray())
-                    owned[(string)condition["CardId"]] = OwnedCards(player, (string)condition["CardId"]).ToString();
-                entry["cardNum"] = owned;
+                CountConditionCards(player, entry);
                 entry["UserCardInfo"] = new JsonArray(entry["Exchange"].AsArray().Select(e => (JsonNode)new JsonObject
                 {
                     ["CardId"] = (string)e["CardId"],
@@ -421,15 +424,132 @@ namespace GameServerStandIns
             JsonNode exchange = activity?["Exchange"].AsArray().FirstOrDefault(e => card != null && (string)e["CardId"] == (string)card["CardId"] && (string)e["ContractCondition"] == (string)card["ContractCondition"] && (string)e["ExchangeCondition"] == contract);
             if (exchange == null || (string)activity["times"] == "0")
                 return Fail("This card can't take that contract.");
-            JsonArray conditions = activity["Condition"].AsArray();
-            if (conditions.Any(c => OwnedCards(player, (string)c["CardId"]) < Value(c["Num"])))
+            if (!TakeExchange(player, activity))
                 return Fail("Not enough cards.");
+            card["ContractCondition"] = contract;
+            return Ok(new JsonObject());
+        }
+
+        /// <summary>The player's cards of each of an exchange's conditions (its cardNum, by card id).</summary>
+        void CountConditionCards(Player player, JsonNode entry)
+        {
+            JsonObject owned = new JsonObject();
+            foreach (JsonNode condition in entry["Condition"].AsArray())
+                owned[(string)condition["CardId"]] = OwnedCards(player, (string)condition["CardId"]).ToString();
+            entry["cardNum"] = owned;
+        }
+
+        /// <summary>Spends the cards of an exchange's conditions and counts one exchange off its times (-1: unlimited); false, and nothing spent, when the player has too few.</summary>
+        bool TakeExchange(Player player, JsonNode entry)
+        {
+            JsonArray conditions = entry["Condition"].AsArray();
+            if (conditions.Any(c => OwnedCards(player, (string)c["CardId"]) < Value(c["Num"])))
+                return false;
             foreach (JsonNode condition in conditions)
                 SpendCards(player, (string)condition["CardId"], Value(condition["Num"]));
-            card["ContractCondition"] = contract;
-            if (Value(activity["times"]) > 0)
-                activity["times"] = (Value(activity["times"]) - 1).ToString();
+            if (Value(entry["times"]) > 0)
+                entry["times"] = (Value(entry["times"]) - 1).ToString();
+            return true;
+        }
+
+        // The skill exchanges (FindExchangeCard.json): the player's cards of each condition (cardNum) and, per exchange, the
+        // owned cards of its kinds with their washes and skill (UserCardInfo). ExchangeSkill gives the chosen card one of its
+        // kind's skills on offer for the condition's cards; a card of another kind, skill or too few washes, a skill not on
+        // offer, no exchange left or too few cards are refused.
+        string SkillExchange(Player player, string op, Dictionary<string, string> form)
+        {
+            JsonArray list = (JsonArray)Own(player, "collectCard/FindExchangeCard")["data"];
+            JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
+            foreach (JsonNode entry in list)
+            {
+                CountConditionCards(player, entry);
+                string[] kinds = entry["Exchange"].AsObject().Select(e => (string)e.Value[0]["CardId"]).ToArray();
+                entry["UserCardInfo"] = new JsonArray(cards.Where(c => kinds.Contains((string)c["CardId"])).Select(c => (JsonNode)new JsonObject
+                {
+                    ["ActivityId"] = (string)entry["ActivityId"], ["UserCardId"] = (string)c["UserCardId"], ["CardId"] = (string)c["CardId"],
+                    ["WashTime"] = (string)c["WashTime"], ["SkillNew"] = (string)c["SkillNew"]
+                }).ToArray());
+            }
+            if (op == "FindExchangeCard")
+                return Ok(list.DeepClone());
+            form.TryGetValue("ActivityId", out string id);
+            form.TryGetValue("UserCardId", out string userCardId);
+            form.TryGetValue("SkillNew", out string skill);
+            JsonNode activity = list.FirstOrDefault(e => (string)e["ActivityId"] == id);
+            JsonObject card = UserCard(player, userCardId);
+            JsonArray rows = activity?["Exchange"].AsObject().Select(e => e.Value.AsArray()).FirstOrDefault(r => card != null && (string)r[0]["CardId"] == (string)card["CardId"]);
+            if (rows == null || (string)activity["times"] == "0" || !rows.Any(r => (string)r["ExchangeSkill"] == skill)
+                || (string)rows[0]["SkillNew"] != "0" && (string)rows[0]["SkillNew"] != (string)card["SkillNew"] || Value(card["WashTime"]) < Value(rows[0]["WashTime"]))
+                return Fail("This card can't take that skill.");
+            if (!TakeExchange(player, activity))
+                return Fail("Not enough cards.");
+            card["SkillNew"] = skill;
+            SyncGroups(player, card);
             return Ok(new JsonObject());
+        }
+
+        /// <summary>The currencies whose spending the spending rebates count (the groups of rebate/RangeConsume): gems and pray stones.</summary>
+        static readonly string[] SpendingCurrencies = { "Cash", "InoriStone" };
+
+        /// <summary>What the player holds of each spending currency (null: no player yet).</summary>
+        int[] Held(Player player)
+        {
+            return player == null ? null : SpendingCurrencies.Select(c => Value(Info(player)[c])).ToArray();
+        }
+
+        /// <summary>
+        /// What an operation took of each spending currency (what it leaves less than the player held before) joins the player's
+        /// spending count. The spending rebates that the count reaches pay their awards: a range campaign's tier (rebate/RangeConsume,
+        /// its Content) once the count reaches the tier's first Num, a quota campaign (rebate/QuotaConsume, gems) once for each of its
+        /// Amount spent, while they have times left.
+        /// </summary>
+        void CountSpending(Player player, int[] held)
+        {
+            for (int i = 0; held != null && i < SpendingCurrencies.Length; i++)
+            {
+                string currency = SpendingCurrencies[i];
+                int before = player.Spent.GetValueOrDefault(currency);
+                int now = before + held[i] - Value(Info(player)[currency]);
+                if (now <= before)
+                    continue;
+                player.Spent[currency] = now;
+                foreach (JsonNode campaign in ((JsonObject)Own(player, "rebate/RangeConsume")["data"][currency]).Select(c => c.Value))
+                {
+                    JsonArray tiers = JsonNode.Parse((string)campaign["Content"]).AsArray();
+                    foreach (JsonNode tier in tiers.Where(t => Value(t["times"]) > 0 && before < Value(t["Num"][0]) && now >= Value(t["Num"][0])))
+                    {
+                        foreach (KeyValuePair<string, JsonNode> reward in tier["Reward"].AsArray().SelectMany(r => r.AsObject()))
+                            PassGive(player, new JsonObject { ["AwardType"] = reward.Key, ["AwardValue"] = reward.Value.ToString() });
+                        tier["times"] = Value(tier["times"]) - 1;
+                    }
+                    campaign["Content"] = tiers.ToJsonString();
+                }
+                foreach (JsonNode quota in currency == "Cash" ? ((JsonObject)Own(player, "rebate/QuotaConsume")["data"]).Select(q => q.Value) : Enumerable.Empty<JsonNode>())
+                {
+                    int times = Value(quota["times"]), amount = Value(quota["Amount"]);
+                    int due = Math.Min(now / amount - before / amount, times < 0 ? int.MaxValue : times);
+                    for (int k = 0; k < due; k++)
+                        foreach (JsonNode award in JsonNode.Parse((string)quota["Award"]).AsArray())
+                            PassGive(player, award);
+                    if (times > 0)
+                        quota["times"] = (times - due).ToString();
+                }
+            }
+        }
+
+        /// <summary>The spending rebates: each range campaign's pay is the player's spending count of its group's currency.</summary>
+        string Rebates(Player player, string op)
+        {
+            JsonObject answer = Own(player, "rebate/" + op);
+            if (op == "RangeConsume")
+            {
+                foreach (KeyValuePair<string, JsonNode> group in (JsonObject)answer["data"])
+                {
+                    foreach (KeyValuePair<string, JsonNode> campaign in (JsonObject)group.Value)
+                        campaign.Value["pay"] = player.Spent.GetValueOrDefault(group.Key).ToString();
+                }
+            }
+            return answer.ToJsonString();
         }
     }
 }
