@@ -107,17 +107,7 @@ namespace GameServerStandIns
                     store[coin] = trial[coin].ToString();
                     Add(goods, "RemainTimes", -1);
                     if (goodsType != "1" && goods["Type"].ToString() == "0")
-                    {
-                        JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
-                        JsonObject card = (JsonObject)cards[0].DeepClone();
-                        card["UserCardId"] = (cards.Max(c => Number(c["UserCardId"])) + 1).ToString();
-                        card["CardId"] = goodsId;
-                        card["Level"] = "0";
-                        card["Exp"] = "0";
-                        card["Evolution"] = "0";
-                        card["isSoulFetters"] = "0";
-                        cards.Add(card);
-                    }
+                        AddCard(player, goodsId);
                     return Done(new JsonObject { [coin] = Number(goods["Price"]) });
                 }
                 case "Fight":
