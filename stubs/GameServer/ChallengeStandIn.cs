@@ -10,7 +10,7 @@ namespace GameServerStandIns
         /// <summary>
         /// palace.php: Risk spends a ticket and opens the first floor of data/palace/Layers.json in the
         /// player's own palace/Default; Reset ends the run; NoCombat takes the named room of the floor
-        /// for its action points and pays its coins and holy power; Skip passes a room that is not a
+        /// for its action points and pays its coins and holy power (up to its Max); Skip passes a room that is not a
         /// boss's, with no award; a floor whose rooms are all taken leads to the next (PalaceRoomTaken);
         /// BuyItem buys tickets (9001), life (9002) or action points (9003) for their price in gems,
         /// up to the most held.
@@ -43,7 +43,7 @@ namespace GameServerStandIns
                         return Ok(new JsonObject());
                     JsonObject answer = Load("palace/NoCombat");
                     AddCoins(player, int.Parse(answer["data"]["Awards"]["Coins"].ToString()));
-                    Add(home["InitPower"]["HolySpirit"], "Now", Number(answer["data"]["Awards"]["HolyPower"]));
+                    AddHolyPower(home, Number(answer["data"]["Awards"]["HolyPower"]));
                     return answer.ToJsonString();
                 case "BuyItem":
                     form.TryGetValue("buyType", out string type);
@@ -57,6 +57,13 @@ namespace GameServerStandIns
                 default:
                     return PalaceRoomOrShop(player, home, op, form);
             }
+        }
+
+        /// <summary>Holy power a room pays joins the player's, up to the palace's Max (the rest is lost).</summary>
+        static void AddHolyPower(JsonObject home, int amount)
+        {
+            JsonNode holy = home["InitPower"]["HolySpirit"];
+            holy["Now"] = System.Math.Min(Number(holy["Now"]) + amount, Number(holy["Max"])).ToString();
         }
 
         /// <summary>
@@ -249,7 +256,7 @@ namespace GameServerStandIns
     
         /// <summary>
         /// palace.php: Fight wins a fight room of the floor (the shared battle record, its action points
-        /// spent, 300 coins and 20 holy power, the room gone from the floor); SaveSelectedUserHoly keeps the
+        /// spent, 300 coins and 20 holy power up to its Max, the room gone from the floor); SaveSelectedUserHoly keeps the
         /// chosen holy items; BuyHoly buys a relic temple's holy items (Charge a forge's) for holy power; buy pays a palace shop
         /// good with coins or holy power.
         /// </summary>
@@ -273,7 +280,7 @@ namespace GameServerStandIns
                     answer["data"]["ExtData"] = new JsonObject { ["Awards"] = new JsonObject { ["Coins"] = "300", ["HolyPower"] = "20" } };
                     PalaceRoomTaken(home, rooms, index);
                     AddCoins(player, 300);
-                    Add(power["HolySpirit"], "Now", 20);
+                    AddHolyPower(home, 20);
                     return answer.ToJsonString();
                 case "SaveSelectedUserHoly":
                     form.TryGetValue("HolyId", out string chosen);

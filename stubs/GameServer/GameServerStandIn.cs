@@ -177,10 +177,14 @@ namespace GameServerStandIns
             }
         }
 
+        /// <summary>The stand-in holds no art: a picture the client downloads (/public/images/...) is this blank 1x1 PNG, as missing art is a blank placeholder.</summary>
+        static readonly byte[] BlankPicture = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=");
+
         void Answer(HttpListenerContext ctx)
         {
             int status = 200;
             string text;
+            byte[] picture = null;
             try
             {
                 string body;
@@ -188,6 +192,8 @@ namespace GameServerStandIns
                     body = reader.ReadToEnd();
                 string sid = ctx.Request.Cookies["sid"]?.Value;
                 string path = "/" + string.Join("/", ctx.Request.Url.AbsolutePath.Split('/', StringSplitOptions.RemoveEmptyEntries));
+                if (path.StartsWith("/public/images/", StringComparison.Ordinal))
+                    picture = BlankPicture;
                 text = Handle(ctx.Request.HttpMethod, path, ctx.Request.Url.Query, body, ref sid);
                 if (path.EndsWith(".php", StringComparison.OrdinalIgnoreCase))
                     text = WithServerTime(text);
@@ -206,9 +212,9 @@ namespace GameServerStandIns
             }
             try
             {
-                byte[] bytes = Encoding.UTF8.GetBytes(text);
-                ctx.Response.StatusCode = status;
-                ctx.Response.ContentType = status == 200 ? "application/json; charset=utf-8" : "text/plain";
+                byte[] bytes = picture ?? Encoding.UTF8.GetBytes(text);
+                ctx.Response.StatusCode = picture != null ? 200 : status;
+                ctx.Response.ContentType = picture != null ? "image/png" : status == 200 ? "application/json; charset=utf-8" : "text/plain";
                 ctx.Response.ContentLength64 = bytes.Length;
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 ctx.Response.Close();

@@ -226,7 +226,18 @@ namespace Program.Tests
                 Assert.Equal("1", Session.Label(output, "UIEndlessPalace/PalaceShop/mGird/mItemPre(Clone)/mLabLimitNum"));
                 Assert.Equal("3/3", Session.Label(output, "UIEndlessPalace/PalaceShop/mLab_Ticket"));
 
-                output = session.Send("click UIEndlessPalace/PalaceShop/btn_close", "click UIEndlessPalace/btn_rank", "wait 1", "click PalaceRank/btn_rank_award", "wait 1", "show");
+                // Holy power stops at the palace's Max (100): the floor's last room (30) and floor 2's fight (20) bring it to 80, a room's 30 more to 100.
+                output = session.Send("click UIEndlessPalace/PalaceShop/btn_close", "click UIEndlessPalace/mLevelParents1/Level1/mCardIcon", "wait 1",
+                    "click UIEndlessPalace/PalaceLevelInfo/btn_enter", "wait 2", "click PalaceLevelAward/btn_ok", "click UIEndlessPalace/mLevelParents0/Level0/mCardIcon", "wait 1",
+                    "click UIEndlessPalace/PalaceLevelInfo/btn_enter", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("201", session.Form("Fight")["SceneId"]);
+                Assert.Equal("80", Session.Label(output, "UIEndlessPalace/mLab_HolySpirit"));
+                output = session.Send("click PalaceLevelAward/btn_ok", "click UIEndlessPalace/mLevelParents1/Level1/mCardIcon", "wait 1", "click UIEndlessPalace/PalaceLevelInfo/btn_enter", "wait 2", "show");
+                Assert.Equal("202", session.Form("NoCombat")["SenceId"]);
+                Assert.Contains("PalaceLevelAward/mGird/mItemPre(Clone)/m_labCount: label \"x30\"", output);
+                Assert.Equal("100", Session.Label(output, "UIEndlessPalace/mLab_HolySpirit"));
+
+                output = session.Send("click PalaceLevelAward/btn_ok", "click UIEndlessPalace/btn_rank", "wait 1", "click PalaceRank/btn_rank_award", "wait 1", "show");
                 Assert.Equal("PalaceRankAwards", Session.TopWindow(output));
                 Assert.Equal("2~10", Session.Label(output, "PalaceRankAwards/mList/m_objGrids/001/m_labelRankNum"));
                 session.Close();

@@ -93,6 +93,10 @@ namespace Program.Tests
                 Assert.Equal("ActiveInterface", Session.TopWindow(output));
                 Assert.Contains("ActiveInterface/Announcement/m_activity/m_objUIGrid/0001", output);
                 Assert.Contains("ActivityInfo", session.Ops);
+                // The notice banners: each one's picture comes from the server stand-in (a blank one); a click hands the banner's Url to the browser.
+                Assert.Contains(session.Server.Requests, r => r.Path == "/public/images/activity/double_drops.png");
+                session.Send("click ActiveInterface/Announcement/m_activity/m_objUIGrid/0001/m_objUITexture", "wait 1");
+                Assert.Contains(session.Errors, line => line.EndsWith("Application.OpenURL: " + session.Server.BaseUrl + "/public/news/double_drops.html"));
                 // The consumption tab: the spending campaigns of rebate.php (range, then quota), the first one's current tier shown.
                 // The gem campaign counts the 10 gems (of 200); the quota of every 100 gems is not reached.
                 string spending = "ActiveInterface/ConsumptiveCourtesy/";
@@ -143,7 +147,10 @@ namespace Program.Tests
                     "click MainInterface/m_pobjActivityButton", "wait 2", "click ActiveInterface/Button_ConsumptiveCourtesy", "wait 2", "show");
                 Assert.Equal("150", Session.Label(output, spending + "ConsumeContent/ProgressBar/m_nowHave"));
                 Assert.Equal("300", Session.Label(output, spending + "ConsumeContent/ProgressBar/m_Totalneed"));
-                session.Send("click ActiveInterface/Button_Announcement", "wait 1");
+                // The update log tab: the entries of GetActInfo's UpdateLog, numbered under their date.
+                output = session.Send("click ActiveInterface/Button_Announcement", "wait 1", "click ActiveInterface/Announcement/m_tabBtns2", "wait 1", "show");
+                Assert.Contains("2026-12-01 \\n[ffffff]\\n1、 The endless palace opens its floors with holy items and rank awards\\n2、 Spending rebates",
+                    Session.Label(output, "ActiveInterface/Announcement/m_update/m_containsLabel"));
 
                 output = session.Send("click ActiveInterface/Announcement/m_tabBtns1", "wait 1", "show");
                 Assert.Equal("UserSignAwardBoxPrefab", Session.TopMessageBox(output));
