@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (the engine is not rebuilt): animators and animations record what they are told to play; an animator's state
-// keeps time over its blank clip's length; nothing is posed or drawn.
+// keeps time over its blank clip's length, from its first use, and loops; nothing is posed or drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -41,12 +41,11 @@ namespace UnityEngine
         float m_fSpeed = 1f;
         float m_fPlayed;
         float m_fSince = -1f;
-        bool m_bDriven;
 
         public float speed
         {
             get { return m_fSpeed; }
-            set { Played(); m_fSpeed = value; m_bDriven = true; }
+            set { Played(); m_fSpeed = value; }
         }
 
         public void Play(string stateName, int layer, float normalizedTime)
@@ -54,25 +53,49 @@ namespace UnityEngine
             m_strState = stateName;
             m_fPlayed = normalizedTime * m_clip.length;
             m_fSince = Time.time;
-            m_bDriven = true;
         }
 
-        // Seconds of the state's clip played so far: game time since the state began (the animator's first use: a copy of a
-        // prefab starts its own time), times the speed it had. The blank controller has no default state of its own: the
-        // time runs once the code plays a state or sets the speed; one that only sets parameters stays at 0.
+        // Seconds of the state's clip played so far: game time since the state began, times the speed it had. The controller's
+        // default state plays from the animator's first use (a copy of a prefab starts its own time), also where the code only
+        // sets parameters.
         float Played()
         {
-            if (m_fSince < 0f || !m_bDriven)
+            if (m_fSince < 0f)
                 m_fSince = Time.time;
             m_fPlayed += (Time.time - m_fSince) * m_fSpeed;
             m_fSince = Time.time;
             return m_fPlayed;
         }
 
-        public void SetBool(string name, bool value) => m_dicParameters[name] = value;
-        public void SetTrigger(string name) => m_dicParameters[name] = true;
+        // A parameter set true or a trigger is taken by the blank controller as a transition: the state it leads to starts from 0.
+        void Moved()
+        {
+            Played();
+            m_fPlayed = 0f;
+        }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_strName = m_strState, normalizedTime = Played() / m_clip.length };
+        public void SetBool(string name, bool value)
+        {
+            m_dicParameters[name] = value;
+            if (value)
+                Moved();
+        }
+
+        public void SetTrigger(string name)
+        {
+            m_dicParameters[name] = true;
+            Moved();
+        }
+
+        // A state that has played through starts again (its exit-time transition): the read that finds it through answers that
+        // pass (normalizedTime 1 and more), the next ones the new pass.
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            float normalizedTime = Played() / m_clip.length;
+            if (normalizedTime >= 1f)
+                m_fPlayed %= m_clip.length;
+            return new AnimatorStateInfo { m_strName = m_strState, normalizedTime = normalizedTime };
+        }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new[] { new AnimatorClipInfo { clip = m_clip } };
     }
