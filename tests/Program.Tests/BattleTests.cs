@@ -207,6 +207,8 @@ namespace Program.Tests
                     "click AutoMazeInterface/m_pobjStartAttack", "wait 6", "show");
                 Assert.True(session.Ops.Count(op => op == "Battle") >= fights + 3);
                 Assert.Equal("50", Session.Label(output, "AutoMazeInterface/m_pobjBattleList/0003/m_pobjCoins"));
+                // The last floor's guard cleared the maze: its reward box (MazeCoinsExp) has its own title.
+                Assert.Equal("Maze cleared! Your rewards:", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Coin_Exp_Brief(Clone)/m_pobjLabelTitle"));
             }
         }
 

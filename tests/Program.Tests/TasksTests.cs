@@ -329,20 +329,23 @@ namespace Program.Tests
             using (Session session = new Session())
             {
                 session.Open();
-                // The poster girl (kanban Interaction) welcomes the player with two choices; a choice and a tap on her head play their scenes.
+                // The poster girl (kanban Interaction) welcomes the player with two choices; a choice, the interaction button and a tap on her head play their scenes.
                 string girl = "MainInterface/m_pobjLive2D/";
                 string choices = girl + "m_pobjDiaologPanel/m_pobjContent/";
                 string output = session.Send(Login.Concat(new[] { "show" }).ToArray());
                 Assert.Equal("Good morning, commander! What shall we do today?", Session.Label(output, "MainInterface/m_YourWife/m_objTalkParent/m_labTalk"));
                 Assert.Equal("Just a chat, Irene.", Session.Label(output, choices + "m_pobj_Btn1/m_Lab_Btn1"));
-                output = session.Send("click " + choices + "m_pobj_Btn1", "wait 5", "show");
+                output = session.Send("click " + choices + "m_pobj_Btn0", "wait 8", "show");
+                Assert.Equal("Your daily tasks wait in the task hall. Good luck!", Session.Label(output, "MainInterface/m_YourWife/m_objTalkParent/m_labTalk"));
+                // That scene has no talk of its own; once her pose has played through she moves on (standby), whose talk the button plays.
+                output = session.Send("click MainInterface/m_pobjInteraction", "wait 4", "show");
                 Assert.Equal("I like our talks, commander.", Session.Label(output, "MainInterface/m_YourWife/m_objTalkParent/m_labTalk"));
                 Assert.Equal("Tell me more.", Session.Label(output, choices + "m_pobj_Btn0/m_Lab_Btn0"));
                 Assert.DoesNotContain(choices + "m_pobj_Btn1", output);
                 output = session.Send("click " + girl + "head", "wait 3", "show");
                 Assert.Equal("H-hey! Not the hair!", Session.Label(output, "MainInterface/m_YourWife/m_objTalkParent/m_labTalk"));
-                // Her mood rose past 10 (5 for the chat, 8 for the tap): it is reported.
-                Assert.Equal("13", session.Form("KanBanConf")["Mood"]);
+                // Her mood rose past 10 (2 for the tasks, 5 for the chat, 8 for the tap): it is reported.
+                Assert.Equal("15", session.Form("KanBanConf")["Mood"]);
                 // The chosen scene offers no choices: the dialog panel goes, and the old choices with it.
                 output = session.Send("click " + choices + "m_pobj_Btn0", "wait 2", "show");
                 Assert.StartsWith("Hehe", Session.Label(output, "MainInterface/m_YourWife/m_objTalkParent/m_labTalk"));
