@@ -122,7 +122,12 @@ public class SelectBase : UIWindow
 		if (this.m_bShowEquipCard != ck)
 		{
 			this.m_bShowEquipCard = ck;
-			this.m_SelectList.RefreshList();
+			// Rebuilt in the form the flag names (the deck's or all cards). The box's starting
+			// state comes before the window has its cards: setUserCards builds the list then.
+			if (base.inited)
+			{
+				this.ReShowCardsRunes();
+			}
 		}
 		this.m_bEquipAll = false;
 		this.m_AllSelect.isChecked = false;

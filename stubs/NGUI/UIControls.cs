@@ -196,9 +196,11 @@ public class UICheckbox : MonoBehaviour
         m_bChecked = startsChecked;
     }
 
+    /// <summary>Sends the starting state to the receiver, so the code's own flag agrees with the box from the start.</summary>
     protected void Start()
     {
         Init();
+        Notify();
     }
 
     protected void OnClick()
@@ -221,10 +223,15 @@ public class UICheckbox : MonoBehaviour
         }
         m_bChecked = state;
         startsChecked = state;
+        Notify();
+    }
+
+    void Notify()
+    {
         if (onStateChange != null)
-            onStateChange(state);
+            onStateChange(m_bChecked);
         if (!string.IsNullOrEmpty(functionName))
-            (m_receiver != null ? m_receiver : gameObject).SendMessage(functionName, state, SendMessageOptions.DontRequireReceiver);
+            (m_receiver != null ? m_receiver : gameObject).SendMessage(functionName, m_bChecked, SendMessageOptions.DontRequireReceiver);
     }
 }
 
