@@ -127,6 +127,14 @@ namespace Program.Tests
 
                 output = session.Send("click AlphaBoxPrefab", "click CardRuneMsg/btn_select_card", "wait 2", "show");
                 Assert.Equal("Iron Knight", Session.Label(output, Select + "CardElement_2/CardMiddle(Clone)/label_name"));
+                Assert.DoesNotContain(Select + "CardElement_3", output);
+                // The ticked box lists the deck's three cards; a click lists all the player's cards, a second the deck's again.
+                output = session.Send("click SelectBase/m_objCheckBox", "wait 1", "show");
+                Assert.Equal("Storm Hawk", Session.Label(output, Select + "CardElement_0/CardMiddle(Clone)/label_name"));
+                Assert.Equal("Iron Knight", Session.Label(output, Select + "CardElement_5/CardMiddle(Clone)/label_name"));
+                output = session.Send("click SelectBase/m_objCheckBox", "wait 1", "show");
+                Assert.Equal("Iron Knight", Session.Label(output, Select + "CardElement_2/CardMiddle(Clone)/label_name"));
+                Assert.DoesNotContain(Select + "CardElement_3", output);
                 output = session.Send("click " + Select + "CardElement_2", "click SelectBase/btn_ok", "wait 1", "click CardRuneMsg/btn_select_material", "wait 2", "show");
                 Assert.Equal("Ash Imp", Session.Label(output, Select + "CardElement_2/CardMiddle(Clone)/label_name"));
                 output = session.Send("click " + Select + "CardElement_2", "click SelectBase/btn_ok", "wait 1", "click CardRuneMsg/btn_strengthen", "wait 3", "show");
@@ -398,6 +406,15 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "click " + Soul + "m_pobjSoulSworn/btn_bind", "wait 5", "show");
                 Assert.Equal("250", Session.Label(output, "StrengthenResult/m_ParentObj/m_SoulReleaseObj(Clone)/m_labelAtkFormer"));
                 Assert.Equal("275", Session.Label(output, "StrengthenResult/m_ParentObj/m_SoulReleaseObj(Clone)/m_labelAtkPresent"));
+                // The bound card (mark 2, in the player's cards; the window refreshed those, not the deck's) takes a god grace from the unticked picker:
+                // the second camp, Dusk, is chosen, the box names it and the result shows it.
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "click " + Soul + "m_pobjGracefromGod_btn", "wait 1", "click " + Soul + "m_pobjGraceFromGod/btn_select_card", "wait 2",
+                    "click SelectBase/m_objCheckBox", "wait 1", "click SelectBase/list/loopPanel/m_parentGrid/CardElement_0", "click SelectBase/btn_ok", "wait 2", "click " + Soul + "m_campItem/1", "click " + Soul + "m_pobjGraceFromGod/btn_grace", "wait 1", "show");
+                Assert.Equal("Give the card the grace of Dusk?", Session.Label(output, "AgreeCancelBoxPrefab/info"));
+                output = session.Send("click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Equal("2", session.Form("UpgradeCardGodGrace")["Camp"]);
+                Assert.Equal("None", Session.Label(output, "StrengthenResult/m_ParentObj/m_GraceFromGodObj(Clone)/m_labelOldCampName"));
+                Assert.Equal("Dusk", Session.Label(output, "StrengthenResult/m_ParentObj/m_GraceFromGodObj(Clone)/m_labelCampName"));
                 // The bound tenth stays on the card: its fight has attack 275 and health 825.
                 output = session.Send("click StrengthenResult/btn_back", "wait 1", "click CardEvolutionWash/btn_close", "wait 1", "click StrengthenMainInterface/btn_back", "wait 1",
                     "click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "click MapUI/Map_1/m_pobjContent/1", "wait 2",
