@@ -138,7 +138,7 @@ namespace GameServerStandIns
                         foreach (string key in new[] { "Coins", "Exp", coin })
                             total[key] = Number(total[key]) + Number(award[key]);
                         Add(info, "Coins", Number(award["Coins"]));
-                        Add(info, "Exp", Number(award["Exp"]));
+                        AddExp(info, Number(award["Exp"]));
                         Add(trial, coin, Number(award[coin]));
                         record["ExtData"]["User"] = LevelInfo(info);
                         battles.Add(battle);
@@ -369,7 +369,7 @@ namespace GameServerStandIns
                     user["RaidsStatus"] = "1";
                     JsonObject answer = Load("dungeon/Sweep");
                     Add(info, "Coins", Number(answer["data"]["Award"]["Coins"]));
-                    Add(info, "Exp", Number(answer["data"]["Award"]["Exp"]));
+                    AddExp(info, Number(answer["data"]["Award"]["Exp"]));
                     Add(user, "Anger", Number(answer["data"]["Award"]["Anger"]));
                     answer["data"]["UserLevelInfo"] = LevelInfo(info);
                     return answer.ToJsonString();
@@ -448,7 +448,7 @@ namespace GameServerStandIns
                     award["Coins"] = (Number(award["Coins"]) * floor / 4).ToString();
                     award["Exp"] = (Number(award["Exp"]) * floor / 4).ToString();
                     Add(info, "Coins", Number(award["Coins"]));
-                    Add(info, "Exp", Number(award["Exp"]));
+                    AddExp(info, Number(award["Exp"]));
                     Add(user, "Anger", Number(award["Anger"]));
                     if (floor > Number(user["CurrentLayer"]))
                         user["CurrentLayer"] = floor.ToString();

@@ -12,10 +12,14 @@ namespace GameServerStandIns
         readonly HashSet<string> m_setThiefFinders = new HashSet<string>();
         readonly Dictionary<string, string> m_dictArenaKingSchedules = new Dictionary<string, string>();
 
-        /// <summary>A test's own call: the account of this name plays at this level from its next user info on.</summary>
+        /// <summary>A test's own call: the account of this name plays at this level from its next user info on, at the start of the level's exp steps.</summary>
         public void SetLevel(string userName, int level)
         {
-            SetUserInfo(userName, "Level", level.ToString());
+            var steps = new JsonObject();
+            ToLevel(steps, level);
+            steps["Exp"] = steps["PrevExp"].ToString();
+            foreach (KeyValuePair<string, JsonNode> kv in steps)
+                SetUserInfo(userName, kv.Key, kv.Value.ToString());
         }
 
         /// <summary>A test's own call: the account of this name holds a paid month card (a card user) until the given day.</summary>
@@ -64,6 +68,8 @@ namespace GameServerStandIns
             {
                 foreach (KeyValuePair<string, string> kv in values)
                     Info(player)[kv.Key] = kv.Value;
+                // Once: the player's own info keeps them, and a level reached by play later stays.
+                m_dictUserInfo.Remove(account.UserName);
             }
             if (folder == "arenaking" && op == "EnterGame" && m_dictArenaKingSchedules.TryGetValue(account.UserName, out string schedule))
                 Own(player, "arenaking/EnterGame")["data"]["Schedule"] = schedule;
@@ -471,6 +477,8 @@ namespace GameServerStandIns
             }
             if (answer["data"]["ExtData"]["Award"]["Coins"] is JsonNode coins)
                 Add(Info(player), "Coins", Number(coins));
+            if (answer["data"]["ExtData"]["User"] != null)
+                answer["data"]["ExtData"]["User"] = LevelInfo(Info(player));
             return answer.ToJsonString();
         }
 

@@ -368,12 +368,14 @@ namespace GameServerStandIns
             return (list ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
         }
 
-        static void Pay(JsonObject info, JsonArray bonus)
+        void Pay(JsonObject info, JsonArray bonus)
         {
             foreach (JsonNode b in bonus)
             {
                 string[] parts = ((string)b).Split('_');
-                if (parts[0] == "Coins" || parts[0] == "Exp" || parts[0] == "Cash")
+                if (parts[0] == "Exp")
+                    AddExp(info, int.Parse(parts[1]));
+                else if (parts[0] == "Coins" || parts[0] == "Cash")
                     info[parts[0]] = (int.Parse(info[parts[0]].ToString()) + int.Parse(parts[1])).ToString();
             }
         }

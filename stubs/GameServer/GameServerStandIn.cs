@@ -571,6 +571,32 @@ namespace GameServerStandIns
             holder[key] = (Number(holder[key]) + delta).ToString();
         }
 
+        /// <summary>
+        /// Adds exp the player earns to the user info: each time the Exp reaches NextExp the player goes up a level,
+        /// to the top of the level table at most.
+        /// </summary>
+        void AddExp(JsonObject info, int exp)
+        {
+            Add(info, "Exp", exp);
+            while (Number(info["Level"]) < LevelTable().Count && Number(info["Exp"]) >= Number(info["NextExp"]))
+                ToLevel(info, Number(info["Level"]) + 1);
+        }
+
+        /// <summary>Puts the user info at this level: PrevExp and NextExp become the level's steps of the level table (the top level's NextExp its own step).</summary>
+        void ToLevel(JsonObject info, int level)
+        {
+            List<int> table = LevelTable();
+            info["Level"] = level.ToString();
+            info["PrevExp"] = table[level - 1].ToString();
+            info["NextExp"] = table[Math.Min(level, table.Count - 1)].ToString();
+        }
+
+        /// <summary>The level table: the exp at which each level starts, level 1 first (prop/GetUserExpInfo, which the exp props' box reads too).</summary>
+        List<int> LevelTable()
+        {
+            return ((JsonArray)Load("prop/GetUserExpInfo")["data"]["LevelInfo"]).Select(l => Number(l["Exp"])).ToList();
+        }
+
         /// <summary>Takes amount from a number the data keeps as a string; false, and nothing taken, when there is not enough.</summary>
         static bool Spend(JsonNode holder, string key, int amount)
         {
