@@ -362,7 +362,7 @@ namespace GameServerStandIns
             return null;
         }
 
-        // "Coins_100,Exp_10,Cash_10,Prop_2001&2" as a list; coins, exp and gems go to the player's values, props to the player's props.
+        // "Coins_100,Exp_10,Cash_10,Prop_2001&2" as a list; coins, exp (by AddExp, which raises the level) and gems go to the player's values, props to the player's props.
         static IEnumerable<string> Bonuses(string list)
         {
             return (list ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);

@@ -65,11 +65,22 @@ namespace Program.Tests
                 Assert.Equal("28/30", Session.Label(output, "MainInterface/label_energy"));
                 Assert.Equal("5100", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
 
+                // The win's 10 exp reach the new player's NextExp: level 2, whose exp steps are 10 to 30.
+                output = session.Send("wait 2.5", "show");
+                Assert.Equal("Congratulations, you reached level 2!", Session.Label(output, "NoticeUI(Clone)/m_pobjNoticeLabel"));
+                Assert.Equal("LV.2", Session.Label(output, "MainInterface/m_pobjLvLabel"));
+
                 output = session.Send("click StageUI/btn_close", "wait 1", "click MapUI/Map_1/m_pobjContent/1", "wait 2",
                     "click StageUI/m_pobjButtonExplore", "wait 2", "show");
                 Assert.Contains("Explore", session.Ops);
                 Assert.Equal("X50", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Coin_Exp_Brief(Clone)/m_pobjLabelCoins"));
                 Assert.Equal("26/30", Session.Label(output, "MainInterface/label_energy"));
+
+                // The sweep's 5 exp: 15 of level 2's 10 to 30, 15 to go on the deck window's exp bar.
+                output = session.Send("click BonusShowBox", "wait 0.5", "click StageUI/btn_close", "wait 1", "click MapUI/btn_back", "wait 1",
+                    "click MapSelectorUI/btn_return", "wait 2", "click MainInterface/btn_cardgroup", "wait 2", "show");
+                Assert.Equal("2", Session.Label(output, "CardGroup/m_UICardUserInfo/m_uilabLevel"));
+                Assert.Equal("15", Session.Label(output, "CardGroup/m_UICardUserInfo/m_uilabExpNum"));
             }
         }
 
@@ -116,11 +127,11 @@ namespace Program.Tests
                 File.WriteAllText(decks, groups.ToJsonString());
             }))
             {
+                // The first win makes the player level 2: the stage's second level, its hero at level 4, is too strong.
                 session.Send(LoginTests.Script(OpenStage1, WinStage1));
-                string output = session.Send("click StageUI/btn_close", "wait 1", "click MapUI/Map_1/m_pobjContent/2", "wait 2",
-                    "click StageUI/m_pobjButtonBattle", "wait 3", "show");
+                string output = session.Send("wait 2", "click StageUI/m_pobjButtonBattle", "wait 3", "show");
                 Assert.Matches("/atk_1/locatorCardObject/Card\\w+\\(Clone\\)/label_name: label \"Forest Archer\"", output);
-                Assert.Equal("Lv.3 Old Bridge", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+                Assert.Equal("Lv.4 Valley Gate", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
                 output = session.Send("wait 7", "show");
                 Assert.Contains("BattleResultBoxPrefab/m_pobjLoseMark", output);
                 Assert.Equal("20", Session.Label(output, "BattleResultBoxPrefab/m_pobjLabelCoins"));
@@ -128,8 +139,9 @@ namespace Program.Tests
                 output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 1", "show");
                 Assert.Equal("Strengthen your cards or change your deck, then try again.", Session.Label(output, "BattleResultBoxPrefab/m_pobjFailTips/bannertips"));
 
+                // A stage of one star fights from the map (StageUI goes back first): the map is shown again.
                 output = session.Send("click BattleResultBoxPrefab/m_pobjFailTips/btn_next", "wait 2", "show");
-                Assert.Equal("StageUI", Session.TopWindow(output));
+                Assert.Equal("MapUI", Session.TopWindow(output));
                 Assert.Null(Session.TopMessageBox(output));
                 Assert.DoesNotContain("MapUI/Map_1/m_pobjContent/3", output);
             }
