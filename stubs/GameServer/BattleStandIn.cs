@@ -362,18 +362,20 @@ namespace GameServerStandIns
             return null;
         }
 
-        // "Coins_100,Exp_10,Cash_10,Prop_2001&2" as a list; coins, exp and gems go to the player's values, props to the player's props.
+        // "Coins_100,Exp_10,Cash_10,Prop_2001&2" as a list; coins, exp (by AddExp, which raises the level) and gems go to the player's values, props to the player's props.
         static IEnumerable<string> Bonuses(string list)
         {
             return (list ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
         }
 
-        static void Pay(JsonObject info, JsonArray bonus)
+        void Pay(JsonObject info, JsonArray bonus)
         {
             foreach (JsonNode b in bonus)
             {
                 string[] parts = ((string)b).Split('_');
-                if (parts[0] == "Coins" || parts[0] == "Exp" || parts[0] == "Cash")
+                if (parts[0] == "Exp")
+                    AddExp(info, int.Parse(parts[1]));
+                else if (parts[0] == "Coins" || parts[0] == "Cash")
                     info[parts[0]] = (int.Parse(info[parts[0]].ToString()) + int.Parse(parts[1])).ToString();
             }
         }
