@@ -263,8 +263,10 @@ namespace GameServerStandIns
                         return Fail("Not enough pray stones.");
                     Add(home["UserRank"], "RankTimes", 1);
                     return Ok(new JsonObject { ["RankTimes"] = home["UserRank"]["RankTimes"].ToString() });
+                case "arena/GetRank":
                 case "arena/GetRankUsers":
-                    return Own(player, "arena/GetRank").ToJsonString();
+                    // The arena's ranks, the player's own among them, as the rank fights keep them.
+                    return Ok(new JsonObject { ["Competitors"] = new JsonArray(Paged(ArenaRanks(player), form).ToArray()) });
                 case "arenaking/BuyBattles":
                     if (!Spend(info, "Cash", Number(king["BuyBattlesCash"])))
                         return Fail("Not enough gems.");
@@ -492,7 +494,9 @@ namespace GameServerStandIns
         {
             JsonObject answer = FightRecord(Load(file), player.Uid, player.NickName, Info(player)["Level"].ToString());
             JsonNode defender = answer["data"]["DefendPlayer"];
-            cards ??= string.Join("_", ((JsonArray)defender["Cards"]).Select(c => c["CardId"] + "&" + c["Level"]));
+            // A player the stand-in holds fights with its own deck in use.
+            if (PlayerOf(uid.ToString()) == null)
+                cards ??= string.Join("_", ((JsonArray)defender["Cards"]).Select(c => c["CardId"] + "&" + c["Level"]));
             return FightDefender(answer, uid.ToString(), (name ?? defender["NickName"]).ToString(), (level ?? defender["Level"]).ToString(), cards);
         }
 

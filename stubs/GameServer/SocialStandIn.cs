@@ -45,11 +45,19 @@ namespace GameServerStandIns
                     if (!m_dictPlayers.Values.Any(p => p.Uid == other["Uid"].ToString()))
                     {
                         AddPlayer(other["Uid"].ToString(), other["NickName"].ToString());
-                        Info(m_dictPlayers[other["Uid"].ToString()])["Level"] = other["Level"].ToString();
+                        Player held = m_dictPlayers[other["Uid"].ToString()];
+                        Info(held)["Level"] = other["Level"].ToString();
+                        // A player whom rank lists show has the face they show, and the deck in use that its rows or fights show (Cards).
+                        held.Sex = (string)other["Sex"] ?? held.Sex;
+                        Info(held)["Avatar"] = (string)other["Avatar"] ?? Info(held)["Avatar"].ToString();
+                        if (other["Cards"] != null)
+                            HoldDeck(held, other["Cards"].ToString());
                     }
             }
             if (op == "GetLevelRank")
                 return LevelRank(player);
+            if (op == "GetArenaRank")
+                return ArenaRankList(player, form);
             if (folder == "ranks" && op != "Default" && Load("ranks/" + op) is JsonObject ranks)
             {
                 ranks["data"]["UserRank"]["NickName"] = player.NickName;
@@ -183,7 +191,7 @@ namespace GameServerStandIns
                 case "arena/FreeFight":
                     // A fight with a player the stand-in holds (a friend's, a rank entry's): the record names that player; the arena's own opponents are the arena's.
                     Player rival = Other(form, "Competitor");
-                    if (rival == null || rival == player)
+                    if (rival == null || rival == player || Has((JsonArray)Own(player, "arena/GetCompetitors")["data"]["Competitors"], rival.Uid))
                         return null;
                     return FightDefender(FightRecord(Load("arena/FreeFight"), player.Uid, player.NickName, Info(player)["Level"].ToString()), rival.Uid, rival.NickName, Info(rival)["Level"].ToString()).ToJsonString();
                 case "fenergy/SendFEnergy":
@@ -399,6 +407,62 @@ namespace GameServerStandIns
             return Ok(new JsonObject { ["RankList"] = rows, ["UserRank"] = mine });
         }
 
+        /// <summary>The arena tab of the rank lists: the arena's ranks as the rank fights keep them, a player's score its level; UserRank is the player's own row.</summary>
+        string ArenaRankList(Player player, Dictionary<string, string> form)
+        {
+            List<JsonNode> ranks = ArenaRanks(player);
+            JsonObject ArenaRow(JsonNode r) => new JsonObject { ["Uid"] = r["Uid"].ToString(), ["NickName"] = r["NickName"].ToString(), ["Rank"] = r["Rank"].ToString(), ["Score"] = r["Level"].ToString(), ["Avatar"] = r["Avatar"].ToString(), ["Sex"] = r["Sex"].ToString() };
+            return Ok(new JsonObject { ["RankList"] = new JsonArray(Paged(ranks, form).Select(r => (JsonNode)ArenaRow(r)).ToArray()), ["UserRank"] = ArenaRow(ranks.First(r => r["Uid"].ToString() == player.Uid)) });
+        }
+
+        /// <summary>
+        /// The arena's ranks as the rank fights keep them, best first: the ranked players of data/arena/GetRank.json, and the player's
+        /// rank battle opponents and the player at the ranks their fights left them.
+        /// </summary>
+        List<JsonNode> ArenaRanks(Player player)
+        {
+            JsonObject battle = (JsonObject)Own(player, "arena/GetRankCompetitors")["data"];
+            var opponents = (JsonArray)battle["Competitors"];
+            JsonObject info = Info(player);
+            var me = new JsonObject
+            {
+                ["Uid"] = player.Uid, ["NickName"] = player.NickName, ["Level"] = info["Level"].ToString(), ["Win"] = info["Win"].ToString(), ["Lose"] = info["Lose"].ToString(),
+                ["Rank"] = battle["Rank"].ToString(), ["Avatar"] = info["Avatar"].ToString(), ["Sex"] = player.Sex,
+            };
+            return ((JsonArray)Load("arena/GetRank")["data"]["Competitors"]).Where(r => !Has(opponents, r["Uid"].ToString())).Concat(opponents).Append(me)
+                .OrderBy(r => Number(r["Rank"])).Select(r => r.DeepClone()).ToList();
+        }
+
+        /// <summary>The rows of a rank list that a request asks for: from rank StartRank on, Amount of them.</summary>
+        static IEnumerable<JsonNode> Paged(IEnumerable<JsonNode> rows, Dictionary<string, string> form)
+        {
+            int first = form.TryGetValue("StartRank", out string start) ? int.Parse(start) : 1;
+            int amount = form.TryGetValue("Amount", out string count) ? int.Parse(count) : 50;
+            return rows.Where(r => Number(r["Rank"]) >= first).Take(amount);
+        }
+
+        /// <summary>A held player's deck in use as the rows that list it show it: cards "CardId&amp;Level" joined by "_", added to its own cards.</summary>
+        void HoldDeck(Player held, string list)
+        {
+            JsonArray owned = (JsonArray)Own(held, "card/GetUserCards")["data"]["Cards"];
+            JsonObject group = Group(held, Info(held)["DefaultGroupId"].ToString());
+            var deck = new JsonArray();
+            foreach (string[] card in list.Split('_').Select(c => c.Split('&')))
+            {
+                JsonObject row = (JsonObject)owned[0].DeepClone();
+                row["UserCardId"] = (1100 + deck.Count).ToString();
+                row["CardId"] = card[0];
+                row["Level"] = card[1];
+                row["Exp"] = "0";
+                row["Evolution"] = "0";
+                row["isSoulFetters"] = "0";
+                owned.Add(row.DeepClone());
+                deck.Add(row);
+            }
+            group["Cards"] = deck;
+            group["UserCardIds"] = string.Join("_", deck.Select(c => c["UserCardId"].ToString()));
+        }
+
         /// <summary>The players the level rank lists, highest level first (the earlier one first on a tie).</summary>
         List<Player> ByLevel()
         {
@@ -554,6 +618,11 @@ namespace GameServerStandIns
             data["UserLevel"] = info["Level"].ToString();
             data["UserGlory"]["defaultGlory"] = info["UserGlory"]["defaultGlory"].ToString();
             data["UserRank"] = (ByLevel().IndexOf(target) + 1).ToString();
+            // The arena rank and win rate as the arena's ranks show the player (0 for one they don't list).
+            JsonNode arena = ArenaRanks(player).FirstOrDefault(r => r["Uid"].ToString() == target.Uid);
+            int games = arena == null ? 0 : Number(arena["Win"]) + Number(arena["Lose"]);
+            data["ArenaRank"] = arena?["Rank"].ToString() ?? "0";
+            data["ArenaRate"] = games == 0 ? "0" : Number(arena["Win"]) * 100 / games + "%";
             return answer.ToJsonString();
         }
 

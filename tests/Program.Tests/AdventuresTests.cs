@@ -178,7 +178,7 @@ namespace Program.Tests
                     "click FriendContribution/m_objGrids/00000/btn_point", "wait 2", "show", "click BonusShowBox", "wait 2",
                     "click FriendContribution/btn_back", "wait 1", "show", "click JourneyInterface/btn_detail", "wait 1", "click JourneyShow/btn_rules", "wait 1", "show");
                 Assert.Equal("15", Session.Label(output, "FriendContribution/m_objGrids/00000/m_labelContributePoitn"));
-                Assert.Equal("20002", session.Form("GetContributePoints")["friendUid"]);
+                Assert.Equal("20024", session.Form("GetContributePoints")["friendUid"]);
                 Assert.Equal("X15", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Point_Title(Clone)/m_pobjLabelCoins"));
                 Assert.Equal("455", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
                 Assert.Equal("8000/10000", Session.Label(output, "JourneyShow/m_labelAttack"));
