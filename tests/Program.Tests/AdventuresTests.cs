@@ -69,6 +69,12 @@ namespace Program.Tests
                 Assert.Equal("2-10", Session.Label(output, "RankAward/m_Cycle/m_objGrids/001/m_labelRank"));
                 Assert.Equal("HistoryRank", Session.TopWindow(output));
                 Assert.Equal("Tamsin", Session.Label(output, "HistoryRank/m_Cycle/m_objGrids/000/m_labelName"));
+
+                // A rank row's head picture opens that row's own player.
+                output = session.Send("click HistoryRank/m_Cycle/m_objGrids/000/m_texHead", "wait 2", "show", "click PlayerInfo/btn_close", "wait 1", "click HistoryRank/btn_back",
+                    "click TodayRank/m_Cycle/m_objGrids/001/m_texHead", "wait 2", "show");
+                Assert.Equal("Lv.60 Tamsin", Session.Label(output.Substring(0, output.LastIndexOf("windows:")), "PlayerInfo/m_labPlayerName"));
+                Assert.Equal("Lv.38 Mira", Session.Label(output, "PlayerInfo/m_labPlayerName"));
                 session.Close();
             }
         }

@@ -36,8 +36,19 @@ namespace Program.Tests
                 Assert.Equal("119", Session.Label(output, "RankBattle/m_objMyRank"));
                 Assert.Equal("120", Session.Label(output, "RankBattle/m_objGrids/001/m_labelRank"));
 
-                output = session.Send("click RankBattle/btn_back", "click Arena/btn_free_battle", "wait 1", "show");
-                Assert.Equal("FreeBattle", Session.TopWindow(output));
+                // A row's head picture opens that row's player; the rank list holds the player at the rank the fight left (119), Milla below.
+                output = session.Send("click RankBattle/m_objGrids/000/m_objHeaderTex", "wait 2", "show", "click PlayerInfo/btn_close", "wait 1", "click RankBattle/btn_rank", "wait 1",
+                    "click RankInterface/scroll/grid/004/m_objHeaderTex", "wait 2", "show");
+                Assert.Equal("Lv.14 Ragna", Session.Label(output.Substring(0, output.LastIndexOf("windows:")), "PlayerInfo/m_labPlayerName"));
+                Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "RankInterface/scroll/grid/003/m_labelName"));
+                Assert.Equal("119", Session.Label(output, "RankInterface/scroll/grid/003/m_labelRank"));
+                Assert.Equal("Lv.12 Milla", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                Assert.Equal("120", Session.Label(output, "PlayerInfo/m_labArenaRank"));
+
+                output = session.Send("click PlayerInfo/btn_close", "wait 1", "click RankInterface/btn_back", "click RankBattle/btn_back", "click Arena/btn_free_battle", "wait 1",
+                    "click FreeBattle/m_objGrids/000/m_objHeaderTex", "wait 2", "show", "click PlayerInfo/btn_close", "wait 1");
+                Assert.Equal("PlayerInfo", Session.TopWindow(output));
+                Assert.Equal("Lv.2 Orvin", Session.Label(output, "PlayerInfo/m_labPlayerName"));
                 Assert.Equal("Sela", Session.Label(output, "FreeBattle/m_objGrids/001/m_labelName"));
 
                 // The row chosen is the opponent: Sela with her own cards; the free-battle cool-down then holds a second fight until it is bought off.

@@ -54,8 +54,10 @@ namespace Program.Tests
                 Assert.Contains("UIEndlessPalace/mLevelParents2/Level2/mCardIcon", output);
                 Assert.DoesNotContain("UIEndlessPalace/mLevelParents2/Level2/mSkipBtn", output);
 
-                output = session.Send("click UIEndlessPalace/btn_rank", "wait 1", "show");
+                // A rank row's head picture opens that row's player.
+                output = session.Send("click UIEndlessPalace/btn_rank", "wait 1", "click PalaceRank/mList/m_objGrids/001/m_objHeaderTex", "wait 2", "show");
                 Assert.Equal("Mira", Session.Label(output, "PalaceRank/mList/m_objGrids/000/m_labelName"));
+                Assert.Equal("Lv.12 Milla", Session.Label(output, "PlayerInfo/m_labPlayerName"));
                 session.Close();
             }
         }

@@ -10,7 +10,7 @@ namespace Program.Tests
 
         static readonly string[] InviteBob =
         {
-            "click MainInterface/btn_worship", "wait 2", "click RankMain/m_gridList/0/m_objHead/head1", "wait 2",
+            "click MainInterface/btn_worship", "wait 2", "click RankMain/m_gridList/6/m_objList", "wait 2",
             "click PlayerInfo/m_objBtnsIsOthers/btn_realtime_battle", "wait 1", "show",
         };
 

@@ -246,31 +246,33 @@ namespace Program.Tests
                 session.Open();
                 session.Send(Login);
                 string output = session.Send("click MainInterface/btn_worship", "wait 2", "show");
-                Assert.Equal("Bob", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head1/m_labName"));
-                Assert.Equal("Dan", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head3/m_labName"));
-                Assert.Equal("Eve", Session.Label(output, "RankMain/m_gridList/3/m_labName"));
+                Assert.Equal("Kaede", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head1/m_labName"));
+                Assert.Equal("Brom", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head3/m_labName"));
+                Assert.Equal("Rowan", Session.Label(output, "RankMain/m_gridList/3/m_labName"));
                 Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "RankMain/m_labName"));
-                Assert.Equal("5", Session.Label(output, "RankMain/m_labRank"));
+                Assert.Equal("13", Session.Label(output, "RankMain/m_labRank"));
                 Assert.Equal("1", Session.Label(output, "RankMain/m_labValue"));
 
+                // The arena tab: the arena's ranks as the rank fights keep them, the player's own at 120.
                 output = session.Send("click RankMain/m_gridType/1", "wait 1", "click RankMain/btn_tips", "wait 1", "show", "click RankRule/btn_close", "wait 1",
-                    "click RankMain/m_gridList/0/m_objHead/head1", "wait 2", "show");
+                    "click RankMain/m_gridList/0/m_objHead/head2", "wait 2", "show");
                 Assert.Equal("RankRule", Session.TopMessageBox(output.Substring(0, output.IndexOf("windows: PlayerInfo"))));
                 Assert.Equal("[ffffff]Arena", Session.Label(output, "RankMain/m_gridType/1/m_labName"));
-                Assert.Equal("Carol", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head1/m_labName"));
+                Assert.Equal("Brom", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head2/m_labName"));
+                Assert.Equal("120", Session.Label(output, "RankMain/m_labRank"));
                 Assert.Equal("PlayerInfo", Session.TopWindow(output));
-                Assert.Equal("Lv.9 Carol", Session.Label(output, "PlayerInfo/m_labPlayerName"));
-                Assert.Equal("2", Session.Label(output, "PlayerInfo/m_labLevelRank"));
+                Assert.Equal("Lv.58 Brom", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                Assert.Equal("3", Session.Label(output, "PlayerInfo/m_labLevelRank"));
 
-                // The player's own row follows the player's level: raised to 20, first.
+                // The player's own row follows the player's level: raised to 20, sixth, after Mira (38).
                 session.Server.SetLevel("alice", 20);
                 output = session.Send("click PlayerInfo/btn_close", "wait 1", "click RankMain/btn_close", "wait 1", "click MainInterface/btn_worship", "wait 2", "show");
-                Assert.Equal("1", Session.Label(output, "RankMain/m_labRank"));
+                Assert.Equal("6", Session.Label(output, "RankMain/m_labRank"));
                 Assert.Equal("20", Session.Label(output, "RankMain/m_labValue"));
-                Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "RankMain/m_gridList/0/m_objHead/head1/m_labName"));
+                Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "RankMain/m_gridList/5/m_labName"));
 
                 output = session.Send("click RankMain/btn_close", "wait 1", "click MainInterface/btn_avatar", "wait 2", "show");
-                Assert.Equal("1", Session.Label(output, "PlayerInfo/m_labLevelRank"));
+                Assert.Equal("6", Session.Label(output, "PlayerInfo/m_labLevelRank"));
                 session.Close();
             }
         }
