@@ -69,6 +69,12 @@ namespace Program.Tests
                 Assert.Equal("2-10", Session.Label(output, "RankAward/m_Cycle/m_objGrids/001/m_labelRank"));
                 Assert.Equal("HistoryRank", Session.TopWindow(output));
                 Assert.Equal("Tamsin", Session.Label(output, "HistoryRank/m_Cycle/m_objGrids/000/m_labelName"));
+
+                // A rank row's head picture opens that row's own player.
+                output = session.Send("click HistoryRank/m_Cycle/m_objGrids/000/m_texHead", "wait 2", "show", "click PlayerInfo/btn_close", "wait 1", "click HistoryRank/btn_back",
+                    "click TodayRank/m_Cycle/m_objGrids/001/m_texHead", "wait 2", "show");
+                Assert.Equal("Lv.60 Tamsin", Session.Label(output.Substring(0, output.LastIndexOf("windows:")), "PlayerInfo/m_labPlayerName"));
+                Assert.Equal("Lv.38 Mira", Session.Label(output, "PlayerInfo/m_labPlayerName"));
                 session.Close();
             }
         }
@@ -178,7 +184,7 @@ namespace Program.Tests
                     "click FriendContribution/m_objGrids/00000/btn_point", "wait 2", "show", "click BonusShowBox", "wait 2",
                     "click FriendContribution/btn_back", "wait 1", "show", "click JourneyInterface/btn_detail", "wait 1", "click JourneyShow/btn_rules", "wait 1", "show");
                 Assert.Equal("15", Session.Label(output, "FriendContribution/m_objGrids/00000/m_labelContributePoitn"));
-                Assert.Equal("20002", session.Form("GetContributePoints")["friendUid"]);
+                Assert.Equal("20024", session.Form("GetContributePoints")["friendUid"]);
                 Assert.Equal("X15", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Point_Title(Clone)/m_pobjLabelCoins"));
                 Assert.Equal("455", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
                 Assert.Equal("8000/10000", Session.Label(output, "JourneyShow/m_labelAttack"));
