@@ -479,6 +479,8 @@ namespace GameServerStandIns
             }
             if (answer["data"]["ExtData"]["Award"]["Coins"] is JsonNode coins)
                 Add(Info(player), "Coins", Number(coins));
+            if (answer["data"]["ExtData"]["Award"]["Exp"] is JsonNode exp)
+                AddExp(Info(player), Number(exp));
             if (answer["data"]["ExtData"]["User"] != null)
                 answer["data"]["ExtData"]["User"] = LevelInfo(Info(player));
             return answer.ToJsonString();

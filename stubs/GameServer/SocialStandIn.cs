@@ -193,7 +193,11 @@ namespace GameServerStandIns
                     Player rival = Other(form, "Competitor");
                     if (rival == null || rival == player || Has((JsonArray)Own(player, "arena/GetCompetitors")["data"]["Competitors"], rival.Uid))
                         return null;
-                    return FightDefender(FightRecord(Load("arena/FreeFight"), player.Uid, player.NickName, Info(player)["Level"].ToString()), rival.Uid, rival.NickName, Info(rival)["Level"].ToString()).ToJsonString();
+                    JsonObject friendFight = FightDefender(FightRecord(Load("arena/FreeFight"), player.Uid, player.NickName, Info(player)["Level"].ToString()), rival.Uid, rival.NickName, Info(rival)["Level"].ToString());
+                    Add(Info(player), "Coins", Number(friendFight["data"]["ExtData"]["Award"]["Coins"]));
+                    AddExp(Info(player), Number(friendFight["data"]["ExtData"]["Award"]["Exp"]));
+                    friendFight["data"]["ExtData"]["User"] = LevelInfo(Info(player));
+                    return friendFight.ToJsonString();
                 case "fenergy/SendFEnergy":
                 case "fenergy/GetFEnergy":
                     form.TryGetValue("Fid", out string fid);
