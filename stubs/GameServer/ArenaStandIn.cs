@@ -477,13 +477,19 @@ namespace GameServerStandIns
                 default:
                     return null;
             }
+            PayFight(player, answer);
+            return answer.ToJsonString();
+        }
+
+        /// <summary>A fight's award paid to the player: its coins, its exp (AddExp); the answer's User is the player's level and exp after it.</summary>
+        void PayFight(Player player, JsonNode answer)
+        {
             if (answer["data"]["ExtData"]["Award"]["Coins"] is JsonNode coins)
                 Add(Info(player), "Coins", Number(coins));
             if (answer["data"]["ExtData"]["Award"]["Exp"] is JsonNode exp)
                 AddExp(Info(player), Number(exp));
             if (answer["data"]["ExtData"]["User"] != null)
                 answer["data"]["ExtData"]["User"] = LevelInfo(Info(player));
-            return answer.ToJsonString();
         }
 
         /// <summary>A won fight against a better-ranked opponent: the two ranks change places.</summary>

@@ -584,7 +584,8 @@ namespace GameServerStandIns
         void AddExp(JsonObject info, int exp)
         {
             Add(info, "Exp", exp);
-            while (Number(info["Level"]) < LevelTable().Count && Number(info["Exp"]) >= Number(info["NextExp"]))
+            int top = LevelTable().Count;
+            while (Number(info["Level"]) < top && Number(info["Exp"]) >= Number(info["NextExp"]))
                 ToLevel(info, Number(info["Level"]) + 1);
         }
 

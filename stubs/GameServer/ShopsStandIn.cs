@@ -288,8 +288,8 @@ namespace GameServerStandIns
             return Ok(new JsonObject());
         }
     
-        /// <summary>A new card of this id among the player's cards.</summary>
-        void AddCard(Player player, string cardId)
+        /// <summary>A new card of this id among the player's cards; the card added.</summary>
+        JsonObject AddCard(Player player, string cardId)
         {
             JsonArray cards = (JsonArray)Own(player, "card/GetUserCards")["data"]["Cards"];
             JsonObject card = (JsonObject)cards[0].DeepClone();
@@ -300,6 +300,7 @@ namespace GameServerStandIns
             card["Evolution"] = "0";
             card["isSoulFetters"] = "0";
             cards.Add(card);
+            return card;
         }
 
         /// <summary>Adds count props of this id to the player's props.</summary>

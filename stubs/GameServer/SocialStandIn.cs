@@ -194,9 +194,7 @@ namespace GameServerStandIns
                     if (rival == null || rival == player || Has((JsonArray)Own(player, "arena/GetCompetitors")["data"]["Competitors"], rival.Uid))
                         return null;
                     JsonObject friendFight = FightDefender(FightRecord(Load("arena/FreeFight"), player.Uid, player.NickName, Info(player)["Level"].ToString()), rival.Uid, rival.NickName, Info(rival)["Level"].ToString());
-                    Add(Info(player), "Coins", Number(friendFight["data"]["ExtData"]["Award"]["Coins"]));
-                    AddExp(Info(player), Number(friendFight["data"]["ExtData"]["Award"]["Exp"]));
-                    friendFight["data"]["ExtData"]["User"] = LevelInfo(Info(player));
+                    PayFight(player, friendFight);
                     return friendFight.ToJsonString();
                 case "fenergy/SendFEnergy":
                 case "fenergy/GetFEnergy":
@@ -448,20 +446,13 @@ namespace GameServerStandIns
         /// <summary>A held player's deck in use as the rows that list it show it: cards "CardId&amp;Level" joined by "_", added to its own cards.</summary>
         void HoldDeck(Player held, string list)
         {
-            JsonArray owned = (JsonArray)Own(held, "card/GetUserCards")["data"]["Cards"];
             JsonObject group = Group(held, Info(held)["DefaultGroupId"].ToString());
             var deck = new JsonArray();
             foreach (string[] card in list.Split('_').Select(c => c.Split('&')))
             {
-                JsonObject row = (JsonObject)owned[0].DeepClone();
-                row["UserCardId"] = (1100 + deck.Count).ToString();
-                row["CardId"] = card[0];
+                JsonObject row = AddCard(held, card[0]);
                 row["Level"] = card[1];
-                row["Exp"] = "0";
-                row["Evolution"] = "0";
-                row["isSoulFetters"] = "0";
-                owned.Add(row.DeepClone());
-                deck.Add(row);
+                deck.Add(row.DeepClone());
             }
             group["Cards"] = deck;
             group["UserCardIds"] = string.Join("_", deck.Select(c => c["UserCardId"].ToString()));
