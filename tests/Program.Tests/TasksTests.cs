@@ -384,6 +384,28 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ThePosterGirlsFirstTapAfterALevelUpOrALostFightPlaysItsLine()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string talk = "MainInterface/m_YourWife/m_objTalkParent/m_labTalk";
+                string[] stage1 = { "click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "click MapUI/Map_1/m_pobjContent/1", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 12", "click BattleResultBoxPrefab/btn_sure" };
+                string[] home = { "click MapUI/btn_back", "click MapSelectorUI/btn_return", "click MainInterface/m_pobjInteraction" };
+                // Stage 1's win pays 10 exp: level 2. Her first tap plays the level-up scene, the next one her usual talk.
+                string output = session.Send(LoginTests.Script(Login, stage1, new[] { "wait 2", "click BonusShowBox", "wait 3", "click StageUI/btn_close" }, home, new[] { "wait 4.5", "show" }));
+                Assert.Equal("LV.2", Session.Label(output, "MainInterface/m_pobjLvLabel"));
+                Assert.Equal("Level up! You grow stronger, commander.", Session.Label(output, talk));
+                output = session.Send("click MainInterface/m_pobjInteraction", "wait 3.5", "show");
+                Assert.Equal("I like our talks, commander.", Session.Label(output, talk));
+                // Stage 1's next level (a Lv.4 hero) is lost; one event a TimeInterval (30 s) has passed: the first tap plays the lost-fight scene.
+                output = session.Send(LoginTests.Script(stage1, new[] { "wait 1", "click BattleResultBoxPrefab/m_pobjFailTips/btn_next", "wait 5" }, home, new[] { "wait 4", "show" }));
+                Assert.Equal("A lost fight is a lesson. Try again!", Session.Label(output, talk));
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void MapTwosFirstStageFightShowsItsFightTipAndWaitsUntilItIsClosed()
         {
             // A player who has cleared map 1 fights map 2's first stage, the one GetMapFightInfos gives a tip.
