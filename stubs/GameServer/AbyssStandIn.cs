@@ -18,7 +18,7 @@ namespace GameServerStandIns
         }
 
         /// <summary>
-        /// {BASE}/abyss/api/Op for the player: the season in the player's own abyss/api/getAbyss, a run
+        /// {BASE}/abyss/api/Op for the player: the season in the player's own abyss/api/getAbyss (its themes shown once, showTheme), a run
         /// opened from data/abyss/Instance.json, the shop's goods in the player's own abyss/Cargo; null
         /// for the operations answered from their files.
         /// </summary>
@@ -59,6 +59,9 @@ namespace GameServerStandIns
                         return AbyssFail("No layer is open.");
                     abyss["layer_instance"] = null;
                     return AbyssOk(new JsonObject { ["layer_complete"] = AbyssComplete(2, run, 0) });
+                case "showTheme":
+                    abyss["show_theme"] = true;
+                    return AbyssOk(new JsonObject());
                 case "getCargo":
                     return AbyssOk(Own(player, "abyss/Cargo")["data"].DeepClone());
                 case "buy":

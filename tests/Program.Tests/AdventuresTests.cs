@@ -130,7 +130,13 @@ namespace Program.Tests
                 Assert.Equal("1", session.Form("BuyOccult")["OccultId"]);
                 Assert.Equal("80", Session.Label(output, "StarExpeditionSecretStore/m_diamonds"));
 
-                output = session.Send("click StarExpeditionSecretStore/btn_close", "wait 1", "click StarExpeditionInterface/m_fighting", "wait 12", "show");
+                // The fight's defender carries the expedition's entry themes: the battle's entry-theme button lists them.
+                output = session.Send("click StarExpeditionSecretStore/btn_close", "wait 1", "click StarExpeditionInterface/m_fighting", "wait 2", "click BattleGround/m_ButtonEntryTheme", "wait 1", "show");
+                Assert.Equal("StarExpeditionBattleEntry", Session.TopWindow(output));
+                Assert.Equal("Starlight Thorns", Session.Label(output, "StarExpeditionBattleEntry/m_objGrids/0/label_name"));
+                Assert.Equal("Nebula Veil", Session.Label(output, "StarExpeditionBattleEntry/m_objGrids/1/label_name"));
+
+                output = session.Send("click StarExpeditionBattleEntry/btn_close", "wait 10", "show");
                 Assert.Contains("pve.php", session.Server.Requests.Where(r => r.Op == "Fight").Select(r => r.Path).Single());
                 Assert.Contains("BattleResultBoxPrefab/m_pobjWinMark", output);
 

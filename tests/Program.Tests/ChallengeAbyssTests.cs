@@ -11,11 +11,15 @@ namespace Program.Tests
             {
                 session.Open();
                 string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
-                    new[] { "click MainInterface/btn_crystal_abyss", "wait 2", "click CrystalAbyssMain/m_LayerTempGrid/Level3", "click CrystalAbyssMain/btn_EnterAbyssConsume", "wait 2",
+                    new[] { "click MainInterface/btn_crystal_abyss", "wait 2", "show", "click CrystalAbyssAbnormalEntry/btn_close", "wait 1", "click CrystalAbyssMain/m_LayerTempGrid/Level3", "click CrystalAbyssMain/btn_EnterAbyssConsume", "wait 2",
                         "click CrystalAbyssMapUI/stages0", "wait 1", "show" }));
                 Assert.Equal("3/3", Session.Label(output, "CrystalAbyssMapUI/m_UseBattleCount"));
                 Assert.Equal("Layer 3-Crystal Warden", Session.Label(output, "CrystalAbyssBattleDetail/m_title"));
                 Assert.Equal("50/100", Session.Label(output, "CrystalAbyssMain/m_brawnNum"));
+                // The first visit showed the abyss's environmental changes; closing them told the server (showTheme).
+                Assert.Equal("Stone Skin I", Session.Label(output, "CrystalAbyssAbnormalEntry/m_title"));
+                Assert.Equal("Heals every ally card on the field by 40.", Session.Label(output, "CrystalAbyssAbnormalEntry/m_grid/1/dec/text"));
+                Assert.Contains("showTheme", session.Ops);
 
                 // The won stage raises an enemy modifier (event 2), then offers the blessings (event 1).
                 output = session.Send("click CrystalAbyssBattleDetail/btn_battle", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
@@ -47,10 +51,16 @@ namespace Program.Tests
         {
             using (Session session = new Session())
             {
+                // Above level 60 the main interface shows the abyss's notice (getBanner); it leads into the abyss.
+                session.Server.SetLevel("alice", 61);
                 session.Open();
-                session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick, new string[0]));
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick, new[] { "show" }));
+                Assert.Equal("CrystalAbyssNotice", Session.TopWindow(output));
+                Assert.Equal("Ranks 1~10 get the abyss card.", Session.Label(output, "CrystalAbyssNotice/m_description"));
+                Assert.Equal("Sky Paladin", Session.Label(output, "CrystalAbyssNotice/ultimate_name"));
+                Assert.Contains("CrystalAbyssNotice/item_grid/item_prefab(Clone)/card_name: label \"Enhancement Stone\"", output);
                 session.Server.EndAbyssSeason();
-                string output = session.Send("click MainInterface/btn_crystal_abyss", "wait 2", "show");
+                output = session.Send("click CrystalAbyssNotice/btn_enter", "wait 2", "show");
                 Assert.Equal("CrystalAbyssReceiveReward", Session.TopWindow(output));
                 Assert.Equal("The season is over: level 3, Realm One, rank 7.", Session.Label(output, "CrystalAbyssReceiveReward/m_tips"));
 
