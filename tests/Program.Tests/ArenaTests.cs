@@ -51,6 +51,12 @@ namespace Program.Tests
                 Assert.Equal("Lv.2 Orvin", Session.Label(output, "PlayerInfo/m_labPlayerName"));
                 Assert.Equal("Sela", Session.Label(output, "FreeBattle/m_objGrids/001/m_labelName"));
 
+                // The magic fragments: a fragment's tip tells its number, whether it is held (chip.php?do=GetUserChip) and how it is won.
+                output = session.Send("click FreeBattle/btn_fragment", "wait 1", "click MagicCardFragment/m_MagicCards4", "show", "click MagicCardFragment/m_MagicCards1", "show", "click MagicCardFragment/btn_return", "wait 1");
+                Assert.Contains("GetUserChip", session.Ops);
+                Assert.Equal("Magic fragment 5 (Collected): won on the map's stages.", Session.Label(output.Substring(0, output.LastIndexOf("windows:")), "MagicCardFragment/m_tipText"));
+                Assert.Equal("Magic fragment 2 (Not collected): won in free battles against players who carry a chip.", Session.Label(output, "MagicCardFragment/m_tipText"));
+
                 // The row chosen is the opponent: Sela with her own cards; the free-battle cool-down then holds a second fight until it is bought off.
                 output = session.Send("click FreeBattle/m_objGrids/001", "click FreeBattle/btn_fight", "wait 3", "show", "wait 9", "click BattleResultBoxPrefab/btn_sure", "wait 2",
                     "click FreeBattle/btn_fight", "wait 1", "show");
@@ -76,6 +82,12 @@ namespace Program.Tests
                 Assert.Equal("Winners' group", Session.Label(output, "TournamentInfoInterface/m_strLabelStatus"));
                 Assert.Equal("Brom", Session.Label(output, "DetailGamesInterface/scroll/grid/000/m_labelRightName"));
                 Assert.Equal("Milla", Session.Label(output, "FriendGamesInterface/scroll/grid/000/m_labelName"));
+                // A friend's row details her games: she beat Tamsin, then lost to Ragna (the losers' group).
+                output = session.Send("click FriendGamesInterface/scroll/grid/000/btn_detail", "wait 1", "show");
+                Assert.Equal("Losers' group", Session.Label(output, "FriendGamesInterface/scroll/grid/000/m_strLabelStatus"));
+                Assert.Equal("Tamsin", Session.Label(output, "FriendDetailGamesInterface/scroll/grid/000/m_labelRightName"));
+                Assert.Equal("Ragna", Session.Label(output, "FriendDetailGamesInterface/scroll/grid/001/m_labelLeftName"));
+                Assert.Equal("Milla", Session.Label(output, "FriendDetailGamesInterface/scroll/grid/001/m_labelRightName"));
                 session.Close();
             }
         }
@@ -282,9 +294,14 @@ namespace Program.Tests
 
                 // The camp deck box from the deck's user info, and a deck card's season skills from its details.
                 output = session.Send("click SeasonReceiveAward/btn_ok", "click CompettionSeason/btn_close", "wait 1", "click MainInterface/btn_cardgroup", "wait 2",
-                    "click CardGroup/m_UICardUserInfo/btn_cooperation_power", "wait 2", "show", "click CardGroupSeasonCamp/btn_close", "wait 1",
+                    "click CardGroup/m_UICardUserInfo/btn_cooperation_power", "wait 2", "show", "click CardGroupSeasonCamp/btn_card_growth", "wait 2", "click CardGroupSeasonCamp/btn_close", "wait 1",
+                    "click CardGrowth/m_objSoulReleasei/m_pobjSoulSworn/btn_bind", "wait 1", "show", "click AlphaBoxPrefab", "click CardGrowth/btn_close", "wait 1",
                     "click CardGroup/m_UICardMain/m_UICardGroupElements2", "wait 2", "click CardRuneDetailsWindowPrefab/btn_seasonCardSkill", "wait 1", "show");
                 Assert.Equal("Twilight bond", Session.Label(output, "CardGroupSeasonCamp/m_gridItem/2/m_labelName"));
+                // Its card growth opens the growth window on the soul release tab, with the player's coins.
+                Assert.Equal("10000", Session.Label(output, "CardGrowth/m_objSoulReleasei/m_labelUserGold"));
+                Assert.Contains("CardGrowth/m_btn_Arr5\n", output.Replace("\r", ""));
+                Assert.Equal("Choose the card or rune to strengthen first.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.Equal("Lightning", Session.Label(output, "FightCooperationPower/m_grid/1/m_labSkillName"));
                 session.Close();
             }
