@@ -381,6 +381,8 @@ namespace GameServerStandIns
                     Overtake(rank, rival);
                     Own(player, "arena/GetRankAwardInfo")["data"]["Rank"] = rank["Rank"].ToString();
                     Add(rival, "Lose", 1);
+                    // The player's own fights counted as the rival's are: the fight (arena/RankFight) is won.
+                    Add(Info(player), "Win", 1);
                     break;
                 case "arena/FreeFight":
                     // The free list's opponent, else another player the stand-in holds (a friend's or a player's info fight).

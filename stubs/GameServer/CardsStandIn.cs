@@ -193,10 +193,17 @@ namespace GameServerStandIns
             return Ok(new JsonObject { ["GroupId"] = groupId });
         }
     
+        /// <summary>A card material's exp is multiplied by its star's entry (the client's CardData.m_zn32CardBaseExp).</summary>
+        static readonly int[] s_zn32CardStarExp = { 1, 2, 3, 4, 5 };
+
+        /// <summary>The coins of an exp, in tenths, by the target's star (the client's CardData.m_zn32CardBaseChg and RuneData.m_zn32RuneBaseChg, the same).</summary>
+        static readonly int[] s_zn32StarChg = { 10, 12, 20, 30, 40 };
+
         /// <summary>
-        /// Enhances a card (or rune) with materials of its kind: the materials are used up, their base and
-        /// own exp go to it (its level from its ExpArray), and the same number of coins is paid. A preview answers the
-        /// same and changes nothing.
+        /// Enhances a card (or rune) with materials of its kind, by the rule of the client's price (CardRuneMsg calculateCardPrice,
+        /// calculateRunePrice): each material gives its base and own exp raised by the legion's StrengExpAdd percent, a card's then
+        /// times its star's entry; the coins are that exp times the target star's rate, in tenths, rounded down to tens. The
+        /// materials are used up and the exp goes to it (its level from its ExpArray). A preview answers the same and changes nothing.
         /// </summary>
         string Strengthen(Player player, Dictionary<string, string> form, string kind, bool preview)
         {
@@ -210,21 +217,26 @@ namespace GameServerStandIns
             string[] ids = (materialIds ?? "").Split('_', System.StringSplitOptions.RemoveEmptyEntries);
             if (target == null || ids.Length == 0 || ids.Contains(targetId) || ids.Any(id => Mine(id) == null))
                 return Fail("Choose what to strengthen and its materials");
-            int gained = ids.Sum(id => int.Parse((string)Base(Mine(id))["BaseExp"]) + int.Parse((string)Mine(id)["Exp"]));
+            int legion = Number(Own(player, "legion/GetUserLegion")["data"]["StrengExpAdd"]);
+            int Gain(JsonObject mine) => kind == "Card"
+                ? (int)((Number(Base(mine)["BaseExp"]) + Number(mine["Exp"])) * (1.0f + legion / 100.0f)) * s_zn32CardStarExp[Number(Base(mine)["Color"]) - 1]
+                : (int)((Number(mine["Exp"]) + Number(Base(mine)["BaseExp"])) * (1.0f + legion * 0.01f));
+            int gained = ids.Sum(id => Gain(Mine(id)));
+            int price = gained * s_zn32StarChg[Number(Base(target)["Color"]) - 1] / 10 * 10;
             JsonNode info = Info(player);
             int coins = int.Parse((string)info["Coins"]);
-            if (coins < gained)
+            if (coins < price)
                 return Fail("Not enough coins");
             int exp = int.Parse((string)target["Exp"]) + gained;
             int level = Base(target)["ExpArray"].AsArray().Count(e => (int)e <= exp) - 1;
             if (preview)
-                return Ok(new JsonObject { ["Coins"] = gained, ["Exp"] = exp, [kind + "Level"] = level });
-            info["Coins"] = (coins - gained).ToString();
+                return Ok(new JsonObject { ["Coins"] = price, ["Exp"] = exp, [kind + "Level"] = level });
+            info["Coins"] = (coins - price).ToString();
             foreach (string id in ids)
                 owned.Remove(Mine(id));
             target["Exp"] = exp.ToString();
             target["Level"] = level.ToString();
-            return Ok(new JsonObject { ["Coins"] = gained, ["Exp"] = exp, [kind + "Level"] = level });
+            return Ok(new JsonObject { ["Coins"] = price, ["Exp"] = exp, [kind + "Level"] = level });
         }
 
         /// <summary>Uses props the player holds: the count goes down; an Energy Potion (1001) gives 30 energy each, a gift bag its awards.</summary>

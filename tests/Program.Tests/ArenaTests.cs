@@ -42,6 +42,9 @@ namespace Program.Tests
                 Assert.Equal("Lv.14 Ragna", Session.Label(output.Substring(0, output.LastIndexOf("windows:")), "PlayerInfo/m_labPlayerName"));
                 Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "RankInterface/scroll/grid/003/m_labelName"));
                 Assert.Equal("119", Session.Label(output, "RankInterface/scroll/grid/003/m_labelRank"));
+                // The won fight counts as the player's own: one fight, all won.
+                Assert.Equal("1", Session.Label(output, "RankInterface/scroll/grid/003/m_labelCnt"));
+                Assert.Equal("100%", Session.Label(output, "RankInterface/scroll/grid/003/m_labelRate"));
                 Assert.Equal("Lv.12 Milla", Session.Label(output, "PlayerInfo/m_labPlayerName"));
                 Assert.Equal("120", Session.Label(output, "PlayerInfo/m_labArenaRank"));
 

@@ -137,17 +137,26 @@ namespace Program.Tests
                 Assert.DoesNotContain(Select + "CardElement_3", output);
                 output = session.Send("click " + Select + "CardElement_2", "click SelectBase/btn_ok", "wait 1", "click CardRuneMsg/btn_select_material", "wait 2", "show");
                 Assert.Equal("Ash Imp", Session.Label(output, Select + "CardElement_2/CardMiddle(Clone)/label_name"));
-                output = session.Send("click " + Select + "CardElement_2", "click SelectBase/btn_ok", "wait 1", "click CardRuneMsg/btn_strengthen", "wait 3", "show");
+                output = session.Send("click " + Select + "CardElement_2", "click SelectBase/btn_ok", "wait 1", "show", "click CardRuneMsg/btn_strengthen", "wait 3", "show");
+                // The window's price (Ash Imp's exp 50 times its 2 stars, at the 1-star target's rate) is what the enhance costs.
+                Assert.Equal("1000", Session.Label(output, "CardRuneMsg/m_uilabPrice"));
                 Assert.Equal("1001", session.Form("Card")["UserCardId1"]);
                 Assert.Equal("1004", session.Form("Card")["UserCardId2"]);
                 Assert.Equal("StrengthenResult", Session.TopWindow(output));
                 Assert.Equal("LV1", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelLevel1"));
-                Assert.Equal("LV3", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelLevel2"));
-                Assert.Equal("130", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelAttack2"));
+                Assert.Equal("LV4", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelLevel2"));
+                Assert.Equal("100", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelExp"));
 
                 output = session.Send("click StrengthenResult/btn_back", "wait 1", "show");
                 Assert.Equal("CardRuneMsg", Session.TopWindow(output));
-                Assert.Equal("4950", Session.Label(output, "CardRuneMsg/m_uilabCoin"));
+                Assert.Equal("4000", Session.Label(output, "CardRuneMsg/m_uilabCoin"));
+
+                // Storm Hawk and Shield Captain cost 6250 coins, more than the 4000 left: the server's "Not enough coins", nothing paid.
+                output = session.Send("click CardRuneMsg/btn_select_material", "wait 2", "click " + Select + "CardElement_0", "click " + Select + "CardElement_1", "click SelectBase/btn_ok",
+                    "wait 1", "click CardRuneMsg/btn_strengthen", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("6250", Session.Label(output, "CardRuneMsg/m_uilabPrice"));
+                Assert.Equal("Not enough coins", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("4000", Session.Label(output, "CardRuneMsg/m_uilabCoin"));
                 session.Close();
             }
         }
@@ -310,6 +319,9 @@ namespace Program.Tests
                 Assert.Equal("StrengthenResult", Session.TopWindow(output));
                 Assert.Equal("60", Session.Label(output, Result + "m_labelExp"));
                 Assert.Equal("60/300", Session.Label(output, Result + "m_labeExpNum"));
+                // Spring Water's exp 60 at the 3-star target's rate: 1200 coins, as the window showed.
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "show");
+                Assert.Equal("3800", Session.Label(output, "CardRuneMsg/m_uilabCoin"));
                 session.Close();
             }
         }
@@ -546,12 +558,12 @@ namespace Program.Tests
                 Assert.Equal("2002", session.Form("Rune")["UserRuneId2"]);
                 Assert.Equal("StrengthenResult", Session.TopWindow(output));
                 Assert.Equal("60/300", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenRuneObj(Clone)/m_labeExpNum"));
-                Assert.Equal("4940", Session.Label(output, Tower + "m_labelCoins"));
+                Assert.Equal("3800", Session.Label(output, Tower + "m_labelCoins"));
                 output = session.Send("click StrengthenResult/btn_back", "wait 1", "click " + Tower + "btn_sell", "wait 2", "click " + Tower + "sellPage/btn_select_rune", "wait 2", "show");
                 Assert.Equal("Stone Skin", Session.Label(output, Select + "/RuneMiddle(Clone)/label_name"));
                 output = session.Send("click " + Select, "click SelectBase/btn_ok", "wait 2", "click " + Tower + "sellPage/btn_sell", "wait 2", "show");
                 Assert.Equal("2001", session.Form("SaleCardRunes")["Runes"]);
-                Assert.Equal("5090", Session.Label(output, Tower + "sellPage/m_uilabCoin"));
+                Assert.Equal("3950", Session.Label(output, Tower + "sellPage/m_uilabCoin"));
                 session.Close();
             }
         }
