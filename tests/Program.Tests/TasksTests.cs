@@ -509,5 +509,80 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void TheLaterGuidesArenaCostMazeAndItsStairsRunToTheirEnds()
+        {
+            // A level 11 player who has cleared map 2 to its boss and has not seen guides 7 to 10.
+            using (Session session = BattleTests.Start(data =>
+            {
+                string info = Path.Combine(data, "user", "GetUserinfo.json");
+                File.WriteAllText(info, Regex.Replace(File.ReadAllText(info), "\"FreshStep\": \\{[^}]*\\}", "\"FreshStep\": {\"1\": \"21\", \"2\": \"17\", \"3\": \"17\", \"4\": \"13\", \"5\": \"17\", \"6\": \"5\"}")
+                    .Replace("\"Level\": \"1\", \"Exp\": \"0\", \"PrevExp\": \"0\", \"NextExp\": \"10\"", "\"Level\": \"11\", \"Exp\": \"550\", \"PrevExp\": \"550\", \"NextExp\": \"660\""));
+                File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"), "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 7).Select(i =>
+                    "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"" + (i <= 4 ? 1 : 2) + "\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}");
+            }))
+            {
+                // Guide 9, the arena: it starts on the main interface at level 11.
+                string output = session.Send("show");
+                Assert.Equal("I have grown much stronger since the forest.", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "show");
+                Assert.Contains("ClickArenaButton_DialogNew", output);
+                output = session.Send("click MainInterface/m_pobjMenuButton", "wait 1", "show");
+                Assert.Contains("ClickArenaButton_Dialog/", output);
+                output = session.Send("click MainInterface/btn_arena", "wait 2", "show");
+                Assert.Equal("Arena", Session.TopWindow(output));
+                Assert.Equal("This is the arena. Each hall here holds its own kind of fight.", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "show");
+                Assert.Contains("ClickRankButton_Dialog", output);
+                output = session.Send("click Arena/btn_rank_battle", "wait 2", "show");
+                Assert.Equal("RankBattle", Session.TopWindow(output));
+                Assert.Equal("These are the commanders ranked near you. Beat one ranked above you and you take their place.", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "show");
+                Assert.DoesNotContain("Dialog", output);
+                Assert.Contains("9_9", session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]));
+
+                // Guide 10, the cost: a deck over the leadership is not saved while the guide tells of it.
+                string cards = "CardsRunesSet/loopPanel/m_parentCardLoop/";
+                output = session.Send("click RankBattle/btn_back", "wait 1", "click Arena/btn_back", "wait 1", "click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2",
+                    "click " + cards + "CardElement_5", "click " + cards + "CardElement_0", "click CardsRunesSet/btn_save", "wait 2", "show");
+                Assert.Equal("Your deck's cost is over your leadership, so it cannot be saved.", Session.Label(output, "Cost1_Dialog/m_strlabelContent"));
+                Assert.DoesNotContain("SetCardGroup", session.Ops);
+                output = session.Send("click Cost1_Dialog", "wait 1", "click Cost2_Dialog", "wait 1", "click Cost2_Dialog", "wait 1", "show");
+                Assert.Equal("Your leadership grows as you level up, so stronger decks will fit later.", Session.Label(output, "Cost3_Dialog/m_strlabelContent"));
+                output = session.Send("click Cost3_Dialog", "wait 1", "click CardsRunesSet/btn_save", "wait 2", "show");
+                Assert.Equal("The deck's cost is over your leadership", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Contains("10_4", session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]));
+
+                // Guide 7, the maze: tapping map 2's maze holds its window for two lines, then the pointers lead in.
+                output = session.Send("click AlphaBoxPrefab", "wait 1", "click CardsRunesSet/btn_cancel", "wait 2", "click CardGroup/btn_back", "wait 1",
+                    "click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map2", "wait 2", "click MapUI/Map_2/m_pobjContent/13", "wait 2", "show");
+                Assert.Equal("MapUI", Session.TopWindow(output));
+                Assert.Equal("Stone walls and dark halls... What is this place?", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "show");
+                Assert.Equal("MapUI", Session.TopWindow(output));
+                Assert.Equal("Tap the maze to look inside.", Session.Label(output, "ClickMazeButton_Dialog/m_strlabelContent"));
+                output = session.Send("click MapUI/Map_2/m_pobjContent/13", "wait 2", "show");
+                Assert.Equal("MazeUI", Session.TopWindow(output));
+                Assert.Equal("Tap here to enter the maze.", Session.Label(output, "ClickMazeEntrance_Dialog/m_strlabelContent"));
+                output = session.Send("click MazeUI/m_pobjMazeButton", "wait 2", "show");
+                Assert.Equal("MazeShow", Session.TopWindow(output));
+                Assert.Equal("It is dark in here. Which way do I go?", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "show");
+                Assert.DoesNotContain("Dialog", output);
+                Assert.Contains("7_7", session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]));
+
+                // Guide 8, the stairs: past the monster, a walk along the floor finds the stairs up.
+                string bricks = "MazeShow/m_pobjMaze/m_pobjBricks/brick_";
+                output = session.Send(new[] { "click " + bricks + "02", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 3" }
+                    .Concat(new[] { "03", "04", "05", "06", "16", "26" }.SelectMany(b => new[] { "click " + bricks + b, "wait 1.5" })).Concat(new[] { "show" }).ToArray());
+                Assert.Contains("MazeShow/m_pobjMaze/m_pobjItems/Item_stairs(Clone)/m_pobjSprite: sprite upstairs", output);
+                Assert.Equal("Stairs! They lead up to the next floor.", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "show");
+                Assert.DoesNotContain("Dialog", output);
+                Assert.Contains("8_3", session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]));
+                session.Close();
+            }
+        }
     }
 }
