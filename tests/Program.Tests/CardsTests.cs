@@ -128,6 +128,7 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "click CardRuneMsg/btn_select_card", "wait 2", "show");
                 Assert.Equal("Iron Knight", Session.Label(output, Select + "CardElement_2/CardMiddle(Clone)/label_name"));
                 Assert.DoesNotContain(Select + "CardElement_3", output);
+                Assert.Equal("Chosen: 0", Session.Label(output, "SelectBase/m_stringIDLab2"));
                 // The ticked box lists the deck's three cards; a click lists all the player's cards, a second the deck's again.
                 output = session.Send("click SelectBase/m_objCheckBox", "wait 1", "show");
                 Assert.Equal("Storm Hawk", Session.Label(output, Select + "CardElement_0/CardMiddle(Clone)/label_name"));
@@ -135,7 +136,9 @@ namespace Program.Tests
                 output = session.Send("click SelectBase/m_objCheckBox", "wait 1", "show");
                 Assert.Equal("Iron Knight", Session.Label(output, Select + "CardElement_2/CardMiddle(Clone)/label_name"));
                 Assert.DoesNotContain(Select + "CardElement_3", output);
-                output = session.Send("click " + Select + "CardElement_2", "click SelectBase/btn_ok", "wait 1", "click CardRuneMsg/btn_select_material", "wait 2", "show");
+                output = session.Send("click " + Select + "CardElement_2", "wait 1", "show");
+                Assert.Equal("Chosen: 1", Session.Label(output, "SelectBase/m_stringIDLab2"));
+                output = session.Send("click SelectBase/btn_ok", "wait 1", "click CardRuneMsg/btn_select_material", "wait 2", "show");
                 Assert.Equal("Ash Imp", Session.Label(output, Select + "CardElement_2/CardMiddle(Clone)/label_name"));
                 output = session.Send("click " + Select + "CardElement_2", "click SelectBase/btn_ok", "wait 1", "click CardRuneMsg/btn_strengthen", "wait 3", "show");
                 Assert.Equal("1001", session.Form("Card")["UserCardId1"]);
@@ -271,7 +274,9 @@ namespace Program.Tests
                 Assert.Equal("Choose the contract card to advance first.", Session.Label(output, "AlphaBoxPrefab/info"));
 
                 output = session.Send("click AlphaBoxPrefab", "click ContractCard/m_objChild_jinjie/btn_select_card", "wait 2",
-                    "click SelectConstract/list/loopPanel/m_parentGrid/CardElement_0", "click SelectConstract/btn_ok", "wait 2", "show");
+                    "click SelectConstract/list/loopPanel/m_parentGrid/CardElement_0", "wait 1", "show");
+                Assert.Equal("Chosen: 1", Session.Label(output, "SelectConstract/m_stringIDLab2"));
+                output = session.Send("click SelectConstract/btn_ok", "wait 2", "show");
                 Assert.Equal("/1000", Session.Label(output, "ContractCard/m_labNeedCoins"));
                 output = session.Send("click ContractCard/m_objBtnJinjie", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
                 Assert.Equal("1007", session.Form("Advance")["UserCardId"]);
