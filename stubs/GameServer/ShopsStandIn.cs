@@ -408,6 +408,8 @@ namespace GameServerStandIns
         string WelfareReceive(Player player, Dictionary<string, string> form)
         {
             form.TryGetValue("id", out string id);
+            if (form.TryGetValue("type", out string type) && type == "2")
+                return LevelWelfareReceive(player, id);
             JsonNode welfare = ((JsonArray)Own(player, "shop/GetWelfare")["data"]["PayWelfare"]).FirstOrDefault(w => w["Id"].ToString() == id);
             if (welfare == null || welfare["Get"].ToString() != "1")
                 return Fail("Recharge to reach this award before taking it.");
@@ -415,6 +417,24 @@ namespace GameServerStandIns
             foreach (JsonNode award in (JsonArray)welfare["Award"])
                 PassGive(player, new JsonObject { ["AwardType"] = new[] { 0, 4, 5, 3, 1, 2 }[Value(award["AwardType"])], ["AwardValue"] = award["AwardValue"].ToString() });
             return Ok(new JsonObject { ["Award"] = welfare["Award"].DeepClone() });
+        }
+
+        /// <summary>
+        /// A level tier's awards (the player's GetActInfo's LevelWelfare by id, type 2 of RecieveAward), once the player's level
+        /// reaches the tier and only once: the tier keeps "Get", which the level page reads as taken; AwardTypes as that page
+        /// reads them: 1 card, 2 rune, 3 ticket, 4 coins, 5 gems.
+        /// </summary>
+        string LevelWelfareReceive(Player player, string id)
+        {
+            JsonNode tier = ((JsonArray)Own(player, "collectCard/GetActInfo")["data"]["Welfare"]["LevelWelfare"]).FirstOrDefault(t => t["Id"].ToString() == id);
+            if (tier == null || Value(Info(player)["Level"]) < Value(tier["Level"]))
+                return Fail("Reach this level before taking its award.");
+            if (tier["Get"] != null)
+                return Fail("This award was taken.");
+            tier["Get"] = "1";
+            foreach (JsonNode award in (JsonArray)tier["Award"])
+                PassGive(player, new JsonObject { ["AwardType"] = new[] { 0, 4, 5, 3, 1, 2 }[Value(award["AwardType"])], ["AwardValue"] = award["AwardValue"].ToString() });
+            return Ok(new JsonObject { ["Award"] = tier["Award"].DeepClone() });
         }
     
         /// <summary>

@@ -196,6 +196,51 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RechargeContinuityTabShowsItsRewardsAndTheLevelPageGivesAReachedTierOnce()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                // The continuity tab: the 3 days' rewards (a level-10 Storm Hawk, 100 gems), today's 5000 coins, no day recharged.
+                string rebate = "ActiveInterface/RechargeAndRebate/";
+                string days = rebate + "m_parent/m_continuity/";
+                string output = session.Send("click MainInterface/m_pobjActivityButton", "wait 2", "click ActiveInterface/Button_RechargeRebate", "wait 1", "click " + rebate + "m_list/000/m_btn", "wait 1", "show");
+                Assert.Equal("Three days of recharge", Session.Label(output, rebate + "m_list/000/m_nameLabel"));
+                Assert.Equal("3", Session.Label(output, days + "m_topBarProcess/m_Totalneed"));
+                Assert.Contains(days + "m_upGrid/CardElement(Clone)/m_StarNumManager/m_objStars3", output);
+                Assert.Equal("100", Session.Label(output, days + "m_upGrid/CardElementSkillNew(Clone)/m_LabelValue"));
+                Assert.Equal("5000", Session.Label(output, days + "m_downGrid/CardElementSkillNew(Clone)/m_LabelValue"));
+
+                // The level page: its first tier, level 2, is not reached by the new player, so its button takes nothing.
+                string level = "ActiveInterface/CenterContent/LevelReward/";
+                string[] page = { "click MainInterface/m_pobjActivityButton", "wait 2", "click ActiveInterface/Button_ExchangeReward", "wait 2", "click ActiveInterface/CenterContent/m_grid/BigBtnTitle(Clone)#4/m_btn", "wait 1" };
+                output = session.Send(page.Skip(2).Concat(new[] { "click " + level + "m_btn", "wait 1", "show" }).ToArray());
+                Assert.Equal("2级奖励", Session.Label(output, level + "m_singleReward/m_levelLabel"));
+                Assert.Equal("2000", Session.Label(output, level + "m_singleReward/m_grid/items0/m_LabelValue"));
+                Assert.DoesNotContain("RecieveAward", session.Ops);
+                // The first stage's win raises the player to level 2: the tier's 2000 coins and Shield Captain are paid once, the next tier (5) is current.
+                session.Send("click ActiveInterface/btn_close", "wait 1", "click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "click MapUI/Map_1/m_pobjContent/1", "wait 2",
+                    "click StageUI/m_pobjButtonBattle", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click BonusShowBox", "wait 3", "click StageUI/btn_close", "wait 1", "click MapUI/btn_back", "wait 1", "click MapSelectorUI/btn_return", "wait 1");
+                output = session.Send(page.Concat(new[] { "click " + level + "m_btn", "wait 2", "show" }).ToArray());
+                Assert.Equal("2", session.Form("RecieveAward")["type"]);
+                Assert.Equal("1", session.Form("RecieveAward")["id"]);
+                Assert.Equal("Shield Captain", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp"));
+                output = session.Send("click BonusShowBox", "wait 1", "click BonusShowBox", "wait 1", "click " + level + "m_btn", "wait 1", "show");
+                Assert.Equal("5级奖励", Session.Label(output, level + "m_singleReward/m_levelLabel"));
+                Assert.Equal("7100", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.Single(session.Ops, op => op == "RecieveAward");
+                // All tiers, then the current one again.
+                output = session.Send("click " + level + "btn_all", "wait 1", "show");
+                Assert.Equal("10级奖励", Session.Label(output, level + "m_grid/levelprefab(Clone)/m_levelLabel"));
+                output = session.Send("click " + level + "btn_all", "wait 1", "show");
+                Assert.DoesNotContain(level + "m_grid/levelprefab(Clone)", output.Substring(output.LastIndexOf("windows: ")));
+                Assert.Equal("5级奖励", Session.Label(output, level + "m_singleReward/m_levelLabel"));
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void SettingsKeepTheMusicVolumeShowHelpAndClearingTheCacheLogsOut()
         {
             using (Session session = new Session())
