@@ -85,6 +85,36 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ALevelUpOpensTheRuneSlotWithItsEffectAndTheRuneSetThereIsCastInTheNextFight()
+        {
+            // A level 5 player 5 exp short of level 6, where the first rune slot opens.
+            using (Session session = Start(data =>
+            {
+                string info = Path.Combine(data, "user", "GetUserinfo.json");
+                File.WriteAllText(info, File.ReadAllText(info).Replace("\"Level\": \"1\", \"Exp\": \"0\", \"PrevExp\": \"0\", \"NextExp\": \"10\"",
+                    "\"Level\": \"5\", \"Exp\": \"145\", \"PrevExp\": \"100\", \"NextExp\": \"150\""));
+            }))
+            {
+                session.Send(LoginTests.Script(OpenStage1, WinStage1));
+                string output = session.Send("click StageUI/btn_close", "wait 1", "click MapUI/btn_back", "wait 1", "click MapSelectorUI/btn_return", "wait 2",
+                    "click MainInterface/btn_cardgroup", "wait 2", "show");
+                Assert.Equal("6", Session.Label(output, "CardGroup/m_UICardUserInfo/m_uilabLevel"));
+                Assert.Contains("CardGroup/m_UIRuneMain/m_UIRuneGroupElements0/fx_ui_unclock", output);
+
+                // Spring Water (Property 2) into the slot: the stage's round 3 casts it, with its own skill, and the fight ends.
+                output = session.Send("click CardGroup/btn_set_cards", "wait 2", "click CardsRunesSet/m_EidtorRunesdBtn", "wait 2",
+                    "click CardsRunesSet/loopPanel/m_parentCardLoop/CardElement_1", "click CardsRunesSet/btn_save", "wait 2", "click CardGroup/btn_back", "wait 2");
+                Assert.Equal("2002", session.Form("SetCardGroup")["Runes"]);
+                output = session.Send(OpenStage1.Concat(new[] { "click StageUI/m_pobjButtonBattle", "wait 6", "show" }).ToArray());
+                Assert.Contains("BattleGround/m_pobjFSEffectLocator/fx_rune_2", output);
+                Assert.Contains("Spring Water I[321(1)]", string.Join("\n", session.Errors));
+                output = session.Send("wait 8", "show");
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.DoesNotContain(session.Errors, e => e.Contains("NullReferenceException"));
+            }
+        }
+
+        [Fact]
         public void AStageStrategyPlaysRoundByRoundToItsResultBoxAndClosesBack()
         {
             using (Session session = Start())
@@ -280,6 +310,8 @@ namespace Program.Tests
             {
                 string output = session.Send("click MainInterface/btn_mystic_maze", "wait 2", "click MysticMazeUI/btn_add", "wait 1", "show");
                 Assert.Contains("MysticMazeUI/m_MyMaze/myMazeItem(Clone)/m_boxStatus: sprite big_open", output);
+                Assert.Contains("MysticMazeUI/m_MyMaze/EF_ShenMiZhiTa01", output);
+                Assert.DoesNotContain(session.Errors, e => e.Contains("NullReferenceException"));
                 Assert.Equal("Buy 30 more minutes of the tower for 50 gems?", Session.Label(output, "AgreeCancelRechargeBoxPrefab/m_pobjLabel"));
 
                 output = session.Send("click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2", "show");
