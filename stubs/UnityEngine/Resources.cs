@@ -367,6 +367,11 @@ namespace UnityEngine
                     string[] xyz = path.Split(',');
                     value = new Vector3(float.Parse(xyz[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xyz[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xyz[2], System.Globalization.CultureInfo.InvariantCulture));
                 }
+                else if (type == typeof(AnimationCurve))
+                {
+                    // A curve as the prefab holds it: its keys `time,value` joined by `;` (a card loop's `m_cardScaleCurve:0,0;1,1`).
+                    value = new AnimationCurve(path.Split(';').Select(k => k.Split(',')).Select(k => new Keyframe(float.Parse(k[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(k[1], System.Globalization.CultureInfo.InvariantCulture))).ToArray());
+                }
                 else if (typeof(Object).IsAssignableFrom(type) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
                 {
                     value = Load(path, type);

@@ -335,8 +335,10 @@ namespace Program.Tests
                 string[] setSkill = { "click ArenakingConfigureCard/m_UICardPlaceMain/m_UICardPlaceElements0", "wait 1", "click CardRuneDetailsWindowPrefab/obj_buttonGrid/obj_buttons6", "wait 1" };
                 session.Open();
                 session.Send(Login);
-                session.Send("click MainInterface/btn_compete", "wait 2", "click ArenakingArenaHall/btn_group", "wait 2");
-                string output = session.Send(setSkill.Concat(new[] { "click ArenakingSetSkill/btn_refresh", "show" }).ToArray());
+                string output = session.Send("click MainInterface/btn_compete", "wait 2", "click ArenakingArenaHall/btn_group", "wait 2", "show");
+                // The card in the loop's middle, Ash Imp, has no skill set: the set-skill button glows.
+                Assert.Contains("ArenakingConfigureCard/btn_set_skill/fx_rectBtn_active", output);
+                output = session.Send(setSkill.Concat(new[] { "click ArenakingSetSkill/btn_refresh", "show" }).ToArray());
                 Assert.Equal("Slash I", Session.Label(output, "ArenakingSetSkill/m_skillEle0/m_strName"));
                 Assert.Equal("Three new skills for 20 gems? You hold 100 gems.", Session.Label(output, "AgreeCancelBoxPrefab/info"));
 
