@@ -574,7 +574,7 @@ public class GuideSystem: Singleton<GuideSystem>
         step3.guideId = 3;
         step3.n32Step = n32Count++;
         step3.stepId = step3.n32Step;
-        step3.opDialog = "Guide/Strength_SelectCardTarget "; 
+        step3.opDialog = "Guide/Strength_SelectCardTarget"; 
         step3.startCondition = GuideEvent.None;
         step3.finishCondition = GuideEvent.EnterSelectInterface; 
         m_objGuidesData["3"].AddStep(step3);  

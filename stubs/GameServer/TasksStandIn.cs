@@ -212,7 +212,7 @@ namespace GameServerStandIns
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["lastingLoginReward"] = new JsonObject { [key] = (string)day["value"] } } }.ToJsonString();
         }
 
-        // The guide's progress: FreshStep "guide_step" is kept in the player's user info (granting its step's cards, if any).
+        // The guide's progress: FreshStep "guide_step" is kept in the player's user info (granting its step's cards and runes, if any).
         string EditFresh(Player player, Dictionary<string, string> form)
         {
             form.TryGetValue("FreshStep", out string fresh);
@@ -233,6 +233,15 @@ namespace GameServerStandIns
             }
             if (cards.Count > 0)
                 data["Cards"] = string.Join("_", cards);
+            // Its runes the same way (the rune guide's): the answer names their new user rune ids.
+            var runes = new List<string>();
+            foreach (JsonNode rune in Load("user/EditFresh")["data"][fresh]?["Runes"]?.AsArray() ?? new JsonArray())
+            {
+                NewRune(player, (string)rune);
+                runes.Add((string)Own(player, "rune/GetUserRunes")["data"]["Runes"].AsArray().Last()["UserRuneId"]);
+            }
+            if (runes.Count > 0)
+                data["Runes"] = string.Join("_", runes);
             return Ok(data);
         }
 
