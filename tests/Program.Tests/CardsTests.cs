@@ -180,7 +180,7 @@ namespace Program.Tests
                 session.Open();
                 string output = session.Send(Login("click MainInterface/btn_collection", "wait 2", "show"));
                 Assert.Equal("AlbumInterface", Session.TopWindow(output));
-                Assert.Equal("6/11", Session.Label(output, "AlbumInterface/m_cardsInterface/m_labelCount"));
+                Assert.Equal("6/12", Session.Label(output, "AlbumInterface/m_cardsInterface/m_labelCount"));
                 Assert.DoesNotContain(Row + "m_uiHeaderSprite0", output);
                 Assert.Contains(Row + "m_uiHeaderSprite2", output);
 

@@ -120,7 +120,8 @@ namespace Program.Tests
                 session.Server.GiveCard("alice", "11", 0, "501");
                 session.Server.GiveCard("alice", "8", 0);
                 output = session.Send("click ActiveInterface/Button_ExchangeReward", "wait 2", "click " + exchange + "RewardContent/btn_exchange", "wait 2", "show");
-                Assert.Equal("Sky Paladin", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp"));
+                Assert.Contains("BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp: label \"Sky Paladin\"", output);
+                Assert.Equal("Training Golem", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp"));
                 Assert.Equal("0", Session.Label(output, exchange + "m_materialGrid/000001/m_nowHave"));
                 output = session.Send("click BonusShowBox", "wait 1", "click " + exchange + "m_grid/000#3", "wait 1", "click " + exchange + "m_grid/001#1", "wait 1", "click " + exchange + "CardExchangeReward/m_receiveButton", "wait 1", "show");
                 Assert.Equal("Collect the cards to exchange.", Session.Label(output, "AlphaBoxPrefab/info"));
@@ -326,6 +327,77 @@ namespace Program.Tests
                 Assert.Equal("BattleGround", Session.TopWindow(output));
                 Assert.DoesNotContain("Battle_Dialog", output);
                 Assert.Contains("2_17", session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void APlayerAtLevel21FollowsTheRuneStrengthenMeditationAndFragmentGuidesToTheirEnds()
+        {
+            using (Session session = NewPlayer())
+            {
+                // Guides 3-6 not done, the others done, the player at level 21: guide 4 (level 6) runs first, then 3 (level 7), then 5 (level 21); 6 follows 5.
+                string info = Path.Combine(session.Server.DataRoot, "user", "GetUserinfo.json");
+                File.WriteAllText(info, File.ReadAllText(info).Replace("\"Level\": \"1\", \"Exp\": \"0\", \"PrevExp\": \"0\", \"NextExp\": \"10\"", "\"Level\": \"21\", \"Exp\": \"2100\", \"PrevExp\": \"2100\", \"NextExp\": \"2310\"")
+                    .Replace("\"FreshStep\": {}", "\"FreshStep\": {\"1\": \"21\", \"2\": \"17\", \"7\": \"7\", \"8\": \"8\", \"9\": \"9\", \"10\": \"9\"}"));
+                string[] talk = { "click White_Dialog", "wait 0.5" };
+                string output = session.Send(Login.Concat(new[] { "show" }).ToArray());
+                Assert.Equal("Medis, my cards hit hard, but the enemy always seems to hold out longer.", Session.Label(output, "White_Dialog/m_objContent"));
+                // The runes: the fourth line's edit point (EditFresh 4_5) grants the rune, the pointer centres it in the deck's rune list.
+                output = session.Send(Enumerable.Repeat(talk, 4).SelectMany(c => c).Concat(new[] { "wait 1", "show" }).ToArray());
+                Assert.Equal("Flame Ward", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp"));
+                output = session.Send("click BonusShowBox", "wait 2", "click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_runes", "wait 2", "show");
+                Assert.Contains("Cards_Runes_Cancel_Dialog", output);
+                output = session.Send("click CardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "click CardsRunesSet/btn_save", "wait 2", "show");
+                Assert.Equal("Flame Ward", Session.Label(output, "CardGroup/m_UIRuneMain/m_UIRuneGroupElements0/m_transParent/RuneHead(Clone)/label_name"));
+                Assert.Equal("Well done. The rune is in your deck now and fights beside your cards.", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 1", "click White_Dialog", "wait 1", "click CardGroup/m_UIRuneMain/m_UIRuneGroupElements0", "wait 2", "show");
+                Assert.Equal("CardRuneDetailsWindowPrefab", Session.TopWindow(output));
+                Assert.StartsWith("A rune's skill goes off", Session.Label(output, "White_Dialog/m_objContent"));
+
+                // Strengthening: back on the main interface; the edit point (3_6) grants Sky Paladin, who gains a level in the card growth window.
+                output = session.Send("click White_Dialog", "wait 3", "show");
+                Assert.Equal("MainInterface", Session.TopWindow(output));
+                Assert.Equal("The enemies out there keep getting tougher, and my cards can barely keep up.", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send(Enumerable.Repeat(talk, 4).SelectMany(c => c).Concat(new[] { "wait 1", "show" }).ToArray());
+                Assert.Contains("BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp: label \"Sky Paladin\"", output);
+                Assert.Equal("Training Golem", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp"));
+                output = session.Send("click BonusShowBox", "wait 3", "click BonusShowBox", "wait 3", "click BonusShowBox", "wait 2", "click MainInterface/btn_inside_city", "wait 2",
+                    "click InnerCity/btn_parent/Btn_CardRuneUI", "wait 2", "show");
+                Assert.Contains("Strength_SelectCardTarget", output);
+                Assert.Equal("Sky Paladin", Session.Label(output, "UISelectCardWindow/panel/grid/000/cardObj4/m_cardObj/label_name"));
+                output = session.Send("click UISelectCardWindow/panel/grid/000/cardObj4", "wait 2", "click UICardGrowthWindow/m_pagelist0/m_addBtn", "wait 1",
+                    "click UICardGrowthWindow/m_pagelist0/m_confirmBtn", "wait 3", "show");
+                Assert.Equal("1", session.Form("StrengCard")["AddLevel"]);
+                Assert.Equal("LV.1", Session.Label(output, "UICardGrowthWindow/m_pagelist0/m_labLv"));
+                Assert.StartsWith("Your card is stronger already!", Session.Label(output, "White_Dialog/m_objContent"));
+
+                // Meditation: the coins, the temple in the inner city, two meditations that the guide stages (a broken rune, then Gale Blade), their handling.
+                output = session.Send("click White_Dialog", "wait 3", "show");
+                Assert.Equal("Commander, you've come far. The rune temple is open to you now.", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send(Enumerable.Repeat(talk, 3).SelectMany(c => c).Concat(new[] { "wait 1", "click BonusShowBox", "wait 2", "click MainInterface/btn_inside_city", "wait 2",
+                    "click InnerCity/btn_parent/Btn_RuneStrengUI", "wait 3", "show" }).ToArray());
+                Assert.Equal("RuneTowerWindowPrefab", Session.TopWindow(output));
+                Assert.StartsWith("This is the temple.", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send(new[] { "click White_Dialog", "wait 1", "click RuneTowerWindowPrefab/templesPage/btn_muse", "wait 1" }.Concat(Enumerable.Repeat(talk, 4).SelectMany(c => c))
+                    .Concat(new[] { "click RuneTowerWindowPrefab/templesPage/btn_muse", "wait 1", "show" }).ToArray());
+                Assert.Equal("Broken Rune", Session.Label(output, "RuneTowerWindowPrefab/templesPage/m_objPieces0/m_strLabelName"));
+                Assert.Equal("Gale Blade", Session.Label(output, "RuneTowerWindowPrefab/templesPage/m_objPieces1/m_strLabelName"));
+                output = session.Send("click White_Dialog", "wait 1", "click RuneTowerWindowPrefab/templesPage/btn_handle", "wait 2", "show");
+                Assert.Equal("ShowHandleResultBoxPrefab", Session.TopMessageBox(output));
+                output = session.Send("click ShowHandleResultBoxPrefab", "wait 3", "show");
+                Assert.StartsWith("The rune is yours", Session.Label(output, "White_Dialog/m_objContent"));
+
+                // Fragments: the temple entered again, its exchange tab.
+                output = session.Send("click White_Dialog", "wait 2", "click RuneTowerWindowPrefab/btn_back", "wait 1", "click InnerCity/btn_parent/Btn_RuneStrengUI", "wait 3", "show");
+                Assert.StartsWith("Meditation also turns up rune fragments.", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 1", "click RuneTowerWindowPrefab/btn_exchange", "wait 2", "click White_Dialog", "wait 1", "show");
+                Assert.StartsWith("Blue, purple and gold fragments", Session.Label(output, "White_Dialog/m_objContent"));
+                output = session.Send("click White_Dialog", "wait 2", "show");
+                Assert.DoesNotContain("White_Dialog", output);
+                // Each guide reported its end, so none starts again.
+                string[] fresh = session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]).ToArray();
+                Assert.Equal(new[] { "4_5", "4_13", "3_6", "3_17", "5_16", "6_5" }, fresh);
                 session.Close();
             }
         }
