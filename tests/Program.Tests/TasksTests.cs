@@ -120,8 +120,7 @@ namespace Program.Tests
                 session.Server.GiveCard("alice", "11", 0, "501");
                 session.Server.GiveCard("alice", "8", 0);
                 output = session.Send("click ActiveInterface/Button_ExchangeReward", "wait 2", "click " + exchange + "RewardContent/btn_exchange", "wait 2", "show");
-                Assert.Contains("BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp: label \"Sky Paladin\"", output);
-                Assert.Equal("Training Golem", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp"));
+                Assert.Equal("Sky Paladin", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp"));
                 Assert.Equal("0", Session.Label(output, exchange + "m_materialGrid/000001/m_nowHave"));
                 output = session.Send("click BonusShowBox", "wait 1", "click " + exchange + "m_grid/000#3", "wait 1", "click " + exchange + "m_grid/001#1", "wait 1", "click " + exchange + "CardExchangeReward/m_receiveButton", "wait 1", "show");
                 Assert.Equal("Collect the cards to exchange.", Session.Label(output, "AlphaBoxPrefab/info"));
