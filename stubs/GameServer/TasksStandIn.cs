@@ -212,7 +212,7 @@ namespace GameServerStandIns
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["lastingLoginReward"] = new JsonObject { [key] = (string)day["value"] } } }.ToJsonString();
         }
 
-        // The guide's progress: FreshStep "guide_step" is kept in the player's user info (granting its step's cards and runes, if any).
+        // The guide's progress: FreshStep "guide_step" is kept in the player's user info (granting its step's cards, runes and coins, if any).
         string EditFresh(Player player, Dictionary<string, string> form)
         {
             form.TryGetValue("FreshStep", out string fresh);
@@ -242,6 +242,9 @@ namespace GameServerStandIns
             }
             if (runes.Count > 0)
                 data["Runes"] = string.Join("_", runes);
+            // And its coins (the strengthen guide's 1000, which its award box shows).
+            if (Load("user/EditFresh")["data"][fresh]?["Coins"] is JsonNode coins)
+                Add(info, "Coins", Number(coins));
             return Ok(data);
         }
 
