@@ -84,6 +84,8 @@ namespace Program.Tests
                 Assert.Equal("Brom", Session.Label(output, "TournamentInfoInterface/m_labelName"));
                 Assert.Equal("Winners' group", Session.Label(output, "TournamentInfoInterface/m_strLabelStatus"));
                 Assert.Equal("Brom", Session.Label(output, "DetailGamesInterface/scroll/grid/000/m_labelRightName"));
+                // A game's replay shows only on the tournament's third day.
+                Assert.DoesNotContain("DetailGamesInterface/scroll/grid/000/btn_play", output);
                 Assert.Equal("Milla", Session.Label(output, "FriendGamesInterface/scroll/grid/000/m_labelName"));
                 // A friend's row details her games: she beat Tamsin, then lost to Ragna (the losers' group).
                 output = session.Send("click FriendGamesInterface/scroll/grid/000/btn_detail", "wait 1", "show");
