@@ -334,9 +334,10 @@ namespace GameServerStandIns
             fighter["Cards"] = slots;
             fighter["Runes"] = new JsonArray(runes.Select((r, i) => (JsonNode)new JsonObject { ["UUID"] = prefix + "rune_" + (i + 1), ["RuneId"] = r.RuneId, ["UserRuneId"] = r.UserRuneId, ["Level"] = r.Level }).ToArray());
             // A rune slot's cast is the skill of the rune held there at its level (LockSkill1 at level 0).
+            JsonArray runeBases = Load("rune/GetAllRune")["data"]["Runes"].AsArray();
             for (int i = 0; i < runes.Count; i++)
             {
-                JsonNode basis = Load("rune/GetAllRune")["data"]["Runes"].AsArray().First(r => (string)r["RuneId"] == runes[i].RuneId);
+                JsonNode basis = runeBases.First(r => (string)r["RuneId"] == runes[i].RuneId);
                 foreach (JsonNode opp in ((JsonArray)battle["data"]["Battle"]).SelectMany(r => (JsonArray)r["Opps"]).Where(o => (string)o["UUID"] == prefix + "rune_" + (i + 1) && o["Extra"]?["spell_id"] != null))
                     opp["Extra"]["spell_id"] = Number(basis["LockSkill" + (Number(runes[i].Level) + 1)]);
             }

@@ -252,12 +252,14 @@ namespace GameServerStandIns
             return null;
         }
 
-        /// <summary>Gives the player a new rune of this kind at level 0.</summary>
-        void NewRune(Player player, string runeId)
+        /// <summary>Gives the player a new rune of this kind at level 0; the rune added.</summary>
+        JsonObject NewRune(Player player, string runeId)
         {
             JsonArray runes = Own(player, "rune/GetUserRunes")["data"]["Runes"].AsArray();
             int id = runes.Select(r => Number(r["UserRuneId"])).DefaultIfEmpty(2000).Max() + 1;
-            runes.Add(new JsonObject { ["UserRuneId"] = id.ToString(), ["RuneId"] = runeId, ["Uid"] = "", ["Level"] = "0", ["Exp"] = "0" });
+            var rune = new JsonObject { ["UserRuneId"] = id.ToString(), ["RuneId"] = runeId, ["Uid"] = "", ["Level"] = "0", ["Exp"] = "0" };
+            runes.Add(rune);
+            return rune;
         }
     }
 }

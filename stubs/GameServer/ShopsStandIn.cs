@@ -403,7 +403,7 @@ namespace GameServerStandIns
 
         /// <summary>
         /// A recharge welfare's awards (GetWelfare's PayWelfare by id), once it is reached (Get 1: recharged; purchases
-        /// answer unpaid, so never here); its AwardTypes as the first-pay panel reads them: 1 card, 2 rune, 3 ticket, 4 gold, 5 gems.
+        /// answer unpaid, so never here).
         /// </summary>
         string WelfareReceive(Player player, Dictionary<string, string> form)
         {
@@ -414,15 +414,12 @@ namespace GameServerStandIns
             if (welfare == null || welfare["Get"].ToString() != "1")
                 return Fail("Recharge to reach this award before taking it.");
             welfare["Get"] = "2";
-            foreach (JsonNode award in (JsonArray)welfare["Award"])
-                PassGive(player, new JsonObject { ["AwardType"] = new[] { 0, 4, 5, 3, 1, 2 }[Value(award["AwardType"])], ["AwardValue"] = award["AwardValue"].ToString() });
-            return Ok(new JsonObject { ["Award"] = welfare["Award"].DeepClone() });
+            return WelfareAwards(player, welfare["Award"]);
         }
 
         /// <summary>
         /// A level tier's awards (the player's GetActInfo's LevelWelfare by id, type 2 of RecieveAward), once the player's level
-        /// reaches the tier and only once: the tier keeps "Get", which the level page reads as taken; AwardTypes as that page
-        /// reads them: 1 card, 2 rune, 3 ticket, 4 coins, 5 gems.
+        /// reaches the tier and only once: the tier keeps "Get", which the level page reads as taken.
         /// </summary>
         string LevelWelfareReceive(Player player, string id)
         {
@@ -432,9 +429,15 @@ namespace GameServerStandIns
             if (tier["Get"] != null)
                 return Fail("This award was taken.");
             tier["Get"] = "1";
-            foreach (JsonNode award in (JsonArray)tier["Award"])
+            return WelfareAwards(player, tier["Award"]);
+        }
+
+        /// <summary>Pays a welfare's awards, their AwardTypes as the activity pages read them (1 card, 2 rune, 3 ticket, 4 coins, 5 gems), and answers them.</summary>
+        string WelfareAwards(Player player, JsonNode awards)
+        {
+            foreach (JsonNode award in (JsonArray)awards)
                 PassGive(player, new JsonObject { ["AwardType"] = new[] { 0, 4, 5, 3, 1, 2 }[Value(award["AwardType"])], ["AwardValue"] = award["AwardValue"].ToString() });
-            return Ok(new JsonObject { ["Award"] = tier["Award"].DeepClone() });
+            return Ok(new JsonObject { ["Award"] = awards.DeepClone() });
         }
     
         /// <summary>

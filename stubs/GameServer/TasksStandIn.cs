@@ -226,24 +226,19 @@ namespace GameServerStandIns
             var data = new JsonObject { ["FreshStep"] = fresh };
             // A guide's edit point grants the cards of user/EditFresh.json for its step; the answer names their new user card ids.
             var cards = new List<string>();
-            foreach (JsonNode card in Load("user/EditFresh")["data"][fresh]?["Cards"]?.AsArray() ?? new JsonArray())
-            {
-                AddCard(player, (string)card);
-                cards.Add((string)Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Last()["UserCardId"]);
-            }
+            JsonNode grant = Load("user/EditFresh")["data"][fresh];
+            foreach (JsonNode card in grant?["Cards"]?.AsArray() ?? new JsonArray())
+                cards.Add((string)AddCard(player, (string)card)["UserCardId"]);
             if (cards.Count > 0)
                 data["Cards"] = string.Join("_", cards);
             // Its runes the same way (the rune guide's): the answer names their new user rune ids.
             var runes = new List<string>();
-            foreach (JsonNode rune in Load("user/EditFresh")["data"][fresh]?["Runes"]?.AsArray() ?? new JsonArray())
-            {
-                NewRune(player, (string)rune);
-                runes.Add((string)Own(player, "rune/GetUserRunes")["data"]["Runes"].AsArray().Last()["UserRuneId"]);
-            }
+            foreach (JsonNode rune in grant?["Runes"]?.AsArray() ?? new JsonArray())
+                runes.Add((string)NewRune(player, (string)rune)["UserRuneId"]);
             if (runes.Count > 0)
                 data["Runes"] = string.Join("_", runes);
             // And its coins (the strengthen guide's 1000, which its award box shows).
-            if (Load("user/EditFresh")["data"][fresh]?["Coins"] is JsonNode coins)
+            if (grant?["Coins"] is JsonNode coins)
                 Add(info, "Coins", Number(coins));
             return Ok(data);
         }
