@@ -12,7 +12,7 @@ namespace GameServerStandIns
         readonly HashSet<string> m_setThiefFinders = new HashSet<string>();
         readonly Dictionary<string, string> m_dictArenaKingSchedules = new Dictionary<string, string>();
 
-        /// <summary>A test's own call: the account of this name plays at this level from its next user info on, at the start of the level's exp steps.</summary>
+        /// <summary>A test's own call: the account of this name plays at this level from its next user info on, at the start of the level's exp steps, with the level's LeaderShip, HP and FriendNumMax.</summary>
         public void SetLevel(string userName, int level)
         {
             var steps = new JsonObject();

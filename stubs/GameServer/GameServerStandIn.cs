@@ -589,19 +589,24 @@ namespace GameServerStandIns
                 ToLevel(info, Number(info["Level"]) + 1);
         }
 
-        /// <summary>Puts the user info at this level: PrevExp and NextExp become the level's steps of the level table (the top level's NextExp its own step).</summary>
+        /// <summary>
+        /// Puts the user info at this level: PrevExp and NextExp become the level's steps of the level table (the top level's NextExp its own step),
+        /// and LeaderShip (the deck's cost limit), HP and FriendNumMax the level's row's; the client shows their changes as the level-up's gains.
+        /// </summary>
         void ToLevel(JsonObject info, int level)
         {
-            List<int> table = LevelTable();
+            JsonArray table = LevelTable();
             info["Level"] = level.ToString();
-            info["PrevExp"] = table[level - 1].ToString();
-            info["NextExp"] = table[Math.Min(level, table.Count - 1)].ToString();
+            info["PrevExp"] = table[level - 1]["Exp"].ToString();
+            info["NextExp"] = table[Math.Min(level, table.Count - 1)]["Exp"].ToString();
+            foreach (string gain in new[] { "LeaderShip", "HP", "FriendNumMax" })
+                info[gain] = table[level - 1][gain].ToString();
         }
 
-        /// <summary>The level table: the exp at which each level starts, level 1 first (prop/GetUserExpInfo, which the exp props' box reads too).</summary>
-        List<int> LevelTable()
+        /// <summary>The level table, level 1 first: each level's starting Exp (which the exp props' box reads too), LeaderShip, HP and FriendNumMax (prop/GetUserExpInfo).</summary>
+        JsonArray LevelTable()
         {
-            return ((JsonArray)Load("prop/GetUserExpInfo")["data"]["LevelInfo"]).Select(l => Number(l["Exp"])).ToList();
+            return (JsonArray)Load("prop/GetUserExpInfo")["data"]["LevelInfo"];
         }
 
         /// <summary>Takes amount from a number the data keeps as a string; false, and nothing taken, when there is not enough.</summary>

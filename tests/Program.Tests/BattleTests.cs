@@ -399,5 +399,37 @@ namespace Program.Tests
                 Assert.Equal("2", Session.Label(output, "CoopMazePortalInterface/Content/Grid/List/Portal 1/Remains/Count"));
             }
         }
+
+        [Fact]
+        public void AStageWinToLevel3RaisesTheLeadershipSoTheFourthSlotsCardIsSaved()
+        {
+            // A level 2 player 10 exp short of level 3, where the deck's fourth card slot opens; level 2's row of the level table: leadership 12, hero HP 120.
+            using (Session session = Start(data =>
+            {
+                string info = Path.Combine(data, "user", "GetUserinfo.json");
+                File.WriteAllText(info, File.ReadAllText(info).Replace("\"Level\": \"1\", \"Exp\": \"0\", \"PrevExp\": \"0\", \"NextExp\": \"10\"",
+                    "\"Level\": \"2\", \"Exp\": \"20\", \"PrevExp\": \"10\", \"NextExp\": \"30\"").Replace("\"LeaderShip\": \"10\", \"HP\": \"100\"", "\"LeaderShip\": \"12\", \"HP\": \"120\""));
+            }))
+            {
+                // The stage's 10 exp: level 3, whose row gives leadership 14 and hero HP 140, shown on the deck window.
+                session.Send(LoginTests.Script(OpenStage1, WinStage1));
+                string output = session.Send("wait 2.5", "show");
+                Assert.Equal("Congratulations, you reached level 3!", Session.Label(output, "NoticeUI(Clone)/m_pobjNoticeLabel"));
+                output = session.Send("click StageUI/btn_close", "wait 1", "click MapUI/btn_back", "wait 1", "click MapSelectorUI/btn_return", "wait 2",
+                    "click MainInterface/btn_cardgroup", "wait 2", "show");
+                Assert.Equal("14", Session.Label(output, "CardGroup/m_UICardUserInfo/m_uilabCost"));
+                Assert.Equal("140", Session.Label(output, "CardGroup/m_UICardUserInfo/m_uilabHP"));
+
+                // The evolved Iron Knight (cost 3) into the fourth slot: 12 of 14, saved.
+                output = session.Send("click CardGroup/btn_set_cards", "wait 2", "click CardsRunesSet/loopPanel/m_parentCardLoop/CardElement_6", "show");
+                Assert.Equal("14", Session.Label(output, "CardsRunesSet/m_UICardPlaceMain/m_uilabAllCost"));
+                Assert.Equal("12", Session.Label(output, "CardsRunesSet/m_UICardPlaceMain/m_uilabNowCost"));
+                output = session.Send("click CardsRunesSet/btn_save", "wait 2", "show");
+                Assert.Equal("1001_1002_1003_1000", session.Form("SetCardGroup")["Cards"]);
+                Assert.Equal("CardGroup", Session.TopWindow(output));
+                Assert.Null(Session.TopMessageBox(output));
+                Assert.Equal("Iron Knight", Session.Label(output, "CardGroup/m_UICardMain/m_UICardGroupElements3/m_transCardParent/CardSmall(Clone)/label_name"));
+            }
+        }
     }
 }
