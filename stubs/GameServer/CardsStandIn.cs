@@ -74,13 +74,10 @@ namespace GameServerStandIns
                 case "card/LockCard":
                     // A card (or a piece of equipment) locked or unlocked.
                     string lockId = form.GetValueOrDefault("UserCardId", "");
-                    JsonObject lockedCard = UserCard(player, lockId);
-                    JsonNode locked = (JsonNode)lockedCard ?? Own(player, "equip/UserEquip")["info"][lockId];
+                    JsonNode locked = (JsonNode)UserCard(player, lockId) ?? Own(player, "equip/UserEquip")["info"][lockId];
                     if (locked == null)
                         return Fail("No such card");
                     locked["Lock"] = form.GetValueOrDefault("Lock", "0") == "1" ? "1" : "0";
-                    if (lockedCard != null)
-                        SyncGroups(player, lockedCard);
                     return Ok(new JsonObject());
                 case "card/SaleCardRunes":
                     return Sell(player, form);
@@ -344,7 +341,6 @@ namespace GameServerStandIns
             card["SkillNew"] = NewSkill(card, 0);
             if (wash)
                 Add(card, "WashTime", 1);
-            SyncGroups(player, card);
             return Ok(new JsonObject { ["SkillNew"] = (string)card["SkillNew"] });
         }
 
@@ -408,20 +404,27 @@ namespace GameServerStandIns
                 Add(card, "WashTime", 1);
             card["Evolution"] = "1";
             card["SkillNew"] = skill;
-            SyncGroups(player, card);
             return Ok(new JsonObject { ["Coins"] = setSkill ? "0" : (string)preview["Coins"], ["SkillNew"] = skill, ["SkillLevel"] = (string)preview["SkillLevel"] });
         }
 
-        /// <summary>The decks hold copies of their cards: a changed card is copied into them again.</summary>
-        void SyncGroups(Player player, JsonObject card)
+        /// <summary>
+        /// The decks hold copies of their cards and runes: after every operation each copy is taken again from the player's own
+        /// card or rune of its id, so the deck window and a fight show them as they are now (enhanced, evolved, washed, ...).
+        /// </summary>
+        void SyncGroups(Player player)
         {
             foreach (JsonObject group in Own(player, "card/GetCardGroup")["data"]["Groups"].AsArray().OfType<JsonObject>())
             {
-                JsonArray cards = group["Cards"].AsArray();
-                for (int i = 0; i < cards.Count; i++)
+                foreach (string kind in new[] { "Card", "Rune" })
                 {
-                    if ((string)cards[i]["UserCardId"] == (string)card["UserCardId"])
-                        cards[i] = card.DeepClone();
+                    JsonArray copies = group[kind + "s"].AsArray();
+                    JsonArray owned = Own(player, kind == "Card" ? "card/GetUserCards" : "rune/GetUserRunes")["data"][kind + "s"].AsArray();
+                    for (int i = 0; i < copies.Count; i++)
+                    {
+                        JsonNode mine = owned.FirstOrDefault(o => (string)o["User" + kind + "Id"] == (string)copies[i]["User" + kind + "Id"]);
+                        if (mine != null)
+                            copies[i] = mine.DeepClone();
+                    }
                 }
             }
         }
@@ -439,7 +442,6 @@ namespace GameServerStandIns
             Spend(Info(player), "Coins", Number(cost["Coins"]));
             card["SkillNew"] = NewSkill(card, 0);
             Add(card, kind == "SeniorWash" ? "SeniorWashTimes" : "SuperWashTime", 1);
-            SyncGroups(player, card);
             return Ok(new JsonObject { ["SkillNew"] = (string)card["SkillNew"], ["Coins"] = (string)Info(player)["Coins"], ["Cash"] = (string)Info(player)["Cash"] });
         }
 
@@ -492,7 +494,6 @@ namespace GameServerStandIns
                 Own(player, "card/GetUserCards")["data"]["Cards"].AsArray().Remove(material);
                 card["NewSkill" + slot] = newSkill;
                 card["AwakingLevel"] = (level + 1).ToString();
-                SyncGroups(player, card);
             }
             return Ok(new JsonObject { ["oldSkill"] = oldSkill, ["newSkill"] = newSkill, ["oldAwakingLevel"] = level.ToString(), ["newAwakingLevel"] = (level + 1).ToString() });
         }
@@ -527,7 +528,6 @@ namespace GameServerStandIns
             card["SkillNew"] = enhance ? (string)cost["Skill"] : NewSkill(card, 0);
             if (!enhance)
                 Add(card, "WashTime", 1);
-            SyncGroups(player, card);
             return Ok(new JsonObject { ["SkillNew"] = (string)card["SkillNew"], ["WashTime"] = (string)card["WashTime"], ["Coins"] = Number(cost["Coins"]), ["Cash"] = 0 });
         }
 
@@ -545,7 +545,6 @@ namespace GameServerStandIns
                 return Fail("Not enough coins");
             card["Level"] = (level + add).ToString();
             card["Exp"] = exp[level + add].ToString();
-            SyncGroups(player, card);
             return Ok(new JsonObject { ["CardLevel"] = level + add, ["UserCardId"] = (string)card["UserCardId"] });
         }
 
@@ -600,7 +599,6 @@ namespace GameServerStandIns
             }
             else
                 card["GodGraceCamp"] = camp;
-            SyncGroups(player, card);
             return Ok(new JsonObject());
         }
 
@@ -646,7 +644,6 @@ namespace GameServerStandIns
                         return Fail("Not enough coins or Enhancement Stones");
                     Spend(info, "Coins", coins);
                     card["Add" + kind] = (values[next] + soul).ToString();
-                    SyncGroups(player, card);
                     return Ok(new JsonObject { ["Level"] = next, ["Atk"] = Number(card["AddAtk"]), ["HP"] = Number(card["AddHp"]) });
                 }
                 answer[kind + "Info"] = new JsonObject

@@ -233,7 +233,7 @@ namespace GameServerStandIns
             return answer.ToJsonString();
         }
 
-        /// <summary>Answers one request; null means 404. Public so tests can call it without HTTP. What the request's player spends in it is counted (CountSpending).</summary>
+        /// <summary>Answers one request; null means 404. Public so tests can call it without HTTP. What the request's player spends in it is counted (CountSpending), and the copies in the player's decks are taken again from the player's cards and runes (SyncGroups).</summary>
         public string Handle(string method, string path, string query, string body, ref string sid)
         {
             lock (m_objLock)
@@ -242,6 +242,8 @@ namespace GameServerStandIns
                 int[] held = Held(player);
                 string text = HandleRequest(method, path, query, body, ref sid);
                 CountSpending(player, held);
+                if (player != null)
+                    SyncGroups(player);
                 return text;
             }
         }

@@ -491,7 +491,6 @@ namespace GameServerStandIns
             if (!TakeExchange(player, activity))
                 return Fail("Not enough cards.");
             card["SkillNew"] = skill;
-            SyncGroups(player, card);
             return Ok(new JsonObject());
         }
 

@@ -160,6 +160,18 @@ namespace Program.Tests
                 Assert.Equal("6250", Session.Label(output, "CardRuneMsg/m_uilabPrice"));
                 Assert.Equal("Not enough coins", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.Equal("4000", Session.Label(output, "CardRuneMsg/m_uilabCoin"));
+
+                // The deck's copy of Iron Knight is the enhanced card: the deck window and stage 1's fight show it at LV4 (140 attack, 420 HP).
+                output = session.Send("click AlphaBoxPrefab", "click CardRuneMsg/btn_back", "wait 1", "click StrengthenMainInterface/btn_back", "wait 1",
+                    "click MainInterface/btn_cardgroup", "wait 2", "show");
+                Assert.Equal("4", Session.Label(output, string.Format(DeckSlot, 0).Replace("label_name", "label_level")));
+                const string Head = "BattleGround/Myself/m_pobjWaitingList/atk_1/locatorCardObject/CardHead(Clone)/";
+                output = session.Send("click CardGroup/btn_back", "wait 1", "click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2",
+                    "click MapUI/Map_1/m_pobjContent/1", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 2", "show");
+                Assert.Equal("Iron Knight", Session.Label(output, Head + "label_name"));
+                Assert.Equal("4", Session.Label(output, Head + "label_level"));
+                Assert.Equal("140", Session.Label(output, Head + "label_atk"));
+                Assert.Equal("420", Session.Label(output, Head + "label_hp"));
                 session.Close();
             }
         }
