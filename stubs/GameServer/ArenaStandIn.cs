@@ -396,6 +396,12 @@ namespace GameServerStandIns
                         Cooldown(player, "free", 600);
                     answer = rival != null ? Rival(player, "arena/FreeFight", rival["Uid"], rival["NickName"], rival["Level"], rival["DEFCardIds"].ToString())
                         : FightDefender(FightRecord(Load("arena/FreeFight"), player.Uid, player.NickName, Info(player)["Level"].ToString()), held.Uid, held.NickName, Info(held)["Level"].ToString());
+                    // A won fight against a row that carries a chip (sent without NoChip) wins it: a magic fragment of the free battles' kind.
+                    if (rival != null && (bool)rival["Chip"] && !form.ContainsKey("NoChip") && Number(answer["data"]["Win"]) == 1)
+                    {
+                        answer["data"]["ExtData"]["Award"]["Chip"] = WinChip(player, "1");
+                        rival["Chip"] = false;
+                    }
                     player.Own["arena/FreeFightManual"] = (JsonObject)answer.DeepClone();
                     break;
                 case "seasonArena/RankFight":

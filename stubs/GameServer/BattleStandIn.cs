@@ -388,6 +388,17 @@ namespace GameServerStandIns
             }
         }
 
+        /// <summary>
+        /// A magic fragment won (chip/GetUserChip): of the kind its source gives (1 free battles, 2 mystic maze, 3 map stages), the one of
+        /// that kind the player holds fewest of; its number, as the award names it.
+        /// </summary>
+        string WinChip(Player player, string type)
+        {
+            KeyValuePair<string, JsonNode> chip = ((JsonObject)Own(player, "chip/GetUserChip")["data"]).Where(c => (string)c.Value["type"] == type).MinBy(c => Number(c.Value["num"]));
+            Add(chip.Value, "num", 1);
+            return chip.Key;
+        }
+
         void Pay(Player player, JsonArray bonus)
         {
             Pay(Info(player), bonus);

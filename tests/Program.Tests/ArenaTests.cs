@@ -266,6 +266,39 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void FreeBattleWonAgainstAChipRowPaysAMagicFragmentEachPlayerCountsItsOwn()
+        {
+            string[] fragments = { "click FreeBattle/btn_fragment", "wait 1", "click MagicCardFragment/m_MagicCards1", "show" };
+            using (Session session = new Session())
+            using (Session second = new Session(session))
+            {
+                session.Open();
+                second.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_arena", "wait 1", "click Arena/btn_free_battle", "wait 1", "show");
+                Assert.Contains("FreeBattle/m_objGrids/000/m_objChip", output);
+                Assert.DoesNotContain("FreeBattle/m_objGrids/001/m_objChip", output);
+
+                // Orvin, the first row, carries a chip: the won fight pays fragment 2 (the free battles' one not held), and his chip is gone.
+                output = session.Send("click FreeBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("40001", session.Form("FreeFight")["Competitor"]);
+                Assert.False(session.Form("FreeFight").ContainsKey("NoChip"));
+                Assert.Equal("Magic fragment 2", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp"));
+                Assert.DoesNotContain("FreeBattle/m_objGrids/000/m_objChip", output);
+                output = session.Send(new[] { "click BonusShowBox", "wait 1" }.Concat(fragments).ToArray());
+                Assert.Equal("Magic fragment 2 (Collected): won in free battles against players who carry a chip.", Session.Label(output, "MagicCardFragment/m_tipText"));
+
+                // Another player keeps its own fragments and its own Orvin with his chip.
+                second.Send(Login.Select(c => c.Replace(" alice", " brian")).ToArray());
+                output = second.Send(new[] { "click MainInterface/btn_arena", "wait 1", "click Arena/btn_free_battle", "wait 1" }.Concat(fragments).ToArray());
+                Assert.Contains("FreeBattle/m_objGrids/000/m_objChip", output);
+                Assert.Equal("Magic fragment 2 (Not collected): won in free battles against players who carry a chip.", Session.Label(output, "MagicCardFragment/m_tipText"));
+                session.Close();
+                second.Close();
+            }
+        }
+
+        [Fact]
         public void CompetitionSeasonShowsItsTabsAndAReachedPointAwardIsReceivedOnce()
         {
             using (Session session = new Session())
