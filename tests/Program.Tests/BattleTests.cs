@@ -188,7 +188,7 @@ namespace Program.Tests
                 Assert.DoesNotContain("Menu_FightRecords/m_objGrids/000000", output);
 
                 session.Send("click Menu_FightRecords/btn_back", "wait 1", "click MainInterface/btn_arena", "wait 1", "click Arena/btn_free_battle", "wait 1",
-                    "click FreeBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click FreeBattle/btn_back", "wait 1", "click Arena/btn_back", "wait 1");
+                    "click FreeBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click BonusShowBox", "wait 1", "click FreeBattle/btn_back", "wait 1", "click Arena/btn_back", "wait 1");
                 output = session.Send("click MainInterface/btn_fight_records", "wait 2", "show");
                 Assert.Equal("Orvin", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelName"));
                 Assert.Equal("100%", Session.Label(output, "Menu_FightRecords/m_objRate"));
