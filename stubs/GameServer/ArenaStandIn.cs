@@ -110,6 +110,10 @@ namespace GameServerStandIns
             }
             if (folder == "melee" && (op == "ResetCardGroupAll" || op == "SetCardGroup"))
                 return TournamentDeck(player, op, form);
+            if (folder == "melee" && (op == "GetRecord" || op == "GetBattle"))
+                return TournamentRecord(player, op, form);
+            if (folder == "melee" && op == "GetCardGroup")
+                return TournamentCards(player, form.GetValueOrDefault("Uid"));
             if (folder == "seasonArena" && (op == "EditUserAtkGroup" || op == "EditUserDefGroup" || op == "SetUserGroup"))
                 return SeasonDeck(player, op, form);
             if (folder == "arenaking" && (op == "SelectNewSkill" || op == "FreshSkill" || op == "SaveCardGroup" || op == "ExtraCard" || op == "SelectCard"))
@@ -139,6 +143,164 @@ namespace GameServerStandIns
             return Ok(group.DeepClone());
         }
     
+        /// <summary>A game of a tournament: its day, winner and loser, and the two players' groups and bonuses after it.</summary>
+        class MeleeGame
+        {
+            public int Day;
+            public Player Win, Lose;
+            public int WinGroup, LoseGroup, WinBonus, LoseBonus;
+        }
+
+        /// <summary>
+        /// The tournament of this type (1 coins, 2 gems) as it was played: the player and every player the stand-in holds, seeded by uid,
+        /// all in the winners' group (1). Each round pairs in seed order the players of a group of more than two, the higher level
+        /// winning (the earlier seed on a tie), a loser going down a group (2 losers', 3 knocked out); a won game pays the entry fee.
+        /// Day 1 is the first two rounds, day 2 the rounds to the final four (two in each group: four, winners first); day 3 pairs the
+        /// two of each group, then the losers' two, then the last of the two groups meet, the winner the champion (the last one).
+        /// </summary>
+        List<MeleeGame> MeleeGames(Player player, string type, out List<Player> four)
+        {
+            List<Player> seeds = m_dictPlayers.Values.Where(p => p.NickName.Length > 0).OrderBy(p => p.Uid.Length).ThenBy(p => p.Uid, StringComparer.Ordinal).ToList();
+            int fee = Number(Own(player, "melee/GetInfo")["data"][type == "1" ? "coins" : "cash"]["EntryFee"]);
+            Dictionary<Player, int> group = seeds.ToDictionary(p => p, p => 1), bonus = seeds.ToDictionary(p => p, p => 0);
+            var games = new List<MeleeGame>();
+            four = null;
+            for (int round = 1; ; round++)
+            {
+                List<Player>[] groups = { seeds.Where(p => group[p] == 1).ToList(), seeds.Where(p => group[p] == 2).ToList() };
+                bool final = groups[0].Count <= 2 && groups[1].Count <= 2;
+                if (final && four == null)
+                    four = groups[0].Concat(groups[1]).ToList();
+                if (groups[0].Count + groups[1].Count <= 1)
+                    return games;
+                var pairs = new List<Player[]>();
+                if (final && groups[0].Count == 1 && groups[1].Count == 1)
+                    pairs.Add(new[] { groups[0][0], groups[1][0] });
+                foreach (List<Player> players in groups.Where(g => g.Count > (final ? 1 : 2)))
+                    for (int i = 0; i + 1 < players.Count; i += 2)
+                        pairs.Add(new[] { players[i], players[i + 1] });
+                foreach (Player[] pair in pairs)
+                {
+                    bool first = Number(Info(pair[0])["Level"]) >= Number(Info(pair[1])["Level"]);
+                    var game = new MeleeGame { Day = final ? 3 : round <= 2 ? 1 : 2, Win = first ? pair[0] : pair[1], Lose = first ? pair[1] : pair[0] };
+                    bonus[game.Win] += fee;
+                    // The final's loser is out and its winner the champion, whichever group it came from.
+                    if (group[game.Lose] != group[game.Win])
+                    {
+                        group[game.Lose] = 3;
+                        group[game.Win] = 1;
+                    }
+                    else
+                        group[game.Lose]++;
+                    game.WinGroup = group[game.Win];
+                    game.LoseGroup = group[game.Lose];
+                    game.WinBonus = bonus[game.Win];
+                    game.LoseBonus = bonus[game.Lose];
+                    games.Add(game);
+                }
+            }
+        }
+        /// <summary>
+        /// The player's record of the tournament asked (type), an ended one's (else none): each day the player's own games (me) and each
+        /// friend's (friend), a game's replay its Video; day 1 the player's name, head and games won and lost, day 2 the final four,
+        /// day 3 the champion, the final four's games (last4) and the player's own bonus and group. GetBattle replays the game asked (id).
+        /// </summary>
+        string TournamentRecord(Player player, string op, Dictionary<string, string> form)
+        {
+            string type = form.GetValueOrDefault("type") == "1" ? "1" : "2";
+            if (Own(player, "melee/GetInfo")["data"][type == "1" ? "coins" : "cash"]["isApply"].ToString() != "3")
+                return op == "GetRecord" ? Ok(new JsonObject()) : Fail("This tournament has not ended.");
+            List<MeleeGame> games = MeleeGames(player, type, out List<Player> four);
+            if (op == "GetBattle")
+            {
+                MeleeGame game = int.TryParse(form.GetValueOrDefault("id"), out int id) && id >= 1 && id <= games.Count ? games[id - 1] : null;
+                if (game == null)
+                    return Fail("No such game.");
+                // The loser first: a replay is no fight of the winner's own.
+                JsonObject battle = FightDefender(Load("mapstage/EditUserMapStages"), game.Lose.Uid, game.Lose.NickName, Info(game.Lose)["Level"].ToString(), MeleeCards(game.Lose));
+                FightRecord(battle, game.Win.Uid, game.Win.NickName, Info(game.Win)["Level"].ToString(), MeleeCards(game.Win));
+                battle["data"]["BattleId"] = "melee-" + id;
+                return battle.ToJsonString();
+            }
+            JsonObject Head(Player p) => new JsonObject { ["Uid"] = p.Uid, ["NickName"] = p.NickName, ["Avatar"] = Info(p)["Avatar"].ToString(), ["Sex"] = p.Sex };
+            JsonArray Entries(Player p, int day, bool head) => new JsonArray(games.Where(g => g.Day == day && (g.Win == p || g.Lose == p)).Select(g =>
+            {
+                JsonObject entry = head ? Head(p) : new JsonObject();
+                entry["Group"] = (g.Win == p ? g.WinGroup : g.LoseGroup).ToString();
+                entry["Bonus"] = (g.Win == p ? g.WinBonus : g.LoseBonus).ToString();
+                JsonObject win = Head(g.Win), lose = Head(g.Lose);
+                win["Group"] = g.WinGroup.ToString();
+                lose["Group"] = g.LoseGroup.ToString();
+                entry["Record"] = new JsonObject { ["win"] = win, ["lose"] = lose };
+                entry["Video"] = "melee.php?do=GetBattle&type=" + type + "&id=" + (games.IndexOf(g) + 1);
+                return (JsonNode)entry;
+            }).ToArray());
+            List<Player> friends = Friends(player).Select(f => PlayerOf(f["Uid"].ToString())).Where(f => f != null).ToList();
+            MeleeGame last = games.Last();
+            JsonObject me = Head(player);
+            me["WinNum"] = games.Count(g => g.Win == player).ToString();
+            me["LoseNum"] = games.Count(g => g.Lose == player).ToString();
+            me.Remove("Uid");
+            JsonObject champion = Head(last.Win);
+            champion["Bonus"] = last.WinBonus.ToString();
+            MeleeGame mine = games.Last(g => g.Win == player || g.Lose == player);
+            var extData = new JsonObject[]
+            {
+                me,
+                new JsonObject { ["WinList"] = new JsonArray(four.Take(2).Select(p => (JsonNode)Head(p)).ToArray()), ["LoseList"] = new JsonArray(four.Skip(2).Select(p => (JsonNode)Head(p)).ToArray()) },
+                new JsonObject
+                {
+                    ["Champion"] = champion, ["Bonus"] = (mine.Win == player ? mine.WinBonus : mine.LoseBonus).ToString(),
+                    ["Group"] = (mine.Win == player ? mine.WinGroup : mine.LoseGroup).ToString(),
+                },
+            };
+            var record = new JsonObject();
+            for (int day = 1; day <= 3; day++)
+            {
+                JsonObject page = new JsonObject { ["ExtData"] = extData[day - 1] };
+                if (Entries(player, day, false) is JsonArray own && own.Count > 0)
+                    page["me"] = own;
+                JsonArray played = new JsonArray(friends.Select(f => Entries(f, day, true)).Where(e => e.Count > 0).ToArray());
+                if (played.Count > 0)
+                    page["friend"] = played;
+                record[day.ToString()] = page;
+            }
+            record["3"]["last4"] = new JsonArray(four.Select(p => (JsonNode)Entries(p, 3, true)).ToArray());
+            return Ok(record);
+        }
+
+        /// <summary>
+        /// A player's tournament deck as GetCardGroup answers it for the uid asked (the player's own where none is), with that player's name,
+        /// head and level; another player's cards are its tournament deck's, else its deck in use's (the first the prize card).
+        /// </summary>
+        string TournamentCards(Player player, string uid)
+        {
+            Player owner = string.IsNullOrEmpty(uid) ? player : PlayerOf(uid);
+            if (owner == null)
+                return Fail("No such player.");
+            JsonObject group = (JsonObject)Own(owner, "melee/GetCardGroup")["data"].DeepClone();
+            group["NickName"] = owner.NickName;
+            group["Avatar"] = Info(owner)["Avatar"].ToString();
+            group["Sex"] = owner.Sex;
+            group["Level"] = Info(owner)["Level"].ToString();
+            if (owner != player)
+            {
+                string[] cards = MeleeCards(owner).Split('_', StringSplitOptions.RemoveEmptyEntries).Select(c => c.Split('&')[0]).ToArray();
+                group["PrizeCardId"] = cards.FirstOrDefault() ?? "";
+                group["OtherCardId"] = string.Join("_", cards.Skip(1));
+            }
+            return Ok(group);
+        }
+
+        /// <summary>A player's tournament cards, "CardId&amp;10" joined by "_" (the level its deck window shows): its tournament deck, else its deck in use's first seven.</summary>
+        string MeleeCards(Player p)
+        {
+            JsonNode group = Own(p, "melee/GetCardGroup")["data"];
+            IEnumerable<string> cards = group["PrizeCardId"].ToString() != "" ? new[] { group["PrizeCardId"].ToString() }.Concat(group["OtherCardId"].ToString().Split('_', StringSplitOptions.RemoveEmptyEntries))
+                : ((JsonArray)Group(p, Info(p)["DefaultGroupId"].ToString())?["Cards"] ?? new JsonArray()).Select(c => c["CardId"].ToString()).Take(7);
+            return string.Join("_", cards.Select(c => c + "&10"));
+        }
+
         /// <summary>The rank season's attack and defence decks (cards and runes of team GroupId) and which attack team is the default.</summary>
         string SeasonDeck(Player player, string op, Dictionary<string, string> form)
         {

@@ -327,7 +327,7 @@ namespace GameServerStandIns
                 Dictionary<string, string> asked = q.Concat(form).GroupBy(p => p.Key).ToDictionary(g => g.Key, g => g.Last().Value);
                 if (Adventures(player, folder, op, asked) is string adventures)
                     return adventures;
-                if (Arena(player, folder, op, form) is string arena)
+                if (Arena(player, folder, op, asked) is string arena)
                     return arena;
                 if (Battle(player, folder, op, asked) is string battle)
                     return battle;

@@ -78,21 +78,34 @@ namespace Program.Tests
                 Assert.Equal("The tournament opens at level 15.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.DoesNotContain("Apply", session.Ops);
 
-                output = session.Send("click AlphaBoxPrefab", "click TournamentMainInterface/btn_check_in_cash", "wait 1", "click TournamentInfoInterface/btn_my_games", "wait 1",
+                // The ended gem tournament's record is the player's own: its name and games (level 1: lost to Bob, then to Dan, knocked out on day 1).
+                string nick = session.Form("EditNickName")["NickName"];
+                output = session.Send("click AlphaBoxPrefab", "click TournamentMainInterface/btn_check_in_cash", "wait 1", "click TournamentInfoInterface/btn_day1", "click TournamentInfoInterface/btn_my_games", "wait 1",
                     "click DetailGamesInterface/btn_games", "wait 1", "show");
                 Assert.Equal("2", session.Form("GetRecord")["type"]);
-                Assert.Equal("Brom", Session.Label(output, "TournamentInfoInterface/m_labelName"));
-                Assert.Equal("Winners' group", Session.Label(output, "TournamentInfoInterface/m_strLabelStatus"));
-                Assert.Equal("Brom", Session.Label(output, "DetailGamesInterface/scroll/grid/000/m_labelRightName"));
-                // A game's replay shows only on the tournament's third day.
+                Assert.Equal(nick, Session.Label(output, "TournamentInfoInterface/m_labelName"));
+                Assert.Equal("2", Session.Label(output, "TournamentInfoInterface/m_strLabelLostPerson"));
+                Assert.Equal("Knocked out", Session.Label(output, "TournamentInfoInterface/m_strLabelStatus"));
+                Assert.Equal("Bob", Session.Label(output, "DetailGamesInterface/scroll/grid/000/m_labelLeftName"));
+                Assert.Equal(nick, Session.Label(output, "DetailGamesInterface/scroll/grid/001/m_labelRightName"));
+                // A game's replay shows only on the tournament's third day; a player without friends has no friends' games.
                 Assert.DoesNotContain("DetailGamesInterface/scroll/grid/000/btn_play", output);
-                Assert.Equal("Milla", Session.Label(output, "FriendGamesInterface/scroll/grid/000/m_labelName"));
-                // A friend's row details her games: she beat Tamsin, then lost to Ragna (the losers' group).
-                output = session.Send("click FriendGamesInterface/scroll/grid/000/btn_detail", "wait 1", "show");
-                Assert.Equal("Losers' group", Session.Label(output, "FriendGamesInterface/scroll/grid/000/m_strLabelStatus"));
-                Assert.Equal("Tamsin", Session.Label(output, "FriendDetailGamesInterface/scroll/grid/000/m_labelRightName"));
-                Assert.Equal("Ragna", Session.Label(output, "FriendDetailGamesInterface/scroll/grid/001/m_labelLeftName"));
-                Assert.Equal("Milla", Session.Label(output, "FriendDetailGamesInterface/scroll/grid/001/m_labelRightName"));
+                Assert.DoesNotContain("FriendGamesInterface/scroll/grid/000", output);
+
+                // Day 3 swiped back to day 2: the final four's heads open their decks (Kaede's own cards); day 3's final games replay to the result box.
+                output = session.Send("click FriendGamesInterface/btn_back", "click DetailGamesInterface/btn_back", "click TournamentInfoInterface/btn_day3", "wait 2",
+                    "drag TournamentInfoInterface/m_draggablePanel/m_objDays2 1200 0", "wait 1", "click TournamentInfoInterface/btn_left1", "wait 1", "show");
+                Assert.Contains("TournamentInfoInterface/m_uiSpriteButtons1: sprite day1", output);
+                Assert.Equal("20005", session.Form("GetCardGroup")["Uid"]);
+                Assert.Equal("Kaede", Session.Label(output, "TournamentCardGroupInterface/m_labelName"));
+                Assert.Equal("Iron Knight", Session.Label(output, "TournamentCardGroupInterface/m_objCardGroup/m_objCards0/CardSmall(Clone)/label_name"));
+                output = session.Send("click TournamentCardGroupInterface/btn_back", "wait 1", "click TournamentInfoInterface/btn_day3", "click TournamentInfoInterface/btn_my_games", "wait 1",
+                    "click FriendGamesInterface/scroll/grid/000/btn_detail", "wait 1", "show", "click FriendDetailGamesInterface/scroll/grid/001/btn_play", "wait 14", "show");
+                Assert.Equal("Kaede", Session.Label(output, "TournamentInfoInterface/m_uilabelChampionName"));
+                Assert.Equal("Winners' group", Session.Label(output, "FriendGamesInterface/scroll/grid/000/m_strLabelStatus"));
+                Assert.Equal("Tamsin", Session.Label(output, "FriendDetailGamesInterface/scroll/grid/001/m_labelRightName"));
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.Equal("Lv.60 Tamsin", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
                 session.Close();
             }
         }
