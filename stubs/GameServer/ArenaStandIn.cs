@@ -154,7 +154,7 @@ namespace GameServerStandIns
         /// <summary>
         /// The tournament of this type (1 coins, 2 gems) as it was played: the player and every player the stand-in holds, seeded by uid,
         /// all in the winners' group (1). Each round pairs in seed order the players of a group of more than two, the higher level
-        /// winning (the earlier seed on a tie), a loser going down a group (2 losers', 3 knocked out); a won game pays the entry fee.
+        /// winning (on a tie the earlier seed, in the final the winners' one), a loser going down a group (2 losers', 3 knocked out); a won game pays the entry fee.
         /// Day 1 is the first two rounds, day 2 the rounds to the final four (two in each group: four, winners first); day 3 pairs the
         /// two of each group, then the losers' two, then the last of the two groups meet, the winner the champion (the last one).
         /// </summary>
@@ -200,6 +200,7 @@ namespace GameServerStandIns
                 }
             }
         }
+
         /// <summary>
         /// The player's record of the tournament asked (type), an ended one's (else none): each day the player's own games (me) and each
         /// friend's (friend), a game's replay its Video; day 1 the player's name, head and games won and lost, day 2 the final four,
@@ -217,8 +218,9 @@ namespace GameServerStandIns
                 if (game == null)
                     return Fail("No such game.");
                 // The loser first: a replay is no fight of the winner's own.
-                JsonObject battle = FightDefender(Load("mapstage/EditUserMapStages"), game.Lose.Uid, game.Lose.NickName, Info(game.Lose)["Level"].ToString(), MeleeCards(game.Lose));
-                FightRecord(battle, game.Win.Uid, game.Win.NickName, Info(game.Win)["Level"].ToString(), MeleeCards(game.Win));
+                string Deck(Player p) => string.Join("_", MeleeCards(p).Select(c => c + "&10"));
+                JsonObject battle = FightDefender(Load("mapstage/EditUserMapStages"), game.Lose.Uid, game.Lose.NickName, Info(game.Lose)["Level"].ToString(), Deck(game.Lose));
+                FightRecord(battle, game.Win.Uid, game.Win.NickName, Info(game.Win)["Level"].ToString(), Deck(game.Win));
                 battle["data"]["BattleId"] = "melee-" + id;
                 return battle.ToJsonString();
             }
@@ -237,10 +239,11 @@ namespace GameServerStandIns
             }).ToArray());
             List<Player> friends = Friends(player).Select(f => PlayerOf(f["Uid"].ToString())).Where(f => f != null).ToList();
             MeleeGame last = games.Last();
-            JsonObject me = Head(player);
-            me["WinNum"] = games.Count(g => g.Win == player).ToString();
-            me["LoseNum"] = games.Count(g => g.Lose == player).ToString();
-            me.Remove("Uid");
+            var me = new JsonObject
+            {
+                ["NickName"] = player.NickName, ["Avatar"] = Info(player)["Avatar"].ToString(), ["Sex"] = player.Sex,
+                ["WinNum"] = games.Count(g => g.Win == player).ToString(), ["LoseNum"] = games.Count(g => g.Lose == player).ToString(),
+            };
             JsonObject champion = Head(last.Win);
             champion["Bonus"] = last.WinBonus.ToString();
             MeleeGame mine = games.Last(g => g.Win == player || g.Lose == player);
@@ -285,20 +288,19 @@ namespace GameServerStandIns
             group["Level"] = Info(owner)["Level"].ToString();
             if (owner != player)
             {
-                string[] cards = MeleeCards(owner).Split('_', StringSplitOptions.RemoveEmptyEntries).Select(c => c.Split('&')[0]).ToArray();
+                string[] cards = MeleeCards(owner).ToArray();
                 group["PrizeCardId"] = cards.FirstOrDefault() ?? "";
                 group["OtherCardId"] = string.Join("_", cards.Skip(1));
             }
             return Ok(group);
         }
 
-        /// <summary>A player's tournament cards, "CardId&amp;10" joined by "_" (the level its deck window shows): its tournament deck, else its deck in use's first seven.</summary>
-        string MeleeCards(Player p)
+        /// <summary>A player's tournament cards (CardIds, the prize card first; a replay plays them at level 10, as the deck window shows them): its tournament deck, else its deck in use's first seven.</summary>
+        IEnumerable<string> MeleeCards(Player p)
         {
             JsonNode group = Own(p, "melee/GetCardGroup")["data"];
-            IEnumerable<string> cards = group["PrizeCardId"].ToString() != "" ? new[] { group["PrizeCardId"].ToString() }.Concat(group["OtherCardId"].ToString().Split('_', StringSplitOptions.RemoveEmptyEntries))
-                : ((JsonArray)Group(p, Info(p)["DefaultGroupId"].ToString())?["Cards"] ?? new JsonArray()).Select(c => c["CardId"].ToString()).Take(7);
-            return string.Join("_", cards.Select(c => c + "&10"));
+            return group["PrizeCardId"].ToString() != "" ? new[] { group["PrizeCardId"].ToString() }.Concat(group["OtherCardId"].ToString().Split('_', StringSplitOptions.RemoveEmptyEntries))
+                : ((JsonArray)Group(p, Info(p)["DefaultGroupId"].ToString())?["Cards"] ?? new JsonArray()).Select(c => c["CardId"].ToString()).Take(7).ToList();
         }
 
         /// <summary>The rank season's attack and defence decks (cards and runes of team GroupId) and which attack team is the default.</summary>
