@@ -241,7 +241,8 @@ namespace GameServerStandIns
         /// The star expedition: the team made (SetUserCardOption: its cards, all alive, become the lineup, a ticket spent;
         /// with preCard 1, or by setPreCard, also the preset), the lineup's fighters and revivals, a mission's fight
         /// against its enemy (GetEnemy: the mission reached; a win passes it, adds its points and takes its damage from
-        /// the team's HP; GetRecord and ManualFight play that fight again), the award exchange (refused below its points
+        /// the team's HP and the damage it deals to the defender's hero from the entry themes' life, EntryHP; GetRecord and
+        /// ManualFight play that fight again; the enemy shown with its entry themes), the award exchange (refused below its points
         /// or with no exchanges left; each award paid by its type), the secret store and the reset; null lets the data file answer.
         /// </summary>
         string Expedition(Player player, string op, Dictionary<string, string> form)
@@ -290,8 +291,11 @@ namespace GameServerStandIns
                 }
                 case "GetEnemy":
                 {
+                    // The mission's enemy with the entry themes its fight's defender carries.
                     JsonObject answer = (JsonObject)mission.DeepClone();
                     answer["status"] = 1;
+                    answer["EntryStatus"] = expedition["EntryStatus"].ToString();
+                    answer["EntryInfos"] = Load("pve/Fight")["data"]["DefendPlayer"]["hero_spells"].DeepClone();
                     return answer.ToJsonString();
                 }
                 case "Fight":
@@ -307,6 +311,9 @@ namespace GameServerStandIns
                     expedition["MissionNum"] = state["ThroughMissionNum"].ToString();
                     state["SurplusHp"] = Math.Max(0, Number(state["SurplusHp"]) - Number(mission["Damage"])).ToString();
                     Add(expedition, "CurrentPoint", Number(mission["AwardPoint"]));
+                    // The entry themes' life loses what the record's hero HP changes (1022) take from the defender's hero.
+                    int dealt = answer["data"]["Battle"].AsArray().SelectMany(r => r["Opps"].AsArray()).Where(o => Number(o["Opp"]) == 1022 && o["Target"].AsArray().Any(t => t.ToString() == "def")).Sum(o => -Number(o["Value"]));
+                    expedition["EntryHP"] = Math.Max(0, Number(expedition["EntryHP"]) - dealt).ToString();
                     awards["Point"] = expedition["CurrentPoint"].ToString();
                     player.Own["pve/GetRecord"] = (JsonObject)answer.DeepClone();
                     player.Own["pve/ManualFight"] = (JsonObject)answer.DeepClone();
