@@ -159,6 +159,22 @@ namespace Program.Tests
                 Assert.Equal("(0/2)", Session.Label(output, "StarExpeditionCreaTeam/m_card4starCount"));
                 Assert.Equal("Storm Hawk", Session.Label(output, team + "CardElement_1/CardMiddle(Clone)/label_name"));
                 Assert.DoesNotContain("Exception", output);
+
+                // The entry themes: the reset gave back their life, a fight takes the 100 its record deals to the defender's hero;
+                // the next enemy's preview and the all-themes panel list them.
+                output = session.Send("click " + team + "CardElement_1", "wait 1", "click StarExpeditionCreaTeam/btn_save", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("1000/1000", Session.Label(output, "StarExpeditionInterface/life/lifeNum"));
+                output = session.Send("click StarExpeditionInterface/m_fighting", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 1",
+                    "click StarExpeditionInterface/m_enemyPointParent/m_enemyPoint(Clone)#1/Effect", "wait 1", "show");
+                Assert.Equal("900/1000", Session.Label(output, "StarExpeditionInterface/life/lifeNum"));
+                Assert.Equal("Nebula Veil", Session.Label(output, "StarExpeditionInterface/m_ShowEnemies/m_objGrids/1/Title"));
+
+                output = session.Send("click StarExpeditionInterface/m_ShowEnemies/btn_cancel", "click StarExpeditionInterface/btn_all_theme", "wait 1", "show");
+                Assert.Contains("EntryInfos", session.Ops);
+                Assert.Equal("Starlight Thorns", Session.Label(output, "StarExpeditionInterface/obj_AllTheme/m_objGrids/0/label_name"));
+                Assert.Equal("Nebula Veil", Session.Label(output, "StarExpeditionInterface/obj_AllTheme/m_objGrids/1/label_name"));
+                output = session.Send("click StarExpeditionInterface/obj_AllTheme/btn_close", "show");
+                Assert.DoesNotContain("StarExpeditionInterface/obj_AllTheme", output);
                 session.Close();
             }
         }
