@@ -397,8 +397,9 @@ namespace GameServerStandIns
 
         /// <summary>
         /// The maze operations: a map's maze (Show: its name, the floor reached, cleared or not; Info: a floor of the
-        /// map's MazeCount floors, what was fought there gone), the mystic tower (map 100: MysticMazeInfo, its floors)
-        /// and buying tower time (BuyTime); null for the operations answered from the data files (ShowMysticMaze).
+        /// map's MazeCount floors, what was fought there gone), the mystic maze (ShowMysticMaze: the sub-mazes cleared,
+        /// the open tower's time left), the mystic tower (map 100: MysticMazeInfo, its floors) and buying tower time
+        /// (BuyTime); null for the operations answered from the data files.
         /// </summary>
         string Maze(Player player, string op, Dictionary<string, string> form)
         {
@@ -435,6 +436,13 @@ namespace GameServerStandIns
                     return MazeFight(player, mapId, Number(layer), Number(index));
                 case "BuyTime":
                     return MazeBuyTime(player);
+                case "ShowMysticMaze":
+                {
+                    JsonObject answer = (JsonObject)Own(player, "maze/ShowMysticMaze").DeepClone();
+                    if (TowerOpenFor(player) is long open)
+                        answer["data"]["expire"] = Math.Max(0, Number(answer["data"]["expire"]) - open).ToString();
+                    return answer.ToJsonString();
+                }
             }
             return null;
         }
@@ -507,8 +515,16 @@ namespace GameServerStandIns
                 JsonObject mystic = (JsonObject)Own(player, "maze/ShowMysticMaze")["data"];
                 if (mapId == "100")
                     mystic["layer"] = state["Layer"].ToString();
-                else if (clear && mystic["subMazeInfo"][mapId] != null)
+                else if (clear && (string)mystic["subMazeInfo"][mapId] == "0")
+                {
                     mystic["subMazeInfo"][mapId] = "1";
+                    // The last sub-maze cleared opens the tower for an hour from now.
+                    if (TowerOpenFor(player) != null)
+                    {
+                        mystic["expire"] = "3600";
+                        MazeState(player, "100")["Opened"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
+                    }
+                }
             }
             Pay(info, bonus);
             JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)info["Level"]);
@@ -529,20 +545,39 @@ namespace GameServerStandIns
         }
 
         /// <summary>
-        /// Buying tower time: the price in gems (cash), addTime seconds more (expire), one purchase fewer (restTime);
-        /// the next purchase costs 30 gems more.
+        /// How long the player's tower has been open, in seconds, or null while a sub-maze is uncleared. It opens when the
+        /// last sub-maze is cleared, or counts from the first look at a tower the data opened; the mystic maze's expire
+        /// keeps the seconds the tower was given from its opening.
+        /// </summary>
+        long? TowerOpenFor(Player player)
+        {
+            JsonObject mystic = (JsonObject)Own(player, "maze/ShowMysticMaze")["data"];
+            if (mystic["subMazeInfo"].AsObject().Any(m => (string)m.Value != "1"))
+                return null;
+            JsonObject tower = MazeState(player, "100");
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            tower["Opened"] ??= now.ToString();
+            return now - long.Parse((string)tower["Opened"]);
+        }
+
+        /// <summary>
+        /// Buying tower time: the price in gems (cash), addTime seconds more (expire; counted from now once the time has
+        /// run out), one purchase fewer (restTime), the time left; the next purchase costs 30 gems more. Refused while the
+        /// tower is closed.
         /// </summary>
         string MazeBuyTime(Player player)
         {
             JsonObject mystic = (JsonObject)Own(player, "maze/ShowMysticMaze")["data"];
+            if (!(TowerOpenFor(player) is long open))
+                return Fail("The tower is not open.");
             if (Number(mystic["restTime"]) <= 0)
                 return Fail("No more time can be bought today.");
             if (!Spend(Info(player), "Cash", Number(mystic["cash"])))
                 return Fail("Not enough gems.");
-            Add(mystic, "expire", Number(mystic["addTime"]));
+            mystic["expire"] = (Math.Max(Number(mystic["expire"]), open) + Number(mystic["addTime"])).ToString();
             Add(mystic, "restTime", -1);
             Add(mystic, "cash", 30);
-            return Ok(new JsonObject { ["restTime"] = (string)mystic["restTime"], ["cash"] = (string)mystic["cash"], ["addTime"] = (string)mystic["addTime"], ["expire"] = (string)mystic["expire"] });
+            return Ok(new JsonObject { ["restTime"] = (string)mystic["restTime"], ["cash"] = (string)mystic["cash"], ["addTime"] = (string)mystic["addTime"], ["expire"] = (Number(mystic["expire"]) - open).ToString() });
         }
 
         JsonNode MapData(string mapId)

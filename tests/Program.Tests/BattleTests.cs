@@ -331,6 +331,11 @@ namespace Program.Tests
                 Assert.Equal("100", session.Form("Battle")["MapStageId"]);
                 Assert.Equal("2", session.Form("MysticMazeInfo")["Layer"]);
                 Assert.Equal("2/5", Session.Label(output, "MazeShow/m_pobjLabelFloor"));
+
+                // Back in the mystic maze the tower's time left still counts down from its opening: the 40 minutes less the floor's fight.
+                output = session.Send("click MazeShow/btn_back", "wait 2", "show");
+                string[] left = Session.Label(output, "MysticMazeUI/m_labelT").Split(':');
+                Assert.InRange(int.Parse(left[0]) * 60 + int.Parse(left[1]), 2300, 2385);
             }
         }
 
