@@ -231,13 +231,13 @@ namespace GameServerStandIns
                 cards.Add((string)AddCard(player, (string)card)["UserCardId"]);
             if (cards.Count > 0)
                 data["Cards"] = string.Join("_", cards);
-            // Its runes the same way (the rune guide's): the answer names their new user rune ids.
+            // Its runes the same way (the rune guide's, and the rune the meditation guide's staged meditation keeps): the answer names their new user rune ids.
             var runes = new List<string>();
             foreach (JsonNode rune in grant?["Runes"]?.AsArray() ?? new JsonArray())
                 runes.Add((string)NewRune(player, (string)rune)["UserRuneId"]);
             if (runes.Count > 0)
                 data["Runes"] = string.Join("_", runes);
-            // And its coins (the strengthen guide's 1000, which its award box shows).
+            // And its coins (the strengthen guide's 1000, which its award box shows; the meditation guide's 6000 and its staged sale's 1200).
             if (grant?["Coins"] is JsonNode coins)
                 Add(info, "Coins", Number(coins));
             return Ok(data);

@@ -443,6 +443,12 @@ namespace Program.Tests
                 string[] fresh = session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]).ToArray();
                 Assert.Equal(new[] { "4_5", "4_13", "3_6", "3_17", "5_16", "6_5" }, fresh);
                 session.Close();
+
+                // The meditation guide's awards are kept (EditFresh 5_16): after a second login its 6000 coins and the staged sale's 1200 (5900 without them),
+                // and the Gale Blade its staged meditation kept beside the one the player had.
+                output = session.Run("wait 12", "show", "click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_runes", "wait 2", "show");
+                Assert.Equal("13100", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                Assert.Equal(2, Regex.Matches(output, "^CardsRunesSet/loopPanel/m_parentCardLoop/CardElement_\\d+/RuneMiddle\\(Clone\\)/label_name: label \"Gale Blade\"", RegexOptions.Multiline).Count);
             }
         }
 
