@@ -175,6 +175,7 @@ public class UIDraggablePanel : MonoBehaviour
     public OnDragFinished onDragFinished;
     public System.Action onFirstPress;
     Vector3 m_momentum = Vector3.zero;
+    bool m_bPressed;
     UIPanel m_panel;
     UIScrollBar m_hBar;
     UIScrollBar m_vBar;
@@ -348,11 +349,30 @@ public class UIDraggablePanel : MonoBehaviour
         MoveRelative(m_momentum);
     }
 
+    /// <summary>Let go, the content runs on by its last drag step, halved each 60th of a second, until the step is too small to see
+    /// (then the momentum is zero); a spring that has taken the panel (centring, or the content put back inside) ends the run.</summary>
+    protected void LateUpdate()
+    {
+        if (m_bPressed || m_momentum == Vector3.zero)
+            return;
+        SpringPanel spring = NGUITools.Peek<SpringPanel>(gameObject);
+        if (m_momentum.magnitude < 0.001f || (spring != null && spring.enabled))
+        {
+            m_momentum = Vector3.zero;
+            return;
+        }
+        m_momentum *= Mathf.Pow(0.5f, Time.deltaTime * 60f);
+        MoveRelative(m_momentum);
+        if (restrictWithinPanel && RestrictWithinBounds(false))
+            m_momentum = Vector3.zero;
+    }
+
     /// <summary>A touch went down (true) or up (false) on the content.</summary>
     public void Press(bool pressed)
     {
         if (!enabled || !gameObject.activeInHierarchy)
             return;
+        m_bPressed = pressed;
         if (pressed)
         {
             m_momentum = Vector3.zero;

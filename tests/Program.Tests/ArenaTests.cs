@@ -400,5 +400,25 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void ArenaKingsCardLoopDraggedSettlesOnACardThatTheSetSkillGlowAndButtonFollow()
+        {
+            const string Loop = "ArenakingConfigureCard/loopPanel/m_parentCardLoop/";
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                // About one card (136 UI units) to the left: let go, the loop runs on a little and settles on Marsh Lizard, who has no skill set: the glow comes back.
+                string output = session.Send("click MainInterface/btn_compete", "wait 2", "click ArenakingArenaHall/btn_group", "wait 2", "drag " + Loop + "CardElement_0 -200 0", "wait 2", "show");
+                Assert.Contains("ArenakingConfigureCard/btn_set_skill/fx_rectBtn_active", output);
+                output = session.Send("click ArenakingConfigureCard/btn_set_skill", "wait 1", "show");
+                Assert.Equal("Marsh Lizard", Session.Label(output, "ArenakingSetSkill/m_tranParent/CardMiddle(Clone)/label_name"));
+                // Two cards further, to the last: Iron Knight in the middle.
+                output = session.Send("click ArenakingSetSkill/btn_back", "wait 1", "drag " + Loop + "CardElement_1 -400 0", "wait 2", "click ArenakingConfigureCard/btn_set_skill", "wait 1", "show");
+                Assert.Equal("Iron Knight", Session.Label(output, "ArenakingSetSkill/m_tranParent/CardMiddle(Clone)/label_name"));
+                session.Close();
+            }
+        }
     }
 }
