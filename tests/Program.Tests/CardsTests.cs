@@ -450,23 +450,24 @@ namespace Program.Tests
                 const string Tab = "CardGrowth/m_objQiangHua/";
                 const string Pick = "click SelectBase/list/loopPanel/m_parentGrid/CardElement_2";
                 session.Open();
-                // The deck's camp box opens the growth window; its enhance tab picks the deck's Iron Knight and Ash Imp, shows them and their price.
+                // The deck's camp box opens the growth window; its enhance tab picks the deck's Iron Knight and Ash Imp, shows the material and the price.
                 string output = session.Send(Login("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/m_UICardUserInfo/btn_cooperation_power", "wait 2",
                     "click CardGroupSeasonCamp/btn_card_growth", "wait 2", "click CardGroupSeasonCamp/btn_close", "wait 1", "click CardGrowth/m_btnQiangHua", "wait 1",
                     "click " + Tab + "btn_select_card", "wait 2", Pick, "click SelectBase/btn_ok", "wait 1", "click " + Tab + "btn_select_material", "wait 2", Pick,
-                    "click SelectBase/btn_ok", "wait 1", "click " + Tab + "btn_details", "wait 1", "show"));
-                Assert.Equal("Iron Knight", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                    "click SelectBase/btn_ok", "wait 1", "show"));
                 Assert.Equal("Ash Imp", Session.Label(output, Tab + "m_DynamisObj/m_objGrids/000/Materia_1/m_labelName"));
                 Assert.Equal("1000", Session.Label(output, Tab + "m_uilabPrice"));
 
-                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click " + Tab + "btn_strengthen", "wait 3", "show");
+                output = session.Send("click " + Tab + "btn_strengthen", "wait 3", "show");
                 Assert.Equal("1001", session.Form("Card")["UserCardId1"]);
                 Assert.Equal("1004", session.Form("Card")["UserCardId2"]);
                 Assert.Equal("LV4", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelLevel2"));
-                output = session.Send("click StrengthenResult/btn_back", "wait 1", "show");
-                Assert.Equal("CardGrowth", Session.TopWindow(output));
-                Assert.Equal("4", Session.Label(output, Tab + "m_uilabLevel"));
+                // Back on the tab, the coins are paid and the shown card, whose details open, is the enhanced one.
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "click " + Tab + "btn_details", "wait 1", "show");
                 Assert.Equal("4000", Session.Label(output, Tab + "m_uilabCoin"));
+                Assert.Equal("CardRuneDetailsWindowPrefab", Session.TopWindow(output));
+                Assert.Equal("Iron Knight", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                Assert.Equal("4", Session.Label(output, "CardRuneDetailsWindowPrefab/label_level"));
                 session.Close();
             }
         }
