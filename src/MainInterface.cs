@@ -779,10 +779,10 @@ public class MainInterface : UIWindow
             }
 
             // If the camera has a child marker named after the effect, its position is reused.
-            // Otherwise the effect sits at the camera origin.
-            Transform transGift = m_pobjBackgroundCamera.transform.Find("EFF_YanHua_Da");
+            // Otherwise the effect sits at the camera origin, or the scene's while the camera is unassigned.
+            Transform transGift = m_pobjBackgroundCamera?.transform.Find("EFF_YanHua_Da");
 
-            effect.transform.parent = m_pobjBackgroundCamera.transform;
+            effect.transform.parent = m_pobjBackgroundCamera?.transform;
             if (transGift != null)
             {
                 effect.transform.localPosition = transGift.localPosition;

@@ -333,13 +333,29 @@ namespace GameServerStandIns
             }
             fighter["Cards"] = slots;
             fighter["Runes"] = new JsonArray(runes.Select((r, i) => (JsonNode)new JsonObject { ["UUID"] = prefix + "rune_" + (i + 1), ["RuneId"] = r.RuneId, ["UserRuneId"] = r.UserRuneId, ["Level"] = r.Level }).ToArray());
-            // A rune slot's cast is the skill of the rune held there at its level (LockSkill1 at level 0).
+            // A rune slot's cast is the skill of the rune held there at its level (LockSkill1 at level 0). A skill that raises
+            // the HP (AffectType 21, a shield) or the attack (23) of the side's cards on the field gives each card there its
+            // AffectValue (OP_CardHPVary "shieldN", OP_CardATVary) right after the cast.
             JsonArray runeBases = Load("rune/GetAllRune")["data"]["Runes"].AsArray();
+            JsonArray skills = Load("card/GetAllSkill")["data"]["Skills"].AsArray();
             for (int i = 0; i < runes.Count; i++)
             {
                 JsonNode basis = runeBases.First(r => (string)r["RuneId"] == runes[i].RuneId);
-                foreach (JsonNode opp in ((JsonArray)battle["data"]["Battle"]).SelectMany(r => (JsonArray)r["Opps"]).Where(o => (string)o["UUID"] == prefix + "rune_" + (i + 1) && o["Extra"]?["spell_id"] != null))
+                foreach (JsonNode opp in ((JsonArray)battle["data"]["Battle"]).SelectMany(r => (JsonArray)r["Opps"]).Where(o => (string)o["UUID"] == prefix + "rune_" + (i + 1) && o["Extra"]?["spell_id"] != null).ToList())
+                {
                     opp["Extra"]["spell_id"] = Number(basis["LockSkill" + (Number(runes[i].Level) + 1)]);
+                    JsonNode skill = skills.First(k => Number(k["SkillId"]) == Number(opp["Extra"]["spell_id"]));
+                    var field = new Dictionary<string, int>();
+                    foreach (JsonNode move in ((JsonArray)battle["data"]["Battle"]).SelectMany(r => (JsonArray)r["Opps"]).TakeWhile(o => o != opp).Where(o => Number(o["Opp"]) == 1015))
+                        field[(string)move["UUID"]] = Number(move["Value"]);
+                    JsonNode[] targets = field.Where(f => f.Key.StartsWith(prefix) && f.Value == 3).Select(f => (JsonNode)f.Key).ToArray();
+                    int affect = Number(skill["AffectType"]), value = Number(skill["AffectValue"]);
+                    if ((affect == 21 || affect == 23) && targets.Length > 0)
+                        ((JsonArray)opp.Parent).Insert(((JsonArray)opp.Parent).IndexOf(opp) + 1, new JsonObject
+                        {
+                            ["Opp"] = affect == 21 ? 1040 : 1020, ["UUID"] = (string)opp["UUID"], ["Target"] = new JsonArray(targets), ["Value"] = affect == 21 ? "shield" + value : value,
+                        });
+                }
             }
             var held = new HashSet<string> { "atk", "def" };
             foreach (string name in new[] { "AttackPlayer", "DefendPlayer" })
