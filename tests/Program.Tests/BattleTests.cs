@@ -399,5 +399,42 @@ namespace Program.Tests
                 Assert.Equal("2", Session.Label(output, "CoopMazePortalInterface/Content/Grid/List/Portal 1/Remains/Count"));
             }
         }
+
+        [Fact]
+        public void HitsShowTheirNumbersAndAGaleBladeOrStoneSkinRuneGivesTheCardsOnTheFieldAttackOrAShield()
+        {
+            // A level 6 player: the first rune slot is open.
+            using (Session session = new Session())
+            {
+                session.Server.SetLevel("alice", 6);
+                session.Open();
+                session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick));
+                string[] runes = { "click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2", "click CardsRunesSet/m_EidtorRunesdBtn", "wait 2" };
+                string[] save = { "click CardsRunesSet/btn_save", "wait 2", "click CardGroup/btn_back", "wait 2" };
+                string card = "BattleGround/Myself/m_pobjBattleList/atk_1/";
+                // Gale Blade I, cast in round 3 once Iron Knight is on the field: its attack 110 + 20.
+                string output = session.Send(LoginTests.Script(runes, new[] { "click CardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0" }, save, OpenStage1,
+                    new[] { "click StageUI/m_pobjButtonBattle", "wait 7", "show" }));
+                Assert.Equal("+20", Session.Label(output, card + "fx_floatnumber_ATup/m_pobjLabel"));
+                Assert.Equal("130", Session.Label(output, card + "locatorCardObject/CardSmall(Clone)/label_atk"));
+                Assert.Equal("-60", Session.Label(output, "BattleGround/Opponent/Head/skillAnchorPoint/fx_floatnumber_damage/m_pobjLabel"));
+                output = session.Send("wait 3.5", "show");
+                Assert.Equal("-100", Session.Label(output, card + "fx_floatnumber_damage/m_pobjLabel"));
+                output = session.Send("wait 4", "show");
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+
+                // Stone Skin I in its place: a shield of 30, which the card keeps.
+                session.Send(LoginTests.Script(new[] { "click BattleResultBoxPrefab/btn_sure", "wait 2", "click BonusShowBox", "wait 0.5", "click StageUI/btn_close", "wait 1",
+                    "click MapUI/btn_back", "wait 1", "click MapSelectorUI/btn_return", "wait 2" }, runes,
+                    new[] { "click CardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0", "click CardsRunesSet/loopPanel/m_parentCardLoop/CardElement_2" }, save));
+                Assert.Equal("2001", session.Form("SetCardGroup")["Runes"]);
+                output = session.Send(LoginTests.Script(OpenStage1, new[] { "click StageUI/m_pobjButtonBattle", "wait 7", "show" }));
+                Assert.Equal("+30", Session.Label(output, card + "fx_floatnumber_shield/m_pobjLabel"));
+                Assert.Equal("30", Session.Label(output, card + "locatorCardObject/CardSmall(Clone)/shield/label_shield"));
+                output = session.Send("wait 8", "show");
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.DoesNotContain(session.Errors, e => e.Contains("Exception") || e.Contains("no receiver! (fx_floatnumber"));
+            }
+        }
     }
 }

@@ -622,6 +622,11 @@ namespace Program.Tests
                 output = session.Send("click Advertisement/btn_close", "wait 1", "show");
                 Assert.Null(Session.TopMessageBox(output));
                 Assert.Equal("MainInterface", Session.TopWindow(output));
+
+                // The New Year gift's fireworks (each plays its sound, missing here): a second tap as they start is held off, a later tap plays them again.
+                session.Send("click MainInterface/btn_gift", "click MainInterface/btn_gift", "wait 1", "click MainInterface/btn_gift", "wait 1");
+                Assert.Equal(2, session.Errors.Count(e => e.Contains("\"Sound/SEFF_YanHua_Da\"")));
+                Assert.DoesNotContain(session.Errors, e => e.Contains("Exception"));
                 session.Close();
             }
         }
