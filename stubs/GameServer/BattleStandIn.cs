@@ -348,7 +348,7 @@ namespace GameServerStandIns
                     var field = new Dictionary<string, int>();
                     foreach (JsonNode move in ((JsonArray)battle["data"]["Battle"]).SelectMany(r => (JsonArray)r["Opps"]).TakeWhile(o => o != opp).Where(o => Number(o["Opp"]) == 1015))
                         field[(string)move["UUID"]] = Number(move["Value"]);
-                    JsonNode[] targets = field.Where(f => f.Key.StartsWith(prefix) && f.Value == 3).Select(f => (JsonNode)f.Key).ToArray();
+                    JsonNode[] targets = field.Where(f => f.Value == 3 && slots.Any(s => (string)s["UUID"] == f.Key)).Select(f => (JsonNode)f.Key).ToArray();
                     int affect = Number(skill["AffectType"]), value = Number(skill["AffectValue"]);
                     if ((affect == 21 || affect == 23) && targets.Length > 0)
                         ((JsonArray)opp.Parent).Insert(((JsonArray)opp.Parent).IndexOf(opp) + 1, new JsonObject
