@@ -338,15 +338,17 @@ namespace GameServerStandIns
             // AffectValue (OP_CardHPVary "shieldN", OP_CardATVary) right after the cast.
             JsonArray runeBases = Load("rune/GetAllRune")["data"]["Runes"].AsArray();
             JsonArray skills = Load("card/GetAllSkill")["data"]["Skills"].AsArray();
+            // The record's actions in order, read once: a cast's card moves before it (1015) tell which cards are on the field.
+            List<JsonNode> actions = ((JsonArray)battle["data"]["Battle"]).SelectMany(r => (JsonArray)r["Opps"]).ToList();
             for (int i = 0; i < runes.Count; i++)
             {
                 JsonNode basis = runeBases.First(r => (string)r["RuneId"] == runes[i].RuneId);
-                foreach (JsonNode opp in ((JsonArray)battle["data"]["Battle"]).SelectMany(r => (JsonArray)r["Opps"]).Where(o => (string)o["UUID"] == prefix + "rune_" + (i + 1) && o["Extra"]?["spell_id"] != null).ToList())
+                foreach (JsonNode opp in actions.Where(o => (string)o["UUID"] == prefix + "rune_" + (i + 1) && o["Extra"]?["spell_id"] != null))
                 {
                     opp["Extra"]["spell_id"] = Number(basis["LockSkill" + (Number(runes[i].Level) + 1)]);
                     JsonNode skill = skills.First(k => Number(k["SkillId"]) == Number(opp["Extra"]["spell_id"]));
                     var field = new Dictionary<string, int>();
-                    foreach (JsonNode move in ((JsonArray)battle["data"]["Battle"]).SelectMany(r => (JsonArray)r["Opps"]).TakeWhile(o => o != opp).Where(o => Number(o["Opp"]) == 1015))
+                    foreach (JsonNode move in actions.TakeWhile(o => o != opp).Where(o => Number(o["Opp"]) == 1015))
                         field[(string)move["UUID"]] = Number(move["Value"]);
                     JsonNode[] targets = field.Where(f => f.Value == 3 && slots.Any(s => (string)s["UUID"] == f.Key)).Select(f => (JsonNode)f.Key).ToArray();
                     int affect = Number(skill["AffectType"]), value = Number(skill["AffectValue"]);
