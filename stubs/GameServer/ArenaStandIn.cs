@@ -274,7 +274,7 @@ namespace GameServerStandIns
 
         /// <summary>
         /// A player's tournament deck as GetCardGroup answers it for the uid asked (the player's own where none is), with that player's name,
-        /// head and level; another player's cards are its tournament deck's, else its deck in use's (the first the prize card).
+        /// head and level; another player's cards are its tournament deck's (MeleeCards: the prize card and the six others, as the client sets one).
         /// </summary>
         string TournamentCards(Player player, string uid)
         {
@@ -295,12 +295,15 @@ namespace GameServerStandIns
             return Ok(group);
         }
 
-        /// <summary>A player's tournament cards (CardIds, the prize card first; a replay plays them at level 10, as the deck window shows them): its tournament deck, else its deck in use's first seven.</summary>
+        /// <summary>
+        /// A player's tournament cards (CardIds, the prize card first; a replay plays them at level 10, as the deck window shows them): the seven
+        /// of its tournament deck, else the first seven of its deal (CardAll), as SetCardInterface sets a deck: seven cards, one the prize.
+        /// </summary>
         IEnumerable<string> MeleeCards(Player p)
         {
             JsonNode group = Own(p, "melee/GetCardGroup")["data"];
             return group["PrizeCardId"].ToString() != "" ? new[] { group["PrizeCardId"].ToString() }.Concat(group["OtherCardId"].ToString().Split('_', StringSplitOptions.RemoveEmptyEntries))
-                : ((JsonArray)Group(p, Info(p)["DefaultGroupId"].ToString())?["Cards"] ?? new JsonArray()).Select(c => c["CardId"].ToString()).Take(7).ToList();
+                : group["CardAll"].ToString().Split('_').Take(7).ToList();
         }
 
         /// <summary>The rank season's attack and defence decks (cards and runes of team GroupId) and which attack team is the default.</summary>

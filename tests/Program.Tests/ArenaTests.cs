@@ -99,6 +99,11 @@ namespace Program.Tests
                 Assert.Equal("20005", session.Form("GetCardGroup")["Uid"]);
                 Assert.Equal("Kaede", Session.Label(output, "TournamentCardGroupInterface/m_labelName"));
                 Assert.Equal("Iron Knight", Session.Label(output, "TournamentCardGroupInterface/m_objCardGroup/m_objCards0/CardSmall(Clone)/label_name"));
+                // Orvin's deck in use holds one card; his tournament deck is seven, the prize card and six others.
+                output = session.Send("click TournamentCardGroupInterface/btn_back", "wait 1", "click TournamentInfoInterface/btn_right2", "wait 1", "show");
+                Assert.Equal("40001", session.Form("GetCardGroup")["Uid"]);
+                Assert.Equal("Orvin", Session.Label(output, "TournamentCardGroupInterface/m_labelName"));
+                Assert.Equal("Storm Hawk", Session.Label(output, "TournamentCardGroupInterface/m_objCardGroup/m_objCards6/CardSmall(Clone)/label_name"));
                 output = session.Send("click TournamentCardGroupInterface/btn_back", "wait 1", "click TournamentInfoInterface/btn_day3", "click TournamentInfoInterface/btn_my_games", "wait 1",
                     "click FriendGamesInterface/scroll/grid/000/btn_detail", "wait 1", "show", "click FriendDetailGamesInterface/scroll/grid/001/btn_play", "wait 14", "show");
                 Assert.Equal("Kaede", Session.Label(output, "TournamentInfoInterface/m_uilabelChampionName"));
