@@ -289,6 +289,8 @@ namespace GameServerStandIns
                     return PassportLogin(form, ref sid);
                 if (folder == "user" && op == "EditNickName")
                     return EditNickName(player, form);
+                if (folder == "user" && op == "EditEnergy" && player != null)
+                    return EditEnergy(player);
                 if (LiveBattle(folder, op, form, player) is string live)
                     return live;
                 if (folder == "palace" && player != null && (op == "Risk" || op == "Reset" || op == "NoCombat" || op == "Fight" || op == "SaveSelectedUserHoly" || op == "BuyHoly" || op == "buy" || op == "BuyItem" || op == "Skip" || op == "Charge"))
@@ -401,6 +403,23 @@ namespace GameServerStandIns
             if (form.TryGetValue("Sex", out string sex))
                 player.Sex = sex;
             return (Load("user/EditNickName") ?? new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }).ToJsonString();
+        }
+
+        /// <summary>
+        /// Buying energy: 60 energy more for the gems the buy box shows, 20 for the first buy, 40 up to the fifth,
+        /// 60 up to the eleventh, then 80, times the user info's discount; refused when the gems are too few. The answer
+        /// holds the gems paid (Cash) and the buy count.
+        /// </summary>
+        string EditEnergy(Player player)
+        {
+            JsonObject info = Info(player);
+            int count = Number(info["EnergyBuyCount"]) + 1;
+            int price = (int)Math.Round((double)((count < 2 ? 20 : count < 6 ? 40 : count < 12 ? 60 : 80) * float.Parse(info["discount"].ToString(), System.Globalization.CultureInfo.InvariantCulture)), 0);
+            if (!Spend(info, "Cash", price))
+                return Fail("Not enough gems.");
+            Add(info, "Energy", 60);
+            info["EnergyBuyCount"] = count.ToString();
+            return Ok(new JsonObject { ["Cash"] = price.ToString(), ["EnergyBuyCount"] = count.ToString() });
         }
 
         string HandlePassport(string method, string path, string body)

@@ -209,7 +209,7 @@ namespace Program.Tests
             using (Session session = Start(data =>
             {
                 string info = Path.Combine(data, "user", "GetUserinfo.json");
-                File.WriteAllText(info, File.ReadAllText(info).Replace("\"Energy\": \"30\"", "\"Energy\": \"1\""));
+                File.WriteAllText(info, File.ReadAllText(info).Replace("\"Energy\": \"30\"", "\"Energy\": \"1\"").Replace("\"Cash\": \"100\"", "\"Cash\": \"10\""));
             }))
             {
                 string output = session.Send(LoginTests.Script(OpenStage1, new[] { "click StageUI/m_pobjButtonBattle", "wait 2", "show" }));
@@ -219,6 +219,22 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "wait 1", "show");
                 Assert.Equal("AgreeCancelRechargeBoxPrefab", Session.TopMessageBox(output));
                 Assert.Equal("1/30", Session.Label(output, "MainInterface/label_energy"));
+
+                // 10 gems are too few for the 20 the box asks: refused, the energy stays.
+                output = session.Send("click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Not enough gems.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("1/30", Session.Label(output, "MainInterface/label_energy"));
+
+                // The welcome mail's 200 gems: the buy, still at 20, gives 60 energy and the fight starts.
+                session.Send("click AlphaBoxPrefab", "click StageUI/btn_close", "click MapUI/btn_back", "click MapSelectorUI/btn_return", "click MainInterface/btn_mail", "wait 2",
+                    "click Menu_Mail/m_objMailRecordList/m_objGrids/000", "wait 1", "click Menu_Mail/btn_back", "click Menu_Mail/btn_back", "wait 1");
+                output = session.Send(LoginTests.Script(OpenStage1, new[] { "click StageUI/m_pobjButtonBattle", "wait 2", "click AlphaBoxPrefab", "wait 1", "show" }));
+                Assert.Equal("Buy 60 energy for 20 gems?", Session.Label(output, "AgreeCancelRechargeBoxPrefab/m_pobjLabel"));
+                output = session.Send("click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("190", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+                Assert.Equal("[64f0ff]61[-]/30", Session.Label(output, "MainInterface/label_energy"));
+                output = session.Send("click StageUI/m_pobjButtonBattle", "wait 2", "show");
+                Assert.Equal("Lv.2 Valley Gate", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
             }
         }
 
