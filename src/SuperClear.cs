@@ -518,9 +518,9 @@ public class SuperClear : MonoBehaviour
 						AgreeCancelBox cBox = layer.GetComponent<AgreeCancelBox>();
 						cBox.Init("superClearWashTips");
 						cBox.Format(new string[] { userCardInfo.BaseCard.CardName, skillVo.Name });
-						// skillName keeps the skill about to be replaced so the result window can
+						// skillName keeps the id of the skill about to be replaced so the result window can
 						// show old and new together.
-						skillName  = skillVo.Name;
+						skillName  = skillVo.SkillId;
 						cBox.SetCallback(delegate (int ret)
 						{
 							// 0 is Cancel and 1 is Confirm; other values do nothing.
@@ -562,7 +562,7 @@ public class SuperClear : MonoBehaviour
 						AgreeCancelBox cBox = layer.GetComponent<AgreeCancelBox>();
 						cBox.Init("superClearWashTips");
 						cBox.Format(new string[] { userCardInfo.BaseCard.CardName, skillVo.Name });
-						skillName  = skillVo.Name;
+						skillName  = skillVo.SkillId;
 						cBox.SetCallback(delegate (int ret)
 						{
 							if(ret == 0)

@@ -384,6 +384,12 @@ namespace Program.Tests
                 Assert.Equal("109", session.Form("SetSkill")["SkillId"]);
                 Assert.Equal("StrengthenResult", Session.TopWindow(output));
                 Assert.Equal("Fireball II", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "show");
+                Assert.Equal("Coins to wash", Session.Label(output, Panel + "lb_needCoin"));
+                Assert.Equal("Washes so far", Session.Label(output, Panel + "lb_number"));
+                output = session.Send("click CardEvolutionWash/m_btnJinHua", "wait 1", "show");
+                Assert.Equal("Coins to evolve", Session.Label(output, Panel + "lb_needCoin"));
+                Assert.Equal("Materials needed", Session.Label(output, Panel + "lb_number"));
                 session.Close();
             }
         }
@@ -504,6 +510,10 @@ namespace Program.Tests
                 Assert.Equal("StrengthenResult", Session.TopWindow(output));
                 Assert.Equal("Slash II", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
                 Assert.Equal("4700", Session.Label(output, Panel + "m_labelUserGold"));
+                // Washed again after the box, the result shows the replaced skill beside the new one.
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "click " + Panel + "m_pobjButtonClearon", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Equal("Slash II", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilEl"));
+                Assert.Equal("Mend II", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
                 session.Close();
             }
         }
