@@ -297,6 +297,17 @@ namespace GameServerStandIns
             fighter["Uid"] = uid;
             fighter["NickName"] = nick;
             fighter["Level"] = level;
+            // A player's hero has that player's HP (the level's row, kept in the user info). A hero the file's hits bring to 0
+            // is still brought to 0 by its last hit (OP_HeroHPVary), so the hero shows the fight's result.
+            if (PlayerOf(uid) is Player hero)
+            {
+                JsonNode[] hits = ((JsonArray)battle["data"]["Battle"]).SelectMany(r => (JsonArray)r["Opps"])
+                    .Where(o => Number(o["Opp"]) == 1022 && ((JsonArray)o["Target"] ?? new JsonArray()).Any(t => (string)t == prefix.TrimEnd('_'))).ToArray();
+                int was = Number(fighter["HP"]);
+                fighter["HP"] = (string)Info(hero)["HP"];
+                if (hits.Length > 0 && was + hits.Sum(o => Number(o["Value"])) <= 0)
+                    hits[^1]["Value"] = Number(hits[^1]["Value"]) + was - Number(fighter["HP"]);
+            }
             if (side == "DefendPlayer" && uid != null && uid.All(char.IsDigit) && PlayerOf((string)battle["data"]["AttackPlayer"]["Uid"]) != null)
                 m_listFights.Add((DateTimeOffset.UtcNow.ToUnixTimeSeconds(), battle));
             var cards = new List<(string CardId, string UserCardId, int Level, int AddAtk, int AddHp, string Evolution)>();

@@ -167,8 +167,9 @@ namespace GameServerStandIns
                 JsonObject card = UserCard(player, id);
                 if (card == null)
                     return Fail("No such card");
+                // An evolved card counts its EvoCost, as the client counts it (UserCardInfo.Evolution, CardData.EvoCost).
                 if ((string)BaseCard((string)card["CardId"])["IsContract"] == "0")
-                    cost += int.Parse((string)BaseCard((string)card["CardId"])["Cost"]);
+                    cost += int.Parse((string)BaseCard((string)card["CardId"])[(string)card["Evolution"] is null or "0" ? "Cost" : "EvoCost"]);
                 cards.Add(card.DeepClone());
             }
             if (cost > int.Parse((string)Info(player)["LeaderShip"]))

@@ -46,7 +46,7 @@ namespace GameServerStandIns
                     {
                         AddPlayer(other["Uid"].ToString(), other["NickName"].ToString());
                         Player held = m_dictPlayers[other["Uid"].ToString()];
-                        Info(held)["Level"] = other["Level"].ToString();
+                        ToLevel(Info(held), Number(other["Level"]));
                         // A player whom rank lists show has the face they show, and the deck in use that its rows or fights show (Cards).
                         held.Sex = (string)other["Sex"] ?? held.Sex;
                         Info(held)["Avatar"] = (string)other["Avatar"] ?? Info(held)["Avatar"].ToString();

@@ -434,6 +434,10 @@ namespace Program.Tests
                 Assert.Equal("CardGroup", Session.TopWindow(output));
                 Assert.Null(Session.TopMessageBox(output));
                 Assert.Equal("Iron Knight", Session.Label(output, "CardGroup/m_UICardMain/m_UICardGroupElements3/m_transCardParent/CardSmall(Clone)/label_name"));
+
+                // The level-3 hero fights with its HP 140, and the win's last hit still brings the stage's hero to 0.
+                output = session.Send(LoginTests.Script(new[] { "click CardGroup/btn_back", "wait 2" }, OpenStage1, new[] { "click StageUI/m_pobjButtonBattle", "wait 2", "show" }));
+                Assert.Equal("140", Session.Label(output, "BattleGround/Myself/m_pobjLabelHP"));
             }
         }
 

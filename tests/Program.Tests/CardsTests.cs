@@ -107,6 +107,14 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "wait 1", "click CardsRunesSet/btn_cancel", "wait 2", "show");
                 Assert.Equal("CardGroup", Session.TopWindow(output));
                 Assert.Equal("Iron Knight", Session.Label(output, string.Format(DeckSlot, 0)));
+
+                // Marsh Lizard and the level-1 Iron Knight out, Ash Imp and the evolved Iron Knight in: its EvoCost 3 makes 11 of 10, refused.
+                output = session.Send("click CardGroup/btn_set_cards", "wait 2", "click " + Loop + "CardElement_3", "click " + Loop + "CardElement_2",
+                    "click " + Loop + "CardElement_5", "click " + Loop + "CardElement_6", "click CardsRunesSet/btn_save", "wait 2", "show");
+                Assert.Equal("11", Session.Label(output, "CardsRunesSet/m_UICardPlaceMain/m_uilabNowCost"));
+                Assert.Equal("1000_1002_1004", session.Form("SetCardGroup")["Cards"]);
+                Assert.Equal("The deck's cost is over your leadership", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("CardsRunesSet", Session.TopWindow(output));
                 session.Close();
             }
         }
