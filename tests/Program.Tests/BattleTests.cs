@@ -470,6 +470,16 @@ namespace Program.Tests
                 Assert.Equal("30", Session.Label(output, card + "locatorCardObject/CardSmall(Clone)/shield/label_shield"));
                 output = session.Send("wait 8", "show");
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+
+                // Gale Blade again, in a free battle against Orvin: the rune casts once Iron Knight is on the field.
+                session.Send(LoginTests.Script(new[] { "click BattleResultBoxPrefab/btn_sure", "wait 2", "click BonusShowBox", "wait 0.5",
+                    "click MapUI/btn_back", "wait 1", "click MapSelectorUI/btn_return", "wait 2" }, runes,
+                    new[] { "click CardsRunesSet/loopPanel/m_parentCardLoop/CardElement_2", "click CardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0" }, save));
+                output = session.Send("click MainInterface/btn_arena", "wait 1", "click Arena/btn_free_battle", "wait 1", "click FreeBattle/btn_fight", "wait 7", "show");
+                Assert.Equal("+20", Session.Label(output, card + "fx_floatnumber_ATup/m_pobjLabel"));
+                Assert.Equal("130", Session.Label(output, card + "locatorCardObject/CardSmall(Clone)/label_atk"));
+                output = session.Send("wait 8", "show");
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.DoesNotContain(session.Errors, e => e.Contains("Exception") || e.Contains("no receiver! (fx_floatnumber"));
             }
         }
