@@ -17,6 +17,10 @@ namespace GameServerStandIns
                 return FightRecords(player);
             if (folder == "record" && op == "GetFightBattle")
                 return FightBattle(player, form.GetValueOrDefault("BattleId", ""));
+            if ((folder == "record" || folder == "seasonArena") && op == "GetRankRecord")
+                return ArenaRecords(player, folder == "record" ? "rank" : "season");
+            if (folder == "arenaking" && op == "BattleLog")
+                return ArenaRecords(player, "arenaking");
             if (folder == "maze")
                 return Maze(player, op, form);
             if (folder == "towerdup")
@@ -206,8 +210,67 @@ namespace GameServerStandIns
             }.ToJsonString();
         }
 
-        /// <summary>The fights of a player against another player (FightDefender with a player's uid, all digits), in the order fought: when, and the record to replay.</summary>
-        readonly List<(long Time, JsonObject Battle)> m_listFights = new List<(long Time, JsonObject Battle)>();
+        /// <summary>
+        /// The fights of a player against another player (FightDefender with a player's uid, all digits), in the order fought: when,
+        /// the record to replay, and for an arena fight its kind (rank, season, arenaking) and the rank or points it changed (KeepFight).
+        /// </summary>
+        readonly List<(long Time, JsonObject Battle, string Kind, int Change)> m_listFights = new List<(long Time, JsonObject Battle, string Kind, int Change)>();
+
+        /// <summary>Marks the fight of this battle record as an arena fight of this kind that changed the rank or points by change.</summary>
+        void KeepFight(JsonObject battle, string kind, int change)
+        {
+            int i = m_listFights.FindLastIndex(f => f.Battle == battle);
+            if (i >= 0)
+                m_listFights[i] = (m_listFights[i].Time, battle, kind, change);
+        }
+
+        /// <summary>The player's fights (of this kind; any when null), in the order fought: the id GetFightBattle replays, when, the other side, won, the change.</summary>
+        List<(int Id, long Time, JsonNode Other, bool Won, int Change)> FightsOf(Player player, string kind = null)
+        {
+            var mine = new List<(int Id, long Time, JsonNode Other, bool Won, int Change)>();
+            for (int i = 0; i < m_listFights.Count; i++)
+            {
+                JsonNode data = m_listFights[i].Battle["data"];
+                bool attacker = (string)data["AttackPlayer"]["Uid"] == player.Uid;
+                if ((attacker || (string)data["DefendPlayer"]["Uid"] == player.Uid) && (kind == null || m_listFights[i].Kind == kind))
+                    mine.Add((i + 1, m_listFights[i].Time, data[attacker ? "DefendPlayer" : "AttackPlayer"], (Number(data["Win"]) == 1) == attacker, m_listFights[i].Change));
+            }
+            return mine;
+        }
+
+        /// <summary>
+        /// The records of the player's arena fights of a kind, the latest first: the rank and season records (RankRecord: when, the
+        /// opponent, won, the rank change) and the arena king's war log (its points change); each row's Url replays its fight.
+        /// </summary>
+        string ArenaRecords(Player player, string kind)
+        {
+            var rows = new JsonArray();
+            foreach (var fight in Enumerable.Reverse(FightsOf(player, kind)))
+            {
+                var row = new JsonObject
+                {
+                    ["NickName"] = (string)fight.Other["NickName"], ["Avatar"] = (string)fight.Other["Avatar"], ["Sex"] = (string)fight.Other["Sex"],
+                    ["Url"] = "record.php?do=GetFightBattle&BattleId=" + fight.Id,
+                };
+                if (kind == "arenaking")
+                {
+                    row["BattleId"] = fight.Id.ToString();
+                    row["Time"] = DateTimeOffset.FromUnixTimeSeconds(fight.Time).ToLocalTime().ToString("MM-dd HH:mm");
+                    row["Score"] = fight.Change.ToString();
+                    row["Challenger"] = "1";
+                    row["IsWin"] = fight.Won ? "1" : "2";
+                }
+                else
+                {
+                    row["Time"] = fight.Time.ToString();
+                    row["Level"] = (string)fight.Other["Level"];
+                    row["Rank"] = fight.Change.ToString();
+                    row["IsWin"] = fight.Won ? "1" : "0";
+                }
+                rows.Add(row);
+            }
+            return Ok(kind == "arenaking" ? rows : new JsonObject { ["RankRecord"] = rows });
+        }
 
         /// <summary>
         /// The fight records: the player's own line first (nick, level, avatar, fights and wins), then the player's fights
@@ -220,14 +283,7 @@ namespace GameServerStandIns
             JsonArray rows = (JsonArray)answer["data"]["FightRecords"];
             JsonNode me = rows[0];
             rows.Clear();
-            var mine = new List<(int Id, long Time, JsonNode Other, bool Won)>();
-            for (int i = 0; i < m_listFights.Count; i++)
-            {
-                JsonNode data = m_listFights[i].Battle["data"];
-                bool attacker = (string)data["AttackPlayer"]["Uid"] == player.Uid;
-                if (attacker || (string)data["DefendPlayer"]["Uid"] == player.Uid)
-                    mine.Add((i + 1, m_listFights[i].Time, data[attacker ? "DefendPlayer" : "AttackPlayer"], (Number(data["Win"]) == 1) == attacker));
-            }
+            var mine = FightsOf(player);
             me["Uid"] = player.Uid;
             me["NickName"] = player.NickName;
             me["Level"] = (string)info["Level"];
@@ -298,7 +354,7 @@ namespace GameServerStandIns
             fighter["NickName"] = nick;
             fighter["Level"] = level;
             if (side == "DefendPlayer" && uid != null && uid.All(char.IsDigit) && PlayerOf((string)battle["data"]["AttackPlayer"]["Uid"]) != null)
-                m_listFights.Add((DateTimeOffset.UtcNow.ToUnixTimeSeconds(), battle));
+                m_listFights.Add((DateTimeOffset.UtcNow.ToUnixTimeSeconds(), battle, null, 0));
             var cards = new List<(string CardId, string UserCardId, int Level, int AddAtk, int AddHp, string Evolution)>();
             var runes = new List<(string RuneId, string UserRuneId, string Level)>();
             if (cardList != null)

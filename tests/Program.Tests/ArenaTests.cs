@@ -19,7 +19,6 @@ namespace Program.Tests
                 Assert.Equal("Ragna", Session.Label(output, "RankBattle/m_objGrids/000/m_labelName"));
                 Assert.Equal("77%", Session.Label(output, "RankBattle/m_objGrids/000/m_labelRate"));
                 Assert.Equal("120", Session.Label(output, "RankBattle/m_objMyRank"));
-                Assert.Equal("Milla", Session.Label(output, "BattleRecordsInterface/m_objGrids/000/m_labelName"));
 
                 output = session.Send("click BattleRecordsInterface/btn_back", "click RankBattle/btn_rank", "wait 1", "show", "click RankInterface/btn_awards", "wait 1", "show");
                 Assert.Equal("Kaede", Session.Label(output, "RankInterface/scroll/grid/000/m_labelName"));
@@ -463,6 +462,51 @@ namespace Program.Tests
                 // Two cards further, to the last: Iron Knight in the middle.
                 output = session.Send("click ArenakingSetSkill/btn_back", "wait 1", "drag " + Loop + "CardElement_1 -400 0", "wait 2", "click ArenakingConfigureCard/btn_set_skill", "wait 1", "show");
                 Assert.Equal("Iron Knight", Session.Label(output, "ArenakingSetSkill/m_tranParent/CardMiddle(Clone)/label_name"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void RankSeasonAndArenaKingRecordsListThePlayersOwnFightsTheLatestFirstAndReplayThem()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                // Two rank fights, each bought, the cooldown between them cleared: Milla (120 -> 119), then Ragna (119 -> 118).
+                session.Send("click MainInterface/btn_arena", "wait 1", "click Arena/btn_rank_battle", "wait 1", "click RankBattle/btn_add_count", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1",
+                    "click RankBattle/m_objGrids/001", "click RankBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2",
+                    "click RankBattle/btn_add_count", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "click RankBattle/btn_buy_time", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1",
+                    "click RankBattle/m_objGrids/000", "click RankBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2");
+                string output = session.Send("click RankBattle/btn_record", "wait 1", "show");
+                Assert.Equal("Ragna", Session.Label(output, "BattleRecordsInterface/m_objGrids/000/m_labelName"));
+                Assert.Equal("Milla", Session.Label(output, "BattleRecordsInterface/m_objGrids/001/m_labelName"));
+                Assert.Equal("LV.12", Session.Label(output, "BattleRecordsInterface/m_objGrids/001/m_labelLevel"));
+                Assert.Equal("[32BE3C]1", Session.Label(output, "BattleRecordsInterface/m_objGrids/001/m_labelChange"));
+
+                output = session.Send("click BattleRecordsInterface/m_objGrids/001/btn_play", "wait 3", "show", "wait 9", "show");
+                Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.12 Milla\"", output);
+                Assert.Equal("1", session.Server.Requests.Last(r => r.Op == "GetFightBattle").Query["BattleId"]);
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+
+                // The season's report lists its own fight (Gorm: rank 50 -> 42), the arena king's war log its own (Hald: 12 points).
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "click BattleRecordsInterface/btn_back", "click RankBattle/btn_back", "click Arena/btn_back", "wait 1",
+                    "click MainInterface/btn_rank_season", "wait 1", "click RankBattleSeason/m_objGrids/001", "click RankBattleSeason/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2",
+                    "click RankBattleSeason/btn_report", "wait 1", "show", "click BattleRecordsInterface/m_objGrids/000/btn_play", "wait 3", "show");
+                Assert.Equal("Gorm", Session.Label(output, "BattleRecordsInterface/m_objGrids/000/m_labelName"));
+                Assert.Equal("[32BE3C]8", Session.Label(output, "BattleRecordsInterface/m_objGrids/000/m_labelChange"));
+                Assert.Null(Session.Label(output, "BattleRecordsInterface/m_objGrids/001/m_labelName"));
+                Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.18 Gorm\"", output);
+
+                output = session.Send("wait 9", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click BattleRecordsInterface/btn_back", "click RankBattleSeason/btn_back", "wait 1",
+                    "click MainInterface/btn_compete", "wait 2", "click ArenakingArenaHall/btn_get_opponent", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1",
+                    "click GetOpponent/m_gridParent/_2", "click GetOpponent/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2",
+                    "click GetOpponent/btn_rank", "wait 1", "click ArenakingRank/btn_war_log", "wait 1", "show", "click ArenakingFightRecord/m_DynamisObj/m_objGrids/000", "wait 3", "show");
+                Assert.Equal("Hald", Session.Label(output, "ArenakingFightRecord/m_DynamisObj/m_objGrids/000/m_labelName"));
+                Assert.Equal("12", Session.Label(output, "ArenakingFightRecord/m_DynamisObj/m_objGrids/000/m_labelRank"));
+                Assert.Contains("ArenakingFightRecord/m_DynamisObj/m_objGrids/000/m_objWinFlag", output);
+                Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.20 Hald\"", output);
+                Assert.Equal("4", session.Server.Requests.Last(r => r.Op == "GetFightBattle").Query["BattleId"]);
                 session.Close();
             }
         }
