@@ -542,7 +542,7 @@ namespace GameServerStandIns
                         return Fail("No such opponent.");
                     Cooldown(player, "rank", 600);
                     answer = Rival(player, "arena/RankFight", rival["Uid"], rival["NickName"], rival["Level"]);
-                    KeepFight(answer, "rank", Overtake(rank, rival));
+                    KeepFight(answer, "rank", Overtake(rank, rival), rival);
                     Own(player, "arena/GetRankAwardInfo")["data"]["Rank"] = rank["Rank"].ToString();
                     Add(rival, "Lose", 1);
                     // The player's own fights counted as the rival's are: the fight (arena/RankFight) is won.
@@ -580,7 +580,7 @@ namespace GameServerStandIns
                     Add(rival, "RankPoints", -20);
                     Cooldown(player, "season", 600);
                     answer = Rival(player, "seasonArena/RankFight", rival["Uid"], rival["NickName"], rival["Level"], rival["DEFCardIds"].ToString());
-                    KeepFight(answer, "season", Overtake((JsonObject)home["UserRank"], rival));
+                    KeepFight(answer, "season", Overtake((JsonObject)home["UserRank"], rival), rival);
                     break;
                 case "arenaking/Fight":
                 case "arenaking/FightRevenge":
@@ -596,7 +596,7 @@ namespace GameServerStandIns
                     Add(king, "FightCount", -1);
                     Add(king, "Win", 1);
                     Add(king, "Score", Number(answer["data"]["ExtData"]["Award"]["attackPoint"]));
-                    KeepFight(answer, "arenaking", Number(answer["data"]["ExtData"]["Award"]["attackPoint"]));
+                    KeepFight(answer, "arenaking", Number(answer["data"]["ExtData"]["Award"]["attackPoint"]), rival);
                     if (op == "FightRevenge")
                         rival["IsWin"] = "1";
                     else

@@ -216,9 +216,11 @@ namespace GameServerStandIns
         /// </summary>
         readonly List<(long Time, JsonObject Battle, string Kind, int Change)> m_listFights = new List<(long Time, JsonObject Battle, string Kind, int Change)>();
 
-        /// <summary>Marks the fight of this battle record as an arena fight of this kind that changed the rank or points by change.</summary>
-        void KeepFight(JsonObject battle, string kind, int change)
+        /// <summary>Marks the fight of this battle record as an arena fight of this kind that changed the rank or points by change; its opponent has the head of its row (rival).</summary>
+        void KeepFight(JsonObject battle, string kind, int change, JsonNode rival)
         {
+            battle["data"]["DefendPlayer"]["Avatar"] = rival["Avatar"].ToString();
+            battle["data"]["DefendPlayer"]["Sex"] = rival["Sex"].ToString();
             int i = m_listFights.FindLastIndex(f => f.Battle == battle);
             if (i >= 0)
                 m_listFights[i] = (m_listFights[i].Time, battle, kind, change);
