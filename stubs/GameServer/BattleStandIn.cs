@@ -162,10 +162,11 @@ namespace GameServerStandIns
             }
             foreach (string b in Bonuses((string)level[win ? "BonusWin" : "BonusLose"]))
                 bonus.Add(b);
+            // The sides as they enter the fight: the player's level and HP before its exp is paid.
+            JsonObject answer = FightRecord(Load(win ? "mapstage/EditUserMapStages" : "mapstage/EditUserMapStages_lost"), player.Uid, player.NickName, (string)info["Level"]);
             Pay(player, bonus);
             Pay(player, first);
 
-            JsonObject answer = FightRecord(Load(win ? "mapstage/EditUserMapStages" : "mapstage/EditUserMapStages_lost"), player.Uid, player.NickName, (string)info["Level"]);
             FightDefender(answer, "stage", (string)stage["FightName"], (string)level["HeroLevel"], (string)level["CardList"]);
             answer["data"]["ExtData"] = new JsonObject
             {
