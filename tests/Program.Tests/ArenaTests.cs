@@ -463,6 +463,17 @@ namespace Program.Tests
                 // Two cards further, to the last: Iron Knight in the middle.
                 output = session.Send("click ArenakingSetSkill/btn_back", "wait 1", "drag " + Loop + "CardElement_1 -400 0", "wait 2", "click ArenakingConfigureCard/btn_set_skill", "wait 1", "show");
                 Assert.Equal("Iron Knight", Session.Label(output, "ArenakingSetSkill/m_tranParent/CardMiddle(Clone)/label_name"));
+                // Forest Archer's skill set, the window opened anew on Ash Imp: a drag of three cards' worth settles on Forest Archer, no glow, and the button opens him.
+                session.Send("click ArenakingSetSkill/btn_back", "wait 1", "click ArenakingConfigureCard/m_UICardPlaceMain/m_UICardPlaceElements1", "wait 1", "click CardRuneDetailsWindowPrefab/obj_buttonGrid/obj_buttons6", "wait 1", "click ArenakingSetSkill/m_skillEle1", "click ArenakingSetSkill/btn_save", "wait 1");
+                output = session.Send("click ArenakingConfigureCard/btn_back", "wait 1", "click ArenakingArenaHall/btn_group", "wait 2", "drag " + Loop + "CardElement_0 -400 0", "wait 2", "show");
+                Assert.DoesNotContain("ArenakingConfigureCard/btn_set_skill/fx_rectBtn_active", output);
+                output = session.Send("click ArenakingConfigureCard/btn_set_skill", "wait 1", "show");
+                Assert.Equal("Forest Archer", Session.Label(output, "ArenakingSetSkill/m_tranParent/CardMiddle(Clone)/label_name"));
+                // Back to Marsh Lizard (glow), then -200 from him: Forest Archer again, no glow.
+                output = session.Send("click ArenakingSetSkill/btn_back", "wait 1", "drag " + Loop + "CardElement_2 200 0", "wait 2", "show");
+                Assert.Contains("ArenakingConfigureCard/btn_set_skill/fx_rectBtn_active", output);
+                output = session.Send("drag " + Loop + "CardElement_1 -200 0", "wait 2", "show");
+                Assert.DoesNotContain("ArenakingConfigureCard/btn_set_skill/fx_rectBtn_active", output);
                 session.Close();
             }
         }
