@@ -378,7 +378,7 @@ namespace Program.Tests
                 Assert.Equal("Bob", Session.Label(output, "FriendDetailInfo/m_objNameLabel"));
                 Assert.Equal("-", Session.Label(output, "FriendDetailInfo/m_objWinRageLabel"));
                 Assert.Equal("No legion", Session.Label(output, "FriendDetailInfo/m_objLegionName"));
-                Assert.Equal("1/20", Session.Label(output, "FriendDetailInfo/m_objFriends"));
+                Assert.Equal("1/25", Session.Label(output, "FriendDetailInfo/m_objFriends"));
 
                 output = session.Send("click FriendDetailInfo/btn_chat", "wait 1", "type " + Chat + "/m_pobjInput Hi Bob", "click " + Chat + "/btn_send", "wait 1",
                     "click FriendDetailInfo/btn_delete", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
