@@ -297,6 +297,12 @@ namespace Program.Tests
                 Assert.Contains("Default", session.Server.Requests.Where(r => r.Path == "/bosstower.php").Select(r => r.Op));
                 Assert.Equal("240", Session.Label(output, "DevilTrialsInterface/txt_slzzNum"));
                 Assert.Equal("Bone Warlock", Session.Label(output, "DevilTrialsInterface/txt_devilName"));
+
+                // A one-copy card (Elder Treant) in the middle of the team's card loop shows its count in the deck.
+                session.Server.GiveCard("alice", "10", 0);
+                output = session.Send("click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2", "click CardsRunesSet/btn_cancel", "wait 1",
+                    "click CardGroup/btn_back", "wait 1", "click MainInterface/btn_new_devil_trials", "wait 1", "click DevilTrialsInterface/btn_lineUp", "wait 1", "click DevilTrialsConfigure/btn_edit_card", "wait 2", "show");
+                Assert.Equal("0/1", Session.Label(output, "DevilSetCardRune/equipNum/m_lavelEquipNum"));
                 session.Close();
             }
         }

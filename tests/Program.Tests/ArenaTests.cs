@@ -395,6 +395,11 @@ namespace Program.Tests
                 Assert.Equal("2", session.Form("EditUserAtkGroup")["GroupId"]);
                 Assert.Equal("1006", session.Form("EditUserAtkGroup")["Cards"]);
                 Assert.Equal("Storm Hawk", Session.Label(output, "RankBattleSeasonCardGroup/m_UICardGroupMain/m_UICardGroupElements0/m_transCardParent/CardSmall(Clone)/label_name"));
+
+                // The tournament deck's middle card counts as centred: the details button opens it.
+                output = session.Send("click RankBattleSeasonCardGroup/btn_back", "wait 1", "click RankBattleSeason/btn_back", "wait 1", "click MainInterface/btn_arena", "wait 1", "click Arena/btn_melee", "wait 1",
+                    "click TournamentMainInterface/btn_check_in_coin", "wait 1", "click TournamentCardGroupInterface/btn_set_cards", "wait 1", "click SetCardInterface/btn_details", "wait 1", "show");
+                Assert.Equal("CardRuneDetailsWindowPrefab", Session.TopWindow(output));
                 session.Close();
             }
         }

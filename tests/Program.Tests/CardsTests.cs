@@ -285,6 +285,10 @@ namespace Program.Tests
                 Assert.Equal("1001_1002_1003_1007", session.Form("SetCardGroup")["Cards"]);
                 Assert.Equal("ContractInterface", Session.TopWindow(output));
                 Assert.Equal("Oath Seraph", Session.Label(output, "ContractInterface/m_UContractElements0/m_transCardParent/CardSmall(Clone)/label_name"));
+
+                // The middle card counts as centred: the details button opens it.
+                output = session.Send("click ContractInterface/btn_set_contract", "wait 2", "click ContractSet/btn_details", "wait 1", "show");
+                Assert.Equal("Oath Seraph", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
                 session.Close();
             }
         }
@@ -312,6 +316,10 @@ namespace Program.Tests
                 Assert.Equal("StrengthenResult", Session.TopWindow(output));
                 Assert.Equal("Lightning", Session.Label(output, "StrengthenResult/m_ParentObj/m_ContractObj(Clone)/m_labelSkilE2"));
                 Assert.Equal("4000", Session.Label(output, "ContractCard/m_labelGold"));
+
+                // The picker's middle card counts as centred: its exp to the next level shows.
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "click ContractCard/btn_huishou", "wait 2", "click ContractCard/m_objChild_huishou/btn_select_card", "wait 2", "show");
+                Assert.Equal("0/50", Session.Label(output, "SelectConstract/list/m_labeExpNum"));
                 session.Close();
             }
         }

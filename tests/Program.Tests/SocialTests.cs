@@ -70,6 +70,10 @@ namespace Program.Tests
                 Assert.Equal("PlayerInfo", Session.TopWindow(output));
                 Assert.EndsWith("|2_0", session.Form("SelectCard")["Id_Str"]);
                 Assert.Equal(name, Session.Label(output, "PlayerInfo/m_cards0/m_tsfCardParent/CardShowMiddle(Clone)/m_labCardName"));
+
+                // The middle card counts as centred: the details button opens it.
+                output = session.Send("click PlayerInfo/btn_edit_cards", "wait 2", "click DisplayCardsSet/btn_details", "wait 1", "show");
+                Assert.Equal(name, Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
                 session.Close();
             }
         }
