@@ -502,6 +502,9 @@ namespace Program.Tests
                 Assert.Equal("CardRuneDetailsWindowPrefab", Session.TopWindow(output));
                 Assert.Equal("Iron Knight", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
                 Assert.Equal("4", Session.Label(output, "CardRuneDetailsWindowPrefab/label_level"));
+                // The picker's middle card counts as centred: its exp to the next level shows (Marsh Lizard's).
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click " + Tab + "btn_select_card", "wait 2", "show");
+                Assert.Equal("0/20", Session.Label(output, "SelectBase/list/m_labeExpNum"));
                 session.Close();
             }
         }

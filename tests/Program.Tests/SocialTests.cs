@@ -74,6 +74,10 @@ namespace Program.Tests
                 // The middle card counts as centred: the details button opens it.
                 output = session.Send("click PlayerInfo/btn_edit_cards", "wait 2", "click DisplayCardsSet/btn_details", "wait 1", "show");
                 Assert.Equal(name, Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                // A drag of about one card brings the next card to the middle.
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "drag DisplayCardsSet/loopPanel/m_parentCardLoop/CardElement_0 -200 0", "wait 2",
+                    "click DisplayCardsSet/btn_details", "wait 1", "show");
+                Assert.Equal("Shield Captain", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
                 session.Close();
             }
         }
