@@ -312,7 +312,7 @@ namespace GameServerStandIns
                     state["SurplusHp"] = Math.Max(0, Number(state["SurplusHp"]) - Number(mission["Damage"])).ToString();
                     Add(expedition, "CurrentPoint", Number(mission["AwardPoint"]));
                     // The entry themes' life loses what the record's hero HP changes (1022) take from the defender's hero.
-                    int dealt = answer["data"]["Battle"].AsArray().SelectMany(r => r["Opps"].AsArray()).Where(o => Number(o["Opp"]) == 1022 && o["Target"].AsArray().Any(t => t.ToString() == "def")).Sum(o => -Number(o["Value"]));
+                    int dealt = Actions(answer).Where(o => HitsHero(o, "def")).Sum(o => -Number(o["Value"]));
                     expedition["EntryHP"] = Math.Max(0, Number(expedition["EntryHP"]) - dealt).ToString();
                     awards["Point"] = expedition["CurrentPoint"].ToString();
                     player.Own["pve/GetRecord"] = (JsonObject)answer.DeepClone();

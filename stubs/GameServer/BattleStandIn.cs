@@ -356,12 +356,13 @@ namespace GameServerStandIns
             fighter["Uid"] = uid;
             fighter["NickName"] = nick;
             fighter["Level"] = level;
+            // The record's actions in order, read once: a cast's card moves before it (1015) tell which cards are on the field.
+            List<JsonNode> actions = Actions(battle);
             // A player's hero has that player's HP (the level's row, kept in the user info). A hero the file's hits bring to 0
             // is still brought to 0 by its last hit (OP_HeroHPVary), so the hero shows the fight's result.
             if (PlayerOf(uid) is Player hero)
             {
-                JsonNode[] hits = ((JsonArray)battle["data"]["Battle"]).SelectMany(r => (JsonArray)r["Opps"])
-                    .Where(o => Number(o["Opp"]) == 1022 && ((JsonArray)o["Target"] ?? new JsonArray()).Any(t => (string)t == prefix.TrimEnd('_'))).ToArray();
+                JsonNode[] hits = actions.Where(o => HitsHero(o, prefix.TrimEnd('_'))).ToArray();
                 int was = Number(fighter["HP"]);
                 fighter["HP"] = (string)Info(hero)["HP"];
                 if (hits.Length > 0 && was + hits.Sum(o => Number(o["Value"])) <= 0)
@@ -408,8 +409,6 @@ namespace GameServerStandIns
             // AffectValue (OP_CardHPVary "shieldN", OP_CardATVary) right after the cast.
             JsonArray runeBases = Load("rune/GetAllRune")["data"]["Runes"].AsArray();
             JsonArray skills = Load("card/GetAllSkill")["data"]["Skills"].AsArray();
-            // The record's actions in order, read once: a cast's card moves before it (1015) tell which cards are on the field.
-            List<JsonNode> actions = ((JsonArray)battle["data"]["Battle"]).SelectMany(r => (JsonArray)r["Opps"]).ToList();
             for (int i = 0; i < runes.Count; i++)
             {
                 JsonNode basis = runeBases.First(r => (string)r["RuneId"] == runes[i].RuneId);
@@ -474,6 +473,18 @@ namespace GameServerStandIns
                 else if (parts[0] == "Coins" || parts[0] == "Cash")
                     info[parts[0]] = (int.Parse(info[parts[0]].ToString()) + int.Parse(parts[1])).ToString();
             }
+        }
+
+        /// <summary>A battle record's actions, the rounds' in order.</summary>
+        static List<JsonNode> Actions(JsonNode battle)
+        {
+            return ((JsonArray)battle["data"]["Battle"]).SelectMany(r => (JsonArray)r["Opps"]).ToList();
+        }
+
+        /// <summary>Whether an action is a hero HP change (OP_HeroHPVary, 1022) of this side's hero ("atk" or "def").</summary>
+        static bool HitsHero(JsonNode action, string hero)
+        {
+            return Number(action["Opp"]) == 1022 && ((JsonArray)action["Target"] ?? new JsonArray()).Any(t => (string)t == hero);
         }
 
         /// <summary>
