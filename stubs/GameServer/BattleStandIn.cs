@@ -358,13 +358,15 @@ namespace GameServerStandIns
             fighter["Level"] = level;
             // The record's actions in order, read once: a cast's card moves before it (1015) tell which cards are on the field.
             List<JsonNode> actions = Actions(battle);
-            // A player's hero has that player's HP (the level's row, kept in the user info). A hero the file's hits bring to 0
-            // is still brought to 0 by its last hit (OP_HeroHPVary), so the hero shows the fight's result.
-            if (PlayerOf(uid) is Player hero)
+            // A player's hero has that player's HP (the level's row, kept in the user info); another player's (a player's uid, all
+            // digits, or a strategy's recorder) its level's row. A hero the file's hits bring to 0 is still brought to 0 by its last
+            // hit (OP_HeroHPVary), so the hero shows the fight's result.
+            string hp = PlayerOf(uid) is Player hero ? (string)Info(hero)["HP"] : uid != null && (uid.All(char.IsDigit) || uid == "strategy") ? LevelTable()[Number(level) - 1]["HP"].ToString() : null;
+            if (hp != null)
             {
                 JsonNode[] hits = actions.Where(o => HitsHero(o, prefix.TrimEnd('_'))).ToArray();
                 int was = Number(fighter["HP"]);
-                fighter["HP"] = (string)Info(hero)["HP"];
+                fighter["HP"] = hp;
                 if (hits.Length > 0 && was + hits.Sum(o => Number(o["Value"])) <= 0)
                     hits[^1]["Value"] = Number(hits[^1]["Value"]) + was - Number(fighter["HP"]);
             }

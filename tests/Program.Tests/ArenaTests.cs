@@ -142,10 +142,13 @@ namespace Program.Tests
                 Assert.Equal("Kaede", Session.Label(output, "RankBattleSeasionList/scroll/grid/000/m_labelName"));
                 Assert.Equal("1", session.Form("GetRank")["Type"]);
 
-                output = session.Send("click RankBattleSeasionList/btn_back", "click RankBattleSeason/m_objGrids/001", "click RankBattleSeason/btn_fight", "wait 3", "show", "wait 9",
+                output = session.Send("click RankBattleSeasionList/btn_back", "click RankBattleSeason/m_objGrids/001", "click RankBattleSeason/btn_fight", "wait 3", "show", "wait 9", "show",
                     "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
                 Assert.Equal("42", session.Form("RankFight")["CompetitorRank"]);
                 Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.18 Gorm\"", output);
+                // Gorm's hero has level 18's HP and the fight won ends it at 0.
+                Assert.Contains("BattleGround/Opponent/m_pobjLabelHP: label \"440\"", output);
+                Assert.Equal("0", Session.Label(output, "BattleGround/Opponent/m_pobjLabelHP"));
                 Assert.Equal("4", Session.Label(output, "RankBattleSeason/m_objBattleCnt"));
                 Assert.Equal("1020", Session.Label(output, "RankBattleSeason/m_MyRankInfo/m_objRankPoints"));
                 Assert.Equal("42", Session.Label(output, "RankBattleSeason/m_MyRankInfo/m_labelRank"));
@@ -201,6 +204,7 @@ namespace Program.Tests
                 output = session.Send("click ArenakingRevengeList/m_DynamisObj/m_objGrids/000", "wait 3", "show");
                 Assert.Equal("30002", session.Form("FightRevenge")["Opponent"]);
                 Assert.Contains("BattleGround/Opponent/m_pobjLabelNickName: label \"Lv.20 Hald\"", output);
+                Assert.Equal("480", Session.Label(output, "BattleGround/Opponent/m_pobjLabelHP"));
                 session.Close();
             }
         }
