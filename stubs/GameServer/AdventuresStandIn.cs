@@ -459,6 +459,7 @@ namespace GameServerStandIns
                     Add(user, "Anger", Number(award["Anger"]));
                     if (floor > Number(user["CurrentLayer"]))
                         user["CurrentLayer"] = floor.ToString();
+                    DailyTaskStep(player, "Dungeon");
                     answer["data"]["ExtData"]["User"] = LevelInfo(info);
                     Keeper(FightRecord(answer, player.Uid, player.NickName, info["Level"].ToString()), floor);
                     answer["data"]["BattleId"] = "dungeon-" + floor;

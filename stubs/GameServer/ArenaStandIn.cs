@@ -569,6 +569,8 @@ namespace GameServerStandIns
                         answer["data"]["ExtData"]["Award"]["Chip"] = WinChip(player, "1");
                         rival["Chip"] = false;
                     }
+                    if (Number(answer["data"]["Win"]) == 1)
+                        DailyTaskStep(player, "FreeFight");
                     player.Own["arena/FreeFightManual"] = (JsonObject)answer.DeepClone();
                     break;
                 case "seasonArena/RankFight":
@@ -648,7 +650,10 @@ namespace GameServerStandIns
                         thief[who + "Name"] = player.NickName;
                     }
                     if (caught)
+                    {
                         thief["Status"] = "2";
+                        DailyTaskStep(player, "Thief");
+                    }
                     break;
                 default:
                     return null;

@@ -636,6 +636,7 @@ namespace GameServerStandIns
                     }
                 }
             }
+            DailyTaskStep(player, "Maze");
             Pay(info, bonus);
             JsonObject answer = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)info["Level"]);
             answer["data"]["BattleId"] = "maze-1";

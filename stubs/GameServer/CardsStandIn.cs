@@ -234,6 +234,8 @@ namespace GameServerStandIns
                 owned.Remove(Mine(id));
             target["Exp"] = exp.ToString();
             target["Level"] = level.ToString();
+            if (kind == "Rune")
+                DailyTaskStep(player, "StrengRune");
             return Ok(new JsonObject { ["Coins"] = price, ["Exp"] = exp, [kind + "Level"] = level });
         }
 

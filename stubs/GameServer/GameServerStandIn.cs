@@ -419,6 +419,7 @@ namespace GameServerStandIns
                 return Fail("Not enough gems.");
             Add(info, "Energy", 60);
             info["EnergyBuyCount"] = count.ToString();
+            DailyTaskStep(player, "BuyEnerge");
             return Ok(new JsonObject { ["Cash"] = price.ToString(), ["EnergyBuyCount"] = count.ToString() });
         }
 

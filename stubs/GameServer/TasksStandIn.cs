@@ -112,6 +112,20 @@ namespace GameServerStandIns
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject() }.ToJsonString();
         }
 
+        /// <summary>
+        /// The stand-in's answer to an action of a daily task's Type (Thief: a thief caught, Maze: a maze fight, Dungeon: a floor won, BuyEnerge,
+        /// FreeFight: a free battle won, StrengRune: a rune enhanced): that task's Now rises by one, and at its Max it is finished (IsFinish 2).
+        /// </summary>
+        void DailyTaskStep(Player player, string type)
+        {
+            JsonNode task = ((JsonArray)Own(player, "activitydaily/Init")["data"]["UserActivity"]).FirstOrDefault(t => (string)t["Type"] == type);
+            if (task == null || (string)task["IsFinish"] != "1")
+                return;
+            Add(task["Process"], "Now", 1);
+            if (Value(task["Process"]["Now"]) >= Value(task["Process"]["Max"]))
+                task["IsFinish"] = "2";
+        }
+
         // The newbie tasks run for a week and a half hour from now (the time the client counts down to); the achievement task is
         // finished once an achievement's reward has been taken.
         string NewbieTasks(Player player, string op)

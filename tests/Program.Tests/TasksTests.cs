@@ -49,6 +49,14 @@ namespace Program.Tests
                 Assert.Equal("3", session.Form("Refresh")["ActivityId"]);
                 Assert.Contains(Task + "/mLabDes: label \"Buy energy once\"", output);
                 Assert.DoesNotContain("Clear a dungeon floor", output);
+                // Energy bought from the task's GO finishes it (1/1): its points are taken and it leaves the list.
+                output = session.Send("click " + Task + "#1/mBtns0", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 3", "show");
+                Assert.Contains("EditEnergy", session.Ops);
+                Assert.Equal("1", Session.Label(output, Task + "/mLabProcessNow"));
+                Assert.Contains(Task + "/mBtns1: [button]", output);
+                output = session.Send("click " + Task + "#1/mBtns1", "wait 2", "show");
+                Assert.Equal("4", session.Form("GetPoint")["ActivityId"]);
+                Assert.DoesNotContain("Buy energy once", output);
 
                 output = session.Send("click " + Task + "/mBtns0", "wait 2", "show");
                 Assert.Equal("OutCityUI", Session.TopWindow(output));
