@@ -1036,9 +1036,7 @@ public class ContractSet : UIWindow
         else
         {
             var info = m_parentCardLoop.SelectCardObj.GetComponent<UIRuneElement>();
-            // Rune details are looked up in the ArenaKingRunes collection, not in the Runes list
-            // that setUserRunesLoop reads.
-            UserRuneInfo rune = UserData.Instance.ArenaKingRunes.GetUserRuneInfo(info.runeId);
+            UserRuneInfo rune = UserData.Instance.Runes.GetUserRuneInfo(info.runeId);
             if (rune == null)
             {
                 DebugLog.LogError("用户符文" + info.runeId + "未找到");

@@ -509,6 +509,7 @@ public class SuperClear : MonoBehaviour
 		Debug.Log ("current Card Id" + m_SelectElementData.m_strIDs [0].ToString());
 		UserCardInfo userCardInfo = UserData.Instance.Cards.GetUserCardInfo(m_SelectElementData.m_strIDs [0].ToString());
 		if(isClear && hasTarget){
+			skillName = null;
 			if(userCardInfo.SkillNew!=null){
 				SkillData skillVo = Singleton<SkillDataBase>.Instance.GetSkillData(userCardInfo.SkillNew);
 				if(skillVo!=null)
@@ -553,6 +554,7 @@ public class SuperClear : MonoBehaviour
 		Debug.Log ("current Card Id" + m_SelectElementData.m_strIDs [0].ToString());
 		UserCardInfo userCardInfo = UserData.Instance.Cards.GetUserCardInfo(m_SelectElementData.m_strIDs [0].ToString());
 		if(isHighClear && hasTarget){
+			skillName = null;
 			if(userCardInfo.SkillNew!=null){
 				SkillData skillVo = Singleton<SkillDataBase>.Instance.GetSkillData(userCardInfo.SkillNew);
 				if(skillVo!=null)

@@ -320,6 +320,10 @@ namespace Program.Tests
                 // The picker's middle card counts as centred: its exp to the next level shows.
                 output = session.Send("click StrengthenResult/btn_back", "wait 1", "click ContractCard/btn_huishou", "wait 2", "click ContractCard/m_objChild_huishou/btn_select_card", "wait 2", "show");
                 Assert.Equal("0/50", Session.Label(output, "SelectConstract/list/m_labeExpNum"));
+                // The details button opens the middle card.
+                output = session.Send("click SelectConstract/list/btn_details", "wait 1", "show");
+                Assert.Equal("CardRuneDetailsWindowPrefab", Session.TopWindow(output));
+                Assert.Equal("Oath Seraph", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
                 session.Close();
             }
         }
@@ -505,6 +509,10 @@ namespace Program.Tests
                 // The picker's middle card counts as centred: its exp to the next level shows (Marsh Lizard's).
                 output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click " + Tab + "btn_select_card", "wait 2", "show");
                 Assert.Equal("0/20", Session.Label(output, "SelectBase/list/m_labeExpNum"));
+                // After a drag the details button opens the card now in the middle.
+                output = session.Send("drag SelectBase/list/loopPanel/m_parentGrid/CardElement_0 -200 0", "wait 2", "click SelectBase/list/btn_details", "wait 1", "show");
+                Assert.Equal("CardRuneDetailsWindowPrefab", Session.TopWindow(output));
+                Assert.Equal("Iron Knight", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
                 session.Close();
             }
         }
@@ -533,6 +541,12 @@ namespace Program.Tests
                 output = session.Send("click StrengthenResult/btn_back", "wait 1", "click " + Panel + "m_pobjButtonClearon", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
                 Assert.Equal("Slash II", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilEl"));
                 Assert.Equal("Mend II", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
+                // Another card, with no new skill yet, is washed with no box: its result shows no replaced skill.
+                output = session.Send("click StrengthenResult/btn_back", "wait 1", "click " + Panel + "btn_select_card", "wait 2", "click SelectBase/list/loopPanel/m_parentGrid/CardElement_0",
+                    "click SelectBase/list/loopPanel/m_parentGrid/CardElement_1", "click SelectBase/btn_ok", "wait 2", "click " + Panel + "m_pobjButtonClearon", "wait 3", "show");
+                Assert.Equal("1002", session.Form("Wash")["UserCardId"]);
+                Assert.Equal("Mend I", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
+                Assert.Null(Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilEl"));
                 session.Close();
             }
         }
