@@ -955,8 +955,7 @@ public class DevilSetCardRune : UIWindow {
 		{
 			// 符文
 			UIRuneElement runeElement = m_parentCardLoop.SelectCardObj.GetComponent<UIRuneElement>();
-			// Runes are looked up in ArenaKingRunes here, while the list is built from Runes.
-			UserRuneInfo userRuneInfo = UserData.Instance.ArenaKingRunes.GetUserRuneInfo(runeElement.runeId);
+			UserRuneInfo userRuneInfo = UserData.Instance.Runes.GetUserRuneInfo(runeElement.runeId);
 			if(userRuneInfo == null)
 			{
 				DebugLog.LogError("用户符文"+runeElement.runeId+"未找到");

@@ -303,6 +303,21 @@ namespace Program.Tests
                 output = session.Send("click DevilTrialsInterface/btn_return", "wait 1", "click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2", "click CardsRunesSet/btn_cancel", "wait 1",
                     "click CardGroup/btn_back", "wait 1", "click MainInterface/btn_new_devil_trials", "wait 1", "click DevilTrialsInterface/btn_lineUp", "wait 1", "click DevilTrialsConfigure/btn_edit_card", "wait 2", "show");
                 Assert.Equal("0/1", Session.Label(output, "DevilSetCardRune/equipNum/m_lavelEquipNum"));
+
+                // The race and star filters name their choice on their buttons; details show the middle card, after a drag the next one, and on the runes tab the middle rune.
+                const string Entry = "SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)#";
+                output = session.Send("click DevilSetCardRune/btn_race", "wait 1", "drag " + Entry + "0 0 600", "wait 1", "click " + Entry + "2", "wait 1",
+                    "drag DevilSetCardRune/loopPanel/m_parentCardLoop/CardElement_0 -200 0", "wait 2", "click DevilSetCardRune/btn_details", "wait 1", "show");
+                Assert.Equal("Forest", Session.Label(output, "DevilSetCardRune/btn_race"));
+                Assert.Equal("Grove Healer", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click DevilSetCardRune/btn_star", "wait 1", "drag " + Entry + "0 0 300", "wait 1",
+                    "click " + Entry + "1", "wait 1", "show");
+                Assert.Equal("1 star", Session.Label(output, "DevilSetCardRune/btn_star"));
+                Assert.Equal("Forest Archer", Session.Label(output, "DevilSetCardRune/loopPanel/m_parentCardLoop/CardElement_0/CardMiddle(Clone)/label_name"));
+                Assert.DoesNotContain("CardElement_1", output);
+                output = session.Send("click DevilSetCardRune/btn_cancel", "wait 1", "click DevilTrialsConfigure/btn_edit_rune", "wait 2", "click DevilSetCardRune/btn_details", "wait 1", "show");
+                Assert.Equal("Gale Blade", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                Assert.DoesNotContain(session.Errors, e => e.Contains("has no receiver") || e.Contains("NullReferenceException"));
                 session.Close();
             }
         }
