@@ -402,7 +402,7 @@ public class SetCardInterface : UIWindow {
 
             UserCardInfo t_userCardTemp = new UserCardInfo(
                 "0",
-                t_card.cardId,
+                m_objCardContainer.GetCardId( t_card.cardId ),
                 10,
                 false
             );

@@ -98,6 +98,10 @@ namespace Program.Tests
                 Assert.Equal("20005", session.Form("GetCardGroup")["Uid"]);
                 Assert.Equal("Kaede", Session.Label(output, "TournamentCardGroupInterface/m_labelName"));
                 Assert.Equal("Iron Knight", Session.Label(output, "TournamentCardGroupInterface/m_objCardGroup/m_objCards0/CardSmall(Clone)/label_name"));
+                // Another player's deck can't be dealt anew or set: no new-deal button, and the set button is dead.
+                Assert.DoesNotContain("TournamentCardGroupInterface/btn_change_cards", output);
+                output = session.Send("click TournamentCardGroupInterface/btn_set_cards", "wait 1", "show");
+                Assert.Equal("TournamentCardGroupInterface", Session.TopWindow(output));
                 // Orvin's deck in use holds one card; his tournament deck is seven, the prize card and six others.
                 output = session.Send("click TournamentCardGroupInterface/btn_back", "wait 1", "click TournamentInfoInterface/btn_right2", "wait 1", "show");
                 Assert.Equal("40001", session.Form("GetCardGroup")["Uid"]);
@@ -396,10 +400,15 @@ namespace Program.Tests
                 Assert.Equal("1006", session.Form("EditUserAtkGroup")["Cards"]);
                 Assert.Equal("Storm Hawk", Session.Label(output, "RankBattleSeasonCardGroup/m_UICardGroupMain/m_UICardGroupElements0/m_transCardParent/CardSmall(Clone)/label_name"));
 
-                // The tournament deck's middle card counts as centred: the details button opens it.
+                // The player's own deck can be dealt anew; the tournament deck's middle card counts as centred: the details button opens it, after a drag the next card's.
                 output = session.Send("click RankBattleSeasonCardGroup/btn_back", "wait 1", "click RankBattleSeason/btn_back", "wait 1", "click MainInterface/btn_arena", "wait 1", "click Arena/btn_melee", "wait 1",
-                    "click TournamentMainInterface/btn_check_in_coin", "wait 1", "click TournamentCardGroupInterface/btn_set_cards", "wait 1", "click SetCardInterface/btn_details", "wait 1", "show");
+                    "click TournamentMainInterface/btn_check_in_coin", "wait 1", "click TournamentCardGroupInterface/btn_change_cards", "show", "click AgreeCancelBoxPrefab/btn_cancel",
+                    "click TournamentCardGroupInterface/btn_set_cards", "wait 1", "click SetCardInterface/btn_details", "wait 1", "show", "click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1",
+                    "drag " + Loop + "0 -200 0", "wait 2", "click SetCardInterface/btn_details", "wait 1", "show");
+                Assert.Equal("A new deal of cards: 2 left, 20 coins each.", Session.Label(output, "AgreeCancelBoxPrefab/info"));
                 Assert.Equal("CardRuneDetailsWindowPrefab", Session.TopWindow(output));
+                Assert.Equal("Marsh Lizard", Session.Label(output.Substring(0, output.LastIndexOf("windows:")), "CardRuneDetailsWindowPrefab/label_name"));
+                Assert.Equal("Forest Archer", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
                 session.Close();
             }
         }
@@ -499,8 +508,11 @@ namespace Program.Tests
                     "click RankBattle/m_objGrids/001", "click RankBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2",
                     "click RankBattle/btn_add_count", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "click RankBattle/btn_buy_time", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1",
                     "click RankBattle/m_objGrids/000", "click RankBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2");
-                string output = session.Send("click RankBattle/btn_record", "wait 1", "show");
+                string output = session.Send("click RankBattle/btn_record", "wait 1", "click BattleRecordsInterface/m_objGrids/001", "show");
                 Assert.Equal("Ragna", Session.Label(output, "BattleRecordsInterface/m_objGrids/000/m_labelName"));
+                // Only the clicked row is highlighted.
+                Assert.Contains("BattleRecordsInterface/m_objGrids/001/m_objHighlight", output);
+                Assert.DoesNotContain("BattleRecordsInterface/m_objGrids/000/m_objHighlight", output);
                 Assert.Equal("Milla", Session.Label(output, "BattleRecordsInterface/m_objGrids/001/m_labelName"));
                 Assert.Equal("LV.12", Session.Label(output, "BattleRecordsInterface/m_objGrids/001/m_labelLevel"));
                 Assert.Equal("[32BE3C]1", Session.Label(output, "BattleRecordsInterface/m_objGrids/001/m_labelChange"));
