@@ -1074,9 +1074,7 @@ public class StarExpeditionCardsRunesSet : UIWindow
 		else
 		{
 			UIRuneElement runeElement = m_parentCardLoop.SelectCardObj.GetComponent<UIRuneElement>();
-            // Rune details are looked up in ArenaKingRunes, not in Runes, which the list is built
-            // from.
-            UserRuneInfo runeInfo = UserData.Instance.ArenaKingRunes.GetUserRuneInfo(runeElement.runeId);
+            UserRuneInfo runeInfo = UserData.Instance.Runes.GetUserRuneInfo(runeElement.runeId);
             if (runeInfo == null)
             {
                 DebugLog.LogError("用户符文" + runeElement.runeId + "未找到");
