@@ -117,6 +117,23 @@ namespace Program.Tests
                 Assert.Equal("StarExpeditionCreaTeam", Session.TopWindow(output));
                 Assert.Equal("(0/2)", Session.Label(output, "StarExpeditionCreaTeam/m_card4starCount"));
 
+                // The race and star filters (their buttons' labels follow the choice), a drag and the middle card's details.
+                const string Box = "SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)";
+                output = session.Send("click StarExpeditionCreaTeam/btn_race", "wait 1", "drag " + Box + " 0 900", "wait 1", "click " + Box + "#4", "wait 1",
+                    "click StarExpeditionCreaTeam/btn_details", "wait 1", "show");
+                Assert.Equal("Wilds", Session.Label(output, "StarExpeditionCreaTeam/btn_race"));
+                Assert.Equal("Marsh Lizard", Session.Label(output, "StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/CardElement_1/CardMiddle(Clone)/label_name"));
+                Assert.DoesNotContain("StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/CardElement_2", output);
+                Assert.Equal("Storm Hawk", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "drag StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/CardElement_0 -200 0", "wait 2",
+                    "click StarExpeditionCreaTeam/btn_details", "wait 1", "show");
+                Assert.Equal("Marsh Lizard", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click StarExpeditionCreaTeam/btn_star", "wait 1", "drag " + Box + " 0 900", "wait 1",
+                    "click " + Box + "#4", "wait 1", "show");
+                Assert.Equal("4 stars", Session.Label(output, "StarExpeditionCreaTeam/btn_star"));
+                Assert.DoesNotContain("StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/CardElement_1", output);
+                Assert.DoesNotContain(session.Errors, e => e.Contains("has no receiver"));
+
                 output = session.Send("click StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "show", "click StarExpeditionCreaTeam/btn_save", "wait 1",
                     "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show", "click StarExpeditionInterface/btn_shop", "wait 1", "show",
                     "click StarExpeditionSecretStore/m_shopList/m_shopitemPrefab(Clone)/m_btnBuy", "wait 1", "show");
@@ -331,6 +348,23 @@ namespace Program.Tests
                 Assert.Equal("Storm Hawk", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_UICardPlaceElements0/m_transCardParent/CardHead(Clone)/label_name"));
                 Assert.Equal("Gale Blade", Session.Label(output, "StarExpeditionCardsRunesSet/m_UIRunePlaceMain/m_UIRunePlaceElements0/m_transRuneParent/RuneHead(Clone)/label_name"));
                 Assert.Equal("12", Session.Label(output, "StarExpeditionCardsRunesSet/m_UICardPlaceMain/m_uilabNowCost"));
+
+                // The star and race filters (the buttons' labels follow the choice and the tab), the middle card's and the middle rune's details, a drag.
+                const string Box = "SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)";
+                output = session.Send("click StarExpeditionCardsRunesSet/btn_star", "wait 1", "drag " + Box + " 0 900", "wait 1", "click " + Box + "#4", "wait 1",
+                    "click StarExpeditionCardsRunesSet/btn_race", "wait 1", "drag " + Box + " 0 900", "wait 1", "click " + Box + "#4", "wait 1", "click StarExpeditionCardsRunesSet/btn_details", "wait 1", "show");
+                Assert.Equal("4 stars", Session.Label(output, "StarExpeditionCardsRunesSet/btn_star"));
+                Assert.Equal("Wilds", Session.Label(output, "StarExpeditionCardsRunesSet/btn_race"));
+                Assert.Equal("Storm Hawk", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click StarExpeditionCardsRunesSet/m_EidtorRunesdBtn", "wait 1",
+                    "click StarExpeditionCardsRunesSet/btn_details", "wait 1", "show");
+                Assert.Equal("All elements", Session.Label(output, "StarExpeditionCardsRunesSet/btn_race"));
+                Assert.Equal("CardRuneDetailsWindowPrefab", Session.TopWindow(output));
+                Assert.Equal("Gale Blade", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "drag StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0 -200 0", "wait 2",
+                    "click StarExpeditionCardsRunesSet/btn_details", "wait 1", "show");
+                Assert.Equal("Spring Water", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                Assert.DoesNotContain(session.Errors, e => e.Contains("has no receiver"));
                 session.Close();
             }
         }
