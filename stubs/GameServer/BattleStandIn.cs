@@ -361,7 +361,9 @@ namespace GameServerStandIns
             // A player's hero has that player's HP (the level's row, kept in the user info); another player's (a player's uid, all
             // digits, or a strategy's recorder) its level's row. A hero the file's hits bring to 0 is still brought to 0 by its last
             // hit (OP_HeroHPVary), so the hero shows the fight's result.
-            string hp = PlayerOf(uid) is Player hero ? (string)Info(hero)["HP"] : uid != null && (uid.All(char.IsDigit) || uid == "strategy") ? LevelTable()[Number(level) - 1]["HP"].ToString() : null;
+            bool isPlayer = uid != null && uid.All(char.IsDigit);
+            string hp = PlayerOf(uid) is Player hero ? (string)Info(hero)["HP"]
+                : isPlayer || uid == "strategy" ? LevelTable()[Number(level) - 1]["HP"].ToString() : null;
             if (hp != null)
             {
                 JsonNode[] hits = actions.Where(o => HitsHero(o, prefix.TrimEnd('_'))).ToArray();
@@ -370,7 +372,7 @@ namespace GameServerStandIns
                 if (hits.Length > 0 && was + hits.Sum(o => Number(o["Value"])) <= 0)
                     hits[^1]["Value"] = Number(hits[^1]["Value"]) + was - Number(fighter["HP"]);
             }
-            if (side == "DefendPlayer" && uid != null && uid.All(char.IsDigit) && PlayerOf((string)battle["data"]["AttackPlayer"]["Uid"]) != null)
+            if (side == "DefendPlayer" && isPlayer && PlayerOf((string)battle["data"]["AttackPlayer"]["Uid"]) != null)
                 m_listFights.Add((DateTimeOffset.UtcNow.ToUnixTimeSeconds(), battle, null, 0));
             var cards = new List<(string CardId, string UserCardId, int Level, int AddAtk, int AddHp, string Evolution)>();
             var runes = new List<(string RuneId, string UserRuneId, string Level)>();
