@@ -24,7 +24,9 @@ namespace UnityEngine.Networking
         }
 
         // Cookies are kept for the program's run, as Unity's web requests keep them, so a server's session tells players apart.
-        static readonly HttpClient s_client = new HttpClient(new HttpClientHandler { UseCookies = true, CookieContainer = new CookieContainer() }) { Timeout = Timeout.InfiniteTimeSpan };
+        // A kept-alive connection idle for 10 seconds is not used again: a server that closes idle ones at 15 (HttpListener does)
+        // would otherwise drop a request sent just as it closes, where Unity's own client sends it again on a new connection.
+        static readonly HttpClient s_client = new HttpClient(new SocketsHttpHandler { UseCookies = true, CookieContainer = new CookieContainer(), PooledConnectionIdleTimeout = TimeSpan.FromSeconds(10) }) { Timeout = Timeout.InfiniteTimeSpan };
 
         static int s_nInFlight;
 
