@@ -94,7 +94,13 @@ namespace GameServerStandIns
             if (ArenaTimes(player, folder, op, form) is string counts)
                 return counts;
             if (folder == "melee" && op == "Apply" && form.TryGetValue("type", out string type))
-                Own(player, "melee/GetInfo")["data"][type == "1" ? "coins" : "cash"]["isApply"] = "2";
+            {
+                // The entry fee is taken as the client takes it, the coins' or the gems'; too few are refused.
+                JsonNode tournament = Own(player, "melee/GetInfo")["data"][type == "1" ? "coins" : "cash"];
+                if (!Spend(Info(player), type == "1" ? "Coins" : "Cash", Number(tournament["EntryFee"])))
+                    return Fail(type == "1" ? "Not enough coins." : "Not enough gems.");
+                tournament["isApply"] = "2";
+            }
             if (folder == "seasonmapstage" && op == "ReceivePointAward" && form.TryGetValue("ReceivePoint", out string point))
             {
                 JsonObject awards = (JsonObject)Own(player, "seasonmapstage/PointAward")["data"];
@@ -113,7 +119,7 @@ namespace GameServerStandIns
             if (folder == "melee" && (op == "GetRecord" || op == "GetBattle"))
                 return TournamentRecord(player, op, form);
             if (folder == "melee" && op == "GetCardGroup")
-                return TournamentCards(player, form.GetValueOrDefault("Uid"));
+                return TournamentCards(player, form.GetValueOrDefault("Uid"), form.GetValueOrDefault("type"));
             if (folder == "seasonArena" && (op == "EditUserAtkGroup" || op == "EditUserDefGroup" || op == "SetUserGroup"))
                 return SeasonDeck(player, op, form);
             if (folder == "arenaking" && (op == "SelectNewSkill" || op == "FreshSkill" || op == "SaveCardGroup" || op == "ExtraCard" || op == "SelectCard"))
@@ -274,9 +280,10 @@ namespace GameServerStandIns
 
         /// <summary>
         /// A player's tournament deck as GetCardGroup answers it for the uid asked (the player's own where none is), with that player's name,
-        /// head and level; another player's cards are its tournament deck's (MeleeCards: the prize card and the six others, as the client sets one).
+        /// head and level; another player's cards, and the player's own in the ended tournament of the type asked, are the deck each played with
+        /// (MeleeCards: the prize card and the six others, as the client sets one).
         /// </summary>
-        string TournamentCards(Player player, string uid)
+        string TournamentCards(Player player, string uid, string type)
         {
             Player owner = string.IsNullOrEmpty(uid) ? player : PlayerOf(uid);
             if (owner == null)
@@ -286,7 +293,7 @@ namespace GameServerStandIns
             group["Avatar"] = Info(owner)["Avatar"].ToString();
             group["Sex"] = owner.Sex;
             group["Level"] = Info(owner)["Level"].ToString();
-            if (owner != player)
+            if (owner != player || Own(player, "melee/GetInfo")["data"][type == "1" ? "coins" : "cash"]["isApply"].ToString() == "3")
             {
                 string[] cards = MeleeCards(owner).ToArray();
                 group["PrizeCardId"] = cards.FirstOrDefault() ?? "";

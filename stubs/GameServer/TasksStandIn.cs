@@ -65,7 +65,9 @@ namespace GameServerStandIns
             return null;
         }
 
-        // A finished daily task's points join the player's points and the task leaves the list; an unfinished one is refused.
+        readonly HashSet<string> m_setDailyTasksTaken = new HashSet<string>();
+
+        // A finished daily task's points join the player's points and the task leaves the list, taken (no refresh brings it back); an unfinished one is refused.
         string DailyTaskPoint(Player player, Dictionary<string, string> form)
         {
             form.TryGetValue("ActivityId", out string id);
@@ -75,11 +77,12 @@ namespace GameServerStandIns
             if (task == null || (string)task["IsFinish"] == "1")
                 return Fail("This task is not finished yet.");
             tasks.Remove(task);
+            m_setDailyTasksTaken.Add(player.Uid + "/" + task["Type"]);
             data["UserPoint"]["Now"] = (int.Parse((string)data["UserPoint"]["Now"]) + int.Parse((string)task["Point"])).ToString();
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["Point"] = (string)task["Point"] } }.ToJsonString();
         }
 
-        // A task is swapped, for its refresh price in gems, for the first task of the pool (Refresh.json) not on the list; too few gems are refused.
+        // A task is swapped, for its refresh price in gems, for the first task of the pool (Refresh.json) not on the list nor taken; too few gems are refused.
         string DailyTaskRefresh(Player player, Dictionary<string, string> form)
         {
             form.TryGetValue("ActivityId", out string id);
@@ -91,7 +94,7 @@ namespace GameServerStandIns
             int price = Value(task["Refresh"]["Cash"]);
             if (Value(info["Cash"]) < price)
                 return Fail("Not enough gems.");
-            JsonNode fresh = ((JsonArray)Load("activitydaily/Refresh")["data"]["UserActivity"]).FirstOrDefault(t => !tasks.Any(u => (string)u["Type"] == (string)t["Type"]));
+            JsonNode fresh = ((JsonArray)Load("activitydaily/Refresh")["data"]["UserActivity"]).FirstOrDefault(t => !tasks.Any(u => (string)u["Type"] == (string)t["Type"]) && !m_setDailyTasksTaken.Contains(player.Uid + "/" + t["Type"]));
             if (fresh == null)
                 return Fail("There is no other task today.");
             info["Cash"] = (Value(info["Cash"]) - price).ToString();

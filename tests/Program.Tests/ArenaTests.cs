@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -126,7 +127,14 @@ namespace Program.Tests
                 session.Server.SetLevel("alice", 15);
                 session.Open();
                 session.Send(Login);
-                string output = session.Send("click MainInterface/btn_arena", "wait 1", "click Arena/btn_melee", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1",
+                // The player's own deck in the ended gem tournament, none set: the seven it played with, and back leaves it.
+                string output = session.Send("click MainInterface/btn_arena", "wait 1", "click Arena/btn_melee", "wait 1", "click TournamentMainInterface/btn_check_in_cash", "wait 1",
+                    "click TournamentInfoInterface/btn_cards_info", "wait 1", "show", "click TournamentCardGroupInterface/btn_back", "wait 1", "show");
+                Assert.Equal("2600", Session.Label(output, "TournamentCardGroupInterface/m_labelCardsATK"));
+                Assert.Contains("TournamentCardGroupInterface/m_objCardGroup/m_objCards6/CardSmall(Clone)/label_name: label \"Storm Hawk\"", output);
+                Assert.Equal("TournamentInfoInterface", Session.TopWindow(output));
+
+                output = session.Send("click TournamentInfoInterface/btn_back", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1",
                     "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
                 Assert.Equal("LV.15", Session.Label(output, "MainInterface/m_pobjLvLabel"));
                 Assert.Equal("1", session.Form("Apply")["type"]);
@@ -138,8 +146,11 @@ namespace Program.Tests
                 Assert.Equal("1", session.Server.Requests.Last(r => r.Op == "GetCardGroup" && r.Path.Contains("melee")).Form["type"]);
                 Assert.Equal("1200", Session.Label(output, "TournamentCardGroupInterface/m_labelHeroHP"));
                 Assert.Equal("Set your tournament deck before leaving.", Session.Label(output, "AlphaBoxPrefab/info"));
+                // The server kept the entry fee: the user info read anew (the player's own info closed) has the client's 4000 coins.
+                output = session.Send("click AlphaBoxPrefab", "click MainInterface/btn_avatar", "wait 2", "click PlayerInfo/btn_close", "wait 1", "show");
+                Assert.Equal("4000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
 
-                output = session.Send("click AlphaBoxPrefab", "click MainInterface/btn_rank_season", "wait 1",
+                output = session.Send("click MainInterface/btn_rank_season", "wait 1",
                     "click RankBattleSeason/btn_rank", "wait 1", "show");
                 Assert.Equal("Talia", Session.Label(output, "RankBattleSeason/m_objGrids/000/m_labelName"));
                 Assert.Equal("5", Session.Label(output, "RankBattleSeason/m_objBattleCnt"));
@@ -373,13 +384,22 @@ namespace Program.Tests
         [Fact]
         public void TournamentDeckIsDealtAgainSetWithItsPrizeCardAndTheSeasonDeckSaved()
         {
-            using (Session session = new Session())
+            using (Session session = BattleTests.Start(data =>
+            {
+                foreach ((string file, string from, string to) in new[] { ("user/GetUserinfo.json", "\"Cash\": \"100\"", "\"Cash\": \"30\""), ("melee/GetInfo.json", "\"isApply\": \"3\"", "\"isApply\": \"1\"") })
+                    File.WriteAllText(Path.Combine(data, file), File.ReadAllText(Path.Combine(data, file)).Replace(from, to));
+            }))
             {
                 const string Loop = "SetCardInterface/loopPanel/m_parentCardLoop/CardElement_";
+                // Level 15 from the user info read anew (the player's own info closed); the gem tournament open: 30 gems are too few for its 50-gem fee.
                 session.Server.SetLevel("alice", 15);
-                session.Open();
-                session.Send(Login);
-                string output = session.Send("click MainInterface/btn_arena", "wait 1", "click Arena/btn_melee", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1",
+                string output = session.Send("click MainInterface/btn_avatar", "wait 2", "click PlayerInfo/btn_close", "wait 1", "click MainInterface/btn_arena", "wait 1", "click Arena/btn_melee", "wait 1",
+                    "click TournamentMainInterface/btn_check_in_cash", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Not enough gems.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("TournamentMainInterface", Session.TopWindow(output));
+                Assert.Equal("30", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+
+                output = session.Send("click AlphaBoxPrefab", "click TournamentMainInterface/btn_check_in_coin", "wait 1",
                     "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click ChangeCardsInterface/btn_change", "show", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
                 Assert.Equal("A new deal of cards: 3 left, 20 coins each.", Session.Label(output, "AgreeCancelBoxPrefab/info"));
                 Assert.Equal("1", session.Form("ResetCardGroupAll")["type"]);

@@ -86,6 +86,19 @@ namespace Program.Tests
                 Assert.Equal("Stage 2", Session.Label(output, "NewbieTask/m_labStage"));
                 session.Close();
             }
+            // Another player takes the points of a task that a refresh brought (Buy energy once), then refreshes the thief's task: a task not taken comes.
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string output = session.Send("click MainInterface/btn_task", "wait 1", "click " + Task + "#2/mReset", "click TwoOPTCloseableBoxPrefab/m_btnLeft", "wait 2", "click " + Task + "#2/mBtns0",
+                    "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 3", "click " + Task + "#2/mBtns1", "wait 2", "click AlphaBoxPrefab", "click " + Task + "/mReset", "click TwoOPTCloseableBoxPrefab/m_btnLeft", "wait 2", "show");
+                Assert.Equal("4", session.Form("GetPoint")["ActivityId"]);
+                Assert.Equal("1", session.Form("Refresh")["ActivityId"]);
+                Assert.Equal("Win a free battle", First(output, Task + "/mLabDes"));
+                Assert.DoesNotContain("Buy energy once", output);
+                session.Close();
+            }
         }
 
         [Fact]
