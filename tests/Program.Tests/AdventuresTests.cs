@@ -56,6 +56,11 @@ namespace Program.Tests
                 Assert.Equal("BattleMain", Session.TopWindow(output));
                 Assert.Equal("5800", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
 
+                // The deck and the card shop from the floors.
+                output = session.Send("click BattleMain/btn_card_group", "wait 2", "show", "click CardGroup/btn_back", "wait 1", "click BattleMain/btn_shop", "wait 2", "show", "click UIStoreNew/btn_close", "wait 1");
+                Assert.Equal("Deck 1", Session.Label(output, "CardGroup/m_UICardUserInfo/m_uilabGroupID"));
+                Assert.Equal("Gold Card Pack", Session.Label(output, "UIStoreNew/m_gridItem/001/m_LabName"));
+
                 // Floor 5's records: Tamsin's row replays her own record, not Mira's.
                 output = session.Send("click BattleMain/btn_history", "wait 1", "click Records/m_pobjGrid/RecordItem(Clone)#1", "wait 3", "show");
                 Assert.Equal("3", session.Server.Requests.Last(r => r.Op == "GetStrategyBattle").Query["id"]);
@@ -228,6 +233,10 @@ namespace Program.Tests
                 Assert.Equal("455", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
                 Assert.Equal("8000/10000", Session.Label(output, "JourneyShow/m_labelAttack"));
                 Assert.Equal("Ash Imp", Session.Label(output, "JourneyShow/JourneyRule(Clone)/m_ItemGrid/001/m_strlabelHint"));
+
+                // A card's picture opens its details.
+                output = session.Send("click JourneyShow/JourneyRule(Clone)/m_ItemGrid/001/m_tex", "wait 2", "show", "click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1");
+                Assert.Equal("Ash Imp", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
 
                 output = session.Send("click JourneyShow/JourneyRule(Clone)/btn_close", "click JourneyShow/cd/btn_buy_time", "wait 1", "show", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
                 Assert.Equal("Clear the cooldown for 150 gems?", Session.Label(output, "AgreeCancelRechargeBoxPrefab/m_pobjLabel"));

@@ -480,6 +480,8 @@ namespace Program.Tests
                 // About one card (136 UI units) to the left: let go, the loop runs on a little and settles on Marsh Lizard, who has no skill set: the glow comes back.
                 string output = session.Send("click MainInterface/btn_compete", "wait 2", "click ArenakingArenaHall/btn_group", "wait 2", "drag " + Loop + "CardElement_0 -200 0", "wait 2", "show");
                 Assert.Contains("ArenakingConfigureCard/btn_set_skill/fx_rectBtn_active", output);
+                Assert.Equal("All stars", Session.Label(output, "ArenakingConfigureCard/btn_star"));
+                Assert.Equal("All races", Session.Label(output, "ArenakingConfigureCard/btn_race"));
                 output = session.Send("click ArenakingConfigureCard/btn_set_skill", "wait 1", "show");
                 Assert.Equal("Marsh Lizard", Session.Label(output, "ArenakingSetSkill/m_tranParent/CardMiddle(Clone)/label_name"));
                 // Two cards further, to the last: Iron Knight in the middle.
@@ -496,6 +498,13 @@ namespace Program.Tests
                 Assert.Contains("ArenakingConfigureCard/btn_set_skill/fx_rectBtn_active", output);
                 output = session.Send("drag " + Loop + "CardElement_1 -200 0", "wait 2", "show");
                 Assert.DoesNotContain("ArenakingConfigureCard/btn_set_skill/fx_rectBtn_active", output);
+                // The race filter: its button shows the race chosen, the loop that race's cards.
+                const string Box = "SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)";
+                output = session.Send("click ArenakingConfigureCard/btn_race", "wait 1", "drag " + Box + " 0 600", "wait 1", "click " + Box + "#2", "wait 1", "show");
+                Assert.Equal("Forest", Session.Label(output, "ArenakingConfigureCard/btn_race"));
+                Assert.Equal("Forest Archer", Session.Label(output, Loop + "CardElement_0/CardMiddle(Clone)/label_name"));
+                Assert.DoesNotContain(Loop + "CardElement_1", output);
+                Assert.DoesNotContain(session.Errors, e => e.Contains("has no receiver"));
                 session.Close();
             }
         }
@@ -507,12 +516,16 @@ namespace Program.Tests
             {
                 session.Open();
                 session.Send(Login);
+                // The opponents open with the first chosen: only its row is lit.
+                string output = session.Send("click MainInterface/btn_arena", "wait 1", "click Arena/btn_rank_battle", "wait 1", "show");
+                Assert.Contains("RankBattle/m_objGrids/000/m_objHighlight", output);
+                Assert.DoesNotContain("RankBattle/m_objGrids/001/m_objHighlight", output);
                 // Two rank fights, each bought, the cooldown between them cleared: Milla (120 -> 119), then Ragna (119 -> 118).
-                session.Send("click MainInterface/btn_arena", "wait 1", "click Arena/btn_rank_battle", "wait 1", "click RankBattle/btn_add_count", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1",
+                session.Send("click RankBattle/btn_add_count", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1",
                     "click RankBattle/m_objGrids/001", "click RankBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2",
                     "click RankBattle/btn_add_count", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "click RankBattle/btn_buy_time", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1",
                     "click RankBattle/m_objGrids/000", "click RankBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2");
-                string output = session.Send("click RankBattle/btn_record", "wait 1", "click BattleRecordsInterface/m_objGrids/001", "show");
+                output = session.Send("click RankBattle/btn_record", "wait 1", "click BattleRecordsInterface/m_objGrids/001", "show");
                 Assert.Equal("Ragna", Session.Label(output, "BattleRecordsInterface/m_objGrids/000/m_labelName"));
                 // Only the clicked row is highlighted.
                 Assert.Contains("BattleRecordsInterface/m_objGrids/001/m_objHighlight", output);
@@ -528,7 +541,11 @@ namespace Program.Tests
 
                 // The season's report lists its own fight (Gorm: rank 50 -> 42), the arena king's war log its own (Hald: 12 points).
                 output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "click BattleRecordsInterface/btn_back", "click RankBattle/btn_back", "click Arena/btn_back", "wait 1",
-                    "click MainInterface/btn_rank_season", "wait 1", "click RankBattleSeason/m_objGrids/001", "click RankBattleSeason/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2",
+                    "click MainInterface/btn_rank_season", "wait 1", "click RankBattleSeason/m_objGrids/000", "show");
+                Assert.Contains("RankBattleSeason/m_objGrids/000/m_objHighlight", output);
+                Assert.DoesNotContain("RankBattleSeason/m_objGrids/001/m_objHighlight", output);
+                Assert.DoesNotContain("RankBattleSeason/m_MyRankInfo/m_objHighlight", output);
+                output = session.Send("click RankBattleSeason/m_objGrids/001", "click RankBattleSeason/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2",
                     "click RankBattleSeason/btn_report", "wait 1", "show", "click BattleRecordsInterface/m_objGrids/000/btn_play", "wait 3", "show");
                 Assert.Equal("Gorm", Session.Label(output, "BattleRecordsInterface/m_objGrids/000/m_labelName"));
                 Assert.Equal("[32BE3C]8", Session.Label(output, "BattleRecordsInterface/m_objGrids/000/m_labelChange"));

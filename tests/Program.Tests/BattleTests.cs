@@ -193,6 +193,15 @@ namespace Program.Tests
                 Assert.Equal("Orvin", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelName"));
                 Assert.Equal("100%", Session.Label(output, "Menu_FightRecords/m_objRate"));
 
+                // The record type picker: "Rank battle" hides the free battle's row, "All" shows it again.
+                const string Box = "SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)";
+                output = session.Send("click Menu_FightRecords/btn_class", "wait 1", "drag " + Box + " 0 600", "wait 1", "click " + Box + "#2", "wait 1", "show");
+                Assert.DoesNotContain("Menu_FightRecords/m_objGrids/000000", output);
+                output = session.Send("click Menu_FightRecords/btn_class", "wait 1", "show");
+                Assert.Contains(Box + ": label \"All\"", output);
+                output = session.Send("click " + Box, "wait 1", "show");
+                Assert.Contains("Menu_FightRecords/m_objGrids/000000", output);
+
                 output = session.Send("click Menu_FightRecords/m_objGrids/000000/btn_play", "wait 12", "show");
                 Assert.Equal("1", session.Server.Requests.Last(r => r.Op == "GetFightBattle").Query["BattleId"]);
                 Assert.Equal("Lv.2 Orvin", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
