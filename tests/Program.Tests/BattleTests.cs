@@ -123,14 +123,18 @@ namespace Program.Tests
                 Assert.Contains("StageRecord/m_pobjGrid/ButtonStageRecord(Clone)/m_pobjName: label \"Rowan\"", output);
 
                 // The second row replays its own strategy.
-                output = session.Send("click StageRecord/m_pobjGrid/ButtonStageRecord(Clone)#1", "wait 4", "show");
+                output = session.Send("click StageRecord/m_pobjGrid/ButtonStageRecord(Clone)#1", "wait 4", "click BattleGround/Opponent/btn_contract", "show");
                 Assert.Equal("BattleGround", Session.TopWindow(output));
+                // A side's contract button opens the contract panel with that side's contract cards: six open slots, none here.
+                Assert.Contains("BattleGround/m_contractPanel/cards5/m_objAdd", output);
+                Assert.DoesNotContain("BattleGround/m_contractPanel/cards0/m_transCardParent/CardSmall(Clone)", output);
                 Assert.Equal("Lv.8 Wren", Session.Label(output, "BattleGround/Myself/m_pobjLabelNickName"));
                 Assert.Equal("Lv.2 Valley Gate", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
                 Assert.Equal("Forest Archer", Session.Label(output, "BattleGround/Myself/m_pobjWaitingList/atk_2/locatorCardObject/CardHead(Clone)/label_name"));
                 Assert.Null(Session.TopMessageBox(output));
 
-                output = session.Send("wait 8", "show");
+                output = session.Send("click BattleGround/btn_return", "wait 8", "show");
+                Assert.DoesNotContain("BattleGround/m_contractPanel", output);
                 Assert.Equal("5", Session.Label(output, "BattleGround/RoundIndicator/m_pobjLabelRound"));
                 Assert.Equal("230", Session.Label(output, "BattleGround/Myself/m_pobjBattleList/atk_1/locatorCardObject/CardSmall(Clone)/label_hp"));
                 Assert.Contains("BattleGround/Opponent/m_pobjTomb/def_1", output);
