@@ -532,7 +532,11 @@ namespace Program.Tests
 
                 output = session.Send("click " + Panel + "btn_select_card", "wait 2", "click SelectBase/list/loopPanel/m_parentGrid/CardElement_0", "click SelectBase/btn_ok", "wait 2", "show");
                 Assert.Equal("300", Session.Label(output, Panel + "m_labelGold"));
-                output = session.Send("click " + Panel + "m_pobjButtonClearon", "wait 3", "show");
+                // The chosen card's details, shown once a card is chosen.
+                output = session.Send("click " + Panel + "m_Btn_Detail", "wait 1", "show");
+                Assert.Equal("CardRuneDetailsWindowPrefab", Session.TopWindow(output));
+                Assert.Equal("Marsh Lizard", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click " + Panel + "m_pobjButtonClearon", "wait 3", "show");
                 Assert.Equal("1003", session.Form("Wash")["UserCardId"]);
                 Assert.Equal("StrengthenResult", Session.TopWindow(output));
                 Assert.Equal("Slash II", Session.Label(output, "StrengthenResult/m_ParentObj/m_WashObj(Clone)/m_labelSkilE2"));
@@ -663,17 +667,38 @@ namespace Program.Tests
         {
             using (Session session = new Session())
             {
+                const string Picker = "UISelectCardWindow/";
+                const string PickerCard = "UISelectCardWindow/panel/grid/000/cardObj{0}/m_cardObj/label_name";
                 // The building opens from level 7; the select window lists the cards once the camps are loaded.
                 session.Server.SetLevel("alice", 7);
                 session.Open();
                 string output = session.Send(Login("click MainInterface/btn_inside_city", "wait 1", "click InnerCity/btn_parent/Btn_CardRuneUI", "wait 2", "show"));
                 Assert.Equal("UISelectCardWindow", Session.TopWindow(output));
                 Assert.Equal("Iron Knight", Session.Label(output, "UISelectCardWindow/panel/grid/000/cardObj5/m_cardObj/label_name"));
+                // The dropdowns: attack high to low puts the 250 Iron Knight second; Forest, soul mark 1 and four stars each leave one card.
+                output = session.Send("click " + Picker + "btn_order", "click " + Picker + "m_orderSizer/2", "wait 1", "show");
+                Assert.Equal("Iron Knight", Session.Label(output, string.Format(PickerCard, 1)));
+                output = session.Send("click " + Picker + "btn_race", "click " + Picker + "m_raceSizer/2", "wait 1", "show");
+                Assert.Equal("Forest Archer", Session.Label(output, string.Format(PickerCard, 0)));
+                Assert.Null(Session.Label(output, string.Format(PickerCard, 1)));
+                output = session.Send("click " + Picker + "btn_race", "click " + Picker + "m_raceSizer/0", "click " + Picker + "btn_soul", "click " + Picker + "m_soulSizer/1", "wait 1", "show");
+                Assert.Equal("Iron Knight", Session.Label(output, string.Format(PickerCard, 0)));
+                Assert.Null(Session.Label(output, string.Format(PickerCard, 1)));
+                output = session.Send("click " + Picker + "btn_soul", "click " + Picker + "m_soulSizer/0", "click " + Picker + "btn_star", "click " + Picker + "m_starSizer/4", "wait 1", "show");
+                Assert.Equal("Storm Hawk", Session.Label(output, string.Format(PickerCard, 0)));
+                Assert.Null(Session.Label(output, string.Format(PickerCard, 1)));
+                output = session.Send("click " + Picker + "btn_star", "click " + Picker + "m_starSizer/0", "click " + Picker + "btn_season", "click " + Picker + "m_seasonSizer/grid/-1",
+                    "click " + Picker + "btn_order", "click " + Picker + "m_orderSizer/0", "wait 1", "show");
+                Assert.Equal("Classic", Session.Label(output, Picker + "m_seasonSizerTitle"));
                 output = session.Send("click UISelectCardWindow/panel/grid/000/cardObj1", "wait 2", "show");
                 Assert.Equal("UICardGrowthWindow", Session.TopWindow(output));
                 Assert.Equal("Shield Captain", Session.Label(output, "UICardGrowthWindow/m_cardObject/label_name"));
                 Assert.Equal("220", Session.Label(output, "UICardGrowthWindow/m_pagelist0/m_labAtk"));
                 Assert.Equal("5000", Session.Label(output, "UICardGrowthWindow/m_labelCoins"));
+                // The main interface's diamond exchange, pray stones for gems.
+                output = session.Send("click UICardGrowthWindow/btn_diamond_exchange", "wait 2", "show");
+                Assert.Equal("Pray stones for gems", Session.Label(output, "ExchangItems_MsgBox/m_labTitle"));
+                session.Send("click ExchangItems_MsgBox/btn_close", "wait 1");
                 // The awake tab lists the card's own chips held and needed (its loops over the answer's objects).
                 output = session.Send("click UICardGrowthWindow/btn_awake", "wait 1", "show");
                 Assert.Equal("12", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNum"));
@@ -695,6 +720,15 @@ namespace Program.Tests
                 Assert.Single(session.Ops, "ChangePropById");
                 Assert.Equal("Done. The items are in your bag.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.Equal("22", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNum"));
+                // The box's second option, 10 Card Fragments at 3:1: half the slider is 2 exchanges, 2 more stones.
+                output = session.Send("click AlphaBoxPrefab", "click UICardGrowthWindow/m_pagelist1/m_awardItem0", "wait 1", "click PropDetailBoxPrefab/m_buttonState2", "wait 1",
+                    "click UICardAwakeMaterialExchangeMessageBox/m_grid/1", "type UICardAwakeMaterialExchangeMessageBox/m_ExchangeSlider 0.5", "wait 1", "show");
+                Assert.Equal("Ratio: 3:1", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_labExchangeRatio"));
+                Assert.Equal("2", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_labExchangeNum"));
+                output = session.Send("click UICardAwakeMaterialExchangeMessageBox/btn_buy", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
+                Assert.Equal("3001", session.Form("ChangePropById")["PropNeedId"]);
+                Assert.Equal("2", session.Form("ChangePropById")["Num"]);
+                Assert.Equal("24", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNum"));
                 output = session.Send("click AlphaBoxPrefab", "click UICardGrowthWindow/m_pagelist1/m_awakeBtnBottom", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
                 Assert.Equal("Slash II", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awakeSucceedSkillName"));
                 Assert.Equal("3500", Session.Label(output, "UICardGrowthWindow/m_labelCoins"));
