@@ -23,8 +23,16 @@ namespace Program.Tests
                 Assert.Equal("CardGroup", Session.TopWindow(output));
                 Assert.Equal("Marsh Lizard", Session.Label(output, string.Format(DeckSlot, 2)));
 
+                // The camp filter starts hidden; the None camp unchosen lists no card, all camps chosen again every card.
+                output = session.Send("click CardGroup/btn_set_cards", "wait 2", "show");
+                Assert.DoesNotContain("CardsRunesSet/m_CampScreening", output);
+                output = session.Send("click CardsRunesSet/m_CempBtn", "wait 1", "click CardsRunesSet/m_CampScreening/m_parentCampGold/001", "click CardsRunesSet/m_CampScreening/btn_confirm", "wait 1", "show");
+                Assert.DoesNotContain("CardsRunesSet/m_CampScreening", output);
+                Assert.DoesNotContain(Loop + "CardElement_0", output);
+                output = session.Send("click CardsRunesSet/m_CempBtn", "wait 1", "click CardsRunesSet/m_CampScreening/btn_all", "click CardsRunesSet/m_CampScreening/btn_confirm", "wait 1", "show");
+                Assert.Equal("Iron Knight", Session.Label(output, Loop + "CardElement_6/CardMiddle(Clone)/label_name"));
                 // Marsh Lizard out, Ash Imp in; the level-1 deck has three card slots and no rune slot.
-                output = session.Send("click CardGroup/btn_set_cards", "wait 2", "click " + Loop + "CardElement_3", "click " + Loop + "CardElement_2",
+                output = session.Send("click " + Loop + "CardElement_3", "click " + Loop + "CardElement_2",
                     "click " + Loop + "CardElement_0", "show");
                 Assert.Equal("10", Session.Label(output, "CardsRunesSet/m_UICardPlaceMain/m_uilabNowCost"));
                 Assert.Contains(Loop + "CardElement_2/CardMiddle(Clone)/obj_checkMark", output);
@@ -219,11 +227,33 @@ namespace Program.Tests
                 output = session.Send("click " + Row + "m_objs0", "wait 2", "show");
                 Assert.Equal("CardRuneDetailsWindowPrefab", Session.TopWindow(output));
                 Assert.Equal("Iron Knight", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
-                // The row's third collected card (its fourth slot) opens its own details.
-                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click " + Row + "m_objs3", "wait 2", "show");
+                // Its awakening arrows step through the awakening data's levels 0..3, wrapping round; its strengthen button opens the growth window.
+                output = session.Send("click CardRuneDetailsWindowPrefab/awaken/btn_RightDetail", "wait 1", "show");
+                Assert.Equal("Awakened: stage 1", Session.Label(output, "CardRuneDetailsWindowPrefab/awaken/label_JuexingLevel"));
+                output = session.Send("click CardRuneDetailsWindowPrefab/awaken/btn_LeftDetail", "click CardRuneDetailsWindowPrefab/awaken/btn_LeftDetail", "wait 1", "show");
+                Assert.Equal("Awakened: stage 3", Session.Label(output, "CardRuneDetailsWindowPrefab/awaken/label_JuexingLevel"));
+                Assert.Equal("Fireball II", Session.Label(output, "CardRuneDetailsWindowPrefab/skill_level_10/label_name"));
+                output = session.Send("click CardRuneDetailsWindowPrefab/strengthenBtn", "wait 2", "show");
+                Assert.Equal("UICardGrowthWindow", Session.TopWindow(output));
+                Assert.Equal("Iron Knight", Session.Label(output, "UICardGrowthWindow/m_cardObject/label_name"));
+                // The row's third collected card (its fourth slot) opens its own details; it has no awakening data.
+                output = session.Send("click UICardGrowthWindow/btn_close", "wait 1", "click " + Row + "m_objs3", "wait 2", "show");
                 Assert.Equal("Forest Archer", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                Assert.DoesNotContain("CardRuneDetailsWindowPrefab/awaken", output);
 
-                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click AlbumInterface/btn_warehouse", "wait 2", "show");
+                // The race, star and season filters: Forest's one collected card of three, then its one-star one, then the classic season.
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click AlbumInterface/m_cardsInterface/btn_race", "wait 1",
+                    "drag SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)#0 0 600", "wait 1", "click SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)#2", "wait 1", "show");
+                Assert.Equal("Forest", Session.Label(output, "AlbumInterface/m_cardsInterface/m_racelabel"));
+                Assert.Equal("1/3", Session.Label(output, "AlbumInterface/m_cardsInterface/m_labelCount"));
+                output = session.Send("click AlbumInterface/m_cardsInterface/btn_star", "wait 1", "drag SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)#0 0 300", "wait 1",
+                    "click SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)#1", "wait 1", "click AlbumInterface/m_cardsInterface/m_SeasionSelectBtn", "wait 1",
+                    "drag SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)#1 0 -300", "wait 1", "click SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)#0", "wait 1", "show");
+                Assert.Equal("1 star", Session.Label(output, "AlbumInterface/m_cardsInterface/m_starlabel"));
+                Assert.Equal("Classic", Session.Label(output, "AlbumInterface/m_cardsInterface/m_stringSeasionSelectName"));
+                Assert.Equal("1/1", Session.Label(output, "AlbumInterface/m_cardsInterface/m_labelCount"));
+
+                output = session.Send("click AlbumInterface/btn_warehouse", "wait 2", "show");
                 Assert.Equal("Starter Gift Bag", Session.Label(output, Potion + "m_labName"));
                 output = session.Send("click " + Potion.TrimEnd('/'), "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
                 Assert.Equal("PropGiftBagBoxPrefab", Session.TopWindow(output));
@@ -251,6 +281,16 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "click " + Potion.TrimEnd('/'), "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 1", "show");
                 Assert.Equal("You have none of this prop left.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.Equal(3, session.Ops.Count(op => op == "ConsumeUserPropByType"));
+                // The experience potion's amount follows its slider (half of 3: 2) and its buttons, and the use sends it.
+                output = session.Send("click AlphaBoxPrefab", "click AlbumInterface/m_wareInterface/panel/grid/002", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 1",
+                    "type PropConsumeMultiBoxPrefab/m_ExchangeSlider 0.5", "show");
+                Assert.Equal("2", Session.Label(output, "PropConsumeMultiBoxPrefab/m_labUseNum"));
+                Assert.Equal("+ 10000", Session.Label(output, "PropConsumeMultiBoxPrefab/m_labGainExp"));
+                output = session.Send("click PropConsumeMultiBoxPrefab/btn_add", "show");
+                Assert.Equal("3", Session.Label(output, "PropConsumeMultiBoxPrefab/m_labUseNum"));
+                output = session.Send("click PropConsumeMultiBoxPrefab/btn_subtract", "click PropConsumeMultiBoxPrefab/btn_right", "wait 2", "show");
+                Assert.Equal("2", session.Form("ConsumeUserPropByType")["PropNumConsume"]);
+                Assert.Equal("1", Session.Label(output, "AlbumInterface/m_wareInterface/panel/grid/002/m_labCount"));
                 session.Close();
             }
         }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -87,6 +88,9 @@ namespace Program.Tests
                 Assert.Contains("LoginMainMessagebox/m_pobjForgotPassword: [button]", output);
                 Assert.Equal("wrong1", session.Form("checkUserActivedJson")["userPassword"]);
                 Assert.Equal("checkUserActivedJson", session.Ops.Last());
+                // The prompt's cancel puts it away.
+                output = session.Send("click LoginMainMessagebox/m_pobjForgotPassword/btn_cancel", "show");
+                Assert.DoesNotContain("LoginMainMessagebox/m_pobjForgotPassword", output);
                 session.Close();
             }
         }
@@ -108,10 +112,22 @@ namespace Program.Tests
         [Fact]
         public void ChooseAServerFromTheListAndEnterIt()
         {
-            using (Session session = new Session())
+            // A server with an update record: the server step's announcement button shows it.
+            using (Session session = BattleTests.Start(data => File.WriteAllText(Path.Combine(data, "record", "GetUpdateRecords.json"),
+                "{\"status\": 1, \"data\": {\"UpdateRecords\": [{\"Content\": \"Version 2: new cards.\"}]}}")))
             {
-                string output = session.Run(Script(Consent, Register, SetNick, Logout, PasswordLogin("secret1"),
-                    new[] { "click LoginMainMessagebox/m_pobjSelectSever", "wait 1", "show", "click AccountLogin_ServerList/m_objGrids/ServerElement_1", "click AccountLogin_ServerList/btn_ok", "wait 1" }, Enter));
+                string output = session.Send(Script(new[] { "click CommonRole/btn_close" }, Logout, PasswordLogin("secret1"), new[] { "click LoginMainMessagebox/m_pobjUpdateAnnouncement", "wait 1", "show" }));
+                Assert.Equal("Version 2: new cards.", Session.Label(output, "CommonRole/m_labRule"));
+                // The check list's user agreement and privacy terms open the agreement view, and its close puts it away.
+                output = session.Send("click CommonRole/btn_close", "click LoginMainMessagebox/m_pobjCheckList/btn_agreement", "wait 1", "show");
+                Assert.Contains("LoginMainMessagebox/m_pobjAgreementView_new/m_gridItem/009", output);
+                output = session.Send("click LoginMainMessagebox/m_pobjAgreementView_new/m_agreementRulsInfoBtn_close", "show");
+                Assert.DoesNotContain("LoginMainMessagebox/m_pobjAgreementView_new", output);
+                output = session.Send("click LoginMainMessagebox/m_pobjCheckList/btn_privacy", "wait 1", "show");
+                Assert.Contains("LoginMainMessagebox/m_pobjAgreementView_new/m_gridItem/009", output);
+                output = session.Send(Script(new[] { "click LoginMainMessagebox/m_pobjAgreementView_new/m_agreementRulsInfoBtn_close",
+                    "click LoginMainMessagebox/m_pobjSelectSever", "wait 1", "show", "click AccountLogin_ServerList/m_objGrids/ServerElement_1", "click AccountLogin_ServerList/btn_ok", "wait 1" }, Enter));
+                session.Close();
                 Assert.Equal("S1", Session.Label(output, "AccountLogin_ServerList/m_objGrids/ServerElement_0/m_labelServerName"));
                 Assert.Equal("S2", Session.Label(output, "AccountLogin_ServerList/m_objGrids/ServerElement_1/m_labelServerName"));
                 Assert.Equal("MainInterface", Session.TopWindow(output));
