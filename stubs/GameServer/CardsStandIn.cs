@@ -239,7 +239,7 @@ namespace GameServerStandIns
             return Ok(new JsonObject { ["Coins"] = price, ["Exp"] = exp, [kind + "Level"] = level });
         }
 
-        /// <summary>Uses props the player holds: the count goes down; an Energy Potion (1001) gives 30 energy each, a gift bag its awards.</summary>
+        /// <summary>Uses props the player holds: the count goes down; an Energy Potion (1001) gives 30 energy each, an Experience Potion (100000) 5000 exp, a gift bag its awards.</summary>
         string ConsumeProp(Player player, Dictionary<string, string> form)
         {
             form.TryGetValue("PropIdConsume", out string propId);
@@ -252,6 +252,9 @@ namespace GameServerStandIns
             JsonNode info = Info(player);
             if (propId == "1001")
                 info["Energy"] = (int.Parse((string)info["Energy"]) + 30 * count).ToString();
+            // An Experience Potion (100000) gives 5000 exp each: its Price 5 times 1000, as the client's box counts it.
+            if (propId == "100000")
+                AddExp((JsonObject)info, 5000 * count);
             // A gift bag opens into its own fixed awards (data/prop/GiftBags.json), coins and gems paid once a bag.
             var award = (JsonArray)(Load("prop/GiftBags")[propId]?["FixedAward"]?.DeepClone() ?? new JsonArray());
             for (int i = 0; i < count; i++)

@@ -291,6 +291,7 @@ namespace Program.Tests
                 output = session.Send("click PropConsumeMultiBoxPrefab/btn_subtract", "click PropConsumeMultiBoxPrefab/btn_right", "wait 2", "show");
                 Assert.Equal("2", session.Form("ConsumeUserPropByType")["PropNumConsume"]);
                 Assert.Equal("1", Session.Label(output, "AlbumInterface/m_wareInterface/panel/grid/002/m_labCount"));
+                Assert.Equal("LV.45", Session.Label(output, "MainInterface/m_pobjLvLabel"));
                 session.Close();
             }
         }
