@@ -374,12 +374,12 @@ namespace GameServerStandIns
             }
             if (side == "DefendPlayer" && isPlayer && PlayerOf((string)battle["data"]["AttackPlayer"]["Uid"]) != null)
                 m_listFights.Add((DateTimeOffset.UtcNow.ToUnixTimeSeconds(), battle, null, 0));
-            var cards = new List<(string CardId, string UserCardId, int Level, int AddAtk, int AddHp, string Evolution)>();
+            var cards = new List<(string CardId, string UserCardId, int Level, int AddAtk, int AddHp, string Evolution, string SkillNew, string ContractCondition)>();
             var runes = new List<(string RuneId, string UserRuneId, string Level)>();
             if (cardList != null)
             {
                 foreach (string[] card in cardList.Split('_', StringSplitOptions.RemoveEmptyEntries).Select(c => c.Split('&')))
-                    cards.Add((card[0], "0", card.Length > 1 ? int.Parse(card[1]) : 0, 0, 0, "0"));
+                    cards.Add((card[0], "0", card.Length > 1 ? int.Parse(card[1]) : 0, 0, 0, "0", "0", "0"));
             }
             else if (PlayerOf(uid) is Player player)
             {
@@ -388,7 +388,8 @@ namespace GameServerStandIns
                 fighter["Sex"] = player.Sex;
                 JsonObject group = Group(player, (string)info["DefaultGroupId"]);
                 foreach (JsonNode card in (JsonArray)group?["Cards"] ?? new JsonArray())
-                    cards.Add(((string)card["CardId"], (string)card["UserCardId"], Number(card["Level"]), Number(card["AddAtk"] ?? "0"), Number(card["AddHp"] ?? "0"), (string)card["Evolution"]));
+                    cards.Add(((string)card["CardId"], (string)card["UserCardId"], Number(card["Level"]), Number(card["AddAtk"] ?? "0"), Number(card["AddHp"] ?? "0"), (string)card["Evolution"],
+                        (string)card["SkillNew"] ?? "0", (string)card["ContractCondition"] ?? "0"));
                 foreach (JsonNode rune in (JsonArray)group?["Runes"] ?? new JsonArray())
                     runes.Add(((string)rune["RuneId"], (string)rune["UserRuneId"], (string)rune["Level"]));
             }
@@ -403,7 +404,7 @@ namespace GameServerStandIns
                 {
                     ["UUID"] = prefix + (slots.Count + 1), ["CardId"] = card.CardId, ["UserCardId"] = card.UserCardId, ["Level"] = card.Level.ToString(),
                     ["Attack"] = (Number(basis["AttackArray"][at]) + card.AddAtk).ToString(), ["HP"] = (Number(basis["HpArray"][at]) + card.AddHp).ToString(),
-                    ["Wait"] = (string)basis["Wait"], ["Evolution"] = card.Evolution,
+                    ["Wait"] = (string)basis["Wait"], ["Evolution"] = card.Evolution, ["SkillNew"] = card.SkillNew, ["ContractCondition"] = card.ContractCondition,
                 });
             }
             fighter["Cards"] = slots;

@@ -265,7 +265,7 @@ namespace Program.Tests
                 session.Server.SetLevel("alice", 10);
                 session.Open();
                 session.Send(Login());
-                session.Server.GiveCard("alice", "11", 0, "501");
+                session.Server.GiveCard("alice", "10011", 0, "501");
                 string output = session.Send("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_contract", "wait 2",
                     "click ContractInterface/btn_set_contract", "wait 2", "click ContractSet/btn_condition", "wait 1", "show");
                 Assert.Equal("Oath Seraph", Session.Label(output, ContractLoop + "/CardMiddle(Clone)/label_name"));
@@ -289,6 +289,14 @@ namespace Program.Tests
                 // The middle card counts as centred: the details button opens it.
                 output = session.Send("click ContractInterface/btn_set_contract", "wait 2", "click ContractSet/btn_details", "wait 1", "show");
                 Assert.Equal("Oath Seraph", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+
+                // In a stage's fight the player's contract button shows the deck's contract card in the panel's first slot; a click opens it.
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "click ContractSet/btn_cancel", "wait 2", "click ContractInterface/btn_cancel", "wait 2",
+                    "click CardGroup/btn_back", "wait 2", "click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2",
+                    "click MapUI/Map_1/m_pobjContent/1", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 4", "click BattleGround/Myself/btn_contract",
+                    "click BattleGround/m_contractPanel/cards0", "wait 1", "show");
+                Assert.Equal("Oath Seraph", Session.Label(output, "BattleGround/m_contractPanel/cards0/m_transCardParent/CardSmall(Clone)/label_name"));
+                Assert.Equal("First strike", Session.Label(output, "CardRuneDetailsWindowPrefab/skill_level_0/label_name"));
                 session.Close();
             }
         }
@@ -300,7 +308,7 @@ namespace Program.Tests
             {
                 session.Open();
                 session.Send(Login());
-                session.Server.GiveCard("alice", "11", 0, "501");
+                session.Server.GiveCard("alice", "10011", 0, "501");
                 string output = session.Send("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_contract", "wait 2",
                     "click ContractCard/m_objBtnJinjie", "wait 1", "show");
                 Assert.Equal("ContractCard", Session.TopWindow(output));
@@ -314,7 +322,7 @@ namespace Program.Tests
                 output = session.Send("click ContractCard/m_objBtnJinjie", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
                 Assert.Equal("1007", session.Form("Advance")["UserCardId"]);
                 Assert.Equal("StrengthenResult", Session.TopWindow(output));
-                Assert.Equal("Lightning", Session.Label(output, "StrengthenResult/m_ParentObj/m_ContractObj(Clone)/m_labelSkilE2"));
+                Assert.Equal("Guard II", Session.Label(output, "StrengthenResult/m_ParentObj/m_ContractObj(Clone)/m_labelSkilE2"));
                 Assert.Equal("4000", Session.Label(output, "ContractCard/m_labelGold"));
 
                 // The picker's middle card counts as centred: its exp to the next level shows.

@@ -125,7 +125,7 @@ namespace Program.Tests
                 // The exchange tab: a card collection spends the player's cards 4 and 7 for the card; a card exchange short of cards is refused
                 // (the first click into the card exchanges selects their first row, as the code does).
                 string exchange = "ActiveInterface/CenterContent/";
-                session.Server.GiveCard("alice", "11", 0, "501");
+                session.Server.GiveCard("alice", "10011", 0, "501");
                 session.Server.GiveCard("alice", "8", 0);
                 output = session.Send("click ActiveInterface/Button_ExchangeReward", "wait 2", "click " + exchange + "RewardContent/btn_exchange", "wait 2", "show");
                 Assert.Equal("Sky Paladin", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp"));
