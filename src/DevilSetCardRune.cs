@@ -603,16 +603,16 @@ public class DevilSetCardRune : UIWindow {
 			
 			if (m_bIsEditCards)
 			{
-				group.AddElement("cardArrange_1",(int)Common.UICardSortType.OrderByAttackUp);
-				group.AddElement("cardArrange_6",(int)Common.UICardSortType.OrderByAttackDown);
-				group.AddElement("cardArrange_7",(int)Common.UICardSortType.OrderByCostUp);
-				group.AddElement("cardArrange_8",(int)Common.UICardSortType.OrderByCostDown);
-				group.AddElement("cardArrange_8_5",(int)Common.UICardSortType.OrderByHpUp);
-				group.AddElement("cardArrange_9",(int)Common.UICardSortType.OrderByHpDown);
-				group.AddElement("cardArrange_10",(int)Common.UICardSortType.OrderByLevelUp);
-				group.AddElement("cardArrange_2",(int)Common.UICardSortType.OrderByLevelDown);
+				group.AddElement("cardArrange_1",(int)Common.UICardSortType.OrderByGetTime);
+				group.AddElement("cardArrange_6",(int)Common.UICardSortType.OrderByAttackUp);
+				group.AddElement("cardArrange_7",(int)Common.UICardSortType.OrderByAttackDown);
+				group.AddElement("cardArrange_8",(int)Common.UICardSortType.OrderByHpUp);
+				group.AddElement("cardArrange_8_5",(int)Common.UICardSortType.OrderByHpDown);
+				group.AddElement("cardArrange_9",(int)Common.UICardSortType.OrderByCostUp);
+				group.AddElement("cardArrange_10",(int)Common.UICardSortType.OrderByCostDown);
+				group.AddElement("cardArrange_2",(int)Common.UICardSortType.OrderByLevelUp);
 
-				group.AddElement("cardArrange_3",(int)Common.UICardSortType.OrderByGetTime);
+				group.AddElement("cardArrange_3",(int)Common.UICardSortType.OrderByLevelDown);
 
 				group.setSelectElement((int)m_eUICardSortType);
 				group.ShowGroup(OnClickCardSoftElement);

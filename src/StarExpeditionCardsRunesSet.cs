@@ -172,16 +172,16 @@ public class StarExpeditionCardsRunesSet : UIWindow
         sortlist = setCardSoft(sortlist);
         cards.Clear();
 
-        bool isLargerSort = (m_eUICardSortType == Common.UICardSortType.OrderByAttackDown || m_eUICardSortType == Common.UICardSortType.OrderByCostDown
-            || m_eUICardSortType == Common.UICardSortType.OrderByHpDown || m_eUICardSortType == Common.UICardSortType.OrderByLevelDown);
+        bool isLargerSort = (m_eUICardSortType == Common.UICardSortType.OrderByAttackUp || m_eUICardSortType == Common.UICardSortType.OrderByCostUp
+            || m_eUICardSortType == Common.UICardSortType.OrderByHpUp || m_eUICardSortType == Common.UICardSortType.OrderByLevelUp);
         if (!data.IsArray)
         {
             return;
         }
 
-        // Descending sorts walk sortlist from index 0 upward and ascending sorts walk it from the
-        // end downward, so one comparer-sorted list serves both directions; end is the first index
-        // past the walk.
+        // sortlist is in ascending order: the "Up" sorts walk it from index 0 upward, the others from
+        // the end downward, so one comparer-sorted list serves both directions; end is the first
+        // index past the walk.
         int increse = (isLargerSort ? 0 : data.Count - 1);
         int end = (isLargerSort ? data.Count : -1);
 
@@ -332,7 +332,7 @@ public class StarExpeditionCardsRunesSet : UIWindow
         m_parentCardLoop.Init(OnGUIClickRuneEquip, OnGUISeeDetails);
         setRuneSoft();
 		string[] runeIds = UserData.Instance.Runes.GetUserRuneIDs();
-		bool isLargerSort = ( m_eUIRuneSortType == Common.UIRuneSortType.OrderByLevelDown || m_eUIRuneSortType == Common.UIRuneSortType.OrderByStarDown );
+		bool isLargerSort = ( m_eUIRuneSortType == Common.UIRuneSortType.OrderByLevelUp || m_eUIRuneSortType == Common.UIRuneSortType.OrderByStarUp );
 
         if (tempRunes != null)
         {
@@ -350,7 +350,7 @@ public class StarExpeditionCardsRunesSet : UIWindow
             }
         }
 
-        // Runes use the same two-way walk, over the id order that setRuneSoft sets in UserData.
+        // Runes use the same two-way walk, over the ascending id order that setRuneSoft sets in UserData.
         int increse = ( isLargerSort ? 0 : runeIds.Length - 1 );
 		int end = ( isLargerSort ? runeIds.Length : -1 );
        

@@ -265,14 +265,14 @@ public class UIArenakingConfigureCard : UIWindow
             if (m_bIsEditCards)
             {
                 com.AddElement("cardArrange_1", (int)Common.UICardSortType.OrderByGetTime);
-                com.AddElement("cardArrange_6", (int)Common.UICardSortType.OrderByLevelUp);
-                com.AddElement("cardArrange_7", (int)Common.UICardSortType.OrderByLevelDown);
-                com.AddElement("cardArrange_8", (int)Common.UICardSortType.OrderByCostUp);
-                com.AddElement("cardArrange_8_5", (int)Common.UICardSortType.OrderByCostDown);
-                com.AddElement("cardArrange_9", (int)Common.UICardSortType.OrderByHpUp);
-                com.AddElement("cardArrange_10", (int)Common.UICardSortType.OrderByHpDown);
-                com.AddElement("cardArrange_2", (int)Common.UICardSortType.OrderByAttackUp);
-                com.AddElement("cardArrange_3", (int)Common.UICardSortType.OrderByAttackDown);
+                com.AddElement("cardArrange_6", (int)Common.UICardSortType.OrderByAttackUp);
+                com.AddElement("cardArrange_7", (int)Common.UICardSortType.OrderByAttackDown);
+                com.AddElement("cardArrange_8", (int)Common.UICardSortType.OrderByHpUp);
+                com.AddElement("cardArrange_8_5", (int)Common.UICardSortType.OrderByHpDown);
+                com.AddElement("cardArrange_9", (int)Common.UICardSortType.OrderByCostUp);
+                com.AddElement("cardArrange_10", (int)Common.UICardSortType.OrderByCostDown);
+                com.AddElement("cardArrange_2", (int)Common.UICardSortType.OrderByLevelUp);
+                com.AddElement("cardArrange_3", (int)Common.UICardSortType.OrderByLevelDown);
 
                 com.setSelectElement((int)m_eUICardSortType);
                 com.ShowGroup(OnClickCardSoftElement);

@@ -249,6 +249,9 @@ namespace GameServerStandIns
         {
             JsonObject expedition = Own(player, "pve/Default");
             JsonObject lineup = Own(player, "pve/GetUserCardGroup");
+            // The lineup's runes are the player's own (GetUserRunes), each keeping its fight flag.
+            string[] fighting = lineup["runeData"].AsArray().Where(r => r["fight"].ToString() == "1").Select(r => r["UserRuneId"].ToString()).ToArray();
+            lineup["runeData"] = new JsonArray(Own(player, "rune/GetUserRunes")["data"]["Runes"].AsArray().Select(r => (JsonNode)new JsonObject { ["UserRuneId"] = r["UserRuneId"].ToString(), ["fight"] = fighting.Contains(r["UserRuneId"].ToString()) ? "1" : "0" }).ToArray());
             JsonObject awards = Own(player, "pve/GetAwardInfo");
             JsonArray missions = Load("pve/GetEnemy")["Missions"].AsArray();
             JsonNode mission = missions[Math.Min(Number(expedition["data"]["ThroughMissionNum"]), missions.Count - 1)];

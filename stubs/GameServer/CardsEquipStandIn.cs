@@ -252,6 +252,13 @@ namespace GameServerStandIns
             return null;
         }
 
+        /// <summary>A test's own call: the logged-in player of this account gets a new rune of this kind at level 0.</summary>
+        public void GiveRune(string userName, string runeId)
+        {
+            lock (m_objLock)
+                NewRune(m_dictPlayers[m_dictAccounts[userName].Uid], runeId);
+        }
+
         /// <summary>Gives the player a new rune of this kind at level 0; the rune added.</summary>
         JsonObject NewRune(Player player, string runeId)
         {

@@ -327,7 +327,12 @@ namespace Program.Tests
                     "drag DevilSetCardRune/loopPanel/m_parentCardLoop/CardElement_0 -200 0", "wait 2", "click DevilSetCardRune/btn_details", "wait 1", "show");
                 Assert.Equal("Forest", Session.Label(output, "DevilSetCardRune/btn_race"));
                 Assert.Equal("Grove Healer", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
-                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click DevilSetCardRune/btn_star", "wait 1", "drag " + Entry + "0 0 300", "wait 1",
+                // The sort box's "HP: high to low" (its fifth entry) sorts by HP, highest first.
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click DevilSetCardRune/btn_sort", "wait 1", "drag " + Entry + "0 0 900", "wait 1", "click " + Entry + "4", "wait 1", "show");
+                Assert.Null(Session.TopMessageBox(output));
+                Assert.Equal("Elder Treant", Session.Label(output, "DevilSetCardRune/loopPanel/m_parentCardLoop/CardElement_0/CardMiddle(Clone)/label_name"));
+                Assert.Equal("Forest Archer", Session.Label(output, "DevilSetCardRune/loopPanel/m_parentCardLoop/CardElement_2/CardMiddle(Clone)/label_name"));
+                output = session.Send("click DevilSetCardRune/btn_star", "wait 1", "drag " + Entry + "0 0 300", "wait 1",
                     "click " + Entry + "1", "wait 1", "show");
                 Assert.Equal("1 star", Session.Label(output, "DevilSetCardRune/btn_star"));
                 Assert.Equal("Forest Archer", Session.Label(output, "DevilSetCardRune/loopPanel/m_parentCardLoop/CardElement_0/CardMiddle(Clone)/label_name"));
@@ -379,7 +384,27 @@ namespace Program.Tests
                 output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "drag StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_0 -200 0", "wait 2",
                     "click StarExpeditionCardsRunesSet/btn_details", "wait 1", "show");
                 Assert.Equal("Spring Water", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
-                Assert.DoesNotContain(session.Errors, e => e.Contains("has no receiver"));
+
+                // Two more cards and runes (reloaded by the deck window), a new team of three: the sorts give the order their labels read; all five runes listed.
+                session.Server.GiveCard("alice", "8", 0);
+                session.Server.GiveCard("alice", "9", 0);
+                session.Server.GiveRune("alice", "4");
+                session.Server.GiveRune("alice", "5");
+                const string Loop = "StarExpeditionCardsRunesSet/loopPanel/m_parentCardLoop/CardElement_";
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "click StarExpeditionCardsRunesSet/btn_cancel", "wait 1", "click StarExpeditionInterface/btn_back", "wait 1",
+                    "click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2", "click CardsRunesSet/btn_cancel", "wait 1", "click CardGroup/btn_set_runes", "wait 2",
+                    "click CardsRunesSet/btn_cancel", "wait 1", "click CardGroup/btn_back", "wait 1", "click MainInterface/btn_star_expedition", "wait 1", "click StarExpeditionInterface/btn_reset", "wait 1",
+                    "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "click StarExpeditionInterface/m_beigin", "wait 2", "click StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/CardElement_0", "wait 1",
+                    "click StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/CardElement_1", "wait 1", "click StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/CardElement_2", "wait 1", "click StarExpeditionCreaTeam/btn_save", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1",
+                    "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "click StarExpeditionInterface/m_cardsConfig", "wait 1", "click StarExpeditionCardsRunesSet/btn_sort", "wait 1",
+                    "drag " + Box + " 0 1500", "wait 1", "click " + Box + "#6", "wait 1", "show");
+                Assert.Equal("Sky Paladin", Session.Label(output, Loop + "0/CardMiddle(Clone)/label_name"));
+                Assert.Equal("Storm Hawk", Session.Label(output, Loop + "2/CardMiddle(Clone)/label_name"));
+                output = session.Send("click StarExpeditionCardsRunesSet/m_EidtorRunesdBtn", "wait 1", "click StarExpeditionCardsRunesSet/btn_sort", "wait 1",
+                    "drag " + Box + " 0 900", "wait 1", "click " + Box + "#4", "wait 1", "show");
+                Assert.Equal("Quake Stone", Session.Label(output, Loop + "0/RuneMiddle(Clone)/label_name"));
+                Assert.Equal("Stone Skin", Session.Label(output, Loop + "4/RuneMiddle(Clone)/label_name"));
+                Assert.DoesNotContain(session.Errors, e => e.Contains("has no receiver") || e.Contains("Exception"));
                 session.Close();
             }
         }

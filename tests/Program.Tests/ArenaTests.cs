@@ -496,6 +496,11 @@ namespace Program.Tests
                 Assert.Contains("ArenakingConfigureCard/btn_set_skill/fx_rectBtn_active", output);
                 output = session.Send("drag " + Loop + "CardElement_1 -200 0", "wait 2", "show");
                 Assert.DoesNotContain("ArenakingConfigureCard/btn_set_skill/fx_rectBtn_active", output);
+                // The sort box's "HP: high to low" (its fifth entry): Marsh Lizard 1000 first, Forest Archer 625 last.
+                output = session.Send("click ArenakingConfigureCard/btn_sort", "wait 1", "drag SelectGroupBoxPrefab/panel/grid/m_objElement(Clone) 0 900", "wait 1",
+                    "click SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)#4", "wait 1", "show");
+                Assert.Equal("Marsh Lizard", Session.Label(output, Loop + "CardElement_0/CardMiddle(Clone)/label_name"));
+                Assert.Equal("Forest Archer", Session.Label(output, Loop + "CardElement_3/CardMiddle(Clone)/label_name"));
                 session.Close();
             }
         }
