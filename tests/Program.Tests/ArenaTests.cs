@@ -518,8 +518,13 @@ namespace Program.Tests
                 Assert.Contains("ArenakingConfigureCard/btn_set_skill/fx_rectBtn_active", output);
                 output = session.Send("drag " + Loop + "CardElement_1 -200 0", "wait 2", "show");
                 Assert.DoesNotContain("ArenakingConfigureCard/btn_set_skill/fx_rectBtn_active", output);
-                // The race filter: its button shows the race chosen, the loop that race's cards.
                 const string Box = "SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)";
+                // The sort box's "HP: high to low" (its fifth entry): Marsh Lizard 1000 first, Forest Archer 625 last.
+                output = session.Send("click ArenakingConfigureCard/btn_sort", "wait 1", "drag " + Box + " 0 900", "wait 1",
+                    "click " + Box + "#4", "wait 1", "show");
+                Assert.Equal("Marsh Lizard", Session.Label(output, Loop + "CardElement_0/CardMiddle(Clone)/label_name"));
+                Assert.Equal("Forest Archer", Session.Label(output, Loop + "CardElement_3/CardMiddle(Clone)/label_name"));
+                // The race filter: its button shows the race chosen, the loop that race's cards.
                 output = session.Send("click ArenakingConfigureCard/btn_race", "wait 1", "drag " + Box + " 0 600", "wait 1", "click " + Box + "#2", "wait 1", "show");
                 Assert.Equal("Forest", Session.Label(output, "ArenakingConfigureCard/btn_race"));
                 Assert.Equal("Forest Archer", Session.Label(output, Loop + "CardElement_0/CardMiddle(Clone)/label_name"));
