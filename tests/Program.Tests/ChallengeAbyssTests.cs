@@ -38,7 +38,13 @@ namespace Program.Tests
                 Assert.Equal("Gale Blade II", Session.Label(output, "CrystalAbyssMapUI/m_objAdditionGird/m_objAdditionObjPrefab(Clone)/m_entryName"));
                 Assert.Equal("20", Session.Label(output, "CrystalAbyssMapUI/m_CollectCrystalNum"));
 
-                output = session.Send("click CrystalAbyssMapUI/btn_give_up", "wait 1", "click CrystalAbyssGiveUp_MsgBox/btn_sure", "wait 2", "show");
+                // An entry's details: its season text, then its short text again.
+                output = session.Send("click CrystalAbyssMapUI/m_objEntryGrid/m_objEntryPrefab(Clone)", "wait 1", "click EntryDetailsPopup/btn_details", "wait 1", "show");
+                Assert.Equal("In this season: the HP of every ally card on the field rises by 45 while the modifier lasts.", Session.Label(output, "EntryDetailsPopup/html_desc/text"));
+                output = session.Send("click EntryDetailsPopup/btn_simple", "wait 1", "show");
+                Assert.Equal("Raises the HP of every ally card on the field by 45.", Session.Label(output, "EntryDetailsPopup/html_desc/text"));
+
+                output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssMapUI/btn_give_up", "wait 1", "click CrystalAbyssGiveUp_MsgBox/btn_sure", "wait 2", "show");
                 Assert.Contains("closeInstance", session.Ops);
                 Assert.Equal("CrystalAbyssResult", Session.TopWindow(output));
                 Assert.Equal("20", Session.Label(output, "CrystalAbyssResult/m_retreatLoss"));
@@ -78,6 +84,14 @@ namespace Program.Tests
                 Assert.Equal("Done. The items are in your bag.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.Equal("30", Session.Label(output, "CrystalAbyssShop/m_crystal"));
                 Assert.Equal("Left: 4", Session.Label(output, "CrystalAbyssShop/m_shopItemGrid/m_shopItemFour(Clone)/item0/mLabUpLimit"));
+
+                // The slider sets the count: half of the 4 left is 2, for 20 crystals.
+                output = session.Send("click AlphaBoxPrefab", "click CrystalAbyssShop/m_shopItemGrid/m_shopItemFour(Clone)/item0", "wait 1",
+                    "type CrystalAbyssShopExchang_MsgBox/m_ExchangeSlider 0.5", "wait 1", "show");
+                Assert.Equal("Exchange 2", Session.Label(output, "CrystalAbyssShopExchang_MsgBox/m_labExchangeNum"));
+                output = session.Send("click CrystalAbyssShopExchang_MsgBox/btn_right", "wait 2", "show");
+                Assert.Equal("10", Session.Label(output, "CrystalAbyssShop/m_crystal"));
+                Assert.Equal("Left: 2", Session.Label(output, "CrystalAbyssShop/m_shopItemGrid/m_shopItemFour(Clone)/item0/mLabUpLimit"));
                 session.Close();
             }
         }
@@ -104,7 +118,17 @@ namespace Program.Tests
                 Assert.Equal("Your team", Session.Label(output, "EvilWaveSelectedCard/m_TitleLabel"));
                 Assert.Equal("2/2", Session.Label(output, "EvilWaveSelectedCard/m_labelCount"));
 
-                output = session.Send("click EvilWaveSelectedCard/btn_close", "click TeamRecruitment/m_pobjRecruitmentCompleted/btn_start", "wait 2", "show");
+                // The filters: 1 star and Kingdom leave the Iron Knight of the two; the order box opens and closes.
+                string[] second = { "wait 1", "drag SelectGroupBoxPrefab/panel/grid/m_objElement(Clone) 0 225", "wait 1", "click SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)#1", "wait 1" };
+                output = session.Send(LoginTests.Script(new[] { "click EvilWaveSelectedCard/btn_star" }, second, new[] { "click EvilWaveSelectedCard/btn_race" }, second,
+                    new[] { "click EvilWaveSelectedCard/btn_order", "wait 1", "show" }));
+                Assert.Equal("1 star", Session.Label(output, "EvilWaveSelectedCard/m_starlabel"));
+                Assert.Equal("Kingdom", Session.Label(output, "EvilWaveSelectedCard/m_racelabel"));
+                Assert.Contains("EvilWaveSelectedCard/BigGrid/grid/000/m_objs0", output);
+                Assert.DoesNotContain("EvilWaveSelectedCard/BigGrid/grid/000/m_objs1", output);
+                Assert.Equal("SelectGroupBoxPrefab", Session.TopMessageBox(output));
+
+                output = session.Send("click SelectGroupBoxPrefab/btn_close", "wait 1", "click EvilWaveSelectedCard/btn_close", "click TeamRecruitment/m_pobjRecruitmentCompleted/btn_start", "wait 2", "show");
                 Assert.Equal("2", session.Form("SelectCard")["round"]);
                 Assert.Equal("EvilWaveMap", Session.TopWindow(output));
                 Assert.Equal("Old Ruin", Session.Label(output, "EvilWaveMap/m_tileManager/tileRoot/tile_1_0/SmallTitle"));
@@ -127,9 +151,9 @@ namespace Program.Tests
                 Assert.Equal("Put at least one card into the fight.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.DoesNotContain("Fight", session.Ops);
 
-                // A support card for 3 of the 5 items, chosen from two.
+                // A support card for 3 of the 5 items, chosen from two; the offer closed unchosen is opened again from the support state.
                 output = session.Send("click AlphaBoxPrefab", "click EvilWaveCombatEvents/SupportBtn", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2",
-                    "click EvilWaveSelectSupportCard/m_grid/00", "wait 2", "show");
+                    "click EvilWaveSelectSupportCard/btn_close", "wait 1", "click EvilWaveCombatEvents/SupportBtnState2", "wait 1", "click EvilWaveSelectSupportCard/m_grid/00", "wait 2", "show");
                 Assert.Equal("0", session.Form("SelectAddCard")["ChooseId"]);
                 Assert.Contains("EvilWaveCombatEvents/My_CardGrid/CardSocketPrefab(Clone)/CardSocketObj/EvilWaveCardHead(Clone)/label_name: label \"Grove Healer\"", output);
                 Assert.Equal("2", Session.Label(output, "EvilWaveCombatEvents/PropNumLabel"));
@@ -265,6 +289,7 @@ namespace Program.Tests
                     "click EvilWaveSelectedCard/ConfirmButtonBg", "wait 2", "show" }));
                 // The fourth choice meditates: the team's first card (Iron Knight) washes its skill Guard I into Mend I.
                 Assert.Equal("800", session.Form("WashCardSkill")["UserCardId"]);
+                Assert.Equal("0", session.Form("WashCardSkill")["StrengByProp"]);
                 Assert.Equal("EvilWaveSkillMeditate", Session.TopWindow(output));
                 Assert.Equal("Guard I", Session.Label(output, "EvilWaveSkillMeditate/OldSkillName"));
                 Assert.Equal("Mend I", Session.Label(output, "EvilWaveSkillMeditate/NewSkillName"));
@@ -273,6 +298,15 @@ namespace Program.Tests
                 output = session.Send("click EvilWaveSkillMeditate/btn_cancel", "wait 2", "show");
                 Assert.Equal("101", session.Form("WashCardSkill")["OldCardSkill"]);
                 Assert.Equal("EvilWaveSelectEvent", Session.TopWindow(output));
+                Assert.Equal("5", Session.Label(output, "EvilWaveSelectEvent/PropNumLabel"));
+
+                // Ticked, the meditation is paid with 2 of the 5 items (the first tick shows what it costs).
+                output = session.Send("tap EvilWaveSelectEvent/ButtonsGrid/EventButton(Clone)#3", "wait 2", "click EvilWaveSelectedCard/m_pobjMindfulMeditation/m_MeditationBtn", "wait 1", "show");
+                Assert.Equal("Meditation costs 2 items.", Session.Label(output, "PropConsumeBoxPrefab/m_labContent"));
+                Assert.Contains("EvilWaveSelectedCard/m_pobjMindfulMeditation/m_sprTick", output);
+                output = session.Send("click PropConsumeBoxPrefab/btn_right", "click EvilWaveSelectedCard/SmallGrid/grid/000/m_objs0", "click EvilWaveSelectedCard/ConfirmButtonBg", "wait 2", "show");
+                Assert.Equal("1", session.Form("WashCardSkill")["StrengByProp"]);
+                Assert.Equal("3", Session.Label(output, "EvilWaveSelectEvent/PropNumLabel"));
                 session.Close();
             }
         }

@@ -54,6 +54,15 @@ namespace Program.Tests
                 Assert.Contains("UIEndlessPalace/mLevelParents2/Level2/mCardIcon", output);
                 Assert.DoesNotContain("UIEndlessPalace/mLevelParents2/Level2/mSkipBtn", output);
 
+                // Giving the run up: asked first, then palace.php Reset; the floor and its rooms are gone, a new run can start.
+                output = session.Send("click UIEndlessPalace/btn_reset", "wait 1", "show");
+                Assert.Equal("Do you want to give up?", Session.Label(output, "TipWindow/mLabInfo"));
+                output = session.Send("click TipWindow/btn_right", "wait 2", "show");
+                Assert.Contains("Reset", session.Ops);
+                Assert.Equal("0", Session.Label(output, "UIEndlessPalace/mLab_Stage"));
+                Assert.DoesNotContain("UIEndlessPalace/mLevelParents0/Level0", output);
+                Assert.Contains("UIEndlessPalace/mBtn_Start: [button]", output);
+
                 // A rank row's head picture opens that row's player.
                 output = session.Send("click UIEndlessPalace/btn_rank", "wait 1", "click PalaceRank/mList/m_objGrids/001/m_objHeaderTex", "wait 2", "show");
                 Assert.Equal("Mira", Session.Label(output, "PalaceRank/mList/m_objGrids/000/m_labelName"));
@@ -198,7 +207,12 @@ namespace Program.Tests
                     "click UIEndlessPalace/PalaceLevelInfo/btn_lineup", "click UIEndlessPalace/PalaceLevelInfo/btn_equip", "show");
                 Assert.Contains("UIEndlessPalace/PalaceLevelInfo/girdCard/cardPre(Clone)", output);
                 Assert.Equal("Silver Chalice", Session.Label(output, "UIEndlessPalace/PalaceLevelInfo/mGird_Holy/mHolyPre(Clone)/mName"));
-                output = session.Send("click UIEndlessPalace/PalaceLevelInfo/mGird_Holy/mHolyPre(Clone)", "click UIEndlessPalace/PalaceLevelInfo/btn_enter",
+                // The equipped item's icon on the details page leads back to the equip page.
+                output = session.Send("click UIEndlessPalace/PalaceLevelInfo/mGird_Holy/mHolyPre(Clone)", "click UIEndlessPalace/PalaceLevelInfo/btn_detail",
+                    "click UIEndlessPalace/PalaceLevelInfo/mHolyIcons0", "show");
+                Assert.Contains("UIEndlessPalace/PalaceLevelInfo/mShengwuEquip", output);
+                Assert.DoesNotContain("UIEndlessPalace/PalaceLevelInfo/mLevelDetail", output);
+                output = session.Send("click UIEndlessPalace/PalaceLevelInfo/btn_enter",
                     "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
                 Assert.Equal("5001", session.Form("FitHoly")["HolyId"]);
                 Assert.Equal("101", session.Form("Fight")["SceneId"]);

@@ -17,6 +17,14 @@ namespace Program.Tests
                 string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_pray", "wait 2", "show" }));
                 Assert.Equal("Pray", Session.TopWindow(output));
                 Assert.Equal("300", Session.Label(output, "Pray/m_labNewCurrency"));
+                // The counters' taps show what each is; the rule button shows the pray rule.
+                output = session.Send("click Pray/m_labPoint", "wait 1", "show");
+                Assert.Equal("Pray Points", Session.Label(output, "KeywordInfo/mNameLab"));
+                output = session.Send("click KeywordInfo/btn_confirm", "click Pray/m_labLuckyValue", "wait 1", "show");
+                Assert.Equal("Luck", Session.Label(output, "KeywordInfo/mNameLab"));
+                output = session.Send("click KeywordInfo/btn_confirm", "click Pray/btn_role", "wait 1", "show");
+                Assert.Equal("Pray with pray stones for cards; ten draws at once give a better card.", Session.Label(output, "CommonRole/m_labRule"));
+                session.Send("click CommonRole/btn_close", "wait 1");
 
                 output = session.Send("click Pray/btn_once", "wait 1", "show", "click PropConsumeBoxPrefab/m_checkBtn", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
                 Assert.Equal("Use 150 for this pray?", Session.Label(output, "PropConsumeBoxPrefab/m_labContent"));
@@ -89,6 +97,12 @@ namespace Program.Tests
                 Assert.Equal("0", Session.Label(output, "CapsuleToyWindow/m_inoriStone"));
                 Assert.Equal("Not enough pray stones.", Session.Label(output, "RectConfirmBoxPrefab/info"));
                 Assert.Equal(4, session.Ops.Count(op => op == "RandUserAward"));
+
+                // The machine's rule, then the "+" by its stones opens the store's gem tab.
+                output = session.Send("click RectConfirmBoxPrefab", "click CapsuleToyWindow/btn_rule", "wait 1", "show");
+                Assert.Equal("Turn the capsule machine for prizes; choose the grand prize first.", Session.Label(output, "CommonRole/m_labRule"));
+                output = session.Send("click CommonRole/btn_close", "wait 1", "click CapsuleToyWindow/m_inoriStone/btn_add", "wait 2", "show");
+                Assert.Equal("UIStoreNew", Session.TopWindow(output));
                 session.Close();
             }
         }
@@ -210,8 +224,17 @@ namespace Program.Tests
                 Assert.Equal("250", Session.Label(output, "BattlePass/m_lab_InoriStone"));
                 Assert.Equal("Bought.", Session.Label(output, "AlphaBoxPrefab/info"));
 
+                // The slider sets the count: half of the 5 levels the 250 stones pay for is 3, for 150 stones.
+                output = session.Send("click AlphaBoxPrefab", "click BattlePass/m_bonusPage/btn_buy_level", "wait 1", "type BuyBattlePassLevelMessageBox/m_ExchangeSlider 0.5", "wait 1", "show");
+                Assert.Equal("3 levels", Session.Label(output, "BuyBattlePassLevelMessageBox/m_labExchangeNum"));
+                output = session.Send("click BuyBattlePassLevelMessageBox/btn_buy", "wait 2", "show");
+                Assert.Equal("6", Session.Label(output, "BattlePass/m_bonusPage/m_battlePassLevel"));
+                Assert.Equal("100", Session.Label(output, "BattlePass/m_lab_InoriStone"));
+
                 output = session.Send("click AlphaBoxPrefab", "click BattlePass/btn_shop", "wait 1", "click BattlePass/m_shopPage/m_grid/Product_0/btn_exchange", "wait 1",
-                    "click BattlePassShopExchangeMessageBox/btn_add", "wait 1", "click BattlePassShopExchangeMessageBox/btn_buy", "wait 2", "show");
+                    "type BattlePassShopExchangeMessageBox/m_ExchangeSlider 1", "wait 1", "show");
+                Assert.Equal("Exchange 1", Session.Label(output, "BattlePassShopExchangeMessageBox/m_labExchangeNum"));
+                output = session.Send("click BattlePassShopExchangeMessageBox/btn_buy", "wait 2", "show");
                 Assert.Equal("10", Session.Label(output, "BattlePass/m_lab_currency"));
                 Assert.Equal("Great Enhancement Stone", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
 
@@ -224,7 +247,7 @@ namespace Program.Tests
 
                 output = session.Send("click ParticipateServerMessageBox/btn_close", "click BattlePass/btn_task", "wait 1", "click BattlePass/m_taskPage/m_grid/task_1/m_receiveBtn", "wait 2", "show");
                 Assert.Equal("Task award received: 80 pass exp.", Session.Label(output, "AlphaBoxPrefab/info"));
-                Assert.Equal("4", Session.Label(output, "BattlePass/m_taskPage/m_battlePassLevel"));
+                Assert.Equal("7", Session.Label(output, "BattlePass/m_taskPage/m_battlePassLevel"));
                 Assert.Equal("20/100", Session.Label(output, "BattlePass/m_taskPage/m_experienceNum"));
                 Assert.Contains("BattlePass/m_taskPage/m_grid/task_1/m_complete", output);
                 session.Close();
