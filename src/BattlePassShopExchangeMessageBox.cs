@@ -178,11 +178,9 @@ public class BattlePassShopExchangeMessageBox : UIMessageBox
 	{
 		// The server performs the exchange; local coins and stores are replaced only on success.
 		RestServiceClient.Response response = await BattlePassController.ExchangeGoods((int)product.ProductId, _exchangeNum);
-		// The body is parsed before success is checked, so the parse also runs on failed
-		// responses.
-		ShopData shopData = response.body.ParseData<ShopData>();
 		if (response.success)
 		{
+			ShopData shopData = response.body.ParseData<ShopData>();
 			UserBattlePassData.Instance.BattlePassAllInfo.Roleinfo = shopData.Roleinfo;
 			UserBattlePassData.Instance.BattlePassAllInfo.Stores = shopData.Store;
 			BattlePassController.Trigger(eventName.updateCurrency);

@@ -231,8 +231,12 @@ namespace Program.Tests
                 Assert.Equal("6", Session.Label(output, "BattlePass/m_bonusPage/m_battlePassLevel"));
                 Assert.Equal("100", Session.Label(output, "BattlePass/m_lab_InoriStone"));
 
+                // Nothing counted yet: the pass service's refusal, and the box stays.
                 output = session.Send("click AlphaBoxPrefab", "click BattlePass/btn_shop", "wait 1", "click BattlePass/m_shopPage/m_grid/Product_0/btn_exchange", "wait 1",
-                    "type BattlePassShopExchangeMessageBox/m_ExchangeSlider 1", "wait 1", "show");
+                    "click BattlePassShopExchangeMessageBox/btn_buy", "wait 2", "show");
+                Assert.Equal("Choose what to exchange.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain(session.Errors, e => e.Contains("Exception"));
+                output = session.Send("click AlphaBoxPrefab", "type BattlePassShopExchangeMessageBox/m_ExchangeSlider 1", "wait 1", "show");
                 Assert.Equal("Exchange 1", Session.Label(output, "BattlePassShopExchangeMessageBox/m_labExchangeNum"));
                 output = session.Send("click BattlePassShopExchangeMessageBox/btn_buy", "wait 2", "show");
                 Assert.Equal("10", Session.Label(output, "BattlePass/m_lab_currency"));
