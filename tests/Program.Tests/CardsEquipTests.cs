@@ -20,7 +20,7 @@ namespace Program.Tests
                 Assert.Equal("103", session.Form("Resonate")["SkillId"]);
                 Assert.Equal("[5a5a5a]Deals 60 extra damage when this card attacks.[-]", Session.Label(output, "SkillResonance/skill2/Desc"));
 
-                // The picker's filters: stage 2 hides the level-1 Leather Mail, unticking every name too; all and the names back show it.
+                // The picker's filters: stage 2 hides the level-1 Leather Mail, unticking every name too; all and its name's row ticked again show it.
                 output = session.Send("click SkillResonance/btn_close", "click HeroEquip/m_sprSelectBtns1", "wait 1", "click SelectEquip/btn_level",
                     "click SelectEquip/m_obj_Level/Btns/condition_btn_2", "wait 1", "show");
                 Assert.Equal("Stage 2", Session.Label(output, "SelectEquip/m_strIdLevel"));
@@ -31,7 +31,7 @@ namespace Program.Tests
                 Assert.Equal("By quality: high to low", Session.Label(output, "SelectEquip/m_strIdIndex"));
                 Assert.DoesNotContain("SelectEquip/m_obj_Name", output);
                 Assert.DoesNotContain(EquipGrid + "001", output);
-                output = session.Send("click SelectEquip/btn_name", "click SelectEquip/m_obj_Name/btn_all", "click SelectEquip/m_obj_Name/btn_ok", "wait 1",
+                output = session.Send("click SelectEquip/btn_name", "click SelectEquip/m_obj_Name/m_name_gridItem/001", "click SelectEquip/m_obj_Name/btn_ok", "wait 1",
                     "click " + EquipGrid + "001", "click SelectEquip/m_btn_TiHuan", "wait 2", "show");
                 Assert.Equal("3002_3001", session.Form("SetEquitGroup")["Cards"]);
                 Assert.Equal("HeroEquip", Session.TopWindow(output));
