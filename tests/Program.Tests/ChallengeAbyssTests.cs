@@ -118,7 +118,7 @@ namespace Program.Tests
                 Assert.Equal("Your team", Session.Label(output, "EvilWaveSelectedCard/m_TitleLabel"));
                 Assert.Equal("2/2", Session.Label(output, "EvilWaveSelectedCard/m_labelCount"));
 
-                // The filters: 1 star and Kingdom leave the Iron Knight of the two; the order box opens and closes.
+                // The filters: 1 star and Kingdom leave the Iron Knight of the two; the order box opens with its orders named and closes.
                 string[] second = { "wait 1", "drag SelectGroupBoxPrefab/panel/grid/m_objElement(Clone) 0 225", "wait 1", "click SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)#1", "wait 1" };
                 output = session.Send(LoginTests.Script(new[] { "click EvilWaveSelectedCard/btn_star" }, second, new[] { "click EvilWaveSelectedCard/btn_race" }, second,
                     new[] { "click EvilWaveSelectedCard/btn_order", "wait 1", "show" }));
@@ -127,6 +127,7 @@ namespace Program.Tests
                 Assert.Contains("EvilWaveSelectedCard/BigGrid/grid/000/m_objs0", output);
                 Assert.DoesNotContain("EvilWaveSelectedCard/BigGrid/grid/000/m_objs1", output);
                 Assert.Equal("SelectGroupBoxPrefab", Session.TopMessageBox(output));
+                Assert.Contains("\"Cost: high to low\"", output);
 
                 output = session.Send("click SelectGroupBoxPrefab/btn_close", "wait 1", "click EvilWaveSelectedCard/btn_close", "click TeamRecruitment/m_pobjRecruitmentCompleted/btn_start", "wait 2", "show");
                 Assert.Equal("2", session.Form("SelectCard")["round"]);
