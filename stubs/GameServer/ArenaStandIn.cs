@@ -96,7 +96,7 @@ namespace GameServerStandIns
             if (folder == "melee" && op == "Apply" && form.TryGetValue("type", out string type))
             {
                 // The entry fee is taken as the client takes it, the coins' or the gems'; too few are refused.
-                JsonNode tournament = Own(player, "melee/GetInfo")["data"][type == "1" ? "coins" : "cash"];
+                JsonNode tournament = Tournament(player, type);
                 if (!Spend(Info(player), type == "1" ? "Coins" : "Cash", Number(tournament["EntryFee"])))
                     return Fail(type == "1" ? "Not enough coins." : "Not enough gems.");
                 tournament["isApply"] = "2";
@@ -157,6 +157,12 @@ namespace GameServerStandIns
             public int WinGroup, LoseGroup, WinBonus, LoseBonus;
         }
 
+        /// <summary>The player's own tournament of this type (1 coins, else gems) in melee/GetInfo: its fee and sign-up state.</summary>
+        JsonNode Tournament(Player player, string type)
+        {
+            return Own(player, "melee/GetInfo")["data"][type == "1" ? "coins" : "cash"];
+        }
+
         /// <summary>
         /// The tournament of this type (1 coins, 2 gems) as it was played: the player and every player the stand-in holds, seeded by uid,
         /// all in the winners' group (1). Each round pairs in seed order the players of a group of more than two, the higher level
@@ -167,7 +173,7 @@ namespace GameServerStandIns
         List<MeleeGame> MeleeGames(Player player, string type, out List<Player> four)
         {
             List<Player> seeds = m_dictPlayers.Values.Where(p => p.NickName.Length > 0).OrderBy(p => p.Uid.Length).ThenBy(p => p.Uid, StringComparer.Ordinal).ToList();
-            int fee = Number(Own(player, "melee/GetInfo")["data"][type == "1" ? "coins" : "cash"]["EntryFee"]);
+            int fee = Number(Tournament(player, type)["EntryFee"]);
             Dictionary<Player, int> group = seeds.ToDictionary(p => p, p => 1), bonus = seeds.ToDictionary(p => p, p => 0);
             var games = new List<MeleeGame>();
             four = null;
@@ -215,7 +221,7 @@ namespace GameServerStandIns
         string TournamentRecord(Player player, string op, Dictionary<string, string> form)
         {
             string type = form.GetValueOrDefault("type") == "1" ? "1" : "2";
-            if (Own(player, "melee/GetInfo")["data"][type == "1" ? "coins" : "cash"]["isApply"].ToString() != "3")
+            if (Tournament(player, type)["isApply"].ToString() != "3")
                 return op == "GetRecord" ? Ok(new JsonObject()) : Fail("This tournament has not ended.");
             List<MeleeGame> games = MeleeGames(player, type, out List<Player> four);
             if (op == "GetBattle")
@@ -293,7 +299,7 @@ namespace GameServerStandIns
             group["Avatar"] = Info(owner)["Avatar"].ToString();
             group["Sex"] = owner.Sex;
             group["Level"] = Info(owner)["Level"].ToString();
-            if (owner != player || Own(player, "melee/GetInfo")["data"][type == "1" ? "coins" : "cash"]["isApply"].ToString() == "3")
+            if (owner != player || Tournament(player, type)["isApply"].ToString() == "3")
             {
                 string[] cards = MeleeCards(owner).ToArray();
                 group["PrizeCardId"] = cards.FirstOrDefault() ?? "";
