@@ -254,7 +254,7 @@ namespace Program.Tests
                 Assert.Equal("7", Session.Label(output, "BattlePass/m_taskPage/m_battlePassLevel"));
                 Assert.Equal("20/100", Session.Label(output, "BattlePass/m_taskPage/m_experienceNum"));
                 Assert.Contains("BattlePass/m_taskPage/m_grid/task_1/m_complete", output);
-                // The "+" by the pray stones closes the pass and opens the store (the player's phone is bound).
+                // The "+" by the pray stones closes the pass and opens the store (the code counts every phone as bound).
                 output = session.Send("click BattlePass/m_lab_InoriStone/btn_add", "wait 1", "show");
                 Assert.Equal("UIStoreNew", Session.TopWindow(output));
                 Assert.Contains("windows: UIStoreNew > MainInterface ", output);
