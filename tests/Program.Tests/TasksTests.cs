@@ -535,11 +535,14 @@ namespace Program.Tests
                 string talk = "MainInterface/m_YourWife/m_objTalkParent/m_labTalk";
                 string[] stage1 = { "click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map1", "wait 2", "click MapUI/Map_1/m_pobjContent/1", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 12", "click BattleResultBoxPrefab/btn_sure" };
                 string[] home = { "click MapUI/btn_back", "click MapSelectorUI/btn_return", "click MainInterface/m_pobjInteraction" };
-                // Stage 1's win pays 10 exp: level 2. Her first tap plays the level-up scene, the next one her usual talk.
-                string output = session.Send(LoginTests.Script(Login, stage1, new[] { "wait 2", "click BonusShowBox", "wait 3", "click StageUI/btn_close" }, home, new[] { "wait 4.5", "show" }));
-                Assert.Equal("LV.2", Session.Label(output, "MainInterface/m_pobjLvLabel"));
-                Assert.Equal("Level up! You grow stronger, commander.", Session.Label(output, talk));
-                output = session.Send("click MainInterface/m_pobjInteraction", "wait 3.5", "show");
+                // Stage 1's win pays 10 exp: level 2. Her first tap plays the level-up scene, the next one her usual talk. Both taps go in one
+                // script: between two sends the frames run on in real time, so a tap sent later lands at a time that depends on the machine's
+                // load, near the end of the level-up pose (5 s, then standby); in one script it comes at 4.5 s.
+                string output = session.Send(LoginTests.Script(Login, stage1, new[] { "wait 2", "click BonusShowBox", "wait 3", "click StageUI/btn_close" }, home,
+                    new[] { "wait 4.5", "show", "click MainInterface/m_pobjInteraction", "wait 3.5", "show" }));
+                string levelUp = output.Substring(0, output.LastIndexOf("windows: "));
+                Assert.Equal("LV.2", Session.Label(levelUp, "MainInterface/m_pobjLvLabel"));
+                Assert.Equal("Level up! You grow stronger, commander.", Session.Label(levelUp, talk));
                 Assert.Equal("I like our talks, commander.", Session.Label(output, talk));
                 // Stage 1's next level (a Lv.4 hero) is lost; one event a TimeInterval (30 s) has passed: the first tap plays the lost-fight scene.
                 output = session.Send(LoginTests.Script(stage1, new[] { "wait 1", "click BattleResultBoxPrefab/m_pobjFailTips/btn_next", "wait 5" }, home, new[] { "wait 4", "show" }));
