@@ -18,11 +18,16 @@ namespace Program.Tests
                 Assert.Equal("3/3", Session.Label(output, "UIEndlessPalace/mLab_Ticket"));
                 Assert.Equal("You already hold as many tickets as you can.", Session.Label(output, "Palace_MsgBox/mLabInfo"));
                 Assert.DoesNotContain("BuyItem", session.Ops);
+                // The room and holy-item templates stay hidden; only their copies show.
+                Assert.DoesNotContain("UIEndlessPalace/mLevelPre", output);
+                Assert.DoesNotContain("UIEndlessPalace/mShengwuChoosePre", output);
+                Assert.DoesNotContain("UIEndlessPalace/mShengwuPre", output);
 
                 output = session.Send("click Palace_MsgBox/btn_close", "click UIEndlessPalace/mBtn_Start", "wait 1", "click TipWindow/btn_right", "wait 2", "show");
                 Assert.Equal("2/3", Session.Label(output, "UIEndlessPalace/mLab_Ticket"));
                 Assert.Equal("1", Session.Label(output, "UIEndlessPalace/mLab_Stage"));
                 Assert.Equal("Scorched Ground", Session.Label(output, "UIEndlessPalace/mLevelParents1/Level1/mGird/mKeywordPre(Clone)/mLabName"));
+                Assert.DoesNotContain("UIEndlessPalace/mLevelParents1/Level1/mKeywordPre", output);
 
                 // Two tickets bought on 2 of 3: the count stops at the most the player can hold.
                 output = session.Send("click UIEndlessPalace/btn_buy_ticket", "wait 1", "click TipWindow/btn_right", "wait 1", "show");
@@ -194,6 +199,7 @@ namespace Program.Tests
                         "click mShengwuChoosePre(Clone)/mGird/shengwuPre(Clone)", "click mShengwuChoosePre(Clone)/btn_keyword", "wait 1",
                         "click KeywordPanel/mGirdParent/mConditionPre(Clone)/mGird/KeywordPre(Clone)", "click KeywordPanel/btn_confirm", "wait 1", "show" }));
                 Assert.Equal("(1/3)", Session.Label(output, "mShengwuChoosePre(Clone)/mLabNum"));
+                Assert.DoesNotContain("KeywordPanel/mConditionPre", output);
                 Assert.DoesNotContain("mShengwuChoosePre(Clone)/mGird/shengwuPre(Clone)", output);
                 session.Send("click mShengwuChoosePre(Clone)/btn_keyword", "wait 1", "click KeywordPanel/btn_sel_all", "click KeywordPanel/btn_confirm", "wait 1",
                     "click mShengwuChoosePre(Clone)/btn_save", "wait 1", "click TipWindow/btn_right", "wait 1");
@@ -204,8 +210,13 @@ namespace Program.Tests
                     "click UIEndlessPalace/mLevelParents0/Level0/mGird/mKeywordPre(Clone)", "wait 1", "show");
                 Assert.Equal("Thick Fog", Session.Label(output, "KeywordInfo/mNameLab"));
                 output = session.Send("click KeywordInfo/btn_confirm", "click UIEndlessPalace/mLevelParents0/Level0/mCardIcon", "wait 1",
-                    "click UIEndlessPalace/PalaceLevelInfo/btn_lineup", "click UIEndlessPalace/PalaceLevelInfo/btn_equip", "show");
+                    "click UIEndlessPalace/PalaceLevelInfo/btn_lineup", "click UIEndlessPalace/PalaceLevelInfo/girdRune/runePre(Clone)", "wait 1", "show");
                 Assert.Contains("UIEndlessPalace/PalaceLevelInfo/girdCard/cardPre(Clone)", output);
+                Assert.Equal("Stone Skin", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                Assert.DoesNotContain("UIEndlessPalace/PalaceLevelInfo/runePre", output);
+                Assert.DoesNotContain("UIEndlessPalace/PalaceLevelInfo/cardPre", output);
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click UIEndlessPalace/PalaceLevelInfo/btn_equip", "show");
+                Assert.DoesNotContain("UIEndlessPalace/PalaceLevelInfo/mHolyPre", output);
                 Assert.Equal("Silver Chalice", Session.Label(output, "UIEndlessPalace/PalaceLevelInfo/mGird_Holy/mHolyPre(Clone)/mName"));
                 // The equipped item's icon on the details page leads back to the equip page.
                 output = session.Send("click UIEndlessPalace/PalaceLevelInfo/mGird_Holy/mHolyPre(Clone)", "click UIEndlessPalace/PalaceLevelInfo/btn_detail",
@@ -217,6 +228,7 @@ namespace Program.Tests
                 Assert.Equal("5001", session.Form("FitHoly")["HolyId"]);
                 Assert.Equal("101", session.Form("Fight")["SceneId"]);
                 Assert.Equal("PalaceLevelAward", Session.TopMessageBox(output));
+                Assert.DoesNotContain("PalaceLevelAward/mItemPre", output);
                 Assert.Equal("5300", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 Assert.Equal("20", Session.Label(output, "UIEndlessPalace/mLab_HolySpirit"));
                 Assert.Equal("15/20", Session.Label(output, "UIEndlessPalace/mLab_ActionPower"));
@@ -227,6 +239,7 @@ namespace Program.Tests
                     "click UIEndlessPalace/PalaceLevelInfo/btn_enter", "wait 2", "click UIEndlessPalace/ShengwuShop/mGird/shengwuPre(Clone)",
                     "click UIEndlessPalace/ShengwuShop/btn_buy", "wait 1", "show");
                 Assert.Equal("5002", session.Form("BuyHoly")["PropId"]);
+                Assert.DoesNotContain("UIEndlessPalace/ShengwuShop/shengwuPre", output);
                 Assert.Equal("0", Session.Label(output, "UIEndlessPalace/mLab_HolySpirit"));
                 Assert.DoesNotContain("UIEndlessPalace/ShengwuShop/mGird/shengwuPre(Clone)", output);
 
@@ -234,6 +247,7 @@ namespace Program.Tests
                 output = session.Send("click UIEndlessPalace/ShengwuShop/btn_close", "click TipWindow/btn_right", "wait 1", "click PalaceLevelAward/btn_ok",
                     "click UIEndlessPalace/btn_shop", "wait 1", "click UIEndlessPalace/PalaceShop/mGird/mItemPre(Clone)/btn_buy", "wait 1", "show");
                 Assert.Equal("Not enough holy power.", Session.Label(output, "Palace_MsgBox/mLabInfo"));
+                Assert.DoesNotContain("UIEndlessPalace/PalaceShop/mItemPre", output);
                 output = session.Send("click Palace_MsgBox/btn_close", "click UIEndlessPalace/PalaceShop/mGird/mItemPre(Clone)#1/btn_buy", "wait 1",
                     "click TipWindow/btn_right", "wait 1", "click Palace_MsgBox/btn_close", "click UIEndlessPalace/PalaceShop/btn_buy_ticket", "wait 1",
                     "click TipWindow/btn_right", "wait 1", "show");
@@ -256,6 +270,8 @@ namespace Program.Tests
                 output = session.Send("click PalaceLevelAward/btn_ok", "click UIEndlessPalace/btn_rank", "wait 1", "click PalaceRank/btn_rank_award", "wait 1", "show");
                 Assert.Equal("PalaceRankAwards", Session.TopWindow(output));
                 Assert.Equal("2~10", Session.Label(output, "PalaceRankAwards/mList/m_objGrids/001/m_labelRankNum"));
+                Assert.DoesNotContain("PalaceRankAwards/m_objPrefab", output);
+                Assert.DoesNotContain("PalaceRank/m_objPrefab", output);
                 session.Close();
             }
         }
