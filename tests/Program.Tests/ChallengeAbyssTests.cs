@@ -15,10 +15,12 @@ namespace Program.Tests
                         "click CrystalAbyssMapUI/stages0", "wait 1", "show" }));
                 Assert.Equal("3/3", Session.Label(output, "CrystalAbyssMapUI/m_UseBattleCount"));
                 Assert.Equal("Layer 3-Crystal Warden", Session.Label(output, "CrystalAbyssBattleDetail/m_title"));
+                Assert.DoesNotContain("CrystalAbyssBattleDetail/EntryPrefab", output);
+                Assert.DoesNotContain("CrystalAbyssMapUI/m_objEntryPrefab", output);
                 Assert.Equal("50/100", Session.Label(output, "CrystalAbyssMain/m_brawnNum"));
                 // The first visit showed the abyss's environmental changes; closing them told the server (showTheme).
                 Assert.Equal("Stone Skin I", Session.Label(output, "CrystalAbyssAbnormalEntry/m_title"));
-                Assert.Equal("Heals every ally card on the field by 40.", Session.Label(output, "CrystalAbyssAbnormalEntry/m_grid/1/dec/text"));
+                Assert.Equal("In this season: every ally card on the field is healed by 40 while the modifier lasts.", Session.Label(output, "CrystalAbyssAbnormalEntry/m_grid/1/dec/text"));
                 Assert.Contains("showTheme", session.Ops);
 
                 // The won stage raises an enemy modifier (event 2), then offers the blessings (event 1).
@@ -26,6 +28,7 @@ namespace Program.Tests
                 Assert.Contains(session.Server.Requests, r => r.Op == "startBattle" && r.Body.Contains("301"));
                 Assert.Equal("CrystalAbyssEnvironmentalChanges", Session.TopMessageBox(output));
                 Assert.Equal("Stone Skin II", Session.Label(output, "CrystalAbyssEnvironmentalChanges/m_disturbanceStatus0/new_grid/m_objImtemPrefab(Clone)/m_entryName"));
+                Assert.DoesNotContain("CrystalAbyssEnvironmentalChanges/m_objImtemPrefab", output);
 
                 // Other blessings for 10 pray stones; the next offer costs more than the player holds: the code's own message.
                 output = session.Send("click CrystalAbyssEnvironmentalChanges/btn_close", "click CrystalAbyssEnvironmentalChanges/btn_close", "wait 1",
@@ -36,6 +39,7 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "click CrystalAbyssBlessing/Items0", "click CrystalAbyssBlessing/btn_select", "wait 1", "show");
                 Assert.Equal("CrystalAbyssMapUI", Session.TopWindow(output));
                 Assert.Equal("Gale Blade II", Session.Label(output, "CrystalAbyssMapUI/m_objAdditionGird/m_objAdditionObjPrefab(Clone)/m_entryName"));
+                Assert.DoesNotContain("CrystalAbyssMapUI/m_objAdditionObjPrefab", output);
                 Assert.Equal("20", Session.Label(output, "CrystalAbyssMapUI/m_CollectCrystalNum"));
 
                 // An entry's details: its season text, then its short text again.
@@ -43,6 +47,12 @@ namespace Program.Tests
                 Assert.Equal("In this season: the HP of every ally card on the field rises by 45 while the modifier lasts.", Session.Label(output, "EntryDetailsPopup/html_desc/text"));
                 output = session.Send("click EntryDetailsPopup/btn_simple", "wait 1", "show");
                 Assert.Equal("Raises the HP of every ally card on the field by 45.", Session.Label(output, "EntryDetailsPopup/html_desc/text"));
+                // The second entry, an environment change, and the blessing taken have their season texts too.
+                output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssMapUI/m_objEntryGrid/m_objEntryPrefab(Clone)#1", "wait 1", "click EntryDetailsPopup/btn_details", "wait 1", "show");
+                Assert.Equal("Spring Water I", Session.Label(output, "EntryDetailsPopup/label_title"));
+                Assert.Equal("In this season: every ally card on the field is healed by 40 while the modifier lasts.", Session.Label(output, "EntryDetailsPopup/html_desc/text"));
+                output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssMapUI/m_objAdditionGird/m_objAdditionObjPrefab(Clone)", "wait 1", "click EntryDetailsPopup/btn_details", "wait 1", "show");
+                Assert.Equal("In this season: the attack of every ally card on the field rises by 30 while the blessing lasts.", Session.Label(output, "EntryDetailsPopup/html_desc/text"));
 
                 output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssMapUI/btn_give_up", "wait 1", "click CrystalAbyssGiveUp_MsgBox/btn_sure", "wait 2", "show");
                 Assert.Contains("closeInstance", session.Ops);
@@ -69,20 +79,25 @@ namespace Program.Tests
                 output = session.Send("click CrystalAbyssNotice/btn_enter", "wait 2", "show");
                 Assert.Equal("CrystalAbyssReceiveReward", Session.TopWindow(output));
                 Assert.Equal("The season is over: level 3, Realm One, rank 7.", Session.Label(output, "CrystalAbyssReceiveReward/m_tips"));
+                Assert.DoesNotContain("CrystalAbyssReceiveReward/m_awardPrefab", output);
 
                 output = session.Send("click CrystalAbyssReceiveReward/btn_receive", "wait 2", "click CrystalAbyssMain/btn_billboard", "wait 1", "show");
                 Assert.Contains("settlement", session.Ops);
                 Assert.Equal("Layer 3", Session.Label(output, "CrystalAbyssMain/m_LayerTempGrid/Level3/m_title"));
                 Assert.Equal("Mira", Session.Label(output, "CrystalAbyssAdventureChart/m_gridList/m_prefabList(Clone)/m_name"));
+                Assert.DoesNotContain("CrystalAbyssAdventureChart/m_prefabList", output);
+                Assert.DoesNotContain("CrystalAbyssAdventureChart/m_SelectPrefab", output);
 
                 output = session.Send("click CrystalAbyssAdventureChart/btn_close", "click CrystalAbyssMain/btn_diary", "wait 1", "show");
                 Assert.Equal("Discovered: 2/4", Session.Label(output, "CrystalAbyssDiary/m_Discovered_Text"));
+                Assert.DoesNotContain("m_CycleDisturbance/m_objPrefab", output);
 
                 // One energy for 10 of the 40 crystals.
                 output = session.Send("click CrystalAbyssDiary/btn_close", "click CrystalAbyssMain/btn_shop", "wait 2", "click CrystalAbyssShop/m_shopItemGrid/m_shopItemFour(Clone)/item0", "wait 1",
                     "click CrystalAbyssShopExchang_MsgBox/btn_add", "click CrystalAbyssShopExchang_MsgBox/btn_right", "wait 2", "show");
                 Assert.Equal("Done. The items are in your bag.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.Equal("30", Session.Label(output, "CrystalAbyssShop/m_crystal"));
+                Assert.DoesNotContain("CrystalAbyssShop/m_shopItemFour", output);
                 Assert.Equal("Left: 4", Session.Label(output, "CrystalAbyssShop/m_shopItemGrid/m_shopItemFour(Clone)/item0/mLabUpLimit"));
 
                 // The slider sets the count: half of the 4 left is 2, for 20 crystals.

@@ -183,6 +183,8 @@ namespace Program.Tests
                 Assert.Equal("CrystalAbyssRankingAward", Session.TopWindow(output));
                 Assert.Contains("CrystalAbyssRankingAward/m_gridList/m_prefabList(Clone)/m_Range: label \"2~10\"", output);
                 Assert.Equal("You are not ranked yet.", Session.Label(output, "CrystalAbyssRankingAward/m_myrank_txt"));
+                Assert.DoesNotContain("CrystalAbyssRankingAward/m_prefabList", output);
+                Assert.DoesNotContain("CrystalAbyssMain/m_LayerTempPrefab", output);
                 session.Close();
             }
         }
