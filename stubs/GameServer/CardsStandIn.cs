@@ -239,7 +239,7 @@ namespace GameServerStandIns
             return Ok(new JsonObject { ["Coins"] = price, ["Exp"] = exp, [kind + "Level"] = level });
         }
 
-        /// <summary>Uses props the player holds: the count goes down; an Energy Potion (1001) gives 30 energy each, an Experience Potion (100000) 5000 exp, a gift bag its awards.</summary>
+        /// <summary>Uses props the player holds: the count goes down; an Energy Potion (1001) gives 30 energy each, an Experience Potion (100000) 5000 exp, a gift bag its awards (a choose-one bag the chosen one).</summary>
         string ConsumeProp(Player player, Dictionary<string, string> form)
         {
             form.TryGetValue("PropIdConsume", out string propId);
@@ -248,6 +248,16 @@ namespace GameServerStandIns
             JsonNode held = UserProp(player, propId);
             if (held == null || count < 1 || int.Parse((string)held["Cnt"]) < count)
                 return Fail("Not enough of this prop");
+            // A gift bag opens into its own fixed awards (data/prop/GiftBags.json); a choose-one bag (any Type but 3, the client's
+            // fixed-and-random bag) into the one of them chosen, PropFixedIndexConsume.
+            JsonNode bag = Load("prop/GiftBags")[propId];
+            var award = (JsonArray)(bag?["FixedAward"]?.DeepClone() ?? new JsonArray());
+            if (bag != null && (string)bag["Type"] != "3")
+            {
+                if (!int.TryParse(form.GetValueOrDefault("PropFixedIndexConsume", ""), out int chosen) || chosen < 0 || chosen >= award.Count)
+                    return Fail("Choose an award");
+                award = new JsonArray(award[chosen].DeepClone());
+            }
             held["Cnt"] = (int.Parse((string)held["Cnt"]) - count).ToString();
             JsonNode info = Info(player);
             if (propId == "1001")
@@ -255,10 +265,13 @@ namespace GameServerStandIns
             // An Experience Potion (100000) gives 5000 exp each: its Price 5 times 1000, as the client's box counts it.
             if (propId == "100000")
                 AddExp((JsonObject)info, 5000 * count);
-            // A gift bag opens into its own fixed awards (data/prop/GiftBags.json), coins and gems paid once a bag.
-            var award = (JsonArray)(Load("prop/GiftBags")[propId]?["FixedAward"]?.DeepClone() ?? new JsonArray());
+            // Coins and gems paid once a bag, and a card (AwardType 4) given.
             for (int i = 0; i < count; i++)
+            {
                 Give(player, award);
+                foreach (JsonNode card in award.Where(a => (string)a["AwardType"] == "4"))
+                    AddCard(player, (string)card["AwardValue"]);
+            }
             return Ok(new JsonObject { ["Award"] = award });
         }
 

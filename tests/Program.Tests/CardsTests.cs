@@ -268,6 +268,18 @@ namespace Program.Tests
                 output = session.Send("click PropGiftBagBoxPrefab/m_pobjBtnType0", "wait 2", "click SeasonReceiveAward/btn_ok", "wait 1", "show");
                 Assert.Equal("150", Session.Label(output, "MainInterface/m_pobjGemLabel"));
                 Assert.Equal("8000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                // A choose-one bag sends nothing until an award is chosen, then gives that one: the Grove Healer.
+                output = session.Send("click AlbumInterface/m_wareInterface/panel/grid/003", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2",
+                    "click PropGiftBagBoxPrefab/m_pobjBtnType0", "wait 1", "click PropGiftBagBoxPrefab/panel/grid/0/btn_Receive", "click PropGiftBagBoxPrefab/panel/grid/2/btn_Receive", "show");
+                Assert.DoesNotContain("PropGiftBagBoxPrefab/m_pobjRewardsItem", output);
+                Assert.Equal(2, session.Ops.Count(op => op == "ConsumeUserPropByType"));
+                Assert.Equal("Choose", Session.Label(output, "PropGiftBagBoxPrefab/panel/grid/0/btn_Receive/Label"));
+                Assert.Equal("Chosen", Session.Label(output, "PropGiftBagBoxPrefab/panel/grid/2/btn_Receive/Label"));
+                output = session.Send("click PropGiftBagBoxPrefab/m_pobjBtnType0", "wait 2", "show");
+                Assert.Equal("2", session.Form("ConsumeUserPropByType")["PropFixedIndexConsume"]);
+                Assert.Equal("Grove Healer", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
+                output = session.Send("click SeasonReceiveAward/btn_ok", "wait 1", "show");
+                Assert.Equal("8000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
 
                 output = session.Send("click AlbumInterface/m_wareInterface/m_gridTabs/100", "wait 1", "show");
                 Assert.Equal("Energy Potion", Session.Label(output, Potion + "m_labName"));
@@ -280,7 +292,7 @@ namespace Program.Tests
 
                 output = session.Send("click AlphaBoxPrefab", "click " + Potion.TrimEnd('/'), "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 1", "show");
                 Assert.Equal("You have none of this prop left.", Session.Label(output, "AlphaBoxPrefab/info"));
-                Assert.Equal(3, session.Ops.Count(op => op == "ConsumeUserPropByType"));
+                Assert.Equal(4, session.Ops.Count(op => op == "ConsumeUserPropByType"));
                 // The experience potion's amount follows its slider (half of 3: 2) and its buttons, and the use sends it.
                 output = session.Send("click AlphaBoxPrefab", "click AlbumInterface/m_wareInterface/panel/grid/002", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 1",
                     "type PropConsumeMultiBoxPrefab/m_ExchangeSlider 0.5", "show");
