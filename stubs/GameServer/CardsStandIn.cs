@@ -290,6 +290,7 @@ namespace GameServerStandIns
                 card["ContractCondition"] = contractCondition;
                 card["isSoulFetters"] = "0";
                 cards.Add(card);
+                Collected(m_dictPlayers[m_dictAccounts[userName].Uid], cardId);
             }
         }
 

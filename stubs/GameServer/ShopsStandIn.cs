@@ -300,7 +300,16 @@ namespace GameServerStandIns
             card["Evolution"] = "0";
             card["isSoulFetters"] = "0";
             cards.Add(card);
+            Collected(player, cardId);
             return card;
+        }
+
+        /// <summary>The album's list (card/GetUserCardIds): each kind of card the player has owned, kept when the card is gone.</summary>
+        void Collected(Player player, string cardId)
+        {
+            JsonArray ids = Own(player, "card/GetUserCardIds")["data"]["CardIds"].AsArray();
+            if (!ids.Any(id => (string)id == cardId))
+                ids.Add(cardId);
         }
 
         /// <summary>Adds count props of this id to the player's props.</summary>

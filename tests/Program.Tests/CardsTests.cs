@@ -304,6 +304,10 @@ namespace Program.Tests
                 Assert.Equal("2", session.Form("ConsumeUserPropByType")["PropNumConsume"]);
                 Assert.Equal("1", Session.Label(output, "AlbumInterface/m_wareInterface/panel/grid/002/m_labCount"));
                 Assert.Equal("LV.45", Session.Label(output, "MainInterface/m_pobjLvLabel"));
+                // The album counts the card the bag gave among the collected ones.
+                output = session.Send("click AlbumInterface/btn_close", "wait 1", "click MainInterface/btn_collection", "wait 2", "show");
+                Assert.Equal("7/12", Session.Label(output, "AlbumInterface/m_cardsInterface/m_labelCount"));
+                Assert.DoesNotContain(Row + "m_uiHeaderSprite4", output);
                 session.Close();
             }
         }
