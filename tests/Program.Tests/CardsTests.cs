@@ -22,10 +22,15 @@ namespace Program.Tests
                 string output = session.Send(Login("click MainInterface/btn_cardgroup", "wait 2", "show"));
                 Assert.Equal("CardGroup", Session.TopWindow(output));
                 Assert.Equal("Marsh Lizard", Session.Label(output, string.Format(DeckSlot, 2)));
+                Assert.DoesNotContain("CardGroup/m_UICardUserInfo/m_uiCampItem", output);
 
                 // The camp filter starts hidden; the None camp unchosen lists no card, all camps chosen again every card.
                 output = session.Send("click CardGroup/btn_set_cards", "wait 2", "show");
                 Assert.DoesNotContain("CardsRunesSet/m_CampScreening", output);
+                // The templates of the camp cells and the loop's cards and runes stay out of sight.
+                Assert.DoesNotContain("CardsRunesSet/m_CampObj", output);
+                Assert.DoesNotContain("CardsRunesSet/m_objCardElement", output);
+                Assert.DoesNotContain("CardsRunesSet/m_objRuneElement", output);
                 output = session.Send("click CardsRunesSet/m_CempBtn", "wait 1", "click CardsRunesSet/m_CampScreening/m_parentCampGold/001", "click CardsRunesSet/m_CampScreening/btn_confirm", "wait 1", "show");
                 Assert.DoesNotContain("CardsRunesSet/m_CampScreening", output);
                 Assert.DoesNotContain(Loop + "CardElement_0", output);
@@ -221,6 +226,7 @@ namespace Program.Tests
                 string output = session.Send(Login("click MainInterface/btn_collection", "wait 2", "show"));
                 Assert.Equal("AlbumInterface", Session.TopWindow(output));
                 Assert.Equal("6/12", Session.Label(output, "AlbumInterface/m_cardsInterface/m_labelCount"));
+                Assert.DoesNotContain("AlbumInterface/m_cardsInterface/m_Cycle/m_objPrefab", output);
                 Assert.DoesNotContain(Row + "m_uiHeaderSprite0", output);
                 Assert.Contains(Row + "m_uiHeaderSprite2", output);
 
@@ -255,6 +261,7 @@ namespace Program.Tests
 
                 output = session.Send("click AlbumInterface/btn_warehouse", "wait 2", "show");
                 Assert.Equal("Starter Gift Bag", Session.Label(output, Potion + "m_labName"));
+                Assert.DoesNotContain("AlbumInterface/m_wareInterface/m_prefab", output);
                 output = session.Send("click " + Potion.TrimEnd('/'), "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
                 Assert.Equal("PropGiftBagBoxPrefab", Session.TopWindow(output));
                 Assert.Equal("1000", Session.Label(output, "PropGiftBagBoxPrefab/panel/grid/0/mLabNum"));
@@ -308,6 +315,12 @@ namespace Program.Tests
                 output = session.Send("click AlbumInterface/btn_close", "wait 1", "click MainInterface/btn_collection", "wait 2", "show");
                 Assert.Equal("7/12", Session.Label(output, "AlbumInterface/m_cardsInterface/m_labelCount"));
                 Assert.DoesNotContain(Row + "m_uiHeaderSprite4", output);
+                // The runes and holy items tabs keep their templates out of sight.
+                output = session.Send("click AlbumInterface/btn_runes", "wait 2", "show", "click AlbumInterface/btn_halidom", "wait 2", "show");
+                Assert.Contains("AlbumInterface/m_runesInterface/m_objGrids/1_1_0000000001", output);
+                Assert.DoesNotContain("AlbumInterface/m_runesInterface/m_objElementPrefab", output);
+                Assert.DoesNotContain("AlbumInterface/m_shengwuInterface/tabPre", output);
+                Assert.DoesNotContain("AlbumInterface/m_shengwuInterface/itemPre", output);
                 session.Close();
             }
         }
@@ -328,6 +341,9 @@ namespace Program.Tests
                 Assert.Equal("Oath Seraph", Session.Label(output, ContractLoop + "/CardMiddle(Clone)/label_name"));
                 Assert.Contains(Condition + "/btnText: label \"[6ddbff]First strike\"", output);
                 Assert.Contains(Condition + "/btnText: label \"[a6a6a6]Last stand\"", output);
+                // The templates that the window copies stay out of sight.
+                Assert.DoesNotContain("ContractSet/m_interfaceCondition/m_conditionInterface", output);
+                Assert.DoesNotContain("ContractSet/m_objCardElement", output);
 
                 // Unchoosing the only owned condition leaves no contract card; a condition no card has stays disabled.
                 output = session.Send("click " + Condition + "#1", "click " + Condition + "#0", "click ContractSet/m_interfaceCondition/btn_confirm", "wait 1", "show");
