@@ -22,10 +22,15 @@ namespace Program.Tests
                 string output = session.Send(Login("click MainInterface/btn_cardgroup", "wait 2", "show"));
                 Assert.Equal("CardGroup", Session.TopWindow(output));
                 Assert.Equal("Marsh Lizard", Session.Label(output, string.Format(DeckSlot, 2)));
+                Assert.DoesNotContain("CardGroup/m_UICardUserInfo/m_uiCampItem", output);
 
                 // The camp filter starts hidden; the None camp unchosen lists no card, all camps chosen again every card.
                 output = session.Send("click CardGroup/btn_set_cards", "wait 2", "show");
                 Assert.DoesNotContain("CardsRunesSet/m_CampScreening", output);
+                // The templates of the camp cells and the loop's cards and runes stay out of sight.
+                Assert.DoesNotContain("CardsRunesSet/m_CampObj", output);
+                Assert.DoesNotContain("CardsRunesSet/m_objCardElement", output);
+                Assert.DoesNotContain("CardsRunesSet/m_objRuneElement", output);
                 output = session.Send("click CardsRunesSet/m_CempBtn", "wait 1", "click CardsRunesSet/m_CampScreening/m_parentCampGold/001", "click CardsRunesSet/m_CampScreening/btn_confirm", "wait 1", "show");
                 Assert.DoesNotContain("CardsRunesSet/m_CampScreening", output);
                 Assert.DoesNotContain(Loop + "CardElement_0", output);
@@ -221,6 +226,7 @@ namespace Program.Tests
                 string output = session.Send(Login("click MainInterface/btn_collection", "wait 2", "show"));
                 Assert.Equal("AlbumInterface", Session.TopWindow(output));
                 Assert.Equal("6/12", Session.Label(output, "AlbumInterface/m_cardsInterface/m_labelCount"));
+                Assert.DoesNotContain("AlbumInterface/m_cardsInterface/m_Cycle/m_objPrefab", output);
                 Assert.DoesNotContain(Row + "m_uiHeaderSprite0", output);
                 Assert.Contains(Row + "m_uiHeaderSprite2", output);
 
@@ -255,6 +261,7 @@ namespace Program.Tests
 
                 output = session.Send("click AlbumInterface/btn_warehouse", "wait 2", "show");
                 Assert.Equal("Starter Gift Bag", Session.Label(output, Potion + "m_labName"));
+                Assert.DoesNotContain("AlbumInterface/m_wareInterface/m_prefab", output);
                 output = session.Send("click " + Potion.TrimEnd('/'), "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
                 Assert.Equal("PropGiftBagBoxPrefab", Session.TopWindow(output));
                 Assert.Equal("1000", Session.Label(output, "PropGiftBagBoxPrefab/panel/grid/0/mLabNum"));
@@ -268,6 +275,18 @@ namespace Program.Tests
                 output = session.Send("click PropGiftBagBoxPrefab/m_pobjBtnType0", "wait 2", "click SeasonReceiveAward/btn_ok", "wait 1", "show");
                 Assert.Equal("150", Session.Label(output, "MainInterface/m_pobjGemLabel"));
                 Assert.Equal("8000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
+                // A choose-one bag sends nothing until an award is chosen, then gives that one: the Grove Healer.
+                output = session.Send("click AlbumInterface/m_wareInterface/panel/grid/003", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2",
+                    "click PropGiftBagBoxPrefab/m_pobjBtnType0", "wait 1", "click PropGiftBagBoxPrefab/panel/grid/0/btn_Receive", "click PropGiftBagBoxPrefab/panel/grid/2/btn_Receive", "show");
+                Assert.DoesNotContain("PropGiftBagBoxPrefab/m_pobjRewardsItem", output);
+                Assert.Equal(2, session.Ops.Count(op => op == "ConsumeUserPropByType"));
+                Assert.Equal("Choose", Session.Label(output, "PropGiftBagBoxPrefab/panel/grid/0/btn_Receive/Label"));
+                Assert.Equal("Chosen", Session.Label(output, "PropGiftBagBoxPrefab/panel/grid/2/btn_Receive/Label"));
+                output = session.Send("click PropGiftBagBoxPrefab/m_pobjBtnType0", "wait 2", "show");
+                Assert.Equal("2", session.Form("ConsumeUserPropByType")["PropFixedIndexConsume"]);
+                Assert.Equal("Grove Healer", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
+                output = session.Send("click SeasonReceiveAward/btn_ok", "wait 1", "show");
+                Assert.Equal("8000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
 
                 output = session.Send("click AlbumInterface/m_wareInterface/m_gridTabs/100", "wait 1", "show");
                 Assert.Equal("Energy Potion", Session.Label(output, Potion + "m_labName"));
@@ -280,7 +299,7 @@ namespace Program.Tests
 
                 output = session.Send("click AlphaBoxPrefab", "click " + Potion.TrimEnd('/'), "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 1", "show");
                 Assert.Equal("You have none of this prop left.", Session.Label(output, "AlphaBoxPrefab/info"));
-                Assert.Equal(3, session.Ops.Count(op => op == "ConsumeUserPropByType"));
+                Assert.Equal(4, session.Ops.Count(op => op == "ConsumeUserPropByType"));
                 // The experience potion's amount follows its slider (half of 3: 2) and its buttons, and the use sends it.
                 output = session.Send("click AlphaBoxPrefab", "click AlbumInterface/m_wareInterface/panel/grid/002", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 1",
                     "type PropConsumeMultiBoxPrefab/m_ExchangeSlider 0.5", "show");
@@ -292,6 +311,16 @@ namespace Program.Tests
                 Assert.Equal("2", session.Form("ConsumeUserPropByType")["PropNumConsume"]);
                 Assert.Equal("1", Session.Label(output, "AlbumInterface/m_wareInterface/panel/grid/002/m_labCount"));
                 Assert.Equal("LV.45", Session.Label(output, "MainInterface/m_pobjLvLabel"));
+                // The album counts the card the bag gave among the collected ones.
+                output = session.Send("click AlbumInterface/btn_close", "wait 1", "click MainInterface/btn_collection", "wait 2", "show");
+                Assert.Equal("7/12", Session.Label(output, "AlbumInterface/m_cardsInterface/m_labelCount"));
+                Assert.DoesNotContain(Row + "m_uiHeaderSprite4", output);
+                // The runes and holy items tabs keep their templates out of sight.
+                output = session.Send("click AlbumInterface/btn_runes", "wait 2", "show", "click AlbumInterface/btn_halidom", "wait 2", "show");
+                Assert.Contains("AlbumInterface/m_runesInterface/m_objGrids/1_1_0000000001", output);
+                Assert.DoesNotContain("AlbumInterface/m_runesInterface/m_objElementPrefab", output);
+                Assert.DoesNotContain("AlbumInterface/m_shengwuInterface/tabPre", output);
+                Assert.DoesNotContain("AlbumInterface/m_shengwuInterface/itemPre", output);
                 session.Close();
             }
         }
@@ -312,6 +341,9 @@ namespace Program.Tests
                 Assert.Equal("Oath Seraph", Session.Label(output, ContractLoop + "/CardMiddle(Clone)/label_name"));
                 Assert.Contains(Condition + "/btnText: label \"[6ddbff]First strike\"", output);
                 Assert.Contains(Condition + "/btnText: label \"[a6a6a6]Last stand\"", output);
+                // The templates that the window copies stay out of sight.
+                Assert.DoesNotContain("ContractSet/m_interfaceCondition/m_conditionInterface", output);
+                Assert.DoesNotContain("ContractSet/m_objCardElement", output);
 
                 // Unchoosing the only owned condition leaves no contract card; a condition no card has stays disabled.
                 output = session.Send("click " + Condition + "#1", "click " + Condition + "#0", "click ContractSet/m_interfaceCondition/btn_confirm", "wait 1", "show");
