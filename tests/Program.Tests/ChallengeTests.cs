@@ -86,7 +86,25 @@ namespace Program.Tests
                 Assert.Equal("No energy purchases are left today.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.Single(session.Ops, op => op == "BuyEnergy");
 
-                output = session.Send("click AlphaBoxPrefab", "click RuinExplorers/btn_exchange", "wait 1", "click ExplorersPointExchange/m_shopList/m_shopitemPrefab(Clone)/btn_buy", "wait 1", "show");
+                // A theme's skill page, closed; then mission 1's enemy and its card's details.
+                output = session.Send("click AlphaBoxPrefab", "click RuinExplorers/m_tranThemeGrid/m_objTheme(Clone)#1", "wait 1", "show");
+                Assert.Equal("Fireball I", Session.Label(output, "RuinExplorers/m_objDescription/m_labelSkillName0"));
+                Assert.DoesNotContain("\nRuinExplorers/m_objTheme", output);
+                const string Enemy = "RuinExplorers/m_scriptContent/m_objEnemyDescription/";
+                output = session.Send("click RuinExplorers/m_objDescription/btn_close", "click RuinExplorers/m_scriptContent/m_btns0/m_objBtnTitle", "wait 1",
+                    "click " + Enemy + "enemySwpan/enemy(Clone)", "wait 1", "show");
+                Assert.DoesNotContain("RuinExplorers/m_objDescription", output);
+                Assert.Equal("X10", Session.Label(output, Enemy + "m_labelReward"));
+                Assert.Equal("Iron Knight", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+
+                // The strength addition: Shield Captain's skill, Rally, and its details.
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click " + Enemy + "btn_close", "click RuinExplorers/btn_strength_addition", "wait 1",
+                    "click ExplorersAddition/m_tranStrengthGrid/m_objAdditionItem(Clone)/m_btnSkillDetail", "wait 1", "show");
+                Assert.DoesNotContain(Enemy, output);
+                Assert.Equal("Rally", Session.Label(output, "ExplorersAddition/m_tranStrengthGrid/m_objAdditionItem(Clone)/m_labelStregth"));
+                Assert.Equal("Rally", Session.Label(output, "ExplorersAddition/m_objShowDetails/m_labelSkillName0"));
+
+                output = session.Send("click ExplorersAddition/m_objShowDetails/btn_close", "click ExplorersAddition/btn_back", "wait 1", "click RuinExplorers/btn_exchange", "wait 1", "click ExplorersPointExchange/m_shopList/m_shopitemPrefab(Clone)/btn_buy", "wait 1", "show");
                 Assert.Equal("1", session.Form("Exchange")["GoodsId"]);
                 Assert.Equal("20", Session.Label(output, "ExplorersPointExchange/m_diamonds"));
 
