@@ -341,8 +341,8 @@ namespace GameServerStandIns
         /// <summary>
         /// evilWave.php?do=BlockActions: a choice of a select block of the player's own evilWave/Blocks
         /// (ChooseId, its "choose" entry; the fifth '_' field is the next step). The block is done in the
-        /// player's own evilWave/GetMapInfo; an "award" choice gives 150 coins, shown as the event's award;
-        /// no step follows, so the client goes back to the map.
+        /// player's own evilWave/GetMapInfo; an "award" choice gives 150 coins and a Marsh Lizard (among the player's
+        /// cards), shown as the event's award; no step follows, so the client goes back to the map.
         /// </summary>
         string EvilWaveBlockActions(Player player, Dictionary<string, string> form)
         {
@@ -357,7 +357,8 @@ namespace GameServerStandIns
             if (((string)choice).Split('_')[4] == "award")
             {
                 AddCoins(player, 150);
-                answer["award"] = new JsonObject { ["NorMalAward"] = new JsonArray { new JsonObject { ["AwardType"] = "1", ["AwardValue"] = "150", ["AwardNum"] = "1" } } };
+                AddCard(player, "3");
+                answer["award"] = new JsonObject { ["NorMalAward"] = new JsonArray { new JsonObject { ["AwardType"] = "1", ["AwardValue"] = "150", ["AwardNum"] = "1" }, new JsonObject { ["AwardType"] = "4", ["AwardValue"] = "3", ["AwardNum"] = "1" } } };
             }
             return Ok(answer);
         }
@@ -367,7 +368,7 @@ namespace GameServerStandIns
         /// <summary>
         /// evilWave.php?do=BlockActions for a choice whose next step is "NextMap": the block is done in
         /// the player's own evilWave/GetMapInfo and, as the stand-in has one map, all maps are passed
-        /// (AllMapsPassed in the answer's body): 300 coins are the clearance award. evilWave.php?do=Reset
+        /// (AllMapsPassed in the answer's body): 300 coins and a Shield Captain (among the player's cards) are the clearance award. evilWave.php?do=Reset
         /// ends the run (the player's own evilWave/EnterGame back to its start). Other operations: null.
         /// </summary>
         string EvilWaveClearance(Player player, string op, Dictionary<string, string> form)
@@ -387,7 +388,8 @@ namespace GameServerStandIns
                 return Fail("This choice can't be taken.");
             block["status"] = "3";
             AddCoins(player, 300);
-            JsonObject award = new JsonObject { ["NorMalAward"] = new JsonArray { new JsonObject { ["AwardType"] = "1", ["AwardValue"] = "300", ["AwardNum"] = "1" } } };
+            AddCard(player, "5");
+            JsonObject award = new JsonObject { ["NorMalAward"] = new JsonArray { new JsonObject { ["AwardType"] = "1", ["AwardValue"] = "300", ["AwardNum"] = "1" }, new JsonObject { ["AwardType"] = "4", ["AwardValue"] = "5", ["AwardNum"] = "1" } } };
             return new JsonObject { ["status"] = 1, ["AllMapsPassed"] = "1", ["data"] = new JsonObject { ["award"] = award } }.ToJsonString();
         }
 

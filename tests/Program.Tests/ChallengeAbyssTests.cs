@@ -243,9 +243,14 @@ namespace Program.Tests
                 // The choice is taken by a press over its collider ("Open the chest", the first button).
                 output = session.Send("tap EvilWaveSelectEvent/ButtonsGrid/EventButton(Clone)", "wait 2", "show");
                 Assert.Equal("1", session.Form("BlockActions")["ChooseId"]);
-                Assert.Equal("150", Session.Label(output, "EvilWaveAward/itemContent/AwardItemPrefab(Clone)/m_lblAwardCount"));
+                Assert.Contains("EvilWaveAward/itemContent/AwardItemPrefab(Clone)/m_lblAwardCount: label \"150\"", output);
+                Assert.DoesNotContain("EvilWaveAward/AwardItemPrefab", output);
 
-                output = session.Send("click EvilWaveAward/btn_ok", "wait 2", "show");
+                // The chest's card, Marsh Lizard, shows its details.
+                output = session.Send("click EvilWaveAward/itemContent/AwardItemPrefab(Clone)#1", "wait 1", "show");
+                Assert.Equal("Marsh Lizard", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click EvilWaveAward/btn_ok", "wait 2", "show");
                 Assert.Equal("EvilWaveMap", Session.TopWindow(output));
                 Assert.DoesNotContain("EvilWaveMap/m_tileManager/tileRoot/tile_1_0/tipSprite", output);
                 Assert.Single(session.Ops, "BlockActions");
@@ -270,9 +275,12 @@ namespace Program.Tests
                 // The third choice leads on to the next map; all maps are passed: the clearance award.
                 Assert.Equal("3", session.Form("BlockActions")["ChooseId"]);
                 Assert.Equal("EvilWaveClearance", Session.TopMessageBox(output));
-                Assert.Equal("300", Session.Label(output, "EvilWaveClearance/itemContent/AwardItemPrefab(Clone)/m_lblAwardCount"));
+                Assert.Contains("EvilWaveClearance/itemContent/AwardItemPrefab(Clone)/m_lblAwardCount: label \"300\"", output);
 
-                output = session.Send("click EvilWaveClearance/btn_ok", "wait 2", "show");
+                output = session.Send("click EvilWaveClearance/itemContent/AwardItemPrefab(Clone)#1", "wait 1", "show");
+                Assert.Equal("Shield Captain", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click EvilWaveClearance/btn_ok", "wait 2", "show");
                 Assert.Single(session.Ops, "Reset");
                 Assert.Equal("EvilWave", Session.TopWindow(output));
                 session.Close();
@@ -286,8 +294,12 @@ namespace Program.Tests
             {
                 session.Open();
                 string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
-                    TheSelectEventOfTheMap, new[] { "tap EvilWaveSelectEvent/ButtonsGrid/EventButton(Clone)#3", "wait 2", "click EvilWaveSelectedCard/SmallGrid/grid/000/m_objs0",
-                    "click EvilWaveSelectedCard/ConfirmButtonBg", "wait 2", "show" }));
+                    TheSelectEventOfTheMap, new[] { "tap EvilWaveSelectEvent/ButtonsGrid/EventButton(Clone)#3", "wait 2", "click EvilWaveSelectedCard/SmallGrid/grid/000/m_objs1/m_Details", "wait 1", "show" }));
+                // A slot's details icon (the second card's, Shield Captain) sits in its slot: the empty ones have none.
+                Assert.Equal("Shield Captain", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                Assert.DoesNotContain("EvilWaveSelectedCard/SmallGrid/grid/000/m_Details", output);
+
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click EvilWaveSelectedCard/SmallGrid/grid/000/m_objs0", "click EvilWaveSelectedCard/ConfirmButtonBg", "wait 2", "show");
                 // The fourth choice meditates: the team's first card (Iron Knight) washes its skill Guard I into Mend I.
                 Assert.Equal("800", session.Form("WashCardSkill")["UserCardId"]);
                 Assert.Equal("0", session.Form("WashCardSkill")["StrengByProp"]);
