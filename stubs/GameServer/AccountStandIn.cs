@@ -23,6 +23,18 @@ namespace GameServerStandIns
         /// <summary>Play time left today, in seconds, of accounts under the anti-addiction rules.</summary>
         readonly Dictionary<string, int> m_dictPlayTime = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
+        /// <summary>Set by GuestsMustBindPhones: a guest without a bound phone is asked to bind one (60020) before its device login.</summary>
+        bool m_bGuestsMustBindPhones;
+
+        /// <summary>Has the passport ask each guest without a bound phone to bind one before its device login goes through.</summary>
+        public void GuestsMustBindPhones()
+        {
+            lock (m_objLock)
+            {
+                m_bGuestsMustBindPhones = true;
+            }
+        }
+
         /// <summary>The code the passport would have sent by SMS to this phone (no SMS is sent); null when none was asked.</summary>
         public string PhoneCode(string phone)
         {

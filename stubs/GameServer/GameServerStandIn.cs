@@ -452,6 +452,7 @@ namespace GameServerStandIns
                         return StartGuest(para);
                     case "getTelephoneLoginCode":
                     case "bindTelephone":
+                    case "guestBindTelephone":
                         return SendPhoneCode(para);
                     case "telephoneLogin":
                         return TelephoneLogin(para);
@@ -551,6 +552,8 @@ namespace GameServerStandIns
                 account = new Account { UserName = name, Password = null, Uid = (++m_n32NextId).ToString() };
                 m_dictAccounts[name] = account;
             }
+            if (m_bGuestsMustBindPhones && !m_dictBoundPhones.ContainsKey(name))
+                return PassportAnswer("60020", "bind a phone first");
             return LoginAnswer("passport/startGuestJson", account);
         }
 

@@ -102,7 +102,17 @@ namespace Program.Tests
             {
                 session.Options.AddRange(new[] { "--platform", "Android" });
                 session.Config("{\"GameName\": \"CARDNEW-ANDROID-CHS-GOOGLE\"}");
-                string output = session.Run(Script(Consent, new[] { "click LoginRegister", "wait 2", "click LoginMainMessagebox/m_btnTouristLogin", "wait 2" }, Enter.Take(3).ToArray(), new[] { "wait 1" }, SetNick, new[] { "show" }));
+                // A passport that asks guests to bind a phone first: the login box's bind panel, then the login again.
+                session.Server.GuestsMustBindPhones();
+                session.Open();
+                session.Send(Script(Consent, new[] { "click LoginRegister", "wait 2", "click LoginMainMessagebox/m_btnTouristLogin", "wait 2",
+                    "type LoginMainMessagebox/BindPhonePanel/BindPhone_m_objPhone 13800000007", "click LoginMainMessagebox/BindPhonePanel/BindPhone_m_pobjGetPhoneMes", "wait 1", "click AlphaBoxPrefab" }));
+                string output = session.Send("type LoginMainMessagebox/BindPhonePanel/BindPhone_m_objMessage " + session.Server.PhoneCode("13800000007"),
+                    "click LoginMainMessagebox/BindPhonePanel/btn_sure", "wait 1", "show");
+                Assert.Equal("Bound successfully.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("LoginMainMessagebox/BindPhonePanel", output);
+                output = session.Send(Script(new[] { "click AlphaBoxPrefab", "click LoginMainMessagebox/m_btnTouristLogin", "wait 2" }, Enter.Take(3).ToArray(), new[] { "wait 1" }, SetNick, new[] { "show" }));
+                session.Close();
                 Assert.Equal("MainInterface", Session.TopWindow(output));
                 Assert.Contains("startGuestJson", session.Ops);
                 Assert.Equal("device", session.Form("changeGameServer")["regtype"]);
