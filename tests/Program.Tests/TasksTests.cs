@@ -28,6 +28,9 @@ namespace Program.Tests
                 string output = session.Send("click MainInterface/btn_task", "wait 1", "show");
                 Assert.Equal("Dailytasks", Session.TopWindow(output));
                 Assert.Equal("Defeat a thief", First(output, Task + "/mLabDes"));
+                // The row and chest templates stay hidden beside their copies.
+                Assert.DoesNotContain("Dailytasks/taskItemPre", output);
+                Assert.DoesNotContain("Dailytasks/processGiftPre", output);
                 Assert.Contains(Task + "/mBtns1: [button]", output);
 
                 output = session.Send("click " + Task + "/mBtns1", "wait 1", "show");
