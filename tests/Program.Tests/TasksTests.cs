@@ -148,8 +148,10 @@ namespace Program.Tests
                 Assert.Equal("0", Session.Label(output, exchange + "m_materialGrid/000001/m_nowHave"));
                 output = session.Send("click BonusShowBox", "wait 1", "click " + exchange + "m_grid/000#3", "wait 1", "click " + exchange + "m_grid/001#1", "wait 1", "click " + exchange + "CardExchangeReward/m_receiveButton", "wait 1", "show");
                 Assert.Equal("Collect the cards to exchange.", Session.Label(output, "AlphaBoxPrefab/info"));
-                // The contract exchange: the Oath Seraph of contract 501 chosen in the picker takes contract 502 for one card 8.
-                output = session.Send("click AlphaBoxPrefab", "click " + exchange + "m_grid/000#2", "wait 1", "click " + exchange + "ContractExchange/m_grid/m_exchangeCardPrefab(Clone)/m_btn", "wait 2",
+                // The contract exchange: the row's head shows its card; the Oath Seraph of contract 501 chosen in the picker takes contract 502 for one card 8.
+                output = session.Send("click AlphaBoxPrefab", "click " + exchange + "m_grid/000#2", "wait 1", "click " + exchange + "ContractExchange/m_grid/m_exchangeCardPrefab(Clone)/mHeadIma", "wait 2", "show");
+                Assert.Equal("Oath Seraph", Session.Label(output, "CardRuneDetailsWindowPrefab/obj_cardruneObjectParent/CardBig(Clone)/label_name"));
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click " + exchange + "ContractExchange/m_grid/m_exchangeCardPrefab(Clone)/m_btn", "wait 2",
                     "click ExchangeContractDetail/btn_card", "wait 2", "click SelectConstract/list/loopPanel/m_parentGrid/CardElement_0", "click SelectConstract/btn_ok", "wait 2",
                     "click ExchangeContractDetail/btn_exchange", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
                 Assert.Equal("502", session.Form("ExchangeContract")["ContractCondition"]);
@@ -164,6 +166,13 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "click ExchangeSkillDetail/btn_exchange", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
                 Assert.Equal("The skill exchange failed.", Session.Label(output, "AlphaBoxPrefab/info"));
                 session.Send("click AlphaBoxPrefab#1", "click AlphaBoxPrefab", "click ExchangeSkillDetail/btn_back", "wait 1");
+                // The thief hunt tab (thieve.php ActThive): the normal thieves' next award, then the elite side's.
+                output = session.Send("click " + exchange + "m_grid/BigBtnTitle(Clone)#4/m_btn", "wait 1", "show");
+                Assert.Equal("0/1", Session.Label(output, exchange + "ThiefReward/m_BarLab"));
+                Assert.Equal("2000", Session.Label(output, exchange + "ThiefReward/m_grid/ConsumePrefable(Clone)/m_parentTransform/award0/m_LabelValue"));
+                output = session.Send("click " + exchange + "ThiefReward/Elite_texture", "wait 1", "show");
+                Assert.Equal("[65faff]Elite thieves beaten: 1", Session.Label(output, exchange + "ThiefReward/m_grid/ConsumePrefable(Clone)/m_leftLabel"));
+                Assert.Equal("50", Session.Label(output, exchange + "ThiefReward/m_grid/ConsumePrefable(Clone)/m_parentTransform/award0/m_LabelValue"));
                 // 150 pray stones spent on a draw (after the exchanges: the draw may give any card): the pray stone campaign's first tier
                 // (from 100, 2000 coins) is paid, the second (from 300) is current.
                 output = session.Send("click ActiveInterface/btn_close", "wait 1", "click MainInterface/btn_pray", "wait 2", "click Pray/btn_once", "click PropConsumeBoxPrefab/m_checkBtn", "click PropConsumeBoxPrefab/btn_right", "wait 2",
@@ -180,8 +189,12 @@ namespace Program.Tests
                 Assert.Equal("UserSignAwardBoxPrefab", Session.TopMessageBox(output));
                 Assert.Contains("ActiveInterface/Announcement/m_signAward/m_objGrid/002/m_objSpriteHeader: sprite icon_dimond_2", output);
                 Assert.DoesNotContain("ActiveInterface/Announcement/m_activity", output);
+                Assert.DoesNotContain("ActiveInterface/Announcement/m_signAward/m_objAwardInfoPrefab", output);
+                // The fourth day's card: its details.
+                output = session.Send("click UserSignAwardBoxPrefab", "click ActiveInterface/Announcement/m_signAward/m_objGrid/004/m_tranCardRuneParent", "wait 2", "show");
+                Assert.Equal("Storm Hawk", Session.Label(output, "CardRuneDetailsWindowPrefab/obj_cardruneObjectParent/CardBig(Clone)/label_name"));
 
-                output = session.Send("click UserSignAwardBoxPrefab", "click ActiveInterface/btn_close", "wait 1", "click MainInterface/m_objNewLastingLogin", "wait 2", "show");
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click ActiveInterface/btn_close", "wait 1", "click MainInterface/m_objNewLastingLogin", "wait 2", "show");
                 Assert.Equal("LastingLoginWindow", Session.TopWindow(output));
                 Assert.Equal("20 x [FFD26E]Gems[-]", Session.Label(output, "LastingLoginWindow/m_DynamisObj/m_objGrids/001/m_labelRes"));
                 // A day not yet due offers no award button.
@@ -238,7 +251,7 @@ namespace Program.Tests
 
                 // The level page: its first tier, level 2, is not reached by the new player, so its button takes nothing.
                 string level = "ActiveInterface/CenterContent/LevelReward/";
-                string[] page = { "click MainInterface/m_pobjActivityButton", "wait 2", "click ActiveInterface/Button_ExchangeReward", "wait 2", "click ActiveInterface/CenterContent/m_grid/BigBtnTitle(Clone)#4/m_btn", "wait 1" };
+                string[] page = { "click MainInterface/m_pobjActivityButton", "wait 2", "click ActiveInterface/Button_ExchangeReward", "wait 2", "click ActiveInterface/CenterContent/m_grid/BigBtnTitle(Clone)#5/m_btn", "wait 1" };
                 output = session.Send(page.Skip(2).Concat(new[] { "click " + level + "m_btn", "wait 1", "show" }).ToArray());
                 Assert.Equal("2级奖励", Session.Label(output, level + "m_singleReward/m_levelLabel"));
                 Assert.Equal("2000", Session.Label(output, level + "m_singleReward/m_grid/items0/m_LabelValue"));
