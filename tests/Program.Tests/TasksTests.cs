@@ -75,6 +75,7 @@ namespace Program.Tests
                 Assert.Equal("Menu_Achievement", Session.TopWindow(output));
                 Assert.Equal("1/2", Session.Label(output, "Menu_Achievement/m_labelCnt"));
                 Assert.Equal("6/10", Session.Label(output, "Menu_Achievement/m_objListGrids/102/m_objAmount"));
+                Assert.DoesNotContain("Menu_Achievement/m_objAchievementPrefab", output);
 
                 output = session.Send("click Menu_Achievement/m_objListGrids/0000101/m_objBtn", "wait 1", "show");
                 Assert.Equal("500", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Coin_Brief(Clone)/m_pobjLabelDiscp"));
@@ -128,6 +129,9 @@ namespace Program.Tests
                 Assert.Equal("Every 100 gems", Session.Label(output, spending + "m_list/00002/m_nameLabel"));
                 Assert.Equal("0", Session.Label(output, spending + "ConsumeContent/ProgressBar/m_nowHave"));
                 Assert.Equal("2000", Session.Label(output, spending + "ConsumeContent/m_grid/ConsumePrefable(Clone)/m_parentTransform/award0/m_LabelValue"));
+                // The templates of the tabs' rows stay hidden beside their copies.
+                Assert.DoesNotContain(spending + "ConsumeContent/ConsumePrefable", output);
+                Assert.DoesNotContain(spending + "m_bigBtnPrefab", output);
                 output = session.Send("click " + spending + "m_list/00001/m_btn", "wait 1", "show");
                 Assert.Equal("10", Session.Label(output, spending + "ConsumeContent/ProgressBar/m_nowHave"));
                 Assert.Equal("200", Session.Label(output, spending + "ConsumeContent/ProgressBar/m_Totalneed"));
@@ -146,6 +150,9 @@ namespace Program.Tests
                 output = session.Send("click ActiveInterface/Button_ExchangeReward", "wait 2", "click " + exchange + "RewardContent/btn_exchange", "wait 2", "show");
                 Assert.Equal("Sky Paladin", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp"));
                 Assert.Equal("0", Session.Label(output, exchange + "m_materialGrid/000001/m_nowHave"));
+                Assert.DoesNotContain(exchange + "BigBtnTitle", output);
+                Assert.DoesNotContain(exchange + "RewardBtnPrefab", output);
+                Assert.DoesNotContain(exchange + "ActiveItemPrefab", output);
                 output = session.Send("click BonusShowBox", "wait 1", "click " + exchange + "m_grid/000#3", "wait 1", "click " + exchange + "m_grid/001#1", "wait 1", "click " + exchange + "CardExchangeReward/m_receiveButton", "wait 1", "show");
                 Assert.Equal("Collect the cards to exchange.", Session.Label(output, "AlphaBoxPrefab/info"));
                 // The contract exchange: the row's head shows its card; the Oath Seraph of contract 501 chosen in the picker takes contract 502 for one card 8.
@@ -187,6 +194,7 @@ namespace Program.Tests
 
                 output = session.Send("click ActiveInterface/Announcement/m_tabBtns1", "wait 1", "show");
                 Assert.Equal("UserSignAwardBoxPrefab", Session.TopMessageBox(output));
+                Assert.DoesNotContain("UserSignAwardBoxPrefab/m_objCommonAwardPrefab", output);
                 Assert.Contains("ActiveInterface/Announcement/m_signAward/m_objGrid/002/m_objSpriteHeader: sprite icon_dimond_2", output);
                 Assert.DoesNotContain("ActiveInterface/Announcement/m_activity", output);
                 Assert.DoesNotContain("ActiveInterface/Announcement/m_signAward/m_objAwardInfoPrefab", output);
@@ -199,6 +207,7 @@ namespace Program.Tests
                 Assert.Equal("20 x [FFD26E]Gems[-]", Session.Label(output, "LastingLoginWindow/m_DynamisObj/m_objGrids/001/m_labelRes"));
                 // A day not yet due offers no award button.
                 Assert.Contains("LastingLoginWindow/m_DynamisObj/m_objGrids/001/m_objweilinqu", output);
+                Assert.DoesNotContain("LastingLoginWindow/m_DynamisObj/m_objTarget", output);
                 Assert.DoesNotContain("LastingLoginWindow/m_DynamisObj/m_objGrids/001/m_objlinqu", output);
 
                 output = session.Send("click LastingLoginWindow/m_DynamisObj/m_objGrids/000/m_objlinqu", "wait 2", "show");
@@ -211,8 +220,10 @@ namespace Program.Tests
                 Assert.Equal("Double experience", Session.Label(output, "ExpStatesDetails/m_labName0"));
                 output = session.Send("click ExpStatesDetails/btn_close", "click MainInterface/m_objAward", "wait 2", "show");
                 Assert.Equal("2/200", Session.Label(output, "AwardInterface/m_labelCount"));
+                Assert.DoesNotContain("AwardInterface/m_Cycle/m_objPrefab", output);
                 output = session.Send("click AwardInterface/btn_receive", "wait 1", "show");
                 Assert.Equal("x500", Session.Label(output, "AwardInterface/m_gridItem/001/m_labCount"));
+                Assert.DoesNotContain("AwardInterface/m_prefabItem", output);
                 output = session.Send("click AwardInterface/m_objBoxView/btn_sure", "wait 1", "show");
                 Assert.Equal("MainInterface", Session.TopWindow(output));
                 // 5000, the pray stone campaign's 2000, the lasting login's 1000 and the hint's 500.
