@@ -190,8 +190,16 @@ namespace Program.Tests
                     "click StarExpeditionInterface/m_enemyPointParent/m_enemyPoint(Clone)#1/Effect", "wait 1", "show");
                 Assert.Equal("900/1000", Session.Label(output, "StarExpeditionInterface/life/lifeNum"));
                 Assert.Equal("Nebula Veil", Session.Label(output, "StarExpeditionInterface/m_ShowEnemies/m_objGrids/1/Title"));
+                Assert.DoesNotContain("StarExpeditionInterface/m_ShowEnemies/itemPrefab", output);
+
+                // A theme row's skill opens the keyword box with its name and text; a tap on the box closes it.
+                output = session.Send("click StarExpeditionInterface/m_ShowEnemies/m_objGrids/1", "wait 1", "show", "click CardRuneDetailsKeywordBoxPrefab", "wait 1");
+                Assert.Equal("CardRuneDetailsKeywordBoxPrefab", Session.TopMessageBox(output));
+                Assert.Equal("Nebula Veil", Session.Label(output, "CardRuneDetailsKeywordBoxPrefab/label_title"));
+                Assert.Equal("Entry theme: every defending card has a 40% chance to avoid a physical attack.", Session.Label(output, "CardRuneDetailsKeywordBoxPrefab/html_desc/text"));
 
                 output = session.Send("click StarExpeditionInterface/m_ShowEnemies/btn_cancel", "click StarExpeditionInterface/btn_all_theme", "wait 1", "show");
+                Assert.Null(Session.TopMessageBox(output));
                 Assert.Contains("EntryInfos", session.Ops);
                 Assert.Equal("Starlight Thorns", Session.Label(output, "StarExpeditionInterface/obj_AllTheme/m_objGrids/0/label_name"));
                 Assert.Equal("Nebula Veil", Session.Label(output, "StarExpeditionInterface/obj_AllTheme/m_objGrids/1/label_name"));
