@@ -91,9 +91,13 @@ namespace Program.Tests
                 // A game's replay shows only on the tournament's third day; a player without friends has no friends' games.
                 Assert.DoesNotContain("DetailGamesInterface/scroll/grid/000/btn_play", output);
                 Assert.DoesNotContain("FriendGamesInterface/scroll/grid/000", output);
+                // A game's player opens that player's tournament deck: Bob, who won the first game.
+                output = session.Send("click FriendGamesInterface/btn_back", "click DetailGamesInterface/scroll/grid/000/m_objLeftPerson", "wait 1", "show", "click TournamentCardGroupInterface/btn_back", "wait 1");
+                Assert.Equal("20001", session.Form("GetCardGroup")["Uid"]);
+                Assert.Equal("Bob", Session.Label(output, "TournamentCardGroupInterface/m_labelName"));
 
                 // Day 3 swiped back to day 2: the final four's heads open their decks (Kaede's own cards); day 3's final games replay to the result box.
-                output = session.Send("click FriendGamesInterface/btn_back", "click DetailGamesInterface/btn_back", "click TournamentInfoInterface/btn_day3", "wait 2",
+                output = session.Send("click DetailGamesInterface/btn_back", "click TournamentInfoInterface/btn_day3", "wait 2",
                     "drag TournamentInfoInterface/m_draggablePanel/m_objDays2 1200 0", "wait 1", "click TournamentInfoInterface/btn_left1", "wait 1", "show");
                 Assert.Contains("TournamentInfoInterface/m_uiSpriteButtons1: sprite day1", output);
                 Assert.Equal("20005", session.Form("GetCardGroup")["Uid"]);
@@ -109,7 +113,10 @@ namespace Program.Tests
                 Assert.Equal("Orvin", Session.Label(output, "TournamentCardGroupInterface/m_labelName"));
                 Assert.Equal("Storm Hawk", Session.Label(output, "TournamentCardGroupInterface/m_objCardGroup/m_objCards6/CardSmall(Clone)/label_name"));
                 output = session.Send("click TournamentCardGroupInterface/btn_back", "wait 1", "click TournamentInfoInterface/btn_day3", "click TournamentInfoInterface/btn_my_games", "wait 1",
-                    "click FriendGamesInterface/scroll/grid/000/btn_detail", "wait 1", "show", "click FriendDetailGamesInterface/scroll/grid/001/btn_play", "wait 14", "show");
+                    "click FriendGamesInterface/scroll/grid/000/btn_detail", "wait 1", "show", "click FriendDetailGamesInterface/scroll/grid/001/m_objRightPerson", "wait 1", "show",
+                    "click TournamentCardGroupInterface/btn_back", "wait 1", "click FriendDetailGamesInterface/scroll/grid/001/btn_play", "wait 14", "show");
+                Assert.Equal("20025", session.Form("GetCardGroup")["Uid"]);
+                Assert.Equal("Tamsin", Session.Label(output, "TournamentCardGroupInterface/m_labelName"));
                 Assert.Equal("Kaede", Session.Label(output, "TournamentInfoInterface/m_uilabelChampionName"));
                 Assert.Equal("Winners' group", Session.Label(output, "FriendGamesInterface/scroll/grid/000/m_strLabelStatus"));
                 Assert.Equal("Tamsin", Session.Label(output, "FriendDetailGamesInterface/scroll/grid/001/m_labelRightName"));
