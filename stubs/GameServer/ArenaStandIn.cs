@@ -130,7 +130,7 @@ namespace GameServerStandIns
         /// <summary>The tournament deck: a new deal of the pool for coins or gems (one of the resets), or the seven cards set with their prize card.</summary>
         string TournamentDeck(Player player, string op, Dictionary<string, string> form)
         {
-            JsonObject group = (JsonObject)Own(player, "melee/GetCardGroup")["data"];
+            JsonObject group = MeleeGroup(player, form["type"]);
             if (op == "SetCardGroup")
             {
                 group["OtherCardId"] = form["OtherCardId"];
@@ -230,7 +230,7 @@ namespace GameServerStandIns
                 if (game == null)
                     return Fail("No such game.");
                 // The loser first: a replay is no fight of the winner's own.
-                string Deck(Player p) => string.Join("_", MeleeCards(p).Select(c => c + "&10"));
+                string Deck(Player p) => string.Join("_", MeleeCards(p, type).Select(c => c + "&10"));
                 JsonObject battle = FightDefender(Load("mapstage/EditUserMapStages"), game.Lose.Uid, game.Lose.NickName, Info(game.Lose)["Level"].ToString(), Deck(game.Lose));
                 FightRecord(battle, game.Win.Uid, game.Win.NickName, Info(game.Win)["Level"].ToString(), Deck(game.Win));
                 battle["data"]["BattleId"] = "melee-" + id;
@@ -294,14 +294,14 @@ namespace GameServerStandIns
             Player owner = string.IsNullOrEmpty(uid) ? player : PlayerOf(uid);
             if (owner == null)
                 return Fail("No such player.");
-            JsonObject group = (JsonObject)Own(owner, "melee/GetCardGroup")["data"].DeepClone();
+            JsonObject group = (JsonObject)MeleeGroup(owner, type).DeepClone();
             group["NickName"] = owner.NickName;
             group["Avatar"] = Info(owner)["Avatar"].ToString();
             group["Sex"] = owner.Sex;
             group["Level"] = Info(owner)["Level"].ToString();
             if (owner != player || Tournament(player, type)["isApply"].ToString() == "3")
             {
-                string[] cards = MeleeCards(owner).ToArray();
+                string[] cards = MeleeCards(owner, type).ToArray();
                 group["PrizeCardId"] = cards.FirstOrDefault() ?? "";
                 group["OtherCardId"] = string.Join("_", cards.Skip(1));
             }
@@ -310,13 +310,25 @@ namespace GameServerStandIns
 
         /// <summary>
         /// A player's tournament cards (CardIds, the prize card first; a replay plays them at level 10, as the deck window shows them): the seven
-        /// of its tournament deck, else the first seven of its deal (CardAll), as SetCardInterface sets a deck: seven cards, one the prize.
+        /// of its deck of the tournament of this type, else the first seven of its deal (CardAll), as SetCardInterface sets a deck: seven cards, one the prize.
         /// </summary>
-        IEnumerable<string> MeleeCards(Player p)
+        IEnumerable<string> MeleeCards(Player p, string type)
         {
-            JsonNode group = Own(p, "melee/GetCardGroup")["data"];
+            JsonNode group = MeleeGroup(p, type);
             return group["PrizeCardId"].ToString() != "" ? new[] { group["PrizeCardId"].ToString() }.Concat(group["OtherCardId"].ToString().Split('_', StringSplitOptions.RemoveEmptyEntries))
                 : group["CardAll"].ToString().Split('_').Take(7).ToList();
+        }
+
+        /// <summary>
+        /// A player's deck of the tournament of this type (1 coins, else gems): each tournament has its own copy of melee/GetCardGroup, its deal,
+        /// its deals left and the cards set, so a deck set for one leaves the other's, and an ended one keeps the deck it was played with.
+        /// </summary>
+        JsonObject MeleeGroup(Player p, string type)
+        {
+            string name = "melee/_CardGroup" + (type == "1" ? "1" : "2");
+            if (!p.Own.TryGetValue(name, out JsonObject group))
+                p.Own[name] = group = Load("melee/GetCardGroup");
+            return (JsonObject)group["data"];
         }
 
         /// <summary>The rank season's attack and defence decks (cards and runes of team GroupId) and which attack team is the default.</summary>

@@ -93,7 +93,7 @@ namespace Program.Tests
                 Assert.DoesNotContain("FriendGamesInterface/scroll/grid/000", output);
                 // A game's player opens that player's tournament deck: Bob, who won the first game.
                 output = session.Send("click FriendGamesInterface/btn_back", "click DetailGamesInterface/scroll/grid/000/m_objLeftPerson", "wait 1", "show", "click TournamentCardGroupInterface/btn_back", "wait 1");
-                Assert.Equal("20001", session.Form("GetCardGroup")["Uid"]);
+                Assert.Contains(session.Server.Requests, r => r.Op == "GetCardGroup" && r.Form.TryGetValue("Uid", out string uid) && uid == "20001");
                 Assert.Equal("Bob", Session.Label(output, "TournamentCardGroupInterface/m_labelName"));
 
                 // Day 3 swiped back to day 2: the final four's heads open their decks (Kaede's own cards); day 3's final games replay to the result box.
@@ -115,13 +115,32 @@ namespace Program.Tests
                 output = session.Send("click TournamentCardGroupInterface/btn_back", "wait 1", "click TournamentInfoInterface/btn_day3", "click TournamentInfoInterface/btn_my_games", "wait 1",
                     "click FriendGamesInterface/scroll/grid/000/btn_detail", "wait 1", "show", "click FriendDetailGamesInterface/scroll/grid/001/m_objRightPerson", "wait 1", "show",
                     "click TournamentCardGroupInterface/btn_back", "wait 1", "click FriendDetailGamesInterface/scroll/grid/001/btn_play", "wait 14", "show");
-                Assert.Equal("20025", session.Form("GetCardGroup")["Uid"]);
+                Assert.Contains(session.Server.Requests, r => r.Op == "GetCardGroup" && r.Form.TryGetValue("Uid", out string uid) && uid == "20025");
                 Assert.Equal("Tamsin", Session.Label(output, "TournamentCardGroupInterface/m_labelName"));
                 Assert.Equal("Kaede", Session.Label(output, "TournamentInfoInterface/m_uilabelChampionName"));
                 Assert.Equal("Winners' group", Session.Label(output, "FriendGamesInterface/scroll/grid/000/m_strLabelStatus"));
                 Assert.Equal("Tamsin", Session.Label(output, "FriendDetailGamesInterface/scroll/grid/001/m_labelRightName"));
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.Equal("Lv.60 Tamsin", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
+
+                // A coin deck set at level 15 (a new deal, seven cards and the prize) leaves the ended gem tournament's own deck as it was played,
+                // and at level 61, the player its champion, the deck its final's replay plays.
+                session.Server.SetLevel("alice", 15);
+                output = session.Send(new[] { "click BattleResultBoxPrefab/btn_sure", "wait 1", "click FriendDetailGamesInterface/btn_back", "click FriendGamesInterface/btn_back", "click TournamentInfoInterface/btn_back",
+                    "wait 1", "click MainInterface/btn_avatar", "wait 2", "click PlayerInfo/btn_close", "wait 1", "click TournamentMainInterface/btn_check_in_coin", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1",
+                    "click ChangeCardsInterface/btn_change", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click ChangeCardsInterface/btn_return", "wait 1" }
+                    .Concat(Enumerable.Range(0, 7).Select(i => "click SetCardInterface/loopPanel/m_parentCardLoop/CardElement_" + i)).Concat(new[] { "click SetCardInterface/btn_set_prize",
+                    "click SetCardInterface/m_objSelectCards/m_objCards3", "click SetCardInterface/btn_join", "wait 1", "show", "click AlphaBoxPrefab", "click TournamentCardGroupInterface/btn_back", "wait 1",
+                    "click TournamentMainInterface/btn_check_in_cash", "wait 1", "click TournamentInfoInterface/btn_cards_info", "wait 1", "show", "click TournamentCardGroupInterface/btn_back", "wait 1" }).ToArray());
+                Assert.Equal("3600", Session.Label(output.Substring(0, output.LastIndexOf("windows:")), "TournamentCardGroupInterface/m_labelCardsATK"));
+                Assert.Equal("2600", Session.Label(output, "TournamentCardGroupInterface/m_labelCardsATK"));
+                Assert.Equal("Storm Hawk", Session.Label(output, "TournamentCardGroupInterface/m_objCardGroup/m_objCards6/CardSmall(Clone)/label_name"));
+                session.Server.SetLevel("alice", 61);
+                output = session.Send("click TournamentInfoInterface/btn_back", "wait 1", "click MainInterface/btn_avatar", "wait 2", "click PlayerInfo/btn_close", "wait 1",
+                    "click TournamentMainInterface/btn_check_in_cash", "wait 1", "click TournamentInfoInterface/btn_day3",
+                    "click TournamentInfoInterface/btn_my_games", "wait 1", "click FriendGamesInterface/scroll/grid/000/btn_detail", "wait 1", "click FriendDetailGamesInterface/scroll/grid/000/btn_play", "wait 3", "show");
+                Assert.Equal("Lv.61 " + nick, Session.Label(output, "BattleGround/Myself/m_pobjLabelNickName"));
+                Assert.Equal("Iron Knight", Session.Label(output, "BattleGround/Myself/m_pobjWaitingList/atk_1/locatorCardObject/CardHead(Clone)/label_name"));
                 session.Close();
             }
         }
