@@ -111,6 +111,8 @@ namespace Program.Tests
                 Assert.Equal("1", session.Form("Exchange")["GoodsId"]);
                 Assert.Equal("70", Session.Label(output, "StarExpeditionjiangli/m_diamonds"));
                 Assert.Contains("StarExpeditionjiangli/m_shopList/m_shopitemPrefab(Clone)/const_xn: label \"2 left\"", output);
+                // The award template is hidden beside its copies.
+                Assert.DoesNotContain("StarExpeditionjiangli/m_shopitemPrefab/buy", output);
                 Assert.Equal("7000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 output = session.Send("click StarExpeditionjiangli/m_shopList/m_shopitemPrefab(Clone)#1/buy", "wait 1", "show", "click AlphaBoxPrefab");
                 Assert.Equal("Not enough points.", Session.Label(output, "AlphaBoxPrefab/info"));

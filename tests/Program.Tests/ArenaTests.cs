@@ -90,6 +90,7 @@ namespace Program.Tests
                 Assert.Equal(nick, Session.Label(output, "DetailGamesInterface/scroll/grid/001/m_labelRightName"));
                 // A game's replay shows only on the tournament's third day; a player without friends has no friends' games.
                 Assert.DoesNotContain("DetailGamesInterface/scroll/grid/000/btn_play", output);
+                Assert.DoesNotContain("DetailGamesInterface/m_objTarget", output);
                 Assert.DoesNotContain("FriendGamesInterface/scroll/grid/000", output);
                 // A game's player opens that player's tournament deck: Bob, who won the first game.
                 output = session.Send("click FriendGamesInterface/btn_back", "click DetailGamesInterface/scroll/grid/000/m_objLeftPerson", "wait 1", "show", "click TournamentCardGroupInterface/btn_back", "wait 1");
