@@ -56,6 +56,19 @@ namespace Program.Tests
                 Assert.Contains("EquipAdvanced/m_pobj_Equip_1/m_sprLevel: sprite wuqi1_icon", output);
                 Assert.Contains("EquipAdvanced/m_pobj_Equip_2/m_sprLevel: sprite wuqi2_icon", output);
                 Assert.Equal("+100[FFFFFF]/300", Session.Label(output, "HeroEquip/m_label_BloodValue"));
+
+                // The worn armour's detail popup closes, and opened again takes the armour off.
+                output = session.Send("click EquipAdvanced/btn_close", "click HeroEquip/btn_tihuan", "wait 1", "click HeroEquip/m_sprSelectBtns1", "wait 1", "click " + EquipGrid + "001",
+                    "click SelectEquip/m_btn_XiangQing", "wait 1", "show");
+                Assert.Equal("[f39760]Leather Mail", Session.Label(output, "SelectEquip/m_obj_equipDetail/m_labelName"));
+                Assert.Contains("SelectEquip/m_obj_equipDetail/m_sprFangju", output);
+                Assert.DoesNotContain("SelectEquip/m_obj_equipDetail/m_sprWeapon", output);
+                output = session.Send("click SelectEquip/m_obj_equipDetail/btn_close", "wait 1", "show");
+                Assert.DoesNotContain("SelectEquip/m_obj_equipDetail", output);
+                output = session.Send("click SelectEquip/m_btn_XiangQing", "wait 1", "click SelectEquip/m_obj_equipDetail/m_btn_XieXia", "wait 2", "show");
+                Assert.Equal("_3001", session.Form("SetEquitGroup")["Cards"]);
+                Assert.Equal("HeroEquip", Session.TopWindow(output));
+                Assert.Null(Session.Label(output, "HeroEquip/m_objTiHuan1/m_labelName"));
                 session.Close();
             }
         }
@@ -145,9 +158,14 @@ namespace Program.Tests
                 Assert.Equal("20", Session.Label(output, "FragCompose/m_objFrag2"));
                 Assert.Contains("FragCompose/panel/grid/m_FragMaterialCard(Clone)/m_ChipNum: label \"45/[00ff00]40[-]/60\"", output);
                 Assert.Equal("12/[ff0000]30[-]/40", Session.Label(output, "FragCompose/panel/grid/m_FragMaterialCard(Clone)/m_ChipNum"));
+                Assert.DoesNotContain("FragCompose/m_FragMaterialCard", output);
+
+                // A row's card head shows that card's details.
+                output = session.Send("click " + Chips + "3/m_tranChipParent", "wait 1", "show");
+                Assert.Equal("Storm Hawk", Session.Label(output, "CardRuneDetailsWindowPrefab/obj_cardruneObjectParent/CardBig(Clone)/label_name"));
 
                 // Shield Captain has 12 of the 30 own fragments it needs: compose sends nothing.
-                output = session.Send("click " + Chips + "4", "click FragCompose/btn_compose", "wait 1", "show");
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click " + Chips + "4", "click FragCompose/btn_compose", "wait 1", "show");
                 Assert.Equal("1000", Session.Label(output, "FragCompose/m_objNeedCoin"));
                 Assert.Null(Session.TopMessageBox(output));
                 Assert.DoesNotContain("CompositeChip", session.Ops);
@@ -189,6 +207,7 @@ namespace Program.Tests
                 Assert.Equal("CardExchangeAll", Session.TopWindow(output));
                 Assert.Equal("15", Session.Label(output, Exchange + "FragCompose/m_objFrag1"));
                 Assert.Contains(Exchange + "FragCompose/panel/grid/m_FragMaterialCard(Clone)/m_labelName: label \"Storm Hawk\"", output);
+                Assert.DoesNotContain(Exchange + "FragCompose/m_FragMaterialCard", output);
                 Assert.DoesNotContain(Exchange + "FragDecompose/btn_decompose", output);
 
                 output = session.Send("click " + Exchange + "btn_decompose_tab", "click " + Exchange + "FragDecompose/btn_decompose", "wait 1", "show");
