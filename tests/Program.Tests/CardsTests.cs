@@ -724,6 +724,7 @@ namespace Program.Tests
                 string output = session.Send(Login("click MainInterface/btn_inside_city", "wait 1", "click InnerCity/btn_parent/Btn_CardRuneUI", "wait 2", "show"));
                 Assert.Equal("UISelectCardWindow", Session.TopWindow(output));
                 Assert.Equal("Iron Knight", Session.Label(output, "UISelectCardWindow/panel/grid/000/cardObj5/m_cardObj/label_name"));
+                Assert.DoesNotContain(Picker + "cycle/m_objPrefab", output);
                 // The dropdowns: attack high to low puts the 250 Iron Knight second; Forest, soul mark 1 and four stars each leave one card.
                 output = session.Send("click " + Picker + "btn_order", "click " + Picker + "m_orderSizer/2", "wait 1", "show");
                 Assert.Equal("Iron Knight", Session.Label(output, string.Format(PickerCard, 1)));
@@ -734,6 +735,17 @@ namespace Program.Tests
                 Assert.Equal("Iron Knight", Session.Label(output, string.Format(PickerCard, 0)));
                 Assert.Null(Session.Label(output, string.Format(PickerCard, 1)));
                 output = session.Send("click " + Picker + "btn_soul", "click " + Picker + "m_soulSizer/0", "click " + Picker + "btn_star", "click " + Picker + "m_starSizer/4", "wait 1", "show");
+                Assert.Equal("Storm Hawk", Session.Label(output, string.Format(PickerCard, 0)));
+                Assert.Null(Session.Label(output, string.Format(PickerCard, 1)));
+                // The camp rows: unticking "None" (the camp of every card without a camp's soul mark) leaves none; ticked again, the name search lists Storm Hawk alone.
+                output = session.Send("click " + Picker + "btn_star", "click " + Picker + "m_starSizer/0", "click " + Picker + "btn_camp", "wait 1", "show");
+                Assert.Equal("None", Session.Label(output, Picker + "m_condition/m_conditionGrid/001/m_texName"));
+                Assert.DoesNotContain(Picker + "m_selectCampItem", output);
+                output = session.Send("click " + Picker + "m_condition/m_conditionGrid/001", "click " + Picker + "m_condition/btn_ok", "wait 1", "show");
+                Assert.DoesNotContain(Picker + "m_condition/m_conditionGrid", output);
+                Assert.Null(Session.Label(output, string.Format(PickerCard, 0)));
+                output = session.Send("click " + Picker + "btn_camp", "click " + Picker + "m_condition/m_conditionGrid/001", "click " + Picker + "m_condition/btn_ok",
+                    "type " + Picker + "input Storm", "click " + Picker + "btn_search", "wait 1", "show");
                 Assert.Equal("Storm Hawk", Session.Label(output, string.Format(PickerCard, 0)));
                 Assert.Null(Session.Label(output, string.Format(PickerCard, 1)));
                 output = session.Send("click " + Picker + "btn_star", "click " + Picker + "m_starSizer/0", "click " + Picker + "btn_season", "click " + Picker + "m_seasonSizer/grid/-1",
@@ -763,6 +775,9 @@ namespace Program.Tests
                 output = session.Send("click UICardGrowthWindow/m_pagelist1/m_awardItem0", "wait 1", "click PropDetailBoxPrefab/m_buttonState2", "wait 1", "show");
                 Assert.Equal("Ratio: 1:2", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_labExchangeRatio"));
                 Assert.Equal("5", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_grid/0/m_awardItem/mLabNum"));
+                // No amount yet: the buy button's empty state alone (BtnStatus1); an amount turns it to BtnStatus0 (below).
+                Assert.Contains("UICardAwakeMaterialExchangeMessageBox/BtnStatus1", output);
+                Assert.DoesNotContain("UICardAwakeMaterialExchangeMessageBox/BtnStatus0", output);
                 // Each confirm box's right button ("Use") sends the request, its left one cancels.
                 output = session.Send("click UICardAwakeMaterialExchangeMessageBox/m_sprAddBtn", "click UICardAwakeMaterialExchangeMessageBox/btn_buy", "wait 1",
                     "click PropConsumeBoxPrefab/btn_left", "wait 1", "click UICardAwakeMaterialExchangeMessageBox/btn_buy", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
@@ -774,6 +789,8 @@ namespace Program.Tests
                     "click UICardAwakeMaterialExchangeMessageBox/m_grid/1", "type UICardAwakeMaterialExchangeMessageBox/m_ExchangeSlider 0.5", "wait 1", "show");
                 Assert.Equal("Ratio: 3:1", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_labExchangeRatio"));
                 Assert.Equal("2", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_labExchangeNum"));
+                Assert.Contains("UICardAwakeMaterialExchangeMessageBox/BtnStatus0", output);
+                Assert.DoesNotContain("UICardAwakeMaterialExchangeMessageBox/BtnStatus1", output);
                 output = session.Send("click UICardAwakeMaterialExchangeMessageBox/btn_buy", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
                 Assert.Equal("3001", session.Form("ChangePropById")["PropNeedId"]);
                 Assert.Equal("2", session.Form("ChangePropById")["Num"]);
