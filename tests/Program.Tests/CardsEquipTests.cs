@@ -125,6 +125,7 @@ namespace Program.Tests
 
                 output = session.Send("click " + Tower + "templesPage/btn_handle", "wait 2", "show");
                 Assert.Equal("ShowHandleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.DoesNotContain("ShowHandleResultBoxPrefab/m_objItemPrefab", output);
                 Assert.Equal("[0000ff]Blue Fragment[-]\t[ffffff]* 1[-]", Session.Label(output, Result + "0_1/label"));
                 Assert.Equal("[ff00ff]Ember Rain[-]\t[ffffff]* 1[-]", Session.Label(output, Result + "0_2/label"));
                 Assert.Equal("[FFEB82]Coins gained:  300[-]", Session.Label(output, Result + "3_0/label"));
@@ -189,6 +190,7 @@ namespace Program.Tests
                 Assert.Equal("Left today: 19", Session.Label(output, "FragDecompose/m_pobjReminNum"));
                 Assert.Equal("5", Session.Label(output, "FragResult/panel/grid/001/m_LabelValue"));
                 Assert.Equal("2", Session.Label(output, "FragResult/panel/grid/002/m_LabelValue"));
+                Assert.DoesNotContain("FragResult/m_prefabItem", output);
                 output = session.Send("click FragResult/btn_detail", "wait 1", "show");
                 Assert.Equal("FragDetail", Session.TopWindow(output));
                 Assert.Equal("Card Storm Hawk", Session.Label(output, "FragDetail/panel/grid/001/Items0/m_LabelValue"));

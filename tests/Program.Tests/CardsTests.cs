@@ -165,6 +165,10 @@ namespace Program.Tests
                 Assert.Equal("LV1", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelLevel1"));
                 Assert.Equal("LV4", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelLevel2"));
                 Assert.Equal("100", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelExp"));
+                // The windows' templates stay out of sight beside their copies.
+                Assert.DoesNotContain("StrengthenResult/m_StrengthenCardObj", output);
+                Assert.DoesNotContain("StrengthenResult/m_Cardparent/m_objCardElement", output);
+                Assert.DoesNotContain("CardRuneMsg/m_objCardElement", output);
 
                 output = session.Send("click StrengthenResult/btn_back", "wait 1", "show");
                 Assert.Equal("CardRuneMsg", Session.TopWindow(output));
@@ -202,6 +206,7 @@ namespace Program.Tests
                 Assert.Contains("GetAwakingCard", session.Ops);
                 Assert.Equal("5000", Session.Label(output, "CardAwakening/m_lab_coinNum"));
                 Assert.Equal("Choose the card first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("CardAwakening/m_objCardElement", output);
 
                 output = session.Send("click AlphaBoxPrefab", "click CardAwakening/btn_select_card", "wait 2", "show");
                 Assert.Equal("SelectBase", Session.TopWindow(output));
@@ -354,6 +359,7 @@ namespace Program.Tests
                     "click ContractCard/m_objBtnJinjie", "wait 1", "show");
                 Assert.Equal("ContractCard", Session.TopWindow(output));
                 Assert.Equal("Choose the contract card to advance first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("ContractCard/m_shopitemPrefab", output);
 
                 output = session.Send("click AlphaBoxPrefab", "click ContractCard/m_objChild_jinjie/btn_select_card", "wait 2",
                     "click SelectConstract/list/loopPanel/m_parentGrid/CardElement_0", "wait 1", "show");
@@ -476,6 +482,7 @@ namespace Program.Tests
                 Assert.Equal("CardEvolutionWash", Session.TopWindow(output));
                 Assert.Contains("CardEvolutionWash/m_objQiangHua\n", output.Replace("\r", ""));
                 Assert.Contains("CardEvolutionWash/m_btn_Arr0\n", output.Replace("\r", ""));
+                Assert.DoesNotContain("CardEvolutionWash/m_objQiangHua/m_objCardElement", output);
                 Assert.DoesNotContain("CardEvolutionWash/m_objJinHua", output);
 
                 output = session.Send("click CardEvolutionWash/m_btnJinHua", "wait 1", "show");
@@ -763,6 +770,7 @@ namespace Program.Tests
                 // The awake tab lists the card's own chips held and needed (its loops over the answer's objects).
                 output = session.Send("click UICardGrowthWindow/btn_awake", "wait 1", "show");
                 Assert.Equal("12", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNum"));
+                Assert.DoesNotContain("UICardGrowthWindow/m_pagelist1/m_stageItemObj", output);
                 Assert.Equal("/1", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNeedNum"));
                 // The wash spends the chip and 500 coins and gives the card a new skill; the page moves on to stage 1's props.
                 output = session.Send("click UICardGrowthWindow/m_pagelist1/m_awakeBtnBottom", "wait 1", "show");
