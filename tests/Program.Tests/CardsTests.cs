@@ -170,6 +170,10 @@ namespace Program.Tests
                 Assert.Equal("LV1", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelLevel1"));
                 Assert.Equal("LV4", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelLevel2"));
                 Assert.Equal("100", Session.Label(output, "StrengthenResult/m_ParentObj/m_StrengthenCardObj(Clone)/m_labelExp"));
+                // The windows' templates stay out of sight beside their copies.
+                Assert.DoesNotContain("StrengthenResult/m_StrengthenCardObj", output);
+                Assert.DoesNotContain("StrengthenResult/m_Cardparent/m_objCardElement", output);
+                Assert.DoesNotContain("CardRuneMsg/m_objCardElement", output);
 
                 output = session.Send("click StrengthenResult/btn_back", "wait 1", "show");
                 Assert.Equal("CardRuneMsg", Session.TopWindow(output));
@@ -207,6 +211,7 @@ namespace Program.Tests
                 Assert.Contains("GetAwakingCard", session.Ops);
                 Assert.Equal("5000", Session.Label(output, "CardAwakening/m_lab_coinNum"));
                 Assert.Equal("Choose the card first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("CardAwakening/m_objCardElement", output);
 
                 output = session.Send("click AlphaBoxPrefab", "click CardAwakening/btn_select_card", "wait 2", "show");
                 Assert.Equal("SelectBase", Session.TopWindow(output));
@@ -386,6 +391,7 @@ namespace Program.Tests
                     "click ContractCard/m_objBtnJinjie", "wait 1", "show");
                 Assert.Equal("ContractCard", Session.TopWindow(output));
                 Assert.Equal("Choose the contract card to advance first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("ContractCard/m_shopitemPrefab", output);
 
                 output = session.Send("click AlphaBoxPrefab", "click ContractCard/m_objChild_jinjie/btn_select_card", "wait 2",
                     "click SelectConstract/list/loopPanel/m_parentGrid/CardElement_0", "wait 1", "show");
@@ -508,6 +514,7 @@ namespace Program.Tests
                 Assert.Equal("CardEvolutionWash", Session.TopWindow(output));
                 Assert.Contains("CardEvolutionWash/m_objQiangHua\n", output.Replace("\r", ""));
                 Assert.Contains("CardEvolutionWash/m_btn_Arr0\n", output.Replace("\r", ""));
+                Assert.DoesNotContain("CardEvolutionWash/m_objQiangHua/m_objCardElement", output);
                 Assert.DoesNotContain("CardEvolutionWash/m_objJinHua", output);
 
                 output = session.Send("click CardEvolutionWash/m_btnJinHua", "wait 1", "show");
@@ -756,6 +763,7 @@ namespace Program.Tests
                 string output = session.Send(Login("click MainInterface/btn_inside_city", "wait 1", "click InnerCity/btn_parent/Btn_CardRuneUI", "wait 2", "show"));
                 Assert.Equal("UISelectCardWindow", Session.TopWindow(output));
                 Assert.Equal("Iron Knight", Session.Label(output, "UISelectCardWindow/panel/grid/000/cardObj5/m_cardObj/label_name"));
+                Assert.DoesNotContain(Picker + "cycle/m_objPrefab", output);
                 // The dropdowns: attack high to low puts the 250 Iron Knight second; Forest, soul mark 1 and four stars each leave one card.
                 output = session.Send("click " + Picker + "btn_order", "click " + Picker + "m_orderSizer/2", "wait 1", "show");
                 Assert.Equal("Iron Knight", Session.Label(output, string.Format(PickerCard, 1)));
@@ -766,6 +774,17 @@ namespace Program.Tests
                 Assert.Equal("Iron Knight", Session.Label(output, string.Format(PickerCard, 0)));
                 Assert.Null(Session.Label(output, string.Format(PickerCard, 1)));
                 output = session.Send("click " + Picker + "btn_soul", "click " + Picker + "m_soulSizer/0", "click " + Picker + "btn_star", "click " + Picker + "m_starSizer/4", "wait 1", "show");
+                Assert.Equal("Storm Hawk", Session.Label(output, string.Format(PickerCard, 0)));
+                Assert.Null(Session.Label(output, string.Format(PickerCard, 1)));
+                // The camp rows: unticking "None" (the camp of every card without a camp's soul mark) leaves none; ticked again, the name search lists Storm Hawk alone.
+                output = session.Send("click " + Picker + "btn_star", "click " + Picker + "m_starSizer/0", "click " + Picker + "btn_camp", "wait 1", "show");
+                Assert.Equal("None", Session.Label(output, Picker + "m_condition/m_conditionGrid/001/m_texName"));
+                Assert.DoesNotContain(Picker + "m_selectCampItem", output);
+                output = session.Send("click " + Picker + "m_condition/m_conditionGrid/001", "click " + Picker + "m_condition/btn_ok", "wait 1", "show");
+                Assert.DoesNotContain(Picker + "m_condition/m_conditionGrid", output);
+                Assert.Null(Session.Label(output, string.Format(PickerCard, 0)));
+                output = session.Send("click " + Picker + "btn_camp", "click " + Picker + "m_condition/m_conditionGrid/001", "click " + Picker + "m_condition/btn_ok",
+                    "type " + Picker + "input Storm", "click " + Picker + "btn_search", "wait 1", "show");
                 Assert.Equal("Storm Hawk", Session.Label(output, string.Format(PickerCard, 0)));
                 Assert.Null(Session.Label(output, string.Format(PickerCard, 1)));
                 output = session.Send("click " + Picker + "btn_star", "click " + Picker + "m_starSizer/0", "click " + Picker + "btn_season", "click " + Picker + "m_seasonSizer/grid/-1",
@@ -783,6 +802,7 @@ namespace Program.Tests
                 // The awake tab lists the card's own chips held and needed (its loops over the answer's objects).
                 output = session.Send("click UICardGrowthWindow/btn_awake", "wait 1", "show");
                 Assert.Equal("12", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNum"));
+                Assert.DoesNotContain("UICardGrowthWindow/m_pagelist1/m_stageItemObj", output);
                 Assert.Equal("/1", Session.Label(output, "UICardGrowthWindow/m_pagelist1/m_awardItem0/m_labNeedNum"));
                 // The wash spends the chip and 500 coins and gives the card a new skill; the page moves on to stage 1's props.
                 output = session.Send("click UICardGrowthWindow/m_pagelist1/m_awakeBtnBottom", "wait 1", "show");
@@ -795,6 +815,9 @@ namespace Program.Tests
                 output = session.Send("click UICardGrowthWindow/m_pagelist1/m_awardItem0", "wait 1", "click PropDetailBoxPrefab/m_buttonState2", "wait 1", "show");
                 Assert.Equal("Ratio: 1:2", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_labExchangeRatio"));
                 Assert.Equal("5", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_grid/0/m_awardItem/mLabNum"));
+                // No amount yet: the buy button's empty state alone (BtnStatus1); an amount turns it to BtnStatus0 (below).
+                Assert.Contains("UICardAwakeMaterialExchangeMessageBox/BtnStatus1", output);
+                Assert.DoesNotContain("UICardAwakeMaterialExchangeMessageBox/BtnStatus0", output);
                 // Each confirm box's right button ("Use") sends the request, its left one cancels.
                 output = session.Send("click UICardAwakeMaterialExchangeMessageBox/m_sprAddBtn", "click UICardAwakeMaterialExchangeMessageBox/btn_buy", "wait 1",
                     "click PropConsumeBoxPrefab/btn_left", "wait 1", "click UICardAwakeMaterialExchangeMessageBox/btn_buy", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
@@ -806,6 +829,8 @@ namespace Program.Tests
                     "click UICardAwakeMaterialExchangeMessageBox/m_grid/1", "type UICardAwakeMaterialExchangeMessageBox/m_ExchangeSlider 0.5", "wait 1", "show");
                 Assert.Equal("Ratio: 3:1", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_labExchangeRatio"));
                 Assert.Equal("2", Session.Label(output, "UICardAwakeMaterialExchangeMessageBox/m_labExchangeNum"));
+                Assert.Contains("UICardAwakeMaterialExchangeMessageBox/BtnStatus0", output);
+                Assert.DoesNotContain("UICardAwakeMaterialExchangeMessageBox/BtnStatus1", output);
                 output = session.Send("click UICardAwakeMaterialExchangeMessageBox/btn_buy", "wait 1", "click PropConsumeBoxPrefab/btn_right", "wait 2", "show");
                 Assert.Equal("3001", session.Form("ChangePropById")["PropNeedId"]);
                 Assert.Equal("2", session.Form("ChangePropById")["Num"]);
