@@ -237,7 +237,7 @@ public class Fighter : FighterBase
         m_listDeadCards.Add(pobjCard);
         
         // The open tomb list is refreshed at once; a closed one is filled when it is opened.
-        if (m_pobjTombShow.gameObject.activeSelf)
+        if (m_pobjTombShow.show)
             m_pobjTombShow.SetCards(m_listDeadCards);
 
         pobjDeadCard.Trans.position = from;
@@ -508,7 +508,7 @@ public class Fighter : FighterBase
             // card is shown again.
             if (standFighter.LastDeadCard != null)
                 standFighter.LastDeadCard.FightCard.gameObject.SetActive(true);
-        	if (standFighter.m_pobjTombShow.gameObject.activeSelf)
+        	if (standFighter.m_pobjTombShow.show)
         		standFighter.m_pobjTombShow.SetCards(standFighter.m_listDeadCards);
         }
         pobjCard.ChangeStandFighter(this);

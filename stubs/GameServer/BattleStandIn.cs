@@ -376,10 +376,18 @@ namespace GameServerStandIns
                 m_listFights.Add((DateTimeOffset.UtcNow.ToUnixTimeSeconds(), battle, null, 0));
             var cards = new List<(string CardId, string UserCardId, int Level, int AddAtk, int AddHp, string Evolution, string SkillNew, string ContractCondition)>();
             var runes = new List<(string RuneId, string UserRuneId, string Level)>();
+            // The hero's equipment rides in the side's cards (CardId above 20000, slots atk_equip_1.., which no round names):
+            // a card list's pieces ("20002&2", level 2), a player's the equipment worn (EquipGroupInfo), its forge progress as AddHp.
+            var equips = new List<JsonObject>();
             if (cardList != null)
             {
                 foreach (string[] card in cardList.Split('_', StringSplitOptions.RemoveEmptyEntries).Select(c => c.Split('&')))
-                    cards.Add((card[0], "0", card.Length > 1 ? int.Parse(card[1]) : 0, 0, 0, "0", "0", "0"));
+                {
+                    if (Number(card[0]) > 20000)
+                        equips.Add(new JsonObject { ["CardId"] = card[0], ["UserCardId"] = "0", ["Level"] = card.Length > 1 ? card[1] : "1", ["ForgeProcess"] = "0", ["SuppleSkill"] = "0", ["SkillNew"] = "0" });
+                    else
+                        cards.Add((card[0], "0", card.Length > 1 ? int.Parse(card[1]) : 0, 0, 0, "0", "0", "0"));
+                }
             }
             else if (PlayerOf(uid) is Player player)
             {
@@ -392,6 +400,8 @@ namespace GameServerStandIns
                         (string)card["SkillNew"] ?? "0", (string)card["ContractCondition"] ?? "0"));
                 foreach (JsonNode rune in (JsonArray)group?["Runes"] ?? new JsonArray())
                     runes.Add(((string)rune["RuneId"], (string)rune["UserRuneId"], (string)rune["Level"]));
+                foreach (var worn in (JsonObject)Own(player, "equip/EquipGroupInfo")["info"]["card"])
+                    equips.Add((JsonObject)worn.Value.DeepClone());
             }
             else
                 return;
@@ -405,6 +415,15 @@ namespace GameServerStandIns
                     ["UUID"] = prefix + (slots.Count + 1), ["CardId"] = card.CardId, ["UserCardId"] = card.UserCardId, ["Level"] = card.Level.ToString(),
                     ["Attack"] = (Number(basis["AttackArray"][at]) + card.AddAtk).ToString(), ["HP"] = (Number(basis["HpArray"][at]) + card.AddHp).ToString(),
                     ["Wait"] = (string)basis["Wait"], ["Evolution"] = card.Evolution, ["SkillNew"] = card.SkillNew, ["ContractCondition"] = card.ContractCondition,
+                });
+            }
+            foreach (JsonObject equip in equips)
+            {
+                slots.Add(new JsonObject
+                {
+                    ["UUID"] = prefix + "equip_" + (equips.IndexOf(equip) + 1), ["CardId"] = (string)equip["CardId"], ["UserCardId"] = (string)equip["UserCardId"], ["Level"] = (string)equip["Level"],
+                    ["Attack"] = "0", ["HP"] = "0", ["Wait"] = (string)BaseCard((string)equip["CardId"])["Wait"], ["Evolution"] = "0", ["SkillNew"] = (string)equip["SkillNew"],
+                    ["SuppleSkill"] = (string)equip["SuppleSkill"], ["AddHp"] = (string)equip["ForgeProcess"], ["ContractCondition"] = "0",
                 });
             }
             fighter["Cards"] = slots;

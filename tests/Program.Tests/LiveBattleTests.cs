@@ -40,19 +40,27 @@ namespace Program.Tests
                 Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1015);
                 Assert.Equal("Have fun", Session.Label(output, "BattleGround/Myself/ChatBox/m_pobjText"));
 
-                // The battle goes round by round: the first round shown, the player's turn is played by hand (br.php?do=Start2
-                // gives out Bob's round), Bob plays his own and the player's next round comes (br.php?do=Info).
-                output = session.Send("wait 3", "click BattleGround/m_pobjManualButton", "wait 4", "show");
+                // The battle goes round by round: the first round shown, the player's turn is played by hand with the finish
+                // button (br.php?do=Start2 gives out Bob's round), Bob plays his own and the player's next round comes (br.php?do=Info).
+                output = session.Send("wait 3", "show");
+                Assert.Contains("BattleGround/PVPControlPanel/m_pobjFinishButton/bg_huihejieshu", output);
+                Assert.DoesNotContain("m_pobjUnManagedButton", output);
+                output = session.Send("click BattleGround/PVPControlPanel/m_pobjFinishButton", "wait 4", "show");
                 Assert.Equal(session.Form("Info")["battleid"], session.Form("Start2")["battleid"]);
                 Assert.Equal(2, session.Ops.Count(o => o == "Info"));
                 Assert.Equal("BattleGround", Session.TopWindow(output));
 
-                // Auto control (the server's user-control notify) and Bob's line in the battle.
+                // Auto control (the server's user-control notify) and Bob's line in the battle; the un-manage button takes it back.
                 Assert.True(session.Server.LiveBattleChat("20001", "Good luck"));
-                output = session.Send("click BattleGround/m_pobjManagedButton", "wait 1", "show");
-                Assert.DoesNotContain("BattleGround/m_pobjManagedButton:", output);
+                output = session.Send("click BattleGround/PVPControlPanel/m_pobjManagedButton", "wait 1", "show");
+                Assert.DoesNotContain("m_pobjManagedButton", output);
+                Assert.Contains("BattleGround/PVPControlPanel/m_pobjUnManagedButton: [button]", output);
                 Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1012);
                 Assert.Equal("Good luck", Session.Label(output, "BattleGround/Opponent/ChatBox/m_pobjText"));
+                output = session.Send("click BattleGround/PVPControlPanel/m_pobjUnManagedButton", "wait 1", "show");
+                Assert.DoesNotContain("m_pobjUnManagedButton", output);
+                Assert.Contains("BattleGround/PVPControlPanel/m_pobjManagedButton: [button]", output);
+                Assert.Equal(2, session.Server.LiveBattleMessages.Count(m => m.Type == 1012));
 
                 output = session.Send("wait 7", "show");
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
@@ -84,7 +92,7 @@ namespace Program.Tests
                 Assert.DoesNotContain("LoadingBoxCountdownPrefab(Clone)", output);
 
                 // Bob's round first, then the player's turns under auto control.
-                output = session.Send("click BattleGround/m_pobjManagedButton", "wait 10", "show");
+                output = session.Send("click BattleGround/PVPControlPanel/m_pobjManagedButton", "wait 10", "show");
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.Equal(2, session.Ops.Count(o => o == "Start2"));
                 session.Close();
