@@ -576,6 +576,8 @@ namespace GameServerStandIns
                         Cooldown(player, "free", 600);
                     answer = rival != null ? Rival(player, "arena/FreeFight", rival["Uid"], rival["NickName"], rival["Level"], rival["DEFCardIds"].ToString())
                         : FightDefender(FightRecord(Load("arena/FreeFight"), player.Uid, player.NickName, Info(player)["Level"].ToString()), held.Uid, held.NickName, Info(held)["Level"].ToString());
+                    if (rival != null)
+                        KeepFight(answer, "free", 0, rival);
                     // A won fight against a row that carries a chip (sent without NoChip) wins it: a magic fragment of the free battles' kind.
                     if (rival != null && (bool)rival["Chip"] && !form.ContainsKey("NoChip") && Number(answer["data"]["Win"]) == 1)
                     {

@@ -213,7 +213,7 @@ namespace GameServerStandIns
 
         /// <summary>
         /// The fights of a player against another player (FightDefender with a player's uid, all digits), in the order fought: when,
-        /// the record to replay, and for an arena fight its kind (rank, season, arenaking) and the rank or points it changed (KeepFight).
+        /// the record to replay, and for an arena fight its kind (free, rank, season, arenaking) and the rank or points it changed (KeepFight).
         /// </summary>
         readonly List<(long Time, JsonObject Battle, string Kind, int Change)> m_listFights = new List<(long Time, JsonObject Battle, string Kind, int Change)>();
 
@@ -277,7 +277,8 @@ namespace GameServerStandIns
 
         /// <summary>
         /// The fight records: the player's own line first (nick, level, avatar, fights and wins), then the player's fights
-        /// against other players, the latest first, each with the opponent's fights and wins against the player and its replay.
+        /// against other players, the latest first, each with the opponent's fights and wins against the player, its type from its
+        /// kind (1 a free battle, 2 a rank or season battle, 4 an arena king's fight, 3 any other: a friend's or a live battle) and its replay.
         /// </summary>
         string FightRecords(Player player)
         {
@@ -302,7 +303,7 @@ namespace GameServerStandIns
                 {
                     ["Uid"] = (string)fight.Other["Uid"], ["Time"] = fight.Time.ToString(), ["NickName"] = (string)fight.Other["NickName"], ["Level"] = (string)fight.Other["Level"],
                     ["Avatar"] = (string)fight.Other["Avatar"], ["Sex"] = (string)fight.Other["Sex"], ["Total"] = against.Count.ToString(), ["Win"] = against.Count(f => f.Won).ToString(),
-                    ["IsWin"] = fight.Won ? "1" : "0", ["Type"] = "3", ["Url"] = "record.php?do=GetFightBattle&BattleId=" + fight.Id,
+                    ["IsWin"] = fight.Won ? "1" : "0", ["Type"] = m_listFights[fight.Id - 1].Kind switch { "free" => "1", "rank" or "season" => "2", "arenaking" => "4", _ => "3" }, ["Url"] = "record.php?do=GetFightBattle&BattleId=" + fight.Id,
                 });
             }
             return answer.ToJsonString();

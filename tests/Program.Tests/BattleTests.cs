@@ -190,23 +190,59 @@ namespace Program.Tests
                 Assert.Equal("Menu_FightRecords", Session.TopWindow(output));
                 Assert.Equal("0", Session.Label(output, "Menu_FightRecords/m_objCnt"));
                 Assert.DoesNotContain("Menu_FightRecords/m_objGrids/000000", output);
+                // The row template, which the code copies, stays hidden.
+                Assert.DoesNotContain("/m_objFightRecord", output);
 
-                session.Send("click Menu_FightRecords/btn_back", "wait 1", "click MainInterface/btn_arena", "wait 1", "click Arena/btn_free_battle", "wait 1",
-                    "click FreeBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click BonusShowBox", "wait 1", "click FreeBattle/btn_back", "wait 1", "click Arena/btn_back", "wait 1");
+                // Leather Mail put on (J12), then two free battles (Orvin, then Sela after buying off the cool-down) and a rank battle (Milla).
+                session.Send("click Menu_FightRecords/btn_back", "wait 1", "click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_fragment", "wait 2",
+                    "click HeroEquip/m_sprSelectBtns1", "wait 1", "click SelectEquip/body/m_drgpanelItems/clip/m_gridItem/001", "click SelectEquip/m_btn_TiHuan", "wait 2",
+                    "click HeroEquip/btn_close", "wait 1", "click StrengthenMainInterface/btn_back", "wait 1", "click MainInterface/btn_arena", "wait 1", "click Arena/btn_free_battle", "wait 1",
+                    "click FreeBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click BonusShowBox", "wait 1",
+                    "click FreeBattle/btn_buy_time", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1");
+                // A side's head opens its hero's equipment (Sela wears Leather Mail; the player the Bronze Sword and the Leather Mail), btn_close
+                // puts it away; a side's dead-card pile opens and closes its list of dead cards, which starts closed.
+                string[] shows = session.Send("click FreeBattle/m_objGrids/001", "click FreeBattle/btn_fight", "wait 3", "click BattleGround/Opponent/m_pobjHeadImg", "wait 1", "show",
+                    "click BattleGround/Opponent/m_EquipPanel/btn_close", "click BattleGround/Myself/m_pobjHeadImg", "wait 1", "show", "click BattleGround/Myself/m_EquipPanel/btn_close",
+                    "wait 4.3", "show", "click BattleGround/Opponent/m_pobjTomb", "wait 0.5", "show", "click BattleGround/Opponent/m_pobjTomb", "wait 0.5", "show").Split("windows:");
+                Assert.Equal("[ffffff]Leather Mail", Session.Label(shows[1], "BattleGround/Opponent/m_EquipPanel/equips1/m_labelName"));
+                Assert.DoesNotContain("BattleGround/Myself/m_EquipPanel", shows[1]);
+                Assert.DoesNotContain("m_pobjFinishButton", shows[1]);
+                Assert.DoesNotContain("BattleGround/Opponent/m_EquipPanel", shows[2]);
+                Assert.Equal("[f39760]Bronze Sword", Session.Label(shows[2], "BattleGround/Myself/m_EquipPanel/equips0/m_labelName"));
+                Assert.Equal("[f39760]Leather Mail", Session.Label(shows[2], "BattleGround/Myself/m_EquipPanel/equips1/m_labelName"));
+                Assert.DoesNotContain("BattleGround/Myself/m_EquipPanel", shows[3]);
+                Assert.Contains("BattleGround/Opponent/m_pobjTomb/def_1", shows[3]);
+                Assert.DoesNotContain("m_pobjTombShow/m_pobjGrid/", shows[3]);
+                Assert.Equal("Ash Imp", Session.Label(shows[4], "BattleGround/Opponent/m_pobjTombShow/m_pobjGrid/1/locatorCardObject/CardHead(Clone)/label_name"));
+                Assert.DoesNotContain("m_pobjTombShow/m_pobjGrid/", shows[5]);
+                session.Send("wait 4", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click FreeBattle/btn_back", "wait 1",
+                    "click Arena/btn_rank_battle", "wait 1", "click RankBattle/btn_add_count", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1",
+                    "click RankBattle/m_objGrids/001", "click RankBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2",
+                    "click RankBattle/btn_back", "wait 1", "click Arena/btn_back", "wait 1");
                 output = session.Send("click MainInterface/btn_fight_records", "wait 2", "show");
-                Assert.Equal("Orvin", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelName"));
+                Assert.Equal("Milla", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelName"));
+                Assert.Equal("Rank battle", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_objRecordType"));
+                Assert.Equal("Free battle", Session.Label(output, "Menu_FightRecords/m_objGrids/000001/m_objRecordType"));
+                Assert.Equal("Orvin", Session.Label(output, "Menu_FightRecords/m_objGrids/000002/m_labelName"));
                 Assert.Equal("100%", Session.Label(output, "Menu_FightRecords/m_objRate"));
 
-                // The record type picker: "Rank battle" hides the free battle's row, "All" shows it again.
+                // The record type picker: "Free battle" lists the two free battles, "Rank battle" the rank battle alone, "All" all three.
                 const string Box = "SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)";
-                output = session.Send("click Menu_FightRecords/btn_class", "wait 1", "drag " + Box + " 0 600", "wait 1", "click " + Box + "#2", "wait 1", "show");
+                output = session.Send("click Menu_FightRecords/btn_class", "wait 1", "drag " + Box + " 0 300", "wait 1", "click " + Box + "#1", "wait 1", "show");
                 Assert.DoesNotContain("Menu_FightRecords/m_objGrids/000000", output);
+                Assert.Contains("Menu_FightRecords/m_objGrids/000001", output);
+                Assert.Contains("Menu_FightRecords/m_objGrids/000002", output);
+                output = session.Send("click Menu_FightRecords/btn_class", "wait 1", "drag " + Box + " 0 600", "wait 1", "click " + Box + "#2", "wait 1", "show");
+                Assert.Contains("Menu_FightRecords/m_objGrids/000000", output);
+                Assert.DoesNotContain("Menu_FightRecords/m_objGrids/000001", output);
+                Assert.DoesNotContain("Menu_FightRecords/m_objGrids/000002", output);
                 output = session.Send("click Menu_FightRecords/btn_class", "wait 1", "show");
                 Assert.Contains(Box + ": label \"All\"", output);
                 output = session.Send("click " + Box, "wait 1", "show");
+                Assert.Contains("Menu_FightRecords/m_objGrids/000002", output);
                 Assert.Contains("Menu_FightRecords/m_objGrids/000000", output);
 
-                output = session.Send("click Menu_FightRecords/m_objGrids/000000/btn_play", "wait 12", "show");
+                output = session.Send("click Menu_FightRecords/m_objGrids/000002/btn_play", "wait 12", "show");
                 Assert.Equal("1", session.Server.Requests.Last(r => r.Op == "GetFightBattle").Query["BattleId"]);
                 Assert.Equal("Lv.2 Orvin", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
