@@ -213,7 +213,7 @@ namespace GameServerStandIns
 
         /// <summary>
         /// The fights of a player against another player (FightDefender with a player's uid, all digits), in the order fought: when,
-        /// the record to replay, and for an arena fight its kind (rank, season, arenaking) and the rank or points it changed (KeepFight).
+        /// the record to replay, and for an arena fight its kind (free, rank, season, arenaking) and the rank or points it changed (KeepFight).
         /// </summary>
         readonly List<(long Time, JsonObject Battle, string Kind, int Change)> m_listFights = new List<(long Time, JsonObject Battle, string Kind, int Change)>();
 
@@ -277,7 +277,8 @@ namespace GameServerStandIns
 
         /// <summary>
         /// The fight records: the player's own line first (nick, level, avatar, fights and wins), then the player's fights
-        /// against other players, the latest first, each with the opponent's fights and wins against the player and its replay.
+        /// against other players, the latest first, each with the opponent's fights and wins against the player, its type from its
+        /// kind (1 a free battle, 2 a rank or season battle, 4 an arena king's fight, 3 any other: a friend's or a live battle) and its replay.
         /// </summary>
         string FightRecords(Player player)
         {
@@ -302,7 +303,7 @@ namespace GameServerStandIns
                 {
                     ["Uid"] = (string)fight.Other["Uid"], ["Time"] = fight.Time.ToString(), ["NickName"] = (string)fight.Other["NickName"], ["Level"] = (string)fight.Other["Level"],
                     ["Avatar"] = (string)fight.Other["Avatar"], ["Sex"] = (string)fight.Other["Sex"], ["Total"] = against.Count.ToString(), ["Win"] = against.Count(f => f.Won).ToString(),
-                    ["IsWin"] = fight.Won ? "1" : "0", ["Type"] = "3", ["Url"] = "record.php?do=GetFightBattle&BattleId=" + fight.Id,
+                    ["IsWin"] = fight.Won ? "1" : "0", ["Type"] = m_listFights[fight.Id - 1].Kind switch { "free" => "1", "rank" or "season" => "2", "arenaking" => "4", _ => "3" }, ["Url"] = "record.php?do=GetFightBattle&BattleId=" + fight.Id,
                 });
             }
             return answer.ToJsonString();
@@ -376,10 +377,18 @@ namespace GameServerStandIns
                 m_listFights.Add((DateTimeOffset.UtcNow.ToUnixTimeSeconds(), battle, null, 0));
             var cards = new List<(string CardId, string UserCardId, int Level, int AddAtk, int AddHp, string Evolution, string SkillNew, string ContractCondition)>();
             var runes = new List<(string RuneId, string UserRuneId, string Level)>();
+            // The hero's equipment rides in the side's cards (CardId above 20000, slots atk_equip_1.., which no round names):
+            // a card list's pieces ("20002&2", level 2), a player's the equipment worn (EquipGroupInfo), its forge progress as AddHp.
+            var equips = new List<JsonObject>();
             if (cardList != null)
             {
                 foreach (string[] card in cardList.Split('_', StringSplitOptions.RemoveEmptyEntries).Select(c => c.Split('&')))
-                    cards.Add((card[0], "0", card.Length > 1 ? int.Parse(card[1]) : 0, 0, 0, "0", "0", "0"));
+                {
+                    if (Number(card[0]) > 20000)
+                        equips.Add(new JsonObject { ["CardId"] = card[0], ["UserCardId"] = "0", ["Level"] = card.Length > 1 ? card[1] : "1", ["ForgeProcess"] = "0", ["SuppleSkill"] = "0", ["SkillNew"] = "0" });
+                    else
+                        cards.Add((card[0], "0", card.Length > 1 ? int.Parse(card[1]) : 0, 0, 0, "0", "0", "0"));
+                }
             }
             else if (PlayerOf(uid) is Player player)
             {
@@ -392,6 +401,8 @@ namespace GameServerStandIns
                         (string)card["SkillNew"] ?? "0", (string)card["ContractCondition"] ?? "0"));
                 foreach (JsonNode rune in (JsonArray)group?["Runes"] ?? new JsonArray())
                     runes.Add(((string)rune["RuneId"], (string)rune["UserRuneId"], (string)rune["Level"]));
+                foreach (var worn in (JsonObject)Own(player, "equip/EquipGroupInfo")["info"]["card"])
+                    equips.Add((JsonObject)worn.Value.DeepClone());
             }
             else
                 return;
@@ -405,6 +416,15 @@ namespace GameServerStandIns
                     ["UUID"] = prefix + (slots.Count + 1), ["CardId"] = card.CardId, ["UserCardId"] = card.UserCardId, ["Level"] = card.Level.ToString(),
                     ["Attack"] = (Number(basis["AttackArray"][at]) + card.AddAtk).ToString(), ["HP"] = (Number(basis["HpArray"][at]) + card.AddHp).ToString(),
                     ["Wait"] = (string)basis["Wait"], ["Evolution"] = card.Evolution, ["SkillNew"] = card.SkillNew, ["ContractCondition"] = card.ContractCondition,
+                });
+            }
+            foreach (JsonObject equip in equips)
+            {
+                slots.Add(new JsonObject
+                {
+                    ["UUID"] = prefix + "equip_" + (equips.IndexOf(equip) + 1), ["CardId"] = (string)equip["CardId"], ["UserCardId"] = (string)equip["UserCardId"], ["Level"] = (string)equip["Level"],
+                    ["Attack"] = "0", ["HP"] = "0", ["Wait"] = (string)BaseCard((string)equip["CardId"])["Wait"], ["Evolution"] = "0", ["SkillNew"] = (string)equip["SkillNew"],
+                    ["SuppleSkill"] = (string)equip["SuppleSkill"], ["AddHp"] = (string)equip["ForgeProcess"], ["ContractCondition"] = "0",
                 });
             }
             fighter["Cards"] = slots;
