@@ -115,6 +115,7 @@ namespace Program.Tests
                 session.Open();
                 string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_store", "wait 3", "show" }));
                 Assert.Equal("Gem Card Pack", Session.Label(output, "UIStoreNew/m_gridItem/002/m_LabName"));
+                Assert.DoesNotContain("UIStoreNew/m_prefabItem", output);
 
                 output = session.Send("click UIStoreNew/m_gridItem/002/btn_buy", "wait 1", "click Store_MsgBox/btn_purchaseOneTime", "wait 3", "show");
                 Assert.Equal("UIStoreContinueBuy", Session.TopWindow(output));
@@ -156,6 +157,7 @@ namespace Program.Tests
                 Assert.Single(session.Ops, op => op == "ExchangeStoreByProp");
                 Assert.Equal("Great Enhancement Stone", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
                 Assert.Equal("X250", Session.Label(output, "ExchangeStore/m_propNum"));
+                Assert.DoesNotContain("ExchangeStore/m_currencyItemPrefab", output);
 
                 output = session.Send("click SeasonReceiveAward/btn_ok", "click ExchangeStore/btn_screen", "wait 1", "show");
                 Assert.Contains("Keyword/btn_sure: [button]", output);
@@ -207,6 +209,7 @@ namespace Program.Tests
                 Assert.Equal("BuyBattlePass", Session.TopWindow(output));
                 Assert.Equal("Buy for ¥30", Session.Label(output, "BuyBattlePass/m_leftBuyBtnLable"));
                 Assert.Equal("40/100", Session.Label(output, "BattlePass/m_bonusPage/m_experienceNum"));
+                Assert.DoesNotContain("BattlePass/m_bonusPage/m_cycle/m_objPrefab", output);
 
                 output = session.Send("click BuyBattlePass/m_leftBuyBtn", "wait 1", "click ChannelSwitchMessageBox/m_obj1", "click ChannelSwitchMessageBox/btn_buy", "wait 2", "show");
                 Assert.Equal("bpass.vip1", session.Form("alipaySecureGiftJson")["giftId"]);
@@ -240,6 +243,7 @@ namespace Program.Tests
                 Assert.Equal("Exchange 1", Session.Label(output, "BattlePassShopExchangeMessageBox/m_labExchangeNum"));
                 output = session.Send("click BattlePassShopExchangeMessageBox/btn_buy", "wait 2", "show");
                 Assert.Equal("10", Session.Label(output, "BattlePass/m_lab_currency"));
+                Assert.DoesNotContain("BattlePass/m_shopPage/m_shopItem", output);
                 Assert.Equal("Great Enhancement Stone", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
 
                 output = session.Send("click SeasonReceiveAward/btn_ok", "click BattlePass/m_shopPage/m_grid/Product_1/btn_exchange", "wait 1", "show");
@@ -253,6 +257,7 @@ namespace Program.Tests
                 Assert.Equal("Task award received: 80 pass exp.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.Equal("7", Session.Label(output, "BattlePass/m_taskPage/m_battlePassLevel"));
                 Assert.Equal("20/100", Session.Label(output, "BattlePass/m_taskPage/m_experienceNum"));
+                Assert.DoesNotContain("BattlePass/m_taskPage/m_taskItem", output);
                 Assert.Contains("BattlePass/m_taskPage/m_grid/task_1/m_complete", output);
                 // The "+" by the pray stones closes the pass and opens the store (the code counts every phone as bound).
                 output = session.Send("click BattlePass/m_lab_InoriStone/btn_add", "wait 1", "show");
