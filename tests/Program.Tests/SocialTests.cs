@@ -44,6 +44,7 @@ namespace Program.Tests
                 Assert.Equal("Duelist", Session.Label(output, "PlayerInfo/m_appellationtxt"));
                 Assert.Equal("duelist", session.Form("SetGlory")["glory"]);
                 Assert.Equal("1", session.Form("EditAvatar")["Avatar"]);
+                Assert.DoesNotContain("PlayerInfo/m_Appellation_prefabItem", output);
 
                 output = session.Send(GiftCode("WRONG"));
                 Assert.Equal("This gift code does not exist.", Session.Label(output, "AlphaBoxPrefab/info"));
@@ -133,6 +134,7 @@ namespace Program.Tests
                 Assert.Equal(new[] { "reject", "agree" }, session.Server.Requests.Where(r => r.Op == "DisposeFriendApply").Select(r => r.Form["type"]));
                 Assert.Equal("Bob", Session.Label(output, "FriendListInterface/m_objGrids/000/m_objName"));
                 Assert.Equal("1/20", Session.Label(output, "FriendListInterface/m_objLabelFriendCnt"));
+                Assert.DoesNotContain("FriendListInterface/m_objPrefab", output);
                 Assert.Equal("20001", session.Form("SendFEnergy")["Fid"]);
 
                 output = session.Send("click FriendListInterface/m_objGrids/000", "wait 2", "click PlayerInfo/m_objBtnsIsOthers/m_objBtnAddToBlackList",
@@ -257,6 +259,7 @@ namespace Program.Tests
                 Assert.Equal("Kaede", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head1/m_labName"));
                 Assert.Equal("Brom", Session.Label(output, "RankMain/m_gridList/0/m_objHead/head3/m_labName"));
                 Assert.Equal("Rowan", Session.Label(output, "RankMain/m_gridList/3/m_labName"));
+                Assert.DoesNotMatch("RankMain/(m_prefab|m_gridList/3/head:)", output);
                 Assert.Equal(session.Form("EditNickName")["NickName"], Session.Label(output, "RankMain/m_labName"));
                 Assert.Equal("13", Session.Label(output, "RankMain/m_labRank"));
                 Assert.Equal("1", Session.Label(output, "RankMain/m_labValue"));
