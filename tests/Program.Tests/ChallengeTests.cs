@@ -107,6 +107,7 @@ namespace Program.Tests
                     new[] { "click MainInterface/m_DLC_Btn_BG", "wait 2", "click DreamWarDLC/m_ChapterGroup/m_Btn_IntegralAward", "wait 1",
                         "click PointsAwardDLC/m_gridList/m_prefabList(Clone)/m_obj_receive", "wait 2", "show" }));
                 Assert.Equal("4 days", Session.Label(output, "DreamWarDLC/m_ChapterGroup/m_LabelRankingAwardLeftTime"));
+                Assert.DoesNotContain("DreamWarDLC/m_tabsprefab", output);
                 Assert.Equal("2001", session.Form("ReceivePointAward")["MapId"]);
                 Assert.Equal("100", session.Form("ReceivePointAward")["ReceivePoint"]);
                 Assert.Equal("SeasonReceiveAward", Session.TopMessageBox(output));
