@@ -211,6 +211,7 @@ namespace Program.Tests
                 Assert.Equal("[0000ff]Ember Titan", Session.Label(output, "JourneyInterface/m_Thieveparent/Thieve_0/m_strIDThieveType"));
                 Assert.Equal("340", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
                 Assert.Equal("X3000", Session.Label(output, "JourneyInterface/m_Value"));
+                Assert.DoesNotContain("JourneyInterface/m_objThieveElement", output);
                 Assert.Equal("702", session.Form("GetJourneyPointReward")["userJourneyId"]);
                 Assert.Equal("100", Session.Label(output, "JourneyInterface/JourneykillPoint(Clone)/m_labelTotal"));
 
@@ -228,6 +229,7 @@ namespace Program.Tests
                     "click FriendContribution/m_objGrids/00000/btn_point", "wait 2", "show", "click BonusShowBox", "wait 2",
                     "click FriendContribution/btn_back", "wait 1", "show", "click JourneyInterface/btn_detail", "wait 1", "click JourneyShow/btn_rules", "wait 1", "show");
                 Assert.Equal("15", Session.Label(output, "FriendContribution/m_objGrids/00000/m_labelContributePoitn"));
+                Assert.DoesNotContain("FriendContribution/m_objFriendPanel", output);
                 Assert.Equal("20024", session.Form("GetContributePoints")["friendUid"]);
                 Assert.Equal("X15", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Point_Title(Clone)/m_pobjLabelCoins"));
                 Assert.Equal("455", Session.Label(output, "JourneyInterface/m_labelCurPoint"));
