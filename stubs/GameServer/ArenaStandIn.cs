@@ -114,6 +114,8 @@ namespace GameServerStandIns
                 foreach (JsonNode item in (JsonArray)awards["PointAward"][point])
                     PassGive(player, item);
             }
+            if (folder == "melee" && (form.GetValueOrDefault("type") == "1" || form.GetValueOrDefault("type") == "2"))
+                player.MeleeType = form["type"];
             if (folder == "melee" && (op == "ResetCardGroupAll" || op == "SetCardGroup"))
                 return TournamentDeck(player, op, form);
             if (folder == "melee" && (op == "GetRecord" || op == "GetBattle"))
@@ -294,6 +296,9 @@ namespace GameServerStandIns
             Player owner = string.IsNullOrEmpty(uid) ? player : PlayerOf(uid);
             if (owner == null)
                 return Fail("No such player.");
+            // The deck window asks once with no type when it comes back on top before it is told one: the tournament the player last acted on.
+            if (string.IsNullOrEmpty(type))
+                type = player.MeleeType;
             JsonObject group = (JsonObject)MeleeGroup(owner, type).DeepClone();
             group["NickName"] = owner.NickName;
             group["Avatar"] = Info(owner)["Avatar"].ToString();

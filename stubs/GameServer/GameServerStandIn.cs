@@ -45,6 +45,8 @@ namespace GameServerStandIns
             public readonly Dictionary<string, JsonObject> Own = new Dictionary<string, JsonObject>();
             /// <summary>What the player has spent so far of each spending currency (CountSpending).</summary>
             public readonly Dictionary<string, int> Spent = new Dictionary<string, int>();
+            /// <summary>The type (1 coins, 2 gems) of the tournament the player last acted on.</summary>
+            public string MeleeType = "2";
         }
 
         static readonly string[] RefusedNickWords = { "admin", "gm" };

@@ -441,6 +441,7 @@ namespace Program.Tests
                 Assert.Equal("Your tournament deck is set.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.Equal(6, session.Form("SetCardGroup")["OtherCardId"].Split('_').Length);
                 Assert.Equal("3600", Session.Label(output, "TournamentCardGroupInterface/m_labelCardsATK"));
+                Assert.Equal("Elder Treant", Session.Label(output, "TournamentCardGroupInterface/m_objCardGroup/m_objCards0/CardSmall(Clone)/label_name"));
 
                 output = session.Send("click AlphaBoxPrefab", "click TournamentCardGroupInterface/btn_back", "click MainInterface/btn_rank_season", "wait 1", "click RankBattleSeason/btn_group", "wait 1",
                     "click RankBattleSeasonCardGroup/btn_team2", "click RankBattleSeasonCardGroup/m_IsOnAtk", "wait 1", "click RankBattleSeasonCardGroup/btn_edit_cards", "wait 2",
