@@ -686,9 +686,9 @@ namespace GameServerStandIns
                         thief["Status"] = "2";
                         DailyTaskStep(player, "Thief");
                         // The thief hunt activity counts the thieves beaten: elite ones (Type 2) on its elite side, the others on its normal side.
-                        string side = thief["Type"].ToString() == "2" ? "elite" : "normal";
-                        string count = side == "elite" ? "Elite_fightNum" : "Normal_fightNum";
-                        JsonNode hunt = Own(player, "thieve/ActThive")["info"]["Award"]?[side];
+                        bool elite = thief["Type"].ToString() == "2";
+                        string count = elite ? "Elite_fightNum" : "Normal_fightNum";
+                        JsonNode hunt = Own(player, "thieve/ActThive")["info"]["Award"]?[elite ? "elite" : "normal"];
                         if (hunt != null)
                             hunt[count] = Number(hunt[count]) + 1;
                     }

@@ -418,11 +418,12 @@ namespace GameServerStandIns
                     ["Wait"] = (string)basis["Wait"], ["Evolution"] = card.Evolution, ["SkillNew"] = card.SkillNew, ["ContractCondition"] = card.ContractCondition,
                 });
             }
-            foreach (JsonObject equip in equips)
+            for (int i = 0; i < equips.Count; i++)
             {
+                JsonObject equip = equips[i];
                 slots.Add(new JsonObject
                 {
-                    ["UUID"] = prefix + "equip_" + (equips.IndexOf(equip) + 1), ["CardId"] = (string)equip["CardId"], ["UserCardId"] = (string)equip["UserCardId"], ["Level"] = (string)equip["Level"],
+                    ["UUID"] = prefix + "equip_" + (i + 1), ["CardId"] = (string)equip["CardId"], ["UserCardId"] = (string)equip["UserCardId"], ["Level"] = (string)equip["Level"],
                     ["Attack"] = "0", ["HP"] = "0", ["Wait"] = (string)BaseCard((string)equip["CardId"])["Wait"], ["Evolution"] = "0", ["SkillNew"] = (string)equip["SkillNew"],
                     ["SuppleSkill"] = (string)equip["SuppleSkill"], ["AddHp"] = (string)equip["ForgeProcess"], ["ContractCondition"] = "0",
                 });

@@ -265,13 +265,10 @@ namespace GameServerStandIns
             // An Experience Potion (100000) gives 5000 exp each: its Price 5 times 1000, as the client's box counts it.
             if (propId == "100000")
                 AddExp((JsonObject)info, 5000 * count);
-            // Coins and gems paid once a bag, and a card (AwardType 4) given.
+            // Each bag's awards given: coins, gems, a card.
             for (int i = 0; i < count; i++)
-            {
-                Give(player, award);
-                foreach (JsonNode card in award.Where(a => (string)a["AwardType"] == "4"))
-                    AddCard(player, (string)card["AwardValue"]);
-            }
+                foreach (JsonNode good in award)
+                    PassGive(player, good);
             return Ok(new JsonObject { ["Award"] = award });
         }
 
@@ -280,7 +277,8 @@ namespace GameServerStandIns
         {
             lock (m_objLock)
             {
-                JsonArray cards = Own(m_dictPlayers[m_dictAccounts[userName].Uid], "card/GetUserCards")["data"]["Cards"].AsArray();
+                Player player = m_dictPlayers[m_dictAccounts[userName].Uid];
+                JsonArray cards = Own(player, "card/GetUserCards")["data"]["Cards"].AsArray();
                 var card = (JsonObject)cards[0].DeepClone();
                 card["UserCardId"] = (cards.Max(c => Number(c["UserCardId"])) + 1).ToString();
                 card["CardId"] = cardId;
@@ -290,7 +288,7 @@ namespace GameServerStandIns
                 card["ContractCondition"] = contractCondition;
                 card["isSoulFetters"] = "0";
                 cards.Add(card);
-                Collected(m_dictPlayers[m_dictAccounts[userName].Uid], cardId);
+                Collected(player, cardId);
             }
         }
 
