@@ -381,12 +381,13 @@ namespace GameServerStandIns
     
         /// <summary>
         /// A card pack of shop/GetGoods (GoodsId; TenTimesBatch 1: ten cards for TenTimesBatchCost),
-        /// paid in the currency its price names; the cards join the player's cards. Each card is drawn
+        /// paid in the currency its price names; the cards join the player's cards and the player's own
+        /// goods count the packs bought in the pack's Count. Each card is drawn
         /// at random from the pack's Content cards: data/shop/Buy_cards.json.
         /// </summary>
         string StoreBuy(Player player, Dictionary<string, string> form)
         {
-            JsonNode good = ((JsonArray)Load("shop/GetGoods")["data"]).FirstOrDefault(g => form.TryGetValue("GoodsId", out string id) && g["GoodsId"].ToString() == id);
+            JsonNode good = ((JsonArray)Own(player, "shop/GetGoods")["data"]).FirstOrDefault(g => form.TryGetValue("GoodsId", out string id) && g["GoodsId"].ToString() == id);
             if (good == null)
                 return Fail("These goods are gone.");
             bool ten = form.TryGetValue("TenTimesBatch", out string batch) && batch == "1";
@@ -400,6 +401,7 @@ namespace GameServerStandIns
                     return Fail("Not enough " + price + ".");
                 info[field] = (Value(info[field]) - cost).ToString();
             }
+            good["Count"] = (Value(good["Count"]) + (ten ? 10 : 1)).ToString();
             JsonArray cards = (JsonArray)Load("shop/Buy_cards")["data"][good["GoodsId"].ToString()];
             List<string> ids = Enumerable.Range(0, ten ? 10 : 1).Select(i => cards[m_objDrawRandom.Next(cards.Count)].ToString()).ToList();
             foreach (string id in ids)

@@ -161,6 +161,23 @@ namespace Program.Tests
 
                 output = session.Send("click SeasonReceiveAward/btn_ok", "click ExchangeStore/btn_screen", "wait 1", "show");
                 Assert.Contains("Keyword/btn_sure: [button]", output);
+
+                // Each player's own packs count its buys of each: the gold pack's box reads 1, then 2, the gem pack's 0; another player's gold pack 0.
+                using (Session second = new Session(session))
+                {
+                    second.Open();
+                    second.Send(Login.Select(c => c.Replace(" alice", " brian")).ToArray());
+                    output = second.Send("click MainInterface/btn_store", "wait 3", "click UIStoreNew/m_gridItem/001/btn_buy", "wait 1", "click Store_MsgBox/btn_purchaseOneTime", "wait 3",
+                        "click UIStoreContinueBuy/btn_return", "wait 1", "click UIStoreNew/m_gridItem/001/btn_buy", "wait 1", "show");
+                    Assert.Equal("One card from the gold pack.今天已经购买了1个", Session.Label(output, "Store_MsgBox/m_lableTxt"));
+                    output = second.Send("click Store_MsgBox/btn_purchaseOneTime", "wait 3", "click UIStoreContinueBuy/btn_return", "wait 1", "click UIStoreNew/m_gridItem/001/btn_buy", "wait 1", "show");
+                    Assert.Equal("One card from the gold pack.今天已经购买了2个", Session.Label(output, "Store_MsgBox/m_lableTxt"));
+                    output = second.Send("click Store_MsgBox/btn_cancel", "wait 1", "click UIStoreNew/m_gridItem/002/btn_buy", "wait 1", "show");
+                    Assert.Equal("One card from the gem pack.今天已经购买了0个", Session.Label(output, "Store_MsgBox/m_lableTxt"));
+                    second.Close();
+                }
+                output = session.Send("click Keyword/btn_sure", "click ExchangeStore/btn_close", "wait 1", "click MainInterface/btn_store", "wait 3", "click UIStoreNew/m_gridItem/001/btn_buy", "wait 1", "show");
+                Assert.Equal("One card from the gold pack.今天已经购买了0个", Session.Label(output, "Store_MsgBox/m_lableTxt"));
                 session.Close();
             }
         }
