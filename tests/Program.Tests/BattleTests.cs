@@ -132,8 +132,13 @@ namespace Program.Tests
                 Assert.Equal("Lv.2 Valley Gate", Session.Label(output, "BattleGround/Opponent/m_pobjLabelNickName"));
                 Assert.Equal("Forest Archer", Session.Label(output, "BattleGround/Myself/m_pobjWaitingList/atk_2/locatorCardObject/CardHead(Clone)/label_name"));
                 Assert.Null(Session.TopMessageBox(output));
+                // A solo fight: its controls under PVEControlPanel, no status mark or manual hint; the return button is the contract panel's.
+                Assert.Contains("BattleGround/PVEControlPanel/m_pobjSpeedButton: [button]", output);
+                Assert.DoesNotContain("m_pobjStatus", output);
+                Assert.DoesNotContain("m_pobjManualHint", output);
+                Assert.DoesNotContain("BattleGround/btn_return", output);
 
-                output = session.Send("click BattleGround/btn_return", "wait 8", "show");
+                output = session.Send("click BattleGround/m_contractPanel/btn_return", "wait 8", "show");
                 Assert.DoesNotContain("BattleGround/m_contractPanel", output);
                 Assert.Equal("5", Session.Label(output, "BattleGround/RoundIndicator/m_pobjLabelRound"));
                 Assert.Equal("230", Session.Label(output, "BattleGround/Myself/m_pobjBattleList/atk_1/locatorCardObject/CardSmall(Clone)/label_hp"));

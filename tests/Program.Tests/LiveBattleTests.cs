@@ -45,6 +45,8 @@ namespace Program.Tests
                 output = session.Send("wait 3", "show");
                 Assert.Contains("BattleGround/PVPControlPanel/m_pobjFinishButton/bg_huihejieshu", output);
                 Assert.DoesNotContain("m_pobjUnManagedButton", output);
+                Assert.DoesNotContain("m_pobjSpeedButton", output);
+                Assert.DoesNotContain("m_pobjStatus", output);
                 output = session.Send("click BattleGround/PVPControlPanel/m_pobjFinishButton", "wait 4", "show");
                 Assert.Equal(session.Form("Info")["battleid"], session.Form("Start2")["battleid"]);
                 Assert.Equal(2, session.Ops.Count(o => o == "Info"));
@@ -55,6 +57,8 @@ namespace Program.Tests
                 output = session.Send("click BattleGround/PVPControlPanel/m_pobjManagedButton", "wait 1", "show");
                 Assert.DoesNotContain("m_pobjManagedButton", output);
                 Assert.Contains("BattleGround/PVPControlPanel/m_pobjUnManagedButton: [button]", output);
+                Assert.Contains("BattleGround/Myself/m_pobjStatusManaged", output);
+                Assert.DoesNotContain("m_pobjStatusSurrender", output);
                 Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1012);
                 Assert.Equal("Good luck", Session.Label(output, "BattleGround/Opponent/ChatBox/m_pobjText"));
                 output = session.Send("click BattleGround/PVPControlPanel/m_pobjUnManagedButton", "wait 1", "show");
@@ -95,6 +99,15 @@ namespace Program.Tests
                 output = session.Send("click BattleGround/PVPControlPanel/m_pobjManagedButton", "wait 10", "show");
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.Equal(2, session.Ops.Count(o => o == "Start2"));
+
+                // Bob's next invite accepted, and the player surrenders: the player's side shows its surrender mark alone.
+                session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2");
+                Assert.True(session.Server.LiveBattleInvite("20001"));
+                output = session.Send("wait 1", "click MainInterface/m_pobjRealtimeBattleHints", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2",
+                    "click BattleGround/PVPControlPanel/m_pobjSurrenderButton", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.Contains("BattleGround/Myself/m_pobjStatusSurrender", output);
+                Assert.DoesNotContain("m_pobjStatusManaged", output);
                 session.Close();
             }
         }

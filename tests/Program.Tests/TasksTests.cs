@@ -390,10 +390,10 @@ namespace Program.Tests
                 Assert.Equal("This card is ready.", Session.Label(output, "Battle_Card_Dialog/m_objContent"));
                 output = session.Send("click Battle_Card_Dialog", "wait 1", "click BattleGround/Myself/m_pobjWaitingList/atk_2", "wait 3", "show");
                 Assert.Equal("Now tap the battle button to begin the round.", Session.Label(output, "Battle_Card2_Dialog/m_strlabelContent"));
-                output = session.Send("click BattleGround/m_pobjManualButton", "wait 3", "click Battle_Card3_Dialog", "wait 3", "click Battle_Card3_Dialog", "wait 3", "click Battle_Card3_Dialog", "wait 4", "show");
+                output = session.Send("click BattleGround/PVEControlPanel/m_pobjManualButton", "wait 3", "click Battle_Card3_Dialog", "wait 3", "click Battle_Card3_Dialog", "wait 3", "click Battle_Card3_Dialog", "wait 4", "show");
                 Assert.Equal("atk_2,", session.Form("Battle")["stage"]);
                 Assert.Equal("40", Session.Label(output, "BattleGround/Opponent/m_pobjLabelHP"));
-                output = session.Send("click Battle_Card5_Dialog", "wait 2", "click BattleGround/m_pobjManualButton", "wait 8", "show");
+                output = session.Send("click Battle_Card5_Dialog", "wait 2", "click BattleGround/PVEControlPanel/m_pobjManualButton", "wait 8", "show");
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.Contains("1_21", session.Server.Requests.Where(r => r.Op == "EditFresh").Select(r => r.Form["FreshStep"]));
 
