@@ -320,8 +320,10 @@ namespace Program.Tests
                 output = session.Send("click AlbumInterface/btn_close", "wait 1", "click MainInterface/btn_collection", "wait 2", "show");
                 Assert.Equal("7/12", Session.Label(output, "AlbumInterface/m_cardsInterface/m_labelCount"));
                 Assert.DoesNotContain(Row + "m_uiHeaderSprite4", output);
-                // The runes and holy items tabs keep their templates out of sight.
-                output = session.Send("click AlbumInterface/btn_runes", "wait 2", "show", "click AlbumInterface/btn_halidom", "wait 2", "show");
+                // The runes and holy items tabs keep their templates out of sight; an owned rune's tile opens its details.
+                output = session.Send("click AlbumInterface/btn_runes", "wait 2", "click AlbumInterface/m_runesInterface/m_objGrids/2_2_0000000002", "wait 2", "show");
+                Assert.Equal("Spring Water", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "show", "click AlbumInterface/btn_halidom", "wait 2", "show");
                 Assert.Contains("AlbumInterface/m_runesInterface/m_objGrids/1_1_0000000001", output);
                 Assert.DoesNotContain("AlbumInterface/m_runesInterface/m_objElementPrefab", output);
                 Assert.DoesNotContain("AlbumInterface/m_shengwuInterface/tabPre", output);

@@ -22,6 +22,14 @@ namespace Program.Tests
                 Assert.Equal("Stone Skin I", Session.Label(output, "CrystalAbyssAbnormalEntry/m_title"));
                 Assert.Equal("In this season: every ally card on the field is healed by 40 while the modifier lasts.", Session.Label(output, "CrystalAbyssAbnormalEntry/m_grid/1/dec/text"));
                 Assert.Contains("showTheme", session.Ops);
+                // The enemy's spell, Guard I, opens its season text; an entry and the rune open theirs.
+                output = session.Send("click CrystalAbyssBattleDetail/EquipspellsGrid/EquipspellsPrefab(Clone)", "wait 1", "click EntryDetailsPopup/btn_details", "wait 1", "show");
+                Assert.Equal("In this season: the damage this card takes is lowered by 20 while the spell lasts.", Session.Label(output, "EntryDetailsPopup/html_desc/text"));
+                output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssBattleDetail/EntryGrid/EntryPrefab(Clone)", "wait 1", "show");
+                Assert.Equal("Stone Skin I", Session.Label(output, "EntryDetailsPopup/label_title"));
+                output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssBattleDetail/RunesGrid/RunesPrefab(Clone)", "wait 1", "show");
+                Assert.Equal("Spring Water", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1");
 
                 // The won stage raises an enemy modifier (event 2), then offers the blessings (event 1).
                 output = session.Send("click CrystalAbyssBattleDetail/btn_battle", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
@@ -29,6 +37,8 @@ namespace Program.Tests
                 Assert.Equal("CrystalAbyssEnvironmentalChanges", Session.TopMessageBox(output));
                 Assert.Equal("Stone Skin II", Session.Label(output, "CrystalAbyssEnvironmentalChanges/m_disturbanceStatus0/new_grid/m_objImtemPrefab(Clone)/m_entryName"));
                 Assert.DoesNotContain("CrystalAbyssEnvironmentalChanges/m_objImtemPrefab", output);
+                output = session.Send("click CrystalAbyssEnvironmentalChanges/m_disturbanceStatus0/new_grid/m_objImtemPrefab(Clone)", "wait 1", "show", "click EntryDetailsPopup/bg");
+                Assert.Equal("Stone Skin II", Session.Label(output, "EntryDetailsPopup/label_title"));
 
                 // Other blessings for 10 pray stones; the next offer costs more than the player holds: the code's own message.
                 output = session.Send("click CrystalAbyssEnvironmentalChanges/btn_close", "click CrystalAbyssEnvironmentalChanges/btn_close", "wait 1",
@@ -53,6 +63,9 @@ namespace Program.Tests
                 Assert.Equal("In this season: every ally card on the field is healed by 40 while the modifier lasts.", Session.Label(output, "EntryDetailsPopup/html_desc/text"));
                 output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssMapUI/m_objAdditionGird/m_objAdditionObjPrefab(Clone)", "wait 1", "click EntryDetailsPopup/btn_details", "wait 1", "show");
                 Assert.Equal("In this season: the attack of every ally card on the field rises by 30 while the blessing lasts.", Session.Label(output, "EntryDetailsPopup/html_desc/text"));
+                // The chosen cards' spell, Rally, has its season text too.
+                output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssMapUI/m_Tianxuan", "wait 1", "click EntryDetailsPopup/btn_details", "wait 1", "show");
+                Assert.Equal("In this season: the attack of every ally card of its race rises by 25 while the blessing lasts.", Session.Label(output, "EntryDetailsPopup/html_desc/text"));
 
                 output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssMapUI/btn_give_up", "wait 1", "click CrystalAbyssGiveUp_MsgBox/btn_sure", "wait 2", "show");
                 Assert.Contains("closeInstance", session.Ops);

@@ -236,6 +236,9 @@ namespace Program.Tests
                 Assert.Equal("Stone Skin", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
                 Assert.DoesNotContain("UIEndlessPalace/PalaceLevelInfo/runePre", output);
                 Assert.DoesNotContain("UIEndlessPalace/PalaceLevelInfo/cardPre", output);
+                // The lineup's enemy card opens its details as its rune does.
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click UIEndlessPalace/PalaceLevelInfo/girdCard/cardPre(Clone)", "wait 1", "show");
+                Assert.Equal("Iron Knight", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
                 output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click UIEndlessPalace/PalaceLevelInfo/btn_equip", "show");
                 Assert.DoesNotContain("UIEndlessPalace/PalaceLevelInfo/mHolyPre", output);
                 Assert.Equal("Silver Chalice", Session.Label(output, "UIEndlessPalace/PalaceLevelInfo/mGird_Holy/mHolyPre(Clone)/mName"));
