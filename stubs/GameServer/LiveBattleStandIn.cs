@@ -1,4 +1,5 @@
 // Part of the game-server stand-in (stubs/GameServer): live battles between two players (the chat stand-in relays them; br.php answers the battle record).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -37,6 +38,7 @@ namespace GameServerStandIns
         class LiveRun
         {
             public int Released = 1;
+            public bool Kept;
             public readonly Dictionary<string, int> Served = new Dictionary<string, int>();
         }
 
@@ -65,9 +67,11 @@ namespace GameServerStandIns
             Player defender = m_dictPlayers.Values.FirstOrDefault(p => p.Uid == uids[2]);
             if (attacker == null || defender == null)
                 return Fail("No such player");
+            int fights = m_listFights.Count;
             JsonObject answer = FightDefender(FightRecord(Load("mapstage/EditUserMapStages"), attacker.Uid, attacker.NickName, Info(attacker)["Level"].ToString()),
                 defender.Uid, defender.NickName, Info(defender)["Level"].ToString());
             JsonArray rounds = answer["data"]["Battle"].AsArray();
+            m_listFights.RemoveRange(fights, m_listFights.Count - fights);
             if (!m_dictLiveRuns.TryGetValue(battleId, out LiveRun run))
                 m_dictLiveRuns[battleId] = run = new LiveRun();
             if (op == "Start2")
@@ -75,6 +79,12 @@ namespace GameServerStandIns
                 if (run.Released >= rounds.Count || LiveRoundSide(battleId, rounds, run.Released) != player?.Uid)
                     return Fail("It is not your turn.");
                 run.Released++;
+            }
+            if (run.Released == rounds.Count && !run.Kept)
+            {
+                // The fight records keep the battle once, whole, when its last round is out.
+                run.Kept = true;
+                m_listFights.Add((DateTimeOffset.UtcNow.ToUnixTimeSeconds(), (JsonObject)answer.DeepClone(), null, 0));
             }
             string uid = player?.Uid ?? "";
             int from = op == "FightInfo" ? 0 : run.Served.GetValueOrDefault(uid);

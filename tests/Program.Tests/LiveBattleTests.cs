@@ -65,6 +65,13 @@ namespace Program.Tests
                 output = session.Send("wait 7", "show");
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1014);
+
+                // The fight records keep the battle once, won (the inviter attacks).
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "click PlayerInfo/btn_close", "wait 1", "click RankMain/btn_close", "wait 1",
+                    "click MainInterface/btn_fight_records", "wait 2", "show");
+                Assert.Equal("Bob", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelName"));
+                Assert.DoesNotContain("Menu_FightRecords/m_objGrids/000001", output);
+                Assert.Equal("100%", Session.Label(output, "Menu_FightRecords/m_objRate"));
                 session.Close();
             }
         }
@@ -95,6 +102,11 @@ namespace Program.Tests
                 output = session.Send("click BattleGround/PVPControlPanel/m_pobjManagedButton", "wait 10", "show");
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.Equal(2, session.Ops.Count(o => o == "Start2"));
+
+                // The fight records keep the battle once, lost.
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "click MainInterface/btn_fight_records", "wait 2", "show");
+                Assert.Equal("1", Session.Label(output, "Menu_FightRecords/m_objCnt"));
+                Assert.Equal("0%", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelRate"));
                 session.Close();
             }
         }
