@@ -1,4 +1,5 @@
 // Part of the game-server stand-in (stubs/GameServer): live battles between two players (the chat stand-in relays them; br.php answers the battle record).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -37,6 +38,7 @@ namespace GameServerStandIns
         class LiveRun
         {
             public int Released = 1;
+            public bool Kept;
             public readonly Dictionary<string, int> Served = new Dictionary<string, int>();
         }
 
@@ -44,7 +46,7 @@ namespace GameServerStandIns
 
         /// <summary>
         /// br.php, a battle played round by round (the record's rounds, the inviter attacking and moving first): Start (the
-        /// invited side, uid1 the inviter, uid2 itself) and Info (by battle id) send a side the rounds given out since it was
+        /// invited side, uid1 the inviter, uid2 itself; a new battle once the pair's last has ended) and Info (by battle id) send a side the rounds given out since it was
         /// last sent some, its first time the first round; Start2 is a side's turn played (by hand or by auto control): the next
         /// round is given out; FightInfo (a side joining again) the rounds so far and the current round. Win is the record's
         /// once its last round is out, else 0 (the battle goes on). Null for other operations.
@@ -65,16 +67,24 @@ namespace GameServerStandIns
             Player defender = m_dictPlayers.Values.FirstOrDefault(p => p.Uid == uids[2]);
             if (attacker == null || defender == null)
                 return Fail("No such player");
+            int fights = m_listFights.Count;
             JsonObject answer = FightDefender(FightRecord(Load("mapstage/EditUserMapStages"), attacker.Uid, attacker.NickName, Info(attacker)["Level"].ToString()),
                 defender.Uid, defender.NickName, Info(defender)["Level"].ToString());
             JsonArray rounds = answer["data"]["Battle"].AsArray();
-            if (!m_dictLiveRuns.TryGetValue(battleId, out LiveRun run))
+            m_listFights.RemoveRange(fights, m_listFights.Count - fights);
+            if (!m_dictLiveRuns.TryGetValue(battleId, out LiveRun run) || (op == "Start" && run.Kept))
                 m_dictLiveRuns[battleId] = run = new LiveRun();
             if (op == "Start2")
             {
                 if (run.Released >= rounds.Count || LiveRoundSide(battleId, rounds, run.Released) != player?.Uid)
                     return Fail("It is not your turn.");
                 run.Released++;
+            }
+            if (run.Released == rounds.Count && !run.Kept)
+            {
+                // The fight records keep the battle once, whole, when its last round is out.
+                run.Kept = true;
+                m_listFights.Add((DateTimeOffset.UtcNow.ToUnixTimeSeconds(), (JsonObject)answer.DeepClone(), null, 0));
             }
             string uid = player?.Uid ?? "";
             int from = op == "FightInfo" ? 0 : run.Served.GetValueOrDefault(uid);

@@ -69,6 +69,13 @@ namespace Program.Tests
                 output = session.Send("wait 7", "show");
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.Contains(session.Server.LiveBattleMessages, m => m.Type == 1014);
+
+                // The fight records keep the battle once, won (the inviter attacks).
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "click PlayerInfo/btn_close", "wait 1", "click RankMain/btn_close", "wait 1",
+                    "click MainInterface/btn_fight_records", "wait 2", "show");
+                Assert.Equal("Bob", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelName"));
+                Assert.DoesNotContain("Menu_FightRecords/m_objGrids/000001", output);
+                Assert.Equal("100%", Session.Label(output, "Menu_FightRecords/m_objRate"));
                 session.Close();
             }
         }
@@ -100,8 +107,13 @@ namespace Program.Tests
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.Equal(2, session.Ops.Count(o => o == "Start2"));
 
+                // The fight records keep the battle once, lost.
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "click MainInterface/btn_fight_records", "wait 2", "show");
+                Assert.Equal("1", Session.Label(output, "Menu_FightRecords/m_objCnt"));
+                Assert.Equal("0%", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelRate"));
+
                 // Bob's next invite accepted, and the player surrenders: the player's side shows its surrender mark alone.
-                session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2");
+                session.Send("click Menu_FightRecords/btn_back", "wait 1");
                 Assert.True(session.Server.LiveBattleInvite("20001"));
                 output = session.Send("wait 1", "click MainInterface/m_pobjRealtimeBattleHints", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2",
                     "click BattleGround/PVPControlPanel/m_pobjSurrenderButton", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
