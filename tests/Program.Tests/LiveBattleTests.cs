@@ -112,10 +112,12 @@ namespace Program.Tests
                 Assert.Equal("1", Session.Label(output, "Menu_FightRecords/m_objCnt"));
                 Assert.Equal("0%", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelRate"));
 
-                // Bob's next invite accepted, and the player surrenders: the player's side shows its surrender mark alone.
+                // Bob's next invite accepted: a new battle, from its first round; the player surrenders: the player's side shows its surrender mark alone.
                 session.Send("click Menu_FightRecords/btn_back", "wait 1");
                 Assert.True(session.Server.LiveBattleInvite("20001"));
-                output = session.Send("wait 1", "click MainInterface/m_pobjRealtimeBattleHints", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2",
+                output = session.Send("wait 1", "click MainInterface/m_pobjRealtimeBattleHints", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Null(Session.TopMessageBox(output));
+                output = session.Send(
                     "click BattleGround/PVPControlPanel/m_pobjSurrenderButton", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.Contains("BattleGround/Myself/m_pobjStatusSurrender", output);
