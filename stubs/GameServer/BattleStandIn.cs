@@ -378,7 +378,7 @@ namespace GameServerStandIns
             var cards = new List<(string CardId, string UserCardId, int Level, int AddAtk, int AddHp, string Evolution, string SkillNew, string ContractCondition)>();
             var runes = new List<(string RuneId, string UserRuneId, string Level)>();
             // The hero's equipment rides in the side's cards (CardId above 20000, slots atk_equip_1.., which no round names):
-            // a card list's pieces ("20002&2", level 2), a player's the equipment worn (EquipGroupInfo), its forge progress as AddHp.
+            // a card list's pieces ("20002&2", level 2), a player's the equipment worn (EquipGroupInfo) as held (UserEquip), its forge progress as AddHp.
             var equips = new List<JsonObject>();
             if (cardList != null)
             {
@@ -402,10 +402,18 @@ namespace GameServerStandIns
                 foreach (JsonNode rune in (JsonArray)group?["Runes"] ?? new JsonArray())
                     runes.Add(((string)rune["RuneId"], (string)rune["UserRuneId"], (string)rune["Level"]));
                 foreach (var worn in (JsonObject)Own(player, "equip/EquipGroupInfo")["info"]["card"])
-                    equips.Add((JsonObject)worn.Value.DeepClone());
+                    equips.Add((JsonObject)Own(player, "equip/UserEquip")["info"][worn.Key].DeepClone());
             }
             else
                 return;
+            // The pieces' forge progress (their AddHp) adds to the hero's HP: the side's HP holds it and addHP tells it (the
+            // equipment panel shows the HP less addHP, then "+addHP"); a hero the hits bring to 0 is still brought to 0.
+            int addHp = equips.Sum(e => Number(e["ForgeProcess"]));
+            JsonNode[] heroHits = actions.Where(o => HitsHero(o, prefix.TrimEnd('_'))).ToArray();
+            if (heroHits.Length > 0 && Number(fighter["HP"]) + heroHits.Sum(o => Number(o["Value"])) <= 0)
+                heroHits[^1]["Value"] = Number(heroHits[^1]["Value"]) - addHp;
+            fighter["HP"] = (Number(fighter["HP"]) + addHp).ToString();
+            fighter["addHP"] = addHp.ToString();
             var slots = new JsonArray();
             foreach (var card in cards)
             {

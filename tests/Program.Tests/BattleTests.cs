@@ -193,9 +193,11 @@ namespace Program.Tests
                 // The row template, which the code copies, stays hidden.
                 Assert.DoesNotContain("/m_objFightRecord", output);
 
-                // Leather Mail put on (J12), then two free battles (Orvin, then Sela after buying off the cool-down) and a rank battle (Milla).
+                // Leather Mail put on and forged once (J12), then two free battles (Orvin, then Sela after buying off the cool-down) and a rank battle (Milla).
                 session.Send("click Menu_FightRecords/btn_back", "wait 1", "click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_fragment", "wait 2",
                     "click HeroEquip/m_sprSelectBtns1", "wait 1", "click SelectEquip/body/m_drgpanelItems/clip/m_gridItem/001", "click SelectEquip/m_btn_TiHuan", "wait 2",
+                    "click HeroEquip/btn_duanzhao", "wait 1", "click HeroEquip/m_objDuanzhao/btn_select", "wait 1", "click SelectEquip/btn_fangju", "click SelectEquip/body/m_drgpanelItems/clip/m_gridItem/001",
+                    "click SelectEquip/m_btn_XuanZeQueren_dz", "wait 1", "click HeroEquip/m_btnDuanzhao", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click AlphaBoxPrefab",
                     "click HeroEquip/btn_close", "wait 1", "click StrengthenMainInterface/btn_back", "wait 1", "click MainInterface/btn_arena", "wait 1", "click Arena/btn_free_battle", "wait 1",
                     "click FreeBattle/btn_fight", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click BonusShowBox", "wait 1",
                     "click FreeBattle/btn_buy_time", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1");
@@ -210,6 +212,9 @@ namespace Program.Tests
                 Assert.DoesNotContain("BattleGround/Opponent/m_EquipPanel", shows[2]);
                 Assert.Equal("[f39760]Bronze Sword", Session.Label(shows[2], "BattleGround/Myself/m_EquipPanel/equips0/m_labelName"));
                 Assert.Equal("[f39760]Leather Mail", Session.Label(shows[2], "BattleGround/Myself/m_EquipPanel/equips1/m_labelName"));
+                // The level-2 hero's HP 120 has the pieces' forge progress on top: the Bronze Sword's 50 and the worn Leather Mail's 50 forged.
+                Assert.Equal("HP:120[00ff00] +100", Session.Label(shows[2], "BattleGround/Myself/m_EquipPanel/m_pobjHP"));
+                Assert.Equal("220", Session.Label(shows[2], "BattleGround/Myself/m_pobjLabelHP"));
                 Assert.DoesNotContain("BattleGround/Myself/m_EquipPanel", shows[3]);
                 Assert.Contains("BattleGround/Opponent/m_pobjTomb/def_1", shows[3]);
                 Assert.DoesNotContain("m_pobjTombShow/m_pobjGrid/", shows[3]);
@@ -500,9 +505,9 @@ namespace Program.Tests
                 Assert.Null(Session.TopMessageBox(output));
                 Assert.Equal("Iron Knight", Session.Label(output, "CardGroup/m_UICardMain/m_UICardGroupElements3/m_transCardParent/CardSmall(Clone)/label_name"));
 
-                // The level-3 hero fights with its HP 140, and the win's last hit still brings the stage's hero to 0.
+                // The level-3 hero fights with its HP 140 and the worn Bronze Sword's 50, and the win's last hit still brings the stage's hero to 0.
                 output = session.Send(LoginTests.Script(new[] { "click CardGroup/btn_back", "wait 2" }, OpenStage1, new[] { "click StageUI/m_pobjButtonBattle", "wait 2", "show" }));
-                Assert.Equal("140", Session.Label(output, "BattleGround/Myself/m_pobjLabelHP"));
+                Assert.Equal("190", Session.Label(output, "BattleGround/Myself/m_pobjLabelHP"));
             }
         }
 
