@@ -184,6 +184,9 @@ namespace Program.Tests
                 Assert.Equal("5000", Session.Label(output, "MainInterface/m_pobjCoinLabel"));
                 Assert.Equal("100", Session.Label(output, "MainInterface/m_pobjGemLabel"));
                 Assert.Equal("30/30", Session.Label(output, "MainInterface/label_energy"));
+                // The binding rings show no blanks of their settings script's sliders and tick box.
+                Assert.DoesNotContain("MainInterface/m_pobjNewBindPhoneRing/", output);
+                Assert.DoesNotContain("MainInterface/m_pobjNewBindEmailRing/", output);
                 Assert.Contains("GetUserinfo", session.Ops);
 
                 output = session.Send("click MainInterface/m_pobjMenuButton", "wait 1", "click MainInterface/btn_strengthen", "wait 1", "show");

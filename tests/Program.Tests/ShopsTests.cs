@@ -116,6 +116,9 @@ namespace Program.Tests
                 string output = session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_store", "wait 3", "show" }));
                 Assert.Equal("Gem Card Pack", Session.Label(output, "UIStoreNew/m_gridItem/002/m_LabName"));
                 Assert.DoesNotContain("UIStoreNew/m_prefabItem", output);
+                // The coupon panel and its button stay hidden without a coupon.
+                Assert.DoesNotContain("UIStoreNew/m_prefabDiscountDetail", output);
+                Assert.DoesNotContain("UIStoreNew/m_Discount_Btn", output);
 
                 output = session.Send("click UIStoreNew/m_gridItem/002/btn_buy", "wait 1", "click Store_MsgBox/btn_purchaseOneTime", "wait 3", "show");
                 Assert.Equal("UIStoreContinueBuy", Session.TopWindow(output));

@@ -40,7 +40,10 @@ namespace Program.Tests
 
                 output = session.Send("click PlayerInfo/btn_appellation", "click PlayerInfo/m_objAppellation/m_Appellation_gridItem/002",
                     "click PlayerInfo/m_objAppellation/btn_confirm", "wait 1", "click PlayerInfo/m_texAvatar", "wait 1",
-                    "click Headers/m_objGrids/000/header1", "wait 1", "click Headers/btn_close", "wait 1", "show");
+                    "click Headers/m_objGrids/000/header1", "wait 1", "show", "click Headers/btn_close", "wait 1", "show");
+                // The arrow marks the head chosen; the picker's own blank of it doesn't show.
+                Assert.Contains("Headers/m_objGrids/000/header1/arrowIcon", output);
+                Assert.DoesNotContain("Headers/m_curHeaderObj", output);
                 Assert.Equal("Duelist", Session.Label(output, "PlayerInfo/m_appellationtxt"));
                 Assert.Equal("duelist", session.Form("SetGlory")["glory"]);
                 Assert.Equal("1", session.Form("EditAvatar")["Avatar"]);
@@ -136,6 +139,10 @@ namespace Program.Tests
                 Assert.Equal("1/20", Session.Label(output, "FriendListInterface/m_objLabelFriendCnt"));
                 Assert.DoesNotContain("FriendListInterface/m_objPrefab", output);
                 Assert.Equal("20001", session.Form("SendFEnergy")["Fid"]);
+                // A row's energy buttons show in energy mode alone.
+                Assert.DoesNotContain("FriendListInterface/m_objGrids/000/m_btnEnergySend", output);
+                output = session.Send("click FriendListInterface/m_btnEnergy", "wait 1", "show", "click FriendListInterface/btn_back", "wait 1");
+                Assert.Contains("FriendListInterface/m_objGrids/000/m_objEnergy/m_btnEnergySend", output);
 
                 output = session.Send("click FriendListInterface/m_objGrids/000", "wait 2", "click PlayerInfo/m_objBtnsIsOthers/m_objBtnAddToBlackList",
                     "click PlayerInfo/m_objBtnsIsOthers/m_objBtnDelFriend", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");

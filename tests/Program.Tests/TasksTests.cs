@@ -147,7 +147,10 @@ namespace Program.Tests
                 string exchange = "ActiveInterface/CenterContent/";
                 session.Server.GiveCard("alice", "10011", 0, "501");
                 session.Server.GiveCard("alice", "8", 0);
-                output = session.Send("click ActiveInterface/Button_ExchangeReward", "wait 2", "click " + exchange + "RewardContent/btn_exchange", "wait 2", "show");
+                // The collection's prize card shows its details.
+                output = session.Send("click ActiveInterface/Button_ExchangeReward", "wait 2", "click " + exchange + "m_itemCrad", "wait 2", "show");
+                Assert.Equal("Sky Paladin", Session.Label(output, "CardRuneDetailsWindowPrefab/obj_cardruneObjectParent/CardBig(Clone)/label_name"));
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click " + exchange + "RewardContent/btn_exchange", "wait 2", "show");
                 Assert.Equal("Sky Paladin", Session.Label(output, "BonusShowBox/m_pobjMessageBox/Icon_Brief(Clone)/m_pobjLabelDiscp"));
                 Assert.Equal("0", Session.Label(output, exchange + "m_materialGrid/000001/m_nowHave"));
                 Assert.DoesNotContain(exchange + "BigBtnTitle", output);
@@ -180,6 +183,9 @@ namespace Program.Tests
                 output = session.Send("click " + exchange + "ThiefReward/Elite_texture", "wait 1", "show");
                 Assert.Equal("[65faff]Elite thieves beaten: 1", Session.Label(output, exchange + "ThiefReward/m_grid/ConsumePrefable(Clone)/m_leftLabel"));
                 Assert.Equal("50", Session.Label(output, exchange + "ThiefReward/m_grid/ConsumePrefable(Clone)/m_parentTransform/award0/m_LabelValue"));
+                // The tier picture switches to every tier: the elite side's 1 and 3.
+                output = session.Send("click " + exchange + "ThiefReward/texture", "wait 1", "show");
+                Assert.Equal("[65faff]Elite thieves beaten: 3", Session.Label(output, exchange + "ThiefReward/m_grid/ConsumePrefable(Clone)/m_leftLabel"));
                 // 150 pray stones spent on a draw (after the exchanges: the draw may give any card): the pray stone campaign's first tier
                 // (from 100, 2000 coins) is paid, the second (from 300) is current.
                 output = session.Send("click ActiveInterface/btn_close", "wait 1", "click MainInterface/btn_pray", "wait 2", "click Pray/btn_once", "click PropConsumeBoxPrefab/m_checkBtn", "click PropConsumeBoxPrefab/btn_right", "wait 2",
@@ -200,6 +206,9 @@ namespace Program.Tests
                 Assert.DoesNotContain("ActiveInterface/Announcement/m_signAward/m_objAwardInfoPrefab", output);
                 // The fourth day's card: its details.
                 output = session.Send("click UserSignAwardBoxPrefab", "click ActiveInterface/Announcement/m_signAward/m_objGrid/004/m_tranCardRuneParent", "wait 2", "show");
+                Assert.Equal("Storm Hawk", Session.Label(output, "CardRuneDetailsWindowPrefab/obj_cardruneObjectParent/CardBig(Clone)/label_name"));
+                // The tab's big card, the last day's, shows its details too.
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click ActiveInterface/Announcement/m_signAward/m_cardAward", "wait 2", "show");
                 Assert.Equal("Storm Hawk", Session.Label(output, "CardRuneDetailsWindowPrefab/obj_cardruneObjectParent/CardBig(Clone)/label_name"));
 
                 output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click ActiveInterface/btn_close", "wait 1", "click MainInterface/m_objNewLastingLogin", "wait 2", "show");
