@@ -26,8 +26,8 @@ namespace GameServerStandIns
         /// <summary>How long an invite stays open, in seconds (the ack's and the notify's expire time).</summary>
         public int InviteSeconds = 10;
 
-        /// <summary>Open invites of a client to a held player, as (inviter uid, held uid).</summary>
-        readonly List<(string Source, string Target)> m_listLiveInvites = new List<(string, string)>();
+        /// <summary>Open invites of a client to a held player, as (inviter uid, held uid, the time it expires).</summary>
+        readonly List<(string Source, string Target, DateTime Until)> m_listLiveInvites = new List<(string, string, DateTime)>();
         /// <summary>Each side's opponent in a live battle.</summary>
         readonly Dictionary<string, string> m_dictLiveOpponents = new Dictionary<string, string>();
         readonly List<(string Uid, ushort Type, string Value)> m_listLiveMessages = new List<(string, ushort, string)>();
@@ -52,10 +52,10 @@ namespace GameServerStandIns
         /// <summary>The held player answers the open invite of a client: accepts (the battle starts) or refuses.</summary>
         public bool AnswerInvite(string heldUid, bool accept)
         {
-            (string Source, string Target) invite;
+            (string Source, string Target, DateTime Until) invite;
             lock (m_listSessions)
             {
-                invite = m_listLiveInvites.LastOrDefault(i => i.Target == heldUid);
+                invite = m_listLiveInvites.LastOrDefault(i => i.Target == heldUid && i.Until > DateTime.UtcNow);
                 if (invite.Source == null)
                     return false;
                 m_listLiveInvites.Remove(invite);
@@ -102,7 +102,7 @@ namespace GameServerStandIns
                     bool held = AwayName != null && AwayName(target) != null && !Connected(target);
                     bool open;
                     lock (m_listSessions)
-                        open = m_listLiveInvites.Contains((session.Uid, target));
+                        open = m_listLiveInvites.Any(i => i.Source == session.Uid && i.Target == target && i.Until > DateTime.UtcNow);
                     if (open)
                     {
                         ack.Write(BitConverter.GetBytes((short)3));
@@ -111,7 +111,7 @@ namespace GameServerStandIns
                     {
                         if (held)
                             lock (m_listSessions)
-                                m_listLiveInvites.Add((session.Uid, target));
+                                m_listLiveInvites.Add((session.Uid, target, DateTime.UtcNow.AddSeconds(InviteSeconds)));
                         ack.Write(BitConverter.GetBytes((short)1));
                     }
                     else

@@ -143,6 +143,11 @@ namespace Program.Tests
                 Assert.Equal("The invite has expired.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.DoesNotContain("LoadingBoxCountdownPrefab(Clone)", output);
                 Assert.Equal(2, session.Server.LiveBattleMessages.Count(m => m.Type == 1001));
+
+                // The expired invite is closed: Bob can be invited again.
+                output = session.Send("click AlphaBoxPrefab", "click PlayerInfo/m_objBtnsIsOthers/btn_realtime_battle", "wait 1", "show");
+                Assert.Contains("LoadingBoxCountdownPrefab(Clone)", output);
+                Assert.True(session.Server.AnswerLiveBattle("20001", false));
                 session.Close();
             }
         }
