@@ -29,6 +29,8 @@ namespace Program.Tests
                 Assert.Equal("Stone Skin I", Session.Label(output, "EntryDetailsPopup/label_title"));
                 output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssBattleDetail/RunesGrid/RunesPrefab(Clone)", "wait 1", "show");
                 Assert.Equal("Spring Water", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click CrystalAbyssBattleDetail/CardGrid/cardOrContractsPrefab(Clone)/btn", "wait 1", "show");
+                Assert.Equal("Marsh Lizard", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
                 session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1");
 
                 // The won stage raises an enemy modifier (event 2), then offers the blessings (event 1).

@@ -155,7 +155,10 @@ namespace Program.Tests
 
                 output = session.Send("click AlphaBoxPrefab", "click AlphaBoxPrefab", "click UIStoreNew/btn_close", "wait 1", "click MainInterface/btn_exchange_store", "wait 3",
                     "click ExchangeStore/cycle/m_objGrids/000/item1", "wait 1", "click ExchangeStore/StoreItemBox/mSureBtn", "wait 1",
-                    "click ExchangeStore/cycle/m_objGrids/000/item0", "wait 1", "click ExchangeStore/StoreItemBox/mSureBtn", "wait 2", "show");
+                    "click ExchangeStore/cycle/m_objGrids/000/item0", "wait 1", "click ExchangeStore/StoreItemBox/mTarAwardPar/CommonReward(Clone)/btn", "wait 1", "show");
+                // The shelf's award tells what it is.
+                Assert.Equal("Great Enhancement Stone", Session.Label(output, "KeywordInfo/mNameLab"));
+                output = session.Send("click KeywordInfo/btn_confirm", "click ExchangeStore/StoreItemBox/mSureBtn", "wait 2", "show");
                 Assert.Equal("1", session.Form("ExchangeStoreByProp")["StoreId"]);
                 Assert.Single(session.Ops, op => op == "ExchangeStoreByProp");
                 Assert.Equal("Great Enhancement Stone", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
