@@ -290,13 +290,15 @@ namespace UnityEngine
         // `field[N]/inner`: the elements are each such child's own child `inner` (a sprite inside its own button);
         // `field[N]:other/inner`: the elements are the child `inner` of the same-numbered children of another array field (other0, other1, ...; a row's own mark).
         // `field[N]:path/#`: the elements are the objects at that path, # the number (`m_starSizerItem[6]:m_starSizer/#`: m_starSizer/0 ... m_starSizer/5).
+        // `field[N]:a,b,...`: the elements are the objects at those paths, in that order (`m_page[4]:m_fullServiceBonusPage,m_bonusPage,m_taskPage,m_shopPage`).
         static void FillArrayField(GameObject go, string name, int count, string inner)
         {
             go = FieldOwner(go, ref name);
+            string[] listed = inner.StartsWith(":") && inner.Contains(",") ? inner.Substring(1).Split(',') : null;
             string rows = inner.StartsWith(":") ? inner.Substring(1).Split('/')[0] : name;
             inner = inner.StartsWith(":") ? inner.Substring(rows.Length + 1).TrimStart('/') : inner;
             string numbered = inner.Contains("#") ? rows + "/" + inner : null;
-            inner = numbered != null ? "" : inner;
+            inner = numbered != null || listed != null ? "" : inner;
             foreach (Component c in go.GetComponents<Component>())
             {
                 FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
@@ -307,7 +309,7 @@ namespace UnityEngine
                 for (int i = 0; i < count; i++)
                 {
                     // An object of that name that another token of the line made (`field0=Method`, `a/field1+UILabel`) is that element.
-                    Transform child = numbered != null ? go.transform.Find(numbered.Replace("#", i.ToString())) : FindMade(go.transform, rows + i) ?? MakePlaceholderChild(go.transform, rows + i, true);
+                    Transform child = listed != null ? go.transform.Find(listed[i]) : numbered != null ? go.transform.Find(numbered.Replace("#", i.ToString())) : FindMade(go.transform, rows + i) ?? MakePlaceholderChild(go.transform, rows + i, true);
                     if (inner.Length > 0)
                         child = child.Find(inner);
                     values.SetValue(element == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(element), i);

@@ -83,6 +83,7 @@ namespace Program.Tests
                     "click HeroEquip/btn_roulian", "wait 1", "click HeroEquip/m_objRoulian/btn_select", "wait 1", "click SelectEquip/btn_fangju", "click " + EquipGrid + "001",
                     "click SelectEquip/m_btn_XuanZhong", "click SelectEquip/m_btn_XuanZeQueren", "wait 2", "show"));
                 Assert.Equal("[f39760]Leather Mail", Session.Label(output, "HeroEquip/m_DynamisObj_Card/panel/grid/000/m_labelName"));
+                Assert.DoesNotContain("HeroEquip/m_DynamisObj_Card/m_objTarget", output);
                 Assert.Equal("20", Session.Label(output, "HeroEquip/m_label_longjinNum"));
                 output = session.Send("click HeroEquip/m_btnRoulian", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
                 Assert.Equal("3002", session.Form("Terminate")["UserCardIds"]);
@@ -185,6 +186,7 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "click FragDecompose/btn_select", "wait 2", "click SelectBase/list/loopPanel/m_parentGrid/CardElement_0",
                     "click SelectBase/btn_ok", "wait 1", "show");
                 Assert.Equal("Storm Hawk", Session.Label(output, "FragDecompose/m_DynamisObj_Card/panel/grid/000/m_labelName"));
+                Assert.DoesNotContain("FragDecompose/m_DynamisObj_Card/m_objTarget", output);
                 output = session.Send("click FragDecompose/btn_decompose", "wait 3", "show");
                 Assert.Equal("FragResult", Session.TopWindow(output));
                 Assert.Equal("Left today: 19", Session.Label(output, "FragDecompose/m_pobjReminNum"));
@@ -214,6 +216,7 @@ namespace Program.Tests
 
                 output = session.Send("click " + Exchange + "btn_decompose_tab", "click " + Exchange + "FragDecompose/btn_decompose", "wait 1", "show");
                 Assert.Equal("Choose the cards to decompose first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain(Exchange + "FragDecompose/m_DynamisObj_Card/m_objTarget", output);
                 output = session.Send("click AlphaBoxPrefab", "click " + Exchange + "FragDecompose/btn_select", "wait 2", "click SelectBase/list/loopPanel/m_parentGrid/CardElement_0",
                     "click SelectBase/btn_ok", "wait 1", "click " + Exchange + "FragDecompose/btn_decompose", "wait 3", "show");
                 Assert.Equal("1006", session.Form("DecCards")["UserCardIds"]);
@@ -223,6 +226,8 @@ namespace Program.Tests
                 output = session.Send("click FragResult/btn_back", "wait 1", "click " + Exchange + "btn_sell_tab", "wait 1", "show");
                 Assert.Equal("CardExchangeAll", Session.TopWindow(output));
                 Assert.Equal("5000", Session.Label(output, Exchange + "SellInterface/m_uilabCoin"));
+                Assert.DoesNotContain(Exchange + "SellInterface/m_DynamisObj_Card/m_objTarget", output);
+                Assert.DoesNotContain(Exchange + "SellInterface/m_DynamisObj_Rune/m_objTarget", output);
                 Assert.DoesNotContain(Exchange + "FragCompose/btn_compose", output);
                 session.Close();
             }

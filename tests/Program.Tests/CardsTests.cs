@@ -174,6 +174,7 @@ namespace Program.Tests
                 Assert.DoesNotContain("StrengthenResult/m_StrengthenCardObj", output);
                 Assert.DoesNotContain("StrengthenResult/m_Cardparent/m_objCardElement", output);
                 Assert.DoesNotContain("CardRuneMsg/m_objCardElement", output);
+                Assert.DoesNotContain("CardRuneMsg/m_DynamisObj/m_objTarget", output);
 
                 output = session.Send("click StrengthenResult/btn_back", "wait 1", "show");
                 Assert.Equal("CardRuneMsg", Session.TopWindow(output));
@@ -392,6 +393,7 @@ namespace Program.Tests
                 Assert.Equal("ContractCard", Session.TopWindow(output));
                 Assert.Equal("Choose the contract card to advance first.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.DoesNotContain("ContractCard/m_shopitemPrefab", output);
+                Assert.DoesNotContain("ContractCard/m_DynamisObj_Card/m_objTarget", output);
 
                 output = session.Send("click AlphaBoxPrefab", "click ContractCard/m_objChild_jinjie/btn_select_card", "wait 2",
                     "click SelectConstract/list/loopPanel/m_parentGrid/CardElement_0", "wait 1", "show");
@@ -515,6 +517,7 @@ namespace Program.Tests
                 Assert.Contains("CardEvolutionWash/m_objQiangHua\n", output.Replace("\r", ""));
                 Assert.Contains("CardEvolutionWash/m_btn_Arr0\n", output.Replace("\r", ""));
                 Assert.DoesNotContain("CardEvolutionWash/m_objQiangHua/m_objCardElement", output);
+                Assert.DoesNotContain("CardEvolutionWash/m_objQiangHua/m_DynamisObj/m_objTarget", output);
                 Assert.DoesNotContain("CardEvolutionWash/m_objJinHua", output);
 
                 output = session.Send("click CardEvolutionWash/m_btnJinHua", "wait 1", "show");
@@ -582,6 +585,7 @@ namespace Program.Tests
                     "click " + Tab + "btn_select_card", "wait 2", Pick, "click SelectBase/btn_ok", "wait 1", "click " + Tab + "btn_select_material", "wait 2", Pick,
                     "click SelectBase/btn_ok", "wait 1", "show"));
                 Assert.Equal("Ash Imp", Session.Label(output, Tab + "m_DynamisObj/m_objGrids/000/Materia_1/m_labelName"));
+                Assert.DoesNotContain(Tab + "m_DynamisObj/m_objTarget", output);
                 Assert.Equal("1000", Session.Label(output, Tab + "m_uilabPrice"));
 
                 output = session.Send("click " + Tab + "btn_strengthen", "wait 3", "show");
@@ -612,8 +616,9 @@ namespace Program.Tests
             {
                 const string Panel = "SuperClear/m_objChaoxi/";
                 session.Open();
-                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_super_clear", "wait 2",
-                    "click SuperClear/m_btnChaoxi", "wait 1", "click " + Panel + "m_pobjButtonClearon", "wait 1", "show"));
+                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_super_clear", "wait 2", "show"));
+                Assert.DoesNotContain("SuperClear/m_objQiangHua/m_DynamisObj/m_objTarget", output);
+                output = session.Send("click SuperClear/m_btnChaoxi", "wait 1", "click " + Panel + "m_pobjButtonClearon", "wait 1", "show");
                 Assert.Equal("SuperClear", Session.TopWindow(output));
                 Assert.Equal("0", Session.Label(output, Panel + "m_labelGold"));
                 Assert.DoesNotContain("Wash", session.Ops);
@@ -655,6 +660,8 @@ namespace Program.Tests
                 Assert.Equal("SellInterface", Session.TopWindow(output));
                 Assert.Equal("", session.Form("SaleCardRunes")["Cards"]);
                 Assert.Equal("Choose the cards or runes to sell", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain(Panel + "m_DynamisObj_Card/m_objTarget", output);
+                Assert.DoesNotContain(Panel + "m_DynamisObj_Rune/m_objTarget", output);
 
                 // The picker offers the cards outside the deck; Storm Hawk has four stars.
                 output = session.Send("click AlphaBoxPrefab", "click " + Panel + "btn_select_card", "wait 2", "show");
@@ -667,6 +674,9 @@ namespace Program.Tests
                 Assert.Equal("1006", session.Form("SaleCardRunes")["Cards"]);
                 Assert.Equal("6600", Session.Label(output, Panel + "m_uilabCoin"));
                 Assert.Equal("0", Session.Label(output, Panel + "m_uilabPrice"));
+                output = session.Send("click SellInterface/btn_decompose", "wait 1", "show");
+                Assert.Contains("SellInterface/FragDecompose/btn_decompose", output);
+                Assert.DoesNotContain("SellInterface/FragDecompose/m_DynamisObj_Card/m_objTarget", output);
                 session.Close();
             }
         }
@@ -734,6 +744,7 @@ namespace Program.Tests
                     "click CardGroup/btn_back", "wait 1", "click MainInterface/btn_inside_city", "wait 1", "click InnerCity/btn_parent/Btn_RuneStrengUI", "wait 2",
                     "click " + Tower + "btn_strength", "wait 1", "click " + Tower + "strengthPage/btn_strengthen", "wait 1", "show"));
                 Assert.Equal("Choose the card or rune to strengthen first.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain(Tower + "strengthPage/m_DynamisObj/m_objTarget", output);
                 output = session.Send("click AlphaBoxPrefab", "click " + Tower + "strengthPage/btn_select_card", "wait 2", "click " + Select, "click SelectBase/btn_ok", "wait 1",
                     "click " + Tower + "strengthPage/btn_select_material", "wait 2", "click " + Select, "click SelectBase/btn_ok", "wait 1", "click " + Tower + "strengthPage/btn_strengthen", "wait 3", "show");
                 Assert.Equal("2003", session.Form("Rune")["UserRuneId1"]);
@@ -746,6 +757,12 @@ namespace Program.Tests
                 output = session.Send("click " + Select, "click SelectBase/btn_ok", "wait 2", "click " + Tower + "sellPage/btn_sell", "wait 2", "show");
                 Assert.Equal("2001", session.Form("SaleCardRunes")["Runes"]);
                 Assert.Equal("3950", Session.Label(output, Tower + "sellPage/m_uilabCoin"));
+                Assert.DoesNotContain(Tower + "sellPage/m_DynamisObj_Card/m_objTarget", output);
+                Assert.DoesNotContain(Tower + "sellPage/m_DynamisObj_Rune/m_objTarget", output);
+                // The temple's exchange button opens the same tabs in their own window.
+                output = session.Send("click " + Tower + "btn_temples", "wait 1", "click " + Tower + "templesPage/btn_exchange", "wait 2", "click RuneExchangeWindowPrefab/btn_strength", "wait 1", "show");
+                Assert.Contains("RuneExchangeWindowPrefab/strengthPage/btn_strengthen", output);
+                Assert.DoesNotContain("RuneExchangeWindowPrefab/strengthPage/m_DynamisObj/m_objTarget", output);
                 session.Close();
             }
         }

@@ -210,6 +210,9 @@ namespace Program.Tests
                 Assert.Equal("Buy for ¥30", Session.Label(output, "BuyBattlePass/m_leftBuyBtnLable"));
                 Assert.Equal("40/100", Session.Label(output, "BattlePass/m_bonusPage/m_experienceNum"));
                 Assert.DoesNotContain("BattlePass/m_bonusPage/m_cycle/m_objPrefab", output);
+                // Each tab shows its own page and background alone: the bonus page first.
+                Assert.DoesNotContain("BattlePass/m_shopPage", output);
+                Assert.DoesNotContain("BattlePass/m_toggleBg0", output);
 
                 output = session.Send("click BuyBattlePass/m_leftBuyBtn", "wait 1", "click ChannelSwitchMessageBox/m_obj1", "click ChannelSwitchMessageBox/btn_buy", "wait 2", "show");
                 Assert.Equal("bpass.vip1", session.Form("alipaySecureGiftJson")["giftId"]);
@@ -244,6 +247,8 @@ namespace Program.Tests
                 output = session.Send("click BattlePassShopExchangeMessageBox/btn_buy", "wait 2", "show");
                 Assert.Equal("10", Session.Label(output, "BattlePass/m_lab_currency"));
                 Assert.DoesNotContain("BattlePass/m_shopPage/m_shopItem", output);
+                Assert.DoesNotContain("BattlePass/m_bonusPage", output);
+                Assert.DoesNotContain("BattlePass/m_toggleBg1", output);
                 Assert.Equal("Great Enhancement Stone", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
 
                 output = session.Send("click SeasonReceiveAward/btn_ok", "click BattlePass/m_shopPage/m_grid/Product_1/btn_exchange", "wait 1", "show");
@@ -252,6 +257,7 @@ namespace Program.Tests
                 output = session.Send("click BattlePassShopExchangeMessageBox/btn_close", "click BattlePass/btn_full_service", "wait 1", "click BattlePass/m_fullServiceBonusPage/btn_servers", "wait 2", "show");
                 Assert.Equal("38 more buyers to go", Session.Label(output, "BattlePass/m_fullServiceBonusPage/sliderLable1"));
                 Assert.Equal("Stand-in server 2", Session.Label(output, "ParticipateServerMessageBox/m_grid/serverItem_1/m_serverName"));
+                Assert.DoesNotContain("BattlePass/m_shopPage", output);
 
                 output = session.Send("click ParticipateServerMessageBox/btn_close", "click BattlePass/btn_task", "wait 1", "click BattlePass/m_taskPage/m_grid/task_1/m_receiveBtn", "wait 2", "show");
                 Assert.Equal("Task award received: 80 pass exp.", Session.Label(output, "AlphaBoxPrefab/info"));
@@ -259,6 +265,11 @@ namespace Program.Tests
                 Assert.Equal("20/100", Session.Label(output, "BattlePass/m_taskPage/m_experienceNum"));
                 Assert.DoesNotContain("BattlePass/m_taskPage/m_taskItem", output);
                 Assert.Contains("BattlePass/m_taskPage/m_grid/task_1/m_complete", output);
+                Assert.DoesNotContain("BattlePass/m_fullServiceBonusPage", output);
+                output = session.Send("click BattlePass/btn_bonus", "wait 1", "show");
+                Assert.Equal("7", Session.Label(output, "BattlePass/m_bonusPage/m_battlePassLevel"));
+                Assert.DoesNotContain("BattlePass/m_taskPage", output);
+                Assert.DoesNotContain("BattlePass/m_toggleBg2", output);
                 // The "+" by the pray stones closes the pass and opens the store (the code counts every phone as bound).
                 output = session.Send("click BattlePass/m_lab_InoriStone/btn_add", "wait 1", "show");
                 Assert.Equal("UIStoreNew", Session.TopWindow(output));
