@@ -289,6 +289,12 @@ namespace Program.Tests
                 Assert.DoesNotContain("BattlePass/m_taskPage/m_taskItem", output);
                 Assert.Contains("BattlePass/m_taskPage/m_grid/task_1/m_complete", output);
                 Assert.DoesNotContain("BattlePass/m_fullServiceBonusPage", output);
+                // The task page's own tabs: the daily tab's background alone, then the weekly one's.
+                Assert.Contains("BattlePass/m_taskPage/m_toggleBg0", output);
+                Assert.DoesNotContain("BattlePass/m_taskPage/m_toggleBg1", output);
+                output = session.Send("click AlphaBoxPrefab", "click BattlePass/m_taskPage/btn_weekly", "wait 1", "show");
+                Assert.Contains("BattlePass/m_taskPage/m_toggleBg1", output);
+                Assert.DoesNotContain("BattlePass/m_taskPage/m_toggleBg0", output);
                 output = session.Send("click BattlePass/btn_bonus", "wait 1", "show");
                 Assert.Equal("7", Session.Label(output, "BattlePass/m_bonusPage/m_battlePassLevel"));
                 Assert.DoesNotContain("BattlePass/m_taskPage", output);
