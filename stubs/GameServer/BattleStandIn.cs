@@ -365,9 +365,9 @@ namespace GameServerStandIns
             bool isPlayer = uid != null && uid.All(char.IsDigit);
             string hp = PlayerOf(uid) is Player hero ? (string)Info(hero)["HP"]
                 : isPlayer || uid == "strategy" ? LevelTable()[Number(level) - 1]["HP"].ToString() : null;
+            JsonNode[] hits = actions.Where(o => HitsHero(o, prefix.TrimEnd('_'))).ToArray();
             if (hp != null)
             {
-                JsonNode[] hits = actions.Where(o => HitsHero(o, prefix.TrimEnd('_'))).ToArray();
                 int was = Number(fighter["HP"]);
                 fighter["HP"] = hp;
                 if (hits.Length > 0 && was + hits.Sum(o => Number(o["Value"])) <= 0)
@@ -409,9 +409,8 @@ namespace GameServerStandIns
             // The pieces' forge progress (their AddHp) adds to the hero's HP: the side's HP holds it and addHP tells it (the
             // equipment panel shows the HP less addHP, then "+addHP"); a hero the hits bring to 0 is still brought to 0.
             int addHp = equips.Sum(e => Number(e["ForgeProcess"]));
-            JsonNode[] heroHits = actions.Where(o => HitsHero(o, prefix.TrimEnd('_'))).ToArray();
-            if (heroHits.Length > 0 && Number(fighter["HP"]) + heroHits.Sum(o => Number(o["Value"])) <= 0)
-                heroHits[^1]["Value"] = Number(heroHits[^1]["Value"]) - addHp;
+            if (hits.Length > 0 && Number(fighter["HP"]) + hits.Sum(o => Number(o["Value"])) <= 0)
+                hits[^1]["Value"] = Number(hits[^1]["Value"]) - addHp;
             fighter["HP"] = (Number(fighter["HP"]) + addHp).ToString();
             fighter["addHP"] = addHp.ToString();
             var slots = new JsonArray();

@@ -382,7 +382,7 @@ namespace GameServerStandIns
         /// <summary>
         /// A card pack of shop/GetGoods (GoodsId; TenTimesBatch 1: ten cards for TenTimesBatchCost),
         /// paid in the currency its price names; the cards join the player's cards and the player's own
-        /// goods count the packs bought in the pack's Count. Each card is drawn
+        /// goods count the cards bought of the pack in its Count. Each card is drawn
         /// at random from the pack's Content cards: data/shop/Buy_cards.json.
         /// </summary>
         string StoreBuy(Player player, Dictionary<string, string> form)
@@ -401,9 +401,9 @@ namespace GameServerStandIns
                     return Fail("Not enough " + price + ".");
                 info[field] = (Value(info[field]) - cost).ToString();
             }
-            good["Count"] = (Value(good["Count"]) + (ten ? 10 : 1)).ToString();
             JsonArray cards = (JsonArray)Load("shop/Buy_cards")["data"][good["GoodsId"].ToString()];
             List<string> ids = Enumerable.Range(0, ten ? 10 : 1).Select(i => cards[m_objDrawRandom.Next(cards.Count)].ToString()).ToList();
+            good["Count"] = (Value(good["Count"]) + ids.Count).ToString();
             foreach (string id in ids)
                 AddCard(player, id);
             JsonObject answer = new JsonObject { ["status"] = 1, ["data"] = string.Join("_", ids) };
