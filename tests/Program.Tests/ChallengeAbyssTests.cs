@@ -45,12 +45,17 @@ namespace Program.Tests
                 // Other blessings for 10 pray stones; the next offer costs more than the player holds: the code's own message.
                 output = session.Send("click CrystalAbyssEnvironmentalChanges/btn_close", "click CrystalAbyssEnvironmentalChanges/btn_close", "wait 1",
                     "click CrystalAbyssBlessing/btn_refresh", "click CrystalAbyssPropConsumMsgBox/btn_right", "wait 1", "click CrystalAbyssBlessing/btn_refresh", "wait 1", "show");
-                Assert.Equal("Gale Blade II", Session.Label(output, "CrystalAbyssBlessing/Items0/m_title1"));
+                Assert.Equal("Keen Edge II", Session.Label(output, "CrystalAbyssBlessing/Items0/m_title1"));
+                // Each blessing's type title names its skill's category (31 attack, 32 health, 33 skill).
+                Assert.Equal("Attack blessing", Session.Label(output, "CrystalAbyssBlessing/Items0/m_title2"));
+                Assert.Equal("Health blessing", Session.Label(output, "CrystalAbyssBlessing/Items1/m_title2"));
+                Assert.Equal("Skill blessing", Session.Label(output, "CrystalAbyssBlessing/Items2/m_title2"));
                 Assert.Equal("You don't have enough to offer other blessings.", Session.Label(output, "AlphaBoxPrefab/info"));
 
                 output = session.Send("click AlphaBoxPrefab", "click CrystalAbyssBlessing/Items0", "click CrystalAbyssBlessing/btn_select", "wait 1", "show");
                 Assert.Equal("CrystalAbyssMapUI", Session.TopWindow(output));
-                Assert.Equal("Gale Blade II", Session.Label(output, "CrystalAbyssMapUI/m_objAdditionGird/m_objAdditionObjPrefab(Clone)/m_entryName"));
+                Assert.Equal("Keen Edge II", Session.Label(output, "CrystalAbyssMapUI/m_objAdditionGird/m_objAdditionObjPrefab(Clone)/m_entryName"));
+                Assert.Equal("Attack blessing", Session.Label(output, "CrystalAbyssMapUI/m_objAdditionGird/m_objAdditionObjPrefab(Clone)/title"));
                 Assert.DoesNotContain("CrystalAbyssMapUI/m_objAdditionObjPrefab", output);
                 Assert.Equal("20", Session.Label(output, "CrystalAbyssMapUI/m_CollectCrystalNum"));
 
