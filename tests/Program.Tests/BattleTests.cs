@@ -59,6 +59,11 @@ namespace Program.Tests
 
                 output = session.Send(WinStage1);
                 Assert.Equal("1", session.Form("EditUserMapStages")["MapStageDetailId"]);
+                // The fight's scene (FightScenes A, the forest) alone of the four backgrounds.
+                Assert.Contains("BattleGround/m_Forest", output);
+                Assert.DoesNotContain("BattleGround/m_Dungeon", output);
+                Assert.DoesNotContain("BattleGround/m_Lava", output);
+                Assert.DoesNotContain("BattleGround/m_Glacier", output);
                 Assert.Equal("StageUI", Session.TopWindow(output));
                 Assert.Equal("Old Bridge", Session.Label(output, "MapUI/Map_1/m_pobjContent/2/m_pobjName"));
                 Assert.Equal("New stage unlocked: Old Bridge", Session.Label(output, "NoticeUI(Clone)/m_pobjNoticeLabel"));
