@@ -16,12 +16,16 @@ namespace GameServerStandIns
     /// with that id (it fetches the same record with br.php?do=Info), the syncing side 1007 UNION. Play
     /// finish, user control and chat go to both sides (1009, 1013, 1016), an operate finish to the opponent
     /// (1011); a held opponent answers each play finish with its own, and with its operate finish when its
-    /// turn is next (it plays it). Battle ids are "live-ATTACKER-DEFENDER".
+    /// turn is next (it plays it); a user control of status 5 (surrender) is told to the server (LiveSurrender).
+    /// Battle ids are "live-ATTACKER-DEFENDER".
     /// </summary>
     public partial class ChatStandIn
     {
         /// <summary>The server's answer whether the held opponent (second) of a client (first) plays its turn now (its round given out).</summary>
         public Func<string, string, bool> HeldLiveTurn;
+
+        /// <summary>The server's word that a client (first) surrendered its live battle against its opponent (second).</summary>
+        public Action<string, string> LiveSurrender;
 
         /// <summary>How long an invite stays open, in seconds (the ack's and the notify's expire time).</summary>
         public int InviteSeconds = 10;
@@ -152,6 +156,9 @@ namespace GameServerStandIns
                 {
                     var notify = new MemoryStream();
                     notify.Write(body);
+                    // A user control of status 5: the side surrendered (its battle is kept, lost).
+                    if (type == 1012 && opponent != null && at + 2 <= body.Length && BitConverter.ToInt16(body, at) == 5)
+                        LiveSurrender?.Invoke(session.Uid, opponent);
                     // An operate finish goes to the opponent only: the side that played its turn has its round already.
                     if (type != 1010)
                         Send(session, (ushort)(type + 1), notify.ToArray());

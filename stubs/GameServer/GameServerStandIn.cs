@@ -87,7 +87,7 @@ namespace GameServerStandIns
         /// <summary>Starts HTTP on 127.0.0.1 (a free port when 0) and chat on another free port; returns the base URL without a trailing slash.</summary>
         public string Start(int port = 0)
         {
-            m_objChat = new ChatStandIn { AwayName = HeldName, HeldLiveTurn = HeldLiveTurn };
+            m_objChat = new ChatStandIn { AwayName = HeldName, HeldLiveTurn = HeldLiveTurn, LiveSurrender = LiveSurrender };
             m_objChat.Start();
             for (int attempt = 0; ; attempt++)
             {

@@ -67,11 +67,8 @@ namespace GameServerStandIns
             Player defender = m_dictPlayers.Values.FirstOrDefault(p => p.Uid == uids[2]);
             if (attacker == null || defender == null)
                 return Fail("No such player");
-            int fights = m_listFights.Count;
-            JsonObject answer = FightDefender(FightRecord(Load("mapstage/EditUserMapStages"), attacker.Uid, attacker.NickName, Info(attacker)["Level"].ToString()),
-                defender.Uid, defender.NickName, Info(defender)["Level"].ToString());
+            JsonObject answer = LiveRecord(attacker, defender);
             JsonArray rounds = answer["data"]["Battle"].AsArray();
-            m_listFights.RemoveRange(fights, m_listFights.Count - fights);
             if (!m_dictLiveRuns.TryGetValue(battleId, out LiveRun run) || (op == "Start" && run.Kept))
                 m_dictLiveRuns[battleId] = run = new LiveRun();
             if (op == "Start2")
@@ -102,6 +99,41 @@ namespace GameServerStandIns
             answer["data"]["round"] = run.Released;
             answer["data"]["ExtData"] = new JsonObject();
             return answer.ToJsonString();
+        }
+
+        /// <summary>The whole record of a live battle between these sides (the inviter attacks), not kept in the fight records.</summary>
+        JsonObject LiveRecord(Player attacker, Player defender)
+        {
+            int fights = m_listFights.Count;
+            JsonObject answer = FightDefender(FightRecord(Load("mapstage/EditUserMapStages"), attacker.Uid, attacker.NickName, Info(attacker)["Level"].ToString()),
+                defender.Uid, defender.NickName, Info(defender)["Level"].ToString());
+            m_listFights.RemoveRange(fights, m_listFights.Count - fights);
+            return answer;
+        }
+
+        /// <summary>
+        /// The chat stand-in's word that a side surrendered its live battle against opponentUid: the fight records keep the
+        /// battle once, its rounds given out so far, lost for the side that surrendered and won for the other.
+        /// </summary>
+        void LiveSurrender(string uid, string opponentUid)
+        {
+            lock (m_objLock)
+            {
+                string battleId = m_dictLiveRuns.Keys.FirstOrDefault(b => b == "live-" + uid + "-" + opponentUid || b == "live-" + opponentUid + "-" + uid);
+                if (battleId == null || m_dictLiveRuns[battleId].Kept)
+                    return;
+                LiveRun run = m_dictLiveRuns[battleId];
+                string[] uids = battleId.Split('-');
+                Player attacker = PlayerOf(uids[1]);
+                Player defender = PlayerOf(uids[2]);
+                if (attacker == null || defender == null)
+                    return;
+                JsonObject answer = LiveRecord(attacker, defender);
+                answer["data"]["Battle"] = new JsonArray(answer["data"]["Battle"].AsArray().Take(run.Released).Select(r => r.DeepClone()).ToArray());
+                answer["data"]["Win"] = uid == attacker.Uid ? 2 : 1;
+                run.Kept = true;
+                m_listFights.Add((DateTimeOffset.UtcNow.ToUnixTimeSeconds(), answer, null, 0));
+            }
         }
 
         /// <summary>The uid of the side whose round this is (the record's isAttack: the inviter's, else the invited one's).</summary>

@@ -122,6 +122,17 @@ namespace Program.Tests
                 Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
                 Assert.Contains("BattleGround/Myself/m_pobjStatusSurrender", output);
                 Assert.DoesNotContain("m_pobjStatusManaged", output);
+
+                // The surrendered battle is kept once, lost: two rows of Casual fights against Bob, none won; its replay ends lost.
+                output = session.Send("click BattleResultBoxPrefab/btn_sure", "wait 2", "click MainInterface/btn_fight_records", "wait 2", "show");
+                Assert.Equal("2", Session.Label(output, "Menu_FightRecords/m_objCnt"));
+                Assert.Equal("0%", Session.Label(output, "Menu_FightRecords/m_objRate"));
+                Assert.Equal("Casual", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_objRecordType"));
+                Assert.Equal("2", Session.Label(output, "Menu_FightRecords/m_objGrids/000000/m_labelCnt"));
+                Assert.DoesNotContain("Menu_FightRecords/m_objGrids/000002", output);
+                output = session.Send("click Menu_FightRecords/m_objGrids/000000/btn_play", "wait 8", "show");
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+                Assert.Contains("BattleResultBoxPrefab/m_pobjLoseMark", output);
                 session.Close();
             }
         }
