@@ -229,6 +229,17 @@ namespace Program.Tests
                 Assert.DoesNotContain(Exchange + "SellInterface/m_DynamisObj_Card/m_objTarget", output);
                 Assert.DoesNotContain(Exchange + "SellInterface/m_DynamisObj_Rune/m_objTarget", output);
                 Assert.DoesNotContain(Exchange + "FragCompose/btn_compose", output);
+                // The sell tab's own buttons: nothing chosen gets the stand-in's message; two cards sell for their prices.
+                output = session.Send("click " + Exchange + "SellInterface/btn_sell", "wait 2", "show");
+                Assert.Equal("Choose the cards or runes to sell", Session.Label(output, "AlphaBoxPrefab/info"));
+                output = session.Send("click AlphaBoxPrefab", "click " + Exchange + "SellInterface/btn_select_card", "wait 2", "click SelectBase/list/loopPanel/m_parentGrid/CardElement_0",
+                    "click SelectBase/list/loopPanel/m_parentGrid/CardElement_1", "click SelectBase/btn_ok", "wait 2", "show");
+                Assert.Equal("1300", Session.Label(output, Exchange + "SellInterface/m_uilabPrice"));
+                Assert.Equal("Ash Imp", Session.Label(output, Exchange + "SellInterface/m_DynamisObj_Card/panel/grid/000/Materia_2/m_labelName"));
+                Assert.Contains(Exchange + "SellInterface/m_DynamisObj_Card/panel/grid/000/Materia_1/m_StarNumManager/m_objStars2", output);
+                output = session.Send("click " + Exchange + "SellInterface/btn_sell", "wait 2", "show");
+                Assert.Equal("1005_1004", session.Form("SaleCardRunes")["Cards"]);
+                Assert.Equal("6300", Session.Label(output, Exchange + "SellInterface/m_uilabCoin"));
                 session.Close();
             }
         }
