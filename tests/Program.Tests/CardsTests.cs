@@ -747,8 +747,13 @@ namespace Program.Tests
                     "click " + Tower + "btn_strength", "wait 1", "click " + Tower + "strengthPage/btn_strengthen", "wait 1", "show"));
                 Assert.Equal("Choose the card or rune to strengthen first.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.DoesNotContain(Tower + "strengthPage/m_DynamisObj/m_objTarget", output);
-                output = session.Send("click AlphaBoxPrefab", "click " + Tower + "strengthPage/btn_select_card", "wait 2", "click " + Select, "click SelectBase/btn_ok", "wait 1",
-                    "click " + Tower + "strengthPage/btn_select_material", "wait 2", "click " + Select, "click SelectBase/btn_ok", "wait 1", "click " + Tower + "strengthPage/btn_strengthen", "wait 3", "show");
+                Assert.DoesNotContain(Tower + "strengthPage/m_objRuneElement", output);
+                Assert.DoesNotContain(Tower + "strengthPage/m_objCardElement", output);
+                // The chosen rune shows as the copy of its template alone.
+                output = session.Send("click AlphaBoxPrefab", "click " + Tower + "strengthPage/btn_select_card", "wait 2", "click " + Select, "click SelectBase/btn_ok", "wait 1", "show");
+                Assert.Equal("Gale Blade", Session.Label(output, Tower + "strengthPage/m_Cardparent/RuneElement_2003/RuneMiddle(Clone)/label_name"));
+                Assert.DoesNotContain(Tower + "strengthPage/m_objRuneElement", output);
+                output = session.Send("click " + Tower + "strengthPage/btn_select_material", "wait 2", "click " + Select, "click SelectBase/btn_ok", "wait 1", "click " + Tower + "strengthPage/btn_strengthen", "wait 3", "show");
                 Assert.Equal("2003", session.Form("Rune")["UserRuneId1"]);
                 Assert.Equal("2002", session.Form("Rune")["UserRuneId2"]);
                 Assert.Equal("StrengthenResult", Session.TopWindow(output));
@@ -765,6 +770,8 @@ namespace Program.Tests
                 output = session.Send("click " + Tower + "btn_temples", "wait 1", "click " + Tower + "templesPage/btn_exchange", "wait 2", "click RuneExchangeWindowPrefab/btn_strength", "wait 1", "show");
                 Assert.Contains("RuneExchangeWindowPrefab/strengthPage/btn_strengthen", output);
                 Assert.DoesNotContain("RuneExchangeWindowPrefab/strengthPage/m_DynamisObj/m_objTarget", output);
+                Assert.DoesNotContain("RuneExchangeWindowPrefab/strengthPage/m_objRuneElement", output);
+                Assert.DoesNotContain("RuneExchangeWindowPrefab/strengthPage/m_objCardElement", output);
                 session.Close();
             }
         }
