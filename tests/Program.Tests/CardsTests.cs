@@ -668,6 +668,10 @@ namespace Program.Tests
                 // The picker offers the cards outside the deck; Storm Hawk has four stars.
                 output = session.Send("click AlphaBoxPrefab", "click " + Panel + "btn_select_card", "wait 2", "show");
                 Assert.Equal("Storm Hawk", Session.Label(output, "SelectBase/list/loopPanel/m_parentGrid/CardElement_0/CardMiddle(Clone)/label_name"));
+                // The middle card's buff icon templates wait hidden: outside battle no buff is set.
+                Assert.Contains("SelectBase/list/loopPanel/m_parentGrid/CardElement_0/CardMiddle(Clone)/obj_buffs/listPrimary", output);
+                Assert.DoesNotContain("CardMiddle(Clone)/obj_buffs/objBuffPrimaryTemplate", output);
+                Assert.DoesNotContain("CardMiddle(Clone)/obj_buffs/objBuffSecondaryTemplate", output);
                 output = session.Send("click SelectBase/list/loopPanel/m_parentGrid/CardElement_0", "click SelectBase/btn_ok", "wait 2", "click " + Panel + "btn_sell", "wait 1", "show");
                 Assert.Equal("1600", Session.Label(output, Panel + "m_uilabPrice"));
                 Assert.Contains("AgreeCancelBoxPrefab/btn_sure", output);
