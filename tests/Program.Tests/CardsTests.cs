@@ -668,6 +668,10 @@ namespace Program.Tests
                 // The picker offers the cards outside the deck; Storm Hawk has four stars.
                 output = session.Send("click AlphaBoxPrefab", "click " + Panel + "btn_select_card", "wait 2", "show");
                 Assert.Equal("Storm Hawk", Session.Label(output, "SelectBase/list/loopPanel/m_parentGrid/CardElement_0/CardMiddle(Clone)/label_name"));
+                // The middle card's buff icon templates wait hidden: outside battle no buff is set.
+                Assert.Contains("SelectBase/list/loopPanel/m_parentGrid/CardElement_0/CardMiddle(Clone)/obj_buffs/listPrimary", output);
+                Assert.DoesNotContain("CardMiddle(Clone)/obj_buffs/objBuffPrimaryTemplate", output);
+                Assert.DoesNotContain("CardMiddle(Clone)/obj_buffs/objBuffSecondaryTemplate", output);
                 output = session.Send("click SelectBase/list/loopPanel/m_parentGrid/CardElement_0", "click SelectBase/btn_ok", "wait 2", "click " + Panel + "btn_sell", "wait 1", "show");
                 Assert.Equal("1600", Session.Label(output, Panel + "m_uilabPrice"));
                 Assert.Contains("AgreeCancelBoxPrefab/btn_sure", output);
@@ -747,8 +751,13 @@ namespace Program.Tests
                     "click " + Tower + "btn_strength", "wait 1", "click " + Tower + "strengthPage/btn_strengthen", "wait 1", "show"));
                 Assert.Equal("Choose the card or rune to strengthen first.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.DoesNotContain(Tower + "strengthPage/m_DynamisObj/m_objTarget", output);
-                output = session.Send("click AlphaBoxPrefab", "click " + Tower + "strengthPage/btn_select_card", "wait 2", "click " + Select, "click SelectBase/btn_ok", "wait 1",
-                    "click " + Tower + "strengthPage/btn_select_material", "wait 2", "click " + Select, "click SelectBase/btn_ok", "wait 1", "click " + Tower + "strengthPage/btn_strengthen", "wait 3", "show");
+                Assert.DoesNotContain(Tower + "strengthPage/m_objRuneElement", output);
+                Assert.DoesNotContain(Tower + "strengthPage/m_objCardElement", output);
+                // The chosen rune shows as the copy of its template alone.
+                output = session.Send("click AlphaBoxPrefab", "click " + Tower + "strengthPage/btn_select_card", "wait 2", "click " + Select, "click SelectBase/btn_ok", "wait 1", "show");
+                Assert.Equal("Gale Blade", Session.Label(output, Tower + "strengthPage/m_Cardparent/RuneElement_2003/RuneMiddle(Clone)/label_name"));
+                Assert.DoesNotContain(Tower + "strengthPage/m_objRuneElement", output);
+                output = session.Send("click " + Tower + "strengthPage/btn_select_material", "wait 2", "click " + Select, "click SelectBase/btn_ok", "wait 1", "click " + Tower + "strengthPage/btn_strengthen", "wait 3", "show");
                 Assert.Equal("2003", session.Form("Rune")["UserRuneId1"]);
                 Assert.Equal("2002", session.Form("Rune")["UserRuneId2"]);
                 Assert.Equal("StrengthenResult", Session.TopWindow(output));
@@ -765,6 +774,8 @@ namespace Program.Tests
                 output = session.Send("click " + Tower + "btn_temples", "wait 1", "click " + Tower + "templesPage/btn_exchange", "wait 2", "click RuneExchangeWindowPrefab/btn_strength", "wait 1", "show");
                 Assert.Contains("RuneExchangeWindowPrefab/strengthPage/btn_strengthen", output);
                 Assert.DoesNotContain("RuneExchangeWindowPrefab/strengthPage/m_DynamisObj/m_objTarget", output);
+                Assert.DoesNotContain("RuneExchangeWindowPrefab/strengthPage/m_objRuneElement", output);
+                Assert.DoesNotContain("RuneExchangeWindowPrefab/strengthPage/m_objCardElement", output);
                 session.Close();
             }
         }
