@@ -149,6 +149,10 @@ namespace Program.Tests
                 output = session.Send("click MainInterface/m_firstPayPanel/m_objBtnRecharge", "wait 3",
                     "click UIStoreNew/m_gridItem/001/btn_buy", "wait 1", "show", "click UIStoreNew/m_prefabDetail/btn_buy", "wait 2", "show");
                 Assert.Contains("UIStoreNew/m_labGiftTitle: label \"60 Gems\"", output);
+                // The pay channel's tab sprite and name sit in its button; the hidden buttons' don't show.
+                Assert.Equal("Alipay", Session.Label(output, "UIStoreNew/payChannelBtn0/payChannelLab"));
+                Assert.Contains("UIStoreNew/payChannelBtn0/payChannelSpr: sprite yeqian_xuanzhong", output);
+                Assert.DoesNotContain("UIStoreNew/payChannelSpr", output);
                 Assert.Equal("gem.60", session.Form("alipaySecureJson")["productId"]);
                 Assert.Contains("AlphaBoxPrefab/info: label \"The purchase was not completed.\"", output);
                 Assert.Equal("20", Session.Label(output, "UIStoreNew/m_labelCash"));
