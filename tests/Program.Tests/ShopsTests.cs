@@ -240,6 +240,7 @@ namespace Program.Tests
                 // Each tab shows its own page and background alone: the bonus page first.
                 Assert.DoesNotContain("BattlePass/m_shopPage", output);
                 Assert.DoesNotContain("BattlePass/m_toggleBg0", output);
+                Assert.Contains("BattlePass/m_toggleBg1", output);
 
                 output = session.Send("click BuyBattlePass/m_leftBuyBtn", "wait 1", "click ChannelSwitchMessageBox/m_obj1", "click ChannelSwitchMessageBox/btn_buy", "wait 2", "show");
                 Assert.Equal("bpass.vip1", session.Form("alipaySecureGiftJson")["giftId"]);
@@ -251,7 +252,11 @@ namespace Program.Tests
                 Assert.Equal("1", session.Form("receiveLevelAward")["level"]);
                 Assert.Equal("x1000", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labCount"));
 
-                output = session.Send("click SeasonReceiveAward/btn_ok", "click BattlePass/m_bonusPage/btn_buy_level", "wait 1", "click BuyBattlePassLevelMessageBox/btn_add", "wait 1",
+                // A level row's card award opens its details.
+                output = session.Send("click SeasonReceiveAward/btn_ok", "click BattlePass/m_bonusPage/m_cycle/m_objGrids/001/m_awardItem1/btn", "wait 1", "show");
+                Assert.Equal("Shield Captain", Session.Label(output, "CardRuneDetailsWindowPrefab/label_name"));
+
+                output = session.Send("click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click BattlePass/m_bonusPage/btn_buy_level", "wait 1", "click BuyBattlePassLevelMessageBox/btn_add", "wait 1",
                     "click BuyBattlePassLevelMessageBox/btn_buy", "wait 2", "show");
                 Assert.Equal("3", Session.Label(output, "BattlePass/m_bonusPage/m_battlePassLevel"));
                 Assert.Equal("250", Session.Label(output, "BattlePass/m_lab_InoriStone"));
@@ -276,7 +281,12 @@ namespace Program.Tests
                 Assert.DoesNotContain("BattlePass/m_shopPage/m_shopItem", output);
                 Assert.DoesNotContain("BattlePass/m_bonusPage", output);
                 Assert.DoesNotContain("BattlePass/m_toggleBg1", output);
+                Assert.Contains("BattlePass/m_toggleBg3", output);
                 Assert.Equal("Great Enhancement Stone", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labName"));
+                // A shop row shows its own rarity's background (Sr) and none of the marks that don't apply.
+                Assert.Contains("BattlePass/m_shopPage/m_grid/Product_0/m_srBg", output);
+                foreach (string mark in new[] { "m_rBg", "m_ssrBg", "m_urBg", "m_sellOut", "m_lock", "m_redPoint" })
+                    Assert.DoesNotContain("BattlePass/m_shopPage/m_grid/Product_0/" + mark, output);
 
                 output = session.Send("click SeasonReceiveAward/btn_ok", "click BattlePass/m_shopPage/m_grid/Product_1/btn_exchange", "wait 1", "show");
                 Assert.Contains("BattlePassShopExchangeMessageBox/CurrencyShortage", output);
@@ -285,6 +295,9 @@ namespace Program.Tests
                 Assert.Equal("38 more buyers to go", Session.Label(output, "BattlePass/m_fullServiceBonusPage/sliderLable1"));
                 Assert.Equal("Stand-in server 2", Session.Label(output, "ParticipateServerMessageBox/m_grid/serverItem_1/m_serverName"));
                 Assert.DoesNotContain("BattlePass/m_shopPage", output);
+                Assert.Contains("BattlePass/m_toggleBg0", output);
+                // Below the level limit (10) a reached stage is still under way.
+                Assert.Contains("BattlePass/m_fullServiceBonusPage/m_buyPeopleNumStages0/m_underwayBtn", output);
 
                 output = session.Send("click ParticipateServerMessageBox/btn_close", "click BattlePass/btn_task", "wait 1", "click BattlePass/m_taskPage/m_grid/task_1/m_receiveBtn", "wait 2", "show");
                 Assert.Equal("Task award received: 80 pass exp.", Session.Label(output, "AlphaBoxPrefab/info"));
@@ -293,6 +306,7 @@ namespace Program.Tests
                 Assert.DoesNotContain("BattlePass/m_taskPage/m_taskItem", output);
                 Assert.Contains("BattlePass/m_taskPage/m_grid/task_1/m_complete", output);
                 Assert.DoesNotContain("BattlePass/m_fullServiceBonusPage", output);
+                Assert.Contains("BattlePass/m_toggleBg2", output);
                 // The task page's own tabs: the daily tab's background alone, then the weekly one's.
                 Assert.Contains("BattlePass/m_taskPage/m_toggleBg0", output);
                 Assert.DoesNotContain("BattlePass/m_taskPage/m_toggleBg1", output);
@@ -303,6 +317,7 @@ namespace Program.Tests
                 Assert.Equal("7", Session.Label(output, "BattlePass/m_bonusPage/m_battlePassLevel"));
                 Assert.DoesNotContain("BattlePass/m_taskPage", output);
                 Assert.DoesNotContain("BattlePass/m_toggleBg2", output);
+                Assert.Contains("BattlePass/m_toggleBg1", output);
                 // The "+" by the pray stones closes the pass and opens the store (the code counts every phone as bound).
                 output = session.Send("click BattlePass/m_lab_InoriStone/btn_add", "wait 1", "show");
                 Assert.Equal("UIStoreNew", Session.TopWindow(output));
