@@ -492,6 +492,8 @@ namespace GameServerStandIns
                         return PassExchange(player, all, Value(req?["product_id"]), Value(req?["count"]));
                     case "receiveQuestAward":
                         return PassQuestAward(all, Value(req?["quest_id"]));
+                    case "receiveGlobalAward":
+                        return PassGlobalAward(player, all, Value(req?["stage"]));
                 }
                 JsonObject answer = name == "getAllInfo" ? Own(player, "bpass/api/getAllInfo") : Load("bpass/api/" + name);
                 return answer == null ? PassFail("Unknown service " + name) : answer.ToJsonString();
@@ -592,6 +594,22 @@ namespace GameServerStandIns
             role["exp"] = (Value(role["exp"]) + exp) % levelExp;
             JsonArray awards = new JsonArray { new JsonObject { ["AwardType"] = 2001, ["AwardValue"] = exp } };
             return PassAnswer(new JsonObject { ["roleinfo"] = role.DeepClone(), ["max_info"] = all["level_award"]["max_info"].DeepClone(), ["awards"] = awards });
+        }
+
+        /// <summary>A server-wide stage's awards, once, when the pass's buyers (vip_purchased) reach its upg_cum and the player's level bpass_level_limit; the stage joins award_received.</summary>
+        string PassGlobalAward(Player player, JsonObject all, int stage)
+        {
+            JsonNode global = all["global_award"];
+            JsonArray stages = (JsonArray)global["award_stages"];
+            if (stage < 0 || stage >= stages.Count || Value(global["vip_purchased"]) < Value(stages[stage]["upg_cum"]) || Value(all["roleinfo"]["level"]) < Value(global["bpass_level_limit"]))
+                return PassFail("This stage is not reached yet.");
+            JsonArray received = (JsonArray)global["award_received"];
+            if (received.Any(r => Value(r) == stage))
+                return PassFail("This award is already received.");
+            received.Add(stage);
+            foreach (JsonNode award in (JsonArray)stages[stage]["awards"])
+                PassGive(player, award);
+            return PassAnswer(new JsonObject { ["global_award"] = global.DeepClone() });
         }
 
         /// <summary>count levels for confinfo.level_consume pray stones each.</summary>

@@ -322,6 +322,37 @@ namespace Program.Tests
                 output = session.Send("click BattlePass/m_lab_InoriStone/btn_add", "wait 1", "show");
                 Assert.Equal("UIStoreNew", Session.TopWindow(output));
                 Assert.Contains("windows: UIStoreNew > MainInterface ", output);
+
+                // 50 gems for 50 stones pay for the 3 levels to the server-wide bonus's level limit, 10: its first stage can be collected.
+                output = session.Send("click UIStoreNew/btn_close", "wait 1", "click MainInterface/btn_currency_exchange", "wait 2", "click CurrencyExchangeWindowPrefab/btn_exchange",
+                    "click CurrencyExchangeConfirmBoxPrefab/btn_right", "wait 1", "click AlphaBoxPrefab", "click CurrencyExchangeWindowPrefab/btn_close", "wait 1",
+                    "click MainInterface/m_battlePassBtn", "wait 3", "click BattlePass/m_bonusPage/btn_buy_level", "wait 1", "type BuyBattlePassLevelMessageBox/m_ExchangeSlider 1", "wait 1",
+                    "click BuyBattlePassLevelMessageBox/btn_buy", "wait 2", "show");
+                Assert.Equal("10", Session.Label(output, "BattlePass/m_bonusPage/m_battlePassLevel"));
+                Assert.Equal("0", Session.Label(output, "BattlePass/m_lab_InoriStone"));
+                output = session.Send("click AlphaBoxPrefab", "click BattlePass/btn_full_service", "wait 1", "show");
+                Assert.Equal("Collect", Session.Label(output, "BattlePass/m_fullServiceBonusPage/m_buyPeopleNumStages0/m_btnStateName"));
+                Assert.DoesNotContain("BattlePass/m_fullServiceBonusPage/m_buyPeopleNumStages1/m_receiveBtn", output);
+                // The same player on a second device opens the same page before the first collects.
+                using (Session second = new Session(session))
+                {
+                    second.Open();
+                    output = second.Send("wait 3", "click LoginPersonalConcealBox/m_pobjMain/btn_agree", "wait 3", "click LoginRegister", "wait 2", "click LoginMainMessagebox/m_pobjPwdLogin",
+                        "type LoginMainMessagebox/m_pobjPwdPanel/m_objAccount alice", "type LoginMainMessagebox/m_pobjPwdPanel/m_objPassword secret1", "click LoginMainMessagebox/m_pobjPwdPanel/mBtnLogin", "wait 2",
+                        "click LoginMainMessagebox/m_pobjCheckList/btn_agree", "click LoginMainMessagebox/m_pobjSever/btn_enter", "wait 8",
+                        "click MainInterface/m_battlePassBtn", "wait 3", "click BuyBattlePass/btn_close", "wait 1", "click BattlePass/btn_full_service", "wait 1", "show");
+                    Assert.Equal("Collect", Session.Label(output, "BattlePass/m_fullServiceBonusPage/m_buyPeopleNumStages0/m_btnStateName"));
+
+                    output = session.Send("click BattlePass/m_fullServiceBonusPage/m_buyPeopleNumStages0/m_receiveBtn", "wait 2", "show");
+                    Assert.Equal("0", session.Form("receiveGlobalAward")["stage"]);
+                    Assert.Equal("x500", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labCount"));
+                    Assert.Equal("Received", Session.Label(output, "BattlePass/m_fullServiceBonusPage/m_buyPeopleNumStages0/m_btnStateName"));
+
+                    // Collected once: the second device's collect is refused.
+                    output = second.Send("click BattlePass/m_fullServiceBonusPage/m_buyPeopleNumStages0/m_receiveBtn", "wait 2", "show");
+                    Assert.Equal("This award is already received.", Session.Label(output, "AlphaBoxPrefab/info"));
+                    second.Close();
+                }
                 session.Close();
             }
         }
