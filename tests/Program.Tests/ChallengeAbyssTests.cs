@@ -22,6 +22,11 @@ namespace Program.Tests
                 Assert.Equal("Stone Skin I", Session.Label(output, "CrystalAbyssAbnormalEntry/m_title"));
                 Assert.Equal("In this season: every ally card on the field is healed by 40 while the modifier lasts.", Session.Label(output, "CrystalAbyssAbnormalEntry/m_grid/1/dec/text"));
                 Assert.Contains("showTheme", session.Ops);
+                // The intro texts wait in their hidden frame; btn_brawn_info shows it with the energy text alone.
+                Assert.DoesNotContain("CrystalAbyssMain/BriefIntroductionBrawnInfo", output);
+                output = session.Send("click CrystalAbyssMain/btn_brawn_info", "show", "click CrystalAbyssMain/BriefIntroduction/btn_close");
+                Assert.Equal("Each run uses 10 energy; 10 energy comes back over time.", Session.Label(output, "CrystalAbyssMain/BriefIntroduction/BriefIntroductionBrawn/BriefIntroductionBrawnInfo"));
+                Assert.DoesNotContain("BriefIntroductionCrystal", output);
                 // The enemy's spell, Guard I, opens its season text; an entry and the rune open theirs.
                 output = session.Send("click CrystalAbyssBattleDetail/EquipspellsGrid/EquipspellsPrefab(Clone)", "wait 1", "click EntryDetailsPopup/btn_details", "wait 1", "show");
                 Assert.Equal("In this season: the damage this card takes is lowered by 20 while the spell lasts.", Session.Label(output, "EntryDetailsPopup/html_desc/text"));
@@ -52,7 +57,11 @@ namespace Program.Tests
                 Assert.Equal("Skill blessing", Session.Label(output, "CrystalAbyssBlessing/Items2/m_title2"));
                 Assert.Equal("You don't have enough to offer other blessings.", Session.Label(output, "AlphaBoxPrefab/info"));
 
-                output = session.Send("click AlphaBoxPrefab", "click CrystalAbyssBlessing/Items0", "click CrystalAbyssBlessing/btn_select", "wait 1", "show");
+                // Select with nothing chosen sends nothing; the chosen blessing alone lights.
+                output = session.Send("click AlphaBoxPrefab", "click CrystalAbyssBlessing/btn_select", "wait 1", "click CrystalAbyssBlessing/Items0", "show");
+                Assert.DoesNotContain("chossePlayerBuff", session.Ops);
+                Assert.Equal("CrystalAbyssBlessing/Items0/m_SelectLight", Assert.Single(output.Split('\n'), l => l.Contains("m_SelectLight")).Trim());
+                output = session.Send("click CrystalAbyssBlessing/btn_select", "wait 1", "show");
                 Assert.Equal("CrystalAbyssMapUI", Session.TopWindow(output));
                 Assert.Equal("Keen Edge II", Session.Label(output, "CrystalAbyssMapUI/m_objAdditionGird/m_objAdditionObjPrefab(Clone)/m_entryName"));
                 Assert.Equal("Attack blessing", Session.Label(output, "CrystalAbyssMapUI/m_objAdditionGird/m_objAdditionObjPrefab(Clone)/title"));
