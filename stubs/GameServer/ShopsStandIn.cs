@@ -47,6 +47,9 @@ namespace GameServerStandIns
                     return ChopShopGoods(player).ToJsonString();
                 case "devoteMazeActivity/GetReward":
                     return ChopShopExchange(player);
+                case "devoteMazeActivity/GetRankList":
+                case "devoteMazeActivity/GetMyRankList":
+                    return ChopShopRankList(player, op, form);
                 case "exchangeStores/GetStores":
                     return ExchangeStoreInfo(player);
                 case "exchangeStores/ExchangeStoreByProp":
@@ -715,6 +718,36 @@ namespace GameServerStandIns
             return new JsonObject { ["status"] = 1, ["data"] = new JsonObject { ["actStatus"] = answer } }.ToJsonString();
         }
     
+        /// <summary>
+        /// The chop shop's ranks, most points first: the held players of data/devoteMazeActivity/GetRankList.json at their points, and
+        /// every player whose points the shop keeps. GetRankList answers from StartRank on, GetMyRankList the rows around the player's own, Amount of them.
+        /// </summary>
+        string ChopShopRankList(Player player, string op, Dictionary<string, string> form)
+        {
+            Own(player, "devoteMazeActivity/GetActStatus");
+            Dictionary<string, int> points = ((JsonArray)Load("devoteMazeActivity/GetRankList")["data"]["rankList"]).ToDictionary(r => r["uid"].ToString(), r => Value(r["point"]));
+            foreach (Player p in m_dictPlayers.Values)
+                if (p.Own.TryGetValue("devoteMazeActivity/GetActStatus", out JsonObject shop))
+                    points[p.Uid] = Value(shop["data"]["actStatus"]["recordPoint"]);
+            List<JsonNode> ranks = points.OrderByDescending(kv => kv.Value).Select((kv, i) => (JsonNode)new JsonObject { ["Uid"] = kv.Key, ["Rank"] = (i + 1).ToString(), ["Point"] = kv.Value.ToString() }).ToList();
+            if (op == "GetMyRankList")
+            {
+                int amount = int.Parse(form.GetValueOrDefault("Amount", "50"));
+                int mine = Value(ranks.First(r => r["Uid"].ToString() == player.Uid)["Rank"]);
+                form = new Dictionary<string, string> { ["StartRank"] = Math.Max(1, mine - amount / 2).ToString(), ["Amount"] = amount.ToString() };
+            }
+            JsonObject ChopShopRow(JsonNode r)
+            {
+                Player p = PlayerOf(r["Uid"].ToString());
+                return new JsonObject
+                {
+                    ["uid"] = p.Uid, ["NickName"] = p.NickName, ["nickName"] = p.NickName, ["level"] = Info(p)["Level"].ToString(), ["rank"] = r["Rank"].ToString(),
+                    ["point"] = r["Point"].ToString(), ["avatar"] = Info(p)["Avatar"].ToString(), ["sex"] = p.Sex,
+                };
+            }
+            return Ok(new JsonObject { ["rankList"] = new JsonArray(Paged(ranks, form).Select(r => (JsonNode)ChopShopRow(r)).ToArray()) });
+        }
+
         /// <summary>How many of an exchange-store currency the player holds: 88 pray stones, else props.</summary>
         int ExchangeHeld(Player player, string propId)
         {

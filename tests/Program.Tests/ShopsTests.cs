@@ -379,8 +379,36 @@ namespace Program.Tests
                 output = session.Send("click BonusShowBox", "wait 1", "click ChopShop/m_buttonExchange", "wait 1", "click ChopShop/btn_rank", "wait 2", "show");
                 Assert.Single(session.Ops, op => op == "GetReward");
                 Assert.Equal("Mira", Session.Label(output, "ChopShopRankInterface/m_objGrids/000/m_labelName"));
+                // The ranks are the points the shop keeps, the held players' among them: the player's 200 after Tamsin's 600.
+                string alice = session.Form("EditNickName")["NickName"];
+                Assert.Equal(alice, Session.Label(output, "ChopShopRankInterface/m_objGrids/003/m_labelName"));
+                Assert.Equal("200", Session.Label(output, "ChopShopRankInterface/m_objGrids/003/m_labelChievement"));
 
-                output = session.Send("click ChopShopRankInterface/btn_award", "wait 2", "show");
+                // A second player, who keeps the shop's first 80 points: both in the top list by points, its own row in my rank, a row's head picture opens its player.
+                string brian;
+                using (Session second = new Session(session))
+                {
+                    second.Open();
+                    second.Send(Login.Select(c => c.Replace(" alice", " brian")).ToArray());
+                    brian = second.Form("EditNickName")["NickName"];
+                    output = second.Send("click MainInterface/btn_chop_shop", "wait 3", "click ChopShop/btn_rank", "wait 2", "show");
+                    Assert.Equal(alice, Session.Label(output, "ChopShopRankInterface/m_objGrids/003/m_labelName"));
+                    Assert.Equal(brian, Session.Label(output, "ChopShopRankInterface/m_objGrids/004/m_labelName"));
+                    Assert.Equal("80", Session.Label(output, "ChopShopRankInterface/m_objGrids/004/m_labelChievement"));
+                    output = second.Send("click ChopShopRankInterface/btn_my_rank", "wait 2", "show");
+                    Assert.Equal("5", Session.Label(output, "ChopShopRankInterface/m_objGrids/004/m_labelRank"));
+                    Assert.Equal(brian, Session.Label(output, "ChopShopRankInterface/m_objGrids/004/m_labelName"));
+                    output = second.Send("click ChopShopRankInterface/m_objGrids/003/m_objHeaderTex", "wait 2", "show");
+                    Assert.Equal("Lv.1 " + alice, Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                    second.Close();
+                }
+                output = session.Send("click ChopShopRankInterface/btn_my_rank", "wait 2", "show");
+                Assert.Equal(alice, Session.Label(output, "ChopShopRankInterface/m_objGrids/003/m_labelName"));
+                Assert.Equal(brian, Session.Label(output, "ChopShopRankInterface/m_objGrids/004/m_labelName"));
+                output = session.Send("click ChopShopRankInterface/m_objGrids/001/m_objHeaderTex", "wait 2", "show");
+                Assert.Equal("Lv.45 Rowan", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+
+                output = session.Send("click PlayerInfo/btn_close", "wait 1", "click ChopShopRankInterface/btn_award", "wait 2", "show");
                 Assert.Equal("2~10", Session.Label(output, "ChopShopAward/m_objGrids/001/m_labelRankNum"));
                 session.Close();
             }
