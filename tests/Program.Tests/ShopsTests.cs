@@ -241,6 +241,11 @@ namespace Program.Tests
                 Assert.DoesNotContain("BattlePass/m_shopPage", output);
                 Assert.DoesNotContain("BattlePass/m_toggleBg0", output);
                 Assert.Contains("BattlePass/m_toggleBg1", output);
+                // The reward frame: level 4's 3000 gold times the 2 unclaimed levels; each slot's tile, mark and lock in its own parent.
+                Assert.Equal("6000", Session.Label(output, "BattlePass/m_bonusPage/m_rewardFrame0/m_rewardFrameAwardItems0/mLabNum"));
+                Assert.Contains("BattlePass/m_bonusPage/m_rewardFrame1/m_rewardFrameLock1", output);
+                Assert.DoesNotContain("BattlePass/m_bonusPage/m_rewardFrame0/m_rewardFrameLock0", output);
+                Assert.DoesNotContain("BattlePass/m_bonusPage/m_rewardFrame2", output);
 
                 output = session.Send("click BuyBattlePass/m_leftBuyBtn", "wait 1", "click ChannelSwitchMessageBox/m_obj1", "click ChannelSwitchMessageBox/btn_buy", "wait 2", "show");
                 Assert.Equal("bpass.vip1", session.Form("alipaySecureGiftJson")["giftId"]);
@@ -248,7 +253,8 @@ namespace Program.Tests
                 Assert.Equal("Unlock the pass", Session.Label(output, "BattlePass/m_bonusPage/m_unLockBtnName"));
 
                 output = session.Send("click AlphaBoxPrefab", "click AlphaBoxPrefab", "click BuyBattlePass/btn_close", "wait 1",
-                    "click BattlePass/m_bonusPage/m_cycle/m_objGrids/000/m_item0", "wait 2", "show");
+                    "click BattlePass/m_bonusPage/m_rewardFrame0/m_rewardFrameAwardItems0/btn", "wait 1", "click BattlePass/m_bonusPage/m_cycle/m_objGrids/000/m_item0", "wait 2", "show");
+                Assert.DoesNotContain(session.Errors, e => e.Contains("Exception"));
                 Assert.Equal("1", session.Form("receiveLevelAward")["level"]);
                 Assert.Equal("x1000", Session.Label(output, "SeasonReceiveAward/m_gridItem/0/m_labCount"));
 
@@ -313,8 +319,13 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "click BattlePass/m_taskPage/btn_weekly", "wait 1", "show");
                 Assert.Contains("BattlePass/m_taskPage/m_toggleBg1", output);
                 Assert.DoesNotContain("BattlePass/m_taskPage/m_toggleBg0", output);
-                output = session.Send("click BattlePass/btn_bonus", "wait 1", "show");
-                Assert.Equal("7", Session.Label(output, "BattlePass/m_bonusPage/m_battlePassLevel"));
+                // A level bought on the task tab leaves the bonus page hidden.
+                output = session.Send("click BattlePass/m_taskPage/btn_buy_level", "wait 1", "click BuyBattlePassLevelMessageBox/btn_add", "click BuyBattlePassLevelMessageBox/btn_buy", "wait 2", "show");
+                Assert.Equal("50", Session.Label(output, "BattlePass/m_lab_InoriStone"));
+                Assert.Contains("BattlePass/m_taskPage/m_toggleBg1", output);
+                Assert.DoesNotContain("BattlePass/m_bonusPage", output);
+                output = session.Send("click AlphaBoxPrefab", "click BattlePass/btn_bonus", "wait 1", "show");
+                Assert.Equal("8", Session.Label(output, "BattlePass/m_bonusPage/m_battlePassLevel"));
                 Assert.DoesNotContain("BattlePass/m_taskPage", output);
                 Assert.DoesNotContain("BattlePass/m_toggleBg2", output);
                 Assert.Contains("BattlePass/m_toggleBg1", output);
@@ -323,7 +334,7 @@ namespace Program.Tests
                 Assert.Equal("UIStoreNew", Session.TopWindow(output));
                 Assert.Contains("windows: UIStoreNew > MainInterface ", output);
 
-                // 50 gems for 50 stones pay for the 3 levels to the server-wide bonus's level limit, 10: its first stage can be collected.
+                // 50 gems for 50 stones pay for the 2 levels to the server-wide bonus's level limit, 10: its first stage can be collected.
                 output = session.Send("click UIStoreNew/btn_close", "wait 1", "click MainInterface/btn_currency_exchange", "wait 2", "click CurrencyExchangeWindowPrefab/btn_exchange",
                     "click CurrencyExchangeConfirmBoxPrefab/btn_right", "wait 1", "click AlphaBoxPrefab", "click CurrencyExchangeWindowPrefab/btn_close", "wait 1",
                     "click MainInterface/m_battlePassBtn", "wait 3", "click BattlePass/m_bonusPage/btn_buy_level", "wait 1", "type BuyBattlePassLevelMessageBox/m_ExchangeSlider 1", "wait 1",
