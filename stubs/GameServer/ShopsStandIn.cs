@@ -576,9 +576,16 @@ namespace GameServerStandIns
                     }
                 }
             }
-            JsonNode max = levels["max_info"];
-            max["rec_num"] = ((JsonArray)levels["awardscfg"]).Count(c => Value(c["level"]) <= Value(role["level"]) && !((JsonArray)levels["rec_normal"]).Any(r => Value(r) == Value(c["level"])));
+            PassMaxInfo(all);
             return PassAnswer(new JsonObject { ["roleinfo"] = role.DeepClone(), ["level_award"] = levels.DeepClone(), ["awards"] = awards });
+        }
+
+        /// <summary>level_award.max_info with rec_num recounted: the levels reached whose free award is not received.</summary>
+        JsonNode PassMaxInfo(JsonObject all)
+        {
+            JsonNode levels = all["level_award"], max = levels["max_info"];
+            max["rec_num"] = ((JsonArray)levels["awardscfg"]).Count(c => Value(c["level"]) <= Value(all["roleinfo"]["level"]) && !((JsonArray)levels["rec_normal"]).Any(r => Value(r) == Value(c["level"])));
+            return max.DeepClone();
         }
 
         /// <summary>A finished task's pass exp (award type 2001), once; a full level_exp makes a level.</summary>
@@ -596,7 +603,7 @@ namespace GameServerStandIns
             role["level"] = Value(role["level"]) + (Value(role["exp"]) + exp) / levelExp;
             role["exp"] = (Value(role["exp"]) + exp) % levelExp;
             JsonArray awards = new JsonArray { new JsonObject { ["AwardType"] = 2001, ["AwardValue"] = exp } };
-            return PassAnswer(new JsonObject { ["roleinfo"] = role.DeepClone(), ["max_info"] = all["level_award"]["max_info"].DeepClone(), ["awards"] = awards });
+            return PassAnswer(new JsonObject { ["roleinfo"] = role.DeepClone(), ["max_info"] = PassMaxInfo(all), ["awards"] = awards });
         }
 
         /// <summary>A server-wide stage's awards, once, when the pass's buyers (vip_purchased) reach its upg_cum and the player's level bpass_level_limit; the stage joins award_received.</summary>
@@ -626,7 +633,7 @@ namespace GameServerStandIns
                 return PassFail("Not enough pray stones.");
             info["InoriStone"] = (Value(info["InoriStone"]) - cost).ToString();
             all["roleinfo"]["level"] = Value(all["roleinfo"]["level"]) + count;
-            return PassAnswer(new JsonObject { ["level_add"] = count, ["stone_consume"] = cost, ["max_info"] = all["level_award"]["max_info"].DeepClone() });
+            return PassAnswer(new JsonObject { ["level_add"] = count, ["stone_consume"] = cost, ["max_info"] = PassMaxInfo(all) });
         }
 
         /// <summary>count of a pass-shop product for its discount price in pass coins, within its quantity.</summary>

@@ -326,6 +326,8 @@ namespace Program.Tests
                 Assert.DoesNotContain("BattlePass/m_bonusPage", output);
                 output = session.Send("click AlphaBoxPrefab", "click BattlePass/btn_bonus", "wait 1", "show");
                 Assert.Equal("8", Session.Label(output, "BattlePass/m_bonusPage/m_battlePassLevel"));
+                // The frame counts the levels bought since: levels 2 to 4 unclaimed.
+                Assert.Equal("9000", Session.Label(output, "BattlePass/m_bonusPage/m_rewardFrame0/m_rewardFrameAwardItems0/mLabNum"));
                 Assert.DoesNotContain("BattlePass/m_taskPage", output);
                 Assert.DoesNotContain("BattlePass/m_toggleBg2", output);
                 Assert.Contains("BattlePass/m_toggleBg1", output);
