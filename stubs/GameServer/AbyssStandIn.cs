@@ -1,4 +1,4 @@
-// Part of the game-server stand-in (the game's server is not rebuilt): the crystal abyss's JSON service per player (a layer's run, its fights and blessings, giving up, the shop, the season's settlement), the evil wave's run (team recruitment, the map's blocks, their recruits and fights) and the ruin explorers' fights.
+// Part of the game-server stand-in (the game's server is not rebuilt): the crystal abyss's JSON service per player (a layer's run, its fights and blessings, giving up, buying energy, the diary, the shop, the season's settlement), the evil wave's run (team recruitment, the map's blocks, their recruits and fights) and the ruin explorers' fights.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -19,7 +19,9 @@ namespace GameServerStandIns
 
         /// <summary>
         /// {BASE}/abyss/api/Op for the player: the season in the player's own abyss/api/getAbyss (its themes shown once, showTheme), a run
-        /// opened from data/abyss/Instance.json, the shop's goods in the player's own abyss/Cargo; null
+        /// opened from data/abyss/Instance.json, the shop's goods in the player's own abyss/Cargo, energy bought for
+        /// next_energy_cost pray stones (energy_delta energy; each buy costs twice the last), the diary in the player's own
+        /// abyss/api/getExperience; null
         /// for the operations answered from their files.
         /// </summary>
         string AbyssService(Player player, string op, string body)
@@ -48,6 +50,8 @@ namespace GameServerStandIns
                     run = (JsonObject)Load("abyss/Instance")["instance"].DeepClone();
                     run["level"] = Number(request["level"] ?? 0);
                     abyss["layer_instance"] = run;
+                    foreach (JsonNode modifier in (JsonArray)run["modifiers_enemy"])
+                        AbyssDiscover(player, "modifiers", Number(modifier));
                     return AbyssOk(new JsonObject { ["instance"] = run.DeepClone(), ["energy"] = abyss["energy"].DeepClone(), ["next_update_seconds"] = 0 });
                 case "startBattle":
                     return AbyssFight(player, abyss, run, Number(request["stage"] ?? 0));
@@ -59,6 +63,20 @@ namespace GameServerStandIns
                         return AbyssFail("No layer is open.");
                     abyss["layer_instance"] = null;
                     return AbyssOk(new JsonObject { ["layer_complete"] = AbyssComplete(2, run, 0) });
+                case "buyEnergy":
+                    int cost = Number(abyss["next_energy_cost"]);
+                    if (!Spend(Info(player), "InoriStone", cost))
+                        return AbyssFail("Not enough pray stones.");
+                    abyss["energy"] = Number(abyss["energy"]) + Number(abyss["energy_delta"]);
+                    abyss["buy_count"] = Number(abyss["buy_count"]) + 1;
+                    abyss["next_energy_cost"] = cost * 2;
+                    return AbyssOk(new JsonObject
+                    {
+                        ["items"] = new JsonArray { new JsonObject { ["AwardType"] = 1002, ["AwardValue"] = abyss["energy_delta"].DeepClone(), ["AwardNum"] = 1 } },
+                        ["consume"] = new JsonObject { ["AwardType"] = 88, ["AwardValue"] = cost, ["AwardNum"] = 1 }, ["next_energy_cost"] = cost * 2,
+                    });
+                case "getExperience":
+                    return Own(player, "abyss/api/getExperience").ToJsonString();
                 case "showTheme":
                     abyss["show_theme"] = true;
                     return AbyssOk(new JsonObject());
@@ -94,7 +112,10 @@ namespace GameServerStandIns
             run["base_abcrystal"] = Number(run["base_abcrystal"]) + Number(stage["base_abcrystal"]);
             List<int> events = ((JsonArray)stage["event"]).Select(Number).ToList();
             if (events.Contains(2))
+            {
                 run["modifiers_enemy"][0] = Number(run["modifiers_enemy"][0]) + 1;
+                AbyssDiscover(player, "modifiers", Number(run["modifiers_enemy"][0]));
+            }
             if (events.Contains(1))
                 run["player_buff_options_with_state"] = Load("abyss/Instance")["blessings"].DeepClone();
             JsonObject record = FightRecord(Load("mapstage/EditUserMapStages"), player.Uid, player.NickName, (string)Info(player)["Level"]);
@@ -112,6 +133,12 @@ namespace GameServerStandIns
                 records[level] = cleared;
                 JsonObject complete = AbyssComplete(1, run, Number(run["base_abcrystal"]));
                 complete["records"] = new JsonObject { [level] = cleared.DeepClone() };
+                string next = (Number(run["level"]) + 1).ToString();
+                if (records[next] is JsonObject locked && Number(locked["state"]) == 0)
+                {
+                    locked["state"] = 1;
+                    complete["records"][next] = locked.DeepClone();
+                }
                 abyss["abcrystal"] = Number(abyss["abcrystal"]) + Number(run["base_abcrystal"]);
                 abyss["abcrystal_week"] = Number(abyss["abcrystal_week"]) + Number(run["base_abcrystal"]);
                 abyss["layer_instance"] = null;
@@ -134,6 +161,8 @@ namespace GameServerStandIns
             if (op == "chossePlayerBuff")
             {
                 ((JsonArray)run["ins_buff_player"]).Add(value < 0 ? -1 : Number(options[value]["id"]));
+                if (value >= 0)
+                    AbyssDiscover(player, "ins_buffs", Number(options[value]["id"]));
                 run["player_buff_options_with_state"] = null;
                 JsonObject chosen = new JsonObject { ["enhance_abcrystal"] = run["enhance_abcrystal"].DeepClone(), ["layer_instance"] = run.DeepClone(), ["nob_limits"] = abyss["nob_limits"].DeepClone() };
                 foreach (string key in AbyssRefreshKeys)
@@ -177,6 +206,14 @@ namespace GameServerStandIns
             else if (Number(item["AwardType"]) == 1)
                 Add(Info(player), "Coins", Number(item["AwardValue"]));
             return AbyssOk(new JsonObject { ["items"] = new JsonArray { item }, ["consume"] = new JsonObject { ["AwardType"] = crystals ? 1001 : 88, ["AwardValue"] = price, ["AwardNum"] = 1 } });
+        }
+
+        /// <summary>The diary, the player's own abyss/api/getExperience: the environmental change (kind "modifiers") met in a run or the blessing ("ins_buffs") taken is discovered.</summary>
+        void AbyssDiscover(Player player, string kind, int id)
+        {
+            JsonNode entry = ((JsonArray)Own(player, "abyss/api/getExperience")["data"][kind]).FirstOrDefault(e => Number(e["id"]) == id);
+            if (entry != null)
+                entry["exist"] = true;
         }
 
         /// <summary>A layer's end: state 1 cleared, 2 given up; the crystals of the run as its award.</summary>

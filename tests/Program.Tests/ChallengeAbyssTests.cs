@@ -11,10 +11,13 @@ namespace Program.Tests
             {
                 session.Open();
                 string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
-                    new[] { "click MainInterface/btn_crystal_abyss", "wait 2", "show", "click CrystalAbyssAbnormalEntry/btn_close", "wait 1", "click CrystalAbyssMain/m_LayerTempGrid/Level3", "click CrystalAbyssMain/btn_EnterAbyssConsume", "wait 2",
+                    new[] { "click MainInterface/btn_crystal_abyss", "wait 2", "show", "click CrystalAbyssAbnormalEntry/btn_close", "wait 1", "click CrystalAbyssMain/m_LayerTempGrid/Level2", "click CrystalAbyssMain/btn_EnterAbyssConsume", "wait 2",
                         "click CrystalAbyssMapUI/stages0", "wait 1", "show" }));
+                // Layer 1 is cleared, 2 open, 3 locked.
+                Assert.Contains("CrystalAbyssMain/m_LayerTempGrid/Level3/m_spriteSuo", output);
+                Assert.DoesNotContain("CrystalAbyssMain/m_LayerTempGrid/Level2/m_spriteSuo", output);
                 Assert.Equal("3/3", Session.Label(output, "CrystalAbyssMapUI/m_UseBattleCount"));
-                Assert.Equal("Layer 3-Crystal Warden", Session.Label(output, "CrystalAbyssBattleDetail/m_title"));
+                Assert.Equal("Layer 2-Crystal Warden", Session.Label(output, "CrystalAbyssBattleDetail/m_title"));
                 Assert.DoesNotContain("CrystalAbyssBattleDetail/EntryPrefab", output);
                 Assert.DoesNotContain("CrystalAbyssMapUI/m_objEntryPrefab", output);
                 Assert.Equal("50/100", Session.Label(output, "CrystalAbyssMain/m_brawnNum"));
@@ -74,10 +77,49 @@ namespace Program.Tests
                 output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssMapUI/m_Tianxuan", "wait 1", "click EntryDetailsPopup/btn_details", "wait 1", "show");
                 Assert.Equal("In this season: the attack of every ally card of its race rises by 25 while the blessing lasts.", Session.Label(output, "EntryDetailsPopup/html_desc/text"));
 
-                output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssMapUI/btn_give_up", "wait 1", "click CrystalAbyssGiveUp_MsgBox/btn_sure", "wait 2", "show");
+                // The boss clears layer 2; its answer opens layer 3, which is entered.
+                output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssMapUI/stages1", "wait 1", "click CrystalAbyssBattleDetail/btn_battle", "wait 12",
+                    "click BattleResultBoxPrefab/btn_sure", "wait 2", "click CrystalAbyssResult/btn_sure", "wait 2", "show");
+                Assert.Contains("CrystalAbyssMain/m_LayerTempGrid/Level2/m_spriteComplete", output);
+                Assert.DoesNotContain("CrystalAbyssMain/m_LayerTempGrid/Level3/m_spriteSuo", output);
+                output = session.Send("click CrystalAbyssMain/m_LayerTempGrid/Level3", "click CrystalAbyssMain/btn_EnterAbyssConsume", "wait 2", "click CrystalAbyssMapUI/stages0", "wait 1",
+                    "click CrystalAbyssBattleDetail/btn_battle", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2", "click CrystalAbyssEnvironmentalChanges/btn_close",
+                    "click CrystalAbyssEnvironmentalChanges/btn_close", "wait 1", "click CrystalAbyssBlessing/Items2", "click CrystalAbyssBlessing/btn_select", "wait 1", "show");
+                Assert.Equal("Layer 3", Session.Label(output, "CrystalAbyssMapUI/m_AbyssName"));
+                Assert.Equal("Starfall I", Session.Label(output, "CrystalAbyssMapUI/m_objAdditionGird/m_objAdditionObjPrefab(Clone)/m_entryName"));
+
+                output = session.Send("click CrystalAbyssMapUI/btn_give_up", "wait 1", "click CrystalAbyssGiveUp_MsgBox/btn_sure", "wait 2", "show");
                 Assert.Contains("closeInstance", session.Ops);
                 Assert.Equal("CrystalAbyssResult", Session.TopWindow(output));
                 Assert.Equal("20", Session.Label(output, "CrystalAbyssResult/m_retreatLoss"));
+                // The diary: the blessings taken are discovered, Keen Edge I (offered, not taken) is not.
+                output = session.Send("click CrystalAbyssResult/btn_sure", "wait 2", "click CrystalAbyssMain/btn_diary", "wait 1", "click CrystalAbyssDiary/btn_blessing", "wait 1", "show");
+                Assert.Equal("Not discovered", Session.Label(output, "CrystalAbyssDiary/m_BlessingBonusContent/m_CycleBlessing/m_objGrids/000/items0/m_entryName"));
+                Assert.Equal("Starfall I", Session.Label(output, "CrystalAbyssDiary/m_BlessingBonusContent/m_CycleBlessing/m_objGrids/000/items2/m_entryName"));
+                Assert.Equal("Discovered: 2/6", Session.Label(output, "CrystalAbyssDiary/m_Discovered_Text"));
+                session.Close();
+            }
+        }
+
+        [Fact]
+        public void CrystalAbyssEnergyIsBoughtForPrayStonesUntilTheyRunShort()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
+                    new[] { "click MainInterface/btn_crystal_abyss", "wait 2", "click CrystalAbyssAbnormalEntry/btn_close", "wait 1", "click CrystalAbyssMain/btn_add_brawn", "wait 1", "show",
+                        "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show" }));
+                Assert.StartsWith("Buy 30 energy for 20 ", Session.Label(output, "AgreeCancelRechargeBoxPrefab/m_pobjLabel"));
+                Assert.Equal("90/100", Session.Label(output, "CrystalAbyssMain/m_brawnNum"));
+                Assert.Equal("280", Session.Label(output, "MainInterface/m_pobjInoriStoneLabel"));
+                // Each buy costs twice the last: 40, 80 and 160 spend the other 280 stones, the fifth (320) is refused.
+                for (int i = 0; i < 4; i++)
+                    session.Send("click CrystalAbyssMain/btn_add_brawn", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1");
+                output = session.Send("show");
+                Assert.Equal("Not enough pray stones.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Equal("180/100", Session.Label(output, "CrystalAbyssMain/m_brawnNum"));
+                Assert.Equal("0", Session.Label(output, "MainInterface/m_pobjInoriStoneLabel"));
                 session.Close();
             }
         }
@@ -109,7 +151,7 @@ namespace Program.Tests
                 Assert.DoesNotContain("CrystalAbyssAdventureChart/m_SelectPrefab", output);
 
                 output = session.Send("click CrystalAbyssAdventureChart/btn_close", "click CrystalAbyssMain/btn_diary", "wait 1", "show");
-                Assert.Equal("Discovered: 2/4", Session.Label(output, "CrystalAbyssDiary/m_Discovered_Text"));
+                Assert.Equal("Discovered: 0/4", Session.Label(output, "CrystalAbyssDiary/m_Discovered_Text"));
                 Assert.DoesNotContain("m_CycleDisturbance/m_objPrefab", output);
 
                 // One energy for 10 of the 40 crystals.
