@@ -20,7 +20,7 @@ namespace GameServerStandIns
         /// <summary>
         /// {BASE}/abyss/api/Op for the player: the season in the player's own abyss/api/getAbyss (its themes shown once, showTheme), a run
         /// opened from data/abyss/Instance.json, the shop's goods in the player's own abyss/Cargo, energy bought for
-        /// next_energy_cost pray stones (energy_delta energy; each buy costs twice the last), the diary in the player's own
+        /// next_energy_cost pray stones (energy_delta energy), the diary in the player's own
         /// abyss/api/getExperience; null
         /// for the operations answered from their files.
         /// </summary>
@@ -69,11 +69,10 @@ namespace GameServerStandIns
                         return AbyssFail("Not enough pray stones.");
                     abyss["energy"] = Number(abyss["energy"]) + Number(abyss["energy_delta"]);
                     abyss["buy_count"] = Number(abyss["buy_count"]) + 1;
-                    abyss["next_energy_cost"] = cost * 2;
                     return AbyssOk(new JsonObject
                     {
                         ["items"] = new JsonArray { new JsonObject { ["AwardType"] = 1002, ["AwardValue"] = abyss["energy_delta"].DeepClone(), ["AwardNum"] = 1 } },
-                        ["consume"] = new JsonObject { ["AwardType"] = 88, ["AwardValue"] = cost, ["AwardNum"] = 1 }, ["next_energy_cost"] = cost * 2,
+                        ["consume"] = new JsonObject { ["AwardType"] = 88, ["AwardValue"] = cost, ["AwardNum"] = 1 }, ["next_energy_cost"] = cost,
                     });
                 case "getExperience":
                     return Own(player, "abyss/api/getExperience").ToJsonString();

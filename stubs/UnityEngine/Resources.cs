@@ -366,11 +366,11 @@ namespace UnityEngine
                 {
                     value = type.IsEnum ? Enum.Parse(type, path) : Convert.ChangeType(path, type, System.Globalization.CultureInfo.InvariantCulture);
                 }
-                else if (type == typeof(Vector3))
+                else if (type == typeof(Vector3) || type == typeof(List<Vector3>))
                 {
-                    // A position or scale as the prefab holds it: `x,y,z` (a child's `localPosition:400,0,0`).
-                    string[] xyz = path.Split(',');
-                    value = new Vector3(float.Parse(xyz[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xyz[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xyz[2], System.Globalization.CultureInfo.InvariantCulture));
+                    // A position or scale as the prefab holds it: `x,y,z` (a child's `localPosition:400,0,0`); a list of them joined by `;`.
+                    List<Vector3> list = path.Split(';').Select(v => v.Split(',').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).Select(n => new Vector3(n[0], n[1], n[2])).ToList();
+                    value = type == typeof(Vector3) ? list[0] : list;
                 }
                 else if (type == typeof(AnimationCurve))
                 {

@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Program.Tests
@@ -86,9 +87,12 @@ namespace Program.Tests
                 output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssMapUI/m_Tianxuan", "wait 1", "click EntryDetailsPopup/btn_details", "wait 1", "show");
                 Assert.Equal("In this season: the attack of every ally card of its race rises by 25 while the blessing lasts.", Session.Label(output, "EntryDetailsPopup/html_desc/text"));
 
-                // The boss clears layer 2; its answer opens layer 3, which is entered.
+                // The boss clears layer 2; its answer opens layer 3 (the result's breakthrough badge alone), which is entered.
                 output = session.Send("click EntryDetailsPopup/bg", "wait 1", "click CrystalAbyssMapUI/stages1", "wait 1", "click CrystalAbyssBattleDetail/btn_battle", "wait 12",
-                    "click BattleResultBoxPrefab/btn_sure", "wait 2", "click CrystalAbyssResult/btn_sure", "wait 2", "show");
+                    "click BattleResultBoxPrefab/btn_sure", "wait 2", "show");
+                Assert.Equal("CrystalAbyssResult/m_icons1", Assert.Single(output.Split('\n'), l => l.Contains("CrystalAbyssResult/m_icons")).Trim());
+                Assert.DoesNotContain(session.Errors, e => e.Contains("Exception"));
+                output = session.Send("click CrystalAbyssResult/btn_sure", "wait 2", "show");
                 Assert.Contains("CrystalAbyssMain/m_LayerTempGrid/Level2/m_spriteComplete", output);
                 Assert.DoesNotContain("CrystalAbyssMain/m_LayerTempGrid/Level3/m_spriteSuo", output);
                 output = session.Send("click CrystalAbyssMain/m_LayerTempGrid/Level3", "click CrystalAbyssMain/btn_EnterAbyssConsume", "wait 2", "click CrystalAbyssMapUI/stages0", "wait 1",
@@ -113,22 +117,19 @@ namespace Program.Tests
         [Fact]
         public void CrystalAbyssEnergyIsBoughtForPrayStonesUntilTheyRunShort()
         {
-            using (Session session = new Session())
+            // Energy at 200 pray stones a buy: the player's 300 pay for one.
+            using (Session session = BattleTests.Start(data => File.WriteAllText(Path.Combine(data, "abyss", "api", "getAbyss.json"),
+                File.ReadAllText(Path.Combine(data, "abyss", "api", "getAbyss.json")).Replace("\"next_energy_cost\": 20,", "\"next_energy_cost\": 200,"))))
             {
-                session.Open();
-                string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick,
-                    new[] { "click MainInterface/btn_crystal_abyss", "wait 2", "click CrystalAbyssAbnormalEntry/btn_close", "wait 1", "click CrystalAbyssMain/btn_add_brawn", "wait 1", "show",
-                        "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show" }));
-                Assert.StartsWith("Buy 30 energy for 20 ", Session.Label(output, "AgreeCancelRechargeBoxPrefab/m_pobjLabel"));
+                string output = session.Send("click MainInterface/btn_crystal_abyss", "wait 2", "click CrystalAbyssAbnormalEntry/btn_close", "wait 1", "click CrystalAbyssMain/btn_add_brawn", "wait 1", "show",
+                    "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Buy 30 energy for 200 pray stones?", Session.Label(output, "AgreeCancelRechargeBoxPrefab/m_pobjLabel"));
                 Assert.Equal("90/100", Session.Label(output, "CrystalAbyssMain/m_brawnNum"));
-                Assert.Equal("280", Session.Label(output, "MainInterface/m_pobjInoriStoneLabel"));
-                // Each buy costs twice the last: 40, 80 and 160 spend the other 280 stones, the fifth (320) is refused.
-                for (int i = 0; i < 4; i++)
-                    session.Send("click CrystalAbyssMain/btn_add_brawn", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1");
-                output = session.Send("show");
+                Assert.Equal("100", Session.Label(output, "MainInterface/m_pobjInoriStoneLabel"));
+                output = session.Send("click CrystalAbyssMain/btn_add_brawn", "wait 1", "click AgreeCancelRechargeBoxPrefab/btn_sure", "wait 1", "show");
                 Assert.Equal("Not enough pray stones.", Session.Label(output, "AlphaBoxPrefab/info"));
-                Assert.Equal("180/100", Session.Label(output, "CrystalAbyssMain/m_brawnNum"));
-                Assert.Equal("0", Session.Label(output, "MainInterface/m_pobjInoriStoneLabel"));
+                Assert.Equal("90/100", Session.Label(output, "CrystalAbyssMain/m_brawnNum"));
+                Assert.Equal("100", Session.Label(output, "MainInterface/m_pobjInoriStoneLabel"));
                 session.Close();
             }
         }
