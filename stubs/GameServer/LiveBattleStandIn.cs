@@ -119,8 +119,8 @@ namespace GameServerStandIns
         {
             lock (m_objLock)
             {
-                string battleId = m_dictLiveRuns.Keys.FirstOrDefault(b => b == "live-" + uid + "-" + opponentUid || b == "live-" + opponentUid + "-" + uid);
-                if (battleId == null || m_dictLiveRuns[battleId].Kept)
+                string battleId = m_dictLiveRuns.Keys.FirstOrDefault(b => (b == "live-" + uid + "-" + opponentUid || b == "live-" + opponentUid + "-" + uid) && !m_dictLiveRuns[b].Kept);
+                if (battleId == null)
                     return;
                 LiveRun run = m_dictLiveRuns[battleId];
                 string[] uids = battleId.Split('-');
@@ -153,7 +153,7 @@ namespace GameServerStandIns
             {
                 foreach (var (battleId, run) in m_dictLiveRuns)
                 {
-                    if (battleId != "live-" + clientUid + "-" + heldUid && battleId != "live-" + heldUid + "-" + clientUid)
+                    if ((battleId != "live-" + clientUid + "-" + heldUid && battleId != "live-" + heldUid + "-" + clientUid) || run.Kept)
                         continue;
                     JsonArray rounds = Load("mapstage/EditUserMapStages")["data"]["Battle"].AsArray();
                     if (run.Released >= rounds.Count || LiveRoundSide(battleId, rounds, run.Released) != heldUid)

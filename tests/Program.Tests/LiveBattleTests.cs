@@ -138,6 +138,39 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ASurrenderInBobsBattleAfterTheOneThePlayerStartedIsKeptAndBobsNextBeginsAtRoundOne()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Login);
+                string[] surrender = { "click BattleGround/PVPControlPanel/m_pobjSurrenderButton", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click BattleResultBoxPrefab/btn_sure", "wait 2" };
+                string[] acceptBob = { "wait 1", "click MainInterface/m_pobjRealtimeBattleHints", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2" };
+                session.Send(InviteBob);
+                Assert.True(session.Server.AnswerLiveBattle("20001", true));
+                session.Send("wait 2");
+                session.Send(surrender);
+                session.Send("click PlayerInfo/btn_close", "wait 1", "click RankMain/btn_close", "wait 1");
+
+                // Bob's invite after the player's battle against him: the player's surrender in it is kept too.
+                Assert.True(session.Server.LiveBattleInvite("20001"));
+                session.Send(acceptBob);
+                session.Send(surrender);
+                string output = session.Send("click MainInterface/btn_fight_records", "wait 2", "show");
+                Assert.Equal("2", Session.Label(output, "Menu_FightRecords/m_objCnt"));
+
+                // Bob's next invite is a new battle, from its first round.
+                session.Send("click Menu_FightRecords/btn_back", "wait 1");
+                Assert.True(session.Server.LiveBattleInvite("20001"));
+                output = session.Send(acceptBob.Append("show").ToArray());
+                Assert.Equal("1", Session.Label(output, "BattleGround/RoundIndicator/m_pobjLabelRound"));
+                output = session.Send("wait 3", "show");
+                Assert.Contains("BattleGround/PVPControlPanel/m_pobjFinishButton/bg_huihejieshu", output);
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void AnInviteBobRefusesShowsTheRefusalAndOneNobodyAnswersExpires()
         {
             using (Session session = new Session())
