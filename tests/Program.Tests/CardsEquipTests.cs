@@ -212,6 +212,8 @@ namespace Program.Tests
                 Assert.Equal("15", Session.Label(output, Exchange + "FragCompose/m_objFrag1"));
                 Assert.Contains(Exchange + "FragCompose/panel/grid/m_FragMaterialCard(Clone)/m_labelName: label \"Storm Hawk\"", output);
                 Assert.DoesNotContain(Exchange + "FragCompose/m_FragMaterialCard", output);
+                // The rows' card heads keep their buff icon templates hidden.
+                Assert.DoesNotContain("CardHead(Clone)/obj_buffs/objBuff", output);
                 Assert.DoesNotContain(Exchange + "FragDecompose/btn_decompose", output);
 
                 output = session.Send("click " + Exchange + "btn_decompose_tab", "click " + Exchange + "FragDecompose/btn_decompose", "wait 1", "show");

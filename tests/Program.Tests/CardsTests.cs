@@ -23,6 +23,8 @@ namespace Program.Tests
                 Assert.Equal("CardGroup", Session.TopWindow(output));
                 Assert.Equal("Marsh Lizard", Session.Label(output, string.Format(DeckSlot, 2)));
                 Assert.DoesNotContain("CardGroup/m_UICardUserInfo/m_uiCampItem", output);
+                // The deck's small cards keep their buff icon templates hidden: outside battle no buff is set.
+                Assert.DoesNotContain("CardSmall(Clone)/obj_buffs/objBuff", output);
 
                 // The camp filter starts hidden; the None camp unchosen lists no card, all camps chosen again every card.
                 output = session.Send("click CardGroup/btn_set_cards", "wait 2", "show");
@@ -149,6 +151,9 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "click CardRuneMsg/btn_select_card", "wait 2", "show");
                 Assert.Equal("Iron Knight", Session.Label(output, Select + "CardElement_2/CardMiddle(Clone)/label_name"));
                 Assert.DoesNotContain(Select + "CardElement_3", output);
+                // The loop's card and rune templates stay out of sight beside their copies.
+                Assert.DoesNotContain("SelectBase/list/m_objCardElement", output);
+                Assert.DoesNotContain("SelectBase/list/m_objRuneElement", output);
                 Assert.Equal("Chosen: 0", Session.Label(output, "SelectBase/m_stringIDLab2"));
                 // The ticked box lists the deck's three cards; a click lists all the player's cards, a second the deck's again.
                 output = session.Send("click SelectBase/m_objCheckBox", "wait 1", "show");
