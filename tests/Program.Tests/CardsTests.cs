@@ -405,6 +405,7 @@ namespace Program.Tests
                 output = session.Send("click AlphaBoxPrefab", "click ContractCard/m_objChild_jinjie/btn_select_card", "wait 2",
                     "click SelectConstract/list/loopPanel/m_parentGrid/CardElement_0", "wait 1", "show");
                 Assert.Equal("Chosen: 1", Session.Label(output, "SelectConstract/m_stringIDLab2"));
+                Assert.DoesNotContain("SelectConstract/list/m_objCardElement", output);
                 output = session.Send("click SelectConstract/btn_ok", "wait 2", "show");
                 Assert.Equal("/1000", Session.Label(output, "ContractCard/m_labNeedCoins"));
                 output = session.Send("click ContractCard/m_objBtnJinjie", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 3", "show");
