@@ -119,7 +119,7 @@ namespace GameServerStandIns
         {
             lock (m_objLock)
             {
-                string battleId = m_dictLiveRuns.Keys.FirstOrDefault(b => (b == "live-" + uid + "-" + opponentUid || b == "live-" + opponentUid + "-" + uid) && !m_dictLiveRuns[b].Kept);
+                string battleId = m_dictLiveRuns.Keys.FirstOrDefault(b => LivePair(b, uid, opponentUid) && !m_dictLiveRuns[b].Kept);
                 if (battleId == null)
                     return;
                 LiveRun run = m_dictLiveRuns[battleId];
@@ -134,6 +134,12 @@ namespace GameServerStandIns
                 run.Kept = true;
                 m_listFights.Add((DateTimeOffset.UtcNow.ToUnixTimeSeconds(), answer, null, 0));
             }
+        }
+
+        /// <summary>Whether a live battle id ("live-ATTACKER-DEFENDER") is the battle of these two sides, either one the inviter.</summary>
+        static bool LivePair(string battleId, string uid, string otherUid)
+        {
+            return battleId == "live-" + uid + "-" + otherUid || battleId == "live-" + otherUid + "-" + uid;
         }
 
         /// <summary>The uid of the side whose round this is (the record's isAttack: the inviter's, else the invited one's).</summary>
@@ -153,7 +159,7 @@ namespace GameServerStandIns
             {
                 foreach (var (battleId, run) in m_dictLiveRuns)
                 {
-                    if ((battleId != "live-" + clientUid + "-" + heldUid && battleId != "live-" + heldUid + "-" + clientUid) || run.Kept)
+                    if (!LivePair(battleId, clientUid, heldUid) || run.Kept)
                         continue;
                     JsonArray rounds = Load("mapstage/EditUserMapStages")["data"]["Battle"].AsArray();
                     if (run.Released >= rounds.Count || LiveRoundSide(battleId, rounds, run.Released) != heldUid)
