@@ -50,11 +50,11 @@ public class AccountLogin_ServerList : UIMessageBox
             Destroy(m_objGrids.transform.GetChild(i).gameObject);
         }
         m_objGrids.transform.DetachChildren();
+        m_GameServers.Clear();
         for (int i = 0; i < lists.Count; i++)
         {
             GameServerItem item = new GameServerItem(lists[i]["GS_ID"].ToString(), lists[i]["GS_NAME"].ToString(), lists[i]["GS_IP"].ToString(), lists[i]["GS_CHAT_IP"].ToString(), lists[i]["GS_CHAT_PORT"].ToString(),lists[i]["GS_STATUS"].ToString());
-            // The dictionary is never cleared, so calling an init twice with the same gsId throws
-            // on Add.
+            // The dictionary is cleared at the start of each init, so it holds only this list.
             m_GameServers.Add(item.gsId, item);
             AddServerUI(i, item.gsId, item.gsName, true,"",item.gsState);
         }
@@ -74,6 +74,7 @@ public class AccountLogin_ServerList : UIMessageBox
             Destroy(m_objGrids.transform.GetChild(i).gameObject);
         }
         m_objGrids.transform.DetachChildren();
+        m_GameServers.Clear();
         for (int i = 0; i < lists.Count; i++)
         {
             GameServerItem item = new GameServerItem(lists[i]);
