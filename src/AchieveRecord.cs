@@ -28,8 +28,8 @@ public class AchieveRecord : MonoBehaviour
 	{
 		m_JsData = data;
 		m_strAmount = data ["Amount"].ToString ();
-		// A target of 1 hides the progress text. Select then treats the row as done for any
-		// reported number.
+		// A target of 1 hides the progress text. Select still compares the reported number
+		// with the target.
 		if(data ["Amount"].ToString() == "1")
 			m_objAmount.gameObject.SetActive (false);
        
@@ -93,7 +93,7 @@ public class AchieveRecord : MonoBehaviour
 	{
 		m_objAmount.text = num + "/" + m_strAmount;
 
-		if (m_objAmount.gameObject.activeSelf && int.Parse(m_strAmount) > int.Parse(num))  // 未达成
+		if (int.Parse(m_strAmount) > int.Parse(num))  // 未达成
 		{
 			return false;
         }
