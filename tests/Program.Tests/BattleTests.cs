@@ -90,6 +90,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ARaceChangeWithNoTargetInTheRecordLetsTheFightPlayOnToItsResult()
+        {
+            // The stage's record with a race change (Opp 1024) that names no target first in round 1.
+            using (Session session = Start(data =>
+            {
+                string record = Path.Combine(data, "mapstage", "EditUserMapStages.json");
+                string text = File.ReadAllText(record);
+                int at = text.IndexOf("\"Opps\": [") + "\"Opps\": [".Length;
+                File.WriteAllText(record, text.Insert(at, "{\"Opp\": 1024, \"UUID\": \"atk_1\", \"Value\": 3}, "));
+            }))
+            {
+                string output = session.Send(LoginTests.Script(OpenStage1, new[] { "click StageUI/m_pobjButtonBattle", "wait 14", "show" }));
+                Assert.Equal("BattleResultBoxPrefab", Session.TopMessageBox(output));
+            }
+        }
+
+        [Fact]
         public void ALevelUpOpensTheRuneSlotWithItsEffectAndTheRuneSetThereIsCastInTheNextFight()
         {
             // A level 5 player 5 exp short of level 6, where the first rune slot opens.
