@@ -433,14 +433,14 @@ public class ActivitiesEntrance : MonoBehaviour
     public void setBtnStarExpedition(bool v, int time)
     {
         activityBtns[12].SetActive(v);
-        Transform uiTime = activityBtns[9].transform.Find("Panel").Find("time");
+        Transform uiTime = activityBtns[12].transform.Find("Panel").Find("time");
         int hours = Mathf.FloorToInt((time / 3600) % 24);
         int days = Mathf.FloorToInt(time / 3600 / 24);
         int seconds = time % 60;
         int minutes = Mathf.FloorToInt(time / 60) % 60;
         UILabel l = uiTime.GetComponent<UILabel>();
         StringIDLabel sl = uiTime.GetComponent<StringIDLabel>();
-        TimeCountdown timeCountdown = activityBtns[9].transform.Find("Panel").GetComponent<TimeCountdown>();
+        TimeCountdown timeCountdown = activityBtns[12].transform.Find("Panel").GetComponent<TimeCountdown>();
         if (days <= 0)
         {
             l.color = new Color(255f, 255f, 0f);
@@ -460,14 +460,14 @@ public class ActivitiesEntrance : MonoBehaviour
 	/// <param name="v"></param>
 	public void setBtnSeasonExpedition(bool v, int time){
         activityBtns[20].SetActive(v);
-		Transform uiTime = activityBtns[9].transform.Find("Panel").Find("time");
+		Transform uiTime = activityBtns[20].transform.Find("Panel").Find("time");
 		int hours = Mathf.FloorToInt((time / 3600) % 24);
 		int days = Mathf.FloorToInt(time / 3600 / 24);
 		int seconds = time % 60;
 		int minutes = Mathf.FloorToInt(time / 60) % 60;
 		UILabel l = uiTime.GetComponent<UILabel>();
 		StringIDLabel sl = uiTime.GetComponent<StringIDLabel>();
-		TimeCountdown timeCountdown = activityBtns[9].transform.Find("Panel").GetComponent<TimeCountdown>();
+		TimeCountdown timeCountdown = activityBtns[20].transform.Find("Panel").GetComponent<TimeCountdown>();
 		if (days <= 0)
 		{
 			l.color = new Color(255f, 255f, 0f);
@@ -487,14 +487,14 @@ public class ActivitiesEntrance : MonoBehaviour
 	/// <param name="v"></param>
 	public void setBtnSeasonRank(bool v, int time){
 		activityBtns[21].SetActive(v);
-		Transform uiTime = activityBtns[9].transform.Find("Panel").Find("time");
+		Transform uiTime = activityBtns[21].transform.Find("Panel").Find("time");
 		int hours = Mathf.FloorToInt((time / 3600)%24);
 		int days = Mathf.FloorToInt(time / 3600 / 24);
 		int seconds = time % 60;
 		int minutes = Mathf.FloorToInt(time / 60) % 60;
 		UILabel l = uiTime.GetComponent<UILabel>();
 		StringIDLabel sl = uiTime.GetComponent<StringIDLabel>();
-		TimeCountdown timeCountdown = activityBtns[9].transform.Find("Panel").GetComponent<TimeCountdown>();
+		TimeCountdown timeCountdown = activityBtns[21].transform.Find("Panel").GetComponent<TimeCountdown>();
 		if (days <= 0)
 		{
 			l.color = new Color(255f, 255f, 0f);
