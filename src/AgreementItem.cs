@@ -13,15 +13,14 @@ public class AgreementItem : MonoBehaviour
     {
 
         string url = "";
-        // For clause "1" or "2" with a language other than "en" or "chs", url stays empty and only
-        // the page name is requested.
+        // For clause "1" or "2" with a language other than "en", the Chinese page is requested.
         if(clause == "1")
         {
             if(GameClient.Instance.m_strLanguage == "en")
             {
                 url = "http://cdn.cardgame.example/public/yonghuxieyi_en/0_";
             }
-            else if(GameClient.Instance.m_strLanguage == "chs")
+            else
             {
                 url = "http://cdn.cardgame.example/public/yonghuxieyi/0_";
             }
@@ -33,7 +32,7 @@ public class AgreementItem : MonoBehaviour
             {
                 url = "http://cdn.cardgame.example/public/yinsitiaokuan_en/0_";
             }
-            else if (GameClient.Instance.m_strLanguage == "chs")
+            else
             {
                 url = "http://cdn.cardgame.example/public/yinsitiaokuan/0_";
             }
