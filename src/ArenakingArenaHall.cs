@@ -283,8 +283,10 @@ public class ArenakingArenaHall : UIWindow
 				}
 				num2++;
 			}
-			// DefaultGroup must be a number here, or int.Parse throws.
-			component.setSelectElement(int.Parse(UserData.Instance.Info.DefaultGroup));
+			// A DefaultGroup that is not a number (no default group) selects id 0.
+			int nSelectId;
+			int.TryParse(UserData.Instance.Info.DefaultGroup, out nSelectId);
+			component.setSelectElement(nSelectId);
 			component.ShowGroup(OnClickCardGroupChg);
 		});
 	}
@@ -324,7 +326,7 @@ public class ArenakingArenaHall : UIWindow
 	/// </summary>
 	private void OnGetOpponent()
 	{
-		if (UserData.Instance.ArenaKingCardGroup.GetUserCardGroup(UserData.Instance.ArenaKingCardGroup.DefaultGroup).HaveNullSkillNew())
+		if (UserData.Instance.ArenaKingCardGroup.GetUserCardGroup(UserData.Instance.ArenaKingCardGroup.DefaultGroup)?.HaveNullSkillNew() == true)
 		{
 			UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelBoxPrefab", delegate(UIMessageBox layer)
 			{

@@ -152,7 +152,9 @@ public class UICardGroup : UIWindow
 			// allows.
 			if (ids.Length < num)
 				selGroupBox.AddElement ("createNewCardGroup", 0 , true, new Color(1f,0.6666667f,0.1764706f,1.0f));
-			selGroupBox.setSelectElement (int.Parse(UserData.Instance.Info.DefaultGroup));
+			int nSelectId;
+			int.TryParse(UserData.Instance.Info.DefaultGroup, out nSelectId);
+			selGroupBox.setSelectElement (nSelectId);
 			selGroupBox.ShowGroup (OnClickCardGroupChg);
 		});
 	}
