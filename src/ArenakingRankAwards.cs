@@ -63,11 +63,11 @@ public class ArenakingRankAwards : UIWindow
 			}
 			if (ret.Data.Contains("WarZoneReward") && ret.Data["WarZoneReward"].IsArray)
 			{
-				// WarZoneReward is indexed by zone number strings "1" to Count, and is walked from
+				// WarZoneReward holds zones 1 to Count, zone n at array index n-1, and is walked from
 				// the highest down.
 				for (int num2 = ret.Data["WarZoneReward"].Count; num2 > 0; num2--)
 				{
-					for (int j = 0; j < ret.Data["WarZoneReward"][num2.ToString()].Count; j++)
+					for (int j = 0; j < ret.Data["WarZoneReward"][num2 - 1].Count; j++)
 					{
 						GameObject gameObject2 = UnityEngine.Object.Instantiate(m_objAwardElement);
 						gameObject2.name = num.ToString("000");
@@ -81,7 +81,7 @@ public class ArenakingRankAwards : UIWindow
 						{
 							num = 18;
 						}
-						component2.Init(num2, "", ret.Data["WarZoneReward"][num2.ToString()][j]);
+						component2.Init(num2, "", ret.Data["WarZoneReward"][num2 - 1][j]);
 					}
 				}
 			}
