@@ -252,6 +252,7 @@ public class AssistantController : MonoBehaviour
         }
         
 
+        if (IsInvoking("checkUserInfoChange")) return;
         // Baselines for detecting a rank or level change; OnClickInteraction moves them forward
         // once the event has been shown.
         _Rank = UserData.Instance.Info.Rank;
