@@ -99,7 +99,7 @@ public class AudioSystem : MonoBehaviour
 			else
 			{
 				// Re-enabling plays the current clip again from the start.
-				PlayBGM(Instance.m_pobjBGM.clip);
+				PlayBGM(Instance.m_pobjBGM != null ? Instance.m_pobjBGM.clip : null);
 			}
 		}
 	}
@@ -227,16 +227,20 @@ public class AudioSystem : MonoBehaviour
 		}
 	}
 
+	private static bool m_bDisabledForLoading = false;
+
 	void Update()
 	{
 		bool isLoading = false;
 
-		if (DisableBGM && isLoading == false)
+		if (DisableBGM && m_bDisabledForLoading && isLoading == false)
 		{
+			m_bDisabledForLoading = false;
 			DisableBGM = false;
 		}
 		else if (isLoading == true && DisableBGM == false)
 		{
+			m_bDisabledForLoading = true;
 			DisableBGM = true;
 		}
 	}
