@@ -81,7 +81,10 @@ public class AutoBossInterface : UIWindow
                     m_pobjCountDown.setTime(0);
                     // The server returns the cost, which is subtracted from the locally held cash.
                     UserData.Instance.Info.Cash -= int.Parse(ret.Data["Cash"].ToString());
-                    Invoke("CreateBattle", 1);
+                    if (m_bInBattle)
+                    {
+                        Invoke("CreateBattle", 1);
+                    }
                 });
             }
             else
