@@ -142,6 +142,7 @@ public class AutoMazeInterface : UIWindow
             if (!ret.Success)
             {
                 PauseBattle();
+                m_n32Layer--;
                 m_bNextFloor = true;
                 return;
             }
