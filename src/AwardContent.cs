@@ -691,9 +691,10 @@ public class AwardContent : MonoBehaviour
 
     private void OnGetExchangeSkill(Response res)
     {
-        // Here the loading indicator is closed only on success.
+        // The loading indicator is closed on failure as well as on success.
         if (!res.Success)
         {
+            UISystem.Instance.OnLoadOK(null);
             return;
         }
         UISystem.Instance.OnLoadOK(null);
