@@ -136,12 +136,15 @@ public class AwardInfo : MonoBehaviour
 		}
 		else if( tType == "10" )
 		{
-			// "AwardAmount" is required here, and the prop lookup result is used without a null
-			// check.
+			// "AwardAmount" is required here; an unknown prop id shows no image and an empty
+			// name.
 			PropData tProp = Singleton< PropDataBase >.Instance.GetPropDataForID( data[ "AwardValue" ].ToString() );
-			Common.LoadPropImg( tProp.PropId, m_texItem );
-			m_texItem.gameObject.SetActive( true );
-			tContain[ 0 ] = tProp.Name;
+			if( tProp != null )
+			{
+				Common.LoadPropImg( tProp.PropId, m_texItem );
+				m_texItem.gameObject.SetActive( true );
+			}
+			tContain[ 0 ] = tProp == null ? "" : tProp.Name;
 			tContain[ 1 ] = data[ "AwardAmount" ].ToString();
 			
 			m_strAward.stringID = "activity10";
