@@ -53,8 +53,11 @@ public class AwardInterface : UIWindow
             UISystem.Instance.Backward(gameObject);
             return;
         }
-        // These totals are never reset. Reloading after a 404 adds the same rewards again onto the
-        // earlier sums.
+        // The totals are reset here so that a reload sums the listed rewards afresh.
+        m_n32Coins = 0;
+        m_n32Gem = 0;
+        m_n32Ticket = 0;
+        m_n32Stone = 0;
         m_objRecords = new GameObject[res.Data["SalaryInfos"].Count];
 
         awardDic.Clear();
@@ -115,15 +118,18 @@ public class AwardInterface : UIWindow
             return;
 
         // The locally summed totals are added to the player's info before any box is shown.
-        UserData.Instance.Info.SalaryCount = 0;
-        if (m_n32Coins != 0)
-            UserData.Instance.Info.Coins += m_n32Coins;
-        if (m_n32Gem != 0)
-            UserData.Instance.Info.Cash += m_n32Gem;
-        if (m_n32Ticket != 0)
-            UserData.Instance.Info.Ticket += m_n32Ticket;
-        if (m_n32Stone != 0)
-            UserData.Instance.Info.InoriStone += m_n32Stone;
+        if (res.Type != 404)
+        {
+            UserData.Instance.Info.SalaryCount = 0;
+            if (m_n32Coins != 0)
+                UserData.Instance.Info.Coins += m_n32Coins;
+            if (m_n32Gem != 0)
+                UserData.Instance.Info.Cash += m_n32Gem;
+            if (m_n32Ticket != 0)
+                UserData.Instance.Info.Ticket += m_n32Ticket;
+            if (m_n32Stone != 0)
+                UserData.Instance.Info.InoriStone += m_n32Stone;
+        }
         
         // Type 404 shows the server message; on closing it, the list is cleared and loaded again.
         if (res.Type == 404)
