@@ -248,9 +248,13 @@ public class AwardPrefab : MonoBehaviour
 
             m_uitexCardTex.gameObject.SetActive(true);
             m_StarNumManager.gameObject.SetActive(false);
-            // Unlike the card and rune branches, there is no null check, so an unknown prop id
-            // throws on prop.Name.
+            // As in the card and rune branches, an unknown prop id returns and leaves the value
+            // label holding its earlier text.
             PropData prop = Singleton<PropDataBase>.Instance.GetPropDataForID(data["AwardValue"].ToString());
+            if (null == prop)
+            {
+                return;
+            }
             m_LabelValue.text = prop.Name + " X " + data["AwardAmount"].ToString();
         }
         else if (data["AwardType"].ToString() == "11") // 试炼战令
