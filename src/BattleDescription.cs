@@ -63,8 +63,7 @@ public class BattleDescription : UIMessageBox
         }
         else
         {
-            // On a cache miss only the small texture is set once the download finishes; the big
-            // texture stays unset.
+            // On a cache miss both textures are set once the download finishes.
             WebRequest.GetUrl(imgurl, OnAckGetPic);
         }
     }
@@ -128,6 +127,10 @@ public class BattleDescription : UIMessageBox
             if (mTexSmallImg != null)
             {
                 mTexSmallImg.mainTexture = img;
+            }
+            if (mTexbigImg != null)
+            {
+                mTexbigImg.mainTexture = img;
             }
 
         }
