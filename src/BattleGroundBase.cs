@@ -1002,6 +1002,10 @@ public abstract class BattleGroundBase : UIWindow
         Debug.Log("=======战斗断线重新初始化： 先手方为 " + (firstUid == Myself.UID ? "我" : "对方") + "  当前回合 " + RecordPlayer.currRound + "  当前状态 " + status);
 
         m_n32BattleStatus = int.Parse(ret.Data["Win"].ToString());
+        if (IsBattleFinished)
+        {
+            Result = LitJson.JsonMapper.ToObject("{}");
+        }
 
         UISystem.Instance.OnLoadOK(gameObject);
 
@@ -1479,14 +1483,17 @@ public abstract class BattleGroundBase : UIWindow
         m_n32BattleStatus = int.Parse(ret.Data["Win"].ToString());
         m_pobjRecord = ret.Data["Battle"];
 
-        // Self cards are refreshed only when the player attacks, so a defending player keeps the
-        // earlier value.
+        // Self and enemy cards are taken from the side the player holds.
         if (IsMeAttacker)
         {
             m_pobjSelfCard = ret.Data["AttackPlayer"]["Cards"];
+            m_pobjEnemyCard = ret.Data["DefendPlayer"]["Cards"];
         }
-
-        m_pobjEnemyCard = ret.Data["DefendPlayer"]["Cards"];
+        else
+        {
+            m_pobjSelfCard = ret.Data["DefendPlayer"]["Cards"];
+            m_pobjEnemyCard = ret.Data["AttackPlayer"]["Cards"];
+        }
 
         if (IsBattleFinished)
         { 
