@@ -230,10 +230,12 @@ public class BossHonorAwards : UIWindow
                             hornorTemp += LanguageSystem.Instance.IDTable.GetUIString("moreValue");
                         }
 
-                        // For an entry with several awards, every row after the first starts at
-                        // EndHonor+1 of that same entry, so the rows of one entry get different
-                        // ranges.
-                        honorNum = endHornor + 1;
+                        // For an entry with several awards, all rows share the same range; the
+                        // next entry starts at EndHonor+1 after the last row of this one.
+                        if (j == m_pobjHonorAwards[i]["Awards"].Count - 1)
+                        {
+                            honorNum = endHornor + 1;
+                        }
                         // Replaces the StartRank text set in InstantiateElement with the honor
                         // range.
                         hornorElement.SetRankNum(hornorTemp);
