@@ -162,6 +162,7 @@ public class CardAwakeMaterialExchangeMessageBox : UIMessageBox
             // Slider position is mapped to a count rounded up, so any small movement gives at
             // least 1.
             _exchangeNum = Mathf.CeilToInt(m_ExchangeSlider.sliderValue * _sliderMax);
+            sliderValue = m_ExchangeSlider.sliderValue;
         }
         SetExchangeCount();
         // The two button states are toggled only when the shown one no longer matches the amount.

@@ -893,6 +893,27 @@ namespace Program.Tests
             }
         }
         [Fact]
+        public void AwakeMaterialExchangeCountFollowsTheSliderBackToNone()
+        {
+            using (Session session = new Session())
+            {
+                const string Box = "UICardAwakeMaterialExchangeMessageBox/";
+                session.Server.SetLevel("alice", 7);
+                session.Open();
+                // Half the slider is 2 exchanges of the Card Fragments at 3:1; moved back to 0 the count and the buy button follow it.
+                string output = session.Send(Login("click MainInterface/btn_inside_city", "wait 1", "click InnerCity/btn_parent/Btn_CardRuneUI", "wait 2",
+                    "click UISelectCardWindow/panel/grid/000/cardObj1", "wait 2", "click UICardGrowthWindow/btn_awake", "wait 1",
+                    "click UICardGrowthWindow/m_pagelist1/m_awakeBtnBottom", "wait 1", "click UICardGrowthWindow/m_pagelist1/m_awardItem0", "wait 1",
+                    "click PropDetailBoxPrefab/m_buttonState2", "wait 1", "click " + Box + "m_grid/1", "type " + Box + "m_ExchangeSlider 0.5", "wait 1", "show"));
+                Assert.Equal("2", Session.Label(output, Box + "m_labExchangeNum"));
+                output = session.Send("type " + Box + "m_ExchangeSlider 0", "wait 1", "show");
+                Assert.Equal("0", Session.Label(output, Box + "m_labExchangeNum"));
+                Assert.Contains(Box + "BtnStatus1", output);
+                Assert.DoesNotContain(Box + "BtnStatus0", output);
+                session.Close();
+            }
+        }
+        [Fact]
         public void PowerPromoteRaisesAnEvolvedCardsAttackForCoinsAndStones()
         {
             using (Session session = new Session())
