@@ -308,7 +308,7 @@ public class CardAwakening : UIWindow
         }
         // Both cards are looked up before the null checks that follow.
         UserCardInfo userCardInfo = UserData.Instance.Cards.GetUserCardInfo(userID);                // 觉醒卡牌信息
-        CardData cardData = Singleton<CardDataBase>.Instance.GetCardForID(userCardInfo.CardId);     // 觉醒卡牌表
+        CardData cardData = userCardInfo == null ? null : Singleton<CardDataBase>.Instance.GetCardForID(userCardInfo.CardId);     // 觉醒卡牌表
 
         UserCardInfo card = UserData.Instance.Cards.GetUserCardInfo(m_SelectData.m_strIDs[0]);        // 被选择的卡牌信息
         CardData data = Singleton<CardDataBase>.Instance.GetCardForID(card.CardId);                   // 被选择的卡牌表
