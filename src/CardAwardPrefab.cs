@@ -29,6 +29,7 @@ public class CardAwardPrefab : MonoBehaviour
     private string skillNew;
     private int level;
     private int washTime;
+    private UIAtlas m_defaultHeaderAtlas;
 
     /// <summary>
     /// Reset first, because slots are reused: otherwise a card icon, chip, star row or m_item from
@@ -42,18 +43,26 @@ public class CardAwardPrefab : MonoBehaviour
         m_texChip.gameObject.SetActive(false);
         // Restores the chip texture scale that some award branches change.
         m_texChip.gameObject.transform.localScale = new Vector3(110,110,0);
+        if (m_defaultHeaderAtlas == null)
+            m_defaultHeaderAtlas = m_uiHeaderSprite.atlas;
+        if (m_pobj_Frame_Contract != null)
+        {
+            m_pobj_Frame_Contract.gameObject.SetActive(false);
+            m_uitexCardTex.transform.parent.parent.Find("staticsprite_frame").gameObject.SetActive(true);
+        }
+        skillNew = null;
         m_runeData = null;
         m_cardData = null;
         m_item = null;
         m_btn = this.GetComponent<UIButtonMessage>();
-        // When no label is linked in the Inspector, a bare UILabel is created so the text writes
-        // below don't throw. It isn't in the scene, so the text is never shown.
+        // When no label is linked in the Inspector, a UILabel on a new game object is created so
+        // the text writes below don't throw. It isn't under this slot, so the text is never shown.
         if (this.m_LabelName == null)
-            m_LabelName = new UILabel();
+            m_LabelName = new GameObject("m_LabelName").AddComponent<UILabel>();
         else
             m_LabelName.gameObject.SetActive(false);
         if (this.m_LabelValue == null)
-            m_LabelValue = new UILabel();
+            m_LabelValue = new GameObject("m_LabelValue").AddComponent<UILabel>();
         else
             m_LabelValue.gameObject.SetActive(false);
         m_LabelName.text = "";
@@ -145,6 +154,7 @@ public class CardAwardPrefab : MonoBehaviour
             m_uitexCardTex.transform.parent.parent.Find("staticsprite_frame").gameObject.SetActive(true);
             m_LabelValue.gameObject.SetActive(true);
             m_LabelValue.text = data["AwardValue"].ToString();
+            m_uiHeaderSprite.atlas = m_defaultHeaderAtlas;
             m_uiHeaderSprite.spriteName = "icon_piece_1";
             m_uiHeaderSprite.gameObject.SetActive(true);
         }
@@ -152,6 +162,7 @@ public class CardAwardPrefab : MonoBehaviour
         {
             m_LabelValue.gameObject.SetActive(true);
             m_LabelValue.text = data["AwardValue"].ToString();
+            m_uiHeaderSprite.atlas = m_defaultHeaderAtlas;
             m_uiHeaderSprite.spriteName = "button_rect_stimina";
             m_uiHeaderSprite.gameObject.SetActive(true);
         }
@@ -173,21 +184,20 @@ public class CardAwardPrefab : MonoBehaviour
                 if(m_pobj_Frame_Contract == null)
                 {
                     m_pobj_Frame_Contract = new GameObject("m_pobj_Frame_Contract").AddComponent<UITexture>();
-                    string type = "";
-                    if(int.Parse( data["Level"].ToString()) == 15)
-                    {
-                        type = "GaoJie";
-                    }else
-                    {
-                        type = "DiJie";
-                    }
-                    ResourceSystem.LoadAsync("Imgs/Defaults/Contract_"+ type, delegate(UnityEngine.Object o)
-                    {
-                        m_pobj_Frame_Contract.mainTexture = o as Texture;
-                        
-                    });
-                   
                 }
+                string type = "";
+                if(int.Parse( data["Level"].ToString()) == 15)
+                {
+                    type = "GaoJie";
+                }else
+                {
+                    type = "DiJie";
+                }
+                ResourceSystem.LoadAsync("Imgs/Defaults/Contract_"+ type, delegate(UnityEngine.Object o)
+                {
+                    m_pobj_Frame_Contract.mainTexture = o as Texture;
+                    
+                });
                 this.cndSkill = data["ContractCondition"].ToString();//灵契特有的cndSkill仍然加进去
                 // A contract condition of "0" is swapped for the fixed skill id 20000 before it is
                 // passed to the details window.
@@ -195,8 +205,8 @@ public class CardAwardPrefab : MonoBehaviour
                 {
                     this.cndSkill = "20000";
                 }
-                // skillNew is set only at level 15 and is never cleared by Init, so a reused slot
-                // can keep the previous contract's replacement skill.
+                // skillNew is set only at level 15 and is cleared by Init, so a reused slot does
+                // not keep the previous contract's replacement skill.
                 if(data.Contains("SkillNew") && data.Contains("Level"))//15级替换技能 
                 {
                     this.level = int.Parse(data["Level"].ToString());
