@@ -48,11 +48,15 @@ public class CardAwardPrefabSkillNew : MonoBehaviour
 		m_cardData = null;
 		m_item = null;
 		m_btn = GetComponent<UIButtonMessage>();
-		// A missing label is replaced by a detached instance so the text writes below never hit
-		// null; that instance is never shown.
+		// A missing label is replaced by a disabled stand-in instance so the text writes below never
+		// hit null; that instance is never shown.
 		if (m_LabelName == null)
 		{
-			m_LabelName = new UILabel();
+			GameObject labelNameObject = new GameObject("LabelName");
+			labelNameObject.SetActive(value: false);
+			labelNameObject.transform.parent = transform;
+			m_LabelName = labelNameObject.AddComponent<UILabel>();
+			m_LabelName.enabled = false;
 		}
 		else
 		{
@@ -60,7 +64,7 @@ public class CardAwardPrefabSkillNew : MonoBehaviour
 		}
 		if (m_LabelValue == null)
 		{
-			m_LabelValue = new UILabel();
+			m_LabelValue = new GameObject("LabelValue").AddComponent<UILabel>();
 		}
 		else
 		{
