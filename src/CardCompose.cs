@@ -298,6 +298,9 @@ public class CardCompose : UIWindow
                 m_nPage = m_MaxPage;
             }
 
+            m_nFrag6 = int.Parse(retList.Body["supernum6"].ToString());
+            m_objFrag4.text = m_nFrag6.ToString();
+
             // 卡牌碎片数量
             for (int i = 0; i < frag7; i++)
             {
