@@ -145,10 +145,11 @@ public class CardDataBase : Singleton<CardDataBase>
 		}
 		if (m_pfunOnUpdated != null)
 		{
-			m_pfunOnUpdated(ret);
-			// The callback is cleared after it runs, so each Refresh caller is notified exactly
+			Action<GameServer.Response> pfunOnUpdated = m_pfunOnUpdated;
+			// The callback is cleared before it runs, so each Refresh caller is notified exactly
 			// once.
 			m_pfunOnUpdated = null;
+			pfunOnUpdated(ret);
 		}
 	}
 
@@ -201,10 +202,10 @@ public class CardDataBase : Singleton<CardDataBase>
 			switch (cardData.Star)
 			{
 			case 1:
-				cardMask |= CardMask.Race_5;
+				cardMask |= CardMask.Star_1;
 				break;
 			case 2:
-				cardMask |= CardMask.Race_6;
+				cardMask |= CardMask.Star_2;
 				break;
 			case 3:
 				cardMask |= CardMask.Star_3;

@@ -133,8 +133,8 @@ public class RuneDataBase : Singleton<RuneDataBase>
                 DataBaseStorage.SetString(m_cstrRuneDatasKey, m_szRuneDatas.ToJson());
             }
         }
-        // The response is passed on whether or not it succeeded, then the callbacks are dropped so
-        // each fires only once.
+        // The response is passed on whether or not it succeeded; the callbacks are dropped before they
+        // run, so each fires only once and one registered meanwhile is kept.
         if (m_pfunOnUpdated!=null)
         {
             m_pfunOnUpdated(ret);
