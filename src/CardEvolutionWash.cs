@@ -325,6 +325,9 @@ public class CardEvolutionWash : MonoBehaviour
 
         m_coins.text = "";
         m_washLevel.text = "";
+        m_strSkillNew = null;
+        m_strCoins = null;
+        m_strSkillLevel = null;
     }
 
     void clearRightElement()
@@ -713,9 +716,9 @@ public class CardEvolutionWash : MonoBehaviour
         {
             return;
         }
-        // Deducts the coin value cached by the last preview. int.Parse throws if no preview was
-        // stored.
-        UserData.Instance.Info.Coins -= int.Parse(m_strCoins);
+        // Deducts the coin value cached by the last preview, when one was stored.
+        int n32Coins;
+        if (int.TryParse(m_strCoins, out n32Coins)) { UserData.Instance.Info.Coins -= n32Coins; }
 
         UserCardInfo userCard = UserData.Instance.Cards.GetUserCardInfo(m_SelectData.m_strIDs[0]);
         m_strSkillNew = skillNew;
@@ -986,6 +989,7 @@ public class CardEvolutionWash : MonoBehaviour
             return false;
         }
         UserCardInfo usercardInfo = UserData.Instance.Cards.GetUserCardInfo(userID);
+        if (usercardInfo == null) { return false; }
         CardData cdata = Singleton<CardDataBase>.Instance.GetCardForID(usercardInfo.CardId);
         if (usercardInfo == null || cdata == null)
         {
