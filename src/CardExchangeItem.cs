@@ -155,6 +155,10 @@ public class CardExchangeItem : MonoBehaviour
 				{
 					cndSkill = "20000";
 				}
+				if (data.Contains("WashTime"))
+				{
+					washTime = data["WashTime"].ToString().Equals(string.Empty) ? 0 : int.Parse(data["WashTime"].ToString());
+				}
 				// Level is parsed from data here and in the non-skill branch, so a contract card
 				// must always carry Level.
 				if (data.Contains("SkillNew") && data.Contains("Level"))
@@ -191,8 +195,8 @@ public class CardExchangeItem : MonoBehaviour
 				m_uitexCardTex.gameObject.SetActive(value: true);
 				m_StarNumManager.setStarNum(cardForID.Star);
 				m_StarNumManager.gameObject.SetActive(value: true);
-				// A contract card returns here so the WashTime and non-contract skill steps below
-				// never run for it.
+				// A contract card returns here so the non-contract WashTime and skill steps below
+				// never run for it; its WashTime is read above.
 				return;
 			}
 			if (data.Contains("WashTime"))
