@@ -625,7 +625,7 @@ public class CardLoop : MonoBehaviour {
 			{
 				if(d.Level == 0)
 				{
-					MoveToPanel(data.index);
+					n32Index = data.index;
 					break;
 				}
 
@@ -655,7 +655,7 @@ public class CardLoop : MonoBehaviour {
 			{
 				if(d.Level == 0)
 				{
-					MoveToPanel(data.index);
+					n32Index = data.index;
 					break;
 				}
 
