@@ -620,6 +620,7 @@ public class CardObject : MonoBehaviour
 
         if (type == Type.Head)
         {
+            tex_main.gameObject.SetActive(true);
             Common.LoadCardHead(card.CardId, tex_main,skinId);
         }
         else
