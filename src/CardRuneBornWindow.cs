@@ -214,13 +214,14 @@ public class CardRuneBornWindow : UIWindow
         if (gatchaCards.Count > 0)
         {
             m_pobjConfirm.SetActive(false);
-            // Only the first overlay is hidden here.
+            // Both overlays are hidden here.
             m_pobjUrEffect.SetActive(false);
+            m_pobjUr2Effect.SetActive(false);
             PrayShowGatcha();
         }
         else
         {
-            UISystem.Instance.Backward(gameObject);
+            UISystem.Instance.Backward(gameObject).SendMessage("OnGatchaOver", SendMessageOptions.DontRequireReceiver);
         }
     }
     //跳过按钮调用
