@@ -177,6 +177,7 @@ public class CardRuneDetailsWindow : UIWindow
         Opt.btnDown = ButtonType.Hide;
         current.baseCard = cardProtoData;
         current.userCard = null;
+        current.cardAwakenLevel = -1;
         current.refreshCard();
         current.refreshExtraButtons();
     }
@@ -213,9 +214,9 @@ public class CardRuneDetailsWindow : UIWindow
         await createInstance();
 
         current.Opt = opt;
-        // userCardInfo must not be null. The id overloads pass null when the card is found in
+        // userCardInfo may be null. The id overloads pass null when the card is found in
         // neither collection.
-        current.baseCard = userCardInfo.BaseCard;
+        current.baseCard = userCardInfo?.BaseCard;
         current.userCard = userCardInfo;
         current.refreshCard();
         current.refreshExtraButtons();
@@ -250,7 +251,7 @@ public class CardRuneDetailsWindow : UIWindow
 
     public async static System.Threading.Tasks.Task<CardRuneDetailsWindow> ShowUserRune(string userRuneId, ButtonType btnUp = ButtonType.None, ButtonType btnDown = ButtonType.None)
     {
-        return await ShowUserRune(UserData.Instance.Runes.GetUserRuneInfo(userRuneId), btnUp, btnDown);
+        return await ShowUserRune(userRuneId, new Options() { btnUp = btnUp, btnDown = btnDown });
     }
 
     public async static System.Threading.Tasks.Task<CardRuneDetailsWindow> ShowUserRune(UserRuneInfo userRuneInfo, ButtonType btnUp = ButtonType.None, ButtonType btnDown = ButtonType.None)
@@ -277,7 +278,7 @@ public class CardRuneDetailsWindow : UIWindow
         await createInstance();
 
         current.Opt = opt;
-        current.baseRune = userRuneInfo.BaseRune;
+        current.baseRune = userRuneInfo?.BaseRune;
         current.userRune = userRuneInfo;
         current.refreshRune();
         current.refreshExtraButtons();
@@ -502,6 +503,7 @@ public class CardRuneDetailsWindow : UIWindow
     void refreshCard()
     {
         obj_cardBigParent.gameObject.SetActive(false);
+        btn_seasonCardSkill.gameObject.SetActive(false);
         texture_sp.gameObject.SetActive(false);
 
         if (baseCard == null)
