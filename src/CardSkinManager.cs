@@ -88,6 +88,7 @@ public class CardSkinManager : MonoBehaviour
         GameServer.Instance.Request("userCardSkins.php?do=GetUserCardSkinsById", wForm, ret =>
         {
             ownSkins.Clear();
+            m_cur_wear_skinId = opt.ShowCardFormSkinAward ? m_cur_needShow_skinId_form : 0;
             if (ret.Data != null && ret.Data.Count > 0)
             {
                 UserCardSkin skins = JsonConvert.DeserializeObject<UserCardSkin>(JsonMapper.ToJson(ret.Data));
@@ -207,7 +208,8 @@ public class CardSkinManager : MonoBehaviour
             if (!ret.Success) return;
             // Clears the worn mark on the old skin before it is updated from the server reply. The
             // reply id is then used as the new worn skin.
-            m_curcard_skinItems[m_cur_wear_skinId].SetUserSkin(true, false);
+            if (m_curcard_skinItems.ContainsKey(m_cur_wear_skinId))
+                m_curcard_skinItems[m_cur_wear_skinId].SetUserSkin(true, false);
             m_cur_wear_skinId = int.Parse(ret.Data["SkinId"].ToString());
             m_last_item.SetUserSkin(true, true);
             UserData.Instance.RequestUserCards();
