@@ -53,6 +53,7 @@ public class CardsContainer
     public void Clear()
     {
         m_dictUserCardInfo.Clear();
+        SetCardsSortType(m_eCardsSortType);
     }
 
     #endregion
