@@ -40,12 +40,14 @@ public class ChageAccount : UIMessageBox
 
         m_labCurAccount.text = UserPassportData.PP_GS_USER_NAME;
 
+        m_GameServers.Clear();
+
         for (int i = 0; i < lists.Count; i++)
         {
             LitJson.JsonData passport = lists[i];
             string name = passport["GS_USER_NAME"].ToString();
             if (name == UserPassportData.PP_GS_USER_NAME) continue;
-            // Add throws on a duplicate name, and this dictionary is not cleared between calls.
+            // Add throws on a duplicate name; this dictionary is cleared at the start of each call.
             m_GameServers.Add(name, passport);
             AddServerUI(i, name, passport);
         }
