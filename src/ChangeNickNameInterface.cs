@@ -72,9 +72,9 @@ public class ChangeNickNameInterface : MonoBehaviour
             this.Attempts = (int.Parse(this.MaxTryTimes) - int.Parse(this.TryChangeByDay)).ToString();
             this.m_strLabelHint0.Format(new string[] { this.m_strGem });
             this.m_strLabelHint0.gameObject.SetActive(true);
-            // Renaming is blocked after one successful change today, or after exactly three tries,
-            // whatever MaxTryTimes says.
-            if (this.ChangeSuccessByDay != "0" || this.TryChangeByDay == "3")
+            // Renaming is blocked after one successful change today, or once today's tries
+            // reach MaxTryTimes.
+            if (this.ChangeSuccessByDay != "0" || int.Parse(this.TryChangeByDay) >= int.Parse(this.MaxTryTimes))
             {
                 this.m_AvailableButton.SetActive(false);
                 this.m_UnavailableButton.SetActive(true);
@@ -166,9 +166,9 @@ public class ChangeNickNameInterface : MonoBehaviour
         }
         else
         {
-            // The gem cost is taken off locally as a fixed 100, whatever price the server reported
+            // The gem cost is taken off locally using the price the server reported
             // in m_strGem.
-            UserData.Instance.Info.Cash -= 100L;
+            UserData.Instance.Info.Cash -= long.Parse(this.m_strGem);
             // Needs a PlayerInfo above this object, which is where Menu_SetInterface places it;
             // the label is built from the input, not m_strNewName.
             base.gameObject.GetComponentInParent<PlayerInfo>().m_labPlayerName.text = "Lv." + UserData.Instance.Info.Level + " " + this.m_input.text.Trim(' ');

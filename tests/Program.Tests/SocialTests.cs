@@ -59,6 +59,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RenameTakesThePriceTheServerAsks()
+        {
+            using (Session session = BattleTests.Start(data => System.IO.File.WriteAllText(System.IO.Path.Combine(data, "user", "GetChangeNickCash.json"),
+                "{\"status\": 1, \"data\": {\"Cash\": \"60\", \"ChangeSuccessByDay\": \"0\", \"TryChangeByDay\": \"0\", \"MaxSuccessTimes\": \"1\", \"MaxTryTimes\": \"3\"}}")))
+            {
+                string output = session.Send(LoginTests.Script(new[] { "click MainInterface/btn_avatar", "wait 2" }, Rename("Zed")));
+                Assert.Equal("Lv.1 Zed", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                // 100 gems less the 60 the rename costs.
+                Assert.Equal("40", Session.Label(output, "MainInterface/m_pobjGemLabel"));
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void DisplayCardsChosenShowInThePlayerInfo()
         {
             using (Session session = new Session())
