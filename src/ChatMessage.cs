@@ -199,11 +199,6 @@ public class ChatMessage : MonoBehaviour
 					if (! string.IsNullOrEmpty(pobjChat.title)) {
 						content += pobjChat.title;
 					}
-
-					//称号
-					if (! string.IsNullOrEmpty(pobjChat.title)) {
-						content += pobjChat.title;
-					}
                 }
             }
         }
