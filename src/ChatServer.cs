@@ -734,7 +734,7 @@ public class ChatServer : ActiveClient
             // blacklist and the cap are applied at that time.
             if (chat.delay > 0.0f)
             {
-                GameClient.Instance.NextTick(() => { AddChat(chat); }, chat.delay);
+                GameClient.Instance.NextTick(() => { chat.counter = ++Chat.s_counter; AddChat(chat); }, chat.delay);
             }
             else
             {
