@@ -105,6 +105,7 @@ public class ChopShopInterface : UIWindow
             for (int i = 0; i < res.Data["actStatus"]["goods"].Count; i++)
             {
                 int index = i;
+                totalPoint += int.Parse(res.Data["actStatus"]["goods"][index]["totalPoint"].ToString());
                 // Each load completes asynchronously; index is copied per iteration so every
                 // callback fills its own slot.
                 ResourceSystem.LoadAsync("GUI/ChopShop/GoodPrefab", delegate (UnityEngine.Object prefab)
@@ -115,9 +116,7 @@ public class ChopShopInterface : UIWindow
                     m_objGoods[index].transform.localScale = Vector3.one;
                     m_objGoods[index].transform.localPosition = new Vector3(0, 0, -2);
                     m_objGoods[index].GetComponent<GoodPrefab>().Init(res.Data["actStatus"]["goods"][index]);
-                    // totalPoint grows inside the callbacks, so the check below only sees goods
-                    // whose prefab loaded before it runs.
-                    totalPoint += int.Parse(res.Data["actStatus"]["goods"][index]["totalPoint"].ToString());
+                    m_GoodGrid.Reposition();
                 });
             }
             // Runs before the async instances are parented, so it may lay out none of the new
@@ -167,6 +166,7 @@ public class ChopShopInterface : UIWindow
                     m_objItems[index].transform.localPosition = new Vector3(0, 0, -2);
                     m_objItems[index].name = index.ToString("000");
                     m_objItems[index].GetComponent<ItemPrefab>().Init(data["actStatus"]["exchangeStatus"][index]);
+                    m_ItemGrid.Reposition();
                 });
             }
             m_ItemGrid.Reposition();
@@ -174,8 +174,8 @@ public class ChopShopInterface : UIWindow
     }
 
     /// <summary>
-    /// Dialog slots are fixed: 0 doing, 1 end, 2 goods, 3 point. The array size is the sum of the
-    /// actInfo and dialog counts, so a fixed slot is written only when that sum reaches it.
+    /// Dialog slots are fixed: 0 doing, 1 end, 2 goods, 3 point. The array always holds at least
+    /// the four fixed slots, and empty slots are skipped when shown.
     /// </summary>
     private void CreateDialog(JsonData data)
     {
@@ -202,7 +202,8 @@ public class ChopShopInterface : UIWindow
             m_DialogBoxCollider.enabled = false;
         }
 
-        m_strDialog = new string[m_n32DialogCnt];
+        m_strDialog = new string[Math.Max(m_n32DialogCnt, 4)];
+        m_n32DialogCnt = m_strDialog.Length;
         if (data["actStatus"].Contains("actInfo"))
         {
             if (data["actStatus"]["actInfo"].Contains("doing"))
@@ -355,9 +356,10 @@ public class ChopShopInterface : UIWindow
             m_DialogBoxCollider.enabled = false;
         }
 
-        // Only dialog entries count here; slots 2 and 3 hold goods/point, and reward/finsh
+        // Only dialog entries are read here; slots 2 and 3 hold goods/point, and reward/finsh
         // override them when present.
-        m_strDialog = new string[m_n32DialogCnt];
+        m_strDialog = new string[Math.Max(m_n32DialogCnt, 4)];
+        m_n32DialogCnt = m_strDialog.Length;
         if (res.Data["actStatus"].Contains("dialog"))
         {
             if (res.Data["actStatus"]["dialog"].Contains("goods"))
