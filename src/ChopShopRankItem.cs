@@ -22,7 +22,7 @@ public class ChopShopRankItem : MonoBehaviour
 
     public string GetNickName()
     {
-        return m_JsData["NickName"].ToString();
+        return m_JsData["nickName"].ToString();
     }
 
     /// <summary>
