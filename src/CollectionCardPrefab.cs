@@ -49,6 +49,7 @@ public class CollectionCardPrefab : MonoBehaviour {
 		}
 		setExchangeBtnEnable (false);
 		bool isWash = false;
+		bool isMatch = false;
 		if (m_userCardInfo.Count > 0)
 		{
 			for(int i=0; i<m_userCardInfo.Count; i++)
@@ -68,6 +69,7 @@ public class CollectionCardPrefab : MonoBehaviour {
 					if (isCanReward)
 					{
 						if (data[0]["CardId"].ToString() == m_userCardInfo[i]["CardId"].ToString()) {
+							isMatch = true;
 							// A SkillNew of "0" in the requirement means any current skill is
 							// accepted.
 							if (data[0]["SkillNew"].ToString() == "0" || data[0]["SkillNew"].ToString() == m_userCardInfo[i]["SkillNew"].ToString()) {
@@ -88,7 +90,7 @@ public class CollectionCardPrefab : MonoBehaviour {
 								m_label.text = "Shuffle Skill[7ef068]" + maxCount.ToString() + "[ffffff] / " + needCount.ToString();
 							}
 						}
-						else {
+						else if (!isMatch) {
 							if(GameClient.Instance.m_strLanguage == "chs"){
 								if(int.Parse(cardId) < 10000){
 									m_label.text = "卡牌洗练[7ef068] 0 [ffffff] / " + needCount.ToString() + "次";
