@@ -218,9 +218,8 @@ public class CommonReward : MonoBehaviour
                 m_pobjprop.SetActive(false);
                 m_pobcardObj.SetActive(true);
                 m_uiHeaderSprite.gameObject.SetActive(true);
-                // Reads "AwardValue" directly rather than awardValue, so data using the "value"
-                // key throws here.
-                RuneData rune = Singleton<RuneDataBase>.Instance.GetRuneForID(data["AwardValue"].ToString());
+                // Uses awardValue, so either key spelling is accepted.
+                RuneData rune = Singleton<RuneDataBase>.Instance.GetRuneForID(awardValue);
                 m_runeData = rune;
                 if (rune == null)
                     return;
@@ -250,9 +249,8 @@ public class CommonReward : MonoBehaviour
                         }
                     }
                 }
-                // Same direct "AwardValue" read as type 5; the "value" spelling is not accepted
-                // for fragments.
-                CardData cardData = Singleton<CardDataBase>.Instance.GetCardForID(data["AwardValue"].ToString());
+                // Uses awardValue as type 5 does, so either key spelling is accepted.
+                CardData cardData = Singleton<CardDataBase>.Instance.GetCardForID(awardValue);
                 m_cardData = cardData;
                 if (cardData == null)
                     return;
@@ -288,7 +286,7 @@ public class CommonReward : MonoBehaviour
                 }  
                 // Kept for the tap handler; if the lookup returns null, tapping a type-10 reward
                 // throws when it reads Type.
-                m_propdata =  Singleton<PropDataBase>.Instance.GetPropDataForID(data["AwardValue"].ToString());
+                m_propdata =  Singleton<PropDataBase>.Instance.GetPropDataForID(awardValue);
                 break;
             case 11:
                 break;
