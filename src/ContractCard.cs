@@ -666,6 +666,10 @@ public class ContractCard : UIWindow
                     mater.Init(materAry[i]["ConsumeValue"].ToJson().Replace("\"", ""), haveProp
                                     , materAry[i]["ConsumeNum"].ToJson().Replace("\"", ""), true);
                 }
+                for (int i = materAry.Count; i < m_gridItem.transform.childCount; i++)
+                {
+                    m_gridItem.transform.GetChild(i).GetComponent<EnhanceMaterial>().Init("0", "0", "0", true, null);
+                }
                 m_gridItem.Reposition();
             }
         }
@@ -681,14 +685,18 @@ public class ContractCard : UIWindow
 
             if (cardMessage != null)
             {
-                // Only as many slots as the server lists are filled. Slots past that keep whatever
-                // they held before.
+                // Only as many slots as the server lists are filled. Slots past that are reset to
+                // empty.
                 for (int i = 0; i < Materials.Count; i++)
                 {
                     Transform goods = m_gridItem.transform.GetChild(i);
                     EnhanceMaterial mater = goods.GetComponent<EnhanceMaterial>();
                     mater.Init(Materials[i]["PropId"].ToJson().Replace("\"", ""), Materials[i]["Cnt"].ToJson().Replace("\"", ""),
                                     Materials[i]["Num"].ToJson().Replace("\"", ""), true);
+                }
+                for (int i = Materials.Count; i < m_gridItem.transform.childCount; i++)
+                {
+                    m_gridItem.transform.GetChild(i).GetComponent<EnhanceMaterial>().Init("0", "0", "0", true, null);
                 }
                 m_gridItem.Reposition();
 
