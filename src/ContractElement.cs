@@ -97,6 +97,11 @@ public class ContractElement : MonoBehaviour
             m_labelNextLevel.gameObject.SetActive(false);
             m_objCardLock_sprite.SetActive(false);
             cardId = null;
+            usercardInfo = null;
+            if (cardObject)
+            {
+                cardObject.gameObject.SetActive(false);
+            }
 
             return;
         }
