@@ -82,9 +82,11 @@ public class ContractGrid : MonoBehaviour
             float childHeight = t.GetComponent<WidthOrHeight>().Height;
 
             float preChildHeight = 0;
+            float preChildWidth = 0;
             if(preChild != null)
             {
                 preChildHeight = preChild.GetComponent<WidthOrHeight>().Height;
+                preChildWidth = preChild.GetComponent<WidthOrHeight>().Width;
             }
             if (NGUITools.GetActive(t.gameObject))
             {
@@ -101,9 +103,10 @@ public class ContractGrid : MonoBehaviour
                     // Vertical layout: stacks below the previous child and centres on it, e.g.
                     // previous at y 0 with height 40 and this one 60 give -40 - 10 = -50.
                     float offsetY = preChildPos.y - preChildHeight - (childHeight - preChildHeight) / 2;
+                    float offsetX = preChildPos.x + preChildWidth + (childWidth - preChildWidth) / 2;
 
                     t.localPosition = (arrangement == Arrangement.Horizontal) ?
-                        new Vector3((preChildPos.x + childWidth) * (x == 0 ? 0 : 1), -childHeight * y, depth) :
+                        new Vector3(offsetX * (x == 0 ? 0 : 1), -childHeight * y, depth) :
                         new Vector3(childWidth * y, offsetY * (x == 0 ? 0 : 1), depth);
                 }
 
