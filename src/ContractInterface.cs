@@ -137,6 +137,7 @@ public class ContractInterface : UIWindow
 	{
 		UISystem.Instance.OnLoadOK( this.gameObject );
 		m_bLoaded = true ;
+		setUserCardsLoop();
 		
 		if(m_bIsFirstIn){
 			m_bIsFirstIn = false;
