@@ -79,6 +79,9 @@ public class ContractSet : UIWindow
             m_stringSeasionSelectName.text = Singleton<CardDataBase>.Instance.m_SeasionCardNames[m_eSelectSeasion];
         }
         OnGUISeeDetails(false);
+        // Set before the request starts so the first result still runs the first-entry guide event
+        // and slot setup.
+        m_bIsFirstIn = true;
         if (bShowCards)
         {
             RequestUserCards();
@@ -87,9 +90,6 @@ public class ContractSet : UIWindow
         {
             RequestUserRunes();
         }
-        // Set after the request starts so the first result still runs the first-entry guide event
-        // and slot setup.
-        m_bIsFirstIn = true;
     }
     private void RequestUserCards()
     {
@@ -744,8 +744,8 @@ public class ContractSet : UIWindow
                 temp1 = CardSortType.OrderByAttack;    //设置攻击力条件
                 break;
             case Common.UICardSortType.OrderByHpUp:
-            // The HP Up case also sets isUp to false, so both HP choices pass the same direction
-            // to the contract sort.
+                temp1 = CardSortType.OrderByHp;  //卡牌HP条件
+                break;
             case Common.UICardSortType.OrderByHpDown:
                 isUp = false;
                 temp1 = CardSortType.OrderByHp;  //卡牌HP条件

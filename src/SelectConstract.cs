@@ -481,6 +481,8 @@ public class SelectConstract : UIWindow
                 constractSort = CardSortType.OrderByAttack;
                 break;
             case Common.UICardSortType.OrderByHpUp:
+                constractSort = CardSortType.OrderByHp;
+                break;
             case Common.UICardSortType.OrderByHpDown:
                 isDes = false;
                 constractSort = CardSortType.OrderByHp;
