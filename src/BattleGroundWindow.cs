@@ -910,6 +910,7 @@ public class BattleGroundWindow : BattleGroundBase
         if (m_pobjChatInput.to == ChatHide)
         {
             m_pobjChatInput.gameObject.SetActive(true);
+            m_pobjChatInput.onFinished = null;
             m_pobjChatInput.to = ChatShow;
         }
         else

@@ -34,6 +34,7 @@ public class CoopMazeMainChatInput : MonoBehaviour
         if (!show)
         {
             tweenPosition.gameObject.SetActive(true);
+            tweenPosition.onFinished = null;
             tweenPosition.to = ChatShow;
         }
         else
