@@ -219,15 +219,16 @@ public class CoopMazePortalInterface : UIWindow
 
     private void initPage(int TowerNum, bool refreshPage)
     {
-        // Integer division: 8 towers give 2 pages, but 6 towers give only 1, so a partial last
-        // page is never counted.
-        max_page = TowerNum / 4;
+        // Rounds up: 8 towers give 2 pages, and 6 towers also give 2, so a partial last
+        // page is counted.
+        max_page = (TowerNum + 3) / 4;
 
         if (refreshPage)
         {
             cur_page = 1;
-            // The first assignment is overwritten. For mapId "9" this gives (8 / 4) - 1 = 1.
-            cur_page = (int.Parse(mapId) -1) / 4-1;  // 进入界面时当前页
+            // The first assignment is overwritten. For mapId "9" this gives (8 / 4) + 1 = 3, held
+            // to the pages there are.
+            cur_page = Mathf.Max(1, Mathf.Min((int.Parse(mapId) -1) / 4+1, max_page));  // 进入界面时当前页
         }
 
         // Each page is 996 units wide; page 1 sits at x = 0 and page 2 at x = -996.

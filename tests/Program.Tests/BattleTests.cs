@@ -437,6 +437,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheCoopMazeOpensOnItsFirstPageWhenItsFourTowersFillOne()
+        {
+            using (Session session = Start(ClearedToStage7))
+            {
+                string output = session.Send("click MainInterface/btn_map", "wait 2", "tap MapSelectorUI/world_map_1(Clone)/map2", "wait 2",
+                    "click MapUI/Map_2/m_pobjContent/14", "wait 2", "show");
+                Assert.Equal("CoopMazePortalInterface", Session.TopWindow(output));
+                // One page: no arrow to page to another.
+                Assert.DoesNotContain("CoopMazePortalInterface/m_pobjLeftBtn", output);
+                Assert.DoesNotContain("CoopMazePortalInterface/m_pobjRightBtn", output);
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void TheCoopMazeOpensFromItsMapStageJoinsAnInviteThenAPartyClimbsTheTowerDiesRevivesAndClearsIt()
         {
             using (Session session = Start(ClearedToStage7))
