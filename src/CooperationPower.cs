@@ -118,7 +118,7 @@ public class CooperationPower : UIMessageBox
                         {
                             campArr1 = campnum[s].Split('_');
                             Debug.LogWarning("campnum[i]" + campnum[s]);
-                            Debug.LogWarning("campArr[i]" + campArr1[s]);
+                            Debug.LogWarning("campArr[i]" + campArr1[0]);
                             // Each part must contain "_" followed by an integer, or Split and
                             // int.Parse throw.
                             int num = int.Parse(campArr1[1].ToString());
