@@ -29,10 +29,14 @@ public class CrystalAbyssCardElement : MonoBehaviour
 
     public void setCardID(string id)
     {
-        // An empty id marks the slot as unequipped; the card object is left as it was.
+        // An empty id marks the slot as unequipped and hides the card object.
         if (string.IsNullOrEmpty(id))
         {
             cardId = null;
+            if (cardObject)
+            {
+                cardObject.gameObject.SetActive(false);
+            }
             return;
         }
         cardId = id;
