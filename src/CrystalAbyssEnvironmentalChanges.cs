@@ -73,7 +73,7 @@ public class CrystalAbyssEnvironmentalChanges : UIMessageBox
     {
         // All tweens share one sequence so the finish callback runs after the last one. For
         // example, in status 0 the new items start at 4.1s.
-        Sequence seq = DOTween.Sequence();
+        Sequence seq = DOTween.Sequence().SetTarget(this);
 
         UISprite sprite = this.m_objTitleBg.GetComponent<UISprite>();
         sprite.alpha = 0;
@@ -336,8 +336,8 @@ public class CrystalAbyssEnvironmentalChanges : UIMessageBox
         {
             //停止协程，让其直接显示
             StopAllCoroutines();
-            //Dotween删除所有对象动画
-            DOTween.Clear(false);
+            //Dotween删除本界面的动画
+            DOTween.Kill(this);
             QuickCreatItem();
             is_EndEffect = true;
         }

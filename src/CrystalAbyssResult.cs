@@ -101,7 +101,7 @@ public class CrystalAbyssResult : UIWindow
             // Each badge takes a random slot from m_vectorArr and removes it, so two badges never
             // share a slot. The list holds one slot per badge, which the constant 4 in the timing
             // assumes.
-            Sequence seq = DOTween.Sequence();
+            Sequence seq = DOTween.Sequence().SetTarget(this);
 
             if (result.energy_restore)
             {
@@ -246,8 +246,8 @@ public class CrystalAbyssResult : UIWindow
 
     public void OnSureClick()
     {
-        // DOTween.Clear kills every tween in the game, not only this window's, before closing.
-        DG.Tweening.DOTween.Clear();
+        // Kills this window's tweens before closing.
+        DG.Tweening.DOTween.Kill(this);
         UISystem.Instance.Backward(gameObject, () =>
         {
             m_pfuncCallback?.Invoke();

@@ -25,6 +25,12 @@ namespace DG.Tweening
         {
             TweenManager.KillAll();
         }
+
+        /// <summary>Kills the tweens and sequences given this target, with no callbacks.</summary>
+        public static int Kill(object targetOrId, bool complete = false)
+        {
+            return TweenManager.Kill(targetOrId);
+        }
     }
 
     public static class ShortcutExtensions

@@ -26,6 +26,7 @@ namespace DG.Tweening
         internal bool m_bPlaying = true;
         internal bool m_bActive = true;
         internal bool m_bInSequence;
+        internal object m_target;
 
         internal Tween()
         {
@@ -188,6 +189,12 @@ namespace DG.Tweening
             }
             return t;
         }
+
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.m_target = target;
+            return t;
+        }
     }
 
     /// <summary>
@@ -222,6 +229,18 @@ namespace DG.Tweening
                 (t as Sequence)?.KillChildren();
             }
             s_listTweens.Clear();
+        }
+
+        internal static int Kill(object target)
+        {
+            List<Tween> listKilled = s_listTweens.FindAll(t => t.m_target == target);
+            foreach (Tween t in listKilled)
+            {
+                t.m_bActive = false;
+                (t as Sequence)?.KillChildren();
+                s_listTweens.Remove(t);
+            }
+            return listKilled.Count;
         }
 
         static void Update()
