@@ -159,10 +159,14 @@ public class CrystalAbyssMain : UIWindow
 		RefreshData(dataResp.abyss);
 		if (dataResp.settle != null)
 		{
-			// If no settlement is needed, this returns here and the periodic refresh is not
-			// started.
+			// If no settlement is needed, the periodic refresh starts here and this returns.
 			if (!dataResp.settle.need_settle)
 			{
+				InvokeRepeating("GetDynamicInfo", 0f, 180f);
+				if (!UserAbyssData.abyssData.show_theme)
+				{
+					OnClickAbnormalEntry();
+				}
 				return;
 			}
 			ExistAwardNoReceive(dataResp.settle, delegate(UserAbyssData.AbyssData data)

@@ -6,6 +6,23 @@ namespace Program.Tests
     public partial class ChallengeTests
     {
         [Fact]
+        public void CrystalAbyssWithNothingToSettleShowsItsThemeAndPollsTheEnergy()
+        {
+            // The season's settlement is there but has nothing to receive: the first visit goes on as with none.
+            using (Session session = BattleTests.Start(data =>
+            {
+                string path = Path.Combine(data, "abyss", "api", "getAbyss.json");
+                File.WriteAllText(path, File.ReadAllText(path).Replace("\"settle\": null", "\"settle\": {\"season_challange_end\": false, \"need_settle\": false}"));
+            }))
+            {
+                string output = session.Send("click MainInterface/btn_crystal_abyss", "wait 2", "show");
+                Assert.Equal("Stone Skin I", Session.Label(output, "CrystalAbyssAbnormalEntry/m_title"));
+                Assert.Contains("getDynamicInfo", session.Ops);
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void CrystalAbyssRunFightsAStageTakesABlessingAndGivesUp()
         {
             using (Session session = new Session())
