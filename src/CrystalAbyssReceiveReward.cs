@@ -65,7 +65,7 @@ public class CrystalAbyssReceiveReward : UIWindow
 
     /// <summary>
     /// Loading stops only after the second request, so both calls stay behind one loading overlay.
-    /// On a failed settlement the overlay stays open and the window does not close.
+    /// On a failed settlement the overlay is closed but the window stays open.
     /// </summary>
     private async void Settlement()
     {
@@ -103,6 +103,10 @@ public class CrystalAbyssReceiveReward : UIWindow
             }
 
 
+        }
+        else
+        {
+            UISystem.Instance.OnLoadOK(gameObject);
         }
     }
 
