@@ -108,7 +108,7 @@ public class DLCGloryRankItem : MonoBehaviour
             m_name.text = data.Contains("NickName") && data["NickName"] != null ? data["NickName"].ToString() : UserData.Instance.Info.NickName;
         }
 
-        if (m_point && data["Score"] != null)
+        if (m_point && (!data.Contains("Score") || data["Score"] != null))
         {
             m_point.text = (data.Contains("Score") && !string.IsNullOrEmpty(data["Score"].ToString())) ? data["Score"].ToString() : "0";
         }
