@@ -179,6 +179,7 @@ public class DetailCardHead : MonoBehaviour
 		stars = baseCardData.Star;
 		wait = int.Parse(baseCardData.Wait);
 		isFragment = isFrag;
+		tex_main.gameObject.SetActive(value: true);
 		// The texture arrives later; a newer Init can be overwritten by an older load that
 		// finishes after it.
 		ResourceSystem.LoadAsync(Common.GetCardHeadPath(baseCardData.CardId), delegate(UnityEngine.Object asset)
@@ -232,7 +233,7 @@ public class DetailCardHead : MonoBehaviour
 		baseCardData = null;
 		stars = 0;
 		isFragment = false;
-		// Only hides the main texture; Init with a card does not show it again.
+		// Only hides the main texture; Init with a card shows it again.
 		tex_main.gameObject.SetActive(value: false);
 	}
 
