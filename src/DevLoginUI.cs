@@ -67,6 +67,7 @@ public class DevLoginUI : UIWindow
 
             if (!((bool)await taskUpdate.Task))
             {
+                UISystem.Instance.OnLoadOK(gameObject);
                 GeneralMessageBoxController.Pop("http_io");
                 return;
             }
