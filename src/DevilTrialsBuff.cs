@@ -18,6 +18,7 @@ public class DevilTrialsBuff : UIWindow
     public UISprite frame;
     public GameObject bg;
     private int clearTime;
+    private float clearTimeSetAt;
     private bool ifContinueRefreshBuffs;
 
     public LitJson.JsonData data;
@@ -48,6 +49,7 @@ public class DevilTrialsBuff : UIWindow
 
     public void updateCDTime()
     {
+        clearTimeSetAt = Time.realtimeSinceStartup;
         count.setTime(clearTime);
     }
 
@@ -151,7 +153,7 @@ public class DevilTrialsBuff : UIWindow
     //刷新按钮点击回调
     private void OnRefreshButton()
     {
-        if(clearTime <= 0)
+        if(clearTime - (Time.realtimeSinceStartup - clearTimeSetAt) <= 0)
         {
             UISystem.Instance.StartLoading(gameObject);
             WWWForm form = new WWWForm();
@@ -185,7 +187,7 @@ public class DevilTrialsBuff : UIWindow
     //清除刷新状态CD按钮
     private void OnClearCDButton()
     {
-        if (clearTime > 0)
+        if (clearTime - (Time.realtimeSinceStartup - clearTimeSetAt) > 0)
         {
             UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelRechargeBoxPrefab",
                 (UIMessageBox layer) =>

@@ -364,6 +364,24 @@ namespace Program.Tests
                 session.Close();
             }
         }
+        [Fact]
+        public void DevilTrialsBuffsRefreshWithoutGemsOnceTheCooldownHasRunOut()
+        {
+            // A refresh cooldown of one second: after it has run out, the next refresh asks for no gems.
+            using (Session session = BattleTests.Start(data =>
+            {
+                string path = System.IO.Path.Combine(data, "NewBoss", "GetGain.json");
+                System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(path).Replace("\"RefreshCd\": \"600\"", "\"RefreshCd\": \"1\""));
+            }))
+            {
+                string output = session.Send("click MainInterface/btn_new_devil_trials", "wait 1", "click DevilTrialsInterface/btn_buff", "wait 1",
+                    "click BuffStatusInterface/btn_refresh", "wait 3", "click BuffStatusInterface/btn_refresh", "wait 1", "show");
+                Assert.Null(Session.TopMessageBox(output));
+                Assert.Equal(2, session.Server.Requests.Count(r => r.Op == "GetGain" && r.Form.ContainsKey("Type")));
+                Assert.DoesNotContain("BuyTime", session.Ops);
+                session.Close();
+            }
+        }
             [Fact]
         public void StarExpeditionCardsAndRunesForTheTeam()
         {
