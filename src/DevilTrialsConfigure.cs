@@ -187,9 +187,9 @@ public class DevilTrialsConfigure : UIWindow
         {
             if(index > -1)
             {
-                // The new id is inserted before the nulled slot, so the list grows by one and
-                // keeps the null after it. For [a,b], replacing a with c gives [c,null,b].
-                peakCards[group].Insert(index, newUserId);
+                // The new id takes the nulled slot, so the list keeps its length.
+                // For [a,b], replacing a with c gives [c,b].
+                peakCards[group][index] = newUserId;
             }
             else
             {
@@ -238,7 +238,7 @@ public class DevilTrialsConfigure : UIWindow
         {
             if (index > -1)
             {
-                peakRunes[group].Insert(index, newUserId);
+                peakRunes[group][index] = newUserId;
             }
             else
             {
