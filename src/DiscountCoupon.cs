@@ -136,8 +136,8 @@ public class DiscountCoupon : MonoBehaviour {
     public void SetChecked(bool state)
     {
         checkBtn.SetActive(state);
-        // Sets the base to 0.1 alpha whether state is true or false.
-        bottom.alpha = 0.1f;
+        // Usable coupons keep a fully opaque base; unusable ones stay dimmed.
+        bottom.alpha = isActive ? 1f : 0.1f;
     }
 
     void clickDiscountCoupon()
