@@ -114,9 +114,9 @@ public class DreamWarDLC : UIWindow
                         obj1.Init(mapDates[i], maparray.Key.ToString(), "1", res.Data["Dlc"]["NoReceive"][maparray.Key.ToString()]);
                         
                         // With no map requested ("0"), the first map is auto-selected only when
-                        // AllOver is not "0" and the season tab is closed. This reads "Old" even
-                        // when the "Dlc" block is the only one present.
-                        if (!isActiveFirst && res.Data["Dlc"]["mapStatus"]["AllOver"].ToString() != "0" && res.Data["Old"]["OpenStatus"].ToString() != "1" && m_DLC_Map_Id == "0")
+                        // AllOver is not "0" and the season tab is closed. A missing "Old" block
+                        // counts as a closed season tab.
+                        if (!isActiveFirst && res.Data["Dlc"]["mapStatus"]["AllOver"].ToString() != "0" && (res.Data["Old"] == null || res.Data["Old"]["OpenStatus"].ToString() != "1") && m_DLC_Map_Id == "0")
                         {
                             isActiveFirst = true;
                             obj1.Active();

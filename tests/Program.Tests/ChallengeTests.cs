@@ -121,6 +121,24 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DreamWarWithNoSeasonMapSelectsItsFirstChapter()
+        {
+            // The server sends no season map ("Old" null): the first chapter is chosen, as with a closed season map.
+            using (Session session = BattleTests.Start(data =>
+            {
+                string path = Path.Combine(data, "seasonmapstagedlc", "GetMapDefault.json");
+                File.WriteAllText(path, File.ReadAllText(path).Replace("{\"OpenStatus\": \"0\", \"MapId\": \"1000\", \"LeftTime\": \"0\", \"PointNoReceive\": \"False\"}", "null"));
+            }))
+            {
+                string output = session.Send("click MainInterface/m_DLC_Btn_BG", "wait 2", "show");
+                Assert.Equal("DreamWarDLC", Session.TopWindow(output));
+                Assert.Equal("4 days", Session.Label(output, "DreamWarDLC/m_ChapterGroup/m_LabelRankingAwardLeftTime"));
+                Assert.DoesNotContain(session.Errors, e => e.Contains("NullReferenceException"));
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void DreamWarChapterPaysAPointsAwardOnceAndShowsItsHallOfFame()
         {
             using (Session session = new Session())
