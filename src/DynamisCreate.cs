@@ -41,6 +41,8 @@ public class DynamisCreate : MonoBehaviour
         // Reposition.
         if (m_objRecords.Count != 0)
         {
+            // Scroll back to the earlier origin so the new rows at indexes 0 to 9 match the baseline.
+            m_objDraggablePanel.MoveRelative(new Vector3(0, m_fOrignalY - m_objPanel.transform.localPosition.y, 0));
             for (int i = 0; i < m_objRecords.Count; i++)
             {
                 Destroy(m_objRecords[i].m_pobjGameObject);
