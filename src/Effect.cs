@@ -216,7 +216,7 @@ public class Effect : MonoBehaviour
         {
             prefab = effect.m_pobjRefrencePrefab;
             DestroyImmediate(effectObject);
-            return Create(prefab);
+            return Create(prefab, parent);
         }
         return effect;
     }
