@@ -92,19 +92,19 @@ public class EndlessPalaceData : Singleton<EndlessPalaceData>
 			return;
 		}
 		UnityEngine.Debug.Log(_data.ToJson());
-		if (_data.Contains("InitPower") || _data["InitPower"] != null)
+		if (_data.Contains("InitPower") && _data["InitPower"] != null)
 		{
 			JsonData jsonData = _data["InitPower"];
 			if (jsonData.Contains("desc"))
 			{
 				Describe = jsonData["desc"].ToString();
 			}
-			if (jsonData.Contains("HolySpirit") || jsonData["InitPower"] != null)
+			if (jsonData.Contains("HolySpirit") && jsonData["HolySpirit"] != null)
 			{
 				HolySpirit_Max = int.Parse(jsonData["HolySpirit"]["Max"].ToString());
 				HolySpirit_Now = int.Parse(jsonData["HolySpirit"]["Now"].ToString());
 			}
-			if (jsonData.Contains("Ticket") || jsonData["Ticket"] != null)
+			if (jsonData.Contains("Ticket") && jsonData["Ticket"] != null)
 			{
 				Ticket_Max = int.Parse(jsonData["Ticket"]["Max"].ToString());
 				Ticket_Now = int.Parse(jsonData["Ticket"]["Now"].ToString());
@@ -112,7 +112,7 @@ public class EndlessPalaceData : Singleton<EndlessPalaceData>
 				Ticket_Price = int.Parse(jsonData["Ticket"]["Price"].ToString());
 				Ticket_BuyType = int.Parse(jsonData["Ticket"]["buyType"].ToString());
 			}
-			if (jsonData.Contains("LifePiont") || jsonData["LifePiont"] != null)
+			if (jsonData.Contains("LifePiont") && jsonData["LifePiont"] != null)
 			{
 				LifePoint_Max = int.Parse(jsonData["LifePiont"]["Max"].ToString());
 				LifePoint_Now = int.Parse(jsonData["LifePiont"]["Now"].ToString());
@@ -120,7 +120,7 @@ public class EndlessPalaceData : Singleton<EndlessPalaceData>
 				LifePoint_Price = int.Parse(jsonData["LifePiont"]["Price"].ToString());
 				LifePoint_BuyType = int.Parse(jsonData["LifePiont"]["buyType"].ToString());
 			}
-			if (jsonData.Contains("ActionPower") || jsonData["ActionPower"] != null)
+			if (jsonData.Contains("ActionPower") && jsonData["ActionPower"] != null)
 			{
 				ActionPower_Max = int.Parse(jsonData["ActionPower"]["Max"].ToString());
 				ActionPower_Now = int.Parse(jsonData["ActionPower"]["Now"].ToString());
