@@ -247,6 +247,7 @@ public class EquipBattle : MonoBehaviour
         skill_Num = new Dictionary<string, int>();
         if (equipList != null)
         {
+            equipList = new List<UserEquipInfo>(equipList);
             for (int i = 0; i < equipList.Count; i++)
             {
                 if (showSkillColor)

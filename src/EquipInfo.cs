@@ -223,6 +223,7 @@ public class EquipInfo : MonoBehaviour {
 
         if (equipList != null)
         {
+            equipList = new List<UserEquipInfo>(equipList);
             for (int i = 0; i < equipList.Count; i++)
             {
                 // The marker turns on when any entry shares data's UserCardId. It is switched off
@@ -237,9 +238,8 @@ public class EquipInfo : MonoBehaviour {
                 {
                     if (equipList[i].Type == data.Type && equipList[i].UserCardId != data.UserCardId)
                     {
-                        // Unlike EquipDetail, this writes straight into the caller's list. After
-                        // this call, the caller's list holds data in place of any other piece with
-                        // the same Type.
+                        // This writes into a local copy of the caller's list, so data is counted
+                        // in place of any other piece with the same Type.
                         equipList[i] = data;
                     }
 

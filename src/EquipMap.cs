@@ -299,6 +299,7 @@ public class EquipMap : MonoBehaviour
 		skill_Num = new Dictionary<string, int>();
 		if(equipList!= null)
 		{
+			equipList = new List<UserEquipInfo>(equipList);
 			for(int i=0;i<equipList.Count;++i)
 			{
 				if(showSkillColor)
