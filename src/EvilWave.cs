@@ -386,6 +386,7 @@ public class EvilWave : UIWindow
 
         buyprice = ret.Data["Cash"].ToString();
         buytype = int.Parse(ret.Data["Type"].ToString());
+        enableByCount = (buytype != 1 ? propbuynumber : cashbuynumber) - int.Parse(buynum);
 
         // The ticket count is raised locally by one instead of being re-read from the server.
         m_labCurrentNum.text = (++i_UserTicket).ToString() + "/";
