@@ -73,9 +73,10 @@ public class EvilWaveAdeventureItem : MonoBehaviour
 
             // The grid is repositioned on the next tick so the children created in this frame are
             // laid out first.
+            GameObject rowGridObj = hGridObj;
             GameClient.Instance.NextTick(() =>
             {
-                hGridObj.GetComponent<UIGrid>().Reposition();
+                rowGridObj.GetComponent<UIGrid>().Reposition();
             });
         }
 
