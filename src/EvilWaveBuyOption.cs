@@ -68,8 +68,8 @@ public class EvilWaveBuyOption : UIMessageBox
     
 
     /// <summary>
-    /// BtnShowState runs before the first-time ticks are set, so the buttons shown match the ticks
-    /// as they stand on entry.
+    /// BtnShowState runs on entry and again after the first-time ticks are set, so the buttons
+    /// shown match the ticks.
     /// </summary>
     void Init(bool _isfirst, string _propNum1, string _propNum2, string _tiltle, string _content,string _btnLeft = "",string _btnRight = "", System.Action<int, string> _callback = null)
     {
@@ -89,6 +89,7 @@ public class EvilWaveBuyOption : UIMessageBox
             recruit_tick_icon.SetActive(true);
             extendCard_tick_icon.GetComponentInParent<BoxCollider>().enabled = false;
             recruit_tick_icon.GetComponentInParent<BoxCollider>().enabled = false;
+            BtnShowState();
         }
         Callback = _callback;
     }
