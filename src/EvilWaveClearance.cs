@@ -22,7 +22,10 @@ public class EvilWaveClearance : UIMessageBox
     void OnPlayerReset(GameServer.Response res)
     {
         if (!res.Success)
+        {
+            UISystem.Instance.OnLoadOK(gameObject);
             return;
+        }
         Confirm();
         UISystem.Instance.OnLoadOK(gameObject);
         (UISystem.Instance.BackwardTo("GUI/EvilWave/EvilWave") as EvilWave).RequestData(false);
