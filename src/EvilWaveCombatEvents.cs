@@ -490,6 +490,15 @@ public class EvilWaveCombatEvents : UIWindow
     /// </summary>
     private void OnClickSupport()
     {
+        if (isAddCardTimes || isSelectAddCard)
+        {
+            if (!isSelectAddCard)
+            {
+                OnCanSelectCard();
+            }
+            return;
+        }
+
         string supportTips = Common.FillString(LanguageSystem.Instance.IDTable.GetUIString("EvilWave_Recruit_SupportTips"),
             new string[] { propNum });
         string Left = LanguageSystem.Instance.IDTable.GetUIString("EvilWave_Recruit_Refresh_Cancel");
