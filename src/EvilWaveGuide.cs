@@ -70,6 +70,9 @@ public class EvilWaveGuide : UIMessageBox
             WebRequest.GetUrl(GuideData["Url"].ToString(), this.OnAckGetPic);
             // After stepping back, NextStep points one past the page now shown.
             NextStep = Prev + 1;
+            m_TexNextStepState[0].gameObject.SetActive(false);
+            m_TexNextStepState[1].gameObject.SetActive(true);
+            m_LabNextStep.text = LanguageSystem.Instance.IDTable.GetUIString("EvilWave_GuideNextStep");
             Prev--;
             if(Prev<0)
             {
