@@ -55,9 +55,9 @@ public class ExchangeSkillDetail : UIWindow {
 			currentData=data;
 		}
 
-		// Clears the list from the previous call before replacing it, so a list the caller passed
-		// earlier is emptied too.
-		if ((userCard != null)) {
+		// Clears the list from the previous call before replacing it, so a different list the caller
+		// passed earlier is emptied too.
+		if ((userCard != null) && !object.ReferenceEquals(userCard, usercard)) {
 			userCard.Clear ();
 		}
 
