@@ -74,12 +74,10 @@ public class ExchangeStoreItem : MonoBehaviour
         //Money
         foreach (KeyValuePair<string, int> pair in Data.Conditions)
         {
-            // At most three costs are shown; returning here also skips the grid reposition and
-            // reward setup, so an entry with more than three costs keeps its previous reward
-            // display.
+            // At most three costs are shown.
             if (index > 2)
             {
-                return;
+                break;
             }
             m_coinList[index].SetActive(true);
             if (pair.Key == "88")

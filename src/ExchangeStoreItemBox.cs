@@ -67,10 +67,9 @@ public class ExchangeStoreItemBox : MonoBehaviour
         //Money
         foreach (KeyValuePair<string, int> pair in Data.Conditions)
         {
-            // As in the list entry, more than three costs return early and leave stock text and
-            // button state unset.
+            // At most three costs are shown.
             if (index > 2)
-                return;
+                break;
             m_coinList[index].SetActive(true);
             if(pair.Key =="88")
             {
