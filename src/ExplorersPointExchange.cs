@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections;
 using LitJson;
 
 /// <summary>
@@ -50,7 +51,7 @@ public class ExplorersPointExchange : UIWindow
 				ob.GetComponent<IShopItem>().Init(res.Data[i],this.gameObject);
 				// An item is buyable only when its rank limit is strictly below the player's
 				// RankPoint; a limit equal to the points stays locked.
-				ob.GetComponent<ExplorersPointExchangeItem>().SetButton(int.Parse(res.Data[i]["limit"].ToString()) < int.Parse(ExplorersController.Instance.RankPoint));
+				ob.GetComponent<ExplorersPointExchangeItem>().SetButton(!((IDictionary)res.Data[i]).Contains("limit") || int.Parse(res.Data[i]["limit"].ToString()) < int.Parse(ExplorersController.Instance.RankPoint));
 			}
 			m_diamonds.text = res.Body ["point"].ToString ();
 			ExplorersController.Instance.ValidPoint = res.Body ["point"].ToString ();

@@ -139,6 +139,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RuinExplorersExchangeListsAGoodWithoutARankLimitAndThePoints()
+        {
+            // The shop's good carries no rank limit ("limit"): the row counts it as none.
+            using (Session session = BattleTests.Start(data => File.WriteAllText(Path.Combine(data, "SecretLand", "GetExchange.json"),
+                "{\"status\": 1, \"data\": [{\"goodsId\": \"1\", \"times\": \"2\", \"point\": \"30\", \"AwardType\": \"10\", \"AwardValue\": \"2001\", \"AwardNum\": \"3\"}]}")))
+            {
+                string output = session.Send("click MainInterface/btn_secret_land", "wait 2", "click RuinExplorers/btn_exchange", "wait 1", "show");
+                Assert.Equal("ExplorersPointExchange", Session.TopWindow(output));
+                Assert.Equal("50", Session.Label(output, "ExplorersPointExchange/m_diamonds"));
+                Assert.Contains("ExplorersPointExchange/m_shopList/m_shopitemPrefab(Clone)/btn_buy", output);
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void DreamWarChapterPaysAPointsAwardOnceAndShowsItsHallOfFame()
         {
             using (Session session = new Session())
