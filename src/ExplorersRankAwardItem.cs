@@ -25,6 +25,7 @@ public class ExplorersRankAwardItem : MonoBehaviour {
     public UILabel m_lblAwardCount;
 
     CardObject m_cardObj;
+    RuneObject m_runeObj;
 
 	public void Init(LitJson.JsonData data)
 	{
@@ -32,6 +33,8 @@ public class ExplorersRankAwardItem : MonoBehaviour {
 
 		m_sprHeaderPic.gameObject.SetActive(false);
 		m_texHeaderPic.gameObject.SetActive(false);
+		if (m_runeObj)
+			m_runeObj.gameObject.SetActive(false);
 
 		m_JsData = data;
 		m_lblAwardDetailName.text = "";
@@ -97,10 +100,13 @@ public class ExplorersRankAwardItem : MonoBehaviour {
 			break;
 		case 5:
 			if (m_cardObj)
-				m_cardObj.gameObject.SetActive(true);
-			// A new rune head is created on every Init of a rune award, and the row keeps no
-			// reference to it.
-			RuneObject roc = RuneObject.Create(RuneObject.Type.Head,m_tranCardParent);
+				m_cardObj.gameObject.SetActive(false);
+			// The rune head is created once per row and then reused by later rune awards.
+			if (m_runeObj)
+				m_runeObj.gameObject.SetActive(true);
+			else
+				m_runeObj = RuneObject.Create(RuneObject.Type.Head,m_tranCardParent);
+			RuneObject roc = m_runeObj;
 			roc.independentPanel = false;
 			m_sprHeaderPic.gameObject.SetActive(false);
 			RuneData runeinfo = Singleton<RuneDataBase>.Instance.GetRuneForID(data["AwardValue"].ToString());
@@ -144,6 +150,8 @@ public class ExplorersRankAwardItem : MonoBehaviour {
 			m_lblAwardCount.text += data["AwardNum"].ToString();
 			break;
 		case 10:
+			if (m_cardObj)
+				m_cardObj.gameObject.SetActive(false);
 			Common.LoadPropImg(data["AwardValue"].ToString(),m_texHeaderPic);
 			m_texHeaderPic.gameObject.SetActive(true);
 			m_sprHeaderPic.gameObject.SetActive(false);
