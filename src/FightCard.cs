@@ -108,11 +108,9 @@ public class FightCard : MonoBehaviour {
 		this.cardObject.showWait = true;
 		this.cardObject.monochrome = false;
 
-		// Only sets Backface, never clears it, so a card once shown face down stays face down
-		// across later status changes.
-		if(Card.m_eStatus == FighterBase.CardData.Status.Waiting && !Owner.DeckVisible) {
-			Backface = true;
-		}
+		// Backface follows the current status on every change, so a card shown face down while
+		// waiting turns face up once it leaves the waiting area.
+		Backface = Card.m_eStatus == FighterBase.CardData.Status.Waiting && !Owner.DeckVisible;
 
 		if (Card.m_eStatus == FighterBase.CardData.Status.Fighting &&
 		    Card.buffVFXsCache != null) {
@@ -225,10 +223,11 @@ public class FightCard : MonoBehaviour {
 			{
 				Singleton<GuideSystem>.Instance.OnEvent(GuideEvent.AttackerCardWaitReady, this.battleGround.Wrapper);
 
-				// The effect loads asynchronously, so until the callback stores it, each frame may
-				// start another load.
-				if (this.m_pobjActiveEffect == null) {
+				// The effect loads asynchronously; only one load is started until the callback stores it.
+				if (this.m_pobjActiveEffect == null && !this.m_bActiveEffectLoading) {
+					this.m_bActiveEffectLoading = true;
 					this.CreateEffect("fx_card_active", delegate (Effect effect) {
+						this.m_bActiveEffectLoading = false;
 						this.m_pobjActiveEffect = effect;
 					});
 				}
@@ -428,6 +427,7 @@ public class FightCard : MonoBehaviour {
 	protected bool m_bInAttack;
 	protected Shader m_pobjShaderOrigin;
 	protected Effect m_pobjActiveEffect;
+	private bool m_bActiveEffectLoading;
 	public void SetBuff(FighterBase.BuffData data) {
 		if (cardObject == null || cardObject.obj_buffs == null) {
 			return;
