@@ -303,7 +303,7 @@ public class Fighter : FighterBase
             return;
         }
         CardData card = GetCard(cardID);
-        if (card == null || card.m_eStatus != CardData.Status.Waiting || card.FightCard == null)
+        if (card == null || card.m_eStatus != CardData.Status.Waiting || card.FightCard == null || card.SimulateCard == null)
         {
             DebugLog.LogWarning("Card " + cardID + " not inwaiting");
             onFinish();
