@@ -148,11 +148,11 @@ public class FragMaterialCard : MonoBehaviour {
 		UpdateNum (m_nNum, m_nAllNum);
 
         
-		// Only 6001 to 6003 return the own count; 6004 falls through and returns the shared count,
-		// which UpdateNum has just set to 0.
+		// 6001 to 6004 return the own count; the others return the shared count.
 		if (m_strID == "6001" ||
             m_strID == "6002" ||
-            m_strID == "6003")
+            m_strID == "6003" ||
+            m_strID == "6004")
 		{
 			return m_nNum;
 		}
