@@ -909,13 +909,17 @@ public class UserInfo
 			}
 		}
 		DateTime t = now.AddDays(-1.0);
-		// A second call on the same day rewrites the same value. A gap of more than a day keeps
-		// the old count instead of resetting it.
+		// A second call on the same day rewrites the same value. A gap of more than a day resets
+		// the count to zero.
 		if (now.Year != array[0] || now.Month != array[1] || now.Day != array[2])
 		{
 			if (t.Year == array[0] && t.Month == array[1] && t.Day == array[2])
 			{
 				num++;
+			}
+			else
+			{
+				num = 0;
 			}
 		}
 		string value = now.Year + "_" + now.Month + "_" + now.Day + "_" + num;
