@@ -32,7 +32,7 @@ public class HTMLParser
       {
          // A quote opens only when no quote is open, and only the same quote character closes it,
          // so '<' and '>' inside a quoted attribute do not start or end a tag.
-         if (text[i] == '"' || text[i] == '\'')
+         if ((text[i] == '"' || text[i] == '\'') && nStart >= 0)
          {
             if (nQuot == 0)
             {
