@@ -229,7 +229,7 @@ public class HeroEquip : UIWindow
 			m_label_Zhuzhao_Desc.text = m_label_Zhuzhao_Desc.text;
 			for (int i = 0; i < 6; i++)
 			{
-				GameObject obj = GameObject.Instantiate(m_preObjMaterials) as GameObject;
+				GameObject obj = i < m_gridItem.transform.childCount ? m_gridItem.transform.GetChild(i).gameObject : GameObject.Instantiate(m_preObjMaterials) as GameObject;
 				obj.transform.parent = m_gridItem.transform;
 				obj.transform.localScale = Vector3.one;
 				obj.transform.localPosition = new Vector3(0,0,0);
@@ -631,7 +631,7 @@ public class HeroEquip : UIWindow
 	private void OnGetUserEquips(GameServer.Response ret)
 	{
 		UISystem.Instance.OnLoadOK(this.gameObject);
-		if(idx == 0 || idx == 1)
+		if((idx == 0 || idx == 1) && selectEquips.Count > 0)
 		{
 			// The stored selection is replaced with the freshly loaded entry for the same
 			// UserCardId, so forge info and the advance popup use post-forge data. This branch
