@@ -122,10 +122,13 @@ public class HistoryItem : MonoBehaviour {
 			}
 			m_labInformation[0].text = LanguageSystem.Instance.IDTable.GetUIString("Pray_DecomposeSetting_BindingMaterial");
 			break;
-		// Card fragments are looked up without the null check used for types 1 and 3.
+		// Card fragments are looked up with the same null check used for types 1 and 3.
 		case "7":
 			cdata = Singleton<CardDataBase>.Instance.GetCardForID(data["ProductId"].ToString());
-			if(data["RairtyId"].ToString() == "1"){
+			if(cdata == null){
+				m_labInformation[1].text = "null" + "*" + data["Num"].ToString();
+			}
+			else if(data["RairtyId"].ToString() == "1"){
 				m_labInformation[1].text = "[ff9dde]" + cdata.CardName + "*" + data["Num"].ToString();
 			}
 			else if(data["RairtyId"].ToString() == "2"){
