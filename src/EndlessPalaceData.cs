@@ -312,7 +312,7 @@ public class EndlessPalaceData : Singleton<EndlessPalaceData>
 			{
 				continue;
 			}
-			for (int j = 0; j < holyModelData.KeyWords.Count; j++)
+			for (int j = 0; holyModelData.KeyWords != null && j < holyModelData.KeyWords.Count; j++)
 			{
 				string item = holyModelData.KeyWords[j];
 				if (!curHolyKwList.Contains(item))

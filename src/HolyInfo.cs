@@ -30,7 +30,7 @@ public class HolyInfo : UIMessageBox
 		{
 			// Rows beyond the relic's keyword count, and keywords with no loaded data, are hidden
 			// rather than left with old text.
-			if (i < Data.KeyWords.Count)
+			if (Data.KeyWords != null && i < Data.KeyWords.Count)
 			{
 				KeyWordHoly keyWordHolyData = Singleton<EndlessPalaceData>.Instance.GetKeyWordHolyData(Data.KeyWords[i]);
 				if (keyWordHolyData != null)

@@ -94,7 +94,7 @@ public class PalaceLevelInfo : MonoBehaviour
         {
             string propId = curHolyList[i];
             HolyModel holyM = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(propId);
-            for (int j = 0; j < holyM.KeyWords.Count; j++)// 遍历圣物关键词
+            for (int j = 0; holyM.KeyWords != null && j < holyM.KeyWords.Count; j++)// 遍历圣物关键词
             {
                 string kId = holyM.KeyWords[j];
                 if (!tempKeys.Contains(kId))//避免同一关键词，取关联关键词List时候重复添加
@@ -336,7 +336,7 @@ public class PalaceLevelInfo : MonoBehaviour
         {
             string propId = curHolyList[i];
             HolyModel holyM = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(propId);
-            for (int j = 0; j < holyM.KeyWords.Count; j++)// 遍历圣物关键词
+            for (int j = 0; holyM.KeyWords != null && j < holyM.KeyWords.Count; j++)// 遍历圣物关键词
             {
                 string kId = holyM.KeyWords[j];
                 KeyWordHoly kwM = Singleton<EndlessPalaceData>.Instance.GetKeyWordHolyData(kId);
@@ -525,7 +525,7 @@ public class PalaceLevelInfo : MonoBehaviour
         for (int i = 0; i < selList.Count; i++)
         {
             HolyModel holyModel = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(selList[i]);
-            for (int j = 0; j < holyModel.KeyWords.Count; j++)
+            for (int j = 0; holyModel.KeyWords != null && j < holyModel.KeyWords.Count; j++)
             {
                 KeyWordHoly keyHolyM = Singleton<EndlessPalaceData>.Instance.GetKeyWordHolyData(holyModel.KeyWords[j]);
                 for (int k = 0; k < keyHolyM.KwLeIDs.Count; k++)

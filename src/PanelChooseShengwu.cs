@@ -33,7 +33,7 @@ public class PanelChooseShengwu : MonoBehaviour
         for (int i = 0; i < curHolyList.Count; i++)
         {
             HolyModel holyModelData = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(curHolyList[i]);
-            for (int j = 0; j < holyModelData.KeyWords.Count; j++)
+            for (int j = 0; holyModelData.KeyWords != null && j < holyModelData.KeyWords.Count; j++)
             {
                 if (!list.Contains(holyModelData.KeyWords[j]))
                 {
@@ -100,7 +100,7 @@ public class PanelChooseShengwu : MonoBehaviour
         for (int i = 0; i < curHolyList.Count; i++)
         {
             HolyModel holyModelData = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(curHolyList[i]);
-            for (int j = 0; j < holyModelData.KeyWords.Count; j++)
+            for (int j = 0; holyModelData.KeyWords != null && j < holyModelData.KeyWords.Count; j++)
             {
                 if (list.Contains(holyModelData.KeyWords[j]))
                 {

@@ -30,7 +30,7 @@ public class PanelShengwu : MonoBehaviour
         for(int i = 0; i < curHolyList.Count; i++)
         {
             HolyModel model = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(curHolyList[i]);
-            for(int j = 0; j < model.KeyWords.Count; j++)
+            for(int j = 0; model.KeyWords != null && j < model.KeyWords.Count; j++)
             {
                 if(!keylist.Contains(model.KeyWords[j]))
                 {
@@ -90,7 +90,7 @@ public class PanelShengwu : MonoBehaviour
         {
             HolyModel model = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(curHolyList[i]);
             // The break adds a relic only once even when several of its keywords are selected.
-            for(int j = 0; j < model.KeyWords.Count; j++)
+            for(int j = 0; model.KeyWords != null && j < model.KeyWords.Count; j++)
             {
                 string key = model.KeyWords[j];
                 if(sellist.Contains(key))

@@ -31,7 +31,7 @@ public class ShengwuItem2 : MonoBehaviour
         mLabPrice.text = price.ToString();
         Common.LoadPropImg(model.PropId, mHeadIcon);
         keywords = new List<Keyword2>();
-        for (int i = 0; i < model.KeyWords.Count; i++)
+        for (int i = 0; model.KeyWords != null && i < model.KeyWords.Count; i++)
         {
             Keyword2 keyitem = Instantiate(mkeywordPre, mGird.transform).GetComponent<Keyword2>();
             keyitem.Init(model.KeyWords[i]);

@@ -63,7 +63,7 @@ public class ShengwuShop : MonoBehaviour
                     curHolyDic.Add(id, price);
 
                     HolyModel model = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(id);
-                    for (int i = 0; i < model.KeyWords.Count; i++)
+                    for (int i = 0; model.KeyWords != null && i < model.KeyWords.Count; i++)
                     {
                         string key = model.KeyWords[i];
                         if (!keylist.Contains(key))
@@ -139,7 +139,7 @@ public class ShengwuShop : MonoBehaviour
             foreach(KeyValuePair<string,int> keypair in curHolyDic)
             {
                 HolyModel model = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(keypair.Key);
-                for (int i = 0; i < model.KeyWords.Count; i++)
+                for (int i = 0; model.KeyWords != null && i < model.KeyWords.Count; i++)
                 {
                     string key = model.KeyWords[i];
                     if (sellist.Contains(key))
@@ -285,7 +285,7 @@ public class ShengwuShop : MonoBehaviour
         foreach (var keypair in curHolyDic)
         {
             HolyModel model = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(keypair.Key);
-            for (int i = 0; i < model.KeyWords.Count; i++)
+            for (int i = 0; model.KeyWords != null && i < model.KeyWords.Count; i++)
             {
                 if (!keylist.Contains(model.KeyWords[i]))
                 {

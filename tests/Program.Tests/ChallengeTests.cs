@@ -154,6 +154,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void EndlessPalaceShopShowsARelicWithoutKeywords()
+        {
+            // The shop's relic, the Ember Crown, carries no keywords.
+            using (Session session = BattleTests.Start(data =>
+            {
+                string file = Path.Combine(data, "palace", "GetAllHolyInfo.json");
+                File.WriteAllText(file, File.ReadAllText(file).Replace("\"KeyWords\": [\"2\"], ", ""));
+            }))
+            {
+                // Its details: name and text, and no keyword rows (blank rows are hidden).
+                string output = session.Send("click MainInterface/btn_infinite_palace", "wait 2", "click UIEndlessPalace/btn_shop", "wait 2",
+                    "click UIEndlessPalace/PalaceShop/mGird/mItemPre(Clone)#2/m_uiHeaderTex", "wait 1", "show");
+                Assert.Equal("HolyInfo", Session.TopMessageBox(output));
+                Assert.Equal("Ember Crown", Session.Label(output, "HolyInfo/mLabName"));
+                Assert.DoesNotContain("HolyInfo/mLabkeys", output);
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void DreamWarChapterPaysAPointsAwardOnceAndShowsItsHallOfFame()
         {
             using (Session session = new Session())
