@@ -133,12 +133,14 @@ public class HonorSDKPlugin : MonoBehaviour
         // The callback is stored before any request. InitOnSuccess later invokes it with the
         // unionId.
         mSucLoginCallBack = suc;
-        if (userPlatformInfo != null)
+        if (userPlatformInfo == null)
         {
             Debug.Log("Honor sdk init Failed");
             Init();
             return;
         }
+        // Already initialised: the stored user info answers the login at once.
+        mSucLoginCallBack?.Invoke(userPlatformInfo["unionId"].ToString());
     }
 
 
