@@ -27,6 +27,8 @@ public class InnerBox : MonoBehaviour
             RaycastHit hit;
             if (!Physics.Raycast(_worldCamera.ScreenPointToRay(Input.mousePosition), out hit, 9999f, 1 << LayerMask.NameToLayer("World")))
             {
+                if (!isPress)
+                    isDrag = false;
                 return;
             }
             // Colliders may sit on a child of the building, so the parent is checked too.
@@ -40,7 +42,7 @@ public class InnerBox : MonoBehaviour
         }
         else
         {
-            // A drag ends without a click; isDrag is reset only here.
+            // A drag ends without a click.
             if (isDrag)
             {
                 item.OnPointerUp();
