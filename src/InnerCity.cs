@@ -340,20 +340,24 @@ public class InnerCity : UIWindow
 
     public void OnGetUserEquips()
     {
-        // Loading indicator is cleared only on success in OnAckUserEquip.
+        // Loading indicator is cleared in OnAckUserEquip on success and on failure.
         UISystem.Instance.StartLoading(gameObject);
         GameServer.Instance.Request("equip.php?do=UserEquip", null, OnAckUserEquip);
     }
 
     private void OnAckUserEquip(GameServer.Response ret)
     {
-        // On failure nothing further happens here, including no OnLoadOK call.
+        // On failure only the loading indicator is cleared.
         if (ret.Success)
         {
             // Equips are replaced before the window opens so HeroEquip reads fresh data.
             UserData.Instance.Equips = new UserEquips(ret.Body["info"]);
             UISystem.Instance.OnLoadOK(gameObject);
             UISystem.Instance.CreateWindow("GUI/StrengthenRoom/HeroEquip");
+        }
+        else
+        {
+            UISystem.Instance.OnLoadOK(gameObject);
         }
     }
 
