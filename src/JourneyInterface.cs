@@ -138,8 +138,9 @@ public class JourneyInterface : UIWindow
             var card = Singleton<CardDataBase>.Instance.GetCardForID(ret.Data["journeyList"]["nextPointAward"]["value"].ToString());
             if (card == null)
             {
-                // An unknown card id returns before OnLoadOK, so the actCards rule popup is
-                // skipped and the loading overlay is not closed here.
+                // An unknown card id returns early, so the actCards rule popup is skipped; the
+                // loading overlay is closed first.
+                UISystem.Instance.OnLoadOK(gameObject);
                 return;
             }
             ResourceSystem.LoadAsync(Common.GetCardHeadPath(card.CardId), delegate (UnityEngine.Object asset)
@@ -159,6 +160,7 @@ public class JourneyInterface : UIWindow
             var card = Singleton<CardDataBase>.Instance.GetCardForID(ret.Data["journeyList"]["nextPointAward"]["value"].ToString());
             if (card == null)
             {
+                UISystem.Instance.OnLoadOK(gameObject);
                 return;
             }
             ResourceSystem.LoadAsync(Common.GetCardHeadPath(card.CardId), delegate (UnityEngine.Object asset)
@@ -176,6 +178,9 @@ public class JourneyInterface : UIWindow
         {
             var item = Singleton<PropDataBase>.Instance.GetPropDataForID(ret.Data["journeyList"]["nextPointAward"]["value"].ToString());
             Common.LoadPropImg(item.PropId, m_uitexCardTex);
+            m_uiHeaderSprite.gameObject.SetActive(false);
+            m_StarNumManager.gameObject.SetActive(false);
+            m_texBK.gameObject.SetActive(false);
             m_uitexCardTex.gameObject.SetActive(true);
             m_Value.gameObject.SetActive(true);
             m_Value.text = "X" + ret.Data["journeyList"]["nextPointAward"]["num"].ToString();
