@@ -45,6 +45,7 @@ public class JourneyPointAward : MonoBehaviour
                     // order even when loads finish out of order.
                     MessageUiGo.name = index.ToString("000");
                     MessageUiGo.GetComponent<ItemPrefab>().InitJourney(data["pointStatus"][index]);
+                    m_ItemGrid.Reposition();
                 });
             }
             //重排
