@@ -20,7 +20,7 @@ public class JourneyRankItem : MonoBehaviour
 
     public string GetNickName()
     {
-        return m_JsData["NickName"].ToString();
+        return m_JsData["nickName"].ToString();
     }
     public void Init(JsonData data,GameObject Interface,int type)
     {
