@@ -38,6 +38,7 @@ public class JourneyRule : MonoBehaviour
                     myObj.transform.localPosition = new Vector3(0, 0, -5);
                     myObj.name = index.ToString("000");
                     myObj.GetComponent<JourneyCard>().Init(data["actCards"][index].ToString());
+                    m_ItemGrid.Reposition();
                 });
             }
             m_ItemGrid.Reposition();
