@@ -215,6 +215,8 @@ public class JourneyShow : UIWindow
         if (pos < 0 || pos >= m_JsPlayers.Count)
             return;
         // These checks run in order, so a single-entry list ends with both arrows hidden.
+        m_objLeft.SetActive(true);
+        m_objRight.SetActive(true);
         if (pos == 0)
         {
             m_objLeft.SetActive(false);
