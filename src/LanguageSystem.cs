@@ -137,7 +137,7 @@ public class LanguageSystem : MonoBehaviour
 		if (texture.mainTexture.name.StartsWith("text_")) 
 		{
 			texture.mainTexture = ResourceSystem.Load("Localization/" + lang + "/textures/text/" + texture.mainTexture.name) as Texture;
-			resize = (texture.mainTexture.width != w) || (texture.mainTexture.height != h);
+			resize = texture.mainTexture != null && ((texture.mainTexture.width != w) || (texture.mainTexture.height != h));
 		} 
 		else if (texture.mainTexture.name.StartsWith("rect_")) 
 		{
