@@ -161,7 +161,7 @@ public class LastingLogin : UIWindow
             if (tickets != 0)
             {
                 bAdd = true;
-                UserData.Instance.Info.Coins += tickets;
+                UserData.Instance.Info.Ticket += tickets;
                 BonusShow.AddBonus("Ticket" + "_" + tickets.ToString());
             }
         }
