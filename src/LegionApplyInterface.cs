@@ -113,11 +113,11 @@ public class LegionApplyInterface : MonoBehaviour {
                     m_objApplys[index].transform.localEulerAngles = Vector3.zero;
                     m_objApplys[index].name = "LegionApply" + index.ToString();
                     m_objApplys[index].GetComponent<LegionApplyPanel>().Init(res.Data["Applys"][index], this.gameObject);
+                    m_objGrids.GetComponent<UIGrid>().Reposition();
                 });
             }
         }
-        // This runs before the async rows have loaded, so rows added later are not placed by this
-        // call.
+        // This runs before the async rows have loaded; each row repositions the grid as it arrives.
         m_objGrids.GetComponent<UIGrid>().Reposition();
     }
 
