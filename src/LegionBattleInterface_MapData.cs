@@ -83,10 +83,15 @@ public class LegionBattleInterface_MapData : MonoBehaviour
         m_labelMapName.text = m_strMapName;
         // Init always reopens the area, undoing any earlier SetOpenFlag(false).
         m_bOpen = true;
+        m_labelMapName.gameObject.SetActive(true);
         m_btnRecord.SetActive(false);
 
 
         //boder
+        if (blue_frame != null)
+        {
+            Destroy(blue_frame);
+        }
         blue_frame = new GameObject();
         blue_frame.transform.parent = transform.Find("text");
         var pos = new Vector3(0,-116,0.01f);
