@@ -363,7 +363,7 @@ public class LegionListInterface : MonoBehaviour
         int index = -1;
         for (int i = 0; i < m_objLegions.Length; i++)
         {
-            if (m_objLegions[i].GetComponent<LegionPanel>().GetLegionId() == strlegionId)
+            if (m_objLegions[i] != null && m_objLegions[i].GetComponent<LegionPanel>().GetLegionId() == strlegionId)
             {
                 index = i;
                 break;
