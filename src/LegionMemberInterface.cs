@@ -85,8 +85,8 @@ public class LegionMemberInterface : MonoBehaviour
 
         string path = "GUI/Society/legion/Member/LegionMemberPanel_chs";
         // Always ten pooled panels. Slots beyond the member count are hidden, not left out, so the
-        // pool is complete for recycling. Loading is asynchronous, so records are added in
-        // whatever order the loads finish.
+        // pool is complete for recycling. Loading is asynchronous, so records are inserted in
+        // index order whatever order the loads finish in.
         for (int i = 0; i < 10; i++)
         {
             int index = i;
@@ -100,7 +100,7 @@ public class LegionMemberInterface : MonoBehaviour
                    }
                    GameObject panel = Object.Instantiate(prefab) as GameObject;
                    panel.transform.parent = m_objGrids.transform;
-                   panel.transform.localPosition = new Vector3(0, 0, -1);
+                   panel.transform.localPosition = new Vector3(0, -index * m_objGrids.cellHeight, -1);
                    panel.transform.localScale = Vector3.one;
                    panel.name = index.ToString("00000");
                    if (index < res.Data["Members"].Count)
@@ -115,7 +115,12 @@ public class LegionMemberInterface : MonoBehaviour
                    Item item = new Item();
                    item.m_n32Index = index;
                    item.m_pobjGameObject = panel;
-                   m_objRecords.Add(item);
+                   int pos = m_objRecords.FindIndex(r => r.m_n32Index > index);
+                   if (pos < 0)
+                   {
+                       pos = m_objRecords.Count;
+                   }
+                   m_objRecords.Insert(pos, item);
                });
         }
 
