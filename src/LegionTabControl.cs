@@ -226,7 +226,7 @@ public class LegionTabControl : UIWindow {
         LegionListInterface temp = m_objLegionListInterface.GetComponent<LegionListInterface>();
 
         // A LegionId of "0" means the player has no guild, so only the list tab is offered.
-        if (UserData.Instance.Legion.m_pobjData["LegionId"].ToString() == "0")
+        if (UserData.Instance.Legion == null || UserData.Instance.Legion.m_pobjData["LegionId"].ToString() == "0")
         {
             m_objLegionMemberButton.SetActive(false);
             m_objMyLegionButton.SetActive(false);
@@ -387,8 +387,9 @@ public class LegionTabControl : UIWindow {
         else
         {
             DebugLog.Log("UserData.Instance.Legion == null");
-            // Going back here does not stop the rest of the method from running.
+            // Going back here ends the method.
             UISystem.Instance.Backward(this.gameObject);
+            return;
         }
 
         UserData.Instance.Legions.m_pobjData["MyLegion"] = LitJson.JsonMapper.ToObject("{}");
