@@ -261,6 +261,7 @@ public class LegionsBattle : UIWindow
                 }
             }
             m_bDrag = false;
+            m_objSelectMap = null;
         }
 
     }
