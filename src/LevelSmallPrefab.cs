@@ -35,6 +35,7 @@ public class LevelSmallPrefab : MonoBehaviour
             m_skillName.text = skill.Name;
             return;
         }
+		SkillCard.SetActive(false);
 		JsonData jsondata = data["Award"];
 
 
