@@ -52,6 +52,7 @@ public class LevelSmallPrefabSkillNew : MonoBehaviour
 	private void InitPrefab(JsonData data)
 	{
 		m_grid.SetActive (true);
+		SkillCard.SetActive (false);
 		Clear ();
 
 		for (int i = 0; i < data.Count; i++) {
