@@ -350,9 +350,10 @@ public class ListCycle : MonoBehaviour
       for (int i = 0; i < m_objRecords.Count; i++)
       {
          var plrItem = m_objRecords[i];
-         if (plrItem.m_n32Index >= 0 && plrItem.m_n32Index < m_n32Count)
+         int index = m_bIsLoop ? ((plrItem.m_n32Index % m_n32Count) + m_n32Count) % m_n32Count : plrItem.m_n32Index;
+         if (index >= 0 && index < m_n32Count)
          {
-            m_UpdateCallback(plrItem.m_n32Index, plrItem.m_pobjGameObject);
+            m_UpdateCallback(index, plrItem.m_pobjGameObject);
          }
       }
    }

@@ -106,9 +106,8 @@ public class ListCycleHorizontal : MonoBehaviour
          if (!m_bIsLoop)
          {
             m_scrollBar.onChange = OnScrollBarChanged;
-            // Visible columns = clip.w / cell width, using the same clip field as the vertical
-            // list's row count.
-            m_fMaxObjNumInScreen = clip.w / m_objGrids.cellWidth;
+            // Visible columns = clip.z (the clip width) / cell width.
+            m_fMaxObjNumInScreen = clip.z / m_objGrids.cellWidth;
             float fMinusNum = totalCount - m_fMaxObjNumInScreen;
 
             if (fMinusNum < 1.0f)
@@ -247,7 +246,7 @@ public class ListCycleHorizontal : MonoBehaviour
 
       // Stops the scrollValue change raised here from feeding back through OnScrollBarChanged.
       m_bIgnoreScrollCB = true;
-      float fValue = (m_objPanel.transform.localPosition.x - m_fOrignalX) / m_objGrids.cellWidth;
+      float fValue = (m_fOrignalX - m_objPanel.transform.localPosition.x) / m_objGrids.cellWidth;
       float fMinusNum = m_n32Count - m_fMaxObjNumInScreen;
       m_scrollBar.scrollValue = Mathf.Clamp01(fValue / fMinusNum);
 
@@ -259,14 +258,14 @@ public class ListCycleHorizontal : MonoBehaviour
 
    public void ScrolBottom()
    {
-      if (m_n32Count > m_objPanel.clipRange.w / m_objGrids.cellWidth)
+      if (m_n32Count > m_objPanel.clipRange.z / m_objGrids.cellWidth)
       {
          var localTransform = m_objPanel.transform.localPosition;
-         localTransform.x = m_fOrignalX + m_objGrids.cellWidth * (m_n32Count - m_objPanel.clipRange.w / m_objGrids.cellWidth);
+         localTransform.x = m_fOrignalX - m_objGrids.cellWidth * (m_n32Count - m_objPanel.clipRange.z / m_objGrids.cellWidth);
          m_objPanel.transform.localPosition = localTransform;
 
          Vector4 clip = m_objPanel.clipRange;
-         clip.x = clipRange.x - m_objGrids.cellWidth * (m_n32Count - m_objPanel.clipRange.w / m_objGrids.cellWidth);
+         clip.x = clipRange.x + m_objGrids.cellWidth * (m_n32Count - m_objPanel.clipRange.z / m_objGrids.cellWidth);
          m_objPanel.clipRange = clip;
          Update();
       }
@@ -274,7 +273,7 @@ public class ListCycleHorizontal : MonoBehaviour
 
    public void ScrolUp()
    {
-      if (m_n32Count > m_objPanel.clipRange.w / m_objGrids.cellWidth)
+      if (m_n32Count > m_objPanel.clipRange.z / m_objGrids.cellWidth)
       {
          var localTransform = m_objPanel.transform.localPosition;
          localTransform.x = m_fOrignalX;
@@ -296,13 +295,13 @@ public class ListCycleHorizontal : MonoBehaviour
       if (m_objRecords.Count < 5 || index >= m_n32Count) return;
       var clip = m_objPanel.clipRange;
 
-      if (m_n32Count > clip.w / m_objGrids.cellWidth)
+      if (m_n32Count > clip.z / m_objGrids.cellWidth)
       {
          var localTransform = m_objPanel.transform.localPosition;
-         localTransform.x = m_fOrignalX + m_objGrids.cellWidth * index;
+         localTransform.x = m_fOrignalX - m_objGrids.cellWidth * index;
          m_objPanel.transform.localPosition = localTransform;
 
-         clip.x = clipRange.x - m_objGrids.cellWidth * index;
+         clip.x = clipRange.x + m_objGrids.cellWidth * index;
          m_objPanel.clipRange = clip;
          Update();
       }
@@ -319,11 +318,11 @@ public class ListCycleHorizontal : MonoBehaviour
       float fX = (m_n32Count - m_fMaxObjNumInScreen) * m_objGrids.cellWidth * sb.scrollValue;
       var localTransform = m_objPanel.transform.localPosition;
 
-      localTransform.x = m_fOrignalX + fX;
+      localTransform.x = m_fOrignalX - fX;
       m_objPanel.transform.localPosition = localTransform;
 
       Vector4 clip = m_objPanel.clipRange;
-      clip.x = clipRange.x - fX;
+      clip.x = clipRange.x + fX;
       m_objPanel.clipRange = clip;
       Update();
    }
@@ -338,9 +337,10 @@ public class ListCycleHorizontal : MonoBehaviour
       for (int i = 0; i < m_objRecords.Count; i++)
       {
          var plrItem = m_objRecords[i];
-         if (plrItem.m_n32Index >= 0 && plrItem.m_n32Index < m_n32Count)
+         int index = m_bIsLoop ? ((plrItem.m_n32Index % m_n32Count) + m_n32Count) % m_n32Count : plrItem.m_n32Index;
+         if (index >= 0 && index < m_n32Count)
          {
-            m_UpdateCallback(plrItem.m_n32Index, plrItem.m_pobjGameObject);
+            m_UpdateCallback(index, plrItem.m_pobjGameObject);
          }
       }
    }
