@@ -193,8 +193,12 @@ public class LocalBattleLoader : UIWindow
 		PP.PassportServer.Init(GameClient.Instance.m_strPassPortLoginURL, GameClient.Instance.UDID,GameClient.Instance.m_strClientType, GameClient.Instance.m_strReleaseChannel, GameClient.Instance.m_strGameName, GameClient.Instance.m_strLocale);
 
 		PP.PassportAccount.LoginByUserName("<USERNAME>", "<PASSWORD>", "", (ppresp) => {
-			// On a failed passport login this returns without OnLoadOK.
-			if (!ppresp.Success) return;
+			// On a failed passport login this ends the loading state and returns.
+			if (!ppresp.Success)
+			{
+				UISystem.Instance.OnLoadOK(gameObject);
+				return;
+			}
 				
 			// The game server address in the login result is overwritten before it is stored.
 			ppresp.data["returnObjs"]["GS_IP"] = "http://p3.game.example/";
