@@ -102,8 +102,9 @@ public class LegionSetting : Singleton<LegionSetting>
 		}
 		if (m_pfunOnUpdated != null)
 		{
-			m_pfunOnUpdated(ret);
+			Action<GameServer.Response> pfunOnUpdated = m_pfunOnUpdated;
 			m_pfunOnUpdated = null;
+			pfunOnUpdated(ret);
 		}
 	}
 }

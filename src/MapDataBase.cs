@@ -116,8 +116,9 @@ public class MapDataBase : Singleton<MapDataBase>
 
         if (m_pfunOnUpdated != null)
         {
-            m_pfunOnUpdated(ret);
+            Action<GameServer.Response> pfunOnUpdated = m_pfunOnUpdated;
             m_pfunOnUpdated = null;
+            pfunOnUpdated(ret);
         }
     }
 

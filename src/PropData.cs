@@ -114,8 +114,9 @@ public class PropDataBase : Singleton<PropDataBase>
         // Callbacks fire on failure as well, once, and are then cleared.
         if (m_pfunOnUpdated != null)
         {
-            m_pfunOnUpdated(res);
+            Action<GameServer.Response> pfunOnUpdated = m_pfunOnUpdated;
             m_pfunOnUpdated = null;
+            pfunOnUpdated(res);
         }
     }
 

@@ -137,8 +137,9 @@ public class RuneDataBase : Singleton<RuneDataBase>
         // run, so each fires only once and one registered meanwhile is kept.
         if (m_pfunOnUpdated!=null)
         {
-            m_pfunOnUpdated(ret);
+            System.Action<GameServer.Response> pfunOnUpdated = m_pfunOnUpdated;
             m_pfunOnUpdated = null;
+            pfunOnUpdated(ret);
         }
     }
 

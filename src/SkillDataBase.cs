@@ -77,8 +77,9 @@ public class SkillDataBase : Singleton<SkillDataBase>
             }
             if (m_pfunOnUpdated!=null)
             {
-                m_pfunOnUpdated(ret);
+                System.Action<GameServer.Response> pfunOnUpdated = m_pfunOnUpdated;
                 m_pfunOnUpdated = null;
+                pfunOnUpdated(ret);
             }
         }
 

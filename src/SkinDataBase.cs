@@ -93,8 +93,9 @@ public class SkinDataBase : Singleton<SkinDataBase>
 
         if (m_pfunOnUpdated != null)
         {
-            m_pfunOnUpdated(ret);
+            System.Action<GameServer.Response> pfunOnUpdated = m_pfunOnUpdated;
             m_pfunOnUpdated = null;
+            pfunOnUpdated(ret);
         }
     }
     /// <summary>
