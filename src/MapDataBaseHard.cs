@@ -99,8 +99,9 @@ public class MapDataBaseHard : Singleton<MapDataBaseHard>
 
         if (m_pfunOnUpdated != null)
         {
-            m_pfunOnUpdated(ret);
+            Action<GameServer.Response> pfunOnUpdated = m_pfunOnUpdated;
             m_pfunOnUpdated = null;
+            pfunOnUpdated(ret);
         }
     }
 
