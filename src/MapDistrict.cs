@@ -261,8 +261,11 @@ public class MapDistrict : MonoBehaviour
 			}
 			this.districtNameBg.alpha = 1f;
 			this.mapName.alpha = 1f;
-			this.mapName.gameObject.SetActive(true);
-			this.districtNameBg.gameObject.SetActive(true);
+			if (!this.ifLocked())
+			{
+				this.mapName.gameObject.SetActive(true);
+				this.districtNameBg.gameObject.SetActive(true);
+			}
 		}
 	}
 
