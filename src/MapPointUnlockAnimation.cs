@@ -50,7 +50,7 @@ public class MapPointUnlockAnimation : MonoBehaviour
     public void play()
     {
         // A lock that is already hidden means the region is open, so no animation runs.
-        if (sp_locker.enabled == false)
+        if (sp_locker.enabled == false || sp_locker.gameObject.activeSelf == false)
         {
             return;
         }
