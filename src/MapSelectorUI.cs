@@ -98,7 +98,7 @@ public class MapSelectorUI : UIWindow
             Vector3 dir = rtCamera.transform.localPosition;
             // The camera and the page are moved i*1500 along x while the page is set up;
             // updateCurrentMapView puts both back to zero afterwards.
-            dir.x += i * 1500;
+            dir.x = i * 1500;
             rtCamera.transform.localPosition = dir;
 
             dir = go.transform.localPosition;
