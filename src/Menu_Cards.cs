@@ -300,9 +300,9 @@ public class Menu_Cards : MonoBehaviour
 			{
 				for (int j = 0; j < 6; j++)
 				{
-					// With both filters set to "all", only stars 1..5 are walked, so star-6
-					// buckets are left out of both counts.
-					for (int i = 0; i < 5; i++)
+					// With both filters set to "all", stars 1..6 are walked, so every star
+					// bucket is part of both counts.
+					for (int i = 0; i < 6; i++)
 					{
 						num += abstractCards(j + 1, i + 1);
 					}
