@@ -170,8 +170,7 @@ public class Menu_Runes : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Destroys the rune elements, but the lists keep their now-destroyed entries and m_bInited
-	/// stays true.
+	/// Destroys the rune elements, empties the lists and clears m_bInited so the album reloads.
 	/// </summary>
 	private void OnBackButton()
 	{
@@ -181,7 +180,9 @@ public class Menu_Runes : MonoBehaviour
 			{
 				Destroy(m_objRunes[i][j]);
 			}
+			m_objRunes[i].Clear();
 		}
+		m_bInited = false;
 		UISystem.Instance.Backward(gameObject);
 	}
 }
