@@ -120,17 +120,25 @@ public class MysticMazeUI : UIWindow
             return;
         }
 
+        //子迷宫开启状态
+        bool open = true;
+        for (int n = 0; n < m_Mazes.Length; n++)
+        {
+            if (int.Parse(res.Data["subMazeInfo"][(n + 2).ToString()].ToString()) == 0)
+                open = false;
+        }
+
         //幻化塔
         ResourceSystem.LoadAsync("GUI/MysticMaze/myMazeItem", delegate (Object prefab) {
             m_objs[0] = Instantiate(prefab) as GameObject;
             m_objs[0].transform.parent = m_MyMaze.transform;
             m_objs[0].transform.localScale = Vector3.one;
             m_objs[0].transform.localPosition = new Vector3(0, 0, -5);
+            m_objs[0].GetComponent<mazeItem>().Init(open, this.gameObject);
 
         });
 
         //子迷宫
-        bool open = true;
         for (int n = 0; n < m_Mazes.Length;n++)
         {
             // Copies the loop counter so each async callback sees its own slot.
@@ -154,7 +162,8 @@ public class MysticMazeUI : UIWindow
         if (open == false)
         {
             m_objT.SetActive(false);
-            m_objs[0].GetComponent<mazeItem>().Init(false , this.gameObject);
+            if (m_objs[0] != null)
+                m_objs[0].GetComponent<mazeItem>().Init(false , this.gameObject);
         }
         else
         {
