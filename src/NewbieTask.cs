@@ -50,6 +50,7 @@ public class NewbieTask : UIWindow
     public bool isUnlocked;//是否解锁新阶段
     public int[] unlockId = new int[2];
     public int unlockNum = 0;//0则未解锁
+    private bool languageOffsetApplied = false;
     /// <summary>
     /// Opening, refreshing and init all reload the whole stage from the server, so the UI is always
     /// rebuilt from the latest response.
@@ -215,10 +216,10 @@ public class NewbieTask : UIWindow
 	void initLanguageDiffence()
 	{
 		// English text is wider, so the two unlock anchors move 30 units toward each other and the
-		// time background 10 units right; this runs on every reload, so the shift adds up each
-		// time.
-		if (LanguageSystem.Instance.lang =="en")
+		// time background 10 units right; the shift is applied only once per window instance.
+		if (LanguageSystem.Instance.lang =="en" && !languageOffsetApplied)
 		{
+			languageOffsetApplied = true;
 			Vector3 vPos =unLockLeftTransfom.localPosition;
 			vPos.x += 30f;
 			unLockLeftTransfom.localPosition = vPos;
