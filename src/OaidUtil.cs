@@ -74,7 +74,9 @@ public class OaidUtil : MonoBehaviour
             onResult(oaid);
     }
 
+#if UNITY_ANDROID && !UNITY_EDITOR
     AndroidJavaClass jcUtil = new AndroidJavaClass("com.renbemex.oaidutil.OaidUtil");
+#endif
 }
 
 #if UNITY_ANDROID && !UNITY_EDITOR
