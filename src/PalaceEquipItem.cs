@@ -52,6 +52,7 @@ public class PalaceEquipItem : MonoBehaviour
         userEquip = data;
 
         m_sprLevel.gameObject.SetActive(true);
+        m_labelName.gameObject.SetActive(true);
 
         // Levels other than 1 to 3 leave the name label and level sprite as they were.
         if (data.Level == 1)
@@ -133,6 +134,7 @@ public class PalaceEquipItem : MonoBehaviour
         for (int i = 0; i < skills.Length; i++)
         {
             UILabel m_lblName = skills[i].transform.Find("Name").GetComponent<UILabel>();
+            m_lblName.gameObject.SetActive(true);
             UISprite m_sprIcon = skills[i].transform.Find("Icon").GetComponent<UISprite>();
             m_sprIcon.gameObject.SetActive(false);
             UISprite m_sprBottom = skills[i].transform.Find("Bottom").GetComponent<UISprite>();
