@@ -23,6 +23,7 @@ public class PalaceRankAwardItem : MonoBehaviour
     public UILabel m_lblAwardDetailName;
     public UILabel m_lblAwardCount;
     private CardObject m_cardObj;
+    private RuneObject m_runeObj;
     private string m_strID;
     private bool m_bIsChip;
     private CardData m_cardData;
@@ -56,6 +57,8 @@ public class PalaceRankAwardItem : MonoBehaviour
         // Icon tiers need the header shown; the card and rune cases hide it again below.
         this.m_headform.SetActive(true);
         this.m_sprHeaderPic.transform.localEulerAngles = Vector3.zero;
+        if (this.m_runeObj)
+            this.m_runeObj.gameObject.SetActive(false);
         
         // The type code picks how the reward is drawn. Unlisted codes only get the rank range and
         // an empty detail name, while the icon and type label stay as the last tier drew them.
@@ -66,6 +69,7 @@ public class PalaceRankAwardItem : MonoBehaviour
                     if (m_cardObj)
                         m_cardObj.gameObject.SetActive(false);
                     this.m_sprHeaderPic.gameObject.SetActive(true);
+                    this.m_texHeaderPic.gameObject.SetActive(false);
                     this.m_sprHeaderPic.spriteName = "icon_coin_1";
                     this.m_strlabelType.text = LanguageSystem.Instance.IDTable.GetUIString("Award_1");
                     this.m_sprHeaderPic.transform.localScale = new Vector3(70f, 70f, 0f);
@@ -89,6 +93,7 @@ public class PalaceRankAwardItem : MonoBehaviour
                     if (m_cardObj)
                         m_cardObj.gameObject.SetActive(false);
                     this.m_sprHeaderPic.gameObject.SetActive(true);
+                    this.m_texHeaderPic.gameObject.SetActive(false);
                     this.m_sprHeaderPic.spriteName = "icon_piece_1";
                     this.m_strlabelType.text = LanguageSystem.Instance.IDTable.GetUIString("Award_3");
                     this.m_lblAwardCount.text = "x " + data["value"].ToString();
@@ -156,11 +161,18 @@ public class PalaceRankAwardItem : MonoBehaviour
                     this.m_headform.SetActive(false);
                     if (this.m_cardObj)
                     {
-                        this.m_cardObj.gameObject.SetActive(true);
+                        this.m_cardObj.gameObject.SetActive(false);
                     }
-                    // A new rune view is created on every Init of this tier and is never stored,
-                    // so each redraw adds another one under the card parent.
-                    RuneObject runeObject = RuneObject.Create(RuneObject.Type.Head, this.m_tranCardParent);
+                    // The rune view is created once per row and then reused.
+                    if (this.m_runeObj)
+                    {
+                        this.m_runeObj.gameObject.SetActive(true);
+                    }
+                    else
+                    {
+                        this.m_runeObj = RuneObject.Create(RuneObject.Type.Head, this.m_tranCardParent);
+                    }
+                    RuneObject runeObject = this.m_runeObj;
                     runeObject.independentPanel = false;
                     this.m_sprHeaderPic.gameObject.SetActive(false);
                     RuneData runeForID = Singleton<RuneDataBase>.Instance.GetRuneForID(data["value"].ToString());
@@ -184,7 +196,7 @@ public class PalaceRankAwardItem : MonoBehaviour
             case 7:
                 {
                     this.m_strID = data["id"].ToString();
-                    this.m_bIsChip = false;
+                    this.m_bIsChip = true;
                     this.m_headform.SetActive(false);
                     if (this.m_cardObj)
                     {
@@ -197,6 +209,7 @@ public class PalaceRankAwardItem : MonoBehaviour
                     this.m_cardObj.independentPanel = false;
                     this.m_sprHeaderPic.gameObject.SetActive(false);
                     CardData card = Singleton<CardDataBase>.Instance.GetCardForID(data["value"].ToString());
+                    this.m_cardData = card;
                     if (card != null)
                     {
                         this.m_lblAwardDetailName.text = card.CardName;
