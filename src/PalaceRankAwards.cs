@@ -25,11 +25,11 @@ public class PalaceRankAwards : UIWindow
         GameServer.Instance.Request("palace.php?do=RankAward", (WWWForm)null, new Action<GameServer.Response>((GameServer.Response res) =>
         {
             UISystem.Instance.OnLoadOK(base.gameObject);
-            // On failure the window goes back but parsing still runs, so the reply data has to be
-            // readable even when it reports an error.
+            // On failure the window goes back and the reply data is not parsed.
             if (res.NetError || !res.Success)
             {
                 UISystem.Instance.Backward(base.gameObject, null);
+                return;
             }
             if (this.DataDic == null)
             {

@@ -77,6 +77,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void EndlessPalaceRankAwardsRefusedByTheServerGoBackWithoutAThrow()
+        {
+            using (Session session = BattleTests.Start(data => File.WriteAllText(Path.Combine(data, "palace", "RankAward.json"),
+                "{\"status\": 0, \"message\": \"The ranks are being settled.\"}")))
+            {
+                string output = session.Send("click MainInterface/btn_infinite_palace", "wait 2", "click UIEndlessPalace/btn_rank", "wait 1",
+                    "click PalaceRank/btn_rank_award", "wait 2", "show");
+                Assert.Contains("RankAward", session.Ops);
+                Assert.NotEqual("PalaceRankAwards", Session.TopWindow(output));
+                Assert.DoesNotContain(session.Errors, e => e.Contains("Exception"));
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void RuinExplorersExchangePointsAndListRanksAndAwards()
         {
             using (Session session = new Session())
