@@ -31,6 +31,7 @@ public class PalaceShop : MonoBehaviour
             if (!res.Success)
             {
                 OnClikcedClose();
+                return;
             }
             // The scroll panel's position and clip are saved before the items are added so they
             // can be restored after the grid is rebuilt.

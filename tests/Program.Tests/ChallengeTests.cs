@@ -92,6 +92,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void EndlessPalaceShopRefusedByTheServerClosesWithoutAThrow()
+        {
+            using (Session session = BattleTests.Start(data => File.WriteAllText(Path.Combine(data, "palace", "Store.json"),
+                "{\"status\": 0, \"message\": \"The shop is closed today.\"}")))
+            {
+                string output = session.Send("click MainInterface/btn_infinite_palace", "wait 2", "click UIEndlessPalace/btn_shop", "wait 2", "show");
+                Assert.Contains("Store", session.Ops);
+                Assert.DoesNotContain("UIEndlessPalace/PalaceShop/btn_close", output);
+                Assert.DoesNotContain(session.Errors, e => e.Contains("Exception"));
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void RuinExplorersExchangePointsAndListRanksAndAwards()
         {
             using (Session session = new Session())
