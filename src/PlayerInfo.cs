@@ -881,7 +881,7 @@ public class PlayerInfo : UIWindow
         if (_d.Contains("DragonGlass") && _d["DragonGlass"].ToString() != "0")
         {
             BonusShow.AddBonus("DragonGlass_" + _d["DragonGlass"].ToString());
-            UserData.Instance.Info.InoriStone += int.Parse(_d["InoriStone"].ToString());
+            UserData.Instance.Info.DragonGlass += long.Parse(_d["DragonGlass"].ToString());
         }
 
         if (_d.Contains("Coins") && _d["Coins"].ToString() != "0")
