@@ -136,6 +136,7 @@ public class PluginConnect : MonoBehaviour
         }
         // Cleared first so a value from an earlier login is not read as the result of this one.
         PluginInfo = "";
+        hasLogin = false;
         if (GameClient.Instance.hasPlatform(GameClient.AuthPlatform.UCGame))
         {
             logincb = callback;
@@ -200,8 +201,7 @@ public class PluginConnect : MonoBehaviour
     {
         if (isNativeTest)
             return;
-        // hasLogin is only ever set to true, so this reporting runs once per PluginConnect
-        // lifetime.
+        // hasLogin is cleared again by Login, so this reporting runs once per login.
         if (hasLogin)
             return;
         hasLogin = true;
