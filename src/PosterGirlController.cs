@@ -442,7 +442,7 @@ public class PosterGirlController : MonoBehaviour {
             // Keeps the hit-test square within the picture size and the step at least 1, so the
             // loops below always advance.
             m_nCheckArea = Mathf.Clamp(m_nCheckArea, 0, Mathf.Max(m_YourWife.width, m_YourWife.height));
-            m_nCheckPrecision = Mathf.Clamp(m_nCheckPrecision, 1, m_nCheckArea);
+            m_nCheckPrecision = Mathf.Clamp(m_nCheckPrecision, 1, Mathf.Max(1, m_nCheckArea));
 
             if (callback != null)
             {
@@ -507,9 +507,9 @@ public class PosterGirlController : MonoBehaviour {
             }
             else if (ActivitiesEntrance.HaveAnyActivity && m_dicCurSeRiFu.ContainsKey(Type.Activity))
             {
-                // With an activity running, Default and Activity are picked about evenly; Default
-                // is used even when the profile has no Default lines.
-                type = Random.Range(0f, 10f) > 5 ? Type.Default : Type.Activity;
+                // With an activity running, Default and Activity are picked about evenly; Activity
+                // is used when the profile has no Default lines.
+                type = (Random.Range(0f, 10f) > 5 && m_dicCurSeRiFu.ContainsKey(Type.Default)) ? Type.Default : Type.Activity;
             }
             else if (!m_dicCurSeRiFu.ContainsKey(type))
             {
@@ -628,7 +628,7 @@ public class PosterGirlController : MonoBehaviour {
         {
             MainInterface.Instace.m_objKanbanObj.SetActive(false);
             MainInterface.Instace.m_pobjLive2D.SetActive(false);
-            if (Show)
+            if (Show && !isSkipGuide)
             {
                 Show = false;
             }
