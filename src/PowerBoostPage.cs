@@ -197,15 +197,15 @@ public class PowerBoostPage : MonoBehaviour {
 		GameServer.Instance.Request ("force.php?do=UpgradeCardForce",form, washCardRes);
 	}
 	void washCardRes(GameServer.Response ret){
-		// Set even on failure, so the next Refresh tries to show a result.
-		isEnchantOver = true;
 		UserData.Instance.RequestUserCards();
 		UISystem.Instance.OnLoadOK (gameObject);
 		if(!ret.Success)
 			return;
+		// Set only on success, so the next Refresh shows this result.
+		isEnchantOver = true;
 		EnhaceRes = ret.Data;
-		// Looked up now, before RequestUserCards finishes, so the entry may still hold old values.
-		UserCardInfo serverUserCardInfo= UserData.Instance.Cards.GetUserCardInfo(CardGrowthWindow.m_userCardInfo.UserCardId);
+		// The window's card entry, which receives the new values from this reply below.
+		UserCardInfo serverUserCardInfo= CardGrowthWindow.m_userCardInfo;
 		// Costs are subtracted on the client from the shown labels, not taken from the reply.
 		UserData.Instance.Info.Coins-=int.Parse(m_coins.text);
 		UserData.Instance.Info.Cash-=int.Parse(m_cash.text);
