@@ -571,9 +571,8 @@ public class Pray : UIWindow {
             Texture2D  texture =((DownloadHandlerTexture)www.downloadHandler).texture;
             if(texture != null)
             {
-                // The cache key comes from the current url field, which may have changed since the
-                // request if the tab was switched.
-                string[] name = url.Split('/','\\');
+                // The cache key comes from the url of this request, not the current url field.
+                string[] name = www.url.Split('/','\\');
                 string full_name = name[name.Length-1];
                 string[] tabName = taburl.Split('/','\\');
                 string full_tab_name = tabName[tabName.Length-1];
