@@ -61,8 +61,8 @@ public class PrayData : Singleton<PrayData>
     public bool IsDefault(string rairtyId, string type, int id)
     {
         // Also returns false before any response has arrived, since UserDefaultData starts null
-        // and this line would throw.
-        if (UserDefaultData.Count == 0) return false;
+        // and Count would otherwise throw.
+        if (UserDefaultData == null || UserDefaultData.Count == 0) return false;
 
         foreach (DictionaryEntry item in (IDictionary)UserDefaultData)
         {
