@@ -407,6 +407,8 @@ public class PrayDrawCard : UIWindow
     {
         if (!res.Success)
         {
+            m_pobjBtn[0].transform.Find("bg").GetComponent<BoxCollider>().enabled = true;
+            m_pobjBtn[1].transform.Find("bg").GetComponent<BoxCollider>().enabled = true;
             return;
         }
         if (isfirst)
