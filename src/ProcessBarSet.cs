@@ -95,9 +95,9 @@ public class ProcessBarSet : MonoBehaviour {
 		checks[i-1]=go;
 		}
 		//检测到满时则减一
-		if(nows==totals)
+		if(nows>=totals)
 		{
-			nows--;
+			nows=totals-1;
 		}
 		if(nows!=0)
 		{
