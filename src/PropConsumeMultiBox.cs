@@ -166,10 +166,12 @@ public class PropConsumeMultiBox : UIMessageBox
     
 
     /// <summary>
-    /// There is no lower bound here, so usenum can go below zero.
+    /// Does nothing when usenum is already zero, so usenum never goes below zero.
     /// </summary>
     public void OnClickSubtractNum()
     {
+        if (usenum <= 0)
+            return;
         usenum = usenum - 1;
         isBtn = true;
         m_ExchangeSlider.sliderValue = usenum / float.Parse(stock);

@@ -913,6 +913,21 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void ExpPotionCountStaysAtZeroOnMinus()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                // The deck's experience button: minus at 0 keeps 0, so one plus makes 1 of the 3 potions.
+                string output = session.Send(Login("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_exp_add", "wait 2",
+                    "click PropConsumeMultiBoxPrefab/btn_subtract", "click PropConsumeMultiBoxPrefab/btn_add", "show"));
+                Assert.Equal("1", Session.Label(output, "PropConsumeMultiBoxPrefab/m_labUseNum"));
+                Assert.Equal("Available:  2", Session.Label(output, "PropConsumeMultiBoxPrefab/m_labStock"));
+                session.Close();
+            }
+        }
         [Fact]
         public void PowerPromoteRaisesAnEvolvedCardsAttackForCoinsAndStones()
         {
