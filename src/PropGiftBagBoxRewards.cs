@@ -389,9 +389,8 @@ public class PropGiftBagBoxRewards : MonoBehaviour
                     m_skinIcon.mainTexture = asset as Texture;
                 });
                 skinData = SkinDataBase.Instance.GetSkinForID(data["AwardValue"].ToString() + data["AwardNum"].ToString());
-                // skinData is used without a null check, so a skin id that is not in SkinDataBase
-                // throws here.
-                SetSkinRaity(skinData.SkinRaity);
+                // A skin id that is not in SkinDataBase hides the rarity label.
+                SetSkinRaity(skinData != null ? skinData.SkinRaity : 0);
                 break;
             default:
                 break;

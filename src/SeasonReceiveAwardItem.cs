@@ -231,12 +231,12 @@ public class SeasonReceiveAwardItem : MonoBehaviour
                 {
                     m_uitexCardTex.mainTexture = asset as Texture;
                 });
-                m_labName.text = skinData.SkinName;
+                m_labName.text = skinData != null ? skinData.SkinName : "";
                 m_labCount.text = "x" + 1;
                 m_uiHeaderSprite.gameObject.SetActive(false);
                 m_uitexCardTex.gameObject.SetActive(true);
                 // Rarity 0 or below hides the rarity tag.
-                SetSkinRaity(skinData.SkinRaity);
+                SetSkinRaity(skinData != null ? skinData.SkinRaity : 0);
                 m_sign.SetActive(true);
                 break;
             case 2001:
