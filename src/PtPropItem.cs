@@ -69,8 +69,8 @@ public class PtPropItem : MonoBehaviour
                     // so AwardType and AwardValue must match the product shown.
                     data["AwardType"] = "4";
                     awardtypes = 4;
-                    // cardData is dereferenced here, before the null check below, so that check
-                    // only guards the image and star steps.
+                    // A card missing from the table ends setup here, before it is dereferenced.
+                    if (cardData == null) { return; }
                     data["AwardValue"] = cardData.CardId;
                     m_labPropName.text = cardData.CardName;
                     if (_data.Contains("SkillNew") && _data["SkillNew"].ToString() != "0")
@@ -109,6 +109,7 @@ public class PtPropItem : MonoBehaviour
                     m_runeData = runeData;
                     data["AwardType"] = "5";
                     awardtypes = 5;
+                    if (runeData == null) { return; }
                     data["AwardValue"] = runeData.RuneId;
                     m_labPropName.text = runeData.RuneName;
                     if (runeData == null) { return; }
@@ -131,6 +132,7 @@ public class PtPropItem : MonoBehaviour
                     m_cardData = cardData;
                     data["AwardType"] = "4";
                     awardtypes = 4;
+                    if (cardData == null) { return; }
                     data["AwardValue"] = cardData.CardId;
                     // Contract cards carry their condition both to the exchange request and, via
                     // cndSkill, to the detail view.
@@ -210,6 +212,7 @@ public class PtPropItem : MonoBehaviour
                     m_cardData = cardData;
                     data["AwardType"] = "4";
                     awardtypes = 4;
+                    if (cardData == null) { return; }
                     data["AwardValue"] = cardData.CardId;
                     m_labPropName.text = cardData.CardName;
                     if (_data.Contains("SkillNew") && _data["SkillNew"].ToString() != "0")
