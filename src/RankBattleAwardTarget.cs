@@ -39,6 +39,8 @@ public class RankBattleAwardTarget : MonoBehaviour {
 
     //卡牌详情特特用
     CardObject m_cardObj;
+    RuneObject m_runeObj;
+    UIAtlas m_defaultAtlas;
 
     public void Init(JsonData data,int rankType)
     {
@@ -70,6 +72,11 @@ public class RankBattleAwardTarget : MonoBehaviour {
         // Types 1, 2, 3 and 88 add the value to this prefix; the others replace the whole text.
         m_lblAwardCount.text = "x ";
         m_sprHeaderPic.transform.localEulerAngles = Vector3.zero;
+        if (m_defaultAtlas == null)
+            m_defaultAtlas = m_sprHeaderPic.atlas;
+        m_sprHeaderPic.atlas = m_defaultAtlas;
+        if (m_runeObj)
+            m_runeObj.gameObject.SetActive(false);
         switch(int.Parse(data["type"].ToString()))
         {
         //金币
@@ -167,10 +174,14 @@ public class RankBattleAwardTarget : MonoBehaviour {
             case 5:
                 {
                     if (m_cardObj)
-                        m_cardObj.gameObject.SetActive(true);
+                        m_cardObj.gameObject.SetActive(false);
 
-                    // A new rune view is created each time this row shows a rune.
-                    RuneObject runeObj = RuneObject.Create(RuneObject.Type.Head, m_tranCardParent);
+                    // The rune view is created once and reused, then only hidden for other types.
+                    if (m_runeObj)
+                        m_runeObj.gameObject.SetActive(true);
+                    else
+                        m_runeObj = RuneObject.Create(RuneObject.Type.Head, m_tranCardParent);
+                    RuneObject runeObj = m_runeObj;
                     runeObj.independentPanel = false;
 
                     m_sprHeaderPic.gameObject.SetActive(false);
