@@ -31,6 +31,8 @@ public class RankBattleStarExpeditionAwardTarget : MonoBehaviour
     public UITexture jRank;
     //卡牌物件
     CardObject m_cardObj;
+    //符文物件
+    RuneObject m_runeObj;
 
     public void Init(LitJson.JsonData data)
     {
@@ -41,6 +43,10 @@ public class RankBattleStarExpeditionAwardTarget : MonoBehaviour
         m_lblAwardDetailName.text = "";
         m_lblAwardCount.text = "x ";
         m_sprHeaderPic.transform.localEulerAngles = Vector3.zero;
+        if (m_runeObj)
+        {
+            m_runeObj.gameObject.SetActive(false);
+        }
         // AwardType picks the reward kind. Any other value leaves only the rank, an empty name and
         // "x " on the row.
         int award = int.Parse(data["AwardType"].ToString());
@@ -54,6 +60,7 @@ public class RankBattleStarExpeditionAwardTarget : MonoBehaviour
                     }
                     m_sprHeaderPic.gameObject.SetActive(true);
                     m_sprHeaderPic.spriteName = "icon_coin_1";
+                    m_texHeaderPic.gameObject.SetActive(false);
                     m_lblAwardCount.text = m_lblAwardCount.text + data["AwardValue"].ToString();
                     m_strlabelType.text = LanguageSystem.Instance.IDTable.GetUIString("Award_1");
                     // Coin and diamond icons are scaled to 70x70. The piece icon keeps whatever
@@ -69,6 +76,7 @@ public class RankBattleStarExpeditionAwardTarget : MonoBehaviour
                     }
                     m_sprHeaderPic.gameObject.SetActive(true);
                     m_sprHeaderPic.spriteName = "icon_dimond_2";
+                    m_texHeaderPic.gameObject.SetActive(false);
                     m_lblAwardCount.text = m_lblAwardCount.text + data["AwardValue"].ToString();
                     m_strlabelType.text = LanguageSystem.Instance.IDTable.GetUIString("Award_2");
                     m_sprHeaderPic.transform.localScale = new Vector3(70, 70, 0);
@@ -82,6 +90,7 @@ public class RankBattleStarExpeditionAwardTarget : MonoBehaviour
                     }
                     m_sprHeaderPic.gameObject.SetActive(true);
                     m_sprHeaderPic.spriteName = "icon_piece_1";
+                    m_texHeaderPic.gameObject.SetActive(false);
                     m_lblAwardCount.text = m_lblAwardCount.text + data["AwardValue"].ToString();
                     m_strlabelType.text = LanguageSystem.Instance.IDTable.GetUIString("Award_3");
                 }
@@ -112,6 +121,7 @@ public class RankBattleStarExpeditionAwardTarget : MonoBehaviour
                         m_lblAwardDetailName.text = "";
                         m_strlabelType.text = "";
                     }
+                    m_texHeaderPic.gameObject.SetActive(false);
                     m_cardObj.Init(card, 0);
                     m_cardObj.showWait = false;
                     // For card, rune, chip and prop rewards AwardValue is the item id and AwardNum
@@ -123,11 +133,17 @@ public class RankBattleStarExpeditionAwardTarget : MonoBehaviour
                 {
                     if (m_cardObj)
                     {
-                        m_cardObj.gameObject.SetActive(true);
+                        m_cardObj.gameObject.SetActive(false);
                     }
-                    // A new rune object is created under m_tranCardParent every time this branch
-                    // runs.
-                    var runeObject = RuneObject.Create(RuneObject.Type.Head, m_tranCardParent);
+                    m_texHeaderPic.gameObject.SetActive(false);
+                    // The rune object is created once under m_tranCardParent and reused by later
+                    // rune rewards in this row; other rewards hide it.
+                    if (m_runeObj == null)
+                    {
+                        m_runeObj = RuneObject.Create(RuneObject.Type.Head, m_tranCardParent);
+                    }
+                    m_runeObj.gameObject.SetActive(true);
+                    var runeObject = m_runeObj;
                     runeObject.independentPanel = false;
                     m_sprHeaderPic.gameObject.SetActive(false);
                     var rune = Singleton<RuneDataBase>.Instance.GetRuneForID(data["AwardValue"].ToString());
@@ -192,6 +208,7 @@ public class RankBattleStarExpeditionAwardTarget : MonoBehaviour
                     // Set up like the card reward but through the three-argument overload, and
                     // labelled with the "chip" string.
                     m_cardObj.Init(card, true, 0);
+                    m_texHeaderPic.gameObject.SetActive(false);
                     m_cardObj.showWait = false;
                     m_lblAwardCount.text = m_lblAwardCount.text + data["AwardNum"].ToString();
                 }
@@ -199,6 +216,10 @@ public class RankBattleStarExpeditionAwardTarget : MonoBehaviour
 
             case 10:
                 {
+                    if (m_cardObj)
+                    {
+                        m_cardObj.gameObject.SetActive(false);
+                    }
                     Common.LoadPropImg(data["AwardValue"].ToString(), m_texHeaderPic);
                     m_texHeaderPic.gameObject.SetActive(true);
                     m_sprHeaderPic.gameObject.SetActive(false);
