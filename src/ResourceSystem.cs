@@ -288,13 +288,12 @@ public class ResourceSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// The task completes with the first value the callback receives. For a packaged texture, that
-    /// is the default image.
+    /// The task completes with the loaded asset. No placeholder image is delivered first.
     /// </summary>
     static public async Task<Object> LoadAsync(string name)
     {
         TaskCompletionSource<Object> tc = new TaskCompletionSource<Object>();
-        LoadAsync(name, (Object res)=>{
+        LoadAsync(name, null, (Object res)=>{
             tc.SetResult(res);
         });
 
