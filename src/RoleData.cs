@@ -737,7 +737,7 @@ public class UserCardInfo
                 if (m_sort)
                     re = -re;
                 if (re == 0)
-                    re = int.Parse(x.UserCardId) - int.Parse(y.UserCardId);
+                    re = double.Parse(x.UserCardId).CompareTo(double.Parse(y.UserCardId));
             }
             return re;
         }
