@@ -33,6 +33,8 @@ public class RuneObject : MonoBehaviour
     public StarNumManager obj_stars;
 
     public GameObject obj_back;
+
+    private int mainTexLoadId;
     #endregion
 
     #region Properties
@@ -187,11 +189,16 @@ public class RuneObject : MonoBehaviour
         showHalo = false;
         locked = false;
         level = lv;
-        // Textures load asynchronously, so a quick re-Init can let an older load finish last and
-        // show the wrong icon.
+        // Textures load asynchronously; only the latest icon and frame loads are applied, so a
+        // quick re-Init cannot show an older rune's icon or frame.
+        int loadId = ++mainTexLoadId;
         ResourceSystem.LoadAsync(type == Type.Head ? Common.GetRuneImgPath(rune.RuneId) : Common.GetRuneIconPath(rune.RuneId),
             (UnityEngine.Object asset) => 
             {
+                if (loadId != mainTexLoadId)
+                {
+                    return;
+                }
                 tex_main.mainTexture = asset as Texture;
             });
         if (type != Type.Head && tex_frame)
@@ -199,6 +206,10 @@ public class RuneObject : MonoBehaviour
             ResourceSystem.LoadAsync(Common.GetRuneFramePath(rune.Property),
              (UnityEngine.Object asset) =>
              {
+                 if (loadId != mainTexLoadId)
+                 {
+                     return;
+                 }
                  tex_frame.mainTexture = asset as Texture;
              });
         }
