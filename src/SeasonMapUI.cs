@@ -220,6 +220,7 @@ public class SeasonMapUI : UIWindow
     void SelectRewardId(string stageId)
     {
         Debug.LogWarning("stageId");
+        curStageID = stageId;
         StartSeasonBattle(stageId);
     }
 	
