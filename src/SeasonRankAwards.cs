@@ -21,10 +21,11 @@ public class SeasonRankAwards : UIWindow
         {
             UISystem.Instance.OnLoadOK(gameObject);
 
-            // After Backward the method still goes on to parse res.Data.
+            // After Backward the method returns without parsing res.Data.
             if (res.NetError || !res.Success)
             {
                 UISystem.Instance.Backward(gameObject);
+                return;
             }
 
             if (DataDic == null)
