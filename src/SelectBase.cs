@@ -590,9 +590,9 @@ public class SelectBase : UIWindow
 			return SeasonCard == "0";
 		}
 		string season = this.m_eSelectSeasion.ToString();
-		// Match one id inside a comma list: with season 3, "3", "1,3" and "3,5" pass. Contains
-		// also accepts "13,5", because "3," is a substring of it.
-		return SeasonCard.Contains(season + ",") || SeasonCard.EndsWith("," + season) || SeasonCard == season;
+		// Match one id inside a comma list: with season 3, "3", "1,3" and "3,5" pass, while
+		// "13,5" does not.
+		return Array.IndexOf(SeasonCard.Split(','), season) >= 0;
 	}
 
 	private bool isSelectStar(string userID)
