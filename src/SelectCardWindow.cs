@@ -104,7 +104,7 @@ public class SelectCardWindow : UIWindow
         // until this response arrives.
         GameServer.Instance.Request("strengandwash.php?do=GetLimitCardEnhancementAllId", null, (ret) => { 
             limitCard = new HashSet<string>();
-            for (int i = 0; i < ret.Data.Count; i++) 
+            for (int i = 0; ret.Success && ret.Data != null && i < ret.Data.Count; i++) 
             {
                 limitCard.Add(ret.Data[i].ToString());
             }
