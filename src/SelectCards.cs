@@ -525,6 +525,13 @@ public class SelectCards : UIMessageBox
 				// other selections.
 				if (obj != null && obj.selected)
 				{
+					foreach (CardShowSimple card in m_sumCards)
+					{
+						if (card != obj)
+						{
+							card.selected = false;
+						}
+					}
 					foreach (KeyValuePair<int, CardLine> m_cardLine in m_cardLines)
 					{
 						m_cardLine.Value.UnSelectOther(new List<CardShowSimple>
@@ -607,9 +614,8 @@ public class SelectCards : UIMessageBox
 			}
 			else
 			{
-				// The race-only branch covers stars 1..6, while the loops below stop at star 5 and
-				// race 5 or 6. Cards outside those ranges are still in the buckets but are not
-				// listed.
+				// The race-only branch covers stars 1..6, like the loops below cover races and
+				// stars 1..6.
 				for (int i = 0; i < 6; i++)
 				{
 					num += abstractCards(m_SelectRaceID, i + 1);
@@ -618,18 +624,18 @@ public class SelectCards : UIMessageBox
 		}
 		else if (m_SelectStarID != 0)
 		{
-			// The star-only branch covers races 1..5 only.
-			for (int j = 0; j < 5; j++)
+			// The star-only branch covers races 1..6.
+			for (int j = 0; j < 6; j++)
 			{
 				num += abstractCards(j + 1, m_SelectStarID);
 			}
 		}
 		else
 		{
-			// The unfiltered branch takes races 1..6 with stars 1..5.
+			// The unfiltered branch takes races 1..6 with stars 1..6.
 			for (int k = 0; k < 6; k++)
 			{
-				for (int l = 0; l < 5; l++)
+				for (int l = 0; l < 6; l++)
 				{
 					num += abstractCards(k + 1, l + 1);
 				}
@@ -646,9 +652,14 @@ public class SelectCards : UIMessageBox
 				m_labelCount.text = CardEnableCount + "/" + CardSumCount;
 			}
 		}
-		// Each rebuild resets the list to level order, but m_SelectLevelID is left as it was. The
-		// order label can then name a different sort than the one shown.
+		// Each rebuild resets the list to level order, and m_SelectLevelID and the order label
+		// follow it.
 		m_strCards.Sort(m_levelComparer);
+		if (m_SelectLevelID != 0)
+		{
+			m_SelectLevelID = 0;
+			m_orderlabel.stringID = m_strOrder[0];
+		}
 		// Number of grid rows rounds up. With 13 cards and 5 per line this gives 3 rows, the last
 		// holding 3.
 		m_lineCount = Mathf.CeilToInt((float)m_strCards.Count / (float)m_nCountInLine);
