@@ -338,6 +338,10 @@ public class SelectEquip : UIWindow
         }
 
         selectEquipItems.Clear();
+        m_btn_XuanZhong.gameObject.SetActive(false);
+        m_btn_QuXiaoXuanZhong.gameObject.SetActive(false);
+        m_btn_SuoDing.gameObject.SetActive(false);
+        m_btn_QuXiaoSuoDing.gameObject.SetActive(false);
 
         for (int i = 0; i < count; ++i)
         {

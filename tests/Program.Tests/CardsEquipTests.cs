@@ -107,6 +107,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void SmeltPickerHidesItsItemButtonsWhenAFilterClearsThePick()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                string output = session.Send(Login("click MainInterface/btn_strengthen", "wait 2", "click StrengthenMainInterface/btn_fragment", "wait 2",
+                    "click HeroEquip/btn_roulian", "wait 1", "click HeroEquip/m_objRoulian/btn_select", "wait 1", "click SelectEquip/btn_fangju", "click " + EquipGrid + "001", "show"));
+                Assert.Contains("SelectEquip/m_btn_XuanZhong", output);
+                // A tier filter redraws the list with nothing picked: the tick and lock buttons go until an item is picked again.
+                output = session.Send("click SelectEquip/btn_level", "click SelectEquip/m_obj_Level/Btns/condition_btn_All", "wait 1", "show");
+                Assert.DoesNotContain("SelectEquip/m_btn_XuanZhong", output);
+                Assert.DoesNotContain("SelectEquip/m_btn_SuoDing", output);
+                session.Close();
+            }
+        }
+
+        [Fact]
         public void RuneTowerMusesSellsTheJunkAndExchangesFragmentsForARune()
         {
             using (Session session = new Session())
