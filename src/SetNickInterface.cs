@@ -68,12 +68,15 @@ public class SetNickInterface : UIWindow
 
                     m_objWomanNameTable = JsonMapper.ToObject(obj.text);
                     Resources.UnloadAsset(obj);
+
+                    if (GameClient.Instance.m_strLanguage == "chs")
+                        OnClickRandom();
                 });
             });
         });
 
         // This runs before the tables above have loaded. For "chs" it calls OnClickRandom at once,
-        // so the table lookups can be reached while a table is still null.
+        // which does nothing until all tables are in; the last load then draws the name.
         OnClickMan();
         // For "chs" the input is disabled, so the name can only come from the random generator.
         if (GameClient.Instance.m_strLanguage != "chs")
@@ -182,6 +185,9 @@ public class SetNickInterface : UIWindow
     {
         // A random last name is always read, so the last-name table must be loaded even though
         // "chs" then discards it.
+        if (m_objLastNameTable == null || m_objManNameTable == null || m_objWomanNameTable == null)
+            return;
+
         string objName = m_objLastNameTable["name"][UnityEngine.Random.Range(0,
             m_objLastNameTable["name"].Count)].ToString();
 
