@@ -166,9 +166,11 @@ public class ShowSweepResult : MonoBehaviour {
 		if (data["Award"].Contains("Props")) {
 			for (int i = 0; i < data["Award"]["Props"].Count; i++) {
 				string id = data["Award"]["Props"][i]["PropId"].ToString();
-				// Unlike cards, a prop id that is not found is not checked. A null prop makes
-				// prop.Name throw.
+				// Like cards, a prop id that is not found is skipped and gets no row.
 				PropData prop = Singleton<PropDataBase>.Instance.GetPropDataForID(id);
+				if (prop == null) {
+					continue;
+				}
 				item = GameObject.Instantiate(m_objItemPrefab) as GameObject;
 				StringIDLabel hurtLabel22 = item.GetComponentInChildren<StringIDLabel>();
 				item.name = "Prop_" + i;
