@@ -41,18 +41,21 @@ public class SignUpBattleInterface : MonoBehaviour
     }
     /// <summary>
     /// The bid window is parented to this window's parent, so it survives this window being
-    /// destroyed right away. The load callback keeps only m_strMapId and the label text.
+    /// destroyed right away. The load callback keeps only the parent, m_strMapId and the label text.
     /// </summary>
     void OnClickSure()
     {
+        Transform parent = transform.parent;
+        string mapId = m_strMapId;
+        string timeText = m_label_time.text;
         ResourceSystem.LoadAsync("GUI/Arena/LegionsBattle/SignUp_MoneyInterface", (Object prefab) =>
          {
              GameObject obj = Instantiate(prefab) as GameObject;
-             obj.transform.parent = gameObject.transform.parent.transform;
+             obj.transform.parent = parent;
              obj.transform.localScale = Vector3.one;
              obj.transform.localPosition = new Vector3(0,0,-20);
 
-             obj.GetComponent<SignUpMoneyInterface>().Init(m_strMapId,m_label_time.text);
+             obj.GetComponent<SignUpMoneyInterface>().Init(mapId,timeText);
          });
         OnClickCancel();
     }
