@@ -23,6 +23,7 @@ public class SkillData
     protected bool seasonSpecificParsed = false;
     protected int[] seasons = null;
     protected Component[] components = null;
+    private bool checkingSeason = false;
 
     // 基本属性
     public string SkillId
@@ -220,8 +221,8 @@ public class SkillData
 
     /// <summary>
     /// A plain single-segment description uses this skill's own season list; otherwise it is
-    /// enabled if any segment's skill is. Segments that refer to each other recurse without a
-    /// guard.
+    /// enabled if any segment's skill is. A segment reached again while its check is still
+    /// running counts as disabled.
     /// </summary>
     public bool IsEnableInSeason(int season)
     {
@@ -240,9 +241,17 @@ public class SkillData
             {
                 enable = isSeasonFieldContains(season);
             }
-            else
+            else if (!checkingSeason)
             {
-                enable = component.spell.IsEnableInSeason(season);
+                checkingSeason = true;
+                try
+                {
+                    enable = component.spell.IsEnableInSeason(season);
+                }
+                finally
+                {
+                    checkingSeason = false;
+                }
             }
 
             if (enable)
@@ -273,14 +282,16 @@ public class SkillData
     }
 
     /// <summary>
-    /// Forces a reparse, so the cached components switch to the entry description until the next
-    /// forced parse.
+    /// Forces a reparse from the entry description, then clears the parsed flag again so the next
+    /// parse rebuilds the components from the season description.
     /// </summary>
     public string New_GetEntryDesc(int seasonGlobal, bool isDetails)
     {
         seasonSpecificParsed = false;
         New_EntryParseSeasonSpecific(isDetails);
-        return getFullDescCommon(seasonGlobal);
+        string entryDesc = getFullDescCommon(seasonGlobal);
+        seasonSpecificParsed = false;
+        return entryDesc;
     }
 
     protected void New_EntryParseSeasonSpecific(bool isDetails)
@@ -357,9 +368,8 @@ public class SkillData
                 color = "#ffffff";
             }
 
-            // The segment text goes straight into the format string, so a brace in it makes
-            // string.Format throw.
-            descTag += string.Format("<font color=\"" + color + "\">" + item.descSpan + "</font>");
+            // The segment text is appended as it is.
+            descTag += "<font color=\"" + color + "\">" + item.descSpan + "</font>";
 
             if (i < this.components.Length - 1)
             {
