@@ -52,7 +52,14 @@ public class SkillKeywordDatabase : Singleton<SkillKeywordDatabase>
             }
 
             this.jsonKeywords = ret.Data;
-            Init();
+            if (this.jsonKeywords.IsObject)
+            {
+                Init();
+            }
+            else
+            {
+                this.dictKeywords.Clear();
+            }
 
             // The reply is cached without checking that it is empty or an object.
             DataBaseStorage.SetString(KeywordDatabaseKey, this.jsonKeywords.ToJson());
