@@ -76,7 +76,7 @@ public class SkillResonance : UIMessageBox {
             return;
         var res = ret.Body["data"];
         // spellIds has room for the base plus two, so the reply is expected to hold at most two
-        // ids. A shorter reply leaves later slots null, and the loop below reads all three.
+        // ids. A shorter reply leaves later slots null, and the loop below leaves those tiers hidden.
         for (int i = 0; i < res.Count; i++)
         {
             spellIds[i + 1] = res[i].ToString();
@@ -96,6 +96,8 @@ public class SkillResonance : UIMessageBox {
         for (int i = 0; i < 3; i++)
         {
             var sid = spellIds[i];
+            if (sid == null)
+                continue;
             var skillData = Singleton<SkillDataBase>.Instance.GetSkillData(sid);
             var go = score[i];
 
