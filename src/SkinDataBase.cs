@@ -136,14 +136,14 @@ public class SkinDataBase : Singleton<SkinDataBase>
                         SkinStory= LanguageSystem.Instance.IDTable.GetUIString("CardSkin_DefaultSkin"),
                     };
                     // Keys join the two ids with no separator, so card 1 skin 23 and card 12 skin
-                    // 3 both give "123", and the duplicate makes Add throw.
+                    // 3 both give "123", and the later entry replaces the earlier one.
                     string defaultKeyId = defaultSkin.CardId.ToString() + defaultSkin.SkinId.ToString();
-                    m_dictSkinInfos.Add(defaultKeyId, defaultSkin);
+                    m_dictSkinInfos[defaultKeyId] = defaultSkin;
                     skinDataList.Add(defaultSkin);
                 }
 
                 string keyid = skinData.CardId.ToString() + skinData.SkinId.ToString();
-                m_dictSkinInfos.Add(keyid, skinData);
+                m_dictSkinInfos[keyid] = skinData;
                 skinDataList.Add(skinData);
             }
 
