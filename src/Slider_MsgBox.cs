@@ -10,6 +10,8 @@ public class Slider_MsgBox : UIMessageBox
 
 	public GameObject m_pobjContent;
 
+	private bool m_bSliderIn;
+
 	public event System.Action OnSliderInEvent;
 
 	protected override void OnLoad(UISystem.Navigation op)
@@ -54,9 +56,12 @@ public class Slider_MsgBox : UIMessageBox
 			m_pobjContent.transform.localPosition = new Vector3(0.0f, 0.0f, -5.0f);
 			m_pobjContent.transform.localScale = Vector3.one;
 			// Clicks stay off until the slide-in finishes and OnSliderIn enables the collider.
-			GetComponent<Collider>().enabled = false;
+			if (!m_bSliderIn)
+			{
+				GetComponent<Collider>().enabled = false;
+			}
+			Init();
 		});
-		Init();
 	}
 
 	public override void Destroy(System.Action onFinished)
@@ -73,7 +78,7 @@ public class Slider_MsgBox : UIMessageBox
 
 	public void Set(string functionName, object pobjValue)
 	{
-		if (functionName != null)
+		if (functionName != null && m_pobjContent != null)
 		{
 			m_pobjContent.SendMessage(functionName, pobjValue);
 		}
@@ -84,12 +89,16 @@ public class Slider_MsgBox : UIMessageBox
 	/// </summary>
 	private void OnSliderIn()
 	{
+		m_bSliderIn = true;
 		GetComponent<Collider>().enabled = true;
 		if (this.OnSliderInEvent != null)
 		{
 			this.OnSliderInEvent();
 		}
-		m_pobjContent.SendMessage("OnSliderIn", SendMessageOptions.DontRequireReceiver);
+		if (m_pobjContent != null)
+		{
+			m_pobjContent.SendMessage("OnSliderIn", SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	private void OnSliderOut()
