@@ -56,6 +56,7 @@ public class SoulRelease : MonoBehaviour {
 
     GraceFromGodItem m_graceFromGodItem;
     JsonData CardSworn;
+    JsonData CardGodGrace;
     /// <summary>
     /// Shared by both modes and never reset to null, so a card found in an earlier lookup stays
     /// here when the current selection is empty.
@@ -331,7 +332,7 @@ public class SoulRelease : MonoBehaviour {
     }
     void onGraceFromGodResd(GameServer.Response ret)
     {
-        CardSworn = ret.Data;
+        CardGodGrace = ret.Data;
         Debug.LogWarning(" ret.Data"+ret.Data);
         if (ret.Success)
         {
