@@ -223,24 +223,23 @@ namespace DG.Tweening
 
         internal static void KillAll()
         {
-            foreach (Tween t in s_listTweens)
-            {
-                t.m_bActive = false;
-                (t as Sequence)?.KillChildren();
-            }
-            s_listTweens.Clear();
+            Kill(t => true);
         }
 
         internal static int Kill(object target)
         {
-            List<Tween> listKilled = s_listTweens.FindAll(t => t.m_target == target);
-            foreach (Tween t in listKilled)
+            return Kill(t => t.m_target == target);
+        }
+
+        /// <summary>Kills the top-level tweens that match (a sequence with its children), with no callbacks.</summary>
+        static int Kill(Predicate<Tween> match)
+        {
+            foreach (Tween t in s_listTweens.FindAll(match))
             {
                 t.m_bActive = false;
                 (t as Sequence)?.KillChildren();
-                s_listTweens.Remove(t);
             }
-            return listKilled.Count;
+            return s_listTweens.RemoveAll(match);
         }
 
         static void Update()
