@@ -525,6 +525,10 @@ public class MapUI : UIWindow
 			return;
 		}
 		MapDataBase.StageData stageData = Singleton<MapDataBase>.Instance.GetStageData(m_strBattleStageID);
+		if (CurrentIsNightmare)
+		{
+			stageData = Singleton<MapDataBaseHard>.Instance.GetStageData(m_strBattleStageID);
+		}
 		UserStage stage = UserData.UserMapStageManager.GetStage(m_strBattleStageID);
 		MapDataBase.MapData mapData = Singleton<MapDataBase>.Instance.GetMapData(SelectMapID);
 		UserMap userMap = UserData.UserMapStageManager.GetMap(SelectMapID);

@@ -64,6 +64,10 @@ public class StageUI : UIWindow
     {
         UserStage userStage = UserData.UserMapStageManager.GetStage(_stageid);
         MapDataBase.StageData stageData = Singleton<MapDataBase>.Instance.GetStageData(_stageid);
+        if (CurrentIsNightmare)
+        {
+            stageData = Singleton<MapDataBaseHard>.Instance.GetStageData(_stageid);
+        }
         if (isDlc)
         {
             userStage = Singleton<SeasonData>.Instance.GetUserStage(_stageid);
