@@ -330,9 +330,10 @@ public class StarExpeditionCreaTeam : UIWindow
         if (card == null)
         {
             DebugLog.LogError("usercardInfo == null---: " + cardId.ToString());
+            return false;
         }
-        // card is dereferenced here even when both lookups failed; the error log above does not
-        // stop execution, so an unknown id throws at this point.
+        // card is non-null here; an id missing from both stores is logged above and returns
+        // false.
         var cardData = Singleton<CardDataBase>.Instance.GetCardForID(card.CardId);
 
         // Only 4-star and 5-star cards can be equipped on this screen; any other star value is

@@ -210,6 +210,33 @@ namespace Program.Tests
                 session.Close();
             }
         }
+        [Fact]
+        public void StarExpeditionPresetSkipsACardThePlayerNoLongerOwns()
+        {
+            using (Session session = new Session())
+            {
+                // The team's Storm Hawk (1006, the only 4-star card) is kept as the preset, then decomposed in the inner city.
+                const string Box = "SelectGroupBoxPrefab/panel/grid/m_objElement(Clone)";
+                const string Exchange = "CardExchangeAll/";
+                session.Open();
+                session.Send(LoginTests.Script(Login, new[] { "click MainInterface/btn_star_expedition", "wait 1", "click StarExpeditionInterface/m_beigin", "wait 2",
+                    "click StarExpeditionCreaTeam/btn_star", "wait 1", "drag " + Box + " 0 900", "wait 1", "click " + Box + "#4", "wait 1",
+                    "click StarExpeditionCreaTeam/loopPanel/m_parentCardLoop/CardElement_0", "wait 1", "click StarExpeditionCreaTeam/btn_save", "wait 1",
+                    "click AgreeCancelBoxPrefab/btn_sure", "wait 1", "click AgreeCancelBoxPrefab/btn_sure", "wait 2", "click StarExpeditionInterface/btn_back", "wait 1",
+                    "click MainInterface/btn_inside_city", "wait 1", "click InnerCity/btn_parent/Btn_SellStoryUI", "wait 2", "click " + Exchange + "btn_decompose_tab",
+                    "click " + Exchange + "FragDecompose/btn_select", "wait 2", "click SelectBase/list/loopPanel/m_parentGrid/CardElement_0", "click SelectBase/btn_ok", "wait 1",
+                    "click " + Exchange + "FragDecompose/btn_decompose", "wait 2", "click FragResult/btn_back", "wait 1", "click CardExchangeAll/btn_back", "wait 1" }));
+                Assert.Equal("1006", session.Form("SetUserCardOption")["CardIds"]);
+                Assert.Equal("1006", session.Form("DecCards")["UserCardIds"]);
+
+                // The preset team leaves the missing card out instead of throwing.
+                string output = session.Send("click MainInterface/btn_star_expedition", "wait 1", "click StarExpeditionInterface/setcards", "wait 2", "show");
+                Assert.Equal("StarExpeditionCreaTeam", Session.TopWindow(output));
+                Assert.Equal("(0/2)", Session.Label(output, "StarExpeditionCreaTeam/m_card4starCount"));
+                Assert.DoesNotContain(session.Errors, e => e.Contains("Exception"));
+                session.Close();
+            }
+        }
             [Fact]
         public void JourneyBossesPointsRanksAndACooldownWithoutGems()
         {
