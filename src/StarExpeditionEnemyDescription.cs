@@ -94,6 +94,7 @@ public class StarExpeditionEnemyDescription : MonoBehaviour
                 runes[j].gameObject.SetActive(value: false);
                 continue;
             }
+            runes[j].gameObject.SetActive(value: true);
             RuneData runeForID = Singleton<RuneDataBase>.Instance.GetRuneForID(jsonData2[j]["RuneId"].ToString());
             ur[j] = new UserRuneInfo(string.Empty, jsonData2[j]["RuneId"].ToString(), int.Parse(jsonData2[j]["Level"].ToString()));
             runes[j].GetComponent<RuneObject>().Init(runeForID, int.Parse(jsonData2[j]["Level"].ToString()));
