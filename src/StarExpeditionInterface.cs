@@ -448,6 +448,7 @@ public class StarExpeditionInterface : UIWindow
 			UISystem.Instance.Backward(gameObject);
 			return;
 		}
+		UISystem.Instance.OnLoadOK(gameObject);
 		UISystem.Instance.CreateWindow("GUI/StarExpedition/StarExpeditionCardsRunesSet", delegate (UIWindow layer) {
 			(layer as StarExpeditionCardsRunesSet).Init(true, "", 0);
 		});
