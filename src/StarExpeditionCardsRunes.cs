@@ -342,7 +342,7 @@ public class StarExpeditionCardsRunes : UIWindow
         {
             userCardInfo = UserData.Instance.Cards.GetUserCardInfo(id.ToString());
         }
-        else if (UserData.Instance.CardGroup != null)
+        if (userCardInfo == null && UserData.Instance.CardGroup != null)
         {
             userCardInfo = UserData.Instance.CardGroup.GetUserCardInfo(id.ToString());
         }

@@ -427,7 +427,7 @@ public class StarExpeditionCreaTeam : UIWindow
         {
             usercardInfo = UserData.Instance.Cards.GetUserCardInfo(id.ToString());
         }
-        else if (UserData.Instance.CardGroup != null)
+        if (usercardInfo == null && UserData.Instance.CardGroup != null)
         {
             usercardInfo = UserData.Instance.CardGroup.GetUserCardInfo(id.ToString());
         }

@@ -120,7 +120,7 @@ public class StarExpeditionSelectCard : MonoBehaviour
         {
             userCardInfo = UserData.Instance.Cards.GetUserCardInfo(cardId.ToString());
         }
-        else if (UserData.Instance.CardGroup != null)
+        if (userCardInfo == null && UserData.Instance.CardGroup != null)
         {
             userCardInfo = UserData.Instance.CardGroup.GetUserCardInfo(cardId.ToString());
         }
