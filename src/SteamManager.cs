@@ -110,7 +110,7 @@ public class SteamManager : MonoBehaviour
     protected virtual void Awake()
     {
         // Only one instance of SteamManager at a time!如果实例已经在场景中存在
-        if (s_instance != null)
+        if (s_instance != null && s_instance != this)
         {
             // A second SteamManager removes itself here. OnDestroy then skips Shutdown because
             // s_instance is not this one.
