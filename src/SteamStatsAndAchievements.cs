@@ -294,7 +294,7 @@ class SteamStatsAndAchievements : MonoBehaviour
     {
         get
         {
-            if (instance == null)
+            if (ReferenceEquals(instance, null))
             {
                 instance = new SteamStatsAndAchievements();
             }
