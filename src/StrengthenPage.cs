@@ -157,9 +157,9 @@ public class StrengthenPage : MonoBehaviour
             needCoins += CardGrowthWindow.m_strengAndWashData.StrengConf[i + Level ];
         }
         m_consumeGold.text = needCoins.ToString();
-        // This checks whether one more level is affordable. It reads StrengConf[Level+addLv], the
-        // cost of the last level already counted, not of the next level.
-        if (_addLv >= CurrentMaxLevel || needCoins+CardGrowthWindow.m_strengAndWashData.StrengConf[addLv + Level] > UserData.Instance.Info.Coins)
+        // This checks whether one more level is affordable. It reads StrengConf[Level+addLv+1], the
+        // cost of the next level.
+        if (_addLv >= CurrentMaxLevel || needCoins+CardGrowthWindow.m_strengAndWashData.StrengConf[addLv + Level + 1] > UserData.Instance.Info.Coins)
         {
             m_addBtn.isEnabled = false;
         }
