@@ -252,8 +252,8 @@ public class StrengthenResult : UIWindow
 	}
 		 
 	/// <summary>
-	/// Awakening result showing old and new skill names. The card is looked up only in the owned
-	/// list with no null check, and both skills must be non-null.
+	/// Awakening result showing old and new skill names. The card is looked up in the owned
+	/// list or the card group, and both skills must be non-null.
 	/// </summary>
 	public void CardAwekening(string id,SkillData oldSkill, SkillData newSkill, string oldLevel, string newLevel)
 	{
@@ -262,6 +262,16 @@ public class StrengthenResult : UIWindow
 		if (UserData.Instance.Cards != null)
 		{
 			userCard = UserData.Instance.Cards.GetUserCardInfo(id);
+		}
+		else if (UserData.Instance.CardGroup != null)
+		{
+			userCard = UserData.Instance.CardGroup.GetUserCardInfo(id);
+		}
+
+		if (userCard == null)
+		{
+			DebugLog.LogError("userCard == null");
+			return;
 		}
 		
 		m_strID = id;
@@ -528,13 +538,13 @@ public class StrengthenResult : UIWindow
 		
 		if (m_bIsCard)
 		{     
-			// Only the owned-card and owned-rune lists are used here, not the card group fallback
-			// used by the Init methods.
-			CardRuneDetailsWindow.ShowUserCard(UserData.Instance.Cards.GetUserCardInfo(m_strID), CardRuneDetailsWindow.ButtonType.None, CardRuneDetailsWindow.ButtonType.None);
+			// The owned-card and owned-rune lists are used, falling back to the card group as the
+			// Init methods do.
+			CardRuneDetailsWindow.ShowUserCard(UserData.Instance.Cards != null ? UserData.Instance.Cards.GetUserCardInfo(m_strID) : UserData.Instance.CardGroup.GetUserCardInfo(m_strID), CardRuneDetailsWindow.ButtonType.None, CardRuneDetailsWindow.ButtonType.None);
 		}
 		else
 		{
-			CardRuneDetailsWindow.ShowUserRune(UserData.Instance.Runes.GetUserRuneInfo(m_strID), CardRuneDetailsWindow.ButtonType.None, CardRuneDetailsWindow.ButtonType.None);
+			CardRuneDetailsWindow.ShowUserRune(UserData.Instance.Runes != null ? UserData.Instance.Runes.GetUserRuneInfo(m_strID) : UserData.Instance.CardGroup.GetUserRuneInfo(m_strID), CardRuneDetailsWindow.ButtonType.None, CardRuneDetailsWindow.ButtonType.None);
 		}
 	}
 	
