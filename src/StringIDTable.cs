@@ -16,7 +16,7 @@ public class StringIDTable
 	{
 		// Unknown ids give null. m_objLanguageTable stays null until the LoadStrings callback has
 		// run.
-		if (!m_objLanguageTable.Contains(stringId))
+		if (m_objLanguageTable == null || !m_objLanguageTable.Contains(stringId))
 		{
 			return null;
 		}
