@@ -135,6 +135,7 @@ public class TcpClient
             clientSocket.Close();
             clientSocket = null;
         }
+        sendBuffers.Clear();
     }
 
     public void Send(byte[] buffer, int length)
@@ -159,10 +160,10 @@ public class TcpClient
             if (sendBuffers.Count > 1)  //队列形式发送，如果有数据在发送，则先让数据发送完
                 return;
 
-            // Sends from the caller's array while the copied SendBuff sits at the queue head. A
-            // partial send resumes from the copy, whose offset starts at 0 and counts only bytes
-            // already sent.
-            clientSocket.BeginSend(buffer, offset, length, SocketFlags.None, OnSend, null);
+            // Sends from the copied SendBuff at the queue head. A partial send resumes from the
+            // copy, whose offset starts at 0 and counts only bytes already sent.
+            var head = sendBuffers.Peek();
+            clientSocket.BeginSend(head.buff, head.offset, head.length, SocketFlags.None, OnSend, null);
         }
         catch (Exception e)
         {
@@ -211,9 +212,15 @@ public class TcpClient
                 }
                 var f = ar.AsyncState as RecvBuff;
 
-                // A graceful close yields 0 bytes. Process then finds nothing new and a receive is
+                // A graceful close yields 0 bytes, so the connection is closed and no receive is
                 // posted again.
-                f.wptr += clientSocket.EndReceive(ar);
+                var received = clientSocket.EndReceive(ar);
+                if (received == 0)
+                {
+                    Close();
+                    return;
+                }
+                f.wptr += received;
 
                 Process(f);
 
@@ -227,6 +234,10 @@ public class TcpClient
                     f.Clear();
                     idle_buffers.Enqueue(f);
                     f = new_buff;
+                }
+                else if (f.Length == 0)
+                {
+                    f.Clear();
                 }
 
                 clientSocket.BeginReceive(f.buff, f.wptr, f.buff.Length - f.wptr, SocketFlags.None, OnReceive, f);
