@@ -12,8 +12,8 @@ public class TombShow : MonoBehaviour
     }
 
 	/// <summary>
-	/// Cards are added newest first; the name holds the position from 1, which the grid's name sort
-	/// uses.
+	/// Cards are added newest first; the name holds the position from 1, zero-padded to one width
+	/// so that the grid's name sort keeps 10 after 9.
 	/// </summary>
 	public void SetCards(List<FighterBase.CardData> list)
     {
@@ -27,7 +27,7 @@ public class TombShow : MonoBehaviour
                 go.transform.parent = m_pobjGrid.transform;
                 go.transform.localPosition = Vector3.zero;
                 go.transform.localScale = Vector3.one;
-                go.name = (list.Count - i).ToString();
+                go.name = (list.Count - i).ToString().PadLeft(list.Count.ToString().Length, '0');
 
                 var card = go.GetComponent<FightCard>();
                 card.Init(list[i]);
