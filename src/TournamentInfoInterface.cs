@@ -74,7 +74,7 @@ public class TournamentInfoInterface : UIWindow
         // The clip range keeps its centre and height; only the width changes, to one screen width,
         // so exactly one day page shows at a time.
         m_UIVisiablePanel.clipRange = new Vector4(m_UIVisiablePanel.clipRange.x, m_UIVisiablePanel.clipRange.y,
-            m_fScreenWidth, m_UIVisiablePanel.clipRange.z);
+            m_fScreenWidth, m_UIVisiablePanel.clipRange.w);
         m_objDays[0].size = new Vector3(m_fScreenWidth, m_objDays[0].size.y, m_objDays[0].size.z);
         m_objDays[1].size = new Vector3(m_fScreenWidth, m_objDays[1].size.y, m_objDays[1].size.z);
         m_objDays[2].size = new Vector3(m_fScreenWidth, m_objDays[2].size.y, m_objDays[2].size.z);
@@ -227,7 +227,7 @@ public class TournamentInfoInterface : UIWindow
         // The clip x is read from the panel's position right now, while the spring is still moving
         // toward its target.
         m_UIVisiablePanel.clipRange = new Vector4(-m_draggablePanel.transform.localPosition.x, m_UIVisiablePanel.clipRange.y,
-            m_fScreenWidth, m_UIVisiablePanel.clipRange.z);
+            m_fScreenWidth, m_UIVisiablePanel.clipRange.w);
         // The drag baseline is the spring's target position rather than the panel's current
         // position, so swipe distance is measured from the settled page.
         m_fLastDraggbleX = -m_fScreenWidth * (day - 1);
@@ -244,7 +244,7 @@ public class TournamentInfoInterface : UIWindow
             new Vector3(-m_fScreenWidth * (day - 1), m_draggablePanel.transform.localPosition.y,
                 m_draggablePanel.transform.localPosition.z), 8f);
         m_UIVisiablePanel.clipRange = new Vector4(-m_draggablePanel.transform.localPosition.x, m_UIVisiablePanel.clipRange.y,
-            m_fScreenWidth, m_UIVisiablePanel.clipRange.z);
+            m_fScreenWidth, m_UIVisiablePanel.clipRange.w);
     }
 
     /// <summary>
