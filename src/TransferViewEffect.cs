@@ -73,6 +73,18 @@ public class TransferViewEffect : Singleton<TransferViewEffect>
         transition.Play(true);
     }
 
+    private void StopMaskTweens()
+    {
+        if (maskPanel == null)
+            return;
+        UITweener fade = maskTexture.GetComponent<TweenAlpha>();
+        fade.onFinished = null;
+        fade.enabled = false;
+        UITweener slide = maskTexture.GetComponent<TweenPosition>();
+        slide.onFinished = null;
+        slide.enabled = false;
+    }
+
     Transfer transition;
     public enum Type
     {
@@ -97,6 +109,7 @@ public class TransferViewEffect : Singleton<TransferViewEffect>
     {
         if (transition != null)
         {
+            StopMaskTweens();
             if(transition.callback != null)
                 transition.callback();
             transition = null;
@@ -125,6 +138,8 @@ public class TransferViewEffect : Singleton<TransferViewEffect>
 
     public void showBlackMovingChangeViewEffect( BlackMovingEffectDirect direct, Action action)
     {
+        // A fade still fading out would otherwise destroy the mask under the slide.
+        StopMaskTweens();
         if (transition != null)
         {
             if (transition.callback != null)
