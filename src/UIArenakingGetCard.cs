@@ -17,6 +17,8 @@ public class UIArenakingGetCard : UIWindow
 	public animationCard[] m_animationCards;
 	public UIGrid m_grid;
 	string m_strImageHeadPath = "GUI/Arenaking/cardHeadElement";
+	// Heads requested from addImageHead whose asynchronous load has not yet completed.
+	int m_nPendingHeads;
     
 	public GameObject m_objFangpai;
 	public GameObject m_objNexthui;
@@ -200,7 +202,7 @@ public class UIArenakingGetCard : UIWindow
         // button is lit and its guide effect fades in then pulses.
         if (string.IsNullOrEmpty(ids) || ids == "-1")
 		{
-			if (m_grid.transform.childCount == 10 && !m_bIsHall)
+			if (m_grid.transform.childCount + m_nPendingHeads == 10 && !m_bIsHall)
 			{
 				m_objNextliang.SetActive(true);
 				m_objNexthui.SetActive(false);
@@ -254,7 +256,7 @@ public class UIArenakingGetCard : UIWindow
 		addImageHead(id);
 		// Total shown is at least 10 plus extra draws left plus any pending pick, e.g. 10 heads, 2
 		// extras and an open offer give "10/13".
-		m_CardGroup.Format(m_grid.transform.childCount.ToString(), (Mathf.Max(m_grid.transform.childCount, 10) + m_strExtraCount + m_nOptionalCard).ToString());
+		m_CardGroup.Format((m_grid.transform.childCount + m_nPendingHeads).ToString(), (Mathf.Max(m_grid.transform.childCount + m_nPendingHeads, 10) + m_strExtraCount + m_nOptionalCard).ToString());
 		m_grid.repositionNow = true;
 		// The next offer is shown only after the chosen card's move animation has ended.
 		OptionalCardIds(m_nextCards);
@@ -300,8 +302,10 @@ public class UIArenakingGetCard : UIWindow
     /// </summary>
     void addImageHead(string id)
     {
+		m_nPendingHeads++;
 		ResourceSystem.LoadAsync(m_strImageHeadPath, (UnityEngine.Object cardElement) =>
 		    {
+                m_nPendingHeads--;
                 GameObject Go = GameObject.Instantiate(cardElement) as GameObject;
                 Go.transform.parent = m_grid.transform;
                 // Names count down from 100 per head added, prefixed to the card id.
