@@ -54,6 +54,7 @@ public class UICardGroup : UIWindow
 					else
 					{
 						UserData.Instance.Info.DefaultGroup = m_strNowGroupId;
+						OnGUIGetCardGroup ();
 					}
 				});
 		}
