@@ -48,6 +48,8 @@ public class UICardGroupElement : MonoBehaviour
 			m_labelNextLevel.gameObject.SetActive (false);
 			m_objCardLock_sprite.SetActive (false);
 			cardId = null;
+			if (cardObject)
+				cardObject.gameObject.SetActive (false);
 			return;
 		}
 
