@@ -124,6 +124,13 @@ public class UICardPlaceElement : MonoBehaviour {
             if (usercardInfo == null)
             {
                 DebugLog.LogError("usercardInfo == null---: " + cardId.ToString());
+                if ( cardObject )
+                {
+                    cardObject.gameObject.SetActive(false);
+                }
+                m_bEquipCard = false;
+                cardId = null;
+                return;
             }
 
             CardData cradData = Singleton<CardDataBase>.Instance.GetCardForID(usercardInfo.CardId);
