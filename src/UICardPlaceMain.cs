@@ -127,7 +127,7 @@ public class UICardPlaceMain : MonoBehaviour {
 	/// </summary>
 	public void		setMaxEquipNum(int num, int nextLevel)
 	{
-		m_32MaxEquipNum = num;
+		m_32MaxEquipNum = (num > m_UICardPlaceElements.Length) ? m_UICardPlaceElements.Length : num;
         m_n32NowCost = 0;
 
 		int togLock = (num > m_UICardPlaceElements.Length) ? m_UICardPlaceElements.Length : num;
@@ -208,8 +208,8 @@ public class UICardPlaceMain : MonoBehaviour {
 		{
 			if( m_UICardPlaceElements[i].IsEquipCard )
 			{
-				UserCardInfo k = UserData.Instance.Cards.GetUserCardInfo(m_UICardPlaceElements[i].CardID);
-				if(id == k.CardId)
+				UserCardInfo k = UserData.Instance.Cards == null ? null : UserData.Instance.Cards.GetUserCardInfo(m_UICardPlaceElements[i].CardID);
+				if(k != null && id == k.CardId)
 					++r;
 			}
 		}
