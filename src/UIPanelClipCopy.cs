@@ -15,9 +15,8 @@ public class UIPanelClipCopy: MonoBehaviour {
         m_MyPanel = GetComponent<UIPanel>();
         Transform transformToCheck = null;
         transformToCheck = transform.parent;
-        // The search stops before the root, so a UIPanel on the root itself is never found and
-        // m_TargetPanel stays null.
-        while (transformToCheck != transform.root)
+        // The search walks up through every parent, the root included.
+        while (transformToCheck != null)
         {
             m_TargetPanel = transformToCheck.GetComponent<UIPanel>();
             if (m_TargetPanel != null)
