@@ -74,6 +74,7 @@ public class UIRuneGroupElement : MonoBehaviour {
 		if (string.IsNullOrEmpty(id))
 		{
             runeId = null;
+            if (runeObject) runeObject.gameObject.SetActive(false);
 			return;
 		}
 
