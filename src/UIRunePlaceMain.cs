@@ -106,7 +106,7 @@ public class UIRunePlaceMain : MonoBehaviour {
 	/// </summary>
 	public void		setMaxEquipNum(int num)
 	{
-		m_32MaxEquipNum = num;
+		m_32MaxEquipNum = (num > m_UIRunePlaceElements.Length) ? m_UIRunePlaceElements.Length : num;
 
 		int togLock = (num > m_UIRunePlaceElements.Length) ? m_UIRunePlaceElements.Length : num;
         
