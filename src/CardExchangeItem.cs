@@ -379,8 +379,8 @@ public class CardExchangeItem : MonoBehaviour
 			// CardId + str is string concatenation, e.g. id "101" and index "2" give skin id
 			// "1012".
 			skinData = Singleton<SkinDataBase>.Instance.GetSkinForID(cardForID3.CardId + str);
-			// The skin lookup is used without a null check, so that id must exist.
-			SetSkinRaity(skinData.SkinRaity);
+			// A skin id that is not found leaves skinData null, and the rarity texture is then hidden.
+			SetSkinRaity(skinData != null ? skinData.SkinRaity : 0);
 			m_StarNumManager.gameObject.SetActive(value: false);
 			// The count background is hidden for skins and nothing in Init turns it back on.
 			m_countBottom.gameObject.SetActive(value: false);

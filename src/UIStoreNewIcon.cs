@@ -203,8 +203,8 @@ public class UIStoreNewIcon : MonoBehaviour {
             // The skin id is the card id joined to _num as text, not added. For example, card
             // "1001" with num "2" gives "10012".
             skinData = Singleton<SkinDataBase>.Instance.GetSkinForID(data.CardId + _num);
-            // A skin id that is not found leaves skinData null, and this line then throws.
-            SetSkinRaity(skinData.SkinRaity);
+            // A skin id that is not found leaves skinData null, and the rarity texture is then hidden.
+            SetSkinRaity(skinData != null ? skinData.SkinRaity : 0);
             m_StarNumManager.gameObject.SetActive(false);
             // The count label is hidden for skins only and never shown again by Init.
             m_labNum.gameObject.SetActive(false);
