@@ -799,8 +799,13 @@ public class UISystem
             layerIndex = UILayer.ZOrder.Layer_MessageBox_Low;
         }
 
-		// On a missing prefab the callback gets null, and this lambda would then dereference it.
+		// On a missing prefab the callback gets null, which is passed straight on to cb.
 		_createMessageBox (path, layerIndex, (box) => {
+            if (box == null)
+            {
+                cb(null);
+                return;
+            }
             m_pqueMessageBox[GetBoxQue(layerIndex)].Enqueue(box);
             Navigation notice = new Navigation();
             notice.previous = TopWindow;
@@ -963,7 +968,7 @@ public class UISystem
 
     /// <summary>
     /// Only one guide dialog at a time: a second request gets null. Input stays blocked until the
-    /// prefab load completes. On load failure the board is not removed.
+    /// prefab load completes. On load failure the board is removed as well.
     /// </summary>
     public void CreateDialogGuideBox(string path, Action<StepDialog> cb)
     {
@@ -982,6 +987,7 @@ public class UISystem
             if (prefab == null)
             {
                 DebugLog.LogWarning("GUI prefab GUI/" + path + " could not found!");
+                EnableControl(true);
                 cb(null);
                 return;
             }
@@ -1014,6 +1020,7 @@ public class UISystem
             if (prefab == null)
             {
                 DebugLog.LogWarning("Console/GUI prefab Console/GUI/" + path + " could not found!");
+                EnableControl(true);
                 cb(null);
                 return;
             }
