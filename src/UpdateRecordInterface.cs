@@ -95,9 +95,9 @@ public class UpdateRecordInterface : UIWindow
             BoxCollider collider = m_objDetailContent.transform.gameObject.GetComponent<BoxCollider>();
 
             // The width is in the label's local units, so it is divided by the label scale; the
-            // height is relativeSize times scale.
+            // height is relativeSize, already in local units.
             collider.size = new Vector3(m_objContentBackground.transform.localScale.x / m_objDetailContent.transform.localScale.x,
-                m_objDetailContent.relativeSize.y * m_objDetailContent.transform.localScale.y,
+                m_objDetailContent.relativeSize.y,
                 collider.size.z);
 
           // Centre at half size, right and down, puts the collider's corner at the label's
