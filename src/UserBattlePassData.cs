@@ -147,8 +147,8 @@ public class UserBattlePassData
     /// </summary>
     public static bool CheckRedPointForFullServiceBonus()
     {
-        // Holds four stages; a received index of 4 or more throws.
-        bool[] hasReceived = new bool[4];
+        // Holds the received stage indexes reported by the server.
+        HashSet<long> hasReceived = new HashSet<long>();
         // Players below level 20 never see the server-wide marker.
         if (instance.BattlePassAllInfo.Roleinfo.Level < 20)
         {
@@ -159,7 +159,7 @@ public class UserBattlePassData
         {
             for (int i = 0; i < instance.BattlePassAllInfo.GlobalAward.AwardReceived.Length; i++)
             {
-                hasReceived[instance.BattlePassAllInfo.GlobalAward.AwardReceived[i]] = true;
+                hasReceived.Add(instance.BattlePassAllInfo.GlobalAward.AwardReceived[i]);
             }
         }
 
@@ -175,7 +175,7 @@ public class UserBattlePassData
             {
                 return true;
             }
-            if (!hasReceived[i])
+            if (!hasReceived.Contains(i))
             {
                 return true;
             }

@@ -38,9 +38,9 @@ public class fullServiceBonusPage : MonoBehaviour
 
     private void InitStaegs()
     {
-        for (int i = 0; i < globalAward.AwardStages.Length; i++)
+        for (int i = 0; i < globalAward.AwardStages.Length && i < m_buyPeopleNumStages.Length; i++)
         {
-            // m_buyPeopleNumStages needs a slot for every award stage.
+            // Stages beyond the page's slots are not shown.
             m_buyPeopleNumStages[i].Init(globalAward.AwardStages[i], i);
         }
     }

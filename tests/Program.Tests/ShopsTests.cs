@@ -426,6 +426,28 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void BattlePassServerWideBonusWithAFifthStageShowsItsRedPoint()
+        {
+            // Pass level 20, five server-wide stages all reached, the first four received: the fifth is still to take.
+            using (Session session = BattleTests.Start(data =>
+            {
+                string path = Path.Combine(data, "bpass", "api", "getAllInfo.json");
+                File.WriteAllText(path, File.ReadAllText(path).Replace("\"roleinfo\": {\"level\": 2,", "\"roleinfo\": {\"level\": 20,")
+                    .Replace("\"vip_purchased\": 12", "\"vip_purchased\": 300").Replace("\"award_received\": []", "\"award_received\": [0, 1, 2, 3]")
+                    .Replace("\"AwardValue\": 50}]}]", "\"AwardValue\": 50}]}, {\"upg_cum\": 250, \"awards\": [{\"AwardType\": 1, \"AwardValue\": 3000}]}]"));
+            }))
+            {
+                string output = session.Send("click MainInterface/m_battlePassBtn", "wait 3", "click BuyBattlePass/btn_close", "wait 1", "click BattlePass/btn_full_service", "wait 1", "show");
+                Assert.DoesNotContain(session.Errors, e => e.Contains("Exception"));
+                // The tabs' red points are all worked out: the server-wide one on, the shop's (nothing new) off.
+                Assert.Contains("BattlePass/m_toggleRedPoint0", output);
+                Assert.DoesNotContain("BattlePass/m_toggleRedPoint3", output);
+                Assert.Equal("300 players bought the pass", Session.Label(output, "BattlePass/m_fullServiceBonusPage/m_lable_peopleNum"));
+                session.Close();
+            }
+        }
     }
 }
 
