@@ -134,7 +134,8 @@ public class UserBindingEmailBox : UIMessageBox {
             UISystem.Instance.StartLoading(this.gameObject);
             PassportAccount.GuestGetEmailPhoneMessageBinding(phonecode, delegate (CallbackData callback) {
                 UISystem.Instance.OnLoadOK(this.gameObject);
-                // A failed reply closes the loader and shows no message, and the box stays open.
+                // A failed reply closes the loader and the box stays open; the passport's own error
+                // message (PassportServer.MessageFilter) tells why.
                 if (callback.Success) {
                     PassportServer.ShowPassportError("passport_BindEmailOK", null);
                     UserPassportData.hasBindEmail = true;
