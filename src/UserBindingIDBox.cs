@@ -34,9 +34,8 @@ public class UserBindingIDBox : UIMessageBox
         {
             UISystem.Instance.OnLoadOK(this.gameObject);
 
-            // Reads returnCode before checking Success, so a reply without data or returnCode
-            // fails here.
-            string returnCode = callback.data["returnCode"].ToString();
+            // A reply without data or returnCode leaves returnCode null.
+            string returnCode = (callback.data != null && callback.data.Contains("returnCode") && callback.data["returnCode"] != null) ? callback.data["returnCode"].ToString() : null;
             if(callback.Success && returnCode == "0")
             {
                 if (callback.data["returnObjs"] != null && callback.data["returnObjs"].Contains("isTeen"))

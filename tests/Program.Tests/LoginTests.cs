@@ -468,5 +468,25 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void IdCardBoxMeetingANetworkErrorSaysSoAndStaysOpen()
+        {
+            using (Session session = new Session())
+            {
+                session.Open();
+                session.Send(Consent);
+                session.Server.SetIdCardAbnormal("13800000005");
+                string output = session.Send(Script(PhoneLogin(session, "13800000005"), new[] { "show" }));
+                Assert.Equal("UserBindingIDBoxPrefab", Session.TopMessageBox(output));
+                // The binding's reply is a network error: no data, no returnCode.
+                session.Server.Stop();
+                output = session.Send("type UserBindingIDBoxPrefab/m_objName LiSi", "type UserBindingIDBoxPrefab/m_objID 110101199202021234", "click UserBindingIDBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Network error. Please check the connection and try again.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.Contains("UserBindingIDBoxPrefab/m_objName", output);
+                Assert.DoesNotContain(session.Errors, e => e.Contains("Exception"));
+                session.Close();
+            }
+        }
     }
 }
