@@ -142,16 +142,15 @@ public class UserInfoNotice : MonoBehaviour
     }
     public void ShowNote()
     {
-        // Only takes effect when a note is pending: with no badge one is queued; if a badge
-        // exists, DestroyNewMailLabel is queued, which removes the mail badge, not the activity
-        // badge.
+        // When a note is pending and there is no badge, one is queued; when no note is pending,
+        // removal of an existing activity badge is queued.
         if (UserActivity.Instance.hasNote || UserActivity.Instance.payNote)
         {
             if (!m_objLabelAvtivity)
                 GameClient.Instance.NextTick(CreateNewActivityLabel);
-            else if (m_objLabelAvtivity)
-                GameClient.Instance.NextTick(DestroyNewMailLabel);
         }
+        else if (m_objLabelAvtivity)
+            GameClient.Instance.NextTick(DestoryNewActivityLabel);
     }
     void CreateNewActivityLabel()
     {
