@@ -504,7 +504,7 @@ public static class UserPassportData
 				List<JsonData> lstPP = UserPassportData.getPassportArray();
 				for (int i = 0; i < lstPP.Count; ++i)
 				{
-					if (lstPP[i]["GS_USER_NAME"].ToString() == m_Passprot["GS_USER_NAME"].ToString())
+					if (m_Passprot.Contains("GS_USER_NAME") && lstPP[i]["GS_USER_NAME"].ToString() == m_Passprot["GS_USER_NAME"].ToString())
 					{
 						m_Passprot["ppAccessToken"] = lstPP[i]["ppAccessToken"];
 						break;
