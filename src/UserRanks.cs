@@ -53,7 +53,8 @@ public class UserRanks
 
 									JsonData jd= res.Data["Competitors"][i];
 	
-									if( jd != null && jd["Uid"] != null && jd["NickName"] != null && jd["Rank"] != null )
+									if( jd != null && jd.Contains("Uid") && jd.Contains("NickName") && jd.Contains("Rank")
+									    && jd["Uid"] != null && jd["NickName"] != null && jd["Rank"] != null )
 									{
 										m_szRanks[i]=new User();
 										m_szRanks[i].UID=jd["Uid"].ToString();
