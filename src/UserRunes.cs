@@ -163,9 +163,12 @@ public class UserRunes
 	
 	public bool addRuneInfo( UserRuneInfo userRune )
 	{
-		// Throws on a duplicate UserRuneId, and it does not add to the sorted list until the sort
-		// type is set again.
+		// Throws on a duplicate UserRuneId, and also adds to the sorted list once one has been built.
 		m_dictUserRuneInfo.Add( userRune.UserRuneId, userRune );
+		if ( m_listUserRuneInfo != null )
+		{
+			m_listUserRuneInfo.Add( userRune );
+		}
 		return true;
 	}
 
