@@ -205,8 +205,6 @@ public class WarehouseInterface : MonoBehaviour
 		UnityEngine.Debug.LogWarning("state" + state);
 		if (state == 1)
 		{
-			propsDic.Clear();
-			isRefresh = true;
 			GameServer.Instance.Request("prop.php?do=GetAllProp", null, delegate(GameServer.Response res)
 			{
 				if (res.Success)
@@ -215,17 +213,17 @@ public class WarehouseInterface : MonoBehaviour
 					{
 						if (res2.Success)
 						{
+							propsDic.Clear();
 							InitPanelData();
 							Singleton<AlbumData>.Instance.ResetUserPropData(res2.Body);
+							isRefresh = true;
+							OnSelectTab(m_curTab);
+							isRefresh = false;
 						}
 					});
 					Singleton<AlbumData>.Instance.ResetAllPropData(res.Body);
 				}
 			});
-			// This runs right after the request is sent, not when it completes, while propsDic may
-			// still be empty.
-			OnSelectTab(m_curTab);
-			isRefresh = false;
 		}
 	}
 
