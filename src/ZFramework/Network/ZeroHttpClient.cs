@@ -71,7 +71,7 @@ namespace ZFramework.Network
             {
                 get
                 {
-                    if (!NetError) return Body.status.Value;
+                    if (!NetError && Body.status != null) return Body.status.Value;
                     else return -1;
                 }
             }
