@@ -149,8 +149,8 @@ public class bonusPage : MonoBehaviour
 		}
 		else if (timeSpan.Minutes > 0)
 		{
-			// Below one hour only seconds are shown, even though minutes are nonzero.
-			m_remainTime.text = Common.FillString(LanguageSystem.Instance.IDTable.GetUIString("BattlePass_s"), timeSpan.Seconds.ToString());
+			// Below one hour the hours-and-minutes format is used, with zero hours.
+			m_remainTime.text = Common.FillString(LanguageSystem.Instance.IDTable.GetUIString("BattlePass_hs"), timeSpan.Hours.ToString(), timeSpan.Minutes.ToString());
 		}
 		else
 		{

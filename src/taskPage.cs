@@ -177,8 +177,8 @@ public class taskPage : MonoBehaviour
 		}
 		else if(ts.Minutes>0)
 		{
-			// Under an hour only the seconds part is shown, e.g. 5 min 7 s shows 7.
-			m_remainTime.text = Common.FillString(LanguageSystem.Instance.IDTable.GetUIString("BattlePass_s"),new string[]{ts.Seconds.ToString()});
+			// Under an hour the hours-and-minutes format is used, with zero hours.
+			m_remainTime.text = Common.FillString(LanguageSystem.Instance.IDTable.GetUIString("BattlePass_hs"),new string[]{ts.Hours.ToString(),ts.Minutes.ToString()});
 		}
 		else 
 		{

@@ -448,6 +448,24 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void BattlePassShowsTheMinutesLeftInItsLastHour()
+        {
+            // Thirty minutes and five seconds left: the hours and minutes show, not the seconds alone.
+            using (Session session = BattleTests.Start(data =>
+            {
+                string path = Path.Combine(data, "bpass", "api", "getAllInfo.json");
+                File.WriteAllText(path, File.ReadAllText(path).Replace("\"left_time\": \"1209600\"", "\"left_time\": \"1805\""));
+            }))
+            {
+                string output = session.Send("click MainInterface/m_battlePassBtn", "wait 3", "click BuyBattlePass/btn_close", "wait 1", "show");
+                Assert.Equal("0 hours 30 minutes left", Session.Label(output, "BattlePass/m_bonusPage/m_remainTime"));
+                output = session.Send("click BattlePass/btn_task", "wait 1", "show");
+                Assert.Equal("0 hours 30 minutes left", Session.Label(output, "BattlePass/m_taskPage/m_remainTime"));
+                session.Close();
+            }
+        }
     }
 }
 
