@@ -2,8 +2,8 @@ using LitJson;
 using UnityEngine;
 
 /// <summary>
-/// One exchange-shop tile. InitItem only ever turns overlays on, so refreshing a tile never clears
-/// a lock, sold-out mark or red point.
+/// One exchange-shop tile. InitItem resets the overlays first, so refreshing a tile clears
+/// a stale lock, sold-out mark or red point.
 /// </summary>
 public class shopItem : MonoBehaviour
 {
@@ -57,6 +57,10 @@ public class shopItem : MonoBehaviour
                 break;
         }
         
+        m_lock.SetActive(false);
+        m_inventoryNum.gameObject.SetActive(true);
+        m_sellOut.SetActive(false);
+        m_redPoint.SetActive(false);
         if (UserBattlePassData.Instance.BattlePassAllInfo.Roleinfo.Level < product.UnlockLevel)
         {
             m_lockDes.text = Common.FillString(LanguageSystem.Instance.IDTable.GetUIString("BattlePassShopItem_lockDescribe"),

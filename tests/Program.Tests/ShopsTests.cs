@@ -466,6 +466,26 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void BattlePassShopUnlocksAGoodOnceItsLevelIsBought()
+        {
+            // Storm Hawk unlocks at pass level 3: locked at level 2, open with its stock after a level is bought.
+            using (Session session = BattleTests.Start(data =>
+            {
+                string path = Path.Combine(data, "bpass", "api", "getAllInfo.json");
+                File.WriteAllText(path, File.ReadAllText(path).Replace("\"rarity\": 3, \"unlock_level\": 1", "\"rarity\": 3, \"unlock_level\": 3"));
+            }))
+            {
+                string output = session.Send("click MainInterface/m_battlePassBtn", "wait 3", "click BuyBattlePass/btn_close", "wait 1", "click BattlePass/btn_shop", "wait 1", "show");
+                Assert.Contains("BattlePass/m_shopPage/m_grid/Product_1/m_lock", output);
+                output = session.Send("click BattlePass/btn_bonus", "wait 1", "click BattlePass/m_bonusPage/btn_buy_level", "wait 1", "click BuyBattlePassLevelMessageBox/btn_add", "wait 1",
+                    "click BuyBattlePassLevelMessageBox/btn_buy", "wait 2", "click AlphaBoxPrefab", "click BattlePass/btn_shop", "wait 1", "show");
+                Assert.DoesNotContain("BattlePass/m_shopPage/m_grid/Product_1/m_lock", output);
+                Assert.Equal("This season: 0/1", Session.Label(output, "BattlePass/m_shopPage/m_grid/Product_1/m_inventoryNum"));
+                session.Close();
+            }
+        }
     }
 }
 
