@@ -112,10 +112,8 @@ public class taskPage : MonoBehaviour
 			tpye = battlePassAllInfo.Quests.VipCheck;
 		}
 		List<Daily> tasks = tpye.ToList ();
-		// The comparer never returns 0 and is not symmetric, so List.Sort gives no guaranteed
-		// order here; the second sort also does not keep the first sort's order.
-		tasks.Sort((x, y) => !x.Finished || y.Finished ? -1 : 1);
-		tasks.Sort((x, y) => !x.Rewared || y.Rewared ? -1 : 1);
+		// Unrewarded tasks come before rewarded ones; within each group unfinished come first.
+		tasks.Sort((x, y) => x.Rewared != y.Rewared ? x.Rewared.CompareTo(y.Rewared) : x.Finished.CompareTo(y.Finished));
 		for(int i=0;i<tasks.Count;i++)
 		{
 			GameObject buffer=Instantiate(m_taskItem).gameObject;

@@ -486,6 +486,25 @@ namespace Program.Tests
                 session.Close();
             }
         }
+
+        [Fact]
+        public void BattlePassTaskTabListsAFinishedTaskAfterTheUnfinishedOnes()
+        {
+            // Four daily tasks, the second finished: the three unfinished come first, the finished one last.
+            using (Session session = BattleTests.Start(data =>
+            {
+                string path = Path.Combine(data, "bpass", "api", "getAllInfo.json");
+                File.WriteAllText(path, File.ReadAllText(path).Replace("\"finished\": true, \"rewared\": false}], \"weekly\"",
+                    "\"finished\": true, \"rewared\": false}, {\"quest_id\": 3, \"class\": 0, \"type\": 1, \"value\": 5, \"exp\": 60, \"description\": \"Win 5 battles\", \"jump\": \"\", \"progress\": 1, \"finished\": false, \"rewared\": false}, " +
+                    "{\"quest_id\": 4, \"class\": 0, \"type\": 1, \"value\": 2, \"exp\": 40, \"description\": \"Clear 2 stages\", \"jump\": \"\", \"progress\": 0, \"finished\": false, \"rewared\": false}], \"weekly\""));
+            }))
+            {
+                string output = session.Send("click MainInterface/m_battlePassBtn", "wait 3", "click BuyBattlePass/btn_close", "wait 1", "click BattlePass/btn_task", "wait 1", "show");
+                Assert.Equal("Log in today", Session.Label(output, "BattlePass/m_taskPage/m_grid/task_3/m_name"));
+                Assert.Contains("BattlePass/m_taskPage/m_grid/task_3/m_receiveBtn", output);
+                session.Close();
+            }
+        }
     }
 }
 
