@@ -127,10 +127,10 @@ public class UICardPlaceMain : MonoBehaviour {
 	/// </summary>
 	public void		setMaxEquipNum(int num, int nextLevel)
 	{
-		m_32MaxEquipNum = (num > m_UICardPlaceElements.Length) ? m_UICardPlaceElements.Length : num;
         m_n32NowCost = 0;
 
 		int togLock = (num > m_UICardPlaceElements.Length) ? m_UICardPlaceElements.Length : num;
+		m_32MaxEquipNum = togLock;
 
 		for(int i = 0; i < togLock; ++i)
 		{

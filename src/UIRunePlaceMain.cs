@@ -106,9 +106,8 @@ public class UIRunePlaceMain : MonoBehaviour {
 	/// </summary>
 	public void		setMaxEquipNum(int num)
 	{
-		m_32MaxEquipNum = (num > m_UIRunePlaceElements.Length) ? m_UIRunePlaceElements.Length : num;
-
 		int togLock = (num > m_UIRunePlaceElements.Length) ? m_UIRunePlaceElements.Length : num;
+		m_32MaxEquipNum = togLock;
         
 		for(int i = 0; i < togLock; ++i)
 		{
