@@ -306,7 +306,7 @@ public class AccountLogin_Register : MonoBehaviour
         if (int.Parse(ret.Data["isSetNick"].ToString()) == 0)
         {
             DebugLog.Log("isSetNick 0, prepare to change scene");
-            GameServer.Instance.Request("user.php?do=GetUserinfo", (WWWForm)null, OnCheckVersion);
+            GameServer.Instance.Request("user.php?do=GetUserinfo", null, OnCheckVersion);
         }
         else
         {

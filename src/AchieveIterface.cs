@@ -43,7 +43,7 @@ public class AchieveIterface : UIWindow {
         m_dicAchievement = new Dictionary<string,AchieveRecord>();
         // A JsonData cast that is null or not an array makes Count throw, so a reply without
         // "Achievement" breaks loading.
-        int count = (res.Data["Achievement"] as JsonData).Count;
+        int count = res.Data["Achievement"].Count;
         for (int i = 0; i < count; ++i)
         {
             Transform invite = MonoBehaviour.Instantiate(m_objAchievementPrefab).transform;
@@ -76,7 +76,7 @@ public class AchieveIterface : UIWindow {
         }
 
         int finishCnt = 0;
-        int count = (res.Data["Achievement"] as JsonData).Count;
+        int count = res.Data["Achievement"].Count;
         for (int i = 0; i < count; ++i)
         {
             JsonData data = res.Data["Achievement"][i];

@@ -13,7 +13,7 @@ public class Advertisement : UIMessageBox
     protected override void OnLoad(UISystem.Navigation op)
     {
         // Copies the material so the downloaded texture does not change the shared one.
-        Material material = Instantiate(m_objBanner.material) as Material;
+        Material material = Instantiate(m_objBanner.material);
         m_objBanner.material = material;
 
         // Backslashes are removed from the URL before it is requested.

@@ -225,7 +225,7 @@ public class AlbumInterface : UIWindow
 
         m_nWidthRecord = Screen.width;
 
-        float _rate = (float)Screen.height / (float)Screen.width;
+        float _rate = Screen.height / (float)Screen.width;
         // Screens taller than 0.59375 (about 16:9.5) shrink the content to 0.9, e.g. 1024x768
         // gives 0.75, so the scale is 0.9.
         _rate = (_rate > 0.59375f) ? 0.9f : 1.0f;

@@ -946,7 +946,7 @@ public class AssistantController : MonoBehaviour
 
         //打断主动触发的if
         if (scenesData.Contains("Talk")&&scenesData["Talk"].Count>0 &&
-            ((JsonData)scenesData["Talk"][0]).Contains("EndJump"))
+            scenesData["Talk"][0].Contains("EndJump"))
         {
             string sceneName = SelectEndJump(scenesData["Talk"][0]["EndJump"]);
             if (sceneName!="")

@@ -18,7 +18,7 @@ public class AutoSize : MonoBehaviour
 			m_nWidthRecord = Screen.width;
 			// Threshold lies midway between 16:9 (0.5625) and 16:10 (0.625) height-to-width
 			// ratios.
-			Vector3 localScale = ((float)Screen.height / (float)m_nWidthRecord > 0.59375f) ? m_vecSizeOn_16_10 : m_vecSizeOn_16_9;
+			Vector3 localScale = (Screen.height / (float)m_nWidthRecord > 0.59375f) ? m_vecSizeOn_16_10 : m_vecSizeOn_16_9;
 			for (int i = 0; i < m_tsfObjs.Length; i++)
 			{
 				if ((bool)m_tsfObjs[i])

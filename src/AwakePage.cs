@@ -61,7 +61,7 @@ public class AwakePage : MonoBehaviour
         if(!isFirstEnter)return;
 
         isFirstEnter = false;
-        GameObject item = Instantiate(m_stageItemObj.gameObject) as GameObject;
+        GameObject item = Instantiate(m_stageItemObj.gameObject);
         // Object names carry the list index; OnClickSkillItem parses them back, so the name must
         // stay equal to the position in m_stageItemlist.
         item.transform.name = "0";
@@ -76,7 +76,7 @@ public class AwakePage : MonoBehaviour
 
         for (int i=0; i<CardGrowthWindow.m_strengAndWashData.WashCardInfos.Length; i++)
         {
-            GameObject itemClone = Instantiate(m_stageItemObj.gameObject) as GameObject;
+            GameObject itemClone = Instantiate(m_stageItemObj.gameObject);
             itemClone.transform.name = (i + 1).ToString();
             itemClone.transform.parent = m_grid.transform;
             itemClone.transform.localScale = Vector3.one;

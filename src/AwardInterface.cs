@@ -360,7 +360,7 @@ public class AwardInterface : UIWindow
 
     BoxItem NewItem()
     {
-        Transform trans = ((GameObject)Instantiate(m_prefabItem, m_gridItem.transform)).transform;
+        Transform trans = Instantiate(m_prefabItem, m_gridItem.transform).transform;
         // Zero-padded names such as "001" keep the grid order the same as the insertion order.
         trans.name = m_gridItem.transform.childCount.ToString("000");
         trans.localScale = Vector3.one;

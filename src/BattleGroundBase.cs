@@ -1606,7 +1606,7 @@ public abstract class BattleGroundBase : UIWindow
                            UILayer.ZOrder.Layer_MessageBox_Medium, (box) =>
                     {
                         Wrapper.Pause();
-                        (box as UIMessageBox).GetComponent<BattleDescription>().init(SkillName, SkillDescription, types, ImageUrl, (result) =>
+                        box.GetComponent<BattleDescription>().init(SkillName, SkillDescription, types, ImageUrl, (result) =>
                         {
                             if (result)
                             {

@@ -17,7 +17,7 @@ public class BattleGroundCastEffectManager : MonoBehaviour
 
 	public BattleGroundCastEffect createEffect()
 	{
-		BattleGroundCastEffect battleGroundCastEffect = (BattleGroundCastEffect) Object.Instantiate(
+		BattleGroundCastEffect battleGroundCastEffect = Object.Instantiate(
 			objPrefabEffect, base.transform);
 		battleGroundCastEffect.onPlayFinished += delegate
 		{

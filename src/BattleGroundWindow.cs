@@ -290,7 +290,7 @@ public class BattleGroundWindow : BattleGroundBase
         // Speed cycles X1, X2, X4, then back to X1. LocalTest and card users instead continue X4,
         // X8, X32, X1. Any other value is left unchanged. The choice is also stored in the static
         // speedRecord so it carries over to later battles.
-        switch ((BattleRecordPlayer.Speed)RecordPlayer.PlaySpeed)
+        switch (RecordPlayer.PlaySpeed)
         {
             case BattleRecordPlayer.Speed.X1:
                 RecordPlayer.PlaySpeed = BattleRecordPlayer.Speed.X2;
@@ -317,7 +317,7 @@ public class BattleGroundWindow : BattleGroundBase
     {
         // Exactly one speed icon is shown per speed. A value outside the five cases leaves the
         // icons as they were.
-        switch ((BattleRecordPlayer.Speed)speed)
+        switch (speed)
         {
             case BattleRecordPlayer.Speed.X1:
                 m_pobjSpeedButton.transform.Find("speedx1").gameObject.SetActive(true);

@@ -127,7 +127,7 @@ public class BattlePassShopExchangeMessageBox : UIMessageBox
 		{
 			// Ceil makes any nonzero drag select at least one item. For example, 0.1 with a max of
 			// 4 gives 1.
-			_exchangeNum = Mathf.CeilToInt(m_ExchangeSlider.sliderValue * (float)_sliderMax);
+			_exchangeNum = Mathf.CeilToInt(m_ExchangeSlider.sliderValue * _sliderMax);
 		}
 		SetExchangeCount();
 		_shopTotalPrice = _shopPrice * _exchangeNum;
@@ -157,7 +157,7 @@ public class BattlePassShopExchangeMessageBox : UIMessageBox
 		if (_exchangeNum < _sliderMax)
 		{
 			_exchangeNum++;
-			sliderValue = (float)_exchangeNum / (float)_sliderMax;
+			sliderValue = _exchangeNum / (float)_sliderMax;
 			m_ExchangeSlider.sliderValue = sliderValue;
 		}
 	}
@@ -169,7 +169,7 @@ public class BattlePassShopExchangeMessageBox : UIMessageBox
 			_exchangeNum--;
 			// When the decrement starts at zero it does not run, so a zero _sliderMax is never
 			// reached with a positive count.
-			sliderValue = (float)_exchangeNum / (float)_sliderMax;
+			sliderValue = _exchangeNum / (float)_sliderMax;
 			m_ExchangeSlider.sliderValue = sliderValue;
 		}
 	}

@@ -228,7 +228,7 @@ public class BigTitleBtnSet : MonoBehaviour
             // data. An empty data leaves itemroot null, and the next line would then throw.
             foreach (string j in data.Keys)
             {
-                itemroot = data[j] as LitJson.JsonData;
+                itemroot = data[j];
             }
             m_nameLabel.text = itemroot["Title"].ToString();
         }else

@@ -79,7 +79,7 @@ public class BossWarRanks : UIWindow
             {
                 RankUser pobjUser = new RankUser(ret.Data["RankUsers"][i]);
 
-                GameObject obj = (GameObject)GameObject.Instantiate(m_objRankingElement);
+                GameObject obj = GameObject.Instantiate(m_objRankingElement);
                 obj.transform.parent = m_Rankparent.transform;
                 // Local z of -1 puts each row in front of the grid plane.
                 obj.transform.localPosition = new Vector3(0, 0, -1);

@@ -47,7 +47,7 @@ public class BuffsIconManager : MonoBehaviour
         {
             // The clone keeps the template's inactive state; BuffsIcon.Reset is expected to show
             // it.
-            GameObject newobj = GameObject.Instantiate(objBuffTemplate) as GameObject;
+            GameObject newobj = GameObject.Instantiate(objBuffTemplate);
             newobj.transform.parent = list.transform;
             newobj.name = "buff_" + buff.buffId;
             newobj.transform.localPosition = Vector3.zero;

@@ -45,7 +45,7 @@ public class BuyBattlePassLevelMessageBox : UIMessageBox
         // truncated if both are integers. Example: 350 stones at 100 per level gives 3.
         _sliderMax =
             (int)Mathf.Floor(
-                (float)(UserData.Instance.Info.InoriStone / UserBattlePassData.Instance.BattlePassAllInfo.Confinfo.LevelConsume));
+                UserData.Instance.Info.InoriStone / UserBattlePassData.Instance.BattlePassAllInfo.Confinfo.LevelConsume);
     }
     
     public void OnClickClose()
@@ -150,7 +150,7 @@ public class BuyBattlePassLevelMessageBox : UIMessageBox
         }
         _exchangeNum += 1;
         sliderValue =  _exchangeNum / (float)_sliderMax ; 
-        m_ExchangeSlider.sliderValue = (float) sliderValue;
+        m_ExchangeSlider.sliderValue = sliderValue;
     }
 
     public void OnClickSubtractNum()
@@ -161,7 +161,7 @@ public class BuyBattlePassLevelMessageBox : UIMessageBox
 
         _exchangeNum -= 1;
         sliderValue =  _exchangeNum / (float)_sliderMax ;
-        m_ExchangeSlider.sliderValue = (float)sliderValue ;
+        m_ExchangeSlider.sliderValue = sliderValue;
     }
 
     public async void OnClickBuyBtn()

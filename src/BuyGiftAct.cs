@@ -50,7 +50,7 @@ public class BuyGiftAct : MonoBehaviour {
         }
         // Progress is clamped to 1. Example: 3 of 10 purchases gives 0.3, so the foreground is
         // 56.1 wide.
-        float percent = (float)value / (float)key;
+        float percent = value / (float)key;
         if (percent >= 1)
             percent = 1;
         float foregroundWidth = MAX_ForegroundWidth * percent;
@@ -60,7 +60,7 @@ public class BuyGiftAct : MonoBehaviour {
         foreach (DictionaryEntry de in dic)
         {
             int temp = int.Parse(de.Key.ToString());
-            GameObject go = (GameObject)Instantiate(m_giftNode, m_nodeParent);
+            GameObject go = Instantiate(m_giftNode, m_nodeParent);
             // A node's position is scaled by its threshold. Threshold 5 of 10 puts it at x = 91.
             float posX = MAX_NodePosX * temp / key;
             go.transform.localPosition = new Vector3(posX, 0, 0);

@@ -58,7 +58,7 @@ public class CardAwakeMaterialExchangeMessageBox : UIMessageBox
         m_itemList = new List<CardAwakeMaterial>();
         foreach (System.Collections.DictionaryEntry item in (IDictionary)res.Data)
         {
-            GameObject itemClone = Instantiate(m_itemPrefab.gameObject) as GameObject;
+            GameObject itemClone = Instantiate(m_itemPrefab.gameObject);
             itemClone.transform.name = i.ToString();
             itemClone.transform.parent = m_grid.transform;
             itemClone.transform.localScale = Vector3.one;
@@ -183,7 +183,7 @@ public class CardAwakeMaterialExchangeMessageBox : UIMessageBox
         _exchangeNum++;
         // Division by _sliderMax is reached only when the count is below it, so the maximum is
         // positive here.
-        sliderValue = (float)_exchangeNum / (float)_sliderMax;
+        sliderValue = _exchangeNum / (float)_sliderMax;
         m_ExchangeSlider.sliderValue = sliderValue;
     }
 
@@ -191,7 +191,7 @@ public class CardAwakeMaterialExchangeMessageBox : UIMessageBox
     {
         if (_exchangeNum <= 0)return;
         _exchangeNum--;
-        sliderValue = (float)_exchangeNum / (float)_sliderMax;
+        sliderValue = _exchangeNum / (float)_sliderMax;
         m_ExchangeSlider.sliderValue = sliderValue;
     }
 

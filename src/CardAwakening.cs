@@ -215,7 +215,7 @@ public class CardAwakening : UIWindow
         Debug.LogWarning("not null");
         m_objCardLeftDetails.SetActive(true);
 
-        var goElement = Instantiate(m_objCardElement) as GameObject;
+        var goElement = Instantiate(m_objCardElement);
         m_pobjLeftElement = goElement;
         goElement.transform.parent = m_CardparentLeft;
         goElement.transform.localPosition = new Vector3(0f, 0f, -1f);
@@ -232,7 +232,7 @@ public class CardAwakening : UIWindow
             return;
         m_objCardRightDetails.SetActive(true);
 
-        var goElement = Instantiate(m_objCardElement) as GameObject;
+        var goElement = Instantiate(m_objCardElement);
         m_pobjRightElement = goElement;
         goElement.transform.parent = m_CardparentRight;
         goElement.transform.localPosition = new Vector3(0f, 0f, -1f);

@@ -119,7 +119,7 @@ public class CardCompose : UIWindow
 
         for (int i = nStart; i < nEnd; i++)
         {
-            GameObject ChipObj = Instantiate(m_FragMaterialCard) as GameObject;
+            GameObject ChipObj = Instantiate(m_FragMaterialCard);
             ChipObj.transform.parent = m_objGrid.transform;
             ChipObj.transform.localScale = new Vector3(1, 1, 1);
             ChipObj.transform.localPosition = new Vector3(0, 0, 0);

@@ -175,7 +175,7 @@ public class CardDataBase : Singleton<CardDataBase>
 		foreach (string key in m_dictCardInfos.Keys)
 		{
 			CardData cardData = m_dictCardInfos[key];
-			CardMask cardMask = (CardMask)0;
+			CardMask cardMask = 0;
 			switch (cardData.Race)
 			{
 			case "1":

@@ -89,7 +89,7 @@ public class CardDecompose : UIWindow
         m_pobjDecoNum.text = DecInfo["info"]["decNum"].ToString();
         m_pobjReminNum.text = LanguageSystem.Instance.IDTable.GetUIString("UI_FragDecompose_ReminNum") + DecInfo["info"]["DayDec"].ToString();
         JsonData Award = DecInfo["award"];
-        IDictionary myDictionary = (IDictionary)Award;
+        IDictionary myDictionary = Award;
         // The award object is assumed to hold exactly three tier thresholds as keys; more than
         // three overflows this array and fewer leaves zeros that sort to the front.
         int[] nums = new int[3];

@@ -352,7 +352,7 @@ public class CardEvolutionWash : MonoBehaviour
         }
         m_objCardLeftDetails.SetActive(true);
 
-        GameObject newcardObj = (GameObject)Instantiate(m_objCardElement);
+        GameObject newcardObj = Instantiate(m_objCardElement);
         m_pobjLeftElement = newcardObj;
         newcardObj.transform.parent = m_CardparentLeft;
         // A z of -1 places the card element in front of its parent slot.
@@ -403,7 +403,7 @@ public class CardEvolutionWash : MonoBehaviour
         }
         m_objCardRightDetails.SetActive(true);
 
-        GameObject newcardObj = (GameObject)Instantiate(m_objCardElement);
+        GameObject newcardObj = Instantiate(m_objCardElement);
         m_pobjRightElement = newcardObj;
         newcardObj.transform.parent = m_CardparentRight;
         newcardObj.transform.localPosition = new Vector3(0f, 0.0f, -1.0f);

@@ -118,7 +118,7 @@ public class CardExchangeSet : MonoBehaviour {
 			}
 			else if (m_materials != null && i >= m_materials.Count)
 			{
-                GameObject obj = GameObject.Instantiate(m_materials[0], m_materilGrid.transform) as GameObject;
+                GameObject obj = GameObject.Instantiate(m_materials[0], m_materilGrid.transform);
 				obj.transform.localScale = Vector3.one;
 				obj.name = i.ToString();
 				obj.GetComponent<CardMaterialItem>().v_Init(ID, total, current, isMoreOperation, Select);

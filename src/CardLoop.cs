@@ -256,7 +256,7 @@ public class CardLoop : MonoBehaviour {
 			CardElementStruct data = m_dictCardElementList[i];
 			if(m_bIsCard)
 			{
-				GameObject cardUI = GameObject.Instantiate(m_objCardElement) as GameObject;
+				GameObject cardUI = GameObject.Instantiate(m_objCardElement);
 				cardUI.transform.parent = transform;
 				cardUI.transform.localPosition = Vector3.zero;
 				cardUI.transform.localScale = new Vector3(0.5f,0.5f,1f);
@@ -288,7 +288,7 @@ public class CardLoop : MonoBehaviour {
 			}
 			else
 			{
-				GameObject cardUI = GameObject.Instantiate(m_objRuneElement) as GameObject;
+				GameObject cardUI = GameObject.Instantiate(m_objRuneElement);
 				cardUI.transform.parent = transform;
 				cardUI.transform.localPosition = Vector3.zero;
 				cardUI.transform.localScale = new Vector3(0.5f,0.5f,1f);

@@ -53,7 +53,7 @@ public class CardMaterialItem : MonoBehaviour
         stars.setStarNum(cardInfo.Star);
         m_nowHave.text =  m_JsData["HavedCount"].ToString();
         m_totalNeed.text = m_JsData["TotalCount"].ToString();
-        m_foreGround.fillAmount = (float)int.Parse(m_JsData["HavedCount"].ToString()) / (float)int.Parse(m_JsData["TotalCount"].ToString());
+        m_foreGround.fillAmount = int.Parse(m_JsData["HavedCount"].ToString()) / (float)int.Parse(m_JsData["TotalCount"].ToString());
         ResourceSystem.LoadAsync(Common.GetCardHeadPath(cardInfo.CardId), (Object asset) =>
         {
 			m_headFace.mainTexture = asset as Texture;
@@ -81,7 +81,7 @@ public class CardMaterialItem : MonoBehaviour
 		m_totalNeed.text = totalCount.ToString() == null ? "" : totalCount.ToString();
 		m_nowHave.text = currentCount.ToString() == null ? "" : currentCount.ToString();
 		// A total count of 0 makes the fill Infinity or NaN instead of stopping at 1.
-		m_foreGround.fillAmount = (float)currentCount / (float)totalCount;
+		m_foreGround.fillAmount = currentCount / (float)totalCount;
 		ResourceSystem.LoadAsync(Common.GetCardHeadPath(cardInfo.CardId), (Object asset) =>
 		                         {
 			m_headFace.mainTexture = asset as Texture;
@@ -123,7 +123,7 @@ public class CardMaterialItem : MonoBehaviour
 		m_n32ID = id;
 		m_totalNeed.text = totalCount.ToString() == null ? "" : totalCount.ToString();
 		m_nowHave.text = currentCount.ToString() == null ? "" : currentCount.ToString();
-		m_foreGround.fillAmount = (float)currentCount / (float)totalCount;
+		m_foreGround.fillAmount = currentCount / (float)totalCount;
 		//设置道具图片
 		Common.LoadPropImg (m_n32ID, m_prop);
 		if (isMoreOperation == true)

@@ -310,7 +310,7 @@ public class CardRuneDetailsWindow : UIWindow
         if (Screen.width != screenWidthCached)
         {
             screenWidthCached = Screen.width;
-            float resScale = (float)Screen.height / (float)Screen.width;
+            float resScale = Screen.height / (float)Screen.width;
             if (resScale > 0.59375f)
             {
                 //0.59375 = 1080:1820

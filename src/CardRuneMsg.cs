@@ -727,7 +727,7 @@ public class CardRuneMsg : MonoBehaviour
 			// star table. Example: BaseExp 100, Exp 20, bonus 10 gives 132 before the table.
 			int p32Exp = (int)((cardData.BaseExp + userCardInfo.Exp) * (1.0f + strengExpAdd / 100.0f));
 			// Star must be 1 or more, or the index -1 throws.
-			zn32TotalExp += (int)(p32Exp * CardData.m_zn32CardBaseExp[cardData.Star - 1]);
+			zn32TotalExp += p32Exp * CardData.m_zn32CardBaseExp[cardData.Star - 1];
 		}
 		UserCardInfo userCardInfoTarget = UserData.Instance.Cards.GetUserCardInfo(m_SelectData.m_strIDs[0]);
 		CardData cardDataTarget = Singleton<CardDataBase>.Instance.GetCardForID(userCardInfoTarget.CardId);

@@ -153,7 +153,7 @@ public class CardSkinManager : MonoBehaviour
 
     #region 皮肤操作方法
     private CardSkinItem CreatCardObj(string cardId, int skinId) {
-        GameObject obj =  GameObject.Instantiate(m_skinitem_prefab) as GameObject;
+        GameObject obj =  GameObject.Instantiate(m_skinitem_prefab);
         obj.SetActive(true);
         obj.transform.parent = m_skins_grid.transform;
         obj.transform.localPosition = Vector3.zero;

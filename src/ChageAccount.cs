@@ -65,7 +65,7 @@ public class ChageAccount : UIMessageBox
 
     public void AddServerUI(int index, string id, LitJson.JsonData pp)
     {
-        GameObject obj = GameObject.Instantiate(m_objAccountElement) as GameObject;
+        GameObject obj = GameObject.Instantiate(m_objAccountElement);
         obj.transform.parent = m_objGrids.transform;
         obj.transform.localPosition = Vector3.zero;
         obj.transform.localScale = Vector3.one;

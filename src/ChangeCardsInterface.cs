@@ -57,7 +57,7 @@ public class ChangeCardsInterface : UIWindow
         string[] strCardList = strCards.Split('_');
         for (int iCard = 0; iCard < strCardList.Length; iCard++)
         {
-            GameObject objCard = UnityEngine.Object.Instantiate(m_StoreCard) as GameObject;
+            GameObject objCard = UnityEngine.Object.Instantiate(m_StoreCard);
             objCard.transform.parent = m_UIGrid.transform;
             objCard.transform.localPosition = Vector3.zero;
             objCard.transform.localScale = Vector3.one;

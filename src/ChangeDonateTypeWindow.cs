@@ -119,7 +119,7 @@ public class ChangeDonateTypeWindow : MonoBehaviour {
 
 	private void OnClickType3()
 	{
-		GameObject donate = GameObject.Instantiate(m_objDonateCoinWindowPrefab) as GameObject;
+		GameObject donate = GameObject.Instantiate(m_objDonateCoinWindowPrefab);
 		// Parented to the technology interface, not to this window, so OnAckAdd can find
 		// LegionTechnologyInterface on its parent.
 		donate.transform.parent = gameObject.transform.parent.transform;

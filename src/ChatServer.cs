@@ -998,7 +998,7 @@ public class ChatServer : ActiveClient
             str = "chat_exitlegion";
         else
             str = "chat_joinlegion";
-        GeneralMessageBoxController.Pop(str, args, (Action<int>)null);
+        GeneralMessageBoxController.Pop(str, args, null);
     }
 
     /// <summary>

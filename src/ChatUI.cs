@@ -54,7 +54,7 @@ public class ChatUI : MonoBehaviour {
 	public static ChatUI Instance {
 		get {
 			if(_instance == null) {
-				GameObject obj = Instantiate(ResourceSystem.Load<GameObject>("GUI/MainInterface/ChatUI")) as GameObject;
+				GameObject obj = Instantiate(ResourceSystem.Load<GameObject>("GUI/MainInterface/ChatUI"));
                 obj.transform.parent = UISystem.Instance.uiCamera.transform;
                 obj.transform.localPosition = Vector3.zero;
                 obj.transform.localScale = Vector3.one;

@@ -52,7 +52,7 @@ public class ChopShopAwardInterface : UIWindow
 		m_JsData = res.Data["rankRewardList"];
 		for(int i=0;i<m_JsData.Count;i++)
 		{
-			GameObject pRecord = GameObject.Instantiate(m_objperson) as GameObject;	
+			GameObject pRecord = GameObject.Instantiate(m_objperson);	
 			pRecord.transform.parent = m_objGrids.transform;
 			pRecord.transform.localPosition =new Vector3(0,0,0);
 			pRecord.transform.localScale = Vector3.one;

@@ -543,7 +543,7 @@ public class Common
             {
                 return;
             }
-            GameObject obj = UnityEngine.Object.Instantiate(prefab) as GameObject;
+            GameObject obj = UnityEngine.Object.Instantiate(prefab);
             obj.name = m_cstrFlikerName;
             obj.transform.parent = parent;
             obj.transform.localPosition = Vector3.zero;

@@ -524,7 +524,7 @@ public class CommonReward : MonoBehaviour
     public static GameObject CreatReward(Transform _parentTra)
     {
         // The new instance is parented to _parentTra; Init or SetData must still be called on it.
-        GameObject obj = GameObject.Instantiate(Resources.Load("GUI/Common/AwardPrefab/CommonReward") as GameObject, _parentTra) as GameObject;
+        GameObject obj = GameObject.Instantiate(Resources.Load("GUI/Common/AwardPrefab/CommonReward") as GameObject, _parentTra);
 
         return obj;
     }

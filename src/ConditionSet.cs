@@ -54,7 +54,7 @@ public class ConditionSet : MonoBehaviour
         {
             JsonData cardData = data[i];
             string title = cardData["skillName"].ToString();
-            GameObject temp = Instantiate(m_conditionBtn) as GameObject;
+            GameObject temp = Instantiate(m_conditionBtn);
             // One failed instance stops the loop, so later entries get no button and the grid is
             // not flagged to resequence.
             if (temp == null)

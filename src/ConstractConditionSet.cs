@@ -56,7 +56,7 @@ public class ConstractConditionSet : MonoBehaviour
         for (int i = 0; i < data.Count; i++)
         {
             string title = data[i]["title"].ToString();
-            GameObject temp = Instantiate(m_conditionInterface) as GameObject;
+            GameObject temp = Instantiate(m_conditionInterface);
             temp.GetComponent<ConditionSet>().Title = title;
             temp.transform.SetParent(m_grid);
             temp.transform.localPosition = Vector3.zero;

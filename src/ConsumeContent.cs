@@ -137,7 +137,7 @@ public class ConsumeContent : MonoBehaviour
     /// </summary>
     void CreateConsumePrefab(int count, JsonData data,string isStore)
     {
-        var prefab = Instantiate(ConsumePrefable) as GameObject;
+        var prefab = Instantiate(ConsumePrefable);
         prefab.transform.parent = m_grid.transform;
         prefab.transform.localPosition = Vector3.zero;
         prefab.transform.localScale = Vector3.one;

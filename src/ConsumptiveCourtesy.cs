@@ -105,7 +105,7 @@ public class ConsumptiveCourtesy : MonoBehaviour
         m_Buttons.Clear();
         for (int i = 0; i < listData.Count; i++)
         {
-            GameObject prefab = GameObject.Instantiate(m_bigBtnPrefab) as GameObject;
+            GameObject prefab = GameObject.Instantiate(m_bigBtnPrefab);
             prefab.transform.parent = m_list.gameObject.transform;
             prefab.transform.localPosition = Vector3.zero;
             prefab.transform.localScale = Vector3.one;

@@ -88,7 +88,7 @@ public class ContinuityInterface : MonoBehaviour {
         {
             cardPrefab = Resources.Load<GameObject>("GUI/Activity/NewActive/CardElementSkillNew"); 
         }
-        GameObject prefab = GameObject.Instantiate(cardPrefab) as GameObject;
+        GameObject prefab = GameObject.Instantiate(cardPrefab);
         prefab.transform.parent = parent;
         prefab.transform.localScale = Vector3.one;
         prefab.transform.localPosition = Vector3.zero;

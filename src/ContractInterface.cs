@@ -723,7 +723,7 @@ public class ContractInterface : UIWindow
 		// Layout is recomputed only when the screen width changes. For screens taller than 0.59375
 		// of the width (19:32), for example 768x1024 giving 1.33, the scale is 0.9; for 1080x1920
 		// it is also 0.9; for 1920x1080 (0.5625) it is 1.
-		float rate = (float)Screen.height / (float)Screen.width;
+		float rate = Screen.height / (float)Screen.width;
 		rate = rate > 0.59375f?0.9f:1;
 		m_UICardPlaceMain.ChangeLayout(rate);
 		m_UIRunePlaceMain.ChangeLayout (rate);

@@ -1178,7 +1178,7 @@ public class ContractSet : UIWindow
         if (Screen.width != m_nWidthRecord)
         {
             m_nWidthRecord = Screen.width;
-            float height = ((float)Screen.height / (float)Screen.width);
+            float height = (Screen.height / (float)Screen.width);
         }
     }
 

@@ -55,12 +55,12 @@ public class CoopMazeMain : UIWindow
 
   public void Init(JsonData mazeInfo, short hallId, int roomId, int tid, string[] uids)
   {
-    this.hallId = (short)hallId;
+    this.hallId = hallId;
     this.roomId = roomId;
     this.tid = tid;
     labelMazeName.text = mazeInfo["name"].ToString();
     var form = new WWWForm();
-    form.AddField("did", (int)hallId);
+    form.AddField("did", hallId);
     form.AddField("tid", tid);
     string szUids = "";
     foreach (var id in uids)
@@ -82,7 +82,7 @@ public class CoopMazeMain : UIWindow
         }
         var start = new JsonData();
         start["phpTeamID"] = tid;
-        start["towerId"] = (int)hallId;
+        start["towerId"] = hallId;
         start["name"] = mazeInfo["name"];
         CoopMazeMessageParser.RequestStartFight(start.ToJson());
         CreateMaze(ret.Data);
@@ -101,7 +101,7 @@ public class CoopMazeMain : UIWindow
     }
     var form = new WWWForm();
     form.AddField("tid", tid);
-    form.AddField("did", (int)hallId);
+    form.AddField("did", hallId);
     GameServer.Instance.Request("towerdup.php?do=InTower", form,
       ret =>
       {
@@ -201,7 +201,7 @@ public class CoopMazeMain : UIWindow
     CoopMazeMessageParser.RequestQuitFight(roomId);
     var form = new WWWForm();
     form.AddField("tid", tid);
-    form.AddField("did", (int)hallId); 
+    form.AddField("did", hallId); 
     UISystem.Instance.StartLoading(this.gameObject);
     GameServer.Instance.Request("towerdup.php?do=Quit", form, ret =>
       {
@@ -214,7 +214,7 @@ public class CoopMazeMain : UIWindow
   private void GetReviveCost()
   {
     var form = new WWWForm();
-    form.AddField("did", (int)hallId);
+    form.AddField("did", hallId);
     form.AddField("tid", tid);
     GameServer.Instance.RequestNoFilter("towerdup.php?do=GetReviveCash", form,
       ret =>
@@ -234,7 +234,7 @@ public class CoopMazeMain : UIWindow
   {
     var form = new WWWForm();
     form.AddField("tid", tid);
-    form.AddField("did", (int)hallId);
+    form.AddField("did", hallId);
     UISystem.Instance.StartLoading(gameObject);
     GameServer.Instance.RequestNoFilter("towerdup.php?do=RecoverSta", form,
       ret =>
@@ -279,7 +279,7 @@ public class CoopMazeMain : UIWindow
     if (isWin && awardData == null)
     {
       var form = new WWWForm();
-      form.AddField("did", (int)hallId);
+      form.AddField("did", hallId);
       form.AddField("tid", tid);
       UISystem.Instance.StartLoading(gameObject);
       GameServer.Instance.Request("towerdup.php?do=Award", form,
@@ -415,7 +415,7 @@ public class CoopMazeMain : UIWindow
       return;
     }
     var form = new WWWForm();
-    form.AddField("did", (int)hallId);
+    form.AddField("did", hallId);
     form.AddField("tid", tid);
     form.AddField("siteid", next.index);
     UISystem.Instance.StartLoading(gameObject);
@@ -501,7 +501,7 @@ public class CoopMazeMain : UIWindow
         else
         {
           var form = new WWWForm();
-          form.AddField("did", (int)hallId);
+          form.AddField("did", hallId);
           form.AddField("tid", tid);
           // Button 1 sends type 2, and every other button sends type 1.
           form.AddField("type", click == 1 ? 2 : 1);
@@ -544,7 +544,7 @@ public class CoopMazeMain : UIWindow
       // Only a win is reported to the fight service as finished.
       var req = new JsonData();
       req["phpTeamID"] = tid;
-      req["towerId"] = (int)hallId;
+      req["towerId"] = hallId;
       CoopMazeMessageParser.RequestFinishFight(req.ToJson());
     }
   }
@@ -591,7 +591,7 @@ public class CoopMazeMain : UIWindow
   {
     var form = new WWWForm();
     form.AddField("tid", tid);
-    form.AddField("did", (int)hallId);
+    form.AddField("did", hallId);
     UISystem.Instance.StartLoading(this.gameObject);
     GameServer.Instance.Request("towerdup.php?do=InTower", form, ret =>
       {

@@ -65,7 +65,7 @@ public class CrystalAbyssAbnormalEntry : UIWindow
 
     public void CreateItem(string id, int index)
     {
-        GameObject go = Instantiate(m_prefab) as GameObject;
+        GameObject go = Instantiate(m_prefab);
         go.gameObject.SetActive(true);
         go.transform.parent = m_grid.transform;
         go.transform.localPosition = Vector3.zero;

@@ -509,7 +509,7 @@ public class CrystalAbyssMain : UIWindow
 		// the offset is (10-1-3)*58 = 348; rows 1 to 4 give 0. The clip range moves by the
 		// negative of the offset, so the visible window stays put on screen while its content
 		// scrolls.
-		float num2 = ((num - 1 - LocatePreposeNum) * 58 >= 0) ? ((float)((num - 1 - LocatePreposeNum) * 58)) : 0f;
+		float num2 = ((num - 1 - LocatePreposeNum) * 58 >= 0) ? (num - 1 - LocatePreposeNum) * 58 : 0f;
 		m_LayerTempPanel.transform.localPosition = new Vector3(0f, num2, 0f);
 		m_LayerTempPanel.clipRange = new Vector4(0f, 0f - num2, m_LayerTempPanel.clipRange.z, m_LayerTempPanel.clipRange.w);
 	}
@@ -518,7 +518,7 @@ public class CrystalAbyssMain : UIWindow
 	{
 		int num = m_abyssBattleLayer_Index;
 		OnSelectLayer(m_LevelDic[num]);
-		float num2 = ((num - 1 - LocatePreposeNum) * 58 >= 0) ? ((float)((num - 1 - LocatePreposeNum) * 58)) : 0f;
+		float num2 = ((num - 1 - LocatePreposeNum) * 58 >= 0) ? (num - 1 - LocatePreposeNum) * 58 : 0f;
 		m_LayerTempPanel.transform.localPosition = new Vector3(0f, num2, 0f);
 		m_LayerTempPanel.clipRange = new Vector4(0f, 0f - num2, m_LayerTempPanel.clipRange.z, m_LayerTempPanel.clipRange.w);
 	}
@@ -761,7 +761,7 @@ public class CrystalAbyssMain : UIWindow
 		float num = UserAbyssData.abyssData.layer_records.records.Count;
 		// The track length uses at least MaxLevelCount rows, so the background scrolls at the same
 		// rate however few layers the week has. 8 is the number of rows visible at once.
-		float num2 = ((MaxLevelCount < num) ? num : ((float)MaxLevelCount));
+		float num2 = ((MaxLevelCount < num) ? num : MaxLevelCount);
 		list_max_y = (num2 - 8f) * 58f;
 	}
 
@@ -809,7 +809,7 @@ public class CrystalAbyssMain : UIWindow
 		}
 		// Greys the down arrow once another step would pass the lowest scroll stop used by
 		// OnDownBtn.
-		if (m_LayerTempPanel.transform.localPosition.y + 58f > (float)((UserAbyssData.abyssData.layer_records.records.Count - 8) * 58))
+		if (m_LayerTempPanel.transform.localPosition.y + 58f > (UserAbyssData.abyssData.layer_records.records.Count - 8) * 58)
 		{
 			if (m_DownSprite.color != new Color(0.3960784f, 0.3960784f, 0.3960784f))
 			{

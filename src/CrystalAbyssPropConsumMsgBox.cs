@@ -20,8 +20,8 @@ public class CrystalAbyssPropConsumMsgBox : UIMessageBox
         }
         ResourceSystem.LoadAsync("Imgs/props/ICON" + _imgId, (asset) =>
         {
-            m_texPropIcon1.mainTexture = (Texture)(asset as Texture);
-            m_texPropIcon2.mainTexture = (Texture)(asset as Texture);
+            m_texPropIcon1.mainTexture = asset as Texture;
+            m_texPropIcon2.mainTexture = asset as Texture;
         });
 
         Callback = _callback;

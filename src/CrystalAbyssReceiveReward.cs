@@ -41,7 +41,7 @@ public class CrystalAbyssReceiveReward : UIWindow
 
     public void CreateAwardItem(JsonData data)
     {
-        GameObject item = UnityEngine.GameObject.Instantiate(m_awardPrefab) as GameObject;
+        GameObject item = UnityEngine.GameObject.Instantiate(m_awardPrefab);
 
         // Setting the parent after Instantiate keeps the world transform, so scale and position
         // are reset to fit the grid's local space.

@@ -182,7 +182,7 @@ public class CrystalAbyssShopExchang_MsgBox : UIWindow
         {
             _exchangeNum = Mathf.CeilToInt(m_ExchangeSlider.sliderValue * _sliderMax);
 
-            m_ExchangeSlider.sliderValue = (float)_exchangeNum / (float)_sliderMax;
+            m_ExchangeSlider.sliderValue = _exchangeNum / (float)_sliderMax;
         }
     }
 
@@ -193,7 +193,7 @@ public class CrystalAbyssShopExchang_MsgBox : UIWindow
             return;
         }
         _exchangeNum++;
-        m_ExchangeSlider.sliderValue = (float)_exchangeNum / (float)_sliderMax;
+        m_ExchangeSlider.sliderValue = _exchangeNum / (float)_sliderMax;
     }
 
     public void OnClickSubtractNum()
@@ -203,7 +203,7 @@ public class CrystalAbyssShopExchang_MsgBox : UIWindow
             return;
         }
         _exchangeNum--;
-        m_ExchangeSlider.sliderValue = (float)_exchangeNum / (float)_sliderMax;
+        m_ExchangeSlider.sliderValue = _exchangeNum / (float)_sliderMax;
     }
 
     public void OnClickRight()
@@ -265,7 +265,7 @@ public class CrystalAbyssShopExchang_MsgBox : UIWindow
     #region 数学工具
     public static float Round(float value, int digits = 1)
     {
-        float mult = Mathf.Pow(10.0f, (float)digits);
+        float mult = Mathf.Pow(10.0f, digits);
         // Rounds half up to the given digits, e.g. Round(2.45f) gives 2.5.
         return Mathf.FloorToInt(value * mult + 0.5f) / mult;
     }

@@ -111,7 +111,7 @@ public class DailytaskItem : MonoBehaviour
         if(isFinish == "1")
         {
             // Example: Now 3 and Max 5 give a scale of 0.6 times MaxLength.
-            float process = (float)now / (float)max;
+            float process = now / (float)max;
             mProcessBar.SetProcess(process);
             mBtns[0].gameObject.SetActive(true);
             mBtns[1].gameObject.SetActive(false);

@@ -65,7 +65,7 @@ public class DevLoginUI : UIWindow
                 );
             });
 
-            if (!((bool)await taskUpdate.Task))
+            if (!await taskUpdate.Task)
             {
                 UISystem.Instance.OnLoadOK(gameObject);
                 GeneralMessageBoxController.Pop("http_io");

@@ -170,7 +170,7 @@ public class DevilSetCardRune : UIWindow {
 		}
 		m_nWidthRecord = Screen.width;
 
-		float verRes = (float)Screen.height / (float)Screen.width;
+		float verRes = Screen.height / (float)Screen.width;
 		float scale = verRes > 0.59375f ? 0.9f : 1f;
 		
 		m_UICardPlaceMain.ChangeLayout(scale);

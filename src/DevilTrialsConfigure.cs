@@ -328,7 +328,7 @@ public class DevilTrialsConfigure : UIWindow
         if (Screen.width == m_nWidthRecord)
             return;
         m_nWidthRecord = Screen.width;
-        float scale = ((float)Screen.height / (float)Screen.width);
+        float scale = (Screen.height / (float)Screen.width);
         // Screens taller than a 0.59375 height-to-width ratio are shrunk to 0.9 so the slots fit;
         // wider screens keep scale 1.
         scale = (scale > 0.59375f) ? 0.9f : 1;

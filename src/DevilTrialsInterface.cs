@@ -151,7 +151,7 @@ public class DevilTrialsInterface : UIWindow {
 			UISystem.Instance.Backward(gameObject);
 			return;
 		}
-		GameObject resultobj = (GameObject)GameObject.Instantiate(ResourceSystem.Load("GUI/Arena/Dungeon/ShowSweepResult") as GameObject);
+		GameObject resultobj = GameObject.Instantiate(ResourceSystem.Load("GUI/Arena/Dungeon/ShowSweepResult") as GameObject);
 		resultobj.transform.parent = gameObject.transform;
 		resultobj.transform.localScale = Vector3.one;
 		resultobj.transform.localPosition = new Vector3(0, 0, -100);

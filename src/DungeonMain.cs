@@ -129,7 +129,7 @@ public class DungeonMain : UIWindow {
 		m_JsSweep = res.Data;
 		m_objFloorInfo.SetActive (false);
 		m_texFloor.gameObject.SetActive (false);
-		m_AniFloor = Instantiate (m_AniFloorPrefab) as GameObject;
+		m_AniFloor = Instantiate (m_AniFloorPrefab);
 		m_AniFloor.transform.parent = m_texFloor.transform.parent;
 		m_AniFloor.transform.localScale = Vector3.one;
 		m_AniFloor.transform.localPosition = new Vector3 (0, 0, 0);
@@ -150,7 +150,7 @@ public class DungeonMain : UIWindow {
 		m_objFloorInfo.SetActive (true);
 		m_texFloor.gameObject.SetActive (true);
 
-		GameObject obj = Instantiate (m_objShowSweepRusultPrefab) as GameObject;
+		GameObject obj = Instantiate (m_objShowSweepRusultPrefab);
 		obj.transform.parent = gameObject.transform;
 		obj.transform.localScale = Vector3.one;
 		obj.transform.localPosition = new Vector3 (0,0,-100);

@@ -53,7 +53,7 @@ public class DynamisCreate : MonoBehaviour
 
         for (int i = 0; i < 10; i++)
         {
-            GameObject obj = Instantiate(m_objTarget) as GameObject;
+            GameObject obj = Instantiate(m_objTarget);
             obj.name = i.ToString("000");
             obj.transform.parent = m_objGrids.gameObject.transform;
             obj.transform.localScale = Vector3.one;

@@ -49,7 +49,7 @@ public class DynamisObj : MonoBehaviour
 
         for (int i = 0; i < 10; i++)
         {
-            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(m_objTarget);
+            GameObject gameObject = UnityEngine.Object.Instantiate(m_objTarget);
             gameObject.name = i.ToString("000");
 
             gameObject.transform.parent = m_objGrids.transform;

@@ -278,7 +278,7 @@ public class EndlessPalaceControl : Singleton<EndlessPalaceControl>
             // tell a bad reply from a good one.
             try
             {
-                IDictionary value = res.Data as IDictionary;
+                IDictionary value = res.Data;
                 List<string> ids = new List<string>();
                 foreach (var key in value.Keys)
                 {

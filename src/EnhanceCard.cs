@@ -97,7 +97,7 @@ public class EnhanceCard : MonoBehaviour
         // arrive.
         for (int i = 0; i < 6; i++)
         {
-            GameObject go = GameObject.Instantiate(m_preObjMaterials) as GameObject;
+            GameObject go = GameObject.Instantiate(m_preObjMaterials);
             go.transform.parent = m_gridItem.transform;
             go.transform.localScale = Vector3.one;
             go.transform.localPosition = new Vector3(0, 0, 0);
@@ -202,7 +202,7 @@ public class EnhanceCard : MonoBehaviour
 
         m_objBtnDetails.SetActive(true);
 
-        GameObject CardElement = GameObject.Instantiate(m_objCardElement) as GameObject;
+        GameObject CardElement = GameObject.Instantiate(m_objCardElement);
         m_pobjElement = CardElement;
 
         CardElement.transform.parent = m_pobjParent;

@@ -121,7 +121,7 @@ public class EnhanceMaterial : MonoBehaviour
                 //点击图标将弹出道具示意图
                 UISystem.Instance.CreateMessageBox("GUI/CommonWindows/PropInfoBox/PropDetailBoxPrefab", delegate (UIMessageBox box)
                 {
-                    box.GetComponent<PropDetailBox>().init(item as JsonData);
+                    box.GetComponent<PropDetailBox>().init(item);
                 });
             }
             else
@@ -129,7 +129,7 @@ public class EnhanceMaterial : MonoBehaviour
                 //点击图标将弹出道具示意图
                 UISystem.Instance.CreateMessageBox("GUI/CommonWindows/PropInfoBox/PropDetailBoxPrefab", delegate (UIMessageBox box)
                 {
-                    box.GetComponent<PropDetailBox>().init(item as JsonData, m_action, "", "");
+                    box.GetComponent<PropDetailBox>().init(item, m_action, "", "");
                 });
             }
         }

@@ -619,7 +619,7 @@ public class EvilWave : UIWindow
         UISystem.Instance.CreateMessageBox("GUI/CommonWindows/PropInfoBox/PropConsumeBoxPrefab", (layer) =>
             {
                 var content = LanguageSystem.Instance.IDTable.GetUIString("EvilWave_Reset_Confim");
-                ((PropConsumeBox)layer.GetComponent<PropConsumeBox>()).Init(content, "", false, "", "", (ret) =>
+                layer.GetComponent<PropConsumeBox>().Init(content, "", false, "", "", (ret) =>
                     {
                         if (ret == (int)MessageKey.Second)
                             GameServer.Instance.Request("evilWave.php?do=Reset", null, OnResetBack);
@@ -658,7 +658,7 @@ public class EvilWave : UIWindow
     void OnRole()
     {
         UISystem.Instance.CreateMessageBox("GUI/CompettionSeason/CommonRole", layer =>
-            ((CommonRole)layer.GetComponent<CommonRole>()).init(4));
+            layer.GetComponent<CommonRole>().init(4));
     }
 
     /// <summary>

@@ -55,7 +55,7 @@ public class EvilWaveAdeventureItem : MonoBehaviour
     private void InitChild(JsonData data)
     {
         // Number of rows, rounded up. For example, 13 icons with 6 per row gives 3 rows.
-        int horizontailGridCount = (int)Mathf.Ceil((float)data.Count / (float)horizontalCount);
+        int horizontailGridCount = (int)Mathf.Ceil(data.Count / (float)horizontalCount);
 
         GameObject hGridObj;
         GameObject iconObj;

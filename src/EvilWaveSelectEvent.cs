@@ -149,7 +149,7 @@ public class EvilWaveSelectEvent : UIWindow
         // and ChooseId, and NeedCoins (0 if absent) goes to every button.
         JsonDataExtensions.GetKeyValue(stepinfo["choose"], (key, value) =>
         {
-            buttonObj = GameObject.Instantiate(EventButton, ButtonsGrid.transform) as GameObject;
+            buttonObj = GameObject.Instantiate(EventButton, ButtonsGrid.transform);
             button = buttonObj.GetComponent<EvilWaveEventSelectButton>();
             button.Init(this, Convert.ToInt32(key),value.ToString(),
                 stepinfo.Contains("NeedCoins")? int.Parse(stepinfo["NeedCoins"].ToString()):0);

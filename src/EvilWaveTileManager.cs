@@ -181,7 +181,7 @@ public class EvilWaveTileManager : MonoBehaviour
 		// Tiles are 180 units apart. The rect is one tile short per axis, because xMax is
 		// inclusive while width is xMax-xMin, so 180 is added. For example, x from -3 to 3 gives
 		// 6*180+180 = 1260.
-		background.transform.localScale = new Vector3((float)tileGrid.rect.width * 180f + 180f, (float)tileGrid.rect.height * 180f + 180f, 1f);
+		background.transform.localScale = new Vector3(tileGrid.rect.width * 180f + 180f, tileGrid.rect.height * 180f + 180f, 1f);
 		background.transform.localPosition = new Vector3(tileGrid.rect.center.x * 180f, tileGrid.rect.center.y * 180f, 0f);
 		SetLine();
 		tilePrefab.SetActive(false);
@@ -209,7 +209,7 @@ public class EvilWaveTileManager : MonoBehaviour
 		{
 			GameObject obj = new GameObject($"Line_horizontal_{i}", typeof(UITexture));
 			obj.transform.parent = LinesParent.transform;
-			obj.transform.localPosition = new Vector3(tileGrid.rect.center.x * 180f, (float)i * 180f + 90f, -0.1f);
+			obj.transform.localPosition = new Vector3(tileGrid.rect.center.x * 180f, i * 180f + 90f, -0.1f);
 			obj.transform.localScale = new Vector3(background.transform.localScale.x, 3f, 1f);
 			obj.GetComponent<UITexture>().mainTexture = lineTexture;
 		}
@@ -217,7 +217,7 @@ public class EvilWaveTileManager : MonoBehaviour
 		{
 			GameObject obj2 = new GameObject($"Line_vertical_{j}", typeof(UITexture));
 			obj2.transform.parent = LinesParent.transform;
-			obj2.transform.localPosition = new Vector3((float)j * 180f + 90f, tileGrid.rect.center.y * 180f, -0.1f);
+			obj2.transform.localPosition = new Vector3(j * 180f + 90f, tileGrid.rect.center.y * 180f, -0.1f);
 			// The vertical line uses the height of the background as its length because it is
 			// rotated 90 degrees.
 			obj2.transform.localScale = new Vector3(background.transform.localScale.y, 3f, 1f);

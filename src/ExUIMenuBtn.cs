@@ -35,7 +35,7 @@ public class ExUIMenuBtn : MonoBehaviour
 
     public GameObject CreateElement(GoodsData parameter)
     {
-        GameObject element = GameObject.Instantiate(m_ElementObj) as GameObject;
+        GameObject element = GameObject.Instantiate(m_ElementObj);
         // DontRequireReceiver lets prefabs without InitGoods still be created.
         element.SendMessage("InitGoods", parameter, SendMessageOptions.DontRequireReceiver);
         return element;

@@ -570,7 +570,7 @@ public class ExchangItems_MsgBox : UIMessageBox
     /// </summary>
     public static float Round(float value, int digits = 1)
     {
-        float mult = Mathf.Pow(10.0f, (float)digits);
+        float mult = Mathf.Pow(10.0f, digits);
         return Mathf.FloorToInt(value * mult + 0.5f) / mult;
     }
 }

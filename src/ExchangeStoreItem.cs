@@ -151,7 +151,7 @@ public class ExchangeStoreItemData
                 Conditions = new Dictionary<string, int>();
                 // ConditionList is a JSON object mapping item id to required amount; each value is
                 // parsed as an int.
-                System.Collections.IDictionary dictionary = (System.Collections.IDictionary)conditionList;
+                System.Collections.IDictionary dictionary = conditionList;
                 foreach (object key in dictionary.Keys)
                 {
                     string itemID = key.ToString();

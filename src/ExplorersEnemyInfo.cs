@@ -70,7 +70,7 @@ public class ExplorersEnemyInfo : MonoBehaviour {
 				SkillData skilldata = Singleton<SkillDataBase>.Instance.GetSkillData(ms_temp.SkillId);
 				if ( skilldata != null)
 				{
-					GameObject ob = GameObject.Instantiate(theme, themeGrid) as GameObject;
+					GameObject ob = GameObject.Instantiate(theme, themeGrid);
 					ob.SetActive(true);
 					ob.transform.localPosition = Vector3.zero;
 					ob.transform.localScale = Vector3.one;
@@ -87,7 +87,7 @@ public class ExplorersEnemyInfo : MonoBehaviour {
 			{
 				if (i < us.Length)
 				{
-					GameObject obj = GameObject.Instantiate(enemy, enemySwpan) as GameObject;
+					GameObject obj = GameObject.Instantiate(enemy, enemySwpan);
 					obj.GetComponent<UIButtonMessage>().target = this.gameObject;
 					obj.transform.localPosition = Vector3.zero;
 					obj.GetComponent<UIDragPanelContents>().draggablePanel = enemySwpan.parent.GetComponent<UIDraggablePanel>();
@@ -102,7 +102,7 @@ public class ExplorersEnemyInfo : MonoBehaviour {
 				}
 				else
 				{
-					GameObject obj = GameObject.Instantiate(cardBack, enemySwpan) as GameObject;
+					GameObject obj = GameObject.Instantiate(cardBack, enemySwpan);
 
 				}
 			}
@@ -130,7 +130,7 @@ public class ExplorersEnemyInfo : MonoBehaviour {
 			{
 				if (i < uc.Length)
 				{
-					GameObject obj = GameObject.Instantiate(enemy, enemyCondition) as GameObject;
+					GameObject obj = GameObject.Instantiate(enemy, enemyCondition);
 					obj.GetComponent<UIButtonMessage>().target = this.gameObject;
 					obj.transform.localPosition = Vector3.zero;
 					obj.GetComponent<UIDragPanelContents>().draggablePanel = enemyCondition.parent.GetComponent<UIDraggablePanel>();
@@ -144,7 +144,7 @@ public class ExplorersEnemyInfo : MonoBehaviour {
 				}
 				else
 				{
-					GameObject obj = GameObject.Instantiate(cardBack, enemyCondition) as GameObject;
+					GameObject obj = GameObject.Instantiate(cardBack, enemyCondition);
 				}
 			}
 			enemyCondition.GetComponent<UIGrid>().repositionNow = true;

@@ -46,7 +46,7 @@ public class ExplorersPointExchange : UIWindow
 				ob.transform.localScale = Vector3.one;
 				// Items sit 190 units apart along x, for example the third item at x 380; z of -1
 				// keeps them in front.
-				ob.transform.localPosition = new Vector3((int)(190*i),0,-1);
+				ob.transform.localPosition = new Vector3(190 * i, 0,-1);
 				ob.transform.localRotation = Quaternion.identity;
 				ob.GetComponent<IShopItem>().Init(res.Data[i],this.gameObject);
 				// An item is buyable only when its rank limit is strictly below the player's

@@ -58,7 +58,7 @@ public abstract class FighterBase : MonoBehaviour
 		{
 			get
 			{
-				if (!((UnityEngine.Object)currFighter == (UnityEngine.Object)Owner.battleGround.Attacker))
+				if (!(currFighter == Owner.battleGround.Attacker))
 				{
 					return Owner.battleGround.Attacker;
 				}
@@ -74,7 +74,7 @@ public abstract class FighterBase : MonoBehaviour
 		{
 			get
 			{
-				if ((UnityEngine.Object)currFighter == (UnityEngine.Object)Owner)
+				if (currFighter == Owner)
 				{
 					return true;
 				}
@@ -346,7 +346,7 @@ public abstract class FighterBase : MonoBehaviour
 			rawHPMax = HP;
 			if (ProtoData == null)
 			{
-				Debug.LogErrorFormat("卡牌模板ID {0} 未找到", (object)Prototype);
+				Debug.LogErrorFormat("卡牌模板ID {0} 未找到", Prototype);
 			}
 			Reset();
 		}
@@ -371,7 +371,7 @@ public abstract class FighterBase : MonoBehaviour
 			// battle is finished.
 			if (Owner.battleGround.SkillAddWaitUdid == UUID)
 			{
-				Debug.LogWarning((object)("没有执行：" + Owner.battleGround.IsBattleFinished));
+				Debug.LogWarning("没有执行：" + Owner.battleGround.IsBattleFinished);
 				if (!Owner.battleGround.isAttack)
 				{
 					selfcount += Owner.battleGround.SelfSkillAddWaitCD;
@@ -390,19 +390,19 @@ public abstract class FighterBase : MonoBehaviour
 					{
 						currWait = Wait + enemycount;
 					}
-					Debug.LogWarning((object)("<color=green>AddWait  </color>" + currWait));
+					Debug.LogWarning("<color=green>AddWait  </color>" + currWait);
 				}
 				else
 				{
-					Debug.LogWarning((object)("isAttack" + Owner.battleGround.isAttack));
+					Debug.LogWarning("isAttack" + Owner.battleGround.isAttack);
 					if (!Owner.battleGround.isAttack)
 					{
-						Debug.LogWarning((object)("SelfAddWaitCD" + Owner.battleGround.SelfAddWaitCD));
+						Debug.LogWarning("SelfAddWaitCD" + Owner.battleGround.SelfAddWaitCD);
 						currWait = Owner.battleGround.SelfAddWaitCD;
 					}
 					else
 					{
-						Debug.LogWarning((object)("EnemyAddWaitCD" + Owner.battleGround.EnemyAddWaitCD));
+						Debug.LogWarning("EnemyAddWaitCD" + Owner.battleGround.EnemyAddWaitCD);
 						currWait = Owner.battleGround.EnemyAddWaitCD;
 					}
 				}
@@ -477,7 +477,7 @@ public abstract class FighterBase : MonoBehaviour
 		public void AddBuff(BuffData buff)
 		{
 			dictBuffs[buff.buffId] = buff;
-			if ((UnityEngine.Object)FightCard != (UnityEngine.Object)null)
+			if (FightCard != null)
 			{
 				FightCard.SetBuff(buff);
 			}
@@ -494,7 +494,7 @@ public abstract class FighterBase : MonoBehaviour
 				return null;
 			}
 			value.stack += change;
-			if ((UnityEngine.Object)FightCard != (UnityEngine.Object)null)
+			if (FightCard != null)
 			{
 				FightCard.SetBuff(value);
 			}
@@ -508,7 +508,7 @@ public abstract class FighterBase : MonoBehaviour
 				return null;
 			}
 			dictBuffs.Remove(buffId);
-			if ((UnityEngine.Object)FightCard != (UnityEngine.Object)null)
+			if (FightCard != null)
 			{
 				FightCard.RemoveBuff(buffId);
 			}
@@ -747,7 +747,7 @@ public abstract class FighterBase : MonoBehaviour
 
 	public int CastCounter { get; set; }
 
-    public bool isAttacker => (UnityEngine.Object)battleGround.Attacker == (UnityEngine.Object)this;
+    public bool isAttacker => battleGround.Attacker == this;
 
 	public bool isMyRound => isAttacker == battleGround.RecordPlayer.IsAttackerRound;
 
@@ -867,7 +867,7 @@ public abstract class FighterBase : MonoBehaviour
 			}
 			else
 			{
-				Debug.Log((object)"战斗数据错误------战斗数据中存在空卡");
+				Debug.Log("战斗数据错误------战斗数据中存在空卡");
 			}
 		}
 		for (int j = 0; j < data["Runes"].Count; j++)
@@ -1063,9 +1063,9 @@ public abstract class FighterBase : MonoBehaviour
 		}
 		foreach (CardData pendingSimulateCard in PendingSimulateCards)
 		{
-			if ((UnityEngine.Object)pendingSimulateCard.SimulateCard != (UnityEngine.Object)null)
+			if (pendingSimulateCard.SimulateCard != null)
 			{
-				UnityEngine.Object.Destroy((UnityEngine.Object)pendingSimulateCard.SimulateCard.gameObject);
+				UnityEngine.Object.Destroy(pendingSimulateCard.SimulateCard.gameObject);
 			}
 			pendingSimulateCard.SimulateCard = null;
 		}
@@ -1102,7 +1102,7 @@ public abstract class FighterBase : MonoBehaviour
 		for (int i = 0; i < m_listWaitingCards.Count; i++)
 		{
 			CardData cardData = m_listWaitingCards[i];
-			if (cardData.IsActive && (UnityEngine.Object)cardData.SimulateCard == (UnityEngine.Object)null)
+			if (cardData.IsActive && cardData.SimulateCard == null)
 			{
 				PendingSimulateCards.Add(cardData);
 			}

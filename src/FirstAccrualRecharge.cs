@@ -101,7 +101,7 @@ public class FirstAccrualRecharge : UIWindow
 		// it is hidden while the previous tier is not yet reached either.
 		if(curCash<int.Parse(giftInfo[index]["InoriStoneNum"].ToString())){
 			//计算参数
-			float Progress=(float)curCash/(float)int.Parse(giftInfo[index]["InoriStoneNum"].ToString());
+			float Progress= curCash / (float)int.Parse(giftInfo[index]["InoriStoneNum"].ToString());
 			//进度条
 			mProcessBar[index].SetProcess(Progress);
 			if(0!=index && curCash<int.Parse(giftInfo[index-1]["InoriStoneNum"].ToString()))
@@ -120,7 +120,7 @@ public class FirstAccrualRecharge : UIWindow
 			{
 				mProcessBar[index].SetProcess(1);
 			}else{
-				float progress=(float)(int.Parse(giftInfo[index+1]["InoriStoneNum"].ToString())-curCash)/(float)int.Parse(giftInfo[index+1]["InoriStoneNum"].ToString());
+				float progress= (int.Parse(giftInfo[index + 1]["InoriStoneNum"].ToString()) - curCash) / (float)int.Parse(giftInfo[index+1]["InoriStoneNum"].ToString());
 				Debug.LogWarning("process"+progress.ToString());
 				mProcessBar[index+1].SetProcess(progress);
 			}
@@ -149,7 +149,7 @@ public class FirstAccrualRecharge : UIWindow
 			}
 			for(int i=0;i<AwardByDay[a]["Award"].Count;i++)
 			{
-				GameObject item=(GameObject)GameObject.Instantiate(m_pobjRechargeAwards);
+				GameObject item= GameObject.Instantiate(m_pobjRechargeAwards);
 				item.transform.parent=uiGrids[a].transform;
 				item.transform.localScale=Vector3.one;
 				// Three or more rewards form a triangle: first at the top, second and third 115

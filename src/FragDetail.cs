@@ -19,7 +19,7 @@ public class FragDetail : UIWindow
     /// </summary>
     private FragDetailItem NewItem()
     {
-        var trans = (Instantiate(m_prefabItem, m_gridItem.transform) as GameObject).transform;
+        var trans = Instantiate(m_prefabItem, m_gridItem.transform).transform;
         trans.name = m_gridItem.transform.childCount.ToString("000");
         trans.localScale = Vector3.one;
         trans.localPosition = Vector3.zero;

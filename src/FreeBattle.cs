@@ -43,7 +43,7 @@ public class FreeBattle : UIWindow {
 
         m_objFreeRecords = new GameObject[res.Data["Competitors"].Count];
         for (int i = 0; i < res.Data["Competitors"].Count; i++) {
-            m_objFreeRecords[i] = GameObject.Instantiate(m_objFreeBattleTargetRecord) as GameObject;
+            m_objFreeRecords[i] = GameObject.Instantiate(m_objFreeBattleTargetRecord);
             m_objFreeRecords[i].transform.parent = m_objGrids.transform;
             m_objFreeRecords[i].transform.localPosition = new Vector3(0, 0, 0);
             m_objFreeRecords[i].transform.localScale = Vector3.one;

@@ -65,7 +65,7 @@ public class FriendApplyInterface : UIWindow
         m_objFriends = new GameObject[res.Data["FriendApplys"].Count];
         for (int i = 0; i < m_objFriends.Length; ++i)
         {
-            GameObject obj = (GameObject)Instantiate(m_objFriendPanel);
+            GameObject obj = Instantiate(m_objFriendPanel);
             obj.transform.parent = m_objGrids.transform;
             obj.transform.localScale = Vector3.one;
             // z of -1 puts rows in front of the grid background.

@@ -71,7 +71,7 @@ public class FriendContribution : UIWindow
         // them as the panel scrolls.
         for (int i = 0; i < 10; i++)
         {
-            GameObject obj = GameObject.Instantiate(m_objFriendPanel) as GameObject;
+            GameObject obj = GameObject.Instantiate(m_objFriendPanel);
             obj.transform.parent = m_objGrids.transform;
             obj.transform.localScale = Vector3.one;
             obj.transform.localPosition = new Vector3(0f, 0, -1);

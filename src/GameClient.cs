@@ -431,7 +431,7 @@ public class GameClient : MonoBehaviour
         LanguageSystem.Instance.Init();
         
         UserSettings.Init();
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         HTMLEngine.HtEngine.RegisterLogger(new HTMLEngine.Unity3D.Unity3DLogger());
         HTMLEngine.HtEngine.LogLevel = HTMLEngine.HtLogLevel.Error;

@@ -194,7 +194,7 @@ public class GameServer : HttpUtility
 			else
 			{
 				DebugLog.LogError("Error: HTTP Server return " + req.downloadHandler.text + "\n");
-				r.Init((string)null);
+				r.Init(null);
 			}
 			if (bFilter)
 				MessageFilter(r);
@@ -283,7 +283,7 @@ public class GameServer : HttpUtility
 
     public void Login(Action<Response> callback)
 	{
-		if((int)GameClient.Instance.m_eAuthPlatforms != 0 || GameClient.Instance.m_strLanguage != "chs")
+		if(GameClient.Instance.m_eAuthPlatforms != 0 || GameClient.Instance.m_strLanguage != "chs")
         {
 			LoginForPassport(callback);
 			return;

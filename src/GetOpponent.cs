@@ -104,7 +104,7 @@ public class GetOpponent : UIWindow {
                 {
                      break;
                 }
-				GameObject objThieveElement = Instantiate(m_objThieveElement) as GameObject;
+				GameObject objThieveElement = Instantiate(m_objThieveElement);
 				objThieveElement.transform.parent = m_gridParent.transform;
 				objThieveElement.transform.localPosition = new Vector3(0,0,-1);
 				objThieveElement.transform.localScale = new Vector3(1,1,1);

@@ -44,7 +44,7 @@ public class HeadersInterface : UIMessageBox
         // / slots); for example 11 headers in 4 slots gives 3 rows, with the last row showing 3
         // slots.
         int childCount = m_listCycle.m_objPrefab.transform.childCount;
-        m_listCycle.Init(Mathf.CeilToInt((float)m_headerData.Count / (float)childCount), delegate (int index, GameObject obj)
+        m_listCycle.Init(Mathf.CeilToInt(m_headerData.Count / (float)childCount), delegate (int index, GameObject obj)
         {
             Transform transform = obj.transform;
             int j = 0;

@@ -229,7 +229,7 @@ public class HeroEquip : UIWindow
 			m_label_Zhuzhao_Desc.text = m_label_Zhuzhao_Desc.text;
 			for (int i = 0; i < 6; i++)
 			{
-				GameObject obj = i < m_gridItem.transform.childCount ? m_gridItem.transform.GetChild(i).gameObject : GameObject.Instantiate(m_preObjMaterials) as GameObject;
+				GameObject obj = i < m_gridItem.transform.childCount ? m_gridItem.transform.GetChild(i).gameObject : GameObject.Instantiate(m_preObjMaterials);
 				obj.transform.parent = m_gridItem.transform;
 				obj.transform.localScale = Vector3.one;
 				obj.transform.localPosition = new Vector3(0,0,0);

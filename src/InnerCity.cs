@@ -363,7 +363,7 @@ public class InnerCity : UIWindow
 
     public void OnClickClose()
     {
-        UISystem.Instance.Backward(this.gameObject, (System.Action)null);
+        UISystem.Instance.Backward(this.gameObject, null);
     }
 
     public void onClickScenes()

@@ -146,11 +146,11 @@ public class JourneyEle : MonoBehaviour
         // Health colour: yellow when the ratio is below 0.5 and above 0.2, red at or below 0.2,
         // plain otherwise. For example 30/100 is yellow and 20/100 is red. A zero HPCount is
         // checked first so the division never runs with it.
-        if  (int.Parse(thief["HPCount"].ToString()) > 0 && ((float)int.Parse(thief["HPCurrent"].ToString()) / (float)int.Parse(thief["HPCount"].ToString()) ) < 0.5f && ((float)int.Parse(thief["HPCurrent"].ToString()) / (float)int.Parse(thief["HPCount"].ToString()) > 0.2f))
+        if  (int.Parse(thief["HPCount"].ToString()) > 0 && (int.Parse(thief["HPCurrent"].ToString()) / (float)int.Parse(thief["HPCount"].ToString()) ) < 0.5f && (int.Parse(thief["HPCurrent"].ToString()) / (float)int.Parse(thief["HPCount"].ToString()) > 0.2f))
         {
             m_labelAttack.text = "[ffff00]" + thief["HPCurrent"].ToString() + "[-]/" + thief["HPCount"].ToString();
         }
-        else if (int.Parse(thief["HPCount"].ToString()) > 0 && ((float)int.Parse(thief["HPCurrent"].ToString()) / (float)int.Parse(thief["HPCount"].ToString()) ) <= 0.2f)
+        else if (int.Parse(thief["HPCount"].ToString()) > 0 && (int.Parse(thief["HPCurrent"].ToString()) / (float)int.Parse(thief["HPCount"].ToString()) ) <= 0.2f)
         {
             m_labelAttack.text = "[ff0000]" +thief["HPCurrent"].ToString() + "[-]/" + thief["HPCount"].ToString();
         }

@@ -66,7 +66,7 @@ public class JourneyInterface : UIWindow
         //生成走休元素
         for(int i=0;i < ret.Data["journeyList"]["journeyList"].Count;i++)
         {
-            GameObject g = Instantiate(m_objThieveElement) as GameObject;
+            GameObject g = Instantiate(m_objThieveElement);
             g.transform.parent = m_Thieveparent.transform;
             g.transform.localPosition = new Vector3(0, 0, -1);
             g.transform.localScale = new Vector3(1, 1, 1);

@@ -77,7 +77,7 @@ public class JourneyRankAwardInterface : UIWindow
         for (int i = 0; i < 10; i++)
         {
             //生成对象
-            GameObject objRecord = Instantiate(m_objJourneyRankAwardItem) as GameObject;
+            GameObject objRecord = Instantiate(m_objJourneyRankAwardItem);
             objRecord.transform.parent = m_objGrids.transform;
             objRecord.transform.localPosition = new Vector3(0, 0, 0);
             objRecord.transform.localScale = Vector3.one;

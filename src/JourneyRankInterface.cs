@@ -74,7 +74,7 @@ public class JourneyRankInterface : UIWindow
         for (int i = 0; i < 10; i++)
         {
             //生成对象
-            GameObject objRecord = Instantiate(m_objJourneyRankItem) as GameObject;
+            GameObject objRecord = Instantiate(m_objJourneyRankItem);
             objRecord.transform.parent = m_objGrids.transform;
             objRecord.transform.localPosition = new Vector3(0, 0, 0);
             objRecord.transform.localScale = Vector3.one;

@@ -293,12 +293,12 @@ public class JourneyShow : UIWindow
     {
         // Health text turns yellow when the current/maximum ratio is strictly between 0.2 and 0.5
         // and red at 0.2 or below; e.g. 30/100 is yellow and 20/100 red.
-        if (maxHp > 0 && (float)curHp / (float)maxHp < 0.5f && (float)curHp / (float)maxHp > 0.2f)
+        if (maxHp > 0 && curHp / (float)maxHp < 0.5f && curHp / (float)maxHp > 0.2f)
         {
             m_labelAttack.text = "[ffff00]" + curHp.ToString() + "[-]/" + maxHp.ToString();
            
         }
-        else if (maxHp > 0 && (float)curHp / (float)maxHp <= 0.2f)
+        else if (maxHp > 0 && curHp / (float)maxHp <= 0.2f)
         {
             m_labelAttack.text = "[ff0000]" + curHp.ToString() + "[-]/" + maxHp.ToString();
            

@@ -96,14 +96,14 @@ public class LanguageSystem : MonoBehaviour
         go = ResourceSystem.Load<GameObject>(string.Format("Localization/{0}/fonts/font_{0}", lang));
         if (go != null)
         {
-            GameObject o = GameObject.Instantiate(go) as GameObject;
+            GameObject o = GameObject.Instantiate(go);
             GameObject.DontDestroyOnLoad(o);
             mainFont.replacement = o.GetComponent<UIFont>();
         }
         go = ResourceSystem.Load<GameObject>(string.Format("Localization/{0}/fonts/font_{0}_title", lang));
         if (go != null)
         {
-            GameObject o = GameObject.Instantiate(go) as GameObject;
+            GameObject o = GameObject.Instantiate(go);
             GameObject.DontDestroyOnLoad(o);
             titleFont.replacement = o.GetComponent<UIFont>();
         }

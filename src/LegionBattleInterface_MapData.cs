@@ -100,7 +100,7 @@ public class LegionBattleInterface_MapData : MonoBehaviour
         blue_frame.transform.localPosition = pos;
         UISprite sprite = blue_frame.AddComponent<UISprite>();
 
-        Color color = new Color(1.0f, (float)233/(float)255, (float)128/(float)255, 1.0f);
+        Color color = new Color(1.0f, 233 / (float)255, 128 / (float)255, 1.0f);
         m_labelLegionname.color = color;
         sprite.atlas = Resources.Load("UIAtlas/common/ui_common",typeof(UIAtlas)) as UIAtlas;
         sprite.spriteName = "juntuandi";

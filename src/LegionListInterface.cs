@@ -65,7 +65,7 @@ public class LegionListInterface : MonoBehaviour
         m_objLegions = new GameObject[UserData.Instance.Legions.m_pobjData["LegionInfos"].Count];
         for (int i = 0; i < m_objLegions.Length; i++)
         {
-            m_objLegions[i] = GameObject.Instantiate(m_objLegionPanelPrefab) as GameObject;
+            m_objLegions[i] = GameObject.Instantiate(m_objLegionPanelPrefab);
             m_objLegions[i].name = "LegionPanel" + i.ToString();
             // Panels are parented to the grandchild of the list prefab, which carries the UIGrid.
             // The prefab must keep that two-level hierarchy.
@@ -110,7 +110,7 @@ public class LegionListInterface : MonoBehaviour
             Destroy(m_objLegionList);
         }
         
-        m_objLegionList = GameObject.Instantiate(m_objLegionListPrefab) as GameObject;
+        m_objLegionList = GameObject.Instantiate(m_objLegionListPrefab);
         m_objLegionList.transform.parent = this.m_objListAnchor.transform;
         m_objLegionList.transform.localScale = Vector3.one;
         // With the search bar shown, the list moves down 30 units and the clip height drops from
@@ -192,7 +192,7 @@ public class LegionListInterface : MonoBehaviour
             return;
         }
 
-        GameObject obj = GameObject.Instantiate(m_objCreatelegionPrefab) as GameObject;
+        GameObject obj = GameObject.Instantiate(m_objCreatelegionPrefab);
         obj.transform.parent = this.gameObject.transform;
         obj.transform.localScale = Vector3.one;
         obj.transform.localPosition = new Vector3(0, 0, -50);
@@ -324,7 +324,7 @@ public class LegionListInterface : MonoBehaviour
         m_objLegions = new GameObject[res.Data["LegionInfos"].Count];
         for (int i = 0; i < m_objLegions.Length; i++)
         {
-            m_objLegions[i] = GameObject.Instantiate(m_objLegionPanelPrefab) as GameObject;
+            m_objLegions[i] = GameObject.Instantiate(m_objLegionPanelPrefab);
             m_objLegions[i].name = "LegionPanel" + i.ToString();
             m_objLegions[i].transform.parent = m_objLegionList.transform.GetChild(0).transform.GetChild(0).transform;
             m_objLegions[i].transform.localScale = Vector3.one;

@@ -51,7 +51,7 @@ public class LegionShopInterface : MonoBehaviour {
 		m_objShopCards = new GameObject[res.Data["CardIds"].Count];
 		for(int i = 0; i < m_objShopCards.Length; i++)
 		{
-			m_objShopCards[i] = GameObject.Instantiate(m_objShopCardPrefab) as GameObject;
+			m_objShopCards[i] = GameObject.Instantiate(m_objShopCardPrefab);
 			// Zero-padded names keep UIGrid's name-sorted order equal to server order, e.g. 10
 			// becomes "000010" and sorts after "000009".
 			m_objShopCards[i].name = i.ToString("000000");

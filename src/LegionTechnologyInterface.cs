@@ -105,7 +105,7 @@ public class LegionTechnologyInterface : MonoBehaviour {
 			{
 				continue;	
 			}
-			m_objTechs[i] = GameObject.Instantiate(m_objTechIconPrefab) as GameObject;
+			m_objTechs[i] = GameObject.Instantiate(m_objTechIconPrefab);
 			m_objTechs[i].name = i.ToString("000000");
 			m_objTechs[i].transform.parent = m_objGrids.transform;
 			m_objTechs[i].transform.localPosition = new Vector3(0,0,-1);
@@ -199,7 +199,7 @@ public class LegionTechnologyInterface : MonoBehaviour {
 
 	void OnClickLegionShop()
 	{
-		GameObject shop = GameObject.Instantiate(m_objLegionShopPrefab) as GameObject;
+		GameObject shop = GameObject.Instantiate(m_objLegionShopPrefab);
 		shop.transform.parent = gameObject.transform;
 		shop.transform.localScale = Vector3.one;
 		shop.transform.localPosition = new Vector3(0,0,-15);	
@@ -231,7 +231,7 @@ public class LegionTechnologyInterface : MonoBehaviour {
 
 	private void CreateDonateResourceWindow()
 	{
-		GameObject donate = GameObject.Instantiate(m_objDonateResourceWindowPrefab) as GameObject;
+		GameObject donate = GameObject.Instantiate(m_objDonateResourceWindowPrefab);
 		donate.transform.parent = gameObject.transform;
 		donate.transform.localScale = Vector3.one;
 		donate.transform.localPosition = new Vector3(0,0,-15);		
@@ -239,7 +239,7 @@ public class LegionTechnologyInterface : MonoBehaviour {
 	}
 	private void CreateDonateTypeWindow()
 	{
-		GameObject donate = GameObject.Instantiate(m_objDateTypeWindowPrefabe) as GameObject;
+		GameObject donate = GameObject.Instantiate(m_objDateTypeWindowPrefabe);
 		donate.transform.parent = gameObject.transform;
 		donate.transform.localScale = Vector3.one;
 		donate.transform.localPosition = new Vector3(0,0,-15);		
@@ -253,7 +253,7 @@ public class LegionTechnologyInterface : MonoBehaviour {
 			return ;
 		}
 		m_nWidthRecord = Screen.width;
-		float ratio = ((float)Screen.height)/((float)Screen.width);
+		float ratio = Screen.height / ((float)Screen.width);
 		// Wide screens keep scale 1; taller aspect ratios (height/width above 0.59375) shrink both
 		// panels to 0.9.
 		ratio = ratio > 0.59375f? 0.9f:1;

@@ -66,7 +66,7 @@ public class ListCycleHorizontal : MonoBehaviour
 
       for (int i = 0; i < prefabCount; i++)
       {
-         GameObject temp = Instantiate(m_objPrefab) as GameObject;
+         GameObject temp = Instantiate(m_objPrefab);
          temp.transform.parent = m_objGrids.transform;
          temp.transform.localPosition = Vector3.zero;
          temp.transform.localScale = Vector3.one;

@@ -802,7 +802,7 @@ public class LoginMainMessagebox : UIWindow
 				m_pobjCountDown.gameObject.SetActive(value: true);
 				m_pobjGetPhoneMes.gameObject.SetActive(value: false);
 				// Blocks resending for countTime (60) seconds.
-				messageTime = Time.time + (float)countTime;
+				messageTime = Time.time + countTime;
 			});
 		}
 	}
@@ -1494,7 +1494,7 @@ public class LoginMainMessagebox : UIWindow
 		// Locks repeated confirms for three seconds. A second tap within that window does nothing,
 		// so only one login request is in flight per window.
 		hasOnSureSever = true;
-		GameClient.Instance.NextTick((Action)resetOnSureSever, 3f);
+		GameClient.Instance.NextTick(resetOnSureSever, 3f);
 		PluginConnect.Instance.m_currentServer = m_DefaultServer;
 		GameClient.Instance.m_strHost = m_DefaultServer.gsIp;
 		UISystem.Instance.StartLoading(base.gameObject);
@@ -2326,7 +2326,7 @@ public class LoginMainMessagebox : UIWindow
 				}
 				BindPhone_m_pobjCountDown.gameObject.SetActive(value: true);
 				BindPhone_m_pobjGetPhoneMes.gameObject.SetActive(value: false);
-				messageTime = Time.time + (float)countTime;
+				messageTime = Time.time + countTime;
 			}, UserName);
 		}
 		else
@@ -2350,7 +2350,7 @@ public class LoginMainMessagebox : UIWindow
 				}
 				BindPhone_m_pobjCountDown.gameObject.SetActive(value: true);
 				BindPhone_m_pobjGetPhoneMes.gameObject.SetActive(value: false);
-				messageTime = Time.time + (float)countTime;
+				messageTime = Time.time + countTime;
 			}, UserName);
 		}
 	}

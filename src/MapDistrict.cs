@@ -13,9 +13,9 @@ public class MapDistrict : MonoBehaviour
 		// 0.25; for 37 that is r 0.5, g 0.25, b 0.25. Numbers from 64 upward repeat earlier
 		// colors.
 		int num2 = num % 4;
-		int num3 = Mathf.FloorToInt((float)(num / 4)) % 4;
-		int num4 = Mathf.FloorToInt((float)(num / 16)) % 4;
-		this.m_PiexlColor = new Color(0.25f * (float)num4, 0.25f * (float)num3, 0.25f * (float)num2);
+		int num3 = Mathf.FloorToInt(num / 4) % 4;
+		int num4 = Mathf.FloorToInt(num / 16) % 4;
+		this.m_PiexlColor = new Color(0.25f * num4, 0.25f * num3, 0.25f * num2);
 		this.infoPos = base.transform.Find("content/infoPos").transform;
 		this.m_picture = base.transform.Find("content/picture").GetComponent<UITexture>();
 		if (this.m_picture != null)
@@ -241,19 +241,19 @@ public class MapDistrict : MonoBehaviour
 			float x = UICamera.currentCamera.WorldToScreenPoint(this.mapName.transform.position).x;
 			// Estimated half-width of the label on screen plus a 15 pixel margin.
 			float num = bounds.max.x * this.mapName.transform.localScale.x * 0.58f / 2f + 15f;
-			if ((float)width - x - num < 100f)
+			if (width - x - num < 100f)
 			{
-				float num3 = ((float)width - x - num) / (float)width;
+				float num3 = (width - x - num) / width;
 				this.districtNameBg.alpha = num3;
 				this.mapName.alpha = num3;
 			}
 			else if (x - num < 100f)
 			{
-				float num4 = (x - num) / (float)width;
+				float num4 = (x - num) / width;
 				this.districtNameBg.alpha = num4;
 				this.mapName.alpha = num4;
 			}
-			if (x - num < 0f || x + num > (float)width)
+			if (x - num < 0f || x + num > width)
 			{
 				this.mapName.gameObject.SetActive(false);
 				this.districtNameBg.gameObject.SetActive(false);

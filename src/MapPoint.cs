@@ -37,8 +37,8 @@ public class MapPoint : MonoBehaviour
         // channel. For example, id 27 gives k=3, j=2, i=1, so the colour is (0.25, 0.5, 0.75). Ids
         // 64 apart get the same colour.
         int k = idx % 4;
-        int j = Mathf.FloorToInt((float)(idx / 4)) % 4;
-        int i = Mathf.FloorToInt((float)(idx / 16)) % 4;
+        int j = Mathf.FloorToInt(idx / 4) % 4;
+        int i = Mathf.FloorToInt(idx / 16) % 4;
 
         // This colour is what the mask render draws for this region, and isInArea matches clicks
         // against it.

@@ -140,7 +140,7 @@ public class MapUI : UIWindow
 		m_szobjButtons = new ButtonMap[Singleton<MapDataBase>.Instance.MapArray.Length];
 		for (int i = 0; i < m_szobjButtons.Length; i++)
 		{
-			GameObject obj = (GameObject)GameObject.Instantiate(m_pobjButtonMapPrefab);
+			GameObject obj = GameObject.Instantiate(m_pobjButtonMapPrefab);
 			obj.transform.parent = m_pobjGrid.transform;
 			obj.transform.localPosition = Vector3.zero;
 			obj.transform.localScale = Vector3.one;

@@ -68,8 +68,8 @@ public class MapView : MonoBehaviour
             float fY = Input.mousePosition.y;
             // The screen position is scaled to mask pixels. The mask is captured at screen size,
             // so the scale is 1:1 unless the resolution changes.
-            float tempX = (fX / (float)Screen.width) * (float)maskTexture.width;
-            float tempY = (fY / (float)Screen.height) * (float)maskTexture.height;
+            float tempX = (fX / Screen.width) * maskTexture.width;
+            float tempY = (fY / Screen.height) * maskTexture.height;
             Color c = maskTexture.GetPixel((int)tempX, (int)tempY);
 
             for (int i = 0; i < maps.Length; i++)

@@ -73,7 +73,7 @@ public class MazeUI : UIWindow
         int nCurLayer = int.Parse(m_pobjMazeInfo["Layer"].ToString());
         // Clear is compared with the int 1, so the server must send it as a number; a string "1"
         // would count as not passed.
-        bool bPassed = m_pobjMazeInfo["Clear"].Equals((int)1);
+        bool bPassed = m_pobjMazeInfo["Clear"].Equals(1);
 
         if (bPassed)
         {
@@ -103,7 +103,7 @@ public class MazeUI : UIWindow
 	//点击破阵图标进入具体子界面
 	void OnStartMaze()
 	{
-        if (m_pobjMazeInfo["Clear"].Equals((int)1))
+        if (m_pobjMazeInfo["Clear"].Equals(1))
         {
             UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab", delegate(UIMessageBox layer)
             {

@@ -187,7 +187,7 @@ public class Menu_Cards : MonoBehaviour
 		UpdateCards();
 		// Example: 13 cards with 4 per row gives CeilToInt(3.25) = 4 rows, and the last row holds
 		// 1 card.
-		m_Cycle.Init(Mathf.CeilToInt((float)m_strCards.Count / (float)m_nCountInLine), Callback);
+		m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
 	}
 
 	/// <summary>
@@ -324,7 +324,7 @@ public class Menu_Cards : MonoBehaviour
 		m_Cycle.Clear();
 		m_strCards.Clear();
 		UpdateCards();
-		m_Cycle.Init(Mathf.CeilToInt((float)m_strCards.Count / (float)m_nCountInLine), Callback);
+		m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
 	}
 
 	private void OnClickKingdomOnClickRaceClass()
@@ -332,7 +332,7 @@ public class Menu_Cards : MonoBehaviour
 		m_Cycle.Clear();
 		m_strCards.Clear();
 		UpdateCards();
-		m_Cycle.Init(Mathf.CeilToInt((float)m_strCards.Count / (float)m_nCountInLine), Callback);
+		m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
 	}
 
 	private void OnClickSavage()
@@ -340,7 +340,7 @@ public class Menu_Cards : MonoBehaviour
 		m_Cycle.Clear();
 		m_strCards.Clear();
 		UpdateCards();
-		m_Cycle.Init(Mathf.CeilToInt((float)m_strCards.Count / (float)m_nCountInLine), Callback);
+		m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
 	}
 
 	private void OnClickForest()
@@ -348,7 +348,7 @@ public class Menu_Cards : MonoBehaviour
 		m_Cycle.Clear();
 		m_strCards.Clear();
 		UpdateCards();
-		m_Cycle.Init(Mathf.CeilToInt((float)m_strCards.Count / (float)m_nCountInLine), Callback);
+		m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
 	}
 
 	private void OnClickRaceClass()
@@ -422,43 +422,43 @@ public class Menu_Cards : MonoBehaviour
 				m_Cycle.Clear();
 				m_strCards.Clear();
 				UpdateCards();
-				m_Cycle.Init(Mathf.CeilToInt((float)m_strCards.Count / (float)m_nCountInLine), Callback);
+				m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
 				return;
 			case 5:
 				m_Cycle.Clear();
 				m_strCards.Clear();
 				UpdateCards();
-				m_Cycle.Init(Mathf.CeilToInt((float)m_strCards.Count / (float)m_nCountInLine), Callback);
+				m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
 				return;
 			case 4:
 				m_Cycle.Clear();
 				m_strCards.Clear();
 				UpdateCards();
-				m_Cycle.Init(Mathf.CeilToInt((float)m_strCards.Count / (float)m_nCountInLine), Callback);
+				m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
 				return;
 			case 3:
 				m_Cycle.Clear();
 				m_strCards.Clear();
 				UpdateCards();
-				m_Cycle.Init(Mathf.CeilToInt((float)m_strCards.Count / (float)m_nCountInLine), Callback);
+				m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
 				return;
 			case 2:
 				m_Cycle.Clear();
 				m_strCards.Clear();
 				UpdateCards();
-				m_Cycle.Init(Mathf.CeilToInt((float)m_strCards.Count / (float)m_nCountInLine), Callback);
+				m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
 				return;
 			case 1:
 				m_Cycle.Clear();
 				m_strCards.Clear();
 				UpdateCards();
-				m_Cycle.Init(Mathf.CeilToInt((float)m_strCards.Count / (float)m_nCountInLine), Callback);
+				m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
 				return;
 			case 0:
 				m_Cycle.Clear();
 				m_strCards.Clear();
 				UpdateCards();
-				m_Cycle.Init(Mathf.CeilToInt((float)m_strCards.Count / (float)m_nCountInLine), Callback);
+				m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
 				return;
 		}
 	}

@@ -107,7 +107,7 @@ public class Menu_FightRecord : UIWindow {
         // a reply with only the header makes an empty array.
         m_objRecords = new FightRecord[res.Data["FightRecords"].Count-1];
         for (int i = 1; i < res.Data["FightRecords"].Count; i++) {
-            m_objRecords[i-1] = (Instantiate(m_objFightRecord) as GameObject).GetComponent<FightRecord>();
+            m_objRecords[i-1] = Instantiate(m_objFightRecord).GetComponent<FightRecord>();
             m_objRecords[i-1].gameObject.transform.parent = m_objGrids.transform;
             m_objRecords[i-1].gameObject.transform.localPosition = new Vector3(0, 0, 0);
             m_objRecords[i-1].gameObject.transform.localScale = Vector3.one;

@@ -32,7 +32,7 @@ public class Menu_HelpInterface : UIWindow
         int num = data["name"].Count;
         for (int i = 0; i < num; ++i)
         {
-            GameObject obj = Instantiate(m_objHelpRecordPrefab) as GameObject;
+            GameObject obj = Instantiate(m_objHelpRecordPrefab);
             obj.transform.parent = m_objListGrids.transform;
             obj.transform.localScale = Vector3.one;
             obj.transform.localPosition = new Vector3(0, 0, 0);

@@ -102,7 +102,7 @@ public class MilitaryFunding : UIWindow
 		// later.
 		for(int i=0;i<int.Parse(totalDays);i++)
 		{
-			GameObject itemObj = Instantiate(m_pobjAwardDaysItem) as GameObject;
+			GameObject itemObj = Instantiate(m_pobjAwardDaysItem);
 			itemObj.transform.parent = m_RewardDaysGrid.transform;
 			itemObj.transform.localScale = Vector3.one;
 			itemObj.transform.localPosition = new Vector3(0, 0, 0);
@@ -134,7 +134,7 @@ public class MilitaryFunding : UIWindow
 		// chest sprite.
 		for (int i = 0; i <CurData(int.Parse(curday))["DaysAwardInfo"].Count ; i++)
 		{
-			GameObject itemObj = Instantiate(m_pobjAwardItem) as GameObject;
+			GameObject itemObj = Instantiate(m_pobjAwardItem);
 			itemObj.transform.parent = m_RewardGrid.transform;
 			itemObj.transform.localScale = Vector3.one;
 			itemObj.transform.localPosition = new Vector3(0, 0, 0);

@@ -313,7 +313,7 @@ public class MyLegionInterface : MonoBehaviour
 	
 	void OnClickChangeSlogan()
 	{
-		GameObject changeSloganInterface = Instantiate( m_objChangeSloganInterfacePrefab ) as GameObject;
+		GameObject changeSloganInterface = Instantiate( m_objChangeSloganInterfacePrefab );
 		changeSloganInterface.transform.parent = this.gameObject.transform.parent;
 		changeSloganInterface.transform.localPosition = new Vector3(0.0f, 0.0f, -25.0f);
 		changeSloganInterface.transform.localScale = Vector3.one;

@@ -66,7 +66,7 @@ public class NewMenuData
     public void GetData(GameObject obj)
     {
         _go = obj;
-        GameServer.Instance.Request("kanban.php?", (WWWForm)null, OnGetData);
+        GameServer.Instance.Request("kanban.php?", null, OnGetData);
     }
 
     private void OnGetData(GameServer.Response res)

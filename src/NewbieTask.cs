@@ -153,7 +153,7 @@ public class NewbieTask : UIWindow
 
         for (int i = 0; i < NewbieRewardList.Count; i++)
         {
-            GameObject obj = GameObject.Instantiate(m_pobjNewbieTaskAwardsItem) as GameObject;
+            GameObject obj = GameObject.Instantiate(m_pobjNewbieTaskAwardsItem);
             obj.transform.parent = m_gridItem.transform;
             obj.transform.localScale = Vector3.one;
             obj.transform.localPosition = new Vector3(0, 0, 0);
@@ -195,7 +195,7 @@ public class NewbieTask : UIWindow
         mLabProcessNow.text = processNow.ToString();
         mLabProcessMax.text = processMax.ToString();
         // With no tasks processMax is 0, and the ratio becomes NaN.
-        float ratio = (float)processNow / (float)processMax;
+        float ratio = processNow / (float)processMax;
         mProcessBar.SetProcess(ratio);
         #endregion
 
@@ -357,7 +357,7 @@ public class NewbieTask : UIWindow
             
             for (int i = 0; i < unlockDate.Count; i++)
             {
-                GameObject obj = GameObject.Instantiate(m_pobjNewbieTaskUnlockItem) as GameObject;
+                GameObject obj = GameObject.Instantiate(m_pobjNewbieTaskUnlockItem);
                 obj.transform.parent = m_unlockItem.transform;
                 obj.transform.localScale = Vector3.one;
                 obj.transform.localPosition = new Vector3(0, 0, 0);

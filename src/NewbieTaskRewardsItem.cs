@@ -23,7 +23,7 @@ public class NewbieTaskRewardsItem : MonoBehaviour
 		mLabProcessMax.text = processMax.ToString();
 		// With TaskNum 0 this is a float division, so it gives Infinity or NaN rather than
 		// throwing; it is only shown while TaskStatus is "0".
-		float process = (float)processNow / (float)processMax;
+		float process = processNow / (float)processMax;
 		isreceive = listDate["TaskStatus"].ToString();
 		// TaskStatus "0" shows the first button with live progress, "1" the second, and any other
 		// value the third; the last two fill the bar.

@@ -22,7 +22,7 @@ public class PalaceRankAwards : UIWindow
         }
         // The loading indicator stays up until the server replies.
         op.startLoading = true;
-        GameServer.Instance.Request("palace.php?do=RankAward", (WWWForm)null, new Action<GameServer.Response>((GameServer.Response res) =>
+        GameServer.Instance.Request("palace.php?do=RankAward", null, new Action<GameServer.Response>((GameServer.Response res) =>
         {
             UISystem.Instance.OnLoadOK(base.gameObject);
             // On failure the window goes back and the reply data is not parsed.

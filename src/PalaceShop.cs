@@ -62,7 +62,7 @@ public class PalaceShop : MonoBehaviour
                 }
                 // Height of the bottom collider equals whole rows times the cell height. For
                 // example 7 items at 3 per line makes 3 rows.
-                float y = (ItemDic.Count % mGird.maxPerLine == 0) ? ((float)ItemDic.Count / mGird.maxPerLine * mGird.cellHeight) : ((float)(ItemDic.Count / mGird.maxPerLine + 1) * mGird.cellHeight);
+                float y = (ItemDic.Count % mGird.maxPerLine == 0) ? ((float)ItemDic.Count / mGird.maxPerLine * mGird.cellHeight) : ((ItemDic.Count / mGird.maxPerLine + 1) * mGird.cellHeight);
                 Vector3 localScale = mBottomCollider.localScale;
                 localScale.y = y;
                 mBottomCollider.localScale = localScale;

@@ -474,7 +474,7 @@ public class PlayerInfo : UIWindow
 
         m_nWidthRecord = Screen.width;
 
-        float whRatio = (float)Screen.height / (float)Screen.width;
+        float whRatio = Screen.height / (float)Screen.width;
 
         // Screens taller than 640:1080 (ratio about 0.593) scale content to 0.9; 1080x720 (0.667)
         // gives 0.9, 1920x1080 (0.5625) gives 1.0.

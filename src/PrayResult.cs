@@ -35,7 +35,7 @@ public class PrayResult : UIWindow
         Singleton<PrayData>.Instance.totalPoint = 0;
         for (int i = 0; i < res.Data.Count; i++)
         {
-            GameObject iobj = GameObject.Instantiate(itemPrefeb) as GameObject;
+            GameObject iobj = GameObject.Instantiate(itemPrefeb);
             iobj.transform.parent = m_grid.transform;
             iobj.transform.localScale = Vector3.one;
             // With a single result the grid is moved to a fixed spot, so the lone item sits where

@@ -84,7 +84,7 @@ public class PrayShop : UIWindow
 
         for (int i = 0; i < GoodsList.Count; i++)
         {
-            GameObject iobj = GameObject.Instantiate(itemPrefeb) as GameObject;
+            GameObject iobj = GameObject.Instantiate(itemPrefeb);
             iobj.transform.parent = m_grid.transform;
             iobj.transform.localScale = Vector3.one;
             iobj.transform.localPosition = new Vector3(0f, 0f, 0f);

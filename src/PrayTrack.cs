@@ -30,7 +30,7 @@ public class PrayTrack : MonoBehaviour {
             go.parent = null;
             GameObject.Destroy(go.gameObject);
         }
-        GameObject g01 = Instantiate(m_pobjRarity[int.Parse(rarity) - 1]) as GameObject;
+        GameObject g01 = Instantiate(m_pobjRarity[int.Parse(rarity) - 1]);
         g01.transform.parent = m_pobjRarityParant.transform;
         g01.transform.localScale = Vector3.one;
         g01.transform.localPosition = new Vector3(0f, 0f, 0f);
@@ -38,7 +38,7 @@ public class PrayTrack : MonoBehaviour {
         if (rarity == "4" || rarity == "5")
             return;
 
-        GameObject g02 = Instantiate(m_pobjRarityGlow[int.Parse(rarity) - 1]) as GameObject;
+        GameObject g02 = Instantiate(m_pobjRarityGlow[int.Parse(rarity) - 1]);
         g02.transform.parent = m_pobjGlowParant.transform;
         g02.transform.localScale = Vector3.one;
         g02.transform.localPosition = new Vector3(0f, 0f, 0f);

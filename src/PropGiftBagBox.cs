@@ -99,7 +99,7 @@ public class PropGiftBagBox : UIWindow {
 			return;
 		}
 		for (int i = 0; i < res.Data["Award"].Count; i++) {
-			GameObject item = Instantiate (m_pobjRewardsItem) as GameObject;
+			GameObject item = Instantiate (m_pobjRewardsItem);
 			item.transform.parent = m_grid.transform;
 			item.transform.localScale = Vector3.one;
 			item.transform.localPosition = new Vector3 (0f, 0f, 0f);
@@ -122,7 +122,7 @@ public class PropGiftBagBox : UIWindow {
 		if (type == "3" || type == "5")//3-固定和随机  5-大礼宝箱
         {
 			for (int i = 0; i < res.Data["FixedAward"].Count; i++) {
-				GameObject item = Instantiate (m_pobjRewardsItem) as GameObject;
+				GameObject item = Instantiate (m_pobjRewardsItem);
 				item.transform.parent = m_grid.transform;
 				item.transform.localScale = Vector3.one;
 				item.transform.localPosition = new Vector3 (0f, 0f, 0f);
@@ -131,7 +131,7 @@ public class PropGiftBagBox : UIWindow {
 				item.GetComponent<PropGiftBagBoxRewards> ().Init (res.Data["FixedAward"][i], type, i, propID, SelectRewardId, openType);
 			}
 			for (int i = 0; i < res.Data["RandomAward"].Count; i++) {
-				GameObject item = Instantiate (m_pobjRewardsItem) as GameObject;
+				GameObject item = Instantiate (m_pobjRewardsItem);
 				item.transform.parent = m_grid.transform;
 				item.transform.localScale = Vector3.one;
 				item.transform.localPosition = new Vector3 (0f, 0f, 0f);
@@ -148,7 +148,7 @@ public class PropGiftBagBox : UIWindow {
 			m_grid.Reposition ();
 		} else {
 			for (int i = 0; i < res.Data["FixedAward"].Count; i++) {
-				GameObject item = Instantiate (m_pobjRewardsItem) as GameObject;
+				GameObject item = Instantiate (m_pobjRewardsItem);
 				item.transform.parent = m_grid.transform;
 				item.transform.localScale = Vector3.one;
 				item.transform.localPosition = new Vector3 (0f, 0f, 0f);

@@ -84,7 +84,7 @@ public class PwdLogin_Login : MonoBehaviour
 			PassportServer.ShowPassportError("passport_passwordEmpty");
 			return;
 		}
-		LoginMainMessagebox loginMessBox = ((LoginMainMessagebox)base.gameObject.transform.parent.GetComponent<LoginMainMessagebox>());
+		LoginMainMessagebox loginMessBox = base.gameObject.transform.parent.GetComponent<LoginMainMessagebox>();
 		// Only this channel requires the agreement check to pass before sending; every other build
 		// just records the username for it.
 		if (GameClient.Instance.m_strGameName == "CARDNEW-ANDROID-CHS-TAPTAP")

@@ -137,7 +137,7 @@ public class RandPayInterface : MonoBehaviour
     private void CreateConsumePrefab(int count, JsonData data, string IsStone)
     {
 
-        GameObject newPrefab = Instantiate(ConsumePrefable) as GameObject;
+        GameObject newPrefab = Instantiate(ConsumePrefable);
         newPrefab.transform.parent = m_grid.transform;
         newPrefab.transform.localPosition = Vector3.zero;
         newPrefab.transform.localScale = Vector3.one;

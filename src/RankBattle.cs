@@ -72,7 +72,7 @@ public class RankBattle : UIWindow
         m_objRankRecords = new UnityEngine.GameObject[res.Data["Competitors"].Count];
         for (var i = 0; i < res.Data["Competitors"].Count; ++i)
         {
-            m_objRankRecords[i] = Instantiate(m_objRankBattleTargetRecord) as GameObject;
+            m_objRankRecords[i] = Instantiate(m_objRankBattleTargetRecord);
 
             m_objRankRecords[i].transform.parent = m_objGrids.transform;
             m_objRankRecords[i].transform.localPosition = new Vector3(0, 0, 0);

@@ -83,7 +83,7 @@ public class RankBattleSeasionList : UIWindow
 		// can reuse them when scrolling.
 		for (int a = 0; a < 10; a++)
 		{
-			GameObject pobjTarget = (GameObject)GameObject.Instantiate(m_objRankBattleTargetRecord);
+			GameObject pobjTarget = GameObject.Instantiate(m_objRankBattleTargetRecord);
 			pobjTarget.transform.parent = m_objGrids.transform;
 			pobjTarget.transform.localPosition = new Vector3(0, 0, 0);
 			pobjTarget.transform.localScale = UnityEngine.Vector3.one;

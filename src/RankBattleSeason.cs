@@ -62,7 +62,7 @@ public class RankBattleSeason : UIWindow
         m_objRankRecords = new GameObject[res.Data["Competitors"].Count];
         for (int i = 0; i < res.Data["Competitors"].Count; i++)
         {
-            m_objRankRecords[i] = (GameObject)GameObject.Instantiate(m_objRankBattleTargetRecord);
+            m_objRankRecords[i] = GameObject.Instantiate(m_objRankBattleTargetRecord);
             m_objRankRecords[i].transform.parent = m_objGrids.transform;
             m_objRankRecords[i].transform.localPosition = new Vector3(0, 0, 0);
             m_objRankRecords[i].transform.localScale = UnityEngine.Vector3.one;
@@ -164,7 +164,7 @@ public class RankBattleSeason : UIWindow
         if (m_labelCDTime.NowTime > 0)
         {
             //冷却中
-            GeneralMessageBoxController.Pop("bossLineupCdTip", "", (System.Action<int>)null);
+            GeneralMessageBoxController.Pop("bossLineupCdTip", "", null);
             return;
         }
         

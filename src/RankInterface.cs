@@ -62,7 +62,7 @@ public class RankInterface : UIWindow
 				m_objRecords.RemoveAt(0);
 				item.m_n32Index = m_objRecords[m_objRecords.Count - 1].m_n32Index + 1;
 				m_objRecords.Add(item);
-				item.m_pobjGameObject.transform.localPosition = new Vector3(0f, (float)(-item.m_n32Index) * m_objGrids.cellHeight, 0f);
+				item.m_pobjGameObject.transform.localPosition = new Vector3(0f, -item.m_n32Index * m_objGrids.cellHeight, 0f);
 				if (item.m_n32Index >= m_JsData.Count || item.m_n32Index < 0)
 				{
 					item.m_pobjGameObject.SetActive(false);
@@ -96,7 +96,7 @@ public class RankInterface : UIWindow
 				m_objRecords.RemoveAt(m_objRecords.Count - 1);
 				item2.m_n32Index = m_objRecords[0].m_n32Index - 1;
 				m_objRecords.Insert(0, item2);
-				item2.m_pobjGameObject.transform.localPosition = new Vector3(0f, (float)(-item2.m_n32Index) * m_objGrids.cellHeight, 0f);
+				item2.m_pobjGameObject.transform.localPosition = new Vector3(0f, -item2.m_n32Index * m_objGrids.cellHeight, 0f);
 				if (item2.m_n32Index >= m_JsData.Count || item2.m_n32Index < 0)
 				{
 					item2.m_pobjGameObject.SetActive(false);

@@ -30,7 +30,7 @@ public class RankingAwardItem : MonoBehaviour {
 
         m_Range.text = rankStart.ToString() + "~" + rankEnd.ToString();
 
-        GameObject obj = GameObject.Instantiate(m_prefab) as GameObject;
+        GameObject obj = GameObject.Instantiate(m_prefab);
         obj.transform.parent = m_Grid.transform;
         obj.transform.localScale = Vector3.one;
         obj.transform.localPosition = new Vector3(0, 0, 0);
@@ -53,7 +53,7 @@ public class RankingAwardItem : MonoBehaviour {
         
         for (int i = 0; i < awardsCombined.Count; i++)
         {
-            GameObject obj = GameObject.Instantiate(m_prefab) as GameObject;
+            GameObject obj = GameObject.Instantiate(m_prefab);
             obj.transform.parent = m_Grid.transform;
             obj.transform.localScale = Vector3.one;
             obj.transform.localPosition = new Vector3(0, 0, 0);

@@ -57,7 +57,7 @@ public class RechargeRebate : MonoBehaviour
             int count1 = 0;
             for (; count1 < m_singlePen.Count; count1++)
             {
-                GameObject newPrefab = Instantiate(m_bigBtnPrefab) as GameObject;
+                GameObject newPrefab = Instantiate(m_bigBtnPrefab);
                 newPrefab.transform.parent = m_list.gameObject.transform;
                 newPrefab.transform.localPosition = Vector3.zero;
                 newPrefab.transform.localScale = Vector3.one;
@@ -77,7 +77,7 @@ public class RechargeRebate : MonoBehaviour
             int count = 0;
             for (; count < m_randPay.Count; count++)
             {
-                GameObject newPrefab = Instantiate(m_bigBtnPrefab) as GameObject;
+                GameObject newPrefab = Instantiate(m_bigBtnPrefab);
                 newPrefab.transform.parent = m_list.gameObject.transform;
                 newPrefab.transform.localPosition = Vector3.zero;
                 newPrefab.transform.localScale = Vector3.one;
@@ -95,7 +95,7 @@ public class RechargeRebate : MonoBehaviour
         {
             for (int count = 0; count < m_quota.Count; count++)
             {
-                GameObject newPrefab = Instantiate(m_bigBtnPrefab) as GameObject;
+                GameObject newPrefab = Instantiate(m_bigBtnPrefab);
                 newPrefab.transform.parent = m_list.gameObject.transform;
                 newPrefab.transform.localPosition = Vector3.zero;
                 newPrefab.transform.localScale = Vector3.one;
@@ -116,7 +116,7 @@ public class RechargeRebate : MonoBehaviour
             int count2 = 0;
             for (; count2 < m_continuity.Count; count2++)
             {
-                GameObject newPrefab = Instantiate(m_bigBtnPrefab) as GameObject;
+                GameObject newPrefab = Instantiate(m_bigBtnPrefab);
                 newPrefab.transform.parent = m_list.gameObject.transform;
                 newPrefab.transform.localPosition = Vector3.zero;
                 newPrefab.transform.localScale = Vector3.one;

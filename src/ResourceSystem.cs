@@ -239,7 +239,7 @@ public class ResourceSystem : MonoBehaviour
             if (totalDownloadCount == 0)
                 return 1f;
 
-            return (float)finishDownloadCounter / (float)totalDownloadCount;
+            return finishDownloadCounter / (float)totalDownloadCount;
         }
     }
 
@@ -373,7 +373,7 @@ public class ResourceSystem : MonoBehaviour
             yield break;
 
         if (source == null)
-            source = (object)cb;
+            source = cb;
 
         if (GameClient.Instance.EditorNotUsePatch || GameClient.Instance.DoNotUpgrading)
         {

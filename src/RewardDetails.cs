@@ -28,7 +28,7 @@ public class RewardDetails : MonoBehaviour {
 		// A tier without "DaysAwardInfo" makes this lookup fail.
 		for (int i = 0; i <data["DaysAwardInfo"].Count ; i++)
 		{
-			GameObject itemObj = Instantiate(m_pobjAwardItem) as GameObject;
+			GameObject itemObj = Instantiate(m_pobjAwardItem);
 			itemObj.transform.parent = m_AwardGrid.transform;
 			itemObj.transform.localScale = Vector3.one;
 			itemObj.transform.localPosition = new Vector3(0, 0, 0);

@@ -91,7 +91,7 @@ public class RuinExplorers : UIWindow
             // Themes with unknown skill ids are skipped and get no button.
             if (skill != null)
             {
-                GameObject obj = Instantiate(m_objTheme, m_tranThemeGrid) as GameObject;//initialization theme start
+                GameObject obj = Instantiate(m_objTheme, m_tranThemeGrid);//initialization theme start
 
                 obj.GetComponentInChildren<UILabel>().text = skill.Name;
                 obj.GetComponent<ExplorersThemeItem>().SkillID = themes[i].SkillId;

@@ -81,7 +81,7 @@ public class RuneExchangeTab : MonoBehaviour
 		{
 			// Uses the prefab field set in the editor: the async load above may not have finished
 			// by this point.
-			GameObject obj = GameObject.Instantiate(m_objRuneInfoPanelPrefab) as GameObject;
+			GameObject obj = GameObject.Instantiate(m_objRuneInfoPanelPrefab);
 			obj.name = i.ToString("000");
 			obj.transform.parent = m_objGrids.gameObject.transform;
 			obj.transform.localScale = Vector3.one;

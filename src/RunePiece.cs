@@ -38,7 +38,7 @@ public class RunePiece : MonoBehaviour {
 		else if (data["Type"].ToString() == "2") {
 			// The icon loads asynchronously, so the texture may stay empty for a few frames after
 			// the label is set.
-			ResourceSystem.LoadAsync(Common.GetRuneIconPath((string)data["Value"].ToString()), delegate(UnityEngine.Object asset) {
+			ResourceSystem.LoadAsync(Common.GetRuneIconPath(data["Value"].ToString()), delegate(UnityEngine.Object asset) {
 				m_objRune.mainTexture = asset as Texture;
 			});
 			m_objRune.gameObject.SetActive(true);

@@ -160,7 +160,7 @@ public class SeasonData : Singleton<SeasonData>
         // stage records.
         if (!UserStageData.Contains("data") ||UserStageData["data"] == null)
             return;
-        IDictionary maps = (IDictionary)UserStageData["data"];
+        IDictionary maps = UserStageData["data"];
         if (maps.Count != 0)
         {
             foreach (var item in maps.Keys)

@@ -173,7 +173,7 @@ public class SeasonMapUI : UIWindow
             UnityEngine.Object.Destroy(m_pobjMapInstance.gameObject);
             m_pobjMapInstance = null;
         }
-        GameObject go = GameObject.Instantiate(Resources.Load("GUI/MapStage/Prefabs/MapInstance") as GameObject) as GameObject;
+        GameObject go = GameObject.Instantiate(Resources.Load("GUI/MapStage/Prefabs/MapInstance") as GameObject);
         go.transform.parent = transform;
         go.transform.localPosition = Vector3.zero;
         go.transform.localScale = Vector3.one;

@@ -50,7 +50,7 @@ public class SeasonReawardsItem : MonoBehaviour {
 
         for (int i = 0; i < data.Count; ++i)
         {
-            GameObject item = Instantiate(m_pobjSeasonAwardsType) as GameObject;
+            GameObject item = Instantiate(m_pobjSeasonAwardsType);
             item.transform.parent = m_gridItem.transform;
             item.transform.localScale = Vector3.one;
             item.transform.localPosition = new Vector3(0f, 0f, 0f);

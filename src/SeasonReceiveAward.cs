@@ -17,7 +17,7 @@ public class SeasonReceiveAward : UIMessageBox
     {
         for (int i = 0; i < award.Count; i++)
         {
-            GameObject item = Instantiate(m_pobjSeasonReceiveAwardItem) as GameObject;
+            GameObject item = Instantiate(m_pobjSeasonReceiveAwardItem);
             item.transform.parent = m_gridItem.transform;
             item.transform.localScale = Vector3.one;
             item.transform.localPosition = new Vector3(0f, 0f, 0f);

@@ -153,7 +153,7 @@ public class SelectCardWindow : UIWindow
         m_seasonSizerItem = new Dictionary<int, GameObject>();
         foreach (KeyValuePair<int, string> kv in Singleton<CardDataBase>.Instance.m_SeasionCardNames)
         {
-            GameObject obj = (GameObject)Instantiate(m_sizerItem);
+            GameObject obj = Instantiate(m_sizerItem);
             obj.transform.parent = m_seasonSizerItemGrid.transform;
             obj.transform.localPosition = Vector3.zero;
             obj.transform.localScale = Vector3.one;

@@ -662,7 +662,7 @@ public class SelectCards : UIMessageBox
 		}
 		// Number of grid rows rounds up. With 13 cards and 5 per line this gives 3 rows, the last
 		// holding 3.
-		m_lineCount = Mathf.CeilToInt((float)m_strCards.Count / (float)m_nCountInLine);
+		m_lineCount = Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine);
 	}
 
 	private void OnBackButton()

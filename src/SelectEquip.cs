@@ -230,7 +230,7 @@ public class SelectEquip : UIWindow
             // Needs zhuzhaoData with "data" and "UserInfo" entries. init only sets it in forge
             // mode and keeps the old value when null is passed.
             LitJson.JsonData jd = zhuzhaoData["data"];
-            IDictionary data = jd as IDictionary;
+            IDictionary data = jd;
             if (data.Count > 0)
             {
 
@@ -456,7 +456,7 @@ public class SelectEquip : UIWindow
 
     SelectEquipItem NewItem()
     {
-        Transform trans = (GameObject.Instantiate(m_prefabItem, m_gridItem.transform) as GameObject).transform;
+        Transform trans = GameObject.Instantiate(m_prefabItem, m_gridItem.transform).transform;
         trans.name = m_gridItem.transform.childCount.ToString("000");
         trans.localScale = Vector3.one;
         trans.localPosition = Vector3.zero;
@@ -1023,7 +1023,7 @@ public class SelectEquip : UIWindow
 
         for (int i = 0; i < es.Count; i++)
         {
-            Transform trans11 = (GameObject.Instantiate(m_name_prefabItem, m_name_gridItem.transform) as GameObject).transform;
+            Transform trans11 = GameObject.Instantiate(m_name_prefabItem, m_name_gridItem.transform).transform;
             trans11.name = m_name_gridItem.transform.childCount.ToString("000");
             trans11.localScale = Vector3.one;
             trans11.localPosition = new Vector3(0f, 0f, -310f);

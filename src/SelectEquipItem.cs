@@ -81,7 +81,7 @@ public class SelectEquipItem : MonoBehaviour {
 			bool yizb = false;
 			// This depends on the cell sitting exactly five parents below the SelectEquip window.
 			// A change to the prefab nesting makes se null here.
-			SelectEquip se = transform.parent.parent.parent.parent.parent.gameObject.GetComponent<SelectEquip>() as SelectEquip;
+			SelectEquip se = transform.parent.parent.parent.parent.parent.gameObject.GetComponent<SelectEquip>();
 			for(int i = 0;i<se.userEquip.Count;i++){
 				if(se.userEquip[i].UserCardId == _userEquip.UserCardId){
 					yizb = true;break;

@@ -76,7 +76,7 @@ public class SelectGroup : UIMessageBox
     public void AddElement(string txt, int id, bool isStrID, Color color)
     {
         m_listID.Add(id);
-        GameObject element = Instantiate(m_objElement) as GameObject;
+        GameObject element = Instantiate(m_objElement);
         element.transform.parent = m_ParentGrid.transform;
         element.transform.localPosition = new Vector3(0f, 0f, -1f);
         element.transform.localScale = Vector3.one;

@@ -297,7 +297,7 @@ public class SelectList : MonoBehaviour
 					m_labeExpNum.text = (userCard.Exp - kardData.ExpArray[userCard.Level]).ToString()
 						+ "/" + (kardData.ExpArray[userCard.Level + 1] - kardData.ExpArray[userCard.Level]).ToString();
 					localScale.x = m_nExpOriginalX * Mathf.Clamp01(
-						(float)(userCard.Exp - kardData.ExpArray[userCard.Level]) /
+                        (userCard.Exp - kardData.ExpArray[userCard.Level]) /
 						(float)(kardData.ExpArray[userCard.Level + 1] - kardData.ExpArray[userCard.Level]));
 				}
 			}
@@ -313,7 +313,7 @@ public class SelectList : MonoBehaviour
 					m_labeExpNum.text = (userCard.Exp - kardData.ExpArray[userCard.Level]).ToString()
 						+ "/" + (kardData.ExpArray[userCard.Level + 1] - kardData.ExpArray[userCard.Level]).ToString();
 					localScale.x = m_nExpOriginalX * Mathf.Clamp01(
-						(float)(userCard.Exp - kardData.ExpArray[userCard.Level]) /
+                        (userCard.Exp - kardData.ExpArray[userCard.Level]) /
 						(float)(kardData.ExpArray[userCard.Level + 1] - kardData.ExpArray[userCard.Level]));
 				}
 			}			
@@ -340,7 +340,7 @@ public class SelectList : MonoBehaviour
 			else
 			{
 				localScale.x = m_nExpOriginalX * Mathf.Clamp01(
-					(float)(userRune.Exp - runeData.ExpArray[userRune.Level]) /
+                    (userRune.Exp - runeData.ExpArray[userRune.Level]) /
 					(float)(runeData.ExpArray[userRune.Level + 1] - runeData.ExpArray[userRune.Level]));
 				m_labeExpNum.text = (userRune.Exp - runeData.ExpArray[userRune.Level]).ToString()
 					+ "/" + (runeData.ExpArray[userRune.Level + 1] - runeData.ExpArray[userRune.Level]).ToString();

@@ -42,7 +42,7 @@ public class ShengwuShop : MonoBehaviour
         // Only an object keyed by relic id is read; if Holy is an array, no relics are listed.
         if(!data["Holy"].IsArray)
         {
-            System.Collections.IDictionary keydic = (System.Collections.IDictionary)data["Holy"];
+            System.Collections.IDictionary keydic = data["Holy"];
             curHolyDic = new Dictionary<string, int>();
             foreach (var hkey in keydic.Keys)
             {

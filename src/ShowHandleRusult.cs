@@ -17,7 +17,7 @@ public class ShowHandleRusult : UIMessageBox {
 		m_objScript = script;
 		
 		if (data["Rewards"].Count > 0) {
-			GameObject itemObj = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+			GameObject itemObj = GameObject.Instantiate(m_objItemPrefab);
 			StringIDLabel labelLine = itemObj.GetComponentInChildren<StringIDLabel>();
 			// Names follow "section_index" so that the grid's name sort keeps the header above its
 			// rows: "0_" rewards, "1_" sells, "3_" coins, "4_" padding.
@@ -35,7 +35,7 @@ public class ShowHandleRusult : UIMessageBox {
 			itemObj.GetComponent<ShowItem>().Init(this.gameObject, false);
 		}
 		for (int i=0; i<data["Rewards"].Count; i++) {
-			GameObject itemObj = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+			GameObject itemObj = GameObject.Instantiate(m_objItemPrefab);
 			itemObj.name = "0_"+(i+1);
 			itemObj.transform.parent = m_objGrid.transform;
 			itemObj.transform.localScale = Vector3.one;
@@ -85,7 +85,7 @@ public class ShowHandleRusult : UIMessageBox {
 			}
 		}
 		if (data["Sells"].Count > 0) {
-			GameObject itemObj = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+			GameObject itemObj = GameObject.Instantiate(m_objItemPrefab);
 			StringIDLabel labelLine = itemObj.GetComponentInChildren<StringIDLabel>();
 			itemObj.name = "1_0";
 			itemObj.transform.parent = m_objGrid.transform;
@@ -99,7 +99,7 @@ public class ShowHandleRusult : UIMessageBox {
 			itemObj.GetComponent<ShowItem>().Init(this.gameObject, false);
 		}
 		for (int i=0; i<data["Sells"].Count; i++) {
-			GameObject itemObj = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+			GameObject itemObj = GameObject.Instantiate(m_objItemPrefab);
 			itemObj.name = "1_"+(i+1);
 			itemObj.transform.parent = m_objGrid.transform;
 			itemObj.transform.localScale = Vector3.one;
@@ -132,7 +132,7 @@ public class ShowHandleRusult : UIMessageBox {
 		// the row is skipped.
 		long coins = long.Parse (data ["Coins"].ToString ()) - UserData.Instance.Info.Coins;
 		if (coins > 0) {
-			GameObject itemObj = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+			GameObject itemObj = GameObject.Instantiate(m_objItemPrefab);
 			StringIDLabel labelLine = itemObj.GetComponentInChildren<StringIDLabel>();
 			itemObj.name = "3_0";
 			itemObj.transform.parent = m_objGrid.transform;
@@ -148,7 +148,7 @@ public class ShowHandleRusult : UIMessageBox {
 		// Pads the grid with blank rows. With 2 rewards and 1 sell, i runs from 5 to 8, adding 4
 		// rows. With 7 or more entries in total, no rows are added.
 		for (int i=data["Rewards"].Count+data["Sells"].Count+2; i<=8; i++) {
-			GameObject itemObj = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+			GameObject itemObj = GameObject.Instantiate(m_objItemPrefab);
 			StringIDLabel label = itemObj.GetComponentInChildren<StringIDLabel>();
 			itemObj.name = "4_"+i;
 			itemObj.transform.parent = m_objGrid.transform;

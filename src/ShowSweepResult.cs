@@ -14,7 +14,7 @@ public class ShowSweepResult : MonoBehaviour {
 		m_Jsdata = data;
 		// Each row is a copy of the same prefab, parented under the grid and kept at z -2. The
 		// object names set the grid's sort order when it sorts by name.
-		GameObject item = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+		GameObject item = GameObject.Instantiate(m_objItemPrefab);
 		StringIDLabel hurtLabel = item.GetComponentInChildren<StringIDLabel>();
 		item.name = "0_0";
 		item.transform.parent = m_objGrid.transform;
@@ -29,7 +29,7 @@ public class ShowSweepResult : MonoBehaviour {
 		hurtLabel.text = newTextcc;
 		item.GetComponent<ShowItem1>().Init(this.gameObject);
 
-		item = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+		item = GameObject.Instantiate(m_objItemPrefab);
 		StringIDLabel hurtLabel1 = item.GetComponentInChildren<StringIDLabel>();
 		item.name = "1_0";
 		item.transform.parent = m_objGrid.transform;
@@ -44,7 +44,7 @@ public class ShowSweepResult : MonoBehaviour {
 		// 试炼金币
 		if (data["Award"].Contains("TrialCoins") && int.Parse(data["Award"]["TrialCoins"].ToString()) > 0)
 		{
-			item = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+			item = GameObject.Instantiate(m_objItemPrefab);
 			StringIDLabel hurtLabelTrialCoin = item.GetComponentInChildren<StringIDLabel>();
 			item.name = "new_1_1";
 			item.transform.parent = m_objGrid.transform;
@@ -61,7 +61,7 @@ public class ShowSweepResult : MonoBehaviour {
 		// 试炼塔石			
 		if (data["Award"].Contains("TrialStone") && int.Parse(data["Award"]["TrialStone"].ToString()) > 0)
 		{
-			item = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+			item = GameObject.Instantiate(m_objItemPrefab);
 			StringIDLabel hurtLabelTrialCoin = item.GetComponentInChildren<StringIDLabel>();
 			item.name = "new_1_0";
 			item.transform.parent = m_objGrid.transform;
@@ -75,7 +75,7 @@ public class ShowSweepResult : MonoBehaviour {
 
 		}
 
-		item = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+		item = GameObject.Instantiate(m_objItemPrefab);
 		StringIDLabel hurtLabel2 = item.GetComponentInChildren<StringIDLabel>();
 		item.name = "2_0";
 		item.transform.parent = m_objGrid.transform;
@@ -88,7 +88,7 @@ public class ShowSweepResult : MonoBehaviour {
 		item.GetComponent<ShowItem1>().Init(this.gameObject);
 
 		if (data["Award"].Contains("Anger")) {
-			item = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+			item = GameObject.Instantiate(m_objItemPrefab);
 			StringIDLabel hurtLabel3 = item.GetComponentInChildren<StringIDLabel>();
 			item.name = "3_0";
 			item.transform.parent = m_objGrid.transform;
@@ -103,7 +103,7 @@ public class ShowSweepResult : MonoBehaviour {
 
 		if (data["Award"].Contains("Cards")) {
 			for (int i = 0; i < data["Award"]["Cards"].Count; i++) {
-				item = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+				item = GameObject.Instantiate(m_objItemPrefab);
 				StringIDLabel hurtLabel22 = item.GetComponentInChildren<StringIDLabel>();
 				item.name = "4_" + i;
 				item.transform.parent = m_objGrid.transform;
@@ -136,7 +136,7 @@ public class ShowSweepResult : MonoBehaviour {
 
 		if (data["Award"].Contains("Chips")) {
 			for (int i = 0; i < data["Award"]["Chips"].Count; i++) {
-				item = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+				item = GameObject.Instantiate(m_objItemPrefab);
 				StringIDLabel hurtLabel22 = item.GetComponentInChildren<StringIDLabel>();
 				item.name = "7_" + i;
 				item.transform.parent = m_objGrid.transform;
@@ -171,7 +171,7 @@ public class ShowSweepResult : MonoBehaviour {
 				if (prop == null) {
 					continue;
 				}
-				item = GameObject.Instantiate(m_objItemPrefab) as GameObject;
+				item = GameObject.Instantiate(m_objItemPrefab);
 				StringIDLabel hurtLabel22 = item.GetComponentInChildren<StringIDLabel>();
 				item.name = "Prop_" + i;
 				item.transform.parent = m_objGrid.transform;

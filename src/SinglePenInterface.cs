@@ -163,7 +163,7 @@ public class SinglePenInterface : MonoBehaviour
     private void CreateSinglePen( string count, JsonData data, int m_amount, string IsStone)
     {
 
-        GameObject newPrefab = Instantiate(m_objSinglePen) as GameObject;
+        GameObject newPrefab = Instantiate(m_objSinglePen);
         newPrefab.transform.parent = m_grid.transform;
         newPrefab.transform.localPosition = Vector3.zero;
         newPrefab.transform.localScale = Vector3.one;

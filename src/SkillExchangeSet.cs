@@ -146,7 +146,7 @@ public class SkillExchangeSet : MonoBehaviour
         foreach (DictionaryEntry item in (IDictionary)exchange_json)
         {
             JsonData temp = item.Value as JsonData;
-            GameObject newPrefab = Instantiate(m_exchangeCardPrefab) as GameObject;
+            GameObject newPrefab = Instantiate(m_exchangeCardPrefab);
             newPrefab.transform.parent = m_grid.transform;
             newPrefab.transform.localPosition = Vector3.zero;
             newPrefab.transform.localScale = Vector3.one;

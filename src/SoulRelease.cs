@@ -79,7 +79,7 @@ public class SoulRelease : MonoBehaviour {
         //这里初始化素材格子，根据表初始化成  灰色及状态，
         for (int i = 0; i < 4; i++)
         {
-            GameObject newCard = GameObject.Instantiate(m_preObjMaterials) as GameObject;
+            GameObject newCard = GameObject.Instantiate(m_preObjMaterials);
             newCard.transform.parent = m_materialItem.transform;
             newCard.transform.localScale = Vector3.one;
             newCard.transform.localPosition = new Vector3(0f, 0f, 0f);
@@ -89,7 +89,7 @@ public class SoulRelease : MonoBehaviour {
         }
         for (int i = 0; i < 4; i++)
         {
-            GameObject newCard = GameObject.Instantiate(m_preObjMaterials) as GameObject;
+            GameObject newCard = GameObject.Instantiate(m_preObjMaterials);
             newCard.transform.parent = m_GmaterialItem.transform;
             newCard.transform.localScale = Vector3.one;
             newCard.transform.localPosition = new Vector3(0f, 0f, 0f);
@@ -196,14 +196,14 @@ public class SoulRelease : MonoBehaviour {
         }
         // Only a display copy of the card: its collider is disabled so it takes no clicks, and z =
         // -100 places it in front of the slot frame.
-        GameObject goClone = GameObject.Instantiate(m_objCardElement) as GameObject;
+        GameObject goClone = GameObject.Instantiate(m_objCardElement);
         m_pobjElement = goClone;
         goClone.transform.parent = m_pobjParent;
         goClone.name = "CardElement_" + m_SelectElementData.m_strIDs[0];
         goClone.transform.localPosition = new Vector3(0f, 0f, -100f);
         goClone.transform.localScale = new Vector3(1f, 1f, 1f);
         m_pobjElement.GetComponent<BoxCollider>().enabled = false;
-        goClone.GetComponent<UICardElement>().setCard(usercardInfo.UserCardId, (int)usercardInfo.Level, false, false, "");
+        goClone.GetComponent<UICardElement>().setCard(usercardInfo.UserCardId, usercardInfo.Level, false, false, "");
 
         WWWForm wwForm = new WWWForm();
         wwForm.AddField("userCardId", m_SelectElementData.m_strIDs[0].ToString());//卡牌ID
@@ -255,14 +255,14 @@ public class SoulRelease : MonoBehaviour {
         {
             m_campItem.gameObject.SetActive(true);
         }
-        GameObject goClone = GameObject.Instantiate(m_objCardElement) as GameObject;
+        GameObject goClone = GameObject.Instantiate(m_objCardElement);
         m_pobjGodElement = goClone;
         goClone.transform.parent = m_pobjGodParent;
         goClone.name = "CardGodElement_" + m_SelectGodElementData.m_strIDs[0];
         goClone.transform.localPosition = new Vector3(0f, 0f, -100f);
         goClone.transform.localScale = new Vector3(1f, 1f, 1f);
         m_pobjGodElement.GetComponent<BoxCollider>().enabled = false;
-        goClone.GetComponent<UICardElement>().setCard(usercardInfo.UserCardId, (int)usercardInfo.Level, false, false, "");
+        goClone.GetComponent<UICardElement>().setCard(usercardInfo.UserCardId, usercardInfo.Level, false, false, "");
 
         WWWForm wwForm = new WWWForm();
         wwForm.AddField("userCardId", m_SelectGodElementData.m_strIDs[0].ToString());//卡牌ID
@@ -293,7 +293,7 @@ public class SoulRelease : MonoBehaviour {
             }
             for(int i = 0;i<relationCards.Count;i++)
             {
-                GameObject newCard = GameObject.Instantiate(m_preObjCard) as GameObject;
+                GameObject newCard = GameObject.Instantiate(m_preObjCard);
                 newCard.transform.parent = m_cardItem.transform;
                 newCard.transform.localScale = Vector3.one;
                 newCard.transform.localPosition = new Vector3(0f, 0f, 0f);
@@ -352,7 +352,7 @@ public class SoulRelease : MonoBehaviour {
             }
             for (int i = 0; i < relationCards.Count; i++)
             {
-                GameObject newCard = GameObject.Instantiate(m_preObjCamp) as GameObject;
+                GameObject newCard = GameObject.Instantiate(m_preObjCamp);
                 newCard.transform.parent = m_campItem.transform;
                 newCard.transform.localScale = Vector3.one;
                 newCard.transform.localPosition = new Vector3(0f, 0f, 0f);

@@ -116,7 +116,7 @@ public class StageUI : UIWindow
 
         for (int n = 0; n < m_n32StarCount; ++n)
         {
-            GameObject obj = Instantiate(m_pobjStarPrefab) as GameObject;
+            GameObject obj = Instantiate(m_pobjStarPrefab);
             obj.transform.parent = m_pobjStarGrid.transform;
             obj.transform.localPosition = Vector3.zero;
             obj.transform.localScale = new Vector3(38, 38, -1);
@@ -212,7 +212,7 @@ public class StageUI : UIWindow
         // three levels.
         for (int n = 0; n < 3; ++n)
         {
-            GameObject obj = Instantiate(m_noStarPrefab) as GameObject;
+            GameObject obj = Instantiate(m_noStarPrefab);
             obj.transform.parent = m_noStarGrid.transform;
             obj.transform.localPosition = Vector3.zero;
             obj.transform.localScale = new Vector3(38, 38, 1);
@@ -220,7 +220,7 @@ public class StageUI : UIWindow
         }
         for (int n = 0; n < m_n32StarCount; ++n)
         {
-            GameObject obj = Instantiate(m_pobjStarPrefab) as GameObject;
+            GameObject obj = Instantiate(m_pobjStarPrefab);
             obj.transform.parent = m_pobjStarGrid.transform;
             obj.transform.localPosition = Vector3.zero;
             obj.transform.localScale = new Vector3(38, 38, -1);

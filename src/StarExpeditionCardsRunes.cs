@@ -210,7 +210,7 @@ public class StarExpeditionCardsRunes : UIWindow
     {
         // Star filter 0 means all stars. Otherwise only an exact star match passes, and cards
         // missing from the database are excluded.
-        if ((int)m_eCardUIStar == 0)
+        if (m_eCardUIStar == 0)
         {
             return true;
         }
@@ -226,7 +226,7 @@ public class StarExpeditionCardsRunes : UIWindow
         var cardData = Singleton<CardDataBase>.Instance.GetCardForID(cardID);
         // Filter 0 means any race in RacesCanSelect. Otherwise the card's race string must parse
         // to the chosen value.
-        if ((int)m_eUICardRace == 0)
+        if (m_eUICardRace == 0)
         {
             return cardData != null && RacesCanSelect.Contains(cardData.Race);
         }
@@ -426,7 +426,7 @@ public class StarExpeditionCardsRunes : UIWindow
         m_nWidthRecord = Screen.width;
         // Only recomputed when the width changes. Aspect above 0.59375 shrinks the selected row:
         // 1024x768 gives 0.75, so scale 0.9; 1920x1080 gives 0.5625, so scale 1.
-        float rat = (float)Screen.height / (float)Screen.width;
+        float rat = Screen.height / (float)Screen.width;
         rat = rat > 0.59375f ? 0.9f : 1f;
         m_tsfSelectedCardsParent.localScale = new Vector3(rat, rat, 1);
     }

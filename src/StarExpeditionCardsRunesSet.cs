@@ -1218,7 +1218,7 @@ public class StarExpeditionCardsRunesSet : UIWindow
         if (Screen.width == m_nWidthRecord) return;
         m_nWidthRecord = Screen.width;
 
-        float scaleScreen = (float)Screen.height / (float)Screen.width;
+        float scaleScreen = Screen.height / (float)Screen.width;
         scaleScreen = scaleScreen > 0.59375f ? 0.9f : 1f;
 
         m_UICardPlaceMain.ChangeLayout(scaleScreen);

@@ -749,7 +749,7 @@ public class StarExpeditionCreaTeam : UIWindow
             {
                 group.AddElement(s.Value, s.Key, false);
             }
-            group.setSelectElement((int)m_eSelectSeasion);
+            group.setSelectElement(m_eSelectSeasion);
             group.ShowGroup(OnClickSeasionElement);
         });
     }

@@ -307,7 +307,7 @@ public class StarExpeditionInterface : UIWindow
 		if (Coordinate == null)
 		{
 			// 洞
-			GameObject go = GameObject.Instantiate(m_enemyPoint, m_enemyPointParent) as GameObject;
+			GameObject go = GameObject.Instantiate(m_enemyPoint, m_enemyPointParent);
 			Transform tr = go.transform;
 			tr.localPosition = new Vector3(-93, 17, 0);
             tr.Find("OK").gameObject.SetActive(false);
@@ -348,7 +348,7 @@ public class StarExpeditionInterface : UIWindow
 
 		for (int i = 0; i < missionID.Count; i++)
 		{
-			GameObject go = GameObject.Instantiate(m_enemyPoint, m_enemyPointParent) as GameObject;
+			GameObject go = GameObject.Instantiate(m_enemyPoint, m_enemyPointParent);
 			Transform tr = go.transform;
 			tr.localPosition = new Vector3(point[i].x, point[i].y, tr.localPosition.z);
 			// tr is declared inside the loop, so each async callback sets the texture of its own

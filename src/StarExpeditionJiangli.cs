@@ -41,7 +41,7 @@ public class StarExpeditionJiangli : UIWindow
 		}
 		for (int i = 0; i < res.Data.Count; ++i)
 		{
-			GameObject go = GameObject.Instantiate(m_shopitemPrefab, m_shopList) as GameObject;
+			GameObject go = GameObject.Instantiate(m_shopitemPrefab, m_shopList);
 			UIDragPanelContents content = go.GetComponent<UIDragPanelContents>();
 			content.draggablePanel = m_panel;
 			go.transform.localScale = Vector3.one;

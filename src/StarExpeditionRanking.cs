@@ -269,7 +269,7 @@ public class StarExpeditionRanking : UIWindow
                 m_objRecords.Add(item);
                 // The row is positioned by hand from its index, because the grid only lays out
                 // rows on Reposition.
-                item.m_pobjGameObject.transform.localPosition = new Vector3(0f, (float)(-item.m_n32Index) * m_objGrids.cellHeight, 0f);
+                item.m_pobjGameObject.transform.localPosition = new Vector3(0f, -item.m_n32Index * m_objGrids.cellHeight, 0f);
                 if (item.m_n32Index >= m_JsData.Count || item.m_n32Index < 0)
                 {
                     item.m_pobjGameObject.SetActive(value: false);
@@ -303,7 +303,7 @@ public class StarExpeditionRanking : UIWindow
                 // Can go negative near the top; such rows are hidden by the range check below.
                 item2.m_n32Index = m_objRecords[0].m_n32Index - 1;
                 m_objRecords.Insert(0, item2);
-                item2.m_pobjGameObject.transform.localPosition = new Vector3(0f, (float)(-item2.m_n32Index) * m_objGrids.cellHeight, 0f);
+                item2.m_pobjGameObject.transform.localPosition = new Vector3(0f, -item2.m_n32Index * m_objGrids.cellHeight, 0f);
                 if (item2.m_n32Index >= m_JsData.Count || item2.m_n32Index < 0)
                 {
                     item2.m_pobjGameObject.SetActive(value: false);

@@ -88,7 +88,7 @@ public class StarExpeditionSelectCardLoop : MonoBehaviour
         for (int i = 0; i < count; i++)
         {
             GameObject obj;
-            obj = (GameObject)GameObject.Instantiate(m_objCardElement, m_parent);
+            obj = GameObject.Instantiate(m_objCardElement, m_parent);
             obj.name = "CardElement_" + i;
             obj.GetComponent<UIDragPanelContents>().draggablePanel = transform.GetComponent<UIDraggablePanel>();
         }
@@ -99,7 +99,7 @@ public class StarExpeditionSelectCardLoop : MonoBehaviour
         for (int i = 0; i < 40; i++)
         {
             GameObject obj;
-            obj = (GameObject)GameObject.Instantiate(m_objCardElement, m_parent);
+            obj = GameObject.Instantiate(m_objCardElement, m_parent);
             obj.name = "CardElement_" + i;
             obj.GetComponent<UIDragPanelContents>().draggablePanel = transform.GetComponent<UIDraggablePanel>();
         }

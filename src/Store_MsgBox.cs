@@ -91,7 +91,7 @@ public class Store_MsgBox : UIMessageBox {
 
         // Cloning the material keeps the banner texture change on this box and off the shared
         // material used by other widgets.
-        Material mat = GameObject.Instantiate (m_pobjBanner.material) as Material;
+        Material mat = GameObject.Instantiate (m_pobjBanner.material);
         m_pobjBanner.material = mat;
 
         if (UserData.Instance.m_objStoreBanner.ContainsKey(goodData.Banner)) {

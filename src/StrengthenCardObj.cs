@@ -132,7 +132,7 @@ public class StrengthenCardObj : MonoBehaviour
 			{
 				float scale = Mathf.Clamp((float)(exp - (float)data.ExpArray[level2]) / (data.ExpArray[next] - data.ExpArray[next-1]), 0, 1);
 				m_uisprExpRed.fillAmount = scale;
-				m_labeExpNum.text = ((int)(exp - (float)data.ExpArray[level2])).ToString() + "/" + ((int)(data.ExpArray[next] - data.ExpArray[next - 1])).ToString();
+				m_labeExpNum.text = ((int)(exp - (float)data.ExpArray[level2])).ToString() + "/" + (data.ExpArray[next] - data.ExpArray[next - 1]).ToString();
 			}
 		}
 	}

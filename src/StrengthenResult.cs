@@ -83,7 +83,7 @@ public class StrengthenResult : UIWindow
 		m_n32level = level2;
 		m_n32exp = exp;
 
-		GameObject cardElement = GameObject.Instantiate(m_objCardElement) as GameObject;
+		GameObject cardElement = GameObject.Instantiate(m_objCardElement);
 		cardElement.transform.parent = m_Cardparent;
 		cardElement.transform.localPosition = new Vector3(0, 0, -1);
 		cardElement.transform.localScale = new Vector3(1, 1, 1);
@@ -93,7 +93,7 @@ public class StrengthenResult : UIWindow
 		cardElement.GetComponent<UICardElement>().setCard(userCard.UserCardId, level2);
 
 		//stronger obj
-		GameObject strongerObj = GameObject.Instantiate(m_StrengthenCardObj) as GameObject;
+		GameObject strongerObj = GameObject.Instantiate(m_StrengthenCardObj);
 		strongerObj.transform.parent = m_ParentObj;
 		strongerObj.transform.localPosition = Vector3.zero;
 		strongerObj.transform.localScale = Vector3.one;
@@ -115,7 +115,7 @@ public class StrengthenResult : UIWindow
 			// Unlike the other bars this ratio is not clamped, so experience outside the band can
 			// draw the bar shorter than zero or longer than full.
 			v3.x = (float)(exp - (float)data.ExpArray[level2]) / (data.ExpArray[next] - data.ExpArray[next-1]) * m_fExpLength;
-			m_labeExpNum.text = ((int)(exp - (float)data.ExpArray[level2])).ToString() + "/" + ((int)(data.ExpArray[next] - data.ExpArray[next-1])).ToString();
+			m_labeExpNum.text = ((int)(exp - (float)data.ExpArray[level2])).ToString() + "/" + (data.ExpArray[next] - data.ExpArray[next - 1]).ToString();
 		}
 		m_uisprExpRed.transform.localScale = v3; 
 
@@ -149,7 +149,7 @@ public class StrengthenResult : UIWindow
 		m_strID = id;
 		m_n32level = level2;
 		
-		GameObject cardElement = GameObject.Instantiate(m_objCardElement) as GameObject;
+		GameObject cardElement = GameObject.Instantiate(m_objCardElement);
 		cardElement.transform.parent = m_Cardparent;
 		cardElement.transform.localPosition = new Vector3(0, 0, -1);
 		cardElement.transform.localScale = new Vector3(1, 1, 1);
@@ -158,7 +158,7 @@ public class StrengthenResult : UIWindow
 		cardElement.GetComponent<UICardElement>().setCard(userCard.UserCardId, level2);
 
 		//stronger obj
-		GameObject strongerObj = GameObject.Instantiate(m_EnhanceCardObj) as GameObject;
+		GameObject strongerObj = GameObject.Instantiate(m_EnhanceCardObj);
 		strongerObj.transform.parent = m_ParentObj;
 		strongerObj.transform.localPosition = Vector3.zero;
 		strongerObj.transform.localScale = Vector3.one;
@@ -236,7 +236,7 @@ public class StrengthenResult : UIWindow
 
 		m_strID = id;
 				
-		GameObject cardElement = GameObject.Instantiate(m_objCardElement) as GameObject;
+		GameObject cardElement = GameObject.Instantiate(m_objCardElement);
 		cardElement.transform.parent = m_Cardparent;
 		cardElement.transform.localPosition = new Vector3(0, 0, -1);
 		cardElement.transform.localScale = new Vector3(1, 1, 1);
@@ -244,7 +244,7 @@ public class StrengthenResult : UIWindow
 		cardElement.GetComponent<UICardElement>().setCard(userCard.UserCardId, 0);
 
 		//stronger obj
-		GameObject strongerObj = GameObject.Instantiate(m_SoulReleaseObj) as GameObject;
+		GameObject strongerObj = GameObject.Instantiate(m_SoulReleaseObj);
 		strongerObj.transform.parent = m_ParentObj;
 		strongerObj.transform.localPosition = Vector3.zero;
 		strongerObj.transform.localScale = Vector3.one;
@@ -276,7 +276,7 @@ public class StrengthenResult : UIWindow
 		
 		m_strID = id;
 		
-		GameObject cardElement = GameObject.Instantiate(m_objCardElement) as GameObject;
+		GameObject cardElement = GameObject.Instantiate(m_objCardElement);
 		cardElement.transform.parent = m_Cardparent;
 		cardElement.transform.localPosition = new Vector3(0, 0, -1);
 		cardElement.transform.localScale = new Vector3(1, 1, 1);
@@ -284,7 +284,7 @@ public class StrengthenResult : UIWindow
 		cardElement.GetComponent<UICardElement>().setCard(userCard.UserCardId, 0, false, false, newLevel);
 		
 		//stronger obj
-		GameObject strongerObj = GameObject.Instantiate(m_CardAwakeningObj) as GameObject;
+		GameObject strongerObj = GameObject.Instantiate(m_CardAwakeningObj);
 		strongerObj.transform.parent = m_ParentObj;
 		strongerObj.transform.localPosition = Vector3.zero;
 		strongerObj.transform.localScale = Vector3.one;
@@ -311,13 +311,13 @@ public class StrengthenResult : UIWindow
 			return;
 		}		
 		m_strID = id;		
-		GameObject cardElement = GameObject.Instantiate(m_objCardElement) as GameObject;
+		GameObject cardElement = GameObject.Instantiate(m_objCardElement);
 		cardElement.transform.parent = m_Cardparent;
 		cardElement.transform.localPosition = new Vector3(0, 0, -1);
 		cardElement.transform.localScale = new Vector3(1, 1, 1);
 		cardElement.name = "CardElement_" + id;
 		cardElement.GetComponent<UICardElement>().setCard(userCard.UserCardId,0);
-		GameObject strongerObj = GameObject.Instantiate(m_GraceFromGodObj) as GameObject;
+		GameObject strongerObj = GameObject.Instantiate(m_GraceFromGodObj);
 		strongerObj.transform.parent = m_ParentObj;
 		strongerObj.transform.localPosition = Vector3.zero;
 		strongerObj.transform.localScale = Vector3.one;
@@ -370,7 +370,7 @@ public class StrengthenResult : UIWindow
 			return;
 		}
 		
-		GameObject cardElement = GameObject.Instantiate(m_objCardElement) as GameObject;
+		GameObject cardElement = GameObject.Instantiate(m_objCardElement);
 		cardElement.transform.parent = m_Cardparent;
 		cardElement.transform.localPosition = new Vector3(0, 0, -1);
 		cardElement.transform.localScale = new Vector3(1, 1, 1);
@@ -381,7 +381,7 @@ public class StrengthenResult : UIWindow
 		m_uilabLevel.text = userCard.Level.ToString();
 		
 		//stronger obj
-		GameObject strongerObj = GameObject.Instantiate(isEvolution ? m_EvolutionObj : m_WashObj) as GameObject;
+		GameObject strongerObj = GameObject.Instantiate(isEvolution ? m_EvolutionObj : m_WashObj);
 		strongerObj.transform.parent = m_ParentObj;
 		strongerObj.transform.localPosition = Vector3.zero;
 		strongerObj.transform.localScale = Vector3.one;
@@ -398,7 +398,7 @@ public class StrengthenResult : UIWindow
 		else
 		{
 			v3.x = m_fExpLength * Mathf.Clamp01((float)(userCard.Exp - (float)data.ExpArray[userCard.Level]) / (data.ExpArray[next] - data.ExpArray[next-1]));
-			m_labeExpNum.text = ((int)(userCard.Exp - (float)data.ExpArray[userCard.Level])).ToString() + "/" + ((int)(data.ExpArray[next] - data.ExpArray[next-1])).ToString();
+			m_labeExpNum.text = ((int)(userCard.Exp - (float)data.ExpArray[userCard.Level])).ToString() + "/" + (data.ExpArray[next] - data.ExpArray[next - 1]).ToString();
 		}
 		m_uisprExpRed.transform.localScale = v3; 
 		
@@ -426,7 +426,7 @@ public class StrengthenResult : UIWindow
 			return;
 		}
 		
-		GameObject cardElement = GameObject.Instantiate(m_objCardElement) as GameObject;
+		GameObject cardElement = GameObject.Instantiate(m_objCardElement);
 		cardElement.transform.parent = m_Cardparent;
 		cardElement.transform.localPosition = new Vector3(0, 0, -1);
 		cardElement.transform.localScale = new Vector3(1, 1, 1);
@@ -438,7 +438,7 @@ public class StrengthenResult : UIWindow
 		m_uilabLevel.text = userCard.Level.ToString();
 		
 		//stronger obj
-		GameObject strongerObj = GameObject.Instantiate(m_ContractObj) as GameObject;
+		GameObject strongerObj = GameObject.Instantiate(m_ContractObj);
 		strongerObj.transform.parent = m_ParentObj;
 		strongerObj.transform.localPosition = Vector3.zero;
 		strongerObj.transform.localScale = Vector3.one;
@@ -455,7 +455,7 @@ public class StrengthenResult : UIWindow
 		else
 		{
 			v3.x = m_fExpLength * Mathf.Clamp01((float)(userCard.Exp - (float)data.ExpArray[userCard.Level]) / (data.ExpArray[next] - data.ExpArray[next - 1]));
-			m_labeExpNum.text = ((int)(userCard.Exp - (float)data.ExpArray[userCard.Level])).ToString() + "/" + ((int)(data.ExpArray[next] - data.ExpArray[next - 1])).ToString();
+			m_labeExpNum.text = ((int)(userCard.Exp - (float)data.ExpArray[userCard.Level])).ToString() + "/" + (data.ExpArray[next] - data.ExpArray[next - 1]).ToString();
 		}
 		m_uisprExpRed.transform.localScale = v3; 
 		
@@ -490,7 +490,7 @@ public class StrengthenResult : UIWindow
 		m_n32level = level2;
 		m_n32exp = exp;
 		
-		GameObject runeElement = GameObject.Instantiate(m_objRuneElement) as GameObject;
+		GameObject runeElement = GameObject.Instantiate(m_objRuneElement);
 		runeElement.transform.parent = m_Cardparent;
 		runeElement.transform.localPosition = new Vector3(0, 0, -1);
 		runeElement.transform.localScale = new Vector3(1, 1, 1);
@@ -500,7 +500,7 @@ public class StrengthenResult : UIWindow
 		runeElement.GetComponent<UIRuneElement>().setRune(userRune.UserRuneId, level2);
 
 		//stronger obj
-		GameObject strongerObj = GameObject.Instantiate(m_StrengthenRuneObj) as GameObject;
+		GameObject strongerObj = GameObject.Instantiate(m_StrengthenRuneObj);
 		strongerObj.transform.parent = m_ParentObj;
 		strongerObj.transform.localPosition = Vector3.zero;
 		strongerObj.transform.localScale = Vector3.one;
@@ -518,7 +518,7 @@ public class StrengthenResult : UIWindow
 			// E.g. ExpArray[level2] = 200, ExpArray[level2 + 1] = 600, exp 300 gives a quarter bar
 			// and "100/400".
 			v3.x = m_fExpLength * Mathf.Clamp01((float)(exp - (float)data.ExpArray[level2]) / (data.ExpArray[level2 + 1] - data.ExpArray[level2]));
-			m_labeExpNum.text = ((int)(exp - (float)data.ExpArray[level2])).ToString() + "/" + ((int)(data.ExpArray[level2 + 1] - data.ExpArray[level2])).ToString();
+			m_labeExpNum.text = ((int)(exp - (float)data.ExpArray[level2])).ToString() + "/" + (data.ExpArray[level2 + 1] - data.ExpArray[level2]).ToString();
 		}
 		m_uisprExpRed.transform.localScale = v3; 
 

@@ -192,7 +192,7 @@ public class StrengthenSetSkill : UIWindow
         // 4:3 at 0.75, scale the content to 0.9.
         if (Screen.width == m_nWidthRecord) return;
         m_nWidthRecord = Screen.width;
-        float ratio = (float)Screen.height / (float)Screen.width;
+        float ratio = Screen.height / (float)Screen.width;
         ratio = ratio > 0.59375f ? 0.9f : 1f;
         m_tranContent.localScale = new Vector3(ratio, ratio, 1);
     }

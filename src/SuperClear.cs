@@ -192,7 +192,7 @@ public class SuperClear : MonoBehaviour
 		}
 
 
-		GameObject element = GameObject.Instantiate(m_objCardElement) as GameObject,heleement = GameObject.Instantiate(m_objCardHighElement) as GameObject;;
+		GameObject element = GameObject.Instantiate(m_objCardElement),heleement = GameObject.Instantiate(m_objCardHighElement);;
 		m_pobjElement = element;
 		m_pobjHighElement = heleement;
 		element.transform.parent = m_pobjParent;

@@ -81,7 +81,7 @@ public class ThePinnacle : MonoBehaviour {
 		m_gridList.transform.localPosition = new Vector3(0, 0, 0);
 
 		for (int i = 0; i < ListRankInfo.Count; i++) {
-			GameObject item = Instantiate( m_prefabList ) as GameObject;
+			GameObject item = Instantiate( m_prefabList );
 			item.transform.parent = m_gridList.transform;
 			item.transform.localScale = Vector3.one;
 			item.transform.localPosition = new Vector3(0, 0, 0);
@@ -109,7 +109,7 @@ public class ThePinnacle : MonoBehaviour {
 			// Entry 2 gets a second row here, so three or more ranks produce one more row than
 			// entries. Both rows share the name "2".
 			if(i == 2){
-				GameObject items = Instantiate( m_prefabList ) as GameObject;
+				GameObject items = Instantiate( m_prefabList );
 				items.transform.parent = m_gridList.transform;
 				items.transform.localScale = Vector3.one;
 				items.transform.localPosition = new Vector3(0, 0, 0);

@@ -294,7 +294,7 @@ public class ThiefContent : MonoBehaviour {
 
 	private void CreateConsumePrefab(LitJson.JsonData data)
 	{
-		GameObject temp = (GameObject)Instantiate(this.ConsumePrefable);
+		GameObject temp = Instantiate(this.ConsumePrefable);
 		temp.transform.parent = m_grid.transform;
 		temp.transform.localPosition = Vector3.zero;
 		temp.transform.localScale = Vector3.one;

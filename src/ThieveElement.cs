@@ -57,10 +57,10 @@ public class ThieveElement : MonoBehaviour {
 
 		// HP strictly between 20% and 50% is yellow, 20% or below is red. For example, 30/100 is
 		// yellow and 20/100 is red. With HPMax 0 or less the text has no colour.
-		if(thief.HPMax > 0 && (float)thief.HP / (float) thief.HPMax < 0.5f && (float)thief.HP / (float) thief.HPMax > 0.2f) {
+		if(thief.HPMax > 0 && thief.HP / (float) thief.HPMax < 0.5f && thief.HP / (float) thief.HPMax > 0.2f) {
 			m_labelAttack.text = "[ffff00]" + thief.HP.ToString() + "[-]/" + thief.HPMax.ToString();
 		}
-		else if(thief.HPMax > 0 && (float)thief.HP / (float) thief.HPMax <= 0.2f) {
+		else if(thief.HPMax > 0 && thief.HP / (float) thief.HPMax <= 0.2f) {
 			m_labelAttack.text = "[ff0000]" + thief.HP.ToString() + "[-]/" + thief.HPMax.ToString();
 		}
 		else {

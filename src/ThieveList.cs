@@ -52,7 +52,7 @@ public class ThieveList : UIWindow {
 		int countdown;
 		for(i = 0; i < UserData.Instance.Thieves.Count; ++i) {
 			Thief thief = UserData.Instance.Thieves.Get(i);
-			GameObject item = (GameObject) Instantiate(m_objThieveElement);
+			GameObject item = Instantiate(m_objThieveElement);
 			item.transform.parent = m_Thieveparent.transform;
 			item.transform.localPosition = new Vector3(0, 0, -1);
 			item.transform.localScale = new Vector3(1, 1, 1);

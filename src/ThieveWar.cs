@@ -90,10 +90,10 @@ public class ThieveWar : UIWindow
 	}
 	
 	private void setHp(int curHp, int maxHp) {
-		if(maxHp > 0 && (float)curHp / (float) maxHp < 0.5f && (float)curHp / (float) maxHp > 0.2f) {
+		if(maxHp > 0 && curHp / (float) maxHp < 0.5f && curHp / (float) maxHp > 0.2f) {
 			m_labelAttack.text = "[ffff00]" + curHp.ToString() + "[-]/" + maxHp.ToString();
 		}
-		else if(maxHp > 0 && (float)curHp / (float) maxHp <= 0.2f) {
+		else if(maxHp > 0 && curHp / (float) maxHp <= 0.2f) {
 			m_labelAttack.text = "[ff0000]" + curHp.ToString() + "[-]/" + maxHp.ToString();
 		}
 		else {

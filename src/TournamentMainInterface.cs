@@ -50,7 +50,7 @@ public class TournamentMainInterface : UIWindow
     protected override void OnLoad(UISystem.Navigation op)
     {
         op.startLoading = true;
-        GameServer.Instance.Request("melee.php?do=GetInfo", (WWWForm)null, OnAckMeleeInfo);
+        GameServer.Instance.Request("melee.php?do=GetInfo", null, OnAckMeleeInfo);
     }
 
     private void OnAckMeleeInfo(GameServer.Response res)

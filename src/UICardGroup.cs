@@ -296,7 +296,7 @@ public class UICardGroup : UIWindow
 		if (Screen.width == m_nWidthRecord)
 			return;
 		m_nWidthRecord = Screen.width;
-		float ratio = (float)Screen.height / (float)Screen.width;
+		float ratio = Screen.height / (float)Screen.width;
 
 		// Screens taller than 0.59375 (19/32, e.g. 4:3 at 0.75) shrink the panels to 0.9; wider
 		// ones stay at 1.0.

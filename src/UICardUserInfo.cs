@@ -67,7 +67,7 @@ public class UICardUserInfo : MonoBehaviour
 		// Fill fraction within the current level, e.g. PrevExp 100, Exp 150, NextExp 300 gives
 		// 50/200 = 0.25. The equality check treats Exp == NextExp as full and also avoids 0/0 when
 		// a level's bounds coincide.
-		this.ExpVal = (info.Exp == info.NextExp) ? 1f : (float)(info.Exp - info.PrevExp) / (float)(info.NextExp - info.PrevExp);
+		this.ExpVal = (info.Exp == info.NextExp) ? 1f : (info.Exp - info.PrevExp) / (float)(info.NextExp - info.PrevExp);
 		this.Hp = info.HP;
 		this.Cost = info.LeaderShip;
 		this.Energy = info.Energy;

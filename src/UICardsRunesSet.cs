@@ -1426,7 +1426,7 @@ public class UICardsRunesSet : UIWindow {
 			// Height-to-width ratio decides the layout scale: 0.59375 is 19/32, so on a 1920x1080
 			// screen the ratio is 0.5625 and the scale stays 1.0, while on a 2048x1536 screen it
 			// is 0.75 and the slots shrink to 0.9.
-			float scaleWithHeight = (float)Screen.height/(float)Screen.width;
+			float scaleWithHeight = Screen.height / (float)Screen.width;
 			float fScale = scaleWithHeight > 0.59375f?0.9f:1.0f;
 			m_UICardPlaceMain.ChangeLayout(fScale);
 			m_UIRunePlaceMain.ChangeLayout(fScale);

@@ -146,7 +146,7 @@ public class UIDailytasks : UIWindow
         }
         // The chest order follows the key order of the JSON object, so the server must send the
         // thresholds in ascending order.
-        IDictionary keyPair = giftData as IDictionary;
+        IDictionary keyPair = giftData;
 
         float processLength = 0;
         int i1 = 0;
@@ -169,12 +169,12 @@ public class UIDailytasks : UIWindow
                 pushPoint = true;
                 if (i1 == 0)
                 {
-                    processLength = (1f / keyPair.Count) * ((float)NowPoint / (float)max);
+                    processLength = (1f / keyPair.Count) * (NowPoint / (float)max);
                 }
                 else
                 {
                     // Example: 4 chests at 20/40/60/80 with 50 points: (1/4)*(2+10/20)=0.625.
-                    processLength = (1f / keyPair.Count) * (i1 + ((float)(NowPoint - laster) / (float)(max - laster)));
+                    processLength = (1f / keyPair.Count) * (i1 + ((NowPoint - laster) / (float)(max - laster)));
                 }
             }
             GameObject gift = GetOneGift();

@@ -142,7 +142,7 @@ public class UIEndlessPalace : UIWindow
                 if (levelData != null)
                 {
                     mLevelParents[i].gameObject.SetActive(true);
-                    GameObject leveObj = (GameObject)Instantiate(mLevelPre, mLevelParents[i]);
+                    GameObject leveObj = Instantiate(mLevelPre, mLevelParents[i]);
                     leveObj.name = "Level" + i;
                     // Position and scale are reset so the prefab sits exactly on its slot parent
                     // regardless of the prefab's own stored transform.

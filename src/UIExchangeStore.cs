@@ -131,7 +131,7 @@ public class UIExchangeStore : UIWindow
             int i = 0;
             foreach (var key in StoreData.GoodsCategory)
             {
-                GameObject currencyItem = GameObject.Instantiate(m_currencyItemPrefab) as GameObject;
+                GameObject currencyItem = GameObject.Instantiate(m_currencyItemPrefab);
                 currencyItem.SetActive(true);
                 currencyItem.transform.parent = m_grid.transform;
                 currencyItem.transform.localPosition = Vector3.zero;

@@ -115,7 +115,7 @@ public class UIStoreContinueBuy : UIWindow {
         string[] ids = strCards.Split(new char[] { '_' });
         for (int i = 0; i < ids.Length; ++i)
         {
-            GameObject p = GameObject.Instantiate(m_StoreCard) as GameObject;
+            GameObject p = GameObject.Instantiate(m_StoreCard);
             
             p.transform.parent = m_UIGrid.transform;
             p.transform.localPosition = Vector3.zero;
@@ -146,7 +146,7 @@ public class UIStoreContinueBuy : UIWindow {
             string[] frags = strFrags.Split(new char[] { '_' });
             for (int i = 0; i < frags.Length; ++i)
             {
-                GameObject p = GameObject.Instantiate(m_StoreCard) as GameObject;
+                GameObject p = GameObject.Instantiate(m_StoreCard);
                 
                 p.transform.parent = m_UIGrid.transform;
                 p.transform.localPosition = Vector3.zero;

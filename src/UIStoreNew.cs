@@ -1489,7 +1489,7 @@ public class UIStoreNew : UIWindow
 				if(TipsData.Contains("buyGiftAct"))
 				{
 					buyGiftActDic.Clear();
-					System.Collections.IDictionary idc1 = TipsData["buyGiftAct"] as System.Collections.IDictionary;
+					System.Collections.IDictionary idc1 = TipsData["buyGiftAct"];
 					// An empty buyGiftAct returns here, leaving the dictionary cleared.
 					if (idc1.Count == 0)    return;
 					foreach (DictionaryEntry de in idc1)
@@ -1661,7 +1661,7 @@ public class UIStoreNew : UIWindow
 					if(TipsData.Contains("buyGiftAct"))
 					{
 						buyGiftActDic.Clear();
-						System.Collections.IDictionary idc1 = TipsData["buyGiftAct"] as System.Collections.IDictionary;
+						System.Collections.IDictionary idc1 = TipsData["buyGiftAct"];
 						if (idc1.Count == 0)    return;
 						foreach (DictionaryEntry de in idc1)
 						{

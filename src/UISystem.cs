@@ -38,7 +38,7 @@ public class UISystem
     {
         get
         {
-            float ratio = (float)Screen.width / (float)Screen.height;
+            float ratio = Screen.width / (float)Screen.height;
             if (ratio < MIN_ASPECT)
                 return MIN_ASPECT;
             return ratio;
@@ -237,7 +237,7 @@ public class UISystem
     }
 
 	public void SetScreenRect(){
-		float ratio = (float)Screen.width / (float)Screen.height;
+		float ratio = Screen.width / (float)Screen.height;
 		if (ratio < MIN_ASPECT)
 		{
             Camera[] cams = uiCamera.GetComponentsInChildren<Camera>();
@@ -291,7 +291,7 @@ public class UISystem
             if (m_pobjDisableBox == null)
             {
                 GameObject _box_prefab = ResourceSystem.Load<GameObject>("GUI/Common/Internal/_static_board");
-                m_pobjDisableBox = GameObject.Instantiate(_box_prefab) as GameObject;
+                m_pobjDisableBox = GameObject.Instantiate(_box_prefab);
                 m_pobjDisableBox.transform.parent = uiCamera.transform;
                 m_pobjDisableBox.transform.localPosition = new Vector3(0, 0, -1195);
                 m_pobjDisableBox.transform.localScale = Vector3.one;
@@ -399,7 +399,7 @@ public class UISystem
     }
     public void CreateWindow(string path, Color exchangeColor = default(Color))
     {
-        CreateWindow(path, (Action<UIWindow>)null, exchangeColor);  
+        CreateWindow(path, null, exchangeColor);  
     }
 
     /// <summary>
@@ -888,7 +888,7 @@ public class UISystem
             newBox.name = boxName;
 
             //large back ground cull
-            GameObject background = GameObject.Instantiate(ResourceSystem.Load<GameObject>("GUI/Common/Internal/_static_board")) as GameObject;
+            GameObject background = GameObject.Instantiate(ResourceSystem.Load<GameObject>("GUI/Common/Internal/_static_board"));
             background.transform.parent = newBox.transform;
             background.transform.localPosition = Vector3.zero;
             background.transform.localScale = new Vector3(4096, 4096, 1);

@@ -198,7 +198,7 @@ public class UserEquips
     public UserEquips(LitJson.JsonData data)
     {
         m_pobjData = data;
-        IDictionary dict = m_pobjData as IDictionary;
+        IDictionary dict = m_pobjData;
         m_dictUserEquipInfo.Clear();
         // An empty object leaves the lookup empty; the cast assumes the data is a JSON object.
         if (dict.Count > 0)

@@ -133,7 +133,7 @@ public class UserInfoNotice : MonoBehaviour
         // once.
         if (m_objLabelSigh != null)
             return;
-        m_objLabelSigh = Instantiate(m_LabelSigh) as GameObject;
+        m_objLabelSigh = Instantiate(m_LabelSigh);
         m_objLabelSigh.transform.parent = m_pobjMenuButton.transform;
         // All three badges use the same offset on their own button, placing the marker at that
         // button's corner.
@@ -156,7 +156,7 @@ public class UserInfoNotice : MonoBehaviour
     {
         if (m_objLabelAvtivity != null)
             return;
-        m_objLabelAvtivity = Instantiate(m_LabelSigh) as GameObject;
+        m_objLabelAvtivity = Instantiate(m_LabelSigh);
         m_objLabelAvtivity.transform.parent = m_pobjActivityButton.transform;
         m_objLabelAvtivity.transform.localPosition = new Vector3(-63, 13, -1);
         m_objLabelAvtivity.transform.localScale = Vector3.one;
@@ -179,7 +179,7 @@ public class UserInfoNotice : MonoBehaviour
     {
         if (m_objLabelNew != null)
             return;
-        m_objLabelNew = Instantiate(m_LabelSigh) as GameObject;
+        m_objLabelNew = Instantiate(m_LabelSigh);
         m_objLabelNew.transform.parent = m_pobjSocietyButton.transform;
         m_objLabelNew.transform.localPosition = new Vector3(-63, 13, -1);
         m_objLabelNew.transform.localScale = Vector3.one;

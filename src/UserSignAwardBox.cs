@@ -40,7 +40,7 @@ public class UserSignAwardBox : UIMessageBox
             // LoginTimes is 1-based, so day 1 goes to slot 0.
             var idx = int.Parse(data[i]["LoginTimes"].ToString()) - 1;
 
-            m_objAwards[idx] = Instantiate(m_objCommonAwardPrefab) as GameObject;
+            m_objAwards[idx] = Instantiate(m_objCommonAwardPrefab);
             m_objAwards[idx].transform.parent = m_objGrid.transform;
             // 5 columns, 114.5 apart, rows going downward. Example: idx 6 lands at (114.5,
             // -114.5).
@@ -55,7 +55,7 @@ public class UserSignAwardBox : UIMessageBox
         {
             if (m_objAwards[i] == null)
             {
-                m_objAwards[i] = Instantiate(m_objCommonAwardPrefab) as GameObject;
+                m_objAwards[i] = Instantiate(m_objCommonAwardPrefab);
 
                 m_objAwards[i].transform.parent = m_objGrid.transform;
                 m_objAwards[i].transform.localPosition = new Vector3(i % 5 * 114.5f, i / 5 * -114.5f, -1f);

@@ -103,7 +103,7 @@ public class bonusPage : MonoBehaviour
 		m_experienceNum.text = battlePassAllInfo.Roleinfo.Exp + "/" + battlePassAllInfo.Confinfo.LevelExp;
 		m_experienceUpperLimitNum.text = battlePassAllInfo.Roleinfo.ExpCum + "/" + battlePassAllInfo.Confinfo.ExpLimit;
 		// LevelExp of zero would give an infinite or NaN fill.
-		m_slider.sliderValue = (float)battlePassAllInfo.Roleinfo.Exp / (float)battlePassAllInfo.Confinfo.LevelExp;
+		m_slider.sliderValue = battlePassAllInfo.Roleinfo.Exp / (float)battlePassAllInfo.Confinfo.LevelExp;
 		m_lock.SetActive(battlePassAllInfo.Roleinfo.Vip == 0);
 	}
 
@@ -189,7 +189,7 @@ public class bonusPage : MonoBehaviour
 		// Milestones are every 10 levels. For example, 35 configs give 3, so j runs from 0 to 3.
 		float num = Mathf.Floor(awardscfg.Length / 10f);
 		int num2 = 0;
-		for (int j = 0; (float)j <= num; j++)
+		for (int j = 0; j <= num; j++)
 		{
 			// The first milestone above the player's level is picked, using index j*10-1. For
 			// level 12 that is index 19. When none is above, the last config is used.

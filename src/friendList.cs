@@ -97,7 +97,7 @@ public class friendList : UIWindow
         // A new badge is created on each successful reply while applications are pending.
         if (UserData.Instance.Info.FriendApplyNum > 0)
         {
-            m_objNewFriendNoticeLabel = GameObject.Instantiate(m_objLabel_newPrefab) as GameObject;
+            m_objNewFriendNoticeLabel = GameObject.Instantiate(m_objLabel_newPrefab);
 
             m_objNewFriendNoticeLabel.transform.parent = (m_objNoticeButton.transform);
 

@@ -64,7 +64,7 @@ public class friendSearchInterface : UIWindow
 
         if (UserData.Instance.Info.FriendApplyNum > 0)
         {
-            m_objNewFriendNoticeLabel = GameObject.Instantiate(m_objLabel_newPrefab) as GameObject;
+            m_objNewFriendNoticeLabel = GameObject.Instantiate(m_objLabel_newPrefab);
 
             m_objNewFriendNoticeLabel.transform.parent = (m_objFriendApplyNoticeButton.transform);
             m_objNewFriendNoticeLabel.transform.localScale = Vector3.one;
@@ -79,7 +79,7 @@ public class friendSearchInterface : UIWindow
         for (int i = 0; i < m_objFriends.Length; i++)
         {
 
-            GameObject item = (GameObject)(GameObject.Instantiate(m_objFriendPanel));
+            GameObject item = GameObject.Instantiate(m_objFriendPanel);
             item.transform.parent = (m_objGrids.transform);
             item.transform.localScale = UnityEngine.Vector3.one;
             item.transform.localPosition = Vector3.zero;
@@ -259,7 +259,7 @@ public class friendSearchInterface : UIWindow
         for (int i = 0; i < res.Data["Friends"].Count; i++)
         {
 
-            GameObject item = (GameObject)(GameObject.Instantiate(m_objFriendPanel));
+            GameObject item = GameObject.Instantiate(m_objFriendPanel);
             item.transform.parent = (m_objGrids.transform);
             item.transform.localScale = UnityEngine.Vector3.one;
 

@@ -141,7 +141,7 @@ public class taskPage : MonoBehaviour
 		m_experienceUpperLimitNum.text = battlePassAllInfo.Roleinfo.ExpCum.ToString () + "/" + battlePassAllInfo.Confinfo.ExpLimit.ToString ();
 		// Fraction of the current level filled, e.g. 30 of 120 exp gives 0.25; a LevelExp of 0
 		// makes this a float division by zero, not an exception.
-		m_slider.sliderValue = (float)battlePassAllInfo.Roleinfo.Exp / (float)battlePassAllInfo.Confinfo.LevelExp;
+		m_slider.sliderValue = battlePassAllInfo.Roleinfo.Exp / (float)battlePassAllInfo.Confinfo.LevelExp;
         // Vip 0 and 1 show the same first object; every other value shows the second.
         if (battlePassAllInfo.Roleinfo.Vip == 0)
 		{

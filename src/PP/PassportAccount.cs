@@ -1401,7 +1401,7 @@ namespace PP
             param["callPara"]["roleInfo"] = NickName;
             param["callPara"]["locale"] = PassportServer.Locale;
             param["serviceName"] = "updateRoleInfo";
-            PassportServer.Request(param, (PassportCallback)null);
+            PassportServer.Request(param, null);
         }
 
         /// <summary>

@@ -339,8 +339,8 @@ namespace PP
 			data["callPara"] = new JsonData();
 			// JsonData has no uint or ulong constructor, so the ids are widened to long and double
 			// before being stored.
-			data["callPara"]["appId"] = (long)appId;
-			data["callPara"]["orderId"] = (double)orderId;
+			data["callPara"]["appId"] = appId;
+			data["callPara"]["orderId"] = orderId;
 			data["serviceName"] = "steamNotifyJson";
 			PP.PassportServer.Request(data, async ret =>
 			{

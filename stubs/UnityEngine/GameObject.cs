@@ -25,7 +25,7 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name) : this(name, (Type[])null)
+        public GameObject(string name) : this(name, null)
         {
         }
 

@@ -312,7 +312,7 @@ namespace UnityEngine
                     Transform child = listed != null ? go.transform.Find(listed[i]) : numbered != null ? go.transform.Find(numbered.Replace("#", i.ToString())) : FindMade(go.transform, rows + i) ?? MakePlaceholderChild(go.transform, rows + i, true);
                     if (inner.Length > 0)
                         child = child.Find(inner);
-                    values.SetValue(element == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(element), i);
+                    values.SetValue(element == typeof(GameObject) ? child.gameObject : child.gameObject.GetComponent(element), i);
                 }
                 f.SetValue(c, f.FieldType.IsArray ? values : Activator.CreateInstance(f.FieldType, values));
             }
@@ -384,7 +384,7 @@ namespace UnityEngine
                 else
                 {
                     GameObject target = root.transform.Find(path).gameObject;
-                    value = type == typeof(GameObject) ? target : (object)target.GetComponent(type);
+                    value = type == typeof(GameObject) ? target : target.GetComponent(type);
                     Transform blank = go.transform.FindDirect(name);
                     if (blank != null && blank.gameObject != target)
                         Object.DestroyNow(blank.gameObject);
@@ -521,7 +521,7 @@ namespace UnityEngine
                     if (f.GetValue(c) != null || Filling(ft))
                         continue;
                     Transform child = go.transform.FindDirect(f.Name) ?? MakePlaceholderChild(go.transform, f.Name, true);
-                    object value = ft == typeof(GameObject) ? child.gameObject : (object)child.gameObject.GetComponent(ft);
+                    object value = ft == typeof(GameObject) ? child.gameObject : child.gameObject.GetComponent(ft);
                     f.SetValue(c, value);
                 }
             }
