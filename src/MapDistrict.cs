@@ -8,14 +8,14 @@ public class MapDistrict : MonoBehaviour
 	public void Init()
 	{
 		// The name is three characters of prefix followed by the district number.
-		int num = int.Parse(base.name.Substring(3));
+		int districtNumber = int.Parse(base.name.Substring(3));
 		// The number is split into three base-4 digits, each giving one color channel in steps of
 		// 0.25; for 37 that is r 0.5, g 0.25, b 0.25. Numbers from 64 upward repeat earlier
 		// colors.
-		int num2 = num % 4;
-		int num3 = Mathf.FloorToInt(num / 4) % 4;
-		int num4 = Mathf.FloorToInt(num / 16) % 4;
-		this.m_PiexlColor = new Color(0.25f * num4, 0.25f * num3, 0.25f * num2);
+		int blueLevel = districtNumber % 4;
+		int greenLevel = Mathf.FloorToInt(districtNumber / 4) % 4;
+		int redLevel = Mathf.FloorToInt(districtNumber / 16) % 4;
+		this.m_PiexlColor = new Color(0.25f * redLevel, 0.25f * greenLevel, 0.25f * blueLevel);
 		this.infoPos = base.transform.Find("content/infoPos").transform;
 		this.m_picture = base.transform.Find("content/picture").GetComponent<UITexture>();
 		if (this.m_picture != null)
@@ -27,11 +27,11 @@ public class MapDistrict : MonoBehaviour
 			this.m_PicOldMat.mainTexture = this.m_picture.mainTexture;
 			// The copy sits one unit behind and carries the additive material; selection swaps it
 			// in for the picture.
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_picture.gameObject);
-			gameObject.transform.parent = this.m_picture.transform.parent;
-			gameObject.transform.localPosition = this.m_picture.transform.localPosition + new Vector3(0f, 0f, 1f);
-			gameObject.transform.localScale = this.m_picture.transform.localScale;
-			this.m_pictureCopy = gameObject;
+			GameObject pictureCopy = UnityEngine.Object.Instantiate<GameObject>(this.m_picture.gameObject);
+			pictureCopy.transform.parent = this.m_picture.transform.parent;
+			pictureCopy.transform.localPosition = this.m_picture.transform.localPosition + new Vector3(0f, 0f, 1f);
+			pictureCopy.transform.localScale = this.m_picture.transform.localScale;
+			this.m_pictureCopy = pictureCopy;
 			this.m_pictureCopy.SetActive(false);
 			if (this.m_PicSelectMat == null)
 			{
@@ -44,24 +44,24 @@ public class MapDistrict : MonoBehaviour
 			{
 				// The flat-color material holds this district's unique color, which isInArea
 				// compares against the clicked pixel.
-				Shader shader2 = Shader.Find("Custom/Unlit - OneColor");
-				this.m_PicOneColorMat = new Material(shader2);
+				Shader oneColorShader = Shader.Find("Custom/Unlit - OneColor");
+				this.m_PicOneColorMat = new Material(oneColorShader);
 				this.m_PicOneColorMat.color = this.m_PiexlColor;
 				this.m_PicOneColorMat.SetVector("_Color", this.m_PiexlColor);
 			}
 			this.m_PicOneColorMat.mainTexture = this.m_picture.mainTexture;
 		}
 		UnityEngine.Object original = ResourceSystem.Load("GUI/OutCity/DistrictInfo");
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(original) as GameObject;
-		gameObject2.transform.parent = base.transform.Find("content").transform;
-		gameObject2.transform.localPosition = this.infoPos.localPosition;
-		gameObject2.transform.localScale = Vector3.one;
-		this.mapName = gameObject2.transform.Find("Label_mapName").GetComponent<UILabel>();
-		this.sp_lock = gameObject2.transform.Find("icon_lock").GetComponent<UISprite>();
-		this.skullIcon = gameObject2.transform.Find("MonsterIn").GetComponent<UISprite>();
-		this.districtNameBg = gameObject2.transform.Find("NameBg").GetComponent<UISprite>();
-		this.nightMareIcon = gameObject2.transform.Find("nightMareBg").GetComponent<UISprite>();
-		this.nightMareLabel = gameObject2.transform.Find("Label_nightmare").GetComponent<UILabel>();
+		GameObject districtInfo = UnityEngine.Object.Instantiate(original) as GameObject;
+		districtInfo.transform.parent = base.transform.Find("content").transform;
+		districtInfo.transform.localPosition = this.infoPos.localPosition;
+		districtInfo.transform.localScale = Vector3.one;
+		this.mapName = districtInfo.transform.Find("Label_mapName").GetComponent<UILabel>();
+		this.sp_lock = districtInfo.transform.Find("icon_lock").GetComponent<UISprite>();
+		this.skullIcon = districtInfo.transform.Find("MonsterIn").GetComponent<UISprite>();
+		this.districtNameBg = districtInfo.transform.Find("NameBg").GetComponent<UISprite>();
+		this.nightMareIcon = districtInfo.transform.Find("nightMareBg").GetComponent<UISprite>();
+		this.nightMareLabel = districtInfo.transform.Find("Label_nightmare").GetComponent<UILabel>();
 		this.mapName.gameObject.SetActive(true);
 		this.mapName.transform.localScale = new Vector3(27f, 27f, 1f);
 		this.mapName.color = new Color(0.85490197f, 0.85490197f, 0.85490197f, 1f);
@@ -108,8 +108,8 @@ public class MapDistrict : MonoBehaviour
 	{
 		// A tolerance of 0.02 is well below the 0.25 step between district colors, so a clicked
 		// color matches at most one district.
-		float num = 0.02f;
-		return Mathf.Abs(c1.r - c2.r) < num && Mathf.Abs(c1.g - c2.g) < num && Mathf.Abs(c1.b - c2.b) < num;
+		float tolerance = 0.02f;
+		return Mathf.Abs(c1.r - c2.r) < tolerance && Mathf.Abs(c1.g - c2.g) < tolerance && Mathf.Abs(c1.b - c2.b) < tolerance;
 	}
 
 	//得到大小
@@ -136,9 +136,9 @@ public class MapDistrict : MonoBehaviour
 			}
 			else
 			{
-				Vector3 localPosition2 = base.transform.localPosition;
-				localPosition2.z = this.m_picZSize;
-				base.transform.localPosition = localPosition2;
+				Vector3 localPosition = base.transform.localPosition;
+				localPosition.z = this.m_picZSize;
+				base.transform.localPosition = localPosition;
 				this.m_pictureCopy.SetActive(false);
 				this.m_picture.gameObject.SetActive(true);
 			}
@@ -174,11 +174,11 @@ public class MapDistrict : MonoBehaviour
 			this.m_picture.material = this.m_PicOldMat;
 		}
 		// Switching the panel off and on again makes it rebuild with the new material.
-		UIPanel component = base.GetComponent<UIPanel>();
-		if (component != null)
+		UIPanel panel = base.GetComponent<UIPanel>();
+		if (panel != null)
 		{
-			component.gameObject.SetActive(false);
-			component.gameObject.SetActive(true);
+			panel.gameObject.SetActive(false);
+			panel.gameObject.SetActive(true);
 		}
 	}
 
@@ -210,10 +210,10 @@ public class MapDistrict : MonoBehaviour
 
 	public void setCloudVisible(bool bl)
 	{
-		Transform transform = base.transform.Find("content/cloud");
-		if (transform != null)
+		Transform cloud = base.transform.Find("content/cloud");
+		if (cloud != null)
 		{
-			transform.gameObject.SetActive(bl);
+			cloud.gameObject.SetActive(bl);
 		}
 	}
 
@@ -240,20 +240,20 @@ public class MapDistrict : MonoBehaviour
 			int width = Screen.width;
 			float x = UICamera.currentCamera.WorldToScreenPoint(this.mapName.transform.position).x;
 			// Estimated half-width of the label on screen plus a 15 pixel margin.
-			float num = bounds.max.x * this.mapName.transform.localScale.x * 0.58f / 2f + 15f;
-			if (width - x - num < 100f)
+			float halfLabelWidth = bounds.max.x * this.mapName.transform.localScale.x * 0.58f / 2f + 15f;
+			if (width - x - halfLabelWidth < 100f)
 			{
-				float num3 = (width - x - num) / width;
-				this.districtNameBg.alpha = num3;
-				this.mapName.alpha = num3;
+				float rightFadeAlpha = (width - x - halfLabelWidth) / width;
+				this.districtNameBg.alpha = rightFadeAlpha;
+				this.mapName.alpha = rightFadeAlpha;
 			}
-			else if (x - num < 100f)
+			else if (x - halfLabelWidth < 100f)
 			{
-				float num4 = (x - num) / width;
-				this.districtNameBg.alpha = num4;
-				this.mapName.alpha = num4;
+				float leftFadeAlpha = (x - halfLabelWidth) / width;
+				this.districtNameBg.alpha = leftFadeAlpha;
+				this.mapName.alpha = leftFadeAlpha;
 			}
-			if (x - num < 0f || x + num > width)
+			if (x - halfLabelWidth < 0f || x + halfLabelWidth > width)
 			{
 				this.mapName.gameObject.SetActive(false);
 				this.districtNameBg.gameObject.SetActive(false);
@@ -271,11 +271,11 @@ public class MapDistrict : MonoBehaviour
 
 	private bool _backbtnNameActive(float x, float y, float width, float height)
 	{
-		float num = x + width;
-		float num2 = x - width;
-		float num3 = y + height;
-		if (y - height > 224f && num3 < 335f && 
-            ((num2 > 430f && num2 < 542f) || (num < 542f && num > 430f)))
+		float rightEdge = x + width;
+		float leftEdge = x - width;
+		float topEdge = y + height;
+		if (y - height > 224f && topEdge < 335f && 
+            ((leftEdge > 430f && leftEdge < 542f) || (rightEdge < 542f && rightEdge > 430f)))
 		{
 			return true;
 		}
