@@ -226,8 +226,8 @@ public class CrystalAbyssMain : UIWindow
 		// Cached data is replaced before the labels are set, because they read from
 		// UserAbyssData.abyssData.
 		UserAbyssData.ResetAbyssData(data);
-		DateTime dateTime = TimeProc.ToRealmTimeZone(UserAbyssData.abyssData.challenge_end_time);
-		m_endTime.text = dateTime.ToString("yyyy/MM/dd HH:mm");
+		DateTime challengeEndTime = TimeProc.ToRealmTimeZone(UserAbyssData.abyssData.challenge_end_time);
+		m_endTime.text = challengeEndTime.ToString("yyyy/MM/dd HH:mm");
 		m_weekUpperLimit.text = UserAbyssData.abyssData.abcrystal_week + "/" + UserAbyssData.abyssData.abcrystal_week_limit;
 		m_Info1.text = data.story.desc_main;
 		m_Info2.text = data.story.desc_sub;
@@ -264,13 +264,13 @@ public class CrystalAbyssMain : UIWindow
 
 	public void SetLayerList(UserAbyssData.AbyssLayerRecordsData _data)
 	{
-		Dictionary<string, UserAbyssData.AbyssRecordsData> dictionary = new Dictionary<string, UserAbyssData.AbyssRecordsData>();
-		DictonarySort(_data.records, ref dictionary);
-		int num = 0;
+		Dictionary<string, UserAbyssData.AbyssRecordsData> sortedRecords = new Dictionary<string, UserAbyssData.AbyssRecordsData>();
+		DictonarySort(_data.records, ref sortedRecords);
+		int rowCount = 0;
 		m_abyssBattleLayer_Index = -1;
 		// Goes through records in ascending layer order. ResetDeepestArriveLevel and the label run
 		// for every state 2 layer, so the deepest one is applied last.
-		foreach (KeyValuePair<string, UserAbyssData.AbyssRecordsData> item in dictionary)
+		foreach (KeyValuePair<string, UserAbyssData.AbyssRecordsData> item in sortedRecords)
 		{
 			if (item.Value.state == 2)
 			{
@@ -290,52 +290,52 @@ public class CrystalAbyssMain : UIWindow
 		}
 		// Rows are reused by position, and a prefab is instantiated only when the grid has too few
 		// children. Rows beyond the record count are hidden, not destroyed.
-		foreach (KeyValuePair<string, UserAbyssData.AbyssRecordsData> item2 in dictionary)
+		foreach (KeyValuePair<string, UserAbyssData.AbyssRecordsData> item in sortedRecords)
 		{
-			num++;
-			GameObject gameObject = null;
-			if (num <= m_LayerTempGrid.childCount && m_LayerTempGrid.GetChild(num - 1))
+			rowCount++;
+			GameObject row = null;
+			if (rowCount <= m_LayerTempGrid.childCount && m_LayerTempGrid.GetChild(rowCount - 1))
 			{
-				gameObject = m_LayerTempGrid.GetChild(num - 1).gameObject;
+				row = m_LayerTempGrid.GetChild(rowCount - 1).gameObject;
 			}
-			CreateLayerLabel(num, item2.Value, gameObject);
+			CreateLayerLabel(rowCount, item.Value, row);
 		}
 		// Keeps the row the player last selected across refreshes. Without one, it falls back to
 		// the battle row.
 		SetLevelPos(lastLayerTemp != null ? lastLayerTemp.m_index : 0);
-		if (m_LayerTempGrid.childCount > num)
+		if (m_LayerTempGrid.childCount > rowCount)
 		{
-			for (int i = num; i < m_LayerTempGrid.childCount; i++)
+			for (int i = rowCount; i < m_LayerTempGrid.childCount; i++)
 			{
 				m_LayerTempGrid.GetChild(i).gameObject.SetActive(value: false);
 			}
 		}
 	}
 
-	public void CreateLayerLabel(int _index, UserAbyssData.AbyssRecordsData _data, GameObject obj)
+	public void CreateLayerLabel(int _index, UserAbyssData.AbyssRecordsData _data, GameObject row)
 	{
-		if (obj == null)
+		if (row == null)
 		{
-			obj = UnityEngine.Object.Instantiate(m_LayerTempPrefab);
+			row = UnityEngine.Object.Instantiate(m_LayerTempPrefab);
 		}
-		obj.gameObject.SetActive(value: true);
-		obj.name = "Level" + _data.level;
-		obj.transform.parent = m_LayerTempGrid;
+		row.gameObject.SetActive(value: true);
+		row.name = "Level" + _data.level;
+		row.transform.parent = m_LayerTempGrid;
 		// Row i sits at y = -(i-1)*58, so row 1 is at 0 and row 3 is at -116.
-		obj.transform.localPosition = new Vector3(0f, (_index - 1) * -58, 0f);
-		obj.transform.localScale = Vector3.one;
-		obj.transform.localEulerAngles = Vector3.zero;
-		LayerTemp component = obj.GetComponent<LayerTemp>();
+		row.transform.localPosition = new Vector3(0f, (_index - 1) * -58, 0f);
+		row.transform.localScale = Vector3.one;
+		row.transform.localEulerAngles = Vector3.zero;
+		LayerTemp layerTemp = row.GetComponent<LayerTemp>();
 		// m_LevelDic is keyed by row index, so a rebuild overwrites each entry in place.
 		if (m_LevelDic.ContainsKey(_index))
 		{
-			m_LevelDic[_index] = component;
+			m_LevelDic[_index] = layerTemp;
 		}
 		else
 		{
-			m_LevelDic.Add(_index, component);
+			m_LevelDic.Add(_index, layerTemp);
 		}
-		component.Init(_data, _index, false);
+		layerTemp.Init(_data, _index, false);
 		// Records the row whose open instance matches this layer, for LocationBattleLevel and
 		// SetLevelPos.
 		if (GetLayerBattleStatus(_data.state, _data.level) == 3)
@@ -498,46 +498,46 @@ public class CrystalAbyssMain : UIWindow
 	public void SetLevelPos(int curLevel = 0)
 	{
 		// curLevel is a 1-based row index, not a layer level. 0 means use the battle row.
-		int num = m_abyssBattleLayer_Index;
+		int rowIndex = m_abyssBattleLayer_Index;
 		if (curLevel != 0)
 		{
-			num = curLevel;
+			rowIndex = curLevel;
 		}
-		OnSelectLayer(m_LevelDic[num]);
+		OnSelectLayer(m_LevelDic[rowIndex]);
 		// Shifts the list so the chosen row sits LocatePreposeNum rows below the top, and never
 		// scrolls above the first row. Rows are 58 units tall. With LocatePreposeNum 3 and row 10
 		// the offset is (10-1-3)*58 = 348; rows 1 to 4 give 0. The clip range moves by the
 		// negative of the offset, so the visible window stays put on screen while its content
 		// scrolls.
-		float num2 = ((num - 1 - LocatePreposeNum) * 58 >= 0) ? (num - 1 - LocatePreposeNum) * 58 : 0f;
-		m_LayerTempPanel.transform.localPosition = new Vector3(0f, num2, 0f);
-		m_LayerTempPanel.clipRange = new Vector4(0f, 0f - num2, m_LayerTempPanel.clipRange.z, m_LayerTempPanel.clipRange.w);
+		float scrollOffset = ((rowIndex - 1 - LocatePreposeNum) * 58 >= 0) ? (rowIndex - 1 - LocatePreposeNum) * 58 : 0f;
+		m_LayerTempPanel.transform.localPosition = new Vector3(0f, scrollOffset, 0f);
+		m_LayerTempPanel.clipRange = new Vector4(0f, 0f - scrollOffset, m_LayerTempPanel.clipRange.z, m_LayerTempPanel.clipRange.w);
 	}
 
 	public void LocationBattleLevel()
 	{
-		int num = m_abyssBattleLayer_Index;
-		OnSelectLayer(m_LevelDic[num]);
-		float num2 = ((num - 1 - LocatePreposeNum) * 58 >= 0) ? (num - 1 - LocatePreposeNum) * 58 : 0f;
-		m_LayerTempPanel.transform.localPosition = new Vector3(0f, num2, 0f);
-		m_LayerTempPanel.clipRange = new Vector4(0f, 0f - num2, m_LayerTempPanel.clipRange.z, m_LayerTempPanel.clipRange.w);
+		int rowIndex = m_abyssBattleLayer_Index;
+		OnSelectLayer(m_LevelDic[rowIndex]);
+		float scrollOffset = ((rowIndex - 1 - LocatePreposeNum) * 58 >= 0) ? (rowIndex - 1 - LocatePreposeNum) * 58 : 0f;
+		m_LayerTempPanel.transform.localPosition = new Vector3(0f, scrollOffset, 0f);
+		m_LayerTempPanel.clipRange = new Vector4(0f, 0f - scrollOffset, m_LayerTempPanel.clipRange.z, m_LayerTempPanel.clipRange.w);
 	}
 
 	public void OnUpBtn()
 	{
-		float num = ((m_LayerTempPanel.transform.localPosition.y - 58f >= 0f) ? (m_LayerTempPanel.transform.localPosition.y - 58f) : 0f);
-		m_LayerTempPanel.transform.localPosition = new Vector3(0f, num, 0f);
-		m_LayerTempPanel.clipRange = new Vector4(0f, 0f - num, m_LayerTempPanel.clipRange.z, m_LayerTempPanel.clipRange.w);
+		float scrollY = ((m_LayerTempPanel.transform.localPosition.y - 58f >= 0f) ? (m_LayerTempPanel.transform.localPosition.y - 58f) : 0f);
+		m_LayerTempPanel.transform.localPosition = new Vector3(0f, scrollY, 0f);
+		m_LayerTempPanel.clipRange = new Vector4(0f, 0f - scrollY, m_LayerTempPanel.clipRange.z, m_LayerTempPanel.clipRange.w);
 	}
 
 	public void OnDownBtn()
 	{
 		// The lowest scroll stop is (count-8)*58. For example, 20 layers gives 696. With 8 or
 		// fewer layers it is 0.
-		float num = ((UserAbyssData.abyssData.layer_records.records.Count - 8) * 58 >= 0) ? (UserAbyssData.abyssData.layer_records.records.Count - 8) * 58 : 0;
-		float num2 = ((m_LayerTempPanel.transform.localPosition.y + 58f <= num) ? (m_LayerTempPanel.transform.localPosition.y + 58f) : num);
-		m_LayerTempPanel.transform.localPosition = new Vector3(0f, num2, 0f);
-		m_LayerTempPanel.clipRange = new Vector4(0f, 0f - num2, m_LayerTempPanel.clipRange.z, m_LayerTempPanel.clipRange.w);
+		float lowestScrollStop = ((UserAbyssData.abyssData.layer_records.records.Count - 8) * 58 >= 0) ? (UserAbyssData.abyssData.layer_records.records.Count - 8) * 58 : 0;
+		float scrollY = ((m_LayerTempPanel.transform.localPosition.y + 58f <= lowestScrollStop) ? (m_LayerTempPanel.transform.localPosition.y + 58f) : lowestScrollStop);
+		m_LayerTempPanel.transform.localPosition = new Vector3(0f, scrollY, 0f);
+		m_LayerTempPanel.clipRange = new Vector4(0f, 0f - scrollY, m_LayerTempPanel.clipRange.z, m_LayerTempPanel.clipRange.w);
 	}
 
 	public void OnClickEnterAbyss()
@@ -634,9 +634,9 @@ public class CrystalAbyssMain : UIWindow
 	{
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelRechargeBoxPrefab", delegate(UIMessageBox layer)
 		{
-			AgreeCancelRechargeBox component = layer.GetComponent<AgreeCancelRechargeBox>();
-			component.Init("CrystalAbyss_buyAbyssAbility", new string[] { UserAbyssData.abyssData.energy_delta.ToString(), UserAbyssData.abyssData.next_energy_cost.ToString() });
-			component.SetCallback(AddBrawnCallResult);
+			AgreeCancelRechargeBox rechargeBox = layer.GetComponent<AgreeCancelRechargeBox>();
+			rechargeBox.Init("CrystalAbyss_buyAbyssAbility", new string[] { UserAbyssData.abyssData.energy_delta.ToString(), UserAbyssData.abyssData.next_energy_cost.ToString() });
+			rechargeBox.SetCallback(AddBrawnCallResult);
 		});
 	}
 
@@ -754,15 +754,15 @@ public class CrystalAbyssMain : UIWindow
 
 	public void SetBackgroundMoveBase()
 	{
-		UIRoot uIRoot = NGUITools.FindInParents<UIRoot>(base.gameObject);
+		UIRoot uiRoot = NGUITools.FindInParents<UIRoot>(base.gameObject);
 		// Background travel is its texture height minus the UI root's design height.
-		base_max_y = originalBaseHight - uIRoot.manualHeight;
-		top_max_y = originalTopHight - uIRoot.manualHeight;
-		float num = UserAbyssData.abyssData.layer_records.records.Count;
+		base_max_y = originalBaseHight - uiRoot.manualHeight;
+		top_max_y = originalTopHight - uiRoot.manualHeight;
+		float layerCount = UserAbyssData.abyssData.layer_records.records.Count;
 		// The track length uses at least MaxLevelCount rows, so the background scrolls at the same
 		// rate however few layers the week has. 8 is the number of rows visible at once.
-		float num2 = ((MaxLevelCount < num) ? num : MaxLevelCount);
-		list_max_y = (num2 - 8f) * 58f;
+		float trackRowCount = ((MaxLevelCount < layerCount) ? layerCount : MaxLevelCount);
+		list_max_y = (trackRowCount - 8f) * 58f;
 	}
 
 	private void Update()
