@@ -29,15 +29,15 @@ public class PanelChooseShengwu : MonoBehaviour
         startPos = mGird.transform.parent.GetComponent<UIPanel>().transform.localPosition;
         clipPos = mGird.transform.parent.GetComponent<UIPanel>().clipRange;
         curHolyList = Singleton<EndlessPalaceData>.Instance.curHolyList;
-        List<string> list = new List<string>();
+        List<string> keywordsInUse = new List<string>();
         for (int i = 0; i < curHolyList.Count; i++)
         {
             HolyModel holyModelData = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(curHolyList[i]);
             for (int j = 0; holyModelData.KeyWords != null && j < holyModelData.KeyWords.Count; j++)
             {
-                if (!list.Contains(holyModelData.KeyWords[j]))
+                if (!keywordsInUse.Contains(holyModelData.KeyWords[j]))
                 {
-                    list.Add(holyModelData.KeyWords[j]);
+                    keywordsInUse.Add(holyModelData.KeyWords[j]);
                 }
             }
         }
@@ -47,18 +47,18 @@ public class PanelChooseShengwu : MonoBehaviour
         foreach (KeyValuePair<string, string[]> holyType in Singleton<EndlessPalaceData>.Instance.HolyTypeDic)
         {
             string key = holyType.Key;
-            Dictionary<string, int> dictionary = new Dictionary<string, int>();
+            Dictionary<string, int> keywordStates = new Dictionary<string, int>();
             for (int k = 0; k < holyType.Value.Length; k++)
             {
-                string text = holyType.Value[k];
+                string keyword = holyType.Value[k];
                 int value = 0;
-                if (list.Contains(text))
+                if (keywordsInUse.Contains(keyword))
                 {
                     value = 2;
                 }
-                dictionary.Add(text, value);
+                keywordStates.Add(keyword, value);
             }
-            keywordDic.Add(key, dictionary);
+            keywordDic.Add(key, keywordStates);
         }
         // A copy, so choices made here don't change the stored selection until the server
         // confirms.
@@ -84,43 +84,43 @@ public class PanelChooseShengwu : MonoBehaviour
             mGird.transform.DetachChildren();
             shengwuDic.Clear();
         }
-        List<string> list = new List<string>();
-        foreach (KeyValuePair<string, Dictionary<string, int>> item2 in keywordDic)
+        List<string> shownKeywords = new List<string>();
+        foreach (KeyValuePair<string, Dictionary<string, int>> keywordGroup in keywordDic)
         {
-            foreach (KeyValuePair<string, int> item3 in item2.Value)
+            foreach (KeyValuePair<string, int> keywordState in keywordGroup.Value)
             {
-                if (item3.Value == 2 && !list.Contains(item3.Key))
+                if (keywordState.Value == 2 && !shownKeywords.Contains(keywordState.Key))
                 {
-                    list.Add(item3.Key);
+                    shownKeywords.Add(keywordState.Key);
                 }
             }
         }
-        List<HolyModel> list2 = new List<HolyModel>();
+        List<HolyModel> shownHolyModels = new List<HolyModel>();
         // A relic is listed if any one of its keywords is set to 2.
         for (int i = 0; i < curHolyList.Count; i++)
         {
             HolyModel holyModelData = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(curHolyList[i]);
             for (int j = 0; holyModelData.KeyWords != null && j < holyModelData.KeyWords.Count; j++)
             {
-                if (list.Contains(holyModelData.KeyWords[j]))
+                if (shownKeywords.Contains(holyModelData.KeyWords[j]))
                 {
-                    list2.Add(holyModelData);
+                    shownHolyModels.Add(holyModelData);
                     break;
                 }
             }
         }
-        for (int k = 0; k < list2.Count; k++)
+        for (int k = 0; k < shownHolyModels.Count; k++)
         {
-            string propId = list2[k].PropId;
-            HolyModel holyModelData2 = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(propId);
-            if (holyModelData2 != null)
+            string propId = shownHolyModels[k].PropId;
+            HolyModel holyModelData = Singleton<EndlessPalaceData>.Instance.GetHolyModelData(propId);
+            if (holyModelData != null)
             {
-                ShengwuItem1 component = UnityEngine.Object.Instantiate(shengwuPre, mGird.transform).GetComponent<ShengwuItem1>();
+                ShengwuItem1 shengwuItem = UnityEngine.Object.Instantiate(shengwuPre, mGird.transform).GetComponent<ShengwuItem1>();
                 // Selections survive refiltering: selList is kept, so relics hidden by the filter
                 // stay selected and reappear marked.
                 bool selObj = selList.Contains(propId);
-                component.Init(0, propId, holyModelData2, selObj, OnItemClicked);
-                shengwuDic.Add(propId, component);
+                shengwuItem.Init(0, propId, holyModelData, selObj, OnItemClicked);
+                shengwuDic.Add(propId, shengwuItem);
             }
         }
         mGird.transform.parent.GetComponent<UIPanel>().clipRange = clipPos;
@@ -130,8 +130,8 @@ public class PanelChooseShengwu : MonoBehaviour
 
     public void UpdateNum()
     {
-        string text = string.Format("({0}/{1})", selList.Count, Singleton<EndlessPalaceData>.Instance.TakeHolyNumMax.ToString());
-        mLabNum.text = text;
+        string countText = string.Format("({0}/{1})", selList.Count, Singleton<EndlessPalaceData>.Instance.TakeHolyNumMax.ToString());
+        mLabNum.text = countText;
     }
 
     public void OnClickedSave()

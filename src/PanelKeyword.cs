@@ -21,18 +21,18 @@ public class PanelKeyword :  UIMessageBox
         KeywordStatusDic = keys;
         ConfirmCallBack = confirmCallBack;
         AllKeywords = new Dictionary<string, ConditionItem>();
-        float num = 0f;
+        float groupOffset = 0f;
         if (KeywordStatusDic != null)
         {
             foreach (KeyValuePair<string, Dictionary<string, int>> item in KeywordStatusDic)
             {
-                ConditionItem component = UnityEngine.Object.Instantiate(mConditionPre, mGirdParent).GetComponent<ConditionItem>();
+                ConditionItem conditionItem = UnityEngine.Object.Instantiate(mConditionPre, mGirdParent).GetComponent<ConditionItem>();
                 // Groups are stacked downward by the height each ConditionItem.Init returns, e.g.
                 // heights 80 and 120 put the third group 200 below the first.
-                component.transform.localPosition += new Vector3(0f, 0f - num, 0f);
-                float num2 = component.Init(item.Key, item.Value, OnKeywordClicked);
-                AllKeywords.Add(item.Key, component);
-                num += num2;
+                conditionItem.transform.localPosition += new Vector3(0f, 0f - groupOffset, 0f);
+                float groupHeight = conditionItem.Init(item.Key, item.Value, OnKeywordClicked);
+                AllKeywords.Add(item.Key, conditionItem);
+                groupOffset += groupHeight;
             }
             UpdateAllSelStatus();
         }
@@ -55,30 +55,30 @@ public class PanelKeyword :  UIMessageBox
         }
         // Keys are copied into arrays because assigning dictionary values while enumerating the
         // dictionary would throw.
-        string[] array = new string[KeywordStatusDic.Keys.Count];
-        KeywordStatusDic.Keys.CopyTo(array, 0);
-        for (int i = 0; i < array.Length; i++)
+        string[] keywordTypes = new string[KeywordStatusDic.Keys.Count];
+        KeywordStatusDic.Keys.CopyTo(keywordTypes, 0);
+        for (int i = 0; i < keywordTypes.Length; i++)
         {
-            string text = array[i];
-            string[] array2 = new string[KeywordStatusDic[text].Keys.Count];
-            KeywordStatusDic[text].Keys.CopyTo(array2, 0);
-            for (int j = 0; j < array2.Length; j++)
+            string keywordType = keywordTypes[i];
+            string[] keywordIds = new string[KeywordStatusDic[keywordType].Keys.Count];
+            KeywordStatusDic[keywordType].Keys.CopyTo(keywordIds, 0);
+            for (int j = 0; j < keywordIds.Length; j++)
             {
-                string text2 = array2[j];
+                string keywordId = keywordIds[j];
                 // Keywords in state 0 (no current relic) are never toggled by select-all.
-                if (KeywordStatusDic[text][text2] != 0)
+                if (KeywordStatusDic[keywordType][keywordId] != 0)
                 {
                     if (isAllSel)
                     {
-                        KeywordStatusDic[text][text2] = 2;
+                        KeywordStatusDic[keywordType][keywordId] = 2;
                     }
                     else
                     {
-                        KeywordStatusDic[text][text2] = 1;
+                        KeywordStatusDic[keywordType][keywordId] = 1;
                     }
                 }
             }
-            AllKeywords[text].SetAllkeywordStatus(KeywordStatusDic[text]);
+            AllKeywords[keywordType].SetAllkeywordStatus(KeywordStatusDic[keywordType]);
         }
     }
 
@@ -87,9 +87,9 @@ public class PanelKeyword :  UIMessageBox
         if (KeywordStatusDic.ContainsKey(type) && KeywordStatusDic[type].ContainsKey(id))
         {
             // Toggles only between 1 and 2; a 0 keyword becomes 2 if clicked.
-            int num = KeywordStatusDic[type][id] == 2 ? 1 : 2;
-            KeywordStatusDic[type][id] = num;
-            AllKeywords[type].SetKeywordStatus(id, num);
+            int newStatus = KeywordStatusDic[type][id] == 2 ? 1 : 2;
+            KeywordStatusDic[type][id] = newStatus;
+            AllKeywords[type].SetKeywordStatus(id, newStatus);
             UpdateAllSelStatus();
         }
     }
