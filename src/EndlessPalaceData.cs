@@ -94,39 +94,39 @@ public class EndlessPalaceData : Singleton<EndlessPalaceData>
 		UnityEngine.Debug.Log(_data.ToJson());
 		if (_data.Contains("InitPower") && _data["InitPower"] != null)
 		{
-			JsonData jsonData = _data["InitPower"];
-			if (jsonData.Contains("desc"))
+			JsonData initPower = _data["InitPower"];
+			if (initPower.Contains("desc"))
 			{
-				Describe = jsonData["desc"].ToString();
+				Describe = initPower["desc"].ToString();
 			}
-			if (jsonData.Contains("HolySpirit") && jsonData["HolySpirit"] != null)
+			if (initPower.Contains("HolySpirit") && initPower["HolySpirit"] != null)
 			{
-				HolySpirit_Max = int.Parse(jsonData["HolySpirit"]["Max"].ToString());
-				HolySpirit_Now = int.Parse(jsonData["HolySpirit"]["Now"].ToString());
+				HolySpirit_Max = int.Parse(initPower["HolySpirit"]["Max"].ToString());
+				HolySpirit_Now = int.Parse(initPower["HolySpirit"]["Now"].ToString());
 			}
-			if (jsonData.Contains("Ticket") && jsonData["Ticket"] != null)
+			if (initPower.Contains("Ticket") && initPower["Ticket"] != null)
 			{
-				Ticket_Max = int.Parse(jsonData["Ticket"]["Max"].ToString());
-				Ticket_Now = int.Parse(jsonData["Ticket"]["Now"].ToString());
-				Ticket_BuyNum = int.Parse(jsonData["Ticket"]["BuyNum"].ToString());
-				Ticket_Price = int.Parse(jsonData["Ticket"]["Price"].ToString());
-				Ticket_BuyType = int.Parse(jsonData["Ticket"]["buyType"].ToString());
+				Ticket_Max = int.Parse(initPower["Ticket"]["Max"].ToString());
+				Ticket_Now = int.Parse(initPower["Ticket"]["Now"].ToString());
+				Ticket_BuyNum = int.Parse(initPower["Ticket"]["BuyNum"].ToString());
+				Ticket_Price = int.Parse(initPower["Ticket"]["Price"].ToString());
+				Ticket_BuyType = int.Parse(initPower["Ticket"]["buyType"].ToString());
 			}
-			if (jsonData.Contains("LifePiont") && jsonData["LifePiont"] != null)
+			if (initPower.Contains("LifePiont") && initPower["LifePiont"] != null)
 			{
-				LifePoint_Max = int.Parse(jsonData["LifePiont"]["Max"].ToString());
-				LifePoint_Now = int.Parse(jsonData["LifePiont"]["Now"].ToString());
-				LifePoint_BuyNum = int.Parse(jsonData["LifePiont"]["BuyNum"].ToString());
-				LifePoint_Price = int.Parse(jsonData["LifePiont"]["Price"].ToString());
-				LifePoint_BuyType = int.Parse(jsonData["LifePiont"]["buyType"].ToString());
+				LifePoint_Max = int.Parse(initPower["LifePiont"]["Max"].ToString());
+				LifePoint_Now = int.Parse(initPower["LifePiont"]["Now"].ToString());
+				LifePoint_BuyNum = int.Parse(initPower["LifePiont"]["BuyNum"].ToString());
+				LifePoint_Price = int.Parse(initPower["LifePiont"]["Price"].ToString());
+				LifePoint_BuyType = int.Parse(initPower["LifePiont"]["buyType"].ToString());
 			}
-			if (jsonData.Contains("ActionPower") && jsonData["ActionPower"] != null)
+			if (initPower.Contains("ActionPower") && initPower["ActionPower"] != null)
 			{
-				ActionPower_Max = int.Parse(jsonData["ActionPower"]["Max"].ToString());
-				ActionPower_Now = int.Parse(jsonData["ActionPower"]["Now"].ToString());
-				ActionPower_BuyNum = int.Parse(jsonData["ActionPower"]["BuyNum"].ToString());
-				ActionPower_Price = int.Parse(jsonData["ActionPower"]["Price"].ToString());
-				ActionPower_BuyType = int.Parse(jsonData["ActionPower"]["buyType"].ToString());
+				ActionPower_Max = int.Parse(initPower["ActionPower"]["Max"].ToString());
+				ActionPower_Now = int.Parse(initPower["ActionPower"]["Now"].ToString());
+				ActionPower_BuyNum = int.Parse(initPower["ActionPower"]["BuyNum"].ToString());
+				ActionPower_Price = int.Parse(initPower["ActionPower"]["Price"].ToString());
+				ActionPower_BuyType = int.Parse(initPower["ActionPower"]["buyType"].ToString());
 			}
 		}
 		if (_data.Contains("activityTime"))
@@ -150,8 +150,8 @@ public class EndlessPalaceData : Singleton<EndlessPalaceData>
 			{
 				for (int i = 0; i < _data["Holy"].Count; i++)
 				{
-					string item = _data["Holy"][i].ToString();
-					selHolyList.Add(item);
+					string holyId = _data["Holy"][i].ToString();
+					selHolyList.Add(holyId);
 				}
 			}
 		}
@@ -162,11 +162,11 @@ public class EndlessPalaceData : Singleton<EndlessPalaceData>
 			{
 				for (int j = 0; j < _data["SenceKeyId"].Count; j++)
 				{
-					string text = _data["SenceKeyId"][j].ToString();
+					string keywordId = _data["SenceKeyId"][j].ToString();
 					// Duplicate ids from the server are dropped, so each keyword appears once.
-					if (!canActiveLvKwIDs.Contains(text))
+					if (!canActiveLvKwIDs.Contains(keywordId))
 					{
-						canActiveLvKwIDs.Add(text);
+						canActiveLvKwIDs.Add(keywordId);
 					}
 				}
 			}
@@ -179,14 +179,14 @@ public class EndlessPalaceData : Singleton<EndlessPalaceData>
 			// There are always three stage slots. A stage the server sends as null or empty leaves
 			// its slot null, so readers must check each entry.
 			PalaceLevelDatas = new PalaceLevelData[3];
-			JsonData jsonData2 = _data["CurrentLayer"];
-			LayerNow = jsonData2["layerId"].ToString();
-			for (int k = 0; k < jsonData2["currentSence"].Count; k++)
+			JsonData currentLayer = _data["CurrentLayer"];
+			LayerNow = currentLayer["layerId"].ToString();
+			for (int k = 0; k < currentLayer["currentSence"].Count; k++)
 			{
-				JsonData jsonData3 = jsonData2["currentSence"][k];
-				if (jsonData3 != null && jsonData3.Count != 0)
+				JsonData stageData = currentLayer["currentSence"][k];
+				if (stageData != null && stageData.Count != 0)
 				{
-					PalaceLevelData palaceLevelData = new PalaceLevelData(jsonData3);
+					PalaceLevelData palaceLevelData = new PalaceLevelData(stageData);
 					PalaceLevelDatas[k] = palaceLevelData;
 				}
 			}
@@ -229,17 +229,17 @@ public class EndlessPalaceData : Singleton<EndlessPalaceData>
 		// The old table is cleared first. If "data" is then empty, the table stays empty rather
 		// than keeping stale entries.
 		allHolyDic.Clear();
-		IDictionary dictionary = _data["data"];
-		if (dictionary == null || dictionary.Count == 0)
+		IDictionary records = _data["data"];
+		if (records == null || records.Count == 0)
 		{
 			return;
 		}
-		foreach (object key in dictionary.Keys)
+		foreach (object key in records.Keys)
 		{
-			string key2 = key.ToString();
-			HolyModel value = new HolyModel((JsonData)dictionary[key]);
+			string id = key.ToString();
+			HolyModel value = new HolyModel((JsonData)records[key]);
 			// Dictionary.Add throws on a repeated key, so ids must be unique in the payload.
-			allHolyDic.Add(key2, value);
+			allHolyDic.Add(id, value);
 		}
 	}
 
@@ -250,12 +250,12 @@ public class EndlessPalaceData : Singleton<EndlessPalaceData>
 			return;
 		}
 		allKwLevelDic.Clear();
-		IDictionary dictionary = _data["data"];
-		foreach (object key in dictionary.Keys)
+		IDictionary records = _data["data"];
+		foreach (object key in records.Keys)
 		{
-			string key2 = key.ToString();
-			KeyWordLevel value = new KeyWordLevel((JsonData)dictionary[key]);
-			allKwLevelDic.Add(key2, value);
+			string id = key.ToString();
+			KeyWordLevel value = new KeyWordLevel((JsonData)records[key]);
+			allKwLevelDic.Add(id, value);
 		}
 	}
 
@@ -266,12 +266,12 @@ public class EndlessPalaceData : Singleton<EndlessPalaceData>
 			return;
 		}
 		allKwHolyDic.Clear();
-		IDictionary dictionary = _data["data"];
-		foreach (object key in dictionary.Keys)
+		IDictionary records = _data["data"];
+		foreach (object key in records.Keys)
 		{
-			string key2 = key.ToString();
-			KeyWordHoly value = new KeyWordHoly((JsonData)dictionary[key]);
-			allKwHolyDic.Add(key2, value);
+			string id = key.ToString();
+			KeyWordHoly value = new KeyWordHoly((JsonData)records[key]);
+			allKwHolyDic.Add(id, value);
 		}
 	}
 
@@ -288,11 +288,11 @@ public class EndlessPalaceData : Singleton<EndlessPalaceData>
 		}
 		for (int i = 0; i < _data.Count; i++)
 		{
-			JsonData jsonData = _data[i];
-			string key = jsonData["TypeName"].ToString();
+			JsonData holyType = _data[i];
+			string typeName = holyType["TypeName"].ToString();
 			// The type's value is an underscore-joined list, e.g. "a_b_c" becomes ["a","b","c"].
-			string[] value = jsonData["value"].ToString().Split('_');
-			HolyTypeDic.Add(key, value);
+			string[] keywords = holyType["value"].ToString().Split('_');
+			HolyTypeDic.Add(typeName, keywords);
 		}
 	}
 
@@ -314,10 +314,10 @@ public class EndlessPalaceData : Singleton<EndlessPalaceData>
 			}
 			for (int j = 0; holyModelData.KeyWords != null && j < holyModelData.KeyWords.Count; j++)
 			{
-				string item = holyModelData.KeyWords[j];
-				if (!curHolyKwList.Contains(item))
+				string keyword = holyModelData.KeyWords[j];
+				if (!curHolyKwList.Contains(keyword))
 				{
-					curHolyKwList.Add(item);
+					curHolyKwList.Add(keyword);
 				}
 			}
 		}
