@@ -34,15 +34,15 @@ public class ExchangeStoreData
         }
         JsonData _stores = _data["stores"];
 
-        JsonData offStroes= _stores["off"];
-        JsonData onStroes = _stores["on"];
-        JsonData willOnStroes = _stores["coming"];
+        JsonData offStores= _stores["off"];
+        JsonData onStores = _stores["on"];
+        JsonData willOnStores = _stores["coming"];
 
         // A missing or malformed "on", "off" or "coming" node yields an empty list, because
         // getItemsFromJson swallows the failure.
-        List<ExchangeStoreItemData> onItemList = getItemsFromJson(onStroes);
-        offList = getItemsFromJson(offStroes); //暂无开方货架, 历史货架
-        willOnList = getItemsFromJson(willOnStroes);
+        List<ExchangeStoreItemData> onItemList = getItemsFromJson(onStores);
+        offList = getItemsFromJson(offStores); //暂无开方货架, 历史货架
+        willOnList = getItemsFromJson(willOnStores);
         WillOffList = new List<ExchangeStoreItemData>(); //下架中货架.
         normalList = new List<ExchangeStoreItemData>(); //开启中人气高货架.
         sellOutList = new List<ExchangeStoreItemData>(); //开启中卖完货架.
@@ -68,16 +68,16 @@ public class ExchangeStoreData
 
             // A shelf that costs two currencies is added under both keys, so it shows on each
             // currency's page.
-            foreach (var key in onItemList[i].Conditions)
+            foreach (var cost in onItemList[i].Conditions)
             {
-                if (!goodsCategory.ContainsKey(key.Key))
+                if (!goodsCategory.ContainsKey(cost.Key))
                 {
-                    goodsCategory[key.Key] = new List<ExchangeStoreItemData>();
-                    goodsCategory[key.Key].Add(onItemList[i]);
+                    goodsCategory[cost.Key] = new List<ExchangeStoreItemData>();
+                    goodsCategory[cost.Key].Add(onItemList[i]);
                 }
                 else
                 {
-                    goodsCategory[key.Key].Add(onItemList[i]);
+                    goodsCategory[cost.Key].Add(onItemList[i]);
                 }
             }
         }
@@ -85,16 +85,16 @@ public class ExchangeStoreData
         // they always follow the on ones. Off shelves are never grouped.
         for (int i = 0; i < willOnList.Count; i++) //将即将开启的货架按分类插入各个道具界面
         {
-            foreach (var key in willOnList[i].Conditions)
+            foreach (var cost in willOnList[i].Conditions)
             {
-                if (!goodsCategory.ContainsKey(key.Key))
+                if (!goodsCategory.ContainsKey(cost.Key))
                 {
-                    goodsCategory[key.Key] = new List<ExchangeStoreItemData>();
-                    goodsCategory[key.Key].Add(willOnList[i]);
+                    goodsCategory[cost.Key] = new List<ExchangeStoreItemData>();
+                    goodsCategory[cost.Key].Add(willOnList[i]);
                 }
                 else
                 {
-                    goodsCategory[key.Key].Add(willOnList[i]);
+                    goodsCategory[cost.Key].Add(willOnList[i]);
                 }
             }
         }

@@ -10,15 +10,15 @@ public class NewbieTaskUnlockItem : MonoBehaviour
 {
 	/// <summary>
 	/// Writes its result into the parent's unlockId at index, so the parent's unlockId must hold at
-	/// least num entries.
+	/// least conditionCount entries.
 	/// </summary>
-	public void init(JsonData data, int registerDays, int maxMap, int index, int num)
+	public void init(JsonData data, int registerDays, int maxMap, int index, int conditionCount)
 	{
-		int num2 = int.Parse(data["Value"].ToString());
-		string text = data["Type"].ToString();
+		int requiredValue = int.Parse(data["Value"].ToString());
+		string conditionType = data["Type"].ToString();
 		if (index == 0)
 		{
-			MapDataBase.StageData stageData = Singleton<MapDataBase>.Instance.GetStageData(num2.ToString());
+			MapDataBase.StageData stageData = Singleton<MapDataBase>.Instance.GetStageData(requiredValue.ToString());
 			this.mLabUnlockTips.text = Common.FillString(LanguageSystem.Instance.IDTable.GetUIString("NewbieTask_UnlockTip1"), new string[]
 			{
 				stageData.MapID + "-" + (stageData.Rank + 1).ToString(),
@@ -26,7 +26,7 @@ public class NewbieTaskUnlockItem : MonoBehaviour
 			});
 			// A condition is met once the furthest stage reached or the days registered equal or
 			// pass Value; met rows are dimmed and ticked.
-			if (maxMap >= num2)
+			if (maxMap >= requiredValue)
 			{
 				this.mLabUnlockTips.alpha = 0.4f;
 				this.mSprState.alpha = 0.4f;
@@ -49,9 +49,9 @@ public class NewbieTaskUnlockItem : MonoBehaviour
 		{
 			this.mLabUnlockTips.text = Common.FillString(LanguageSystem.Instance.IDTable.GetUIString("NewbieTask_UnlockTip2"), new string[]
 			{
-				num2.ToString()
+				requiredValue.ToString()
 			});
-			if (registerDays >= num2)
+			if (registerDays >= requiredValue)
 			{
 				this.mLabUnlockTips.alpha = 0.4f;
 				this.mSprState.alpha = 0.4f;
@@ -72,23 +72,23 @@ public class NewbieTaskUnlockItem : MonoBehaviour
 		}
 		// With one condition only the stage counts; otherwise both entries must be 1. Since each
 		// row recomputes this, the last row initialised sets the final value.
-		if (num == 1)
+		if (conditionCount == 1)
 		{
 			base.GetComponentInParent<NewbieTask>().isUnlocked = ((base.GetComponentInParent<NewbieTask>().unlockId[0] == 1) ? 1 : 0) != 0;
 		}
 		else
 		{
-			NewbieTask componentInParent = base.GetComponentInParent<NewbieTask>();
-			int am;
+			NewbieTask newbieTask = base.GetComponentInParent<NewbieTask>();
+			int bothMet;
 			if (base.GetComponentInParent<NewbieTask>().unlockId[0] != 1 || base.GetComponentInParent<NewbieTask>().unlockId[1] != 1)
 			{
-				am = 0;
+				bothMet = 0;
 			}
 			else
 			{
-				am = 1;
+				bothMet = 1;
 			}
-			componentInParent.isUnlocked = (am != 0);
+			newbieTask.isUnlocked = (bothMet != 0);
 		}
 		// The English tick is tilted, enlarged by 1.2 and moved 20 right each call, so calling
 		// init twice on a row enlarges and moves it again.
