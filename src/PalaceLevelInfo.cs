@@ -122,20 +122,20 @@ public class PalaceLevelInfo : MonoBehaviour
         foreach (KeyValuePair<string, string[]> item in Singleton<EndlessPalaceData>.Instance.HolyTypeDic)
         {
             string tag = item.Key;//分类标签
-            Dictionary<string, int> keyValuePairs = new Dictionary<string, int>();
+            Dictionary<string, int> keywordStates = new Dictionary<string, int>();
             for (int i = 0; i < item.Value.Length; i++)
             {
-                string key = item.Value[i];
+                string keyword = item.Value[i];
                 int status = 0;
 
-                if (tempKeys.Contains(key))
+                if (tempKeys.Contains(keyword))
                 {
                     status = 2;
                 }
-                keyValuePairs.Add(key, status);
+                keywordStates.Add(keyword, status);
             }
 
-            keywordDic.Add(tag, keyValuePairs);
+            keywordDic.Add(tag, keywordStates);
         }
 
         // Only Fight == 1 counts as a battle. The banner picks its texture by Fight == 0, so any
@@ -167,19 +167,19 @@ public class PalaceLevelInfo : MonoBehaviour
         for (int i = 0; i < Data.keyIds.Count; i++)
         {
             string kId = Data.keyIds[i];
-            int type = 0;
+            int status = 0;
             if (canActiveIDs.Contains(kId))//可激活的关键词
             {
-                type = 1;
+                status = 1;
             }
             else
             {
-                type = 0;
+                status = 0;
             }
             GameObject go = Instantiate(lvKwPre, mGirdLvKw.transform);
             go.transform.localScale = Vector3.one;
             Keyword3 kwT = go.GetComponent<Keyword3>();
-            kwT.Init(1, kId, type);
+            kwT.Init(1, kId, status);
             // Dictionary.Add throws if Data.keyIds holds the same ID twice; mLevelInfoDic has the
             // same rule.
             mKwLvDic.Add(kId, kwT);
@@ -272,19 +272,19 @@ public class PalaceLevelInfo : MonoBehaviour
         for (int i = 0; i < Data.keyIds.Count; i++)
         {
             string kId = Data.keyIds[i];
-            int type = 0;
+            int status = 0;
             if (canActiveIDs.Contains(kId))//可激活的关键词
             {
-                type = 1;
+                status = 1;
             }
             else
             {
-                type = 0;
+                status = 0;
             }
             GameObject go = Instantiate(mLevelKeywordInfo, mGird_Info.transform);
             go.transform.localScale = Vector3.one;
             LevelKeywordInfo kw = go.GetComponent<LevelKeywordInfo>();
-            kw.Init(kId, type);
+            kw.Init(kId, status);
             mLevelInfoDic.Add(kId, kw);
         }
         mGird_Info.Reposition();
@@ -319,14 +319,14 @@ public class PalaceLevelInfo : MonoBehaviour
         }
 
         // 拥有的关键词
-        List<string> tags = new List<string>();
-        foreach (var item1 in keywordDic)
+        List<string> shownKeywords = new List<string>();
+        foreach (var keywordGroup in keywordDic)
         {
-            foreach (var item2 in item1.Value)
+            foreach (var keywordState in keywordGroup.Value)
             {
-                if (item2.Value == 2 && !tags.Contains(item2.Key))
+                if (keywordState.Value == 2 && !shownKeywords.Contains(keywordState.Key))
                 {
-                    tags.Add(item2.Key);
+                    shownKeywords.Add(keywordState.Key);
                 }
             }
         }
@@ -352,7 +352,7 @@ public class PalaceLevelInfo : MonoBehaviour
 
                 // A relic is listed once, on its first keyword that both touches this stage and is
                 // marked 2. The break keeps it from being added again for later keywords.
-                if (isContain && tags.Contains(kId))
+                if (isContain && shownKeywords.Contains(kId))
                 {
                     showHolys.Add(holyM);
                     break;
@@ -468,8 +468,8 @@ public class PalaceLevelInfo : MonoBehaviour
         contractCardTra.localPosition -= new Vector3(0, initHeight, 0);
         if (Data.NPC.ConCards != null)
         {
-            int count1 = Data.NPC.ConCards.Count;
-            for (int i = 0; i < count1; i++)
+            int conCardCount = Data.NPC.ConCards.Count;
+            for (int i = 0; i < conCardCount; i++)
             {
                 GameObject go = Instantiate(cardPre, girdContractCard.transform);
                 go.transform.localScale = Vector3.one;
@@ -488,14 +488,14 @@ public class PalaceLevelInfo : MonoBehaviour
             {
                 // Each equipment entry must hold at least 4 strings in this order: EquipId, Level,
                 // SkillNew, SuppleSkill.
-                string[] pairs = Data.NPC.Equips[i];
+                string[] equipFields = Data.NPC.Equips[i];
                 JsonData equipData = new JsonData();
-                equipData["EquipId"] = pairs[0];
-                equipData["Level"] = pairs[1];
-                equipData["SkillNew"] = pairs[2];
-                equipData["SuppleSkill"] = pairs[3];
-                PalaceEquipInfo mData = new PalaceEquipInfo(equipData);
-                currentEquips.Add(mData);
+                equipData["EquipId"] = equipFields[0];
+                equipData["Level"] = equipFields[1];
+                equipData["SkillNew"] = equipFields[2];
+                equipData["SuppleSkill"] = equipFields[3];
+                PalaceEquipInfo equipInfo = new PalaceEquipInfo(equipData);
+                currentEquips.Add(equipInfo);
             }
         }
 
@@ -542,41 +542,41 @@ public class PalaceLevelInfo : MonoBehaviour
         foreach (var item in mLevelInfoDic)
         {
             string kId = item.Key;
-            int type = 0;
+            int status = 0;
             if (activedIDs.Contains(kId))
             {
-                type = 2;
+                status = 2;
             }
             else if (canActiveIDs.Contains(kId))
             {
-                type = 1;
+                status = 1;
             }
             else
             {
-                type = 0;
+                status = 0;
             }
 
-            item.Value.SetStatus(type);
+            item.Value.SetStatus(status);
         }
 
         foreach (var item in mKwLvDic)
         {
             string kId = item.Key;
-            int type = 0;
+            int status = 0;
             if (activedIDs.Contains(kId))
             {
-                type = 2;
+                status = 2;
             }
             else if (canActiveIDs.Contains(kId))
             {
-                type = 1;
+                status = 1;
             }
             else
             {
-                type = 0;
+                status = 0;
             }
 
-            item.Value.SetStatus(type);
+            item.Value.SetStatus(status);
         }
 
         foreach (var item in shengwuDic)
