@@ -137,9 +137,9 @@ public class JourneyRankInterface : UIWindow
         //取消上一个选中
         if (m_strSelectUdid != jrItem.GetUid()&&m_strSelectUdid!=null)
         {
-            GameObject obj2 = findSelectGameObject(m_strSelectUdid);
-            if(obj2)
-            obj2.GetComponent<JourneyRankItem>().Cancel();
+            GameObject previousRecord = findSelectGameObject(m_strSelectUdid);
+            if(previousRecord)
+            previousRecord.GetComponent<JourneyRankItem>().Cancel();
         }
         m_strSelectUdid = jrItem.GetUid();
     }
