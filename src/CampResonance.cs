@@ -25,7 +25,7 @@ public class CampResonance : MonoBehaviour
 		// throws.
 		if (camp.Contains("&"))
 		{
-			string[] array = camp.Split(new char[]
+			string[] campParts = camp.Split(new char[]
 			{
 				'&'
 			});
@@ -34,34 +34,34 @@ public class CampResonance : MonoBehaviour
 				this.m_texActivated.gameObject.SetActive(true);
 				this.m_sprActivated.gameObject.SetActive(true);
 			}
-			string[] array2 = array[0].Split(new char[]
+			string[] camp1 = campParts[0].Split(new char[]
 			{
 				'_'
 			});
-			string[] array3 = array[1].Split(new char[]
+			string[] camp2 = campParts[1].Split(new char[]
 			{
 				'_'
 			});
 			// Icons load asynchronously, so the texture may appear after the labels are already
 			// set.
-			ResourceSystem.LoadAsync("Imgs/Camp/Activated/" + array2[0], delegate(UnityEngine.Object asset)
+			ResourceSystem.LoadAsync("Imgs/Camp/Activated/" + camp1[0], delegate(UnityEngine.Object asset)
 			{
 				this.campimg1.mainTexture = (asset as Texture);
 			});
-			this.campname1.text = "(" + UserData.Instance.FindForID(array2[0]).Name + ")";
-			this.campnumber1.text = "x" + array2[1];
-			ResourceSystem.LoadAsync("Imgs/Camp/Activated/" + array3[0], delegate(UnityEngine.Object asset)
+			this.campname1.text = "(" + UserData.Instance.FindForID(camp1[0]).Name + ")";
+			this.campnumber1.text = "x" + camp1[1];
+			ResourceSystem.LoadAsync("Imgs/Camp/Activated/" + camp2[0], delegate(UnityEngine.Object asset)
 			{
 				this.campimg2.mainTexture = (asset as Texture);
 			});
-			this.campname2.text = "(" + UserData.Instance.FindForID(array3[0]).Name + ")";
-			this.campnumber2.text = "x" + array3[1];
+			this.campname2.text = "(" + UserData.Instance.FindForID(camp2[0]).Name + ")";
+			this.campnumber2.text = "x" + camp2[1];
 		}
 		else
 		{
 			// With a single faction the second slot is hidden.
 			this.m_objCamp2.SetActive(false);
-			string[] array4 = camp.Split(new char[]
+			string[] camp1 = camp.Split(new char[]
 			{
 				'_'
 			});
@@ -70,12 +70,12 @@ public class CampResonance : MonoBehaviour
 				this.m_texActivated.gameObject.SetActive(true);
 				this.m_sprActivated.gameObject.SetActive(true);
 			}
-			ResourceSystem.LoadAsync("Imgs/Camp/Activated/" + array4[0], delegate(UnityEngine.Object asset)
+			ResourceSystem.LoadAsync("Imgs/Camp/Activated/" + camp1[0], delegate(UnityEngine.Object asset)
 			{
 				this.campimg1.mainTexture = (asset as Texture);
 			});
-			this.campname1.text = "(" + UserData.Instance.FindForID(array4[0]).Name + ")";
-			this.campnumber1.text = "x" + array4[1];
+			this.campname1.text = "(" + UserData.Instance.FindForID(camp1[0]).Name + ")";
+			this.campnumber1.text = "x" + camp1[1];
 		}
 	}
 
@@ -91,15 +91,15 @@ public class CampResonance : MonoBehaviour
 		this.m_labelDescribe.CampResonanceInit(context);
 		if (camp.Contains("&"))
 		{
-			string[] array = camp.Split(new char[]
+			string[] campParts = camp.Split(new char[]
 			{
 				'&'
 			});
-			string[] array2 = array[0].Split(new char[]
+			string[] camp1 = campParts[0].Split(new char[]
 			{
 				'_'
 			});
-			string[] array3 = array[1].Split(new char[]
+			string[] camp2 = campParts[1].Split(new char[]
 			{
 				'_'
 			});
@@ -108,23 +108,23 @@ public class CampResonance : MonoBehaviour
 				this.m_texActivated.gameObject.SetActive(true);
 				this.m_sprActivated.gameObject.SetActive(true);
 			}
-			ResourceSystem.LoadAsync("Imgs/Camp/Activated/" + array2[0], delegate(UnityEngine.Object asset)
+			ResourceSystem.LoadAsync("Imgs/Camp/Activated/" + camp1[0], delegate(UnityEngine.Object asset)
 			{
 				this.campimg1.mainTexture = (asset as Texture);
 			});
-			this.campname1.text = "(" + UserData.Instance.FindForID(array2[0]).Name + ")";
-			this.campnumber1.text = "x" + array2[1];
-			ResourceSystem.LoadAsync("Imgs/Camp/Activated/" + array3[0], delegate(UnityEngine.Object asset)
+			this.campname1.text = "(" + UserData.Instance.FindForID(camp1[0]).Name + ")";
+			this.campnumber1.text = "x" + camp1[1];
+			ResourceSystem.LoadAsync("Imgs/Camp/Activated/" + camp2[0], delegate(UnityEngine.Object asset)
 			{
 				this.campimg2.mainTexture = (asset as Texture);
 			});
-			this.campname2.text = "(" + UserData.Instance.FindForID(array3[0]).Name + ")";
-			this.campnumber2.text = "x" + array3[1];
+			this.campname2.text = "(" + UserData.Instance.FindForID(camp2[0]).Name + ")";
+			this.campnumber2.text = "x" + camp2[1];
 		}
 		else
 		{
 			this.m_objCamp2.SetActive(false);
-			string[] array4 = camp.Split(new char[]
+			string[] camp1 = camp.Split(new char[]
 			{
 				'_'
 			});
@@ -134,12 +134,12 @@ public class CampResonance : MonoBehaviour
 				this.m_texActivated.gameObject.SetActive(true);
 				this.m_sprActivated.gameObject.SetActive(true);
 			}
-			ResourceSystem.LoadAsync("Imgs/Camp/Activated/" + array4[0], delegate(UnityEngine.Object asset)
+			ResourceSystem.LoadAsync("Imgs/Camp/Activated/" + camp1[0], delegate(UnityEngine.Object asset)
 			{
 				this.campimg1.mainTexture = (asset as Texture);
 			});
-			this.campname1.text = "(" + UserData.Instance.FindForID(array4[0]).Name + ")";
-			this.campnumber1.text = "x" + array4[1];
+			this.campname1.text = "(" + UserData.Instance.FindForID(camp1[0]).Name + ")";
+			this.campnumber1.text = "x" + camp1[1];
 		}
 	}
 
