@@ -69,23 +69,23 @@ public class StarExpeditionRanking : UIWindow
         _right_an.SetActive(value: true);
     }
 
-    private void LoadBPRanking(int i)
+    private void LoadBPRanking(int startRank)
     {
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("PointStartRank", i);
+        WWWForm form = new WWWForm();
+        form.AddField("PointStartRank", startRank);
         // Each page asks for 150 entries, while only ten rows exist at once.
-        wWWForm.AddField("Amount", 150);
-        GameServer.Instance.Request("pve.php?do=GetPointRank", wWWForm, OnGetUserBPRanks);
+        form.AddField("Amount", 150);
+        GameServer.Instance.Request("pve.php?do=GetPointRank", form, OnGetUserBPRanks);
     }
 
-    private void LoadCSRanking(int i)
+    private void LoadCSRanking(int startRank)
     {
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("LayerStartRank", i);
-        wWWForm.AddField("Amount", 150);
+        WWWForm form = new WWWForm();
+        form.AddField("LayerStartRank", startRank);
+        form.AddField("Amount", 150);
         // Uses the same endpoint as the points board; the two boards differ only by the start
         // field and by the body key read back.
-        GameServer.Instance.Request("pve.php?do=GetPointRank", wWWForm, OnGetUserCSRanks);
+        GameServer.Instance.Request("pve.php?do=GetPointRank", form, OnGetUserCSRanks);
     }
 
     private void OnGetUserCSRanks(GameServer.Response res)
@@ -113,28 +113,28 @@ public class StarExpeditionRanking : UIWindow
         // kept in the pool for recycling.
         for (int j = 0; j < 10; j++)
         {
-            GameObject gameObject = Object.Instantiate(m_objRankBattleTargetRecord);
-            gameObject.transform.parent = m_objGrids.transform;
-            gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
-            gameObject.transform.localScale = Vector3.one;
-            gameObject.name = j.ToString("000");
+            GameObject row = Object.Instantiate(m_objRankBattleTargetRecord);
+            row.transform.parent = m_objGrids.transform;
+            row.transform.localPosition = new Vector3(0f, 0f, 0f);
+            row.transform.localScale = Vector3.one;
+            row.name = j.ToString("000");
             if (j < res.Body["UserLayerRank"].Count)
             {
-                gameObject.GetComponent<StarExpeditionRankBattleTarget>().Init(res.Body["UserLayerRank"][j], base.gameObject, "UserInfo" + rankType);
+                row.GetComponent<StarExpeditionRankBattleTarget>().Init(res.Body["UserLayerRank"][j], base.gameObject, "UserInfo" + rankType);
                 if (j == 0)
                 {
                     // Selects the first entry by default; this runs after m_strSelectUdid has been
                     // cleared above.
-                    gameObject.GetComponent<StarExpeditionRankBattleTarget>().OnClickRecord();
+                    row.GetComponent<StarExpeditionRankBattleTarget>().OnClickRecord();
                 }
             }
             else
             {
-                gameObject.SetActive(value: false);
+                row.SetActive(value: false);
             }
             Item item = new Item();
             item.m_n32Index = j;
-            item.m_pobjGameObject = gameObject;
+            item.m_pobjGameObject = row;
             m_objRecords.Add(item);
         }
         m_objGrids.Reposition();
@@ -170,26 +170,26 @@ public class StarExpeditionRanking : UIWindow
         // Same steps as the floor handler, reading "UserPointRank" instead.
         for (int j = 0; j < 10; j++)
         {
-            GameObject gameObject = Object.Instantiate(m_objRankBattleTargetRecord);
-            gameObject.transform.parent = m_objGrids.transform;
-            gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
-            gameObject.transform.localScale = Vector3.one;
-            gameObject.name = j.ToString("000");
+            GameObject row = Object.Instantiate(m_objRankBattleTargetRecord);
+            row.transform.parent = m_objGrids.transform;
+            row.transform.localPosition = new Vector3(0f, 0f, 0f);
+            row.transform.localScale = Vector3.one;
+            row.name = j.ToString("000");
             if (j < res.Body["UserPointRank"].Count)
             {
-                gameObject.GetComponent<StarExpeditionRankBattleTarget>().Init(res.Body["UserPointRank"][j], base.gameObject, "UserInfo" + rankType);
+                row.GetComponent<StarExpeditionRankBattleTarget>().Init(res.Body["UserPointRank"][j], base.gameObject, "UserInfo" + rankType);
                 if (j == 0)
                 {
-                    gameObject.GetComponent<StarExpeditionRankBattleTarget>().OnClickRecord();
+                    row.GetComponent<StarExpeditionRankBattleTarget>().OnClickRecord();
                 }
             }
             else
             {
-                gameObject.SetActive(value: false);
+                row.SetActive(value: false);
             }
             Item item = new Item();
             item.m_n32Index = j;
-            item.m_pobjGameObject = gameObject;
+            item.m_pobjGameObject = row;
             m_objRecords.Add(item);
         }
         m_objGrids.Reposition();
@@ -228,18 +228,18 @@ public class StarExpeditionRanking : UIWindow
     {
         if (!(obj == null))
         {
-            StarExpeditionRankBattleTarget component = obj.GetComponent<StarExpeditionRankBattleTarget>();
-            if (!(component.GetUid() == m_strSelectUdid))
+            StarExpeditionRankBattleTarget target = obj.GetComponent<StarExpeditionRankBattleTarget>();
+            if (!(target.GetUid() == m_strSelectUdid))
             {
-                if (m_strSelectUdid != component.GetUid() && m_strSelectUdid != null)
+                if (m_strSelectUdid != target.GetUid() && m_strSelectUdid != null)
                 {
-                    GameObject gameObject = findSelectGameObject(m_strSelectUdid);
-                    if ((bool)gameObject)
+                    GameObject previousRow = findSelectGameObject(m_strSelectUdid);
+                    if ((bool)previousRow)
                     {
-                        gameObject.GetComponent<StarExpeditionRankBattleTarget>().Cancel();
+                        previousRow.GetComponent<StarExpeditionRankBattleTarget>().Cancel();
                     }
                 }
-                m_strSelectUdid = component.GetUid();
+                m_strSelectUdid = target.GetUid();
             }
         }
     }
@@ -255,13 +255,13 @@ public class StarExpeditionRanking : UIWindow
         {
             return;
         }
-        int num;
+        int limitIndex;
         if (m_fLastY < m_objPanel.transform.localPosition.y)
         {
-            num = (int)((m_objPanel.transform.localPosition.y - m_fOrignalY) / m_objGrids.cellHeight);
+            limitIndex = (int)((m_objPanel.transform.localPosition.y - m_fOrignalY) / m_objGrids.cellHeight);
             m_fLastY = m_objPanel.transform.localPosition.y;
-            num -= 2;
-            while (m_objRecords[0].m_n32Index < num)
+            limitIndex -= 2;
+            while (m_objRecords[0].m_n32Index < limitIndex)
             {
                 Item item = m_objRecords[0];
                 m_objRecords.RemoveAt(0);
@@ -277,48 +277,48 @@ public class StarExpeditionRanking : UIWindow
                 }
                 item.m_pobjGameObject.SetActive(value: true);
                 item.m_pobjGameObject.GetComponent<StarExpeditionRankBattleTarget>().Init(m_JsData[item.m_n32Index], base.gameObject, "UserInfo" + rankType);
-                StarExpeditionRankBattleTarget component = item.m_pobjGameObject.GetComponent<StarExpeditionRankBattleTarget>();
-                if (component.GetUid() != m_strSelectUdid)
+                StarExpeditionRankBattleTarget target = item.m_pobjGameObject.GetComponent<StarExpeditionRankBattleTarget>();
+                if (target.GetUid() != m_strSelectUdid)
                 {
-                    component.Cancel();
+                    target.Cancel();
                 }
                 else
                 {
-                    component.Active();
+                    target.Active();
                 }
             }
         }
         else if (m_fLastY > m_objPanel.transform.localPosition.y)
         {
-            num = (int)((m_objPanel.transform.localPosition.y - m_fOrignalY) / m_objGrids.cellHeight);
+            limitIndex = (int)((m_objPanel.transform.localPosition.y - m_fOrignalY) / m_objGrids.cellHeight);
             m_fLastY = m_objPanel.transform.localPosition.y;
-            num -= 2;
+            limitIndex -= 2;
             // Scrolling down keeps indices up to first visible minus 2 plus 10, which fills the
             // ten-row pool; rows above that limit move to the top.
-            num += 10;
-            while (m_objRecords[m_objRecords.Count - 1].m_n32Index > num)
+            limitIndex += 10;
+            while (m_objRecords[m_objRecords.Count - 1].m_n32Index > limitIndex)
             {
-                Item item2 = m_objRecords[m_objRecords.Count - 1];
+                Item item = m_objRecords[m_objRecords.Count - 1];
                 m_objRecords.RemoveAt(m_objRecords.Count - 1);
                 // Can go negative near the top; such rows are hidden by the range check below.
-                item2.m_n32Index = m_objRecords[0].m_n32Index - 1;
-                m_objRecords.Insert(0, item2);
-                item2.m_pobjGameObject.transform.localPosition = new Vector3(0f, -item2.m_n32Index * m_objGrids.cellHeight, 0f);
-                if (item2.m_n32Index >= m_JsData.Count || item2.m_n32Index < 0)
+                item.m_n32Index = m_objRecords[0].m_n32Index - 1;
+                m_objRecords.Insert(0, item);
+                item.m_pobjGameObject.transform.localPosition = new Vector3(0f, -item.m_n32Index * m_objGrids.cellHeight, 0f);
+                if (item.m_n32Index >= m_JsData.Count || item.m_n32Index < 0)
                 {
-                    item2.m_pobjGameObject.SetActive(value: false);
+                    item.m_pobjGameObject.SetActive(value: false);
                     continue;
                 }
-                item2.m_pobjGameObject.SetActive(value: true);
-                item2.m_pobjGameObject.GetComponent<StarExpeditionRankBattleTarget>().Init(m_JsData[item2.m_n32Index], base.gameObject, "UserInfo" + rankType);
-                StarExpeditionRankBattleTarget component2 = item2.m_pobjGameObject.GetComponent<StarExpeditionRankBattleTarget>();
-                if (component2.GetUid() != m_strSelectUdid)
+                item.m_pobjGameObject.SetActive(value: true);
+                item.m_pobjGameObject.GetComponent<StarExpeditionRankBattleTarget>().Init(m_JsData[item.m_n32Index], base.gameObject, "UserInfo" + rankType);
+                StarExpeditionRankBattleTarget target = item.m_pobjGameObject.GetComponent<StarExpeditionRankBattleTarget>();
+                if (target.GetUid() != m_strSelectUdid)
                 {
-                    component2.Cancel();
+                    target.Cancel();
                 }
                 else
                 {
-                    component2.Active();
+                    target.Active();
                 }
             }
         }
