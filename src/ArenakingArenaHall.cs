@@ -73,16 +73,16 @@ public class ArenakingArenaHall : UIWindow
 	protected override void OnLoad(UISystem.Navigation op)
 	{
 		op.startLoading = true;
-		WWWForm wWWForm = new WWWForm();
-		GameServer.Instance.Request("arenaking.php?do=EnterArenaHall", wWWForm, EnterSelect);
+		WWWForm form = new WWWForm();
+		GameServer.Instance.Request("arenaking.php?do=EnterArenaHall", form, EnterSelect);
 	}
 
 	protected override void OnRefresh(UISystem.Navigation op)
 	{
 		op.startLoading = true;
 		m_LabelCash.text = UserData.Instance.Info.Cash.ToString();
-		WWWForm wWWForm = new WWWForm();
-		GameServer.Instance.Request("arenaking.php?do=EnterArenaHall", wWWForm, EnterSelect);
+		WWWForm form = new WWWForm();
+		GameServer.Instance.Request("arenaking.php?do=EnterArenaHall", form, EnterSelect);
 	}
 
 	public void Init(JsonData data)
@@ -162,8 +162,8 @@ public class ArenakingArenaHall : UIWindow
 			data["ExtraCount"].ToString()
 		};
 		m_SLabelGetCardNum.Format(args);
-		string uIString = LanguageSystem.Instance.IDTable.GetUIString("warzone_" + data["WarZone"].ToString());
-		args[0] = uIString;
+		string warZoneName = LanguageSystem.Instance.IDTable.GetUIString("warzone_" + data["WarZone"].ToString());
+		args[0] = warZoneName;
 		m_SLabelRank.Format(args);
 		args[0] = data["Win"].ToString();
 		m_SLabelWinNum.Format(args);
@@ -239,13 +239,13 @@ public class ArenakingArenaHall : UIWindow
 	{
 		UISystem.Instance.CreateWindow("GUI/Arenaking/ArenakingConfigureCard", delegate(UIWindow layer)
 		{
-			UIArenakingConfigureCard component2 = layer.GetComponent<UIArenakingConfigureCard>();
+			UIArenakingConfigureCard configureWindow = layer.GetComponent<UIArenakingConfigureCard>();
 			string strGroupId = NowGroupId;
 			if (m_bIsCreateNewGroud)
 			{
 				strGroupId = "";
 			}
-			component2.Init(bShowCards, strGroupId, true);
+			configureWindow.Init(bShowCards, strGroupId, true);
 		});
 	}
 
@@ -253,8 +253,8 @@ public class ArenakingArenaHall : UIWindow
 	{
 		UISystem.Instance.CreateWindow("GUI/Arenaking/ArenakingGetCard", delegate(UIWindow layer)
 		{
-			UIArenakingGetCard component = layer.GetComponent<UIArenakingGetCard>();
-			component.Init(m_UserFightInfoData, true);
+			UIArenakingGetCard getCardWindow = layer.GetComponent<UIArenakingGetCard>();
+			getCardWindow.Init(m_UserFightInfoData, true);
 		});
 	}
 
@@ -266,28 +266,28 @@ public class ArenakingArenaHall : UIWindow
 	{
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", delegate(UIMessageBox layer)
 		{
-			SelectGroup component = layer.GetComponent<SelectGroup>();
-			int num = g_szCardGroupTxtKey.Length;
+			SelectGroup picker = layer.GetComponent<SelectGroup>();
+			int slotCount = g_szCardGroupTxtKey.Length;
 			string[] userCardGroupIDs = UserData.Instance.ArenaKingCardGroup.GetUserCardGroupIDs();
-			int num2 = 0;
+			int groupIdIndex = 0;
 			int i = 0;
-			for (; i < num; i++)
+			for (; i < slotCount; i++)
 			{
-				if (num2 < userCardGroupIDs.Length)
+				if (groupIdIndex < userCardGroupIDs.Length)
 				{
-					component.AddElement(g_szCardGroupTxtKey[i], int.Parse(userCardGroupIDs[num2]));
+					picker.AddElement(g_szCardGroupTxtKey[i], int.Parse(userCardGroupIDs[groupIdIndex]));
 				}
 				else
 				{
-					component.AddElement(g_szCardGroupTxtKey[i], 0);
+					picker.AddElement(g_szCardGroupTxtKey[i], 0);
 				}
-				num2++;
+				groupIdIndex++;
 			}
 			// A DefaultGroup that is not a number (no default group) selects id 0.
 			int nSelectId;
 			int.TryParse(UserData.Instance.Info.DefaultGroup, out nSelectId);
-			component.setSelectElement(nSelectId);
-			component.ShowGroup(OnClickCardGroupChg);
+			picker.setSelectElement(nSelectId);
+			picker.ShowGroup(OnClickCardGroupChg);
 		});
 	}
 
@@ -301,9 +301,9 @@ public class ArenakingArenaHall : UIWindow
 		if (UserData.Instance.ArenaKingCardGroup.GetUserCardGroup(id.ToString()) != null)
 		{
 			UISystem.Instance.StartLoading(base.gameObject);
-			WWWForm wWWForm = new WWWForm();
-			wWWForm.AddField("GroupId", id);
-			GameServer.Instance.Request("arenaking.php?do=SwitchGroup", wWWForm, delegate(GameServer.Response ret)
+			WWWForm form = new WWWForm();
+			form.AddField("GroupId", id);
+			GameServer.Instance.Request("arenaking.php?do=SwitchGroup", form, delegate(GameServer.Response ret)
 			{
 				UISystem.Instance.OnLoadOK(base.gameObject);
 				if (ret.Success)
@@ -330,9 +330,9 @@ public class ArenakingArenaHall : UIWindow
 		{
 			UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelBoxPrefab", delegate(UIMessageBox layer)
 			{
-				AgreeCancelBox component = layer.GetComponent<AgreeCancelBox>();
-				component.Init("pvpNoDeploySkillTips");
-				component.SetCallback(delegate(int ret)
+				AgreeCancelBox confirmBox = layer.GetComponent<AgreeCancelBox>();
+				confirmBox.Init("pvpNoDeploySkillTips");
+				confirmBox.SetCallback(delegate(int ret)
 				{
 					if (ret == 1)
 					{
@@ -351,14 +351,14 @@ public class ArenakingArenaHall : UIWindow
 	{
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelBoxPrefab", delegate(UIMessageBox layer)
 		{
-			AgreeCancelBox component = layer.GetComponent<AgreeCancelBox>();
-			component.Init("buyPvpBattlesTips$0");
+			AgreeCancelBox confirmBox = layer.GetComponent<AgreeCancelBox>();
+			confirmBox.Init("buyPvpBattlesTips$0");
 			string[] args = new string[1]
 			{
 				m_nBuyBattlesCash.ToString()
 			};
-			component.Format(args);
-			component.SetCallback(delegate(int ret)
+			confirmBox.Format(args);
+			confirmBox.SetCallback(delegate(int ret)
 			{
 				if (ret == 1)
 				{
@@ -371,8 +371,8 @@ public class ArenakingArenaHall : UIWindow
 	private void NetSBuyBattles()
 	{
 		UISystem.Instance.StartLoading(base.gameObject);
-		WWWForm wWWForm = new WWWForm();
-		GameServer.Instance.Request("arenaking.php?do=BuyBattles", wWWForm, NetRFreshSkill);
+		WWWForm form = new WWWForm();
+		GameServer.Instance.Request("arenaking.php?do=BuyBattles", form, NetRFreshSkill);
 	}
 
 	/// <summary>
@@ -411,22 +411,22 @@ public class ArenakingArenaHall : UIWindow
 	{
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelBoxPrefab", delegate(UIMessageBox layer)
 		{
-			AgreeCancelBox component = layer.GetComponent<AgreeCancelBox>();
-			component.Init("arenakingresetgroup");
-			component.SetCallback(delegate(int ret)
+			AgreeCancelBox confirmBox = layer.GetComponent<AgreeCancelBox>();
+			confirmBox.Init("arenakingresetgroup");
+			confirmBox.SetCallback(delegate(int ret)
 			{
 				if (ret == 1)
 				{
 					UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelBoxPrefab", delegate(UIMessageBox layer1)
 					{
-						AgreeCancelBox component2 = layer1.GetComponent<AgreeCancelBox>();
-						component2.Init("resetGroup");
+						AgreeCancelBox priceBox = layer1.GetComponent<AgreeCancelBox>();
+						priceBox.Init("resetGroup");
 						string[] args = new string[1]
 						{
 							m_nResetGroupCash.ToString()
 						};
-						component2.Format(args);
-						component2.SetCallback(delegate(int ret1)
+						priceBox.Format(args);
+						priceBox.SetCallback(delegate(int ret1)
 						{
 							if (ret1 == 1)
 							{
@@ -442,8 +442,8 @@ public class ArenakingArenaHall : UIWindow
 	private void NetSResetGroup()
 	{
 		UISystem.Instance.StartLoading(base.gameObject);
-		WWWForm wWWForm = new WWWForm();
-		GameServer.Instance.Request("arenaking.php?do=ResetCard", wWWForm, NetRResetGroup);
+		WWWForm form = new WWWForm();
+		GameServer.Instance.Request("arenaking.php?do=ResetCard", form, NetRResetGroup);
 	}
 
 	/// <summary>
