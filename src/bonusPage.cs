@@ -137,8 +137,8 @@ public class bonusPage : MonoBehaviour
 	{
 		// Appending seven zeros multiplies the seconds by 10^7, which converts them to TimeSpan
 		// ticks. For example, 90 becomes 900000000 ticks, or 90 s.
-		long num = long.Parse(long.Parse(battlePassAllInfo.Confinfo.LeftTime).ToString() + "0000000");
-		System.TimeSpan timeSpan = new System.TimeSpan(num);
+		long ticks = long.Parse(long.Parse(battlePassAllInfo.Confinfo.LeftTime).ToString() + "0000000");
+		System.TimeSpan timeSpan = new System.TimeSpan(ticks);
 		if (timeSpan.Days > 0)
 		{
 			m_remainTime.text = Common.FillString(LanguageSystem.Instance.IDTable.GetUIString("BattlePass_dh"), timeSpan.Days.ToString(), timeSpan.Hours.ToString());
@@ -173,9 +173,9 @@ public class bonusPage : MonoBehaviour
 		}
 	}
 
-	private void Callback(int index, GameObject obj)
+	private void Callback(int index, GameObject item)
 	{
-		obj.GetComponent<rewardItem>().InitItem(index);
+		item.GetComponent<rewardItem>().InitItem(index);
 	}
 
 	private void InitRewardFrame()
@@ -187,36 +187,36 @@ public class bonusPage : MonoBehaviour
 		}
 		Awardscfg[] awardscfg = UserBattlePassData.Instance.BattlePassAllInfo.LevelAward.Awardscfg;
 		// Milestones are every 10 levels. For example, 35 configs give 3, so j runs from 0 to 3.
-		float num = Mathf.Floor(awardscfg.Length / 10f);
-		int num2 = 0;
-		for (int j = 0; j <= num; j++)
+		float milestoneCount = Mathf.Floor(awardscfg.Length / 10f);
+		int milestoneIndex = 0;
+		for (int j = 0; j <= milestoneCount; j++)
 		{
 			// The first milestone above the player's level is picked, using index j*10-1. For
 			// level 12 that is index 19. When none is above, the last config is used.
 			if (battlePassAllInfo.Roleinfo.Level < j * 10)
 			{
-				num2 = j * 10 - 1;
+				milestoneIndex = j * 10 - 1;
 				break;
 			}
-			num2 = awardscfg.Length - 1;
+			milestoneIndex = awardscfg.Length - 1;
 		}
-		Awardscfg awardscfg2 = awardscfg[num2];
-		if (awardscfg2.Level < battlePassAllInfo.LevelAward.MaxInfo.Maxlevel)
+		Awardscfg milestone = awardscfg[milestoneIndex];
+		if (milestone.Level < battlePassAllInfo.LevelAward.MaxInfo.Maxlevel)
 		{
-			m_rewardFrameLevel.text = awardscfg2.Level + LanguageSystem.Instance.IDTable.GetUIString("BattlePass_level");
+			m_rewardFrameLevel.text = milestone.Level + LanguageSystem.Instance.IDTable.GetUIString("BattlePass_level");
 		}
 		else
 		{
 			m_rewardFrameLevel.text = battlePassAllInfo.Roleinfo.Level + LanguageSystem.Instance.IDTable.GetUIString("BattlePass_level");
 		}
-		if (awardscfg2.Vip0Awards != null && awardscfg2.Vip0Awards.Length != 0)
+		if (milestone.Vip0Awards != null && milestone.Vip0Awards.Length != 0)
 		{
-			JsonData jsonData = JsonMapper.ToObject(JsonMapper.ToJson(awardscfg2.Vip0Awards[0]));
+			JsonData baseAward = JsonMapper.ToObject(JsonMapper.ToJson(milestone.Vip0Awards[0]));
 			if (battlePassAllInfo.LevelAward.MaxInfo.RecNum >= 1)
 			{
 				// The shown amount is scaled by the number of unclaimed base rewards. For example,
 				// 100 with 3 pending shows 300.
-				jsonData["AwardValue"] = (int)jsonData["AwardValue"] * battlePassAllInfo.LevelAward.MaxInfo.RecNum;
+				baseAward["AwardValue"] = (int)baseAward["AwardValue"] * battlePassAllInfo.LevelAward.MaxInfo.RecNum;
 				m_rewardFrameRed[0].SetActive(value: true);
 			}
 			else
@@ -224,18 +224,18 @@ public class bonusPage : MonoBehaviour
 				m_rewardFrameRed[0].SetActive(value: false);
 			}
 			m_rewardFrameAwardItems[0].transform.parent.gameObject.SetActive(value: true);
-			m_rewardFrameAwardItems[0].SetData(jsonData);
+			m_rewardFrameAwardItems[0].SetData(baseAward);
 		}
-		if (awardscfg2.Vip1Awards == null || awardscfg2.Vip1Awards.Length == 0)
+		if (milestone.Vip1Awards == null || milestone.Vip1Awards.Length == 0)
 		{
 			return;
 		}
-		for (int k = 0; k < awardscfg2.Vip1Awards.Length; k++)
+		for (int k = 0; k < milestone.Vip1Awards.Length; k++)
 		{
-			JsonData jsonData2 = JsonMapper.ToObject(JsonMapper.ToJson(awardscfg2.Vip1Awards[k]));
+			JsonData advanceAward = JsonMapper.ToObject(JsonMapper.ToJson(milestone.Vip1Awards[k]));
 			if (battlePassAllInfo.LevelAward.MaxInfo.RecAdvanceNum >= 1)
 			{
-				jsonData2["AwardValue"] = (int)jsonData2["AwardValue"] * battlePassAllInfo.LevelAward.MaxInfo.RecAdvanceNum;
+				advanceAward["AwardValue"] = (int)advanceAward["AwardValue"] * battlePassAllInfo.LevelAward.MaxInfo.RecAdvanceNum;
 				// Advanced rewards are only claimable with a paid tier, so non-VIP players see no
 				// red dot.
 				m_rewardFrameRed[k + 1].SetActive(battlePassAllInfo.Roleinfo.Vip != 0);
@@ -246,7 +246,7 @@ public class bonusPage : MonoBehaviour
 			}
 			m_rewardFrameLock[k + 1].SetActive(battlePassAllInfo.Roleinfo.Vip == 0);
 			m_rewardFrameAwardItems[k + 1].transform.parent.gameObject.SetActive(value: true);
-			m_rewardFrameAwardItems[k + 1].SetData(jsonData2);
+			m_rewardFrameAwardItems[k + 1].SetData(advanceAward);
 		}
 	}
 }
