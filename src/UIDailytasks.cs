@@ -95,34 +95,34 @@ public class UIDailytasks : UIWindow
     // 计算活力值总数，并转换为各位数的数字，根据各位数的数字设置对应数字图片
     private void SetActivePoint()
     {
-        int activePonitPos = 0;
-        int[] value = new int[3];
+        int digitCount = 0;
+        int[] digits = new int[3];
         if (NowPoint < 10)
         {
-            activePonitPos = 1;
-            value[0] = NowPoint;
+            digitCount = 1;
+            digits[0] = NowPoint;
         }
         else if (NowPoint >= 10 && NowPoint <= 99)
         {
-            activePonitPos = 2;
-            value[0] = NowPoint % 10;
-            value[1] = NowPoint / 10;
+            digitCount = 2;
+            digits[0] = NowPoint % 10;
+            digits[1] = NowPoint / 10;
         }
         else if (NowPoint >= 100 && NowPoint <= 999)
         {
-            activePonitPos = 3;
-            value[0] = NowPoint % 10;
-            value[1] = (NowPoint - value[0]) / 10 % 10;
-            value[2] = NowPoint / 100;
+            digitCount = 3;
+            digits[0] = NowPoint % 10;
+            digits[1] = (NowPoint - digits[0]) / 10 % 10;
+            digits[2] = NowPoint / 100;
         }
         for (int i = 0; i < mActivePoint.Length; i++)
         {
-            if (i == (activePonitPos - 1))
+            if (i == (digitCount - 1))
             {
                 mActivePoint[i].gameObject.SetActive(true);
-                for (int j = 0; j < activePonitPos; j++)
+                for (int j = 0; j < digitCount; j++)
                 {
-                    mActivePoint[i].transform.Find("num" + j).GetComponent<UITexture>().mainTexture = ResourceSystem.Load("UIAtlas/Dailytasks/num/" + value[j]) as Texture;
+                    mActivePoint[i].transform.Find("num" + j).GetComponent<UITexture>().mainTexture = ResourceSystem.Load("UIAtlas/Dailytasks/num/" + digits[j]) as Texture;
                 }
             }
             else
@@ -146,46 +146,46 @@ public class UIDailytasks : UIWindow
         }
         // The chest order follows the key order of the JSON object, so the server must send the
         // thresholds in ascending order.
-        IDictionary keyPair = giftData;
+        IDictionary gifts = giftData;
 
         float processLength = 0;
-        int i1 = 0;
-        int max = 0, laster = 0;
+        int giftIndex = 0;
+        int threshold = 0, lastThreshold = 0;
         bool pushPoint = false;
-        foreach (var item in keyPair.Keys)
+        foreach (var key in gifts.Keys)
         {
-            if (i1 == 0)
+            if (giftIndex == 0)
             {
-                max = int.Parse(item.ToString());
+                threshold = int.Parse(key.ToString());
             }
             else
             {
-                laster = max;
-                max = int.Parse(item.ToString());
+                lastThreshold = threshold;
+                threshold = int.Parse(key.ToString());
             }
             // 第一次进度点超过玩家活跃点
-            if (!pushPoint && NowPoint < max)
+            if (!pushPoint && NowPoint < threshold)
             {
                 pushPoint = true;
-                if (i1 == 0)
+                if (giftIndex == 0)
                 {
-                    processLength = (1f / keyPair.Count) * (NowPoint / (float)max);
+                    processLength = (1f / gifts.Count) * (NowPoint / (float)threshold);
                 }
                 else
                 {
                     // Example: 4 chests at 20/40/60/80 with 50 points: (1/4)*(2+10/20)=0.625.
-                    processLength = (1f / keyPair.Count) * (i1 + ((NowPoint - laster) / (float)(max - laster)));
+                    processLength = (1f / gifts.Count) * (giftIndex + ((NowPoint - lastThreshold) / (float)(threshold - lastThreshold)));
                 }
             }
             GameObject gift = GetOneGift();
-            JsonData value = (JsonData)keyPair[item];
+            JsonData giftInfo = (JsonData)gifts[key];
             Vector3 pos = Vector3.zero;
             // Chests sit evenly across the range, and the last one lands at the range end;
             // example: 820/4*(0+1)=205 for the first.
-            pos.x = (giftPosRange[1] - giftPosRange[0]) / keyPair.Count * (i1 + 1) + giftPosRange[0];
+            pos.x = (giftPosRange[1] - giftPosRange[0]) / gifts.Count * (giftIndex + 1) + giftPosRange[0];
             gift.transform.localPosition = pos;
-            gift.GetComponent<DailyGiftItem>().Init(max, NowPoint, value);
-            i1++;
+            gift.GetComponent<DailyGiftItem>().Init(threshold, NowPoint, giftInfo);
+            giftIndex++;
         }
         if (!pushPoint)
         {
@@ -212,8 +212,8 @@ public class UIDailytasks : UIWindow
         }
         for (int i = 0; i < taskData.Count; i++)
         {
-            JsonData temp = taskData[i];
-            GetOneTask().GetComponent<DailytaskItem>().Init(!isGetMaxPoint, temp);
+            JsonData task = taskData[i];
+            GetOneTask().GetComponent<DailytaskItem>().Init(!isGetMaxPoint, task);
         }
         mTaskParent.Reposition();
         mTaskParent.transform.parent.GetComponent<UIPanel>().clipRange = clipPos;
@@ -234,9 +234,9 @@ public class UIDailytasks : UIWindow
             }
         }
 
-        GameObject index = Instantiate(processGiftPre, mProcessGiftParent);
-        giftList.Add(index);
-        return index;
+        GameObject gift = Instantiate(processGiftPre, mProcessGiftParent);
+        giftList.Add(gift);
+        return gift;
     }
     // 获取每个 task 任务预制件
     private GameObject GetOneTask()
@@ -250,9 +250,9 @@ public class UIDailytasks : UIWindow
             }
         }
 
-        GameObject index = Instantiate(taskItemPre, mTaskParent.transform);
-        taskList.Add(index);
-        return index;
+        GameObject task = Instantiate(taskItemPre, mTaskParent.transform);
+        taskList.Add(task);
+        return task;
     }
 
     // 点击返回
