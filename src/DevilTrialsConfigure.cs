@@ -53,27 +53,27 @@ public class DevilTrialsConfigure : UIWindow
         Init(cards, runes, groupId, peakInterface);
     }
 
-    void SelectTeam(int num)
+    void SelectTeam(int team)
     {
         // Only the previously selected team is greyed out; on the first call it is the same team
         // and is not touched.
-        if (selectedTeam != num)
+        if (selectedTeam != team)
         {
             teams[selectedTeam].color = Color.gray;
             teams[selectedTeam].transform.parent.Find("Active").gameObject.SetActive(false);
             teams[selectedTeam].transform.parent.Find("Deactive").gameObject.SetActive(true);
         }
-        selectedTeam = num;
+        selectedTeam = team;
         teams[selectedTeam].color = Color.white;
         teams[selectedTeam].transform.parent.Find("Active").gameObject.SetActive(true);
         teams[selectedTeam].transform.parent.Find("Deactive").gameObject.SetActive(false);
         SetTeam(selectedTeam);
     }
 
-    void SetTeam(int num)
+    void SetTeam(int team)
     {
         // A team with no card list leaves the card and rune slots as they were.
-        if (peakCards == null || peakCards[num] == null)
+        if (peakCards == null || peakCards[team] == null)
         {
             return;
         }
@@ -82,20 +82,20 @@ public class DevilTrialsConfigure : UIWindow
         for (int i = 0; i < length; ++i)
         {
             DevilCheckItem item = cards.GetChild(i).GetComponent<DevilCheckItem>();
-            if (i < peakCards[num].Count)
+            if (i < peakCards[team].Count)
             {
-                item.Init(false, peakCards[num][i], num, this);
+                item.Init(false, peakCards[team][i], team, this);
             }
             else
             {
                 // Slots beyond the team's entries are set up as empty.
-                item.Init(true, null, num, this);
+                item.Init(true, null, team, this);
             }
         }
 
         // Cards are already filled in before this check, so a missing rune list only skips the
         // rune slots.
-        if (peakRunes == null || peakRunes[num] == null)
+        if (peakRunes == null || peakRunes[team] == null)
         {
             return;
         }
@@ -104,13 +104,13 @@ public class DevilTrialsConfigure : UIWindow
         for (int i = 0; i < length; ++i)
         {
             DevilRuneCheckItem item = runes.GetChild(i).GetComponent<DevilRuneCheckItem>();
-            if (i < peakRunes[num].Count)
+            if (i < peakRunes[team].Count)
             {
-                item.Init(false, peakRunes[num][i], num, this);
+                item.Init(false, peakRunes[team][i], team, this);
             }
             else
             {
-                item.Init(true, null, num, this);
+                item.Init(true, null, team, this);
             }
         }
     }
@@ -268,42 +268,42 @@ public class DevilTrialsConfigure : UIWindow
 
         // Null gaps are skipped and the ids are joined with "_". For [a,null,b] the result is
         // "a_b", and an empty list gives an empty string.
-        StringBuilder str = new StringBuilder();
+        StringBuilder cardIds = new StringBuilder();
         int count = peakCards[group].Count;
         for (int i = 0; i < count; ++i)
         {
             if (peakCards[group][i] != null)
             {
-                str.Append("_");
-                str.Append(peakCards[group][i]);
+                cardIds.Append("_");
+                cardIds.Append(peakCards[group][i]);
             }
         }
 
-        if (str.Length > 0)
+        if (cardIds.Length > 0)
         {
             // Removes the leading "_" that the loop adds before the first id.
-            str.Remove(0, 1);
+            cardIds.Remove(0, 1);
         }
 
-        StringBuilder str1 = new StringBuilder();
+        StringBuilder runeIds = new StringBuilder();
         count = peakRunes[group].Count;
         for (int i = 0; i < count; ++i)
         {
             if (peakRunes[group][i] != null)
             {
-                str1.Append("_");
-                str1.Append(peakRunes[group][i]);
+                runeIds.Append("_");
+                runeIds.Append(peakRunes[group][i]);
             }
         }
-        if (str1.Length > 0)
+        if (runeIds.Length > 0)
         {
-            str1.Remove(0, 1);
+            runeIds.Remove(0, 1);
         }
 
         WWWForm form = new WWWForm();
         form.AddField("GroupId", m_groupId[group]);
-        form.AddField("CardIds", str.ToString());
-        form.AddField("RuneIds", str1.ToString());
+        form.AddField("CardIds", cardIds.ToString());
+        form.AddField("RuneIds", runeIds.ToString());
         GameServer.Instance.Request("peakarena.php?do=SaveUserCardGroup", form, OnSaved);
     }
 
