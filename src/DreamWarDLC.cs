@@ -62,12 +62,12 @@ public class DreamWarDLC : UIWindow
 
                     // The season tab gets a point flag from the server, while its achievement and
                     // rank flags are always "False".
-                    JsonData temp = new JsonData();
-                    temp["PointNoReceive"] = res.Data["Old"]["PointNoReceive"].ToString();
-                    temp["AchieveNoReceive"] = "False";
-                    temp["RankNoReceive"] = "False";
+                    JsonData noReceive = new JsonData();
+                    noReceive["PointNoReceive"] = res.Data["Old"]["PointNoReceive"].ToString();
+                    noReceive["AchieveNoReceive"] = "False";
+                    noReceive["RankNoReceive"] = "False";
 
-                    m_SeansonTab.GetComponent<DLChapterTarget>().Init(res.Data["Old"], res.Data["Old"]["MapId"].ToString(), "2", temp);
+                    m_SeansonTab.GetComponent<DLChapterTarget>().Init(res.Data["Old"], res.Data["Old"]["MapId"].ToString(), "2", noReceive);
                 }
             }
 
@@ -77,10 +77,10 @@ public class DreamWarDLC : UIWindow
                 // The map dictionary is copied to a list so each tab can pair its key with the
                 // entry at the same index.
                 IDictionary maps = mapDates;
-                List<DictionaryEntry> llistmaps = new List<DictionaryEntry>();
+                List<DictionaryEntry> mapEntries = new List<DictionaryEntry>();
                 foreach (DictionaryEntry kv in maps)
                 {
-                    llistmaps.Add(kv);
+                    mapEntries.Add(kv);
                 }
 
                 if (m_objGrids.transform.childCount != 0)
@@ -97,21 +97,21 @@ public class DreamWarDLC : UIWindow
                 m_objDraggablePanel.ResetPosition();
                 m_objGrids.transform.localPosition = new Vector3(0f, 0f, 0f);
 
-                for (int i = 0; i < llistmaps.Count; i++)
+                for (int i = 0; i < mapEntries.Count; i++)
                 {
-                    DictionaryEntry maparray = llistmaps[i];
-                    GameObject obj = GameObject.Instantiate(m_tabsprefab);
-                    obj.transform.parent = m_objGrids.transform;
-                    obj.transform.localPosition = new Vector3(0, 0, 0);
-                    obj.transform.localScale = Vector3.one;
-                    obj.name = "tabs_" + i;
+                    DictionaryEntry mapEntry = mapEntries[i];
+                    GameObject tab = GameObject.Instantiate(m_tabsprefab);
+                    tab.transform.parent = m_objGrids.transform;
+                    tab.transform.localPosition = new Vector3(0, 0, 0);
+                    tab.transform.localScale = Vector3.one;
+                    tab.name = "tabs_" + i;
 
                     // Tabs past the count of mapDates are hidden and not initialised.
                     if (i < mapDates.Count)
                     {
-                        DLChapterTarget obj1 = obj.GetComponent<DLChapterTarget>();
+                        DLChapterTarget chapter = tab.GetComponent<DLChapterTarget>();
 
-                        obj1.Init(mapDates[i], maparray.Key.ToString(), "1", res.Data["Dlc"]["NoReceive"][maparray.Key.ToString()]);
+                        chapter.Init(mapDates[i], mapEntry.Key.ToString(), "1", res.Data["Dlc"]["NoReceive"][mapEntry.Key.ToString()]);
                         
                         // With no map requested ("0"), the first map is auto-selected only when
                         // AllOver is not "0" and the season tab is closed. A missing "Old" block
@@ -119,17 +119,17 @@ public class DreamWarDLC : UIWindow
                         if (!isActiveFirst && res.Data["Dlc"]["mapStatus"]["AllOver"].ToString() != "0" && (res.Data["Old"] == null || res.Data["Old"]["OpenStatus"].ToString() != "1") && m_DLC_Map_Id == "0")
                         {
                             isActiveFirst = true;
-                            obj1.Active();
+                            chapter.Active();
                         }
-                        else if (m_DLC_Map_Id == obj1.m_DLC_Map_Id)
+                        else if (m_DLC_Map_Id == chapter.m_DLC_Map_Id)
                         {
                             isActiveFirst = true;
-                            obj1.Active();
+                            chapter.Active();
                         }
                     }
                     else
                     {
-                        obj.SetActive(false);
+                        tab.SetActive(false);
                     }
                 }
 
