@@ -88,9 +88,9 @@ public class MenuBlockSetting : MonoBehaviour
 
         for (int i = 0; i < blockDataList.Count; i++)
         {
-            DictionaryEntry item = blockDataList[i];
-            DictionaryEntry item1 = UnlockDataList[i];
-            DictionaryEntry item2 = KanbanDataList[i];
+            DictionaryEntry blockEntry = blockDataList[i];
+            DictionaryEntry unlockEntry = UnlockDataList[i];
+            DictionaryEntry kanbanEntry = KanbanDataList[i];
 
 
             var go = GameObject.Instantiate(m_objBlockPrefab);
@@ -104,11 +104,11 @@ public class MenuBlockSetting : MonoBehaviour
             Debug.LogWarning("DefaultID" + PosterGirlController.DefaultID);
             Debug.LogWarning("Key" + PosterGirlController.DefaultID);
 
-            block.Init(item, PosterGirlController.DefaultID == item.Key.ToString(), CompareId);
+            block.Init(blockEntry, PosterGirlController.DefaultID == blockEntry.Key.ToString(), CompareId);
             // Selection for the unlock data compares DefaultID with the unlock table's own key, so
             // the tables' keys must also agree.
-            block.UnInit(item1, PosterGirlController.DefaultID == item1.Key.ToString(), Onunlock, Mainunlock, OnHarmonious);
-            block.GirlInit(item2, PosterGirlController.DefaultID == item.Key.ToString(), OnKanbanName);
+            block.UnInit(unlockEntry, PosterGirlController.DefaultID == unlockEntry.Key.ToString(), Onunlock, Mainunlock, OnHarmonious);
+            block.GirlInit(kanbanEntry, PosterGirlController.DefaultID == blockEntry.Key.ToString(), OnKanbanName);
         }
         m_objUIGrid.GetComponent<UIGrid>().Reposition();
     }
