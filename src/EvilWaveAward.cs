@@ -31,9 +31,9 @@ public class EvilWaveAward : UIMessageBox
 		// Builds one item per listed award and keeps the type 14 awards for CloseSelf.
 		TranverseData(data, out TrendValues, delegate(JsonData subdata)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(AwardItemPrefab, itemContent);
-			gameObject.SetActive(value: true);
-			gameObject.GetComponent<EvilWaveAwardItem>().Init(subdata, awardDataHandler);
+			GameObject awardItem = UnityEngine.Object.Instantiate(AwardItemPrefab, itemContent);
+			awardItem.SetActive(value: true);
+			awardItem.GetComponent<EvilWaveAwardItem>().Init(subdata, awardDataHandler);
 		});
 		// Reposition waits a tick for the new items to be set up, and centring waits one more tick
 		// for the grid's new size; it is done only when the content does not scroll horizontally.
@@ -57,36 +57,36 @@ public class EvilWaveAward : UIMessageBox
 	private static (int, int) TranverseData(JsonData data, out List<JsonData> TrendValues, Action<JsonData> itemCallback)
 	{
 		TrendValues = new List<JsonData>();
-		int num = 0;
-		int num2 = 0;
+		int listedCount = 0;
+		int trendCount = 0;
 		if (data == null || !data.IsObject)
 		{
 			return (0, 0);
 		}
 		if (data.Contains("NorMalAward"))
 		{
-			foreach (JsonData datum in data["NorMalAward"])
+			foreach (JsonData award in data["NorMalAward"])
 			{
-				num++;
-				itemCallback?.Invoke(datum);
+				listedCount++;
+				itemCallback?.Invoke(award);
 			}
 		}
 		if (data.Contains("SpecialAward"))
 		{
-			foreach (JsonData datum2 in data["SpecialAward"])
+			foreach (JsonData award in data["SpecialAward"])
 			{
 				// Throws if a special award has no AwardType.
-				if (datum2["AwardType"].ToString() == "14")
+				if (award["AwardType"].ToString() == "14")
 				{
-					num2++;
-					TrendValues.Add(datum2);
+					trendCount++;
+					TrendValues.Add(award);
 					continue;
 				}
-				itemCallback?.Invoke(datum2);
-				num++;
+				itemCallback?.Invoke(award);
+				listedCount++;
 			}
 		}
-		return (num, num2);
+		return (listedCount, trendCount);
 	}
 
 	public void CloseSelf()
@@ -112,10 +112,10 @@ public class EvilWaveAward : UIMessageBox
 		GameClient.Instance.NextTick(delegate
 		{
 			List<JsonData> TrendValues;
-			(int, int) tuple = TranverseData(data, out TrendValues, null);
-			int item = tuple.Item1;
+			(int, int) counts = TranverseData(data, out TrendValues, null);
+			int listedCount = counts.Item1;
 			// With nothing to list, the box is skipped and any trend values are shown directly.
-			if (item <= 0)
+			if (listedCount <= 0)
 			{
 				EvilWaveTrendValues.ShowTrendValues(TrendValues, zOrder, finishedCallback);
 			}
@@ -147,11 +147,11 @@ public class EvilWaveAward : UIMessageBox
 	public static void ShowClearanceAward(JsonData data, EvilWaveClosingEventHandle colseCallback, UILayer.ZOrder zOrder, IAwardDataHandler awardDataHandler)
 	{
 		List<JsonData> TrendValues;
-		(int, int) tuple = TranverseData(data, out TrendValues, null);
-		int item = tuple.Item1;
+		(int, int) counts = TranverseData(data, out TrendValues, null);
+		int listedCount = counts.Item1;
 		// Clearance box only appears with at least one listed item. Otherwise nothing is shown and
 		// colseCallback is never called.
-		if (item > 0)
+		if (listedCount > 0)
 		{
 			UISystem.Instance.CreateMessageBox("GUI/EvilWave/EvilWaveClearance", zOrder, delegate(UIMessageBox box)
 			{
