@@ -69,8 +69,8 @@ public class SelectBase : UIWindow
 		this.m_OnSelectInterfaceEnd = callback;
 		// 0 means cards and 1 means runes. Children get this through OnMsgType, and the rest of
 		// Init branches on it.
-		int num = (type == SelectBase.InterfaceType.eCard || type == SelectBase.InterfaceType.eCardMaterial) ? 0 : 1;
-		base.gameObject.BroadcastMessage("OnMsgType", num, SendMessageOptions.DontRequireReceiver);
+		int msgType = (type == SelectBase.InterfaceType.eCard || type == SelectBase.InterfaceType.eCardMaterial) ? 0 : 1;
+		base.gameObject.BroadcastMessage("OnMsgType", msgType, SendMessageOptions.DontRequireReceiver);
 		SelectList.EquipMaxNum maxNum = SelectList.EquipMaxNum.eEquipOne;
 		if (activeAllSelect)
 		{
@@ -98,7 +98,7 @@ public class SelectBase : UIWindow
 			this.m_StrIDCheckBox.stringID = "select_showNotStrengRuneOnly";
 			maxNum = SelectList.EquipMaxNum.eEquipUnlimited;
 		}
-		if (num == 0)
+		if (msgType == 0)
 		{
 			this.m_bIsEditCards = true;
 			UserData.Instance.RequestUserCards();
@@ -198,8 +198,8 @@ public class SelectBase : UIWindow
 		}
 		// The sort key (attack, hp, cost, level or id) is set in setCardSoft. The "Down" variants
 		// only flip this descending flag. Any sort type not listed here is shown ascending.
-		bool flag = this.m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByAttackDown || this.m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByCostDown || this.m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByHpDown || this.m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByLevelDown || this.m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByIdDown;
-		this.m_SelectList.RefreshList(cardRuneForm, flag);
+		bool descending = this.m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByAttackDown || this.m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByCostDown || this.m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByHpDown || this.m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByLevelDown || this.m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByIdDown;
+		this.m_SelectList.RefreshList(cardRuneForm, descending);
 		// RequireReceiver makes Unity log an error if no child handles the message. The star and
 		// race widgets must exist under this object.
 		base.gameObject.BroadcastMessage("OnGUIStar", this.m_SelectElementData.m_eCardStar, SendMessageOptions.RequireReceiver);
@@ -219,8 +219,8 @@ public class SelectBase : UIWindow
 		}
 		// Only level and star have a descending variant for runes. Every other sort type is shown
 		// ascending.
-		bool flag = this.m_SelectElementData.m_eRuneSortType == Common.UIRuneSortType.OrderByLevelDown || this.m_SelectElementData.m_eRuneSortType == Common.UIRuneSortType.OrderByStarDown;
-		this.m_SelectList.RefreshList(cardRuneForm, flag);
+		bool descending = this.m_SelectElementData.m_eRuneSortType == Common.UIRuneSortType.OrderByLevelDown || this.m_SelectElementData.m_eRuneSortType == Common.UIRuneSortType.OrderByStarDown;
+		this.m_SelectList.RefreshList(cardRuneForm, descending);
 		base.gameObject.BroadcastMessage("OnGUIStar", this.m_SelectElementData.m_eRuneStar, SendMessageOptions.RequireReceiver);
 		base.gameObject.BroadcastMessage("OnGUIRuneProperty", this.m_SelectElementData.m_eRuneProperty, SendMessageOptions.RequireReceiver);
 	}
@@ -235,20 +235,20 @@ public class SelectBase : UIWindow
 	{
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", delegate(UIMessageBox layer)
 		{
-			SelectGroup component = layer.GetComponent<SelectGroup>();
+			SelectGroup selectGroup = layer.GetComponent<SelectGroup>();
 			if (this.m_bIsEditCards)
 			{
                 // The ids are cast straight to Common.UICardSortType. They must match that enum's
                 // values, which is why 5 to 8 are skipped here.
-                component.AddElement("cardArrange_1", 0);
-                component.AddElement("cardArrange_6", 1);
-                component.AddElement("cardArrange_7", 2);
-                component.AddElement("cardArrange_8", 3);
-                component.AddElement("cardArrange_8_5", 4);
-                component.AddElement("cardArrange_14", 9);
-                component.AddElement("cardArrange_15", 10);
-                component.setSelectElement((int)this.m_SelectElementData.m_eCardSortType);
-				component.ShowGroup(new SelectGroup.OnClickElement(this.OnClickCardSoftConstract));
+                selectGroup.AddElement("cardArrange_1", 0);
+                selectGroup.AddElement("cardArrange_6", 1);
+                selectGroup.AddElement("cardArrange_7", 2);
+                selectGroup.AddElement("cardArrange_8", 3);
+                selectGroup.AddElement("cardArrange_8_5", 4);
+                selectGroup.AddElement("cardArrange_14", 9);
+                selectGroup.AddElement("cardArrange_15", 10);
+                selectGroup.setSelectElement((int)this.m_SelectElementData.m_eCardSortType);
+				selectGroup.ShowGroup(new SelectGroup.OnClickElement(this.OnClickCardSoftConstract));
 			}
 		});
 	}
@@ -257,33 +257,33 @@ public class SelectBase : UIWindow
 	{
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", delegate(UIMessageBox layer)
 		{
-			SelectGroup component = layer.GetComponent<SelectGroup>();
+			SelectGroup selectGroup = layer.GetComponent<SelectGroup>();
 			if (this.m_bIsEditCards)
 			{
 				// Each id becomes a Common.UICardSortType in OnClickCardSoftElement. The label
 				// order and the id order differ on purpose, so keep each pair together.
-				component.AddElement("cardArrange_1", 0);
-				component.AddElement("cardArrange_6", 1);
-				component.AddElement("cardArrange_7", 2);
-				component.AddElement("cardArrange_8", 3);
-				component.AddElement("cardArrange_8_5", 4);
-				component.AddElement("cardArrange_9", 5);
-				component.AddElement("cardArrange_10", 6);
-				component.AddElement("cardArrange_2", 7);
-				component.AddElement("cardArrange_3", 8);
-				component.setSelectElement((int)this.m_SelectElementData.m_eCardSortType);
-				component.ShowGroup(new SelectGroup.OnClickElement(this.OnClickCardSoftElement));
+				selectGroup.AddElement("cardArrange_1", 0);
+				selectGroup.AddElement("cardArrange_6", 1);
+				selectGroup.AddElement("cardArrange_7", 2);
+				selectGroup.AddElement("cardArrange_8", 3);
+				selectGroup.AddElement("cardArrange_8_5", 4);
+				selectGroup.AddElement("cardArrange_9", 5);
+				selectGroup.AddElement("cardArrange_10", 6);
+				selectGroup.AddElement("cardArrange_2", 7);
+				selectGroup.AddElement("cardArrange_3", 8);
+				selectGroup.setSelectElement((int)this.m_SelectElementData.m_eCardSortType);
+				selectGroup.ShowGroup(new SelectGroup.OnClickElement(this.OnClickCardSoftElement));
 			}
 			else
 			{
 				// Rune ids are cast to Common.UIRuneSortType, so they must match that enum.
-				component.AddElement("cardArrange_1", 0);
-				component.AddElement("cardArrange_11", 1);
-				component.AddElement("cardArrange_12", 2);
-				component.AddElement("cardArrange_4", 3);
-				component.AddElement("cardArrange_5", 4);
-				component.setSelectElement((int)this.m_SelectElementData.m_eRuneSortType);
-				component.ShowGroup(new SelectGroup.OnClickElement(this.OnClickRuneSoftElement));
+				selectGroup.AddElement("cardArrange_1", 0);
+				selectGroup.AddElement("cardArrange_11", 1);
+				selectGroup.AddElement("cardArrange_12", 2);
+				selectGroup.AddElement("cardArrange_4", 3);
+				selectGroup.AddElement("cardArrange_5", 4);
+				selectGroup.setSelectElement((int)this.m_SelectElementData.m_eRuneSortType);
+				selectGroup.ShowGroup(new SelectGroup.OnClickElement(this.OnClickRuneSoftElement));
 			}
 		});
 	}
@@ -390,24 +390,24 @@ public class SelectBase : UIWindow
 	{
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", delegate(UIMessageBox layer)
 		{
-			SelectGroup component = layer.GetComponent<SelectGroup>();
+			SelectGroup selectGroup = layer.GetComponent<SelectGroup>();
 			// Id 0 is taken as "all", and ids 1 to 5 are compared directly with CardData.Star and
 			// RuneData.Star.
-			component.AddElement("allStartLv", 0);
-			component.AddElement("startLv_1", 1);
-			component.AddElement("startLv_2", 2);
-			component.AddElement("startLv_3", 3);
-			component.AddElement("startLv_4", 4);
-			component.AddElement("startLv_5", 5);
+			selectGroup.AddElement("allStartLv", 0);
+			selectGroup.AddElement("startLv_1", 1);
+			selectGroup.AddElement("startLv_2", 2);
+			selectGroup.AddElement("startLv_3", 3);
+			selectGroup.AddElement("startLv_4", 4);
+			selectGroup.AddElement("startLv_5", 5);
 			if (this.m_bIsEditCards)
 			{
-				component.setSelectElement((int)this.m_SelectElementData.m_eCardStar);
+				selectGroup.setSelectElement((int)this.m_SelectElementData.m_eCardStar);
 			}
 			else
 			{
-				component.setSelectElement((int)this.m_SelectElementData.m_eRuneStar);
+				selectGroup.setSelectElement((int)this.m_SelectElementData.m_eRuneStar);
 			}
-			component.ShowGroup(new SelectGroup.OnClickElement(this.OnClickStarElement));
+			selectGroup.ShowGroup(new SelectGroup.OnClickElement(this.OnClickStarElement));
 		});
 	}
 
@@ -432,15 +432,15 @@ public class SelectBase : UIWindow
 	{
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", delegate(UIMessageBox layer)
 		{
-			SelectGroup component = layer.GetComponent<SelectGroup>();
+			SelectGroup selectGroup = layer.GetComponent<SelectGroup>();
 			// Season ids come from the keys of m_SeasionCardNames. OnClickSeasionElement indexes
 			// the same dictionary, so any id it receives must be one of these keys.
-			foreach (KeyValuePair<int, string> current in Singleton<CardDataBase>.Instance.m_SeasionCardNames)
+			foreach (KeyValuePair<int, string> seasonEntry in Singleton<CardDataBase>.Instance.m_SeasionCardNames)
 			{
-				component.AddElement(current.Value, current.Key, false);
+				selectGroup.AddElement(seasonEntry.Value, seasonEntry.Key, false);
 			}
-			component.setSelectElement(this.m_eSelectSeasion);
-			component.ShowGroup(new SelectGroup.OnClickElement(this.OnClickSeasionElement));
+			selectGroup.setSelectElement(this.m_eSelectSeasion);
+			selectGroup.ShowGroup(new SelectGroup.OnClickElement(this.OnClickSeasionElement));
 		});
 	}
 
@@ -460,32 +460,32 @@ public class SelectBase : UIWindow
 	{
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", delegate(UIMessageBox layer)
 		{
-			SelectGroup component = layer.GetComponent<SelectGroup>();
+			SelectGroup selectGroup = layer.GetComponent<SelectGroup>();
 			if (this.m_bIsEditCards)
 			{
 				// The display order differs from the id order: id 4 comes before id 3. The ids are
 				// cast to Common.UICardRace and compared with the parsed CardData.Race.
-				component.AddElement("all_races", 0);
-				component.AddElement("kindom", 1);
-				component.AddElement("senlin", 2);
-				component.AddElement("hell", 4);
-				component.AddElement("manghuan", 3);
-				component.AddElement("mozu", 5);
-				component.AddElement("shenzu", 6);
-				component.setSelectElement((int)this.m_SelectElementData.m_eCardRace);
-				component.ShowGroup(new SelectGroup.OnClickElement(this.OnClickCardRaceElement));
+				selectGroup.AddElement("all_races", 0);
+				selectGroup.AddElement("kindom", 1);
+				selectGroup.AddElement("senlin", 2);
+				selectGroup.AddElement("hell", 4);
+				selectGroup.AddElement("manghuan", 3);
+				selectGroup.AddElement("mozu", 5);
+				selectGroup.AddElement("shenzu", 6);
+				selectGroup.setSelectElement((int)this.m_SelectElementData.m_eCardRace);
+				selectGroup.ShowGroup(new SelectGroup.OnClickElement(this.OnClickCardRaceElement));
 			}
 			else
 			{
 				// The ids are cast to Common.UIRuneProperty and compared with the parsed
 				// RuneData.Property, with 0 meaning all.
-				component.AddElement("all_qua", 0);
-				component.AddElement("g_qua", 1);
-				component.AddElement("w_qua", 2);
-				component.AddElement("wi_qua", 3);
-				component.AddElement("f_qua", 4);
-				component.setSelectElement((int)this.m_SelectElementData.m_eRuneProperty);
-				component.ShowGroup(new SelectGroup.OnClickElement(this.OnClickRunePropertyElement));
+				selectGroup.AddElement("all_qua", 0);
+				selectGroup.AddElement("g_qua", 1);
+				selectGroup.AddElement("w_qua", 2);
+				selectGroup.AddElement("wi_qua", 3);
+				selectGroup.AddElement("f_qua", 4);
+				selectGroup.setSelectElement((int)this.m_SelectElementData.m_eRuneProperty);
+				selectGroup.ShowGroup(new SelectGroup.OnClickElement(this.OnClickRunePropertyElement));
 			}
 		});
 	}
@@ -526,7 +526,7 @@ public class SelectBase : UIWindow
 
 	private bool OnCanShow(string userID, bool bCheckbox)
 	{
-		bool flag = true;
+		bool canShow = true;
 		if (this.m_bIsEditCards)
 		{
             UserCardInfo userCardInfo = UserData.Instance.Cards.GetUserCardInfo(userID);
@@ -536,50 +536,50 @@ public class SelectBase : UIWindow
             {
                 return false;
             }
-            flag &= this.isSelectStar(userCardInfo.CardId);
-            flag &= this.isSelectRace(userCardInfo.CardId);
+            canShow &= this.isSelectStar(userCardInfo.CardId);
+            canShow &= this.isSelectRace(userCardInfo.CardId);
             if (userCardInfo.BaseCard != null)
             {
-                flag &= this.IsSelectSeason(userCardInfo.CardId, userCardInfo.BaseCard.SeasonCard);
+                canShow &= this.IsSelectSeason(userCardInfo.CardId, userCardInfo.BaseCard.SeasonCard);
             }
 		}
 		else
 		{
             UserRuneInfo userRuneInfo = UserData.Instance.Runes.GetUserRuneInfo(userID);
-            flag &= this.isSelectStar(userRuneInfo.RuneId);
-            flag &= this.isSelectProperty(userRuneInfo.RuneId);
+            canShow &= this.isSelectStar(userRuneInfo.RuneId);
+            canShow &= this.isSelectProperty(userRuneInfo.RuneId);
 		}
 		// The caller's extra filter runs only after the built-in filters pass. It gets the live
 		// checkbox state rather than the bCheckbox argument.
-		if (this.m_SelectElementData.m_IsCanShowCallback != null && flag)
+		if (this.m_SelectElementData.m_IsCanShowCallback != null && canShow)
 		{
-			return flag && this.m_SelectElementData.m_IsCanShowCallback(userID, this.m_objCheckBox.isChecked);
+			return canShow && this.m_SelectElementData.m_IsCanShowCallback(userID, this.m_objCheckBox.isChecked);
 		}
-		return flag;
+		return canShow;
 	}
 
 	private bool OnCanSelect(string userID, bool bCheckbox)
 	{
-		bool flag = true;
+		bool canSelect = true;
 		if (this.m_bIsEditCards)
 		{
             // Unlike OnCanShow, there is no null check here for the card or for its BaseCard.
             UserCardInfo userCardInfo = UserData.Instance.Cards.GetUserCardInfo(userID);
-            flag &= this.isSelectStar(userCardInfo.CardId);
-            flag &= this.isSelectRace(userCardInfo.CardId);
-            flag &= this.IsSelectSeason(userCardInfo.CardId, userCardInfo.BaseCard.SeasonCard);
+            canSelect &= this.isSelectStar(userCardInfo.CardId);
+            canSelect &= this.isSelectRace(userCardInfo.CardId);
+            canSelect &= this.IsSelectSeason(userCardInfo.CardId, userCardInfo.BaseCard.SeasonCard);
 		}
 		else
 		{
             UserRuneInfo userRuneInfo = UserData.Instance.Runes.GetUserRuneInfo(userID);
-            flag &= this.isSelectStar(userRuneInfo.RuneId);
-            flag &= this.isSelectProperty(userRuneInfo.RuneId);
+            canSelect &= this.isSelectStar(userRuneInfo.RuneId);
+            canSelect &= this.isSelectProperty(userRuneInfo.RuneId);
 		}
-		if (this.m_SelectElementData.m_IsCanSelectCallback != null && flag)
+		if (this.m_SelectElementData.m_IsCanSelectCallback != null && canSelect)
 		{
-			return flag && this.m_SelectElementData.m_IsCanSelectCallback(userID, this.m_objCheckBox.isChecked);
+			return canSelect && this.m_SelectElementData.m_IsCanSelectCallback(userID, this.m_objCheckBox.isChecked);
 		}
-		return flag;
+		return canSelect;
 	}
 
 	private bool IsSelectSeason(string userID, string SeasonCard)
