@@ -457,12 +457,12 @@ public class SelectCards : UIMessageBox
 		// Walks from the last card to the first, so each bucket holds its cards in reverse of
 		// server order. ElementAt on a plain IEnumerable rescans each time, so this is quadratic
 		// in card count unless the argument is a list.
-		for (int num = cardIds.Count() - 1; num >= 0; num--)
+		for (int i = cardIds.Count() - 1; i >= 0; i--)
 		{
 			CardItem item;
-			item.info = Singleton<CardDataBase>.Instance.GetCardForID(cardIds.ElementAt(num).card_id);
-			item.enable = cardIds.ElementAt(num).enable;
-			item.simple = cardIds.ElementAt(num);
+			item.info = Singleton<CardDataBase>.Instance.GetCardForID(cardIds.ElementAt(i).card_id);
+			item.enable = cardIds.ElementAt(i).enable;
+			item.simple = cardIds.ElementAt(i);
 			// Cards are bucketed as [race - 1][star - 1], so Race must parse to 1..6 and Star must
 			// be 1..6; anything else throws on the index. Race "2" with star 3 lands in
 			// m_objCards[1][2].
@@ -473,29 +473,29 @@ public class SelectCards : UIMessageBox
 		CardLine_OnClickCard(null);
 	}
 
-	private void callback(int index, GameObject obj)
+	private void callback(int index, GameObject lineObject)
 	{
 		// Cards that belong to this row, clamped to 0..m_nCountInLine. With 13 cards, 5 per line
 		// and index 2, this is 13 - 10 = 3. Any row past the end gets 0 and is skipped.
-		int num = Mathf.Clamp(m_strCards.Count - index * m_nCountInLine, 0, m_nCountInLine);
-		if (num < 1)
+		int cardsInLine = Mathf.Clamp(m_strCards.Count - index * m_nCountInLine, 0, m_nCountInLine);
+		if (cardsInLine < 1)
 		{
 			return;
 		}
-		CardShowSimple[] array = new CardShowSimple[num];
-		for (int i = 0; i < num; i++)
+		CardShowSimple[] lineCards = new CardShowSimple[cardsInLine];
+		for (int i = 0; i < cardsInLine; i++)
 		{
-			array[i] = m_strCards[index * m_nCountInLine + i];
+			lineCards[i] = m_strCards[index * m_nCountInLine + i];
 		}
-		CardLine component = obj.GetComponent<CardLine>();
-		m_cardLines[index] = component;
+		CardLine cardLine = lineObject.GetComponent<CardLine>();
+		m_cardLines[index] = cardLine;
 		// Each call adds the handler again. If ListCycle hands back an object it has used before,
 		// one click can raise the handler more than once.
-		component.OnClickCard += CardLine_OnClickCard;
-		component.Init(array, checkEnableSelected);
+		cardLine.OnClickCard += CardLine_OnClickCard;
+		cardLine.Init(lineCards, checkEnableSelected);
 	}
 
-	private void CardLine_OnClickCard(CardShowSimple obj)
+	private void CardLine_OnClickCard(CardShowSimple clickedCard)
 	{
 		if (enableSelected)
 		{
@@ -523,20 +523,20 @@ public class SelectCards : UIMessageBox
 			{
 				// Single-choice modes: when a card becomes selected, every visible line drops its
 				// other selections.
-				if (obj != null && obj.selected)
+				if (clickedCard != null && clickedCard.selected)
 				{
 					foreach (CardShowSimple card in m_sumCards)
 					{
-						if (card != obj)
+						if (card != clickedCard)
 						{
 							card.selected = false;
 						}
 					}
-					foreach (KeyValuePair<int, CardLine> m_cardLine in m_cardLines)
+					foreach (KeyValuePair<int, CardLine> lineEntry in m_cardLines)
 					{
-						m_cardLine.Value.UnSelectOther(new List<CardShowSimple>
+						lineEntry.Value.UnSelectOther(new List<CardShowSimple>
 						{
-							obj
+							clickedCard
 						});
 					}
 				}
@@ -567,16 +567,16 @@ public class SelectCards : UIMessageBox
 	private int abstractCards(int race, int star)
 	{
 		int result = 0;
-		int num = 0;
+		int totalCount = 0;
 		for (int i = 0; i < m_objCards.Length; i++)
 		{
 			for (int j = 0; j < m_objCards[i].Length; j++)
 			{
-				num += m_objCards[i][j].Count;
+				totalCount += m_objCards[i][j].Count;
 			}
 		}
 		// Adds the matching bucket to m_strCards and returns how many of those were enabled. The
-		// total counted into num above is not part of the result. With showDisable false
+		// total counted into totalCount above is not part of the result. With showDisable false
 		// (FightSelect), disabled cards are left out of the list entirely.
 		for (int k = 0; k < m_objCards[race - 1][star - 1].Count; k++)
 		{
@@ -605,12 +605,12 @@ public class SelectCards : UIMessageBox
 	{
 		m_cardLines.Clear();
 		m_strCards.Clear();
-		int num = 0;
+		int enabledCount = 0;
 		if (m_SelectRaceID != 0)
 		{
 			if (m_SelectStarID != 0)
 			{
-				num += abstractCards(m_SelectRaceID, m_SelectStarID);
+				enabledCount += abstractCards(m_SelectRaceID, m_SelectStarID);
 			}
 			else
 			{
@@ -618,7 +618,7 @@ public class SelectCards : UIMessageBox
 				// stars 1..6.
 				for (int i = 0; i < 6; i++)
 				{
-					num += abstractCards(m_SelectRaceID, i + 1);
+					enabledCount += abstractCards(m_SelectRaceID, i + 1);
 				}
 			}
 		}
@@ -627,7 +627,7 @@ public class SelectCards : UIMessageBox
 			// The star-only branch covers races 1..6.
 			for (int j = 0; j < 6; j++)
 			{
-				num += abstractCards(j + 1, m_SelectStarID);
+				enabledCount += abstractCards(j + 1, m_SelectStarID);
 			}
 		}
 		else
@@ -637,7 +637,7 @@ public class SelectCards : UIMessageBox
 			{
 				for (int l = 0; l < 6; l++)
 				{
-					num += abstractCards(k + 1, l + 1);
+					enabledCount += abstractCards(k + 1, l + 1);
 				}
 			}
 		}
@@ -702,13 +702,13 @@ public class SelectCards : UIMessageBox
 	{
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", UILayer.ZOrder.Layer_MessageBox_Medium, delegate(UIMessageBox layer)
 		{
-			SelectGroup component = layer.GetComponent<SelectGroup>();
+			SelectGroup selectGroup = layer.GetComponent<SelectGroup>();
 			for (int i = 0; i < m_strRecordRaceClass.Length; i++)
 			{
-				component.AddElement(m_strRecordRaceClass[i], i);
+				selectGroup.AddElement(m_strRecordRaceClass[i], i);
 			}
-			component.setSelectElement(m_SelectRaceID);
-			component.ShowGroup(OnClickRecordRaceClass);
+			selectGroup.setSelectElement(m_SelectRaceID);
+			selectGroup.ShowGroup(OnClickRecordRaceClass);
 		});
 	}
 
@@ -716,13 +716,13 @@ public class SelectCards : UIMessageBox
 	{
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", UILayer.ZOrder.Layer_MessageBox_Medium, delegate(UIMessageBox layer)
 		{
-			SelectGroup component = layer.GetComponent<SelectGroup>();
+			SelectGroup selectGroup = layer.GetComponent<SelectGroup>();
 			for (int i = 0; i < m_strRecordStarClass.Length; i++)
 			{
-				component.AddElement(m_strRecordStarClass[i], i);
+				selectGroup.AddElement(m_strRecordStarClass[i], i);
 			}
-			component.setSelectElement(m_SelectStarID);
-			component.ShowGroup(OnClickRecordStarClass);
+			selectGroup.setSelectElement(m_SelectStarID);
+			selectGroup.ShowGroup(OnClickRecordStarClass);
 		});
 	}
 
@@ -730,13 +730,13 @@ public class SelectCards : UIMessageBox
 	{
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", UILayer.ZOrder.Layer_MessageBox_Medium, delegate(UIMessageBox layer)
 		{
-			SelectGroup component = layer.GetComponent<SelectGroup>();
+			SelectGroup selectGroup = layer.GetComponent<SelectGroup>();
 			for (int i = 0; i < m_strOrder.Length; i++)
 			{
-				component.AddElement(m_strOrder[i], i);
+				selectGroup.AddElement(m_strOrder[i], i);
 			}
-			component.setSelectElement(m_SelectLevelID);
-			component.ShowGroup(OnClickLevelOrder);
+			selectGroup.setSelectElement(m_SelectLevelID);
+			selectGroup.ShowGroup(OnClickLevelOrder);
 		});
 	}
 
@@ -833,7 +833,7 @@ public class SelectCards : UIMessageBox
 		// Keeps the previous order so a descending sort can skip re-sorting when the list is
 		// already ascending by the same key, e.g. going from 2 to 3 only reverses. This relies on
 		// m_strCards not having been re-sorted since that order was chosen.
-		int selectLevelID = m_SelectLevelID;
+		int previousOrderID = m_SelectLevelID;
 		m_SelectLevelID = id;
 		switch (id)
 		{
@@ -841,7 +841,7 @@ public class SelectCards : UIMessageBox
 			m_strCards.Sort(m_levelComparer);
 			break;
 		case 1:
-			if (selectLevelID != 0)
+			if (previousOrderID != 0)
 			{
 				m_strCards.Sort(m_levelComparer);
 			}
@@ -851,7 +851,7 @@ public class SelectCards : UIMessageBox
 			m_strCards.Sort(m_atkComparer);
 			break;
 		case 3:
-			if (selectLevelID != 2)
+			if (previousOrderID != 2)
 			{
 				m_strCards.Sort(m_atkComparer);
 			}
@@ -861,7 +861,7 @@ public class SelectCards : UIMessageBox
 			m_strCards.Sort(m_staminaCompare);
 			break;
 		case 5:
-			if (selectLevelID != 4)
+			if (previousOrderID != 4)
 			{
 				m_strCards.Sort(m_staminaCompare);
 			}
@@ -871,7 +871,7 @@ public class SelectCards : UIMessageBox
 			m_strCards.Sort(m_costComparer);
 			break;
 		case 7:
-			if (selectLevelID != 6)
+			if (previousOrderID != 6)
 			{
 				m_strCards.Sort(m_costComparer);
 			}
@@ -929,14 +929,14 @@ public class SelectCards : UIMessageBox
             UISystem.Instance.CreateMessageBox("GUI/CommonWindows/PropInfoBox/PropConsumeBoxPrefab", UILayer.ZOrder.Layer_MessageBox_Medium, delegate(UIMessageBox layer)
             {
                 string tipsStr = Common.FillString(LanguageSystem.Instance.IDTable.GetUIString("EvilWave_MindfulMeditationTips"), washskillNum.ToString());
-                PropConsumeBox component = layer.GetComponent<PropConsumeBox>();
-				component.m_texPropIcon.gameObject.transform.localPosition = new Vector3(144.0f, 21.0f, component.m_texPropIcon.transform.localPosition.z);
+                PropConsumeBox propConsumeBox = layer.GetComponent<PropConsumeBox>();
+				propConsumeBox.m_texPropIcon.gameObject.transform.localPosition = new Vector3(144.0f, 21.0f, propConsumeBox.m_texPropIcon.transform.localPosition.z);
 				// The English layout moves the icon further left.
 				if (GameClient.Instance.m_strLanguage == "en")
 				{
-					component.m_texPropIcon.gameObject.transform.localPosition = new Vector3(110.0f, 21.0f, component.m_texPropIcon.transform.localPosition.z);
+					propConsumeBox.m_texPropIcon.gameObject.transform.localPosition = new Vector3(110.0f, 21.0f, propConsumeBox.m_texPropIcon.transform.localPosition.z);
 				}
-				component.Init(tipsStr, "507", true, "", "", delegate (int ret)
+				propConsumeBox.Init(tipsStr, "507", true, "", "", delegate (int ret)
                 {
                 });
             });
