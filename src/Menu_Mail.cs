@@ -139,17 +139,17 @@ public class Menu_Mail : UIWindow
     {
         // ListCycle reuses row objects, so each row's tick state has to be restored from mailList
         // here rather than kept on the row.
-        lc.Init(mailList.Count, delegate (int idx, GameObject obj)
+        lc.Init(mailList.Count, delegate (int idx, GameObject row)
         {
-            obj.GetComponent<MailRecord>().Init(mailList[idx].Data, base.gameObject, idx);
-            obj.GetComponent<MailRecord>().updateCheckStatus(mailList[idx].Select == 1);
+            row.GetComponent<MailRecord>().Init(mailList[idx].Data, base.gameObject, idx);
+            row.GetComponent<MailRecord>().updateCheckStatus(mailList[idx].Select == 1);
         });
     }
 
     public void OnSelectMail(int _index, bool _select)
     {
-        int _select2 = (_select ? 1 : 0);
-        mailList[_index].SetSelect(_select2);
+        int selectValue = (_select ? 1 : 0);
+        mailList[_index].SetSelect(selectValue);
     }
 
     public void OnReadMail(int _index)
@@ -162,8 +162,8 @@ public class Menu_Mail : UIWindow
         // later.
         cutOpenMailIndex = _index;
         JsonData data = mailList[cutOpenMailIndex].Data;
-        string value = (data.Contains("TicketPostId") ? data["TicketPostId"].ToString() : "");
-        if (string.IsNullOrEmpty(value))
+        string ticketPostId = (data.Contains("TicketPostId") ? data["TicketPostId"].ToString() : "");
+        if (string.IsNullOrEmpty(ticketPostId))
         {
             return;
         }
@@ -172,9 +172,9 @@ public class Menu_Mail : UIWindow
         if (data["Status"].ToString() == "0")
         {
             UISystem.Instance.StartLoading(base.gameObject);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("TicketPostId", value);
-            GameServer.Instance.Request("ticket.php?do=ReadTicket", wWWForm, delegate (GameServer.Response res)
+            WWWForm form = new WWWForm();
+            form.AddField("TicketPostId", ticketPostId);
+            GameServer.Instance.Request("ticket.php?do=ReadTicket", form, delegate (GameServer.Response res)
             {
                 UISystem.Instance.OnLoadOK(base.gameObject);
                 if (res.Success)
@@ -212,21 +212,21 @@ public class Menu_Mail : UIWindow
         m_objButtonDeleteAll.gameObject.SetActive(value: false);
         m_objButtonComplaint.gameObject.SetActive(value: false);
         m_objTitle.text = data["Title"].ToString();
-        BoxCollider component = m_objDetailContent.gameObject.transform.GetComponent<BoxCollider>();
+        BoxCollider contentCollider = m_objDetailContent.gameObject.transform.GetComponent<BoxCollider>();
         // The collider is resized to the rendered text so drag and scroll cover the whole body;
         // its pivot is top-left, so the centre sits half a width right and half a height down.
-        component.size = new Vector3(m_objDetailContent.maxLineWidth, m_objDetailContent.Height, component.size.z);
-        component.center = new Vector3(component.size.x / 2f, (0f - component.size.y) / 2f, component.center.z);
+        contentCollider.size = new Vector3(m_objDetailContent.maxLineWidth, m_objDetailContent.Height, contentCollider.size.z);
+        contentCollider.center = new Vector3(contentCollider.size.x / 2f, (0f - contentCollider.size.y) / 2f, contentCollider.center.z);
         if (GameClient.Instance.m_strLanguage == "en")
         {
             // The Award value is wrapped in an object so LitJson can parse a bare array. Each
             // award needs a matching pre-made child slot in m_awardGrids; more awards than slots
             // would run past the last child.
-            JsonData jsonData = JsonMapper.ToObject("{\"Award\" :" + data["Award"].ToString() + "}");
-            for (int i = 0; i < jsonData["Award"].Count; i++)
+            JsonData awardData = JsonMapper.ToObject("{\"Award\" :" + data["Award"].ToString() + "}");
+            for (int i = 0; i < awardData["Award"].Count; i++)
             {
                 m_awardGrids.transform.GetChild(i).gameObject.SetActive(value: true);
-                m_awardGrids.transform.GetChild(i).GetComponent<EmailAward>().InitEamilAward(jsonData["Award"][i]);
+                m_awardGrids.transform.GetChild(i).GetComponent<EmailAward>().InitEamilAward(awardData["Award"][i]);
             }
         }
     }
@@ -238,12 +238,12 @@ public class Menu_Mail : UIWindow
         {
             if (m_awardGrids.transform.GetChild(i).gameObject.activeInHierarchy)
             {
-                EmailAward component = m_awardGrids.transform.GetChild(i).GetComponent<EmailAward>();
-                component.m_uitexCardTex.gameObject.SetActive(value: false);
-                component.m_uiHeaderSprite.gameObject.SetActive(value: false);
-                component.m_texChip.gameObject.SetActive(value: false);
-                component.m_StarNumManager.gameObject.SetActive(value: false);
-                component.m_LabelValue.text = "";
+                EmailAward emailAward = m_awardGrids.transform.GetChild(i).GetComponent<EmailAward>();
+                emailAward.m_uitexCardTex.gameObject.SetActive(value: false);
+                emailAward.m_uiHeaderSprite.gameObject.SetActive(value: false);
+                emailAward.m_texChip.gameObject.SetActive(value: false);
+                emailAward.m_StarNumManager.gameObject.SetActive(value: false);
+                emailAward.m_LabelValue.text = "";
                 m_awardGrids.transform.GetChild(i).gameObject.SetActive(value: false);
             }
         }
@@ -291,17 +291,17 @@ public class Menu_Mail : UIWindow
         }
         else if (m_objDetailObj.activeSelf)
         {
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("TicketPostId", CurMailID);
-            GameServer.Instance.Request("ticket.php?do=DelTicket", wWWForm, OnAckDel);
+            WWWForm form = new WWWForm();
+            form.AddField("TicketPostId", CurMailID);
+            GameServer.Instance.Request("ticket.php?do=DelTicket", form, OnAckDel);
             UISystem.Instance.StartLoading(base.gameObject);
         }
         else
         {
-            GameObject obj = Object.Instantiate(m_objComplaintPrefab);
-            obj.transform.parent = base.gameObject.transform;
-            obj.transform.localScale = Vector3.one;
-            obj.transform.localPosition = new Vector3(0f, 0f, -15f);
+            GameObject complaint = Object.Instantiate(m_objComplaintPrefab);
+            complaint.transform.parent = base.gameObject.transform;
+            complaint.transform.localScale = Vector3.one;
+            complaint.transform.localPosition = new Vector3(0f, 0f, -15f);
         }
     }
 
@@ -332,8 +332,8 @@ public class Menu_Mail : UIWindow
         }
         for (int i = 0; i < mailList.Count; i++)
         {
-            int _select = (check ? 1 : 0);
-            mailList[i].Select = _select;
+            int selectValue = (check ? 1 : 0);
+            mailList[i].Select = selectValue;
         }
         lc.UpdateItems();
     }
@@ -347,11 +347,11 @@ public class Menu_Mail : UIWindow
         // Keyed by id, so the same mail cannot be queued twice. The value tells whether the mail
         // is read already and can be deleted at once; an unread one is marked read first.
         Dictionary<string, bool> pendings = new Dictionary<string, bool>();
-        for (int num = 0; num < mailList.Count; num++)
+        for (int i = 0; i < mailList.Count; i++)
         {
-            if (mailList[num].Data != null)
+            if (mailList[i].Data != null)
             {
-                MailData mailData = mailList[num];
+                MailData mailData = mailList[i];
                 if (mailData.Select == 1)
                 {
                     string id = mailData.GetId();
@@ -368,18 +368,18 @@ public class Menu_Mail : UIWindow
         {
             return;
         }
-        UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelBoxPrefab", delegate (UIMessageBox obj)
+        UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelBoxPrefab", delegate (UIMessageBox messageBox)
         {
-            obj.GetComponent<AgreeCancelBox>().Init("mail_clearall");
-            obj.GetComponent<AgreeCancelBox>().SetCallback(delegate (int cb)
+            messageBox.GetComponent<AgreeCancelBox>().Init("mail_clearall");
+            messageBox.GetComponent<AgreeCancelBox>().SetCallback(delegate (int cb)
             {
                 if (cb == 1)
                 {
                     UISystem.Instance.StartLoading("GUI/Common/LoadingBox/LoadingProgressPrefab", delegate (GameObject loading)
                     {
-                        LoadingProgress component = loading.GetComponent<LoadingProgress>();
-                        component.Init("", pendings.Count);
-                        BatchDelete(pendings, component);
+                        LoadingProgress loadingProgress = loading.GetComponent<LoadingProgress>();
+                        loadingProgress.Init("", pendings.Count);
+                        BatchDelete(pendings, loadingProgress);
                     });
                 }
             });
@@ -401,15 +401,15 @@ public class Menu_Mail : UIWindow
         // needed each time.
         Dictionary<string, bool>.Enumerator enumerator = pendings.GetEnumerator();
         enumerator.MoveNext();
-        KeyValuePair<string, bool> current = enumerator.Current;
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("TicketPostId", current.Key);
+        KeyValuePair<string, bool> pending = enumerator.Current;
+        WWWForm form = new WWWForm();
+        form.AddField("TicketPostId", pending.Key);
         string dowork = "ticket.php?do=DelTicket";
-        if (!current.Value)
+        if (!pending.Value)
         {
             dowork = "ticket.php?do=ReadTicket";
         }
-        GameServer.Instance.Request(dowork, wWWForm, delegate (GameServer.Response ret)
+        GameServer.Instance.Request(dowork, form, delegate (GameServer.Response ret)
         {
             // Any failure stops the batch and refetches the list, so mails already deleted
             // disappear and the rest stay.
@@ -420,15 +420,15 @@ public class Menu_Mail : UIWindow
             }
             else
             {
-                if (!current.Value)
+                if (!pending.Value)
                 {
                     // Changing a value of the same key while no enumerator is in use is allowed;
                     // progress moves only when an entry is removed.
-                    pendings[current.Key] = true;
+                    pendings[pending.Key] = true;
                 }
                 else
                 {
-                    pendings.Remove(current.Key);
+                    pendings.Remove(pending.Key);
                     loadingBox.Value = loadingBox.Total - pendings.Count;
                 }
                 if (pendings.Count == 0)
