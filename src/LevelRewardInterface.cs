@@ -29,7 +29,7 @@ public class LevelRewardInterface : MonoBehaviour
 	/// </summary>
 	public void Enter()
 	{
-		bool flag = false;
+		bool foundUnclaimed = false;
 		if (levelPrefab == null) {
 			levelPrefab = Resources.Load<GameObject> ("GUI/Activity/NewActive/levelprefab");
 		}
@@ -47,7 +47,7 @@ public class LevelRewardInterface : MonoBehaviour
 
 		for (int i = 0; i < content.Count; i++) {
 			if (!content [i].Contains ("Get")) {
-				flag = true;
+				foundUnclaimed = true;
 				int level = int.Parse (content [i] ["Level"].ToString ());
 				// The bar runs from the player's level to the tier level, e.g. level 7 toward tier
 				// 10 fills 7/10.
@@ -76,7 +76,7 @@ public class LevelRewardInterface : MonoBehaviour
 		}
 		// Every tier already has "Get": the last tier is shown full-width with the button
 		// disabled, since nothing is left to claim.
-		if (!flag) {
+		if (!foundUnclaimed) {
 			int level = int.Parse (content [content.Count - 1] ["Level"].ToString ());
 
 			m_levelProgressBar.GetComponent<ProcessBarSet> ().ReflashBar (m_currentLevel, level);
@@ -163,7 +163,7 @@ public class LevelRewardInterface : MonoBehaviour
 	/// </summary>
 	public void ShowDetal()
 	{
-		bool flag = false;
+		bool foundUnclaimed = false;
 		if (levelPrefab == null) {
 			levelPrefab = Resources.Load<GameObject> ("GUI/Activity/NewActive/levelprefab");
 		}
@@ -182,7 +182,7 @@ public class LevelRewardInterface : MonoBehaviour
 		
 			int level = int.Parse (content [i] ["Level"].ToString ());
 			if (!content [i].Contains ("Get")) {
-				flag = true;
+				foundUnclaimed = true;
 
 				m_levelProgressBar.GetComponent<ProcessBarSet> ().ReflashBar (m_currentLevel, level);
 
@@ -191,7 +191,7 @@ public class LevelRewardInterface : MonoBehaviour
 			}
 		
 		}
-		if (!flag) {
+		if (!foundUnclaimed) {
 			int level = int.Parse (content [content.Count - 1] ["Level"].ToString ());
 			m_levelProgressBar.GetComponent<ProcessBarSet> ().ReflashBar (m_currentLevel, level);
 		}

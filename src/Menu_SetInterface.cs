@@ -118,21 +118,21 @@ public class Menu_SetInterface : UIWindow
     {
         UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", delegate (UIMessageBox layer)
         {
-            SelectGroup component = layer.GetComponent<SelectGroup>();
-            int def = PosterGirlController.PostGirlInfo.Count;
-            int pIndex = 0;
+            SelectGroup selectGroup = layer.GetComponent<SelectGroup>();
+            int profileCount = PosterGirlController.PostGirlInfo.Count;
+            int defaultIndex = 0;
             // Preselects the profile whose ID matches DefaultID, or the first one if none matches.
-            for (int i = 0; i < def; i++)
+            for (int i = 0; i < profileCount; i++)
             {
                 PosterGirlController.Profile profile = PosterGirlController.PostGirlInfo[i];
-                component.AddElement(profile.Name, i, false);
+                selectGroup.AddElement(profile.Name, i, false);
                 if (PosterGirlController.DefaultID == profile.ID)
                 {
-                    pIndex = i;
+                    defaultIndex = i;
                 }
             }
-            component.setSelectElement(pIndex);
-            component.ShowGroup(delegate (int id)
+            selectGroup.setSelectElement(defaultIndex);
+            selectGroup.ShowGroup(delegate (int id)
             {
                 PosterGirlController.DefaultID = PosterGirlController.PostGirlInfo[id].ID;
             });
@@ -213,9 +213,9 @@ public class Menu_SetInterface : UIWindow
     {
         UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelBoxPrefab", delegate (UIMessageBox layer)
         {
-            AgreeCancelBox component = layer.GetComponent<AgreeCancelBox>();
-            component.Init("Menu_confrim_cache");
-            component.SetCallback(delegate (int ret)
+            AgreeCancelBox agreeCancelBox = layer.GetComponent<AgreeCancelBox>();
+            agreeCancelBox.Init("Menu_confrim_cache");
+            agreeCancelBox.SetCallback(delegate (int ret)
             {
                 // Any answer other than 0 confirms. All saved preferences, including settings and
                 // stored login types, are wiped and the player is logged out.
