@@ -45,12 +45,12 @@ public class BindFacebook : UIWindow
 
     private void OnClickOK_facebook()
     {
-        string text = m_objPwd.text;
+        string password = m_objPwd.text;
     }
 
     private void OnClickOK_vk()
     {
-        string text = m_objPwd.text;
+        string password = m_objPwd.text;
     }
 
     /// <summary>

@@ -115,9 +115,9 @@ public class ChangeNickNameInterface : MonoBehaviour
                 // The count drops by one when the dialog is built; the server reply in
                 // OnModificationFailed may overwrite it later.
                 this.Attempts = (int.Parse(this.Attempts) - 1).ToString();
-                AlphaBox component = layer.GetComponent<AlphaBox>();
-                component.Init("ChangeNickNameInterface_ModifyNicknameTips2", "dialog_sclose");
-                component.setFormatInfo(new string[]{ Attempts});
+                AlphaBox alphaBox = layer.GetComponent<AlphaBox>();
+                alphaBox.Init("ChangeNickNameInterface_ModifyNicknameTips2", "dialog_sclose");
+                alphaBox.setFormatInfo(new string[]{ Attempts});
             });
             UnityEngine.Object.Destroy(base.gameObject);
         }
@@ -128,15 +128,15 @@ public class ChangeNickNameInterface : MonoBehaviour
             this.m_strNewName = newName;
             UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelBoxPrefab", delegate (UIMessageBox layer)
             {
-                string[] strArray = new string[2]
+                string[] formatArgs = new string[2]
                 {
                     newName,
                     m_strGem
                 };
-                AgreeCancelBox component = layer.GetComponent<AgreeCancelBox>();
-                component.Init("sureChangeNickName");
-                component.Format(strArray);
-                component.SetCallback(Sure);
+                AgreeCancelBox agreeCancelBox = layer.GetComponent<AgreeCancelBox>();
+                agreeCancelBox.Init("sureChangeNickName");
+                agreeCancelBox.Format(formatArgs);
+                agreeCancelBox.SetCallback(Sure);
             });
         }
     }
@@ -145,9 +145,9 @@ public class ChangeNickNameInterface : MonoBehaviour
     {
         if (ret == 1)
         {
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("NickName", this.m_input.text.Trim(' '));
-            GameServer.Instance.Request("user.php?do=ChangeNick", wWWForm, OnAckChangeName);
+            WWWForm form = new WWWForm();
+            form.AddField("NickName", this.m_input.text.Trim(' '));
+            GameServer.Instance.Request("user.php?do=ChangeNick", form, OnAckChangeName);
             Debug.LogWarning("NickName" + this.m_input.text.Trim(' '));
             UISystem.Instance.StartLoading(null);
         }

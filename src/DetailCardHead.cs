@@ -134,31 +134,31 @@ public class DetailCardHead : MonoBehaviour
 		}
 		set
 		{
-			UIPanel component = GetComponent<UIPanel>();
+			UIPanel panel = GetComponent<UIPanel>();
 			if (value)
 			{
-				if (!component)
+				if (!panel)
 				{
 					base.gameObject.AddComponent<UIPanel>();
 				}
 			}
 			else
 			{
-				UnityEngine.Object.DestroyImmediate(component);
+				UnityEngine.Object.DestroyImmediate(panel);
 			}
 		}
 	}
 
 	public static DetailCardHead Create(Transform parent)
 	{
-		GameObject original = ResourceSystem.Load<GameObject>("GUI/EvilWave/MapEvent/EvilWaveCardHead");
-		GameObject gameObject = UnityEngine.Object.Instantiate(original);
-		DetailCardHead component = gameObject.GetComponent<DetailCardHead>();
-		gameObject.transform.parent = parent;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localEulerAngles = Vector3.zero;
-		return component;
+		GameObject prefab = ResourceSystem.Load<GameObject>("GUI/EvilWave/MapEvent/EvilWaveCardHead");
+		GameObject headObject = UnityEngine.Object.Instantiate(prefab);
+		DetailCardHead cardHead = headObject.GetComponent<DetailCardHead>();
+		headObject.transform.parent = parent;
+		headObject.transform.localPosition = Vector3.zero;
+		headObject.transform.localScale = Vector3.one;
+		headObject.transform.localEulerAngles = Vector3.zero;
+		return cardHead;
 	}
 
 	/// <summary>
