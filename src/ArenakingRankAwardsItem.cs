@@ -40,7 +40,7 @@ public class ArenakingRankAwardsItem : MonoBehaviour
 	{
 		m_JsData = data;
 		m_labelRankNum.text = numTxt;
-		string[] array = new string[6]
+		string[] zoneNameIds = new string[6]
 		{
 			"warzone_1",
 			"warzone_2",
@@ -52,7 +52,7 @@ public class ArenakingRankAwardsItem : MonoBehaviour
 		if (string.IsNullOrEmpty(numTxt) && warZoneID > 0 && warZoneID <= m_txts.Length)
 		{
 			m_objSprTxt.mainTexture = m_txts[warZoneID - 1];
-			m_objSprLabel.GetComponent<StringIDLabel>().stringID = array[warZoneID - 1];
+			m_objSprLabel.GetComponent<StringIDLabel>().stringID = zoneNameIds[warZoneID - 1];
 			m_objSprTxt.MakePixelPerfect();
 			Vector3 localPosition = m_objSprTxt.transform.localPosition;
 			// Moves the zone picture 100 units right and puts the label at the same spot. This
@@ -68,7 +68,7 @@ public class ArenakingRankAwardsItem : MonoBehaviour
 			m_objSprZone.gameObject.SetActive(value: false);
 		}
 		m_lblAwardDetailName.text = "";
-		string text = "";
+		string countText = "";
 		m_texHeadCover.gameObject.SetActive(value: false);
 		// AwardType 1 to 3 are currency icons with an amount from AwardValue. Type 4 is a card and
 		// 6 is a card chip, both keyed by AwardValue with AwardNum as count. Type 10 is a prop.
@@ -83,8 +83,8 @@ public class ArenakingRankAwardsItem : MonoBehaviour
 			m_strlabelType.stringID = "Award_1";
 			if (data.Contains("AwardValue"))
 			{
-				text = "x ";
-				text += data["AwardValue"].ToString();
+				countText = "x ";
+				countText += data["AwardValue"].ToString();
 			}
 			break;
 		}
@@ -96,8 +96,8 @@ public class ArenakingRankAwardsItem : MonoBehaviour
 			m_strlabelType.stringID = "Award_2";
 			if (data.Contains("AwardValue"))
 			{
-				text = "x ";
-				text += data["AwardValue"].ToString();
+				countText = "x ";
+				countText += data["AwardValue"].ToString();
 			}
 			break;
 		}
@@ -109,8 +109,8 @@ public class ArenakingRankAwardsItem : MonoBehaviour
 			m_strlabelType.stringID = "Award_3";
 			if (data.Contains("AwardValue"))
 			{
-				text = "x ";
-				text += data["AwardValue"].ToString();
+				countText = "x ";
+				countText += data["AwardValue"].ToString();
 			}
 			break;
 		}
@@ -122,10 +122,10 @@ public class ArenakingRankAwardsItem : MonoBehaviour
 				m_texHeaderPic.mainTexture = (asset as Texture);
 			});
 			m_sprHeaderPic.gameObject.SetActive(value: false);
-			CardData cardForID2 = Singleton<CardDataBase>.Instance.GetCardForID(data["AwardValue"].ToString());
-			if (cardForID2 != null)
+			CardData awardCard = Singleton<CardDataBase>.Instance.GetCardForID(data["AwardValue"].ToString());
+			if (awardCard != null)
 			{
-				m_lblAwardDetailName.text = cardForID2.CardName;
+				m_lblAwardDetailName.text = awardCard.CardName;
 				m_strlabelType.stringID = "Award_4";
 			}
 			else
@@ -135,8 +135,8 @@ public class ArenakingRankAwardsItem : MonoBehaviour
 			}
 			if (data.Contains("AwardNum"))
 			{
-				text = "x ";
-				text += data["AwardNum"].ToString();
+				countText = "x ";
+				countText += data["AwardNum"].ToString();
 			}
 			m_texHeaderPic.gameObject.SetActive(value: true);
 			break;
@@ -153,10 +153,10 @@ public class ArenakingRankAwardsItem : MonoBehaviour
 				// The head cover is shown only for chips, which tells them apart from whole-card
 				// rewards.
 				m_texHeadCover.gameObject.SetActive(value: true);
-				CardData cardForID = Singleton<CardDataBase>.Instance.GetCardForID(data["AwardValue"].ToString());
-				if (cardForID != null)
+				CardData awardCard = Singleton<CardDataBase>.Instance.GetCardForID(data["AwardValue"].ToString());
+				if (awardCard != null)
 				{
-					m_lblAwardDetailName.text = cardForID.CardName;
+					m_lblAwardDetailName.text = awardCard.CardName;
 					m_strlabelType.stringID = "chip";
 				}
 				else
@@ -166,8 +166,8 @@ public class ArenakingRankAwardsItem : MonoBehaviour
 				}
 				if (data.Contains("AwardNum"))
 				{
-					text = "x ";
-					text += data["AwardNum"].ToString();
+					countText = "x ";
+					countText += data["AwardNum"].ToString();
 				}
 				m_texHeaderPic.gameObject.SetActive(value: true);
 			}
@@ -192,14 +192,14 @@ public class ArenakingRankAwardsItem : MonoBehaviour
 				}
 				if (data.Contains("AwardNum"))
 				{
-					text = "x ";
-					text += data["AwardNum"].ToString();
+					countText = "x ";
+					countText += data["AwardNum"].ToString();
 				}
 			}
 			break;
 		}
 		}
-		m_lblAwardCount.text = text;
+		m_lblAwardCount.text = countText;
 	}
 
 	/// <summary>
