@@ -22,9 +22,9 @@ public class PalaceTipWindow : UIMessageBox
     public void Init(string title, string info, string leftbtn, string rightbtn, Action<int> callback = null)
     {
         // With no title the divider line is hidden as well.
-        bool flag = !string.IsNullOrEmpty(title);
-        mLine.gameObject.SetActive(flag);
-        mLabTitle.gameObject.SetActive(flag);
+        bool hasTitle = !string.IsNullOrEmpty(title);
+        mLine.gameObject.SetActive(hasTitle);
+        mLabTitle.gameObject.SetActive(hasTitle);
         mLabTitle.text = title;
         mLabInfo.text = info;
         mLabLeftbtn.text = leftbtn;

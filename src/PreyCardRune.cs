@@ -37,10 +37,10 @@ public class PreyCardRune : MonoBehaviour
 
 	private void Awake()
 	{
-		UIPanel component = base.transform.GetComponent<UIPanel>();
-		if (component != null)
+		UIPanel panel = base.transform.GetComponent<UIPanel>();
+		if (panel != null)
 		{
-			UnityEngine.Object.Destroy(component);
+			UnityEngine.Object.Destroy(panel);
 		}
 	}
 

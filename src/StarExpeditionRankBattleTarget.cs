@@ -72,10 +72,10 @@ public class StarExpeditionRankBattleTarget : MonoBehaviour
             }
         }
         m_labelRank.text = data["Rank"].ToString();
-        string text = m_labelRank.text = data["Rank"].ToString();
+        string rank = m_labelRank.text = data["Rank"].ToString();
         // Ranks 1 to 3 get their own badge sprite; every other rank, including large ones, shares
         // "icon_rank_4".
-        if (text == "1" || text == "2" || text == "3")
+        if (rank == "1" || rank == "2" || rank == "3")
         {
             m_sprLeftBG.spriteName = "icon_rank_" + m_labelRank.text;
         }

@@ -130,8 +130,8 @@ public class WeatherRainy : WeatherObject
 		}
 		for (int m = 0; m < m_objCloudyCloud.transform.childCount; m++)
 		{
-			UITexture component = m_objCloudyCloud.transform.GetChild(m).GetComponent<UITexture>();
-			component.alpha = Mathf.MoveTowards(component.alpha, 1f, changeSpeed * Time.deltaTime);
+			UITexture cloudTexture = m_objCloudyCloud.transform.GetChild(m).GetComponent<UITexture>();
+			cloudTexture.alpha = Mathf.MoveTowards(cloudTexture.alpha, 1f, changeSpeed * Time.deltaTime);
 		}
 		for (int n = 0; n < m_particleShapes.Length; n++)
 		{
