@@ -253,9 +253,9 @@ public class PalaceShopItem : MonoBehaviour
             {
                 // Race must parse as an integer; 1 to 5 pick a race frame and any other number the
                 // default frame.
-                int num = int.Parse(cardForID.Race);
+                int race = int.Parse(cardForID.Race);
                 string spriteName = "";
-                switch (num)
+                switch (race)
                 {
                     case 1:
                         spriteName = "wangguo_kuang";
@@ -287,14 +287,14 @@ public class PalaceShopItem : MonoBehaviour
         // An empty WashTime counts as 0, and a missing one keeps the 0 set at the top.
         if (Data.Contains("WashTime"))
         {
-            string text = Data["WashTime"].ToString();
-            if (string.IsNullOrEmpty(text))
+            string washTimeText = Data["WashTime"].ToString();
+            if (string.IsNullOrEmpty(washTimeText))
             {
                 washTime = 0;
             }
             else
             {
-                washTime = int.Parse(text);
+                washTime = int.Parse(washTimeText);
             }
         }
         ResourceSystem.LoadAsync(Common.GetCardHeadPath(cardForID.CardId), delegate (UnityEngine.Object asset)
@@ -336,10 +336,10 @@ public class PalaceShopItem : MonoBehaviour
         // Counts of 1 or less hide the number, so a single fragment or prop shows no count.
         if (Data.Contains("AwardNum"))
         {
-            int num = int.Parse(Data["AwardNum"].ToString());
-            if (num > 1)
+            int awardNum = int.Parse(Data["AwardNum"].ToString());
+            if (awardNum > 1)
             {
-                mLabNum.text = num.ToString();
+                mLabNum.text = awardNum.ToString();
                 mLabNum.gameObject.SetActive(true);
             }
         }
@@ -364,10 +364,10 @@ public class PalaceShopItem : MonoBehaviour
         mForm_Normal.gameObject.SetActive(true);
         if (Data.Contains("AwardNum"))
         {
-            int num = int.Parse(Data["AwardNum"].ToString());
-            if (num > 1)
+            int awardNum = int.Parse(Data["AwardNum"].ToString());
+            if (awardNum > 1)
             {
-                mLabNum.text = num.ToString();
+                mLabNum.text = awardNum.ToString();
                 mLabNum.gameObject.SetActive(true);
             }
         }
