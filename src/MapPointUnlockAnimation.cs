@@ -7,7 +7,7 @@ public class MapPointUnlockAnimation : MonoBehaviour
     public UITexture tx_map;
 
     public float plusValue = 0.02f;
-    bool flag = false;
+    bool rampingMapColour = false;
     float param = 0;
 
     public AnimationCurve rotation_curve;
@@ -95,13 +95,13 @@ public class MapPointUnlockAnimation : MonoBehaviour
         c.a = 1f;
         sp_locker.GetComponent<UISprite>().color = c;
 
-        flag = true;
+        rampingMapColour = true;
         param = 0f;
     }
 
     void FixedUpdate()
     {
-        if (flag == true)
+        if (rampingMapColour == true)
         {
             if (param < 1.0f)
             {
@@ -117,7 +117,7 @@ public class MapPointUnlockAnimation : MonoBehaviour
             else
             {
                 param = 1.0f;
-                flag = false;
+                rampingMapColour = false;
                 shineAttention();
                 // This needs a MapDistrict on the same object; without one, this throws.
                 GetComponent<MapDistrict>().mapName.gameObject.SetActive(true);

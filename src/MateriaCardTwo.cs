@@ -17,10 +17,10 @@ public class MateriaCardTwo : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		UIPanel component = base.transform.GetComponent<UIPanel>();
-		if (component != null)
+		UIPanel panel = base.transform.GetComponent<UIPanel>();
+		if (panel != null)
 		{
-			Destroy(component);
+			Destroy(panel);
 		}
 	}
 

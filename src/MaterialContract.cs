@@ -31,10 +31,10 @@ public class MaterialContract : MonoBehaviour
 
 	private void Awake()
 	{
-		UIPanel component = base.transform.GetComponent<UIPanel>();
-		if (component != null)
+		UIPanel panel = base.transform.GetComponent<UIPanel>();
+		if (panel != null)
 		{
-			UnityEngine.Object.Destroy(component);
+			UnityEngine.Object.Destroy(panel);
 		}
 	}
 

@@ -27,9 +27,9 @@ public class PalaceRankItem : MonoBehaviour
         this.m_labelName.text = this.m_JsData["NickName"].ToString();
         this.m_labelLevel.text = this.m_JsData["Level"].ToString();
         this.m_labelRate.text = this.m_JsData["Scores"].ToString();
-        string text = this.m_labelRank.text = this.m_JsData["Rank"].ToString();
+        string rank = this.m_labelRank.text = this.m_JsData["Rank"].ToString();
         // Ranks 1 to 3 have their own badge sprite, and every other rank uses the fourth.
-        if (text == "1" || text == "2" || text == "3")
+        if (rank == "1" || rank == "2" || rank == "3")
         {
             this.m_sprLeftBG.spriteName = "icon_rank_" + this.m_labelRank.text;
         }
