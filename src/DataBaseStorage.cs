@@ -56,10 +56,10 @@ public class DataBaseStorage
 		{
 			return null;
 		}
-		byte[] array = new byte[fileStream.Length];
+		byte[] bytes = new byte[fileStream.Length];
 		try
 		{
-			fileStream.Read(array, 0, (int)fileStream.Length);
+			fileStream.Read(bytes, 0, (int)fileStream.Length);
 			fileStream.Close();
 		}
 		catch (System.IO.IOException)
@@ -67,7 +67,7 @@ public class DataBaseStorage
 			fileStream.Close();
 			return null;
 		}
-		return Encoding.UTF8.GetString(array, 0, array.Length);
+		return Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 	}
 
 	/// <summary>

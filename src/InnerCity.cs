@@ -176,38 +176,38 @@ public class InnerCity : UIWindow
     public string GetTypeName(InnerBtnType _type)
     {
         // Unlisted types or languages yield an empty string.
-        string text = "";
+        string typeName = "";
         if (GameClient.Instance.m_strLanguage == "chs")
         {
             switch (_type) 
             {
-                case InnerBtnType.Btn_CardRuneUI: text = "强化学院"; break;
-                case InnerBtnType.Btn_ContractUI: text = "契约公会"; break;
-                case InnerBtnType.Btn_SellStoryUI: text = "卡牌交易所"; break;
-                case InnerBtnType.Btn_ArenaUI: text = "竞技场"; break;
-                case InnerBtnType.Btn_ChopShopUI: text = "兽人商店"; break;
-                case InnerBtnType.Btn_WorshipUI: text = "荣耀排行"; break;
-                case InnerBtnType.Btn_RuneStrengUI: text = "符文尖塔"; break;
-                case InnerBtnType.Btn_LegionUI: text = "军团"; break;
-                case InnerBtnType.Btn_EquipUI: text = "装备锻冶所"; break;
+                case InnerBtnType.Btn_CardRuneUI: typeName = "强化学院"; break;
+                case InnerBtnType.Btn_ContractUI: typeName = "契约公会"; break;
+                case InnerBtnType.Btn_SellStoryUI: typeName = "卡牌交易所"; break;
+                case InnerBtnType.Btn_ArenaUI: typeName = "竞技场"; break;
+                case InnerBtnType.Btn_ChopShopUI: typeName = "兽人商店"; break;
+                case InnerBtnType.Btn_WorshipUI: typeName = "荣耀排行"; break;
+                case InnerBtnType.Btn_RuneStrengUI: typeName = "符文尖塔"; break;
+                case InnerBtnType.Btn_LegionUI: typeName = "军团"; break;
+                case InnerBtnType.Btn_EquipUI: typeName = "装备锻冶所"; break;
             }
         }
         else if (GameClient.Instance.m_strLanguage == "en")
         {
             switch (_type)
             {
-                case InnerBtnType.Btn_CardRuneUI: text = "Enchant Card"; break;
-                case InnerBtnType.Btn_ContractUI: text = "Contract Card"; break;
-                case InnerBtnType.Btn_SellStoryUI: text = "Card Exchange"; break;
-                case InnerBtnType.Btn_ArenaUI: text = "Arena"; break;
-                case InnerBtnType.Btn_ChopShopUI: text = "Chop Shop"; break;
-                case InnerBtnType.Btn_WorshipUI: text = "Merit"; break;
-                case InnerBtnType.Btn_RuneStrengUI: text = "Temple"; break;
-                case InnerBtnType.Btn_LegionUI: text = "Clan"; break;
-                case InnerBtnType.Btn_EquipUI: text = "Heroines Gears"; break;
+                case InnerBtnType.Btn_CardRuneUI: typeName = "Enchant Card"; break;
+                case InnerBtnType.Btn_ContractUI: typeName = "Contract Card"; break;
+                case InnerBtnType.Btn_SellStoryUI: typeName = "Card Exchange"; break;
+                case InnerBtnType.Btn_ArenaUI: typeName = "Arena"; break;
+                case InnerBtnType.Btn_ChopShopUI: typeName = "Chop Shop"; break;
+                case InnerBtnType.Btn_WorshipUI: typeName = "Merit"; break;
+                case InnerBtnType.Btn_RuneStrengUI: typeName = "Temple"; break;
+                case InnerBtnType.Btn_LegionUI: typeName = "Clan"; break;
+                case InnerBtnType.Btn_EquipUI: typeName = "Heroines Gears"; break;
             }
         }
-        return text;
+        return typeName;
     }
 
     public void OnClickBtn(InnerBtnType _type = InnerBtnType.Null)
