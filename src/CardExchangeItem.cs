@@ -73,22 +73,22 @@ public class CardExchangeItem : MonoBehaviour
 		UpdataState(select);
 		CardExchange = exchangeSet;
 		m_goodsId = int.Parse(data["goodsId"].ToString());
-		int num = 0;
+		int awardCount = 0;
 		// Cards, fragments and runes keep their id in AwardValue, so their count comes from
 		// AwardNum; other types store the amount in AwardValue itself.
 		if (data["AwardType"].ToString() == "4" || data["AwardType"].ToString() == "7" || data["AwardType"].ToString() == "5")
 		{
-			num = int.Parse(data["AwardNum"].ToString());
+			awardCount = int.Parse(data["AwardNum"].ToString());
 		}
 		else
 		{
-			num = int.Parse(data["AwardValue"].ToString());
+			awardCount = int.Parse(data["AwardValue"].ToString());
 		}
-		// The count badge hides for a count of 0 or 1; e.g. num 3 shows "x3".
-		if (num > 1)
+		// The count badge hides for a count of 0 or 1; e.g. awardCount 3 shows "x3".
+		if (awardCount > 1)
 		{
 			m_LabelValue.transform.parent.gameObject.SetActive(value: true);
-			m_LabelValue.text = "x" + num;
+			m_LabelValue.text = "x" + awardCount;
 		}
 		else
 		{
@@ -220,12 +220,12 @@ public class CardExchangeItem : MonoBehaviour
 				{
 					skillNew = data["SkillNew"].ToString();
 				}
-				SkillData skillData2 = Singleton<SkillDataBase>.Instance.GetSkillData(skillNew);
+				SkillData skillData = Singleton<SkillDataBase>.Instance.GetSkillData(skillNew);
 				m_Fram1.gameObject.SetActive(value: false);
 				m_Fram2.gameObject.SetActive(value: true);
 				m_skillName.gameObject.SetActive(value: true);
-				m_skillIcon.mainTexture = ResourceSystem.Load<Texture>("UIAtlas/CardRuneObject/icon_skill_" + skillData2.SkillCategory);
-				m_skillNameLab.text = skillData2.Name;
+				m_skillIcon.mainTexture = ResourceSystem.Load<Texture>("UIAtlas/CardRuneObject/icon_skill_" + skillData.SkillCategory);
+				m_skillNameLab.text = skillData.Name;
 				m_huanchengtaMask1.SetActive(value: false);
 				m_huanchengtaMask2.SetActive(value: true);
 			}
@@ -274,18 +274,18 @@ public class CardExchangeItem : MonoBehaviour
 			{
 				m_LabelValue.text = "x" + data["Num"];
 			}
-			CardData cardForID2 = Singleton<CardDataBase>.Instance.GetCardForID(data["AwardValue"].ToString());
-			m_cardData = cardForID2;
-			if (cardForID2 == null)
+			CardData cardForID = Singleton<CardDataBase>.Instance.GetCardForID(data["AwardValue"].ToString());
+			m_cardData = cardForID;
+			if (cardForID == null)
 			{
 				return;
 			}
-			ResourceSystem.LoadAsync(Common.GetCardHeadPath(cardForID2.CardId), delegate (UnityEngine.Object asset)
+			ResourceSystem.LoadAsync(Common.GetCardHeadPath(cardForID.CardId), delegate (UnityEngine.Object asset)
 			{
 				m_uitexCardTex.mainTexture = (asset as Texture);
 			});
 			m_uitexCardTex.gameObject.SetActive(value: true);
-			m_StarNumManager.setStarNum(cardForID2.Star);
+			m_StarNumManager.setStarNum(cardForID.Star);
 			m_StarNumManager.gameObject.SetActive(value: true);
 			m_Fram2.SetActive(value: false);
 			m_skillName.SetActive(value: false);
@@ -364,21 +364,21 @@ public class CardExchangeItem : MonoBehaviour
 		{
 			// For skins AwardNum is a skin index, not a count: it is appended to the portrait path
 			// and to the card id to form the skin id.
-			string str = data["AwardNum"].ToString();
-			string text = data["AwardValue"].ToString();
-			CardData cardForID3 = Singleton<CardDataBase>.Instance.GetCardForID(text);
-			if (cardForID3 == null)
+			string skinIndex = data["AwardNum"].ToString();
+			string cardId = data["AwardValue"].ToString();
+			CardData cardForID = Singleton<CardDataBase>.Instance.GetCardForID(cardId);
+			if (cardForID == null)
 			{
 				return;
 			}
-			ResourceSystem.LoadAsync(Common.GetCardHeadPath(cardForID3.CardId) + "-" + str, delegate (UnityEngine.Object asset)
+			ResourceSystem.LoadAsync(Common.GetCardHeadPath(cardForID.CardId) + "-" + skinIndex, delegate (UnityEngine.Object asset)
 			{
 				m_uitexCardTex.mainTexture = (asset as Texture);
 			});
 			m_uitexCardTex.gameObject.SetActive(value: true);
-			// CardId + str is string concatenation, e.g. id "101" and index "2" give skin id
+			// CardId + skinIndex is string concatenation, e.g. id "101" and index "2" give skin id
 			// "1012".
-			skinData = Singleton<SkinDataBase>.Instance.GetSkinForID(cardForID3.CardId + str);
+			skinData = Singleton<SkinDataBase>.Instance.GetSkinForID(cardForID.CardId + skinIndex);
 			// A skin id that is not found leaves skinData null, and the rarity texture is then hidden.
 			SetSkinRaity(skinData != null ? skinData.SkinRaity : 0);
 			m_StarNumManager.gameObject.SetActive(value: false);
