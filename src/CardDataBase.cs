@@ -52,8 +52,8 @@ public class CardDataBase : Singleton<CardDataBase>
 	{
 		if (DataBaseStorage.HasKey("AllCards"))
 		{
-			string @string = DataBaseStorage.GetString("AllCards");
-			m_szCardDatas = JsonMapper.ToObject(@string);
+			string cachedJson = DataBaseStorage.GetString("AllCards");
+			m_szCardDatas = JsonMapper.ToObject(cachedJson);
 			if (m_szCardDatas.IsArray && m_szCardDatas.Count > 0)
 			{
 				m_bLoaded = true;
@@ -82,11 +82,11 @@ public class CardDataBase : Singleton<CardDataBase>
 
 	public CardData GetCardForName(string cardName)
 	{
-		foreach (CardData value in m_dictCardInfos.Values)
+		foreach (CardData card in m_dictCardInfos.Values)
 		{
-			if (value.CardName.Equals(cardName))
+			if (card.CardName.Equals(cardName))
 			{
-				return value;
+				return card;
 			}
 		}
 		return null;
@@ -223,18 +223,18 @@ public class CardDataBase : Singleton<CardDataBase>
 				sortList.Add(cardData);
 			}
 		}
-		CardData[] array = new CardData[sortList.Count];
-		sortList.CopyTo(array, 0);
-		return array;
+		CardData[] cards = new CardData[sortList.Count];
+		sortList.CopyTo(cards, 0);
+		return cards;
 	}
 
 	public void NetSGetAllHarmoniousCard()
 	{
 		if (!initHarmoniousCard)
 		{
-			WWWForm wWWForm = new WWWForm();
-			wWWForm.AddField("GameName", GameClient.Instance.m_strGameName);
-			GameServer.Instance.Request("resources.php?do=Default", wWWForm, NetSGetAllHarmoniousCardRes);
+			WWWForm form = new WWWForm();
+			form.AddField("GameName", GameClient.Instance.m_strGameName);
+			GameServer.Instance.Request("resources.php?do=Default", form, NetSGetAllHarmoniousCardRes);
 		}
 	}
 
@@ -300,11 +300,11 @@ public class CardDataBase : Singleton<CardDataBase>
 		initHarmoniousCard = true;
 		if (ret.Success && ret.Data != null && ret.Data.Contains("CardIds"))
 		{
-			JsonData jsonData = ret.Data["CardIds"];
+			JsonData cardIds = ret.Data["CardIds"];
 			HarmoniousCard = new List<string>();
-			for (int i = 0; i < jsonData.Count; i++)
+			for (int i = 0; i < cardIds.Count; i++)
 			{
-				HarmoniousCard.Add(jsonData[i].ToString());
+				HarmoniousCard.Add(cardIds[i].ToString());
 			}
 		}
 	}
