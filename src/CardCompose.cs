@@ -54,11 +54,11 @@ public class CardCompose : UIWindow
             DebugLog.Log(ret.Data.ToJson());
             m_FragData = ret.Data;
             //換頁按鈕
-            int num = ret.Data["CardChips"].Count;
-            // Page count is the ceiling of num/20, with at least 1. For example, 40 entries gives
+            int chipCount = ret.Data["CardChips"].Count;
+            // Page count is the ceiling of chipCount/20, with at least 1. For example, 40 entries gives
             // 2 pages, 41 gives 3, and 0 gives 1.
-            m_MaxPage = (num / m_cnOnePageNum) + 1;
-            if (m_MaxPage > 1 && (num % m_cnOnePageNum) == 0)
+            m_MaxPage = (chipCount / m_cnOnePageNum) + 1;
+            if (m_MaxPage > 1 && (chipCount % m_cnOnePageNum) == 0)
                 m_MaxPage -= 1;
             m_nPage = 1;
 
@@ -66,7 +66,7 @@ public class CardCompose : UIWindow
             m_nFrag6 = int.Parse(ret.Body["supernum6"].ToString());
             m_objFrag4.text = m_nFrag6.ToString();
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < chipCount; i++)
             {
                 // 6001, 6002 and 6003 hold the shared fragment counts used for 3-, 4- and 5-star
                 // cards. An id missing from the reply keeps its old count.
@@ -124,18 +124,18 @@ public class CardCompose : UIWindow
             ChipObj.transform.localScale = new Vector3(1, 1, 1);
             ChipObj.transform.localPosition = new Vector3(0, 0, 0);
             FragMaterialCard drawCardObj = ChipObj.GetComponent<FragMaterialCard>();
-            int num = 0;
+            int fragCount = 0;
             if (m_FragData["CardChips"][i]["CardId"].ToString() == "6004")
             {
-                num = m_nFrag6;
-                drawCardObj.Init(m_FragData["CardChips"][i], num, m_IsSuper, "6");
+                fragCount = m_nFrag6;
+                drawCardObj.Init(m_FragData["CardChips"][i], fragCount, m_IsSuper, "6");
             }
             // Race "5" entries use the supernum6 count and tier "6". Other entries use the shared
             // count matching their star value, or 0 if the star is not 3–5.
             if (Singleton<CardDataBase>.Instance.GetCardForID(m_FragData["CardChips"][i]["CardId"].ToString()).Race == "5")//神族
             {
-                num = m_nFrag6;
-                drawCardObj.Init(m_FragData["CardChips"][i], num, m_IsSuper, "6");
+                fragCount = m_nFrag6;
+                drawCardObj.Init(m_FragData["CardChips"][i], fragCount, m_IsSuper, "6");
             }
             else
             {
@@ -143,21 +143,21 @@ public class CardCompose : UIWindow
                 {
                     case "3":
                         {
-                            num = m_nFrag3;
+                            fragCount = m_nFrag3;
                             break;
                         }
                     case "4":
                         {
-                            num = m_nFrag4;
+                            fragCount = m_nFrag4;
                             break;
                         }
                     case "5":
                         {
-                            num = m_nFrag5;
+                            fragCount = m_nFrag5;
                             break;
                         }
                 }
-                drawCardObj.Init(m_FragData["CardChips"][i], num, m_IsSuper, m_FragData["CardChips"][i]["Star"].ToString());
+                drawCardObj.Init(m_FragData["CardChips"][i], fragCount, m_IsSuper, m_FragData["CardChips"][i]["Star"].ToString());
             }
         }
         m_objGrid.transform.parent.GetComponent<UIDraggablePanel>().ResetPosition();
@@ -236,13 +236,13 @@ public class CardCompose : UIWindow
                 int userFragCount = m_mSelectFragCard.userAllFarg();
                 if (userFragCount > 0)
                 {
-                    string[] array = new string[1];
-                    array[0] = userFragCount.ToString();
+                    string[] formatArgs = new string[1];
+                    formatArgs[0] = userFragCount.ToString();
                     UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelBoxPrefab", delegate(UIMessageBox layer)
                     {
                         AgreeCancelBox agreeBox = layer.GetComponent<AgreeCancelBox>();
                         agreeBox.Init("superCardUseTips$0");
-                        agreeBox.Format(array);
+                        agreeBox.Format(formatArgs);
                         agreeBox.SetCallback(delegate(int ret)
                         {
                             if (ret == 1)
@@ -260,11 +260,11 @@ public class CardCompose : UIWindow
                 }
 
                 UISystem.Instance.StartLoading(gameObject);
-                WWWForm wWWForm = new WWWForm();
-                wWWForm.AddField("ChipId", m_mSelectFragCard.GetID());
-                wWWForm.AddField("IsSuper", (m_IsSuper ? 1 : 0));
+                WWWForm composeForm = new WWWForm();
+                composeForm.AddField("ChipId", m_mSelectFragCard.GetID());
+                composeForm.AddField("IsSuper", (m_IsSuper ? 1 : 0));
 
-                GameServer.Instance.Request("cardchip.php?do=CompositeChip", wWWForm, NetRCompositeChip);
+                GameServer.Instance.Request("cardchip.php?do=CompositeChip", composeForm, NetRCompositeChip);
             }
     }
 
@@ -286,9 +286,9 @@ public class CardCompose : UIWindow
         {
             UISystem.Instance.OnLoadOK(gameObject);
             m_FragData = retList.Data;
-            int frag7 = retList.Data["CardChips"].Count;
-            m_MaxPage = (frag7 / m_cnOnePageNum) + 1;
-            if (m_MaxPage > 1 && (frag7 % m_cnOnePageNum) == 0)
+            int chipCount = retList.Data["CardChips"].Count;
+            m_MaxPage = (chipCount / m_cnOnePageNum) + 1;
+            if (m_MaxPage > 1 && (chipCount % m_cnOnePageNum) == 0)
             {
                 m_MaxPage -= 1;
             }
@@ -302,7 +302,7 @@ public class CardCompose : UIWindow
             m_objFrag4.text = m_nFrag6.ToString();
 
             // 卡牌碎片数量
-            for (int i = 0; i < frag7; i++)
+            for (int i = 0; i < chipCount; i++)
             {
                 // 白星
                 if (retList.Data["CardChips"][i]["CardId"].ToString() == "6001")
