@@ -68,33 +68,33 @@ public class ButtonStage : MonoBehaviour
 			{
 				m_pobjIconCounter.gameObject.SetActive(value: false);
 			}
-			string text = "";
+			string iconSpriteName = "";
 			// Type 1 and any other unlisted type have no icon, so the icon is hidden.
 			switch (data.Type)
 			{
 			default:
-				text = "";
+				iconSpriteName = "";
 				break;
 			case 0:
-				text = "icon_crown_disable";
+				iconSpriteName = "icon_crown_disable";
 				break;
 			case 2:
-				text = "icon_crown";
+				iconSpriteName = "icon_crown";
 				break;
 			case 3:
-				text = "icon_treasure";
+				iconSpriteName = "icon_treasure";
 				break;
 			case 4:
-				text = "icon_coop";
+				iconSpriteName = "icon_coop";
 				break;
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(iconSpriteName))
 			{
 				m_pobjIconType.gameObject.SetActive(value: false);
 			}
 			else
 			{
-				m_pobjIconType.spriteName = text;
+				m_pobjIconType.spriteName = iconSpriteName;
 			}
 			m_pobjName.text = data.Name;
 			// Shows the map ID and one-based rank, e.g. rank 0 on map 3 shows "3-1"; map "26"
@@ -108,11 +108,11 @@ public class ButtonStage : MonoBehaviour
 			// freshly created button.
 			for (int i = 0; i < starCount; i++)
 			{
-				GameObject gameObject = Object.Instantiate(m_pobjStarPrefab);
-				gameObject.transform.parent = m_pobjGrid.transform;
-				gameObject.transform.localPosition = Vector3.zero;
-				gameObject.transform.localScale = new Vector3(34f, 34f, 1f);
-				gameObject.name = "Star";
+				GameObject star = Object.Instantiate(m_pobjStarPrefab);
+				star.transform.parent = m_pobjGrid.transform;
+				star.transform.localPosition = Vector3.zero;
+				star.transform.localScale = new Vector3(34f, 34f, 1f);
+				star.name = "Star";
 			}
 			m_pobjGrid.RefreshPosition();
 		}

@@ -34,7 +34,7 @@ public class CapsuleToyAward : MonoBehaviour
 		string awardValue = "0";
 		string awardNum = "0";
 		// Color defaults to "3", so a missing Color falls through to the item frame at 0.7 scale.
-		string text = "3";
+		string color = "3";
 		if (data.Contains("AwardType"))
 		{
 			awardType = data["AwardType"].ToString();
@@ -49,16 +49,16 @@ public class CapsuleToyAward : MonoBehaviour
 		}
 		if (data.Contains("Color"))
 		{
-			text = data["Color"].ToString();
+			color = data["Color"].ToString();
 		}
 		this.m_name.text = Common.GetAwardNameByAwardType(awardType, awardValue, awardNum);
 		// Contains, not equality, so a value holding both "2" and "1" takes the skin frame first.
-		if (text.Contains("2"))
+		if (color.Contains("2"))
 		{
 			this.m_skinPop.SetActive(true);
 			base.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
 		}
-		else if (text.Contains("1"))
+		else if (color.Contains("1"))
 		{
 			this.m_cardPop.SetActive(true);
 			base.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
