@@ -54,13 +54,13 @@ public class ArenakingFightRecordItem : MonoBehaviour
 			m_objHeaderTex.mainTexture = (texture as Texture);
 		});
 		// IsWin "1" shows the win flag and "2" the loss flag. Any other value hides both.
-		string text = data["IsWin"].ToString();
-		if (text == "1")
+		string winState = data["IsWin"].ToString();
+		if (winState == "1")
 		{
 			m_objWinFlag.SetActive(value: true);
 			m_objFailFlag.SetActive(value: false);
 		}
-		else if (text == "2")
+		else if (winState == "2")
 		{
 			m_objWinFlag.SetActive(value: false);
 			m_objFailFlag.SetActive(value: true);

@@ -77,12 +77,12 @@ public class BossBreath : MonoBehaviour
     {
         UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelBoxPrefab", delegate(UIMessageBox layer)
         {
-            AgreeCancelBox component = layer.GetComponent<AgreeCancelBox>();
-            component.Init("ui_BossBreath_confirmLevelup");
+            AgreeCancelBox agreeCancelBox = layer.GetComponent<AgreeCancelBox>();
+            agreeCancelBox.Init("ui_BossBreath_confirmLevelup");
             // The two format arguments are the coin cost and the cash cost, taken from the Init
             // data.
-            component.Format(_data["Coins"].ToString(), _data["Cash"].ToString());
-            component.SetCallback(delegate(int ret)
+            agreeCancelBox.Format(_data["Coins"].ToString(), _data["Cash"].ToString());
+            agreeCancelBox.SetCallback(delegate(int ret)
             {
                 if (ret == 0)
                 {
@@ -103,9 +103,9 @@ public class BossBreath : MonoBehaviour
         if (ret.Success)
         {
             // Relies on the hierarchy: BossWar must sit on the grandparent of this object.
-            var obj = gameObject.transform.parent.parent.GetComponent<BossWar>();
-            obj.NetSGetBoss();
-            obj.OnBreach();           
+            var bossWar = gameObject.transform.parent.parent.GetComponent<BossWar>();
+            bossWar.NetSGetBoss();
+            bossWar.OnBreach();           
         }
         else
         {
