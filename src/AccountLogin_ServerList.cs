@@ -78,8 +78,8 @@ public class AccountLogin_ServerList : UIMessageBox
         for (int i = 0; i < lists.Count; i++)
         {
             GameServerItem item = new GameServerItem(lists[i]);
-            bool flag = false;
-            string n = "";
+            bool hasRole = false;
+            string roleInfo = "";
             if (usedLists != null)
             {
                 for (int j = 0; j < usedLists.Count; j++)
@@ -87,15 +87,15 @@ public class AccountLogin_ServerList : UIMessageBox
                     JsonData tempitem = usedLists[j];
                     if (item.gsId == tempitem["gsId"].ToString())
                     {
-                        flag = true;
-                        n = tempitem["roleInfo"].ToString();
+                        hasRole = true;
+                        roleInfo = tempitem["roleInfo"].ToString();
                         break;
                     }
                    
                 }
             }
             m_GameServers.Add(item.gsId, item);
-            AddServerUI(i, item.gsId, item.gsName, flag, n, item.gsState);
+            AddServerUI(i, item.gsId, item.gsName, hasRole, roleInfo, item.gsState);
         }
         m_objGrids.repositionNow = true;
         m_CallBack = callback;
