@@ -152,8 +152,8 @@ public class SelectBase : UIWindow
 		// On failure the window closes itself.
 		if (ret.NetError || !ret.Success)
 		{
-			UISystem eventSystem = UISystem.Instance;
-			eventSystem.Backward(base.gameObject, null);
+			UISystem uiSystem = UISystem.Instance;
+			uiSystem.Backward(base.gameObject, null);
 		}
 		else if (ret.Success)
 		{
@@ -174,8 +174,8 @@ public class SelectBase : UIWindow
 		UISystem.Instance.OnLoadOK(base.gameObject);
 		if (ret.NetError || !ret.Success)
 		{
-			UISystem eventSystem = UISystem.Instance;
-			eventSystem.Backward(base.gameObject, null);
+			UISystem uiSystem = UISystem.Instance;
+			uiSystem.Backward(base.gameObject, null);
 		}
 		else if (ret.Success)
 		{
@@ -227,8 +227,8 @@ public class SelectBase : UIWindow
 
 	private void OnGUIClickOk()
 	{
-		UISystem eventSystem = UISystem.Instance;
-		eventSystem.Backward(base.gameObject, null);
+		UISystem uiSystem = UISystem.Instance;
+		uiSystem.Backward(base.gameObject, null);
 	}
 
 	private void OnClickCardSort()
