@@ -46,18 +46,18 @@ public class HeadersInterface : UIMessageBox
         int childCount = m_listCycle.m_objPrefab.transform.childCount;
         m_listCycle.Init(Mathf.CeilToInt(m_headerData.Count / (float)childCount), delegate (int index, GameObject obj)
         {
-            Transform transform = obj.transform;
+            Transform row = obj.transform;
             int j = 0;
-            int childCount2 = transform.childCount;
-            int num = index * childCount2;
-            int count2 = m_headerData.Count;
-            for (; j < childCount2; j++)
+            int slotCount = row.childCount;
+            int firstIndex = index * slotCount;
+            int headerCount = m_headerData.Count;
+            for (; j < slotCount; j++)
             {
-                int num2 = num + j;
-                transform.GetChild(j).gameObject.SetActive(num2 < count2);
-                if (num2 < count2)
+                int headerIndex = firstIndex + j;
+                row.GetChild(j).gameObject.SetActive(headerIndex < headerCount);
+                if (headerIndex < headerCount)
                 {
-                    transform.GetChild(j).GetComponent<HeaderPrefab>().Init(m_headerData[num2], OnSelectHeader);
+                    row.GetChild(j).GetComponent<HeaderPrefab>().Init(m_headerData[headerIndex], OnSelectHeader);
                 }
             }
         });
@@ -67,9 +67,9 @@ public class HeadersInterface : UIMessageBox
     private void OnSelectHeader(HeaderPrefab item)
     {
         UISystem.Instance.StartLoading(null);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Avatar", item.ID);
-        GameServer.Instance.Request("user.php?do=EditAvatar", wWWForm, delegate (GameServer.Response res)
+        WWWForm form = new WWWForm();
+        form.AddField("Avatar", item.ID);
+        GameServer.Instance.Request("user.php?do=EditAvatar", form, delegate (GameServer.Response res)
         {
             UISystem.Instance.OnLoadOK(null);
             // The arrow moves only when the server accepts the change; on failure the old choice

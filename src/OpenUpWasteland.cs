@@ -11,47 +11,47 @@ public class OpenUpWasteland : UIWindow
 	/// </summary>
 	protected override void OnLoad(UISystem.Navigation op)
 	{
-		Transform transform = this.m_gridItem.transform;
-		while (transform.transform.childCount > 0)
+		Transform gridTransform = this.m_gridItem.transform;
+		while (gridTransform.transform.childCount > 0)
 		{
-			Transform child = transform.transform.GetChild(0);
+			Transform child = gridTransform.transform.GetChild(0);
 			child.parent = null;
 			UnityEngine.Object.Destroy(child.gameObject);
 		}
-		int item = 10;
-		List<int> list = new List<int>();
-		List<int> list2 = new List<int>();
+		int entryCount = 10;
+		List<int> openIds = new List<int>();
+		List<int> lockedIds = new List<int>();
 		// Ten guide entries; open ones are built first, then the locked ones, each keeping its own
 		// id.
-		for (int i = 0; i < item; i++)
+		for (int i = 0; i < entryCount; i++)
 		{
 			if (this.islock(i) == 1)
 			{
-				list.Add(i);
+				openIds.Add(i);
 			}
 			else
 			{
-				list2.Add(i);
+				lockedIds.Add(i);
 			}
 		}
-		for (int j = 0; j < list.Count; j++)
+		for (int j = 0; j < openIds.Count; j++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_pobjGuideItem);
-			gameObject.transform.parent = this.m_gridItem.transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
+			GameObject guideItem = UnityEngine.Object.Instantiate<GameObject>(this.m_pobjGuideItem);
+			guideItem.transform.parent = this.m_gridItem.transform;
+			guideItem.transform.localScale = Vector3.one;
+			guideItem.transform.localPosition = new Vector3(0f, 0f, 0f);
 			// Names restart from 0 in the second loop, so names repeat across the two groups.
-			gameObject.name = j.ToString();
-			gameObject.GetComponent<GuideItem>().Init(list[j]);
+			guideItem.name = j.ToString();
+			guideItem.GetComponent<GuideItem>().Init(openIds[j]);
 		}
-		for (int k = 0; k < list2.Count; k++)
+		for (int k = 0; k < lockedIds.Count; k++)
 		{
-			GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.m_pobjGuideItem);
-			gameObject2.transform.parent = this.m_gridItem.transform;
-			gameObject2.transform.localScale = Vector3.one;
-			gameObject2.transform.localPosition = new Vector3(0f, 0f, 0f);
-			gameObject2.name = k.ToString();
-			gameObject2.GetComponent<GuideItem>().Init(list2[k]);
+			GameObject guideItem = UnityEngine.Object.Instantiate<GameObject>(this.m_pobjGuideItem);
+			guideItem.transform.parent = this.m_gridItem.transform;
+			guideItem.transform.localScale = Vector3.one;
+			guideItem.transform.localPosition = new Vector3(0f, 0f, 0f);
+			guideItem.name = k.ToString();
+			guideItem.GetComponent<GuideItem>().Init(lockedIds[k]);
 		}
 	}
 
@@ -74,8 +74,8 @@ public class OpenUpWasteland : UIWindow
 			break;
 		case 2:
 		{
-			string id2 = "13";
-			if (Singleton<MapDataBase>.Instance.GetStageData(id2).isMaze)
+			string stageId = "13";
+			if (Singleton<MapDataBase>.Instance.GetStageData(stageId).isMaze)
 			{
 				result = 1;
 			}
