@@ -30,51 +30,51 @@ public class StarExpeditionEnemyDescription : MonoBehaviour
         GameServer.Instance.Request("pve.php?do=GetEnemy", new WWWForm(), ShowEnemies);
     }
 
-    private void ShowEnemies(GameServer.Response obj)
+    private void ShowEnemies(GameServer.Response res)
     {
         // The loading state is cleared before the error check so it is released on both paths.
         UISystem.Instance.OnLoadOK(base.gameObject);
-        if (obj.NetError)
+        if (res.NetError)
         {
             UISystem.Instance.Backward(base.gameObject, null);
             return;
         }
-        JsonData jsonData = obj.Body["Card"];
+        JsonData enemyCards = res.Body["Card"];
         // Destroy is deferred to the end of the frame, so childCount stays stable while this loop
         // runs and every old child is reached.
         for (int i = 0; i < enemySwpan.childCount; i++)
         {
             Object.Destroy(enemySwpan.GetChild(i).gameObject);
         }
-        us = new UserCardInfo[jsonData.Count];
-        int num = 0;
+        us = new UserCardInfo[enemyCards.Count];
+        int slotCount = 0;
         // The grid is padded to at least 30 slots; e.g. 12 cards from the server give 12 card
         // objects plus 18 card backs, while 35 cards give 35 objects and no backs.
-        num = ((30 - jsonData.Count >= 0) ? 30 : jsonData.Count);
-        for (int num2 = 0; num2 < num; num2++)
+        slotCount = ((30 - enemyCards.Count >= 0) ? 30 : enemyCards.Count);
+        for (int slot = 0; slot < slotCount; slot++)
         {
-            if (num2 < jsonData.Count)
+            if (slot < enemyCards.Count)
             {
-                GameObject gameObject = Object.Instantiate(enemy, enemySwpan);
-                gameObject.GetComponent<UIButtonMessage>().target = base.gameObject;
-                gameObject.GetComponent<UIDragPanelContents>().draggablePanel = enemySwpan.parent.GetComponent<UIDraggablePanel>();
-                CardElement componentInChildren = gameObject.GetComponentInChildren<CardElement>();
-                CardData cardForID = Singleton<CardDataBase>.Instance.GetCardForID(jsonData[num2]["CardId"].ToString());
+                GameObject enemyObject = Object.Instantiate(enemy, enemySwpan);
+                enemyObject.GetComponent<UIButtonMessage>().target = base.gameObject;
+                enemyObject.GetComponent<UIDragPanelContents>().draggablePanel = enemySwpan.parent.GetComponent<UIDraggablePanel>();
+                CardElement cardElement = enemyObject.GetComponentInChildren<CardElement>();
+                CardData cardForID = Singleton<CardDataBase>.Instance.GetCardForID(enemyCards[slot]["CardId"].ToString());
                 // The UserCardInfo is stored at the same index as the slot, so OnEnemyClick can
                 // look it up through EnemyObjectID.Index.
-                us[num2] = new UserCardInfo(jsonData[num2]);
+                us[slot] = new UserCardInfo(enemyCards[slot]);
                 if (cardForID == null)
                 {
                     // Returning here stops the whole refresh: later slots, card backs, reward
                     // text, runes and entry themes are all left unset for this response.
                     return;
                 }
-                gameObject.GetComponent<EnemyObjectID>().ID = jsonData[num2]["CardId"].ToString();
-                gameObject.GetComponent<EnemyObjectID>().Index = num2;
-                componentInChildren.Init(cardForID);
-                componentInChildren.Active(cardForID, 0);
-                SkillData skill = Singleton<SkillDataBase>.Instance.GetSkillData(jsonData[num2]["SkillNew"].ToString());
-                SetEnemy(gameObject.transform, ref cardForID, ref skill);
+                enemyObject.GetComponent<EnemyObjectID>().ID = enemyCards[slot]["CardId"].ToString();
+                enemyObject.GetComponent<EnemyObjectID>().Index = slot;
+                cardElement.Init(cardForID);
+                cardElement.Active(cardForID, 0);
+                SkillData skill = Singleton<SkillDataBase>.Instance.GetSkillData(enemyCards[slot]["SkillNew"].ToString());
+                SetEnemy(enemyObject.transform, ref cardForID, ref skill);
             }
             else
             {
@@ -82,29 +82,29 @@ public class StarExpeditionEnemyDescription : MonoBehaviour
             }
         }
         enemySwpan.GetComponent<UIGrid>().repositionNow = true;
-        m_labelReward.text = obj.Body["AwardPoint"].ToString();
-        JsonData jsonData2 = obj.Body["Rune"];
+        m_labelReward.text = res.Body["AwardPoint"].ToString();
+        JsonData enemyRunes = res.Body["Rune"];
         ur = new UserRuneInfo[runes.Length];
         for (int j = 0; j < runes.Length; j++)
         {
             // Rune slots beyond the number the server sent are hidden and their ur entry stays
             // null.
-            if (j > jsonData2.Count - 1)
+            if (j > enemyRunes.Count - 1)
             {
                 runes[j].gameObject.SetActive(value: false);
                 continue;
             }
             runes[j].gameObject.SetActive(value: true);
-            RuneData runeForID = Singleton<RuneDataBase>.Instance.GetRuneForID(jsonData2[j]["RuneId"].ToString());
-            ur[j] = new UserRuneInfo(string.Empty, jsonData2[j]["RuneId"].ToString(), int.Parse(jsonData2[j]["Level"].ToString()));
-            runes[j].GetComponent<RuneObject>().Init(runeForID, int.Parse(jsonData2[j]["Level"].ToString()));
-            runes[j].GetComponent<EnemyObjectID>().ID = jsonData2[j]["RuneId"].ToString();
+            RuneData runeForID = Singleton<RuneDataBase>.Instance.GetRuneForID(enemyRunes[j]["RuneId"].ToString());
+            ur[j] = new UserRuneInfo(string.Empty, enemyRunes[j]["RuneId"].ToString(), int.Parse(enemyRunes[j]["Level"].ToString()));
+            runes[j].GetComponent<RuneObject>().Init(runeForID, int.Parse(enemyRunes[j]["Level"].ToString()));
+            runes[j].GetComponent<EnemyObjectID>().ID = enemyRunes[j]["RuneId"].ToString();
         }
         // Entry themes are only rebuilt when EntryStatus is "1"; otherwise the grid keeps whatever
         // it showed before.
-        if (obj.Body.Contains("EntryStatus") && obj.Body["EntryStatus"].ToString() == "1")
+        if (res.Body.Contains("EntryStatus") && res.Body["EntryStatus"].ToString() == "1")
         {
-            JsonData node_entry_themes_info = obj.Body["EntryInfos"];
+            JsonData node_entry_themes_info = res.Body["EntryInfos"];
             SetEntryTheme(node_entry_themes_info);
         }
     }
@@ -162,23 +162,23 @@ public class StarExpeditionEnemyDescription : MonoBehaviour
         m_objGrids.transform.localPosition = new Vector3(0f, 0f, 0f);
         for (int i = 0; i < data.Count; i++)
         {
-            GameObject gameObject;
+            GameObject themeItem;
             if (m_objGrids.transform.childCount > i)
             {
-                gameObject = m_objGrids.transform.GetChild(i).gameObject;
+                themeItem = m_objGrids.transform.GetChild(i).gameObject;
             }
             else
             {
-                gameObject = Object.Instantiate(itemPrefab);
+                themeItem = Object.Instantiate(itemPrefab);
             }
-            gameObject.SetActive(value: true);
+            themeItem.SetActive(value: true);
             // Reparenting through transform.parent keeps world position, so local position and
             // scale are reset right after.
-            gameObject.transform.parent = m_objGrids.transform;
-            gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
-            gameObject.transform.localScale = Vector3.one;
-            gameObject.name = i.ToString();
-            gameObject.GetComponent<EntryThemeObjectAttribute>().Init(i.ToString(), data[i].ToString());
+            themeItem.transform.parent = m_objGrids.transform;
+            themeItem.transform.localPosition = new Vector3(0f, 0f, 0f);
+            themeItem.transform.localScale = Vector3.one;
+            themeItem.name = i.ToString();
+            themeItem.GetComponent<EntryThemeObjectAttribute>().Init(i.ToString(), data[i].ToString());
         }
         // Reposition runs both immediately and again on the next update via repositionNow, after
         // the reused items have been reactivated.
@@ -192,8 +192,7 @@ public class StarExpeditionEnemyDescription : MonoBehaviour
         CardRuneDetailsWindow.Options options = default(CardRuneDetailsWindow.Options);
         options.seasonSpecific = UISystem.Instance.FindWindow<StarExpeditionInterface>().Season;
         options.spellDescSpecialMode = true;
-        CardRuneDetailsWindow.Options options2 = options;
-        CardRuneDetailsWindow.ShowUserCard(us[ob.GetComponent<EnemyObjectID>().Index], options2);
+        CardRuneDetailsWindow.ShowUserCard(us[ob.GetComponent<EnemyObjectID>().Index], options);
     }
 
     private void OnRuneClick(GameObject ob)
@@ -201,10 +200,9 @@ public class StarExpeditionEnemyDescription : MonoBehaviour
         CardRuneDetailsWindow.Options options = default(CardRuneDetailsWindow.Options);
         options.seasonSpecific = UISystem.Instance.FindWindow<StarExpeditionInterface>().Season;
         options.spellDescSpecialMode = true;
-        CardRuneDetailsWindow.Options options2 = options;
         // Runes are matched by RuneId rather than by index; SingleOrDefault throws if two shown
         // runes share the same id.
-        CardRuneDetailsWindow.ShowUserRune(ur.SingleOrDefault((UserRuneInfo a) => a != null && a.RuneId == ob.GetComponent<EnemyObjectID>().ID), options2);
+        CardRuneDetailsWindow.ShowUserRune(ur.SingleOrDefault((UserRuneInfo a) => a != null && a.RuneId == ob.GetComponent<EnemyObjectID>().ID), options);
     }
 
     private void OnCancelButton()
