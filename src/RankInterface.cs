@@ -48,15 +48,15 @@ public class RankInterface : UIWindow
 		{
 			return;
 		}
-		int num;
+		int edgeIndex;
 		if (m_fLastY < m_objPanel.transform.localPosition.y)
 		{
 			// The number of whole cells scrolled since load. For example, a 250 offset with
 			// 100-high cells gives 2, and 0 after the 2-row margin.
-			num = (int)((m_objPanel.transform.localPosition.y - m_fOrignalY) / m_objGrids.cellHeight);
+			edgeIndex = (int)((m_objPanel.transform.localPosition.y - m_fOrignalY) / m_objGrids.cellHeight);
 			m_fLastY = m_objPanel.transform.localPosition.y;
-			num -= 2;
-			while (m_objRecords[0].m_n32Index < num)
+			edgeIndex -= 2;
+			while (m_objRecords[0].m_n32Index < edgeIndex)
 			{
 				Item item = m_objRecords[0];
 				m_objRecords.RemoveAt(0);
@@ -70,48 +70,48 @@ public class RankInterface : UIWindow
 				}
 				item.m_pobjGameObject.SetActive(true);
 				item.m_pobjGameObject.GetComponent<RankBattleTarget>().Init(m_JsData[item.m_n32Index], base.gameObject, "RankInterface");
-				RankBattleTarget component = item.m_pobjGameObject.GetComponent<RankBattleTarget>();
+				RankBattleTarget target = item.m_pobjGameObject.GetComponent<RankBattleTarget>();
 				// A recycled row shows another record, so its highlight is set again from the
 				// selected uid.
-				if (component.GetUid() != m_strSelectUdid)
+				if (target.GetUid() != m_strSelectUdid)
 				{
-					component.Cancel();
+					target.Cancel();
 				}
 				else
 				{
-					component.Active();
+					target.Active();
 				}
 			}
 		}
 		else if (m_fLastY > m_objPanel.transform.localPosition.y)
 		{
-			num = (int)((m_objPanel.transform.localPosition.y - m_fOrignalY) / m_objGrids.cellHeight);
+			edgeIndex = (int)((m_objPanel.transform.localPosition.y - m_fOrignalY) / m_objGrids.cellHeight);
 			m_fLastY = m_objPanel.transform.localPosition.y;
-			num -= 2;
+			edgeIndex -= 2;
 			// The pool is 10 rows deep, so the lowest kept index is the top margin plus 10.
-			num += 10;
-			while (m_objRecords[m_objRecords.Count - 1].m_n32Index > num)
+			edgeIndex += 10;
+			while (m_objRecords[m_objRecords.Count - 1].m_n32Index > edgeIndex)
 			{
-				Item item2 = m_objRecords[m_objRecords.Count - 1];
+				Item item = m_objRecords[m_objRecords.Count - 1];
 				m_objRecords.RemoveAt(m_objRecords.Count - 1);
-				item2.m_n32Index = m_objRecords[0].m_n32Index - 1;
-				m_objRecords.Insert(0, item2);
-				item2.m_pobjGameObject.transform.localPosition = new Vector3(0f, -item2.m_n32Index * m_objGrids.cellHeight, 0f);
-				if (item2.m_n32Index >= m_JsData.Count || item2.m_n32Index < 0)
+				item.m_n32Index = m_objRecords[0].m_n32Index - 1;
+				m_objRecords.Insert(0, item);
+				item.m_pobjGameObject.transform.localPosition = new Vector3(0f, -item.m_n32Index * m_objGrids.cellHeight, 0f);
+				if (item.m_n32Index >= m_JsData.Count || item.m_n32Index < 0)
 				{
-					item2.m_pobjGameObject.SetActive(false);
+					item.m_pobjGameObject.SetActive(false);
 					continue;
 				}
-				item2.m_pobjGameObject.SetActive(true);
-				item2.m_pobjGameObject.GetComponent<RankBattleTarget>().Init(m_JsData[item2.m_n32Index], base.gameObject, "RankInterface");
-				RankBattleTarget component2 = item2.m_pobjGameObject.GetComponent<RankBattleTarget>();
-				if (component2.GetUid() != m_strSelectUdid)
+				item.m_pobjGameObject.SetActive(true);
+				item.m_pobjGameObject.GetComponent<RankBattleTarget>().Init(m_JsData[item.m_n32Index], base.gameObject, "RankInterface");
+				RankBattleTarget target = item.m_pobjGameObject.GetComponent<RankBattleTarget>();
+				if (target.GetUid() != m_strSelectUdid)
 				{
-					component2.Cancel();
+					target.Cancel();
 				}
 				else
 				{
-					component2.Active();
+					target.Active();
 				}
 			}
 		}
@@ -123,9 +123,9 @@ public class RankInterface : UIWindow
 		m_objDraggablePanel = m_objGrids.gameObject.transform.parent.GetComponent<UIDraggablePanel>();
 		m_objPanel = m_objDraggablePanel.gameObject.GetComponent<UIPanel>();
 		op.startLoading = true;
-		WWWForm wWWForm = new WWWForm();
-		wWWForm.AddField("Amount", "150");
-		GameServer.Instance.Request("arena.php?do=GetRank", wWWForm, OnGetUserRanks);
+		WWWForm form = new WWWForm();
+		form.AddField("Amount", "150");
+		GameServer.Instance.Request("arena.php?do=GetRank", form, OnGetUserRanks);
 	}
 
 	private void OnGetUserRanks(GameServer.Response res)
@@ -151,28 +151,28 @@ public class RankInterface : UIWindow
 		m_JsData = res.Data["Competitors"];
 		for (int j = 0; j < 10; j++)
 		{
-			GameObject gameObject = Object.Instantiate(m_objRankBattleTargetRecord);
-			gameObject.transform.parent = m_objGrids.transform;
-			gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.name = j.ToString("000");
+			GameObject rowObject = Object.Instantiate(m_objRankBattleTargetRecord);
+			rowObject.transform.parent = m_objGrids.transform;
+			rowObject.transform.localPosition = new Vector3(0f, 0f, 0f);
+			rowObject.transform.localScale = Vector3.one;
+			rowObject.name = j.ToString("000");
 			if (j < res.Data["Competitors"].Count)
 			{
-				gameObject.GetComponent<RankBattleTarget>().Init(res.Data["Competitors"][j], base.gameObject, "RankInterface");
+				rowObject.GetComponent<RankBattleTarget>().Init(res.Data["Competitors"][j], base.gameObject, "RankInterface");
 				if (j == 0)
 				{
 					// Selects the first competitor by default.
-					gameObject.GetComponent<RankBattleTarget>().OnClickRecord();
+					rowObject.GetComponent<RankBattleTarget>().OnClickRecord();
 				}
 			}
 			else
 			{
-				gameObject.SetActive(false);
+				rowObject.SetActive(false);
 			}
 			m_objRecords.Add(new Item
 			{
 				m_n32Index = j,
-				m_pobjGameObject = gameObject
+				m_pobjGameObject = rowObject
 			});
 		}
 		m_objGrids.Reposition();
@@ -210,18 +210,18 @@ public class RankInterface : UIWindow
 		{
 			return;
 		}
-		RankBattleTarget component = obj.GetComponent<RankBattleTarget>();
-		if (component.GetUid() != m_strSelectUdid)
+		RankBattleTarget selected = obj.GetComponent<RankBattleTarget>();
+		if (selected.GetUid() != m_strSelectUdid)
 		{
-			if (m_strSelectUdid != component.GetUid() && m_strSelectUdid != null)
+			if (m_strSelectUdid != selected.GetUid() && m_strSelectUdid != null)
 			{
-				GameObject gameObject = findSelectGameObject(m_strSelectUdid);
-				if ((bool)gameObject)
+				GameObject previousRow = findSelectGameObject(m_strSelectUdid);
+				if ((bool)previousRow)
 				{
-					gameObject.GetComponent<RankBattleTarget>().Cancel();
+					previousRow.GetComponent<RankBattleTarget>().Cancel();
 				}
 			}
-			m_strSelectUdid = component.GetUid();
+			m_strSelectUdid = selected.GetUid();
 		}
 	}
 
@@ -232,9 +232,9 @@ public class RankInterface : UIWindow
 
 	private void OnClickMyRank()
 	{
-		WWWForm wWWForm = new WWWForm();
-		wWWForm.AddField("Amount", "150");
-		GameServer.Instance.Request("arena.php?do=GetRank", wWWForm, OnGetUserRanks);
+		WWWForm form = new WWWForm();
+		form.AddField("Amount", "150");
+		GameServer.Instance.Request("arena.php?do=GetRank", form, OnGetUserRanks);
 		UISystem.Instance.StartLoading(base.gameObject);
 	}
 
