@@ -45,11 +45,11 @@ public class RankMain : UIWindow
     public void OnRankRes(GameServer.Response res)
     {
         UISystem.Instance.OnLoadOK(this.gameObject);
-        LitJson.JsonData data = res.Data["lists"];
+        LitJson.JsonData lists = res.Data["lists"];
         ListPropType.Clear();
-        for (int i = 0; i < data.Count; i++)
+        for (int i = 0; i < lists.Count; i++)
         {
-            ListPropType.Add(data[i]);
+            ListPropType.Add(lists[i]);
         }
         showGridType();
     }
@@ -66,29 +66,29 @@ public class RankMain : UIWindow
     public void OnRankDetailRes(GameServer.Response res)
     {
         UISystem.Instance.OnLoadOK(this.gameObject);
-        LitJson.JsonData data = res.Data["RankList"];
+        LitJson.JsonData rankList = res.Data["RankList"];
         ListRankInfo.Clear();
 
-        for (int i = 0; i < data.Count; i++)
+        for (int i = 0; i < rankList.Count; i++)
         {
-            ListRankInfo.Add(data[i]);
+            ListRankInfo.Add(rankList[i]);
         }
         showGridRank();
 
         // UserRank is the player's own standing, shown outside the scrolling list.
-        LitJson.JsonData data2 = res.Data["UserRank"];
-        if (data2["Score"] == null)
+        LitJson.JsonData userRank = res.Data["UserRank"];
+        if (userRank["Score"] == null)
         {
             m_labValue.text = "";
         }
         else
         {
-            m_labValue.text = data2["Score"].ToString();
+            m_labValue.text = userRank["Score"].ToString();
         }
-        m_labRank.text = data2["Rank"].ToString();
+        m_labRank.text = userRank["Rank"].ToString();
         
-        m_labName.text = data2["NickName"].ToString();
-        ResourceSystem.LoadAsync(Common.GetCardHeadPath(data2["Avatar"].ToString(), data2["Sex"].ToString()), asset =>
+        m_labName.text = userRank["NickName"].ToString();
+        ResourceSystem.LoadAsync(Common.GetCardHeadPath(userRank["Avatar"].ToString(), userRank["Sex"].ToString()), asset =>
         {
             m_txtHeader.mainTexture = asset as Texture;
 
@@ -101,12 +101,12 @@ public class RankMain : UIWindow
         // Tabs are added without clearing old ones, so a second OnRankRes would append duplicates.
         for (int i = 0; i < ListPropType.Count; i++)
         {
-            var obj = GameObject.Instantiate(m_prefabType);
-            obj.GetComponent<RankType>().Init(i, gameObject, ListPropType[i]);
-            obj.transform.parent = m_gridType.transform;
-            obj.transform.localScale = Vector3.one;
-            obj.transform.localPosition = new Vector3(0f, 0f, 0f);
-            obj.name = i.ToString();
+            var tabObject = GameObject.Instantiate(m_prefabType);
+            tabObject.GetComponent<RankType>().Init(i, gameObject, ListPropType[i]);
+            tabObject.transform.parent = m_gridType.transform;
+            tabObject.transform.localScale = Vector3.one;
+            tabObject.transform.localPosition = new Vector3(0f, 0f, 0f);
+            tabObject.name = i.ToString();
         }
         m_gridType.Reposition();//进行对齐
         GameClient.Instance.NextTick( () =>
@@ -146,53 +146,53 @@ public class RankMain : UIWindow
 
         for (int i = 0; i <ListRankInfo.Count; i++)
         {
-            var obj = GameObject.Instantiate(m_prefabList);
-            obj.transform.parent = m_gridList.transform;
-            obj.transform.localScale = Vector3.one;
-            obj.transform.localPosition = new Vector3(0f, 0f, 0f);
-            obj.name = i.ToString();
+            var row = GameObject.Instantiate(m_prefabList);
+            row.transform.parent = m_gridList.transform;
+            row.transform.localScale = Vector3.one;
+            row.transform.localPosition = new Vector3(0f, 0f, 0f);
+            row.name = i.ToString();
             // Row 0 is the podium, built from the first three entries with missing places set to
             // null.
             if (i == 0)
             {
-                LitJson.JsonData data = new LitJson.JsonData();
-                data["One"] = ListRankInfo[0];
+                LitJson.JsonData podium = new LitJson.JsonData();
+                podium["One"] = ListRankInfo[0];
                 if (ListRankInfo.Count > 1)
                 {
-                    data["Two"] = ListRankInfo[1];
+                    podium["Two"] = ListRankInfo[1];
                 }
                 else
                 {
-                    data["Two"] = null;
+                    podium["Two"] = null;
                 }
                 
                 if (ListRankInfo.Count > 2)
                 {
-                    data["Three"] = ListRankInfo[2];
+                    podium["Three"] = ListRankInfo[2];
                 }
                 else
                 {
-                    data["Three"] = null;
+                    podium["Three"] = null;
                 }
                 
-                obj.GetComponent<RankList_Item>().Init(data, true);
+                row.GetComponent<RankList_Item>().Init(podium, true);
             }
             else {
                 // Rows 1 and 2 hold ranks 2 and 3, so RankList_Item leaves them hidden under the
                 // podium.
-                obj.GetComponent<RankList_Item>().Init(ListRankInfo[i]);
+                row.GetComponent<RankList_Item>().Init(ListRankInfo[i]);
             }
 
             // At i == 2 an extra row for the same entry is added, shares name "2" with the
             // existing one, and also stays hidden when that entry's rank is 3 or lower.
             if (i == 2)
             {
-                var obj2 = GameObject.Instantiate(m_prefabList);
-                obj2.transform.parent = m_gridList.transform;
-                obj2.transform.localScale = Vector3.one;
-                obj2.transform.localPosition = new Vector3(0f, 0f, 0f);
-                obj2.name = i.ToString();
-                obj2.GetComponent<RankList_Item>().Init(ListRankInfo[i]);
+                var extraRow = GameObject.Instantiate(m_prefabList);
+                extraRow.transform.parent = m_gridList.transform;
+                extraRow.transform.localScale = Vector3.one;
+                extraRow.transform.localPosition = new Vector3(0f, 0f, 0f);
+                extraRow.name = i.ToString();
+                extraRow.GetComponent<RankList_Item>().Init(ListRankInfo[i]);
             }
 
         }
