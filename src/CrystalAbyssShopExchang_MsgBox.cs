@@ -72,9 +72,9 @@ public class CrystalAbyssShopExchang_MsgBox : UIWindow
         // pricing_unit selects the currency icon: 0 for crystals, 1 for premium stones.
         m_currencyTypes[data.pricing_unit].SetActive(true);
 
-        var item = HttpUtility.Process(LitJson.JsonMapper.ToJson(data.product));
+        var rewards = HttpUtility.Process(LitJson.JsonMapper.ToJson(data.product));
 
-        _boxReward.SetData(item, true);
+        _boxReward.SetData(rewards, true);
         if (data.quantity != 0)
         {
             m_labGoodQuantity.text = Common.FillString(LanguageSystem.Instance.IDTable.GetUIString("CrystalAbyss_Available"), new string[] { (data.quantity - data.count).ToString() });
@@ -118,17 +118,17 @@ public class CrystalAbyssShopExchang_MsgBox : UIWindow
         m_labGoodsPrice.gameObject.SetActive(false);
         m_currencyTypes[0].transform.parent.gameObject.SetActive(false);
 
-        UISprite[] list1 = m_ExchangeSlider.gameObject.GetComponentsInChildren<UISprite>();
-        UITexture[] list2 = m_ExchangeSlider.gameObject.GetComponentsInChildren<UITexture>();
+        UISprite[] sprites = m_ExchangeSlider.gameObject.GetComponentsInChildren<UISprite>();
+        UITexture[] textures = m_ExchangeSlider.gameObject.GetComponentsInChildren<UITexture>();
 
-        for (int i = 0; i < list1.Length; i++)
+        for (int i = 0; i < sprites.Length; i++)
         {
-            list1[i].color = new Color(list1[i].color.r, list1[i].color.g, list1[i].color.b, 0.3f);
+            sprites[i].color = new Color(sprites[i].color.r, sprites[i].color.g, sprites[i].color.b, 0.3f);
         }
 
-        for (int i = 0; i < list2.Length; i++)
+        for (int i = 0; i < textures.Length; i++)
         {
-            list2[i].color = new Color(0.3f, 0.3f, 0.3f, 1f);
+            textures[i].color = new Color(0.3f, 0.3f, 0.3f, 1f);
         }
 
         m_labExchangeNum.color = new Color(m_labExchangeNum.color.r, m_labExchangeNum.color.g, m_labExchangeNum.color.b, 0.3f);
