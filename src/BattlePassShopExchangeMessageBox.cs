@@ -58,12 +58,12 @@ public class BattlePassShopExchangeMessageBox : UIMessageBox
 		_shopPrice = ((product.PriceDiscount == 0L) ? ((int)product.PriceRaw) : ((int)product.PriceDiscount));
 		// The division happens before the floor, so with integer coins the floor has no effect;
 		// for example, 250 coins at price 100 gives 2.
-		int num = (int)Mathf.Floor(UserBattlePassData.Instance.BattlePassAllInfo.Roleinfo.Bpcoins / _shopPrice);
+		int affordable = (int)Mathf.Floor(UserBattlePassData.Instance.BattlePassAllInfo.Roleinfo.Bpcoins / _shopPrice);
 		// This is the stock still available to this player. For example, a quantity of 5 with
 		// progress 3 leaves 2.
-		int num2 = (int)product.Quantity - (int)product.Progress;
+		int available = (int)product.Quantity - (int)product.Progress;
 		// The sold-out notice takes priority, and the shortage notice is hidden whenever it shows.
-		NotExchange.gameObject.SetActive(num2 == 0);
+		NotExchange.gameObject.SetActive(available == 0);
 		if (NotExchange.gameObject.activeSelf)
 		{
 			CurrencyShortage.gameObject.SetActive(value: false);
@@ -73,11 +73,11 @@ public class BattlePassShopExchangeMessageBox : UIMessageBox
 			CurrencyShortage.gameObject.SetActive(UserBattlePassData.Instance.BattlePassAllInfo.Roleinfo.Bpcoins < _shopPrice);
 		}
 		// The slider upper bound is the smaller of affordable and available, e.g. min(2, 2) = 2.
-		_sliderMax = ((num <= num2) ? num : num2);
-		m_labGoodQuantity.text = LanguageSystem.Instance.IDTable.GetUIString("ExchangeStore_Available") + num2.ToString();
+		_sliderMax = ((affordable <= available) ? affordable : available);
+		m_labGoodQuantity.text = LanguageSystem.Instance.IDTable.GetUIString("ExchangeStore_Available") + available.ToString();
 		// SetGray sets the bound to zero, so both the slider and the buttons stay locked at zero
 		// after this.
-		if (UserBattlePassData.Instance.BattlePassAllInfo.Roleinfo.Bpcoins < _shopPrice || num2 < 1)
+		if (UserBattlePassData.Instance.BattlePassAllInfo.Roleinfo.Bpcoins < _shopPrice || available < 1)
 		{
 			SetGray();
 		}
@@ -97,15 +97,15 @@ public class BattlePassShopExchangeMessageBox : UIMessageBox
 		_sliderMax = 0;
 		m_labGoodsPrice.gameObject.SetActive(value: false);
 		m_currency.SetActive(value: false);
-		UISprite[] componentsInChildren = m_ExchangeSlider.gameObject.GetComponentsInChildren<UISprite>();
-		UITexture[] componentsInChildren2 = m_ExchangeSlider.gameObject.GetComponentsInChildren<UITexture>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		UISprite[] sprites = m_ExchangeSlider.gameObject.GetComponentsInChildren<UISprite>();
+		UITexture[] textures = m_ExchangeSlider.gameObject.GetComponentsInChildren<UITexture>();
+		for (int i = 0; i < sprites.Length; i++)
 		{
-			componentsInChildren[i].color = new Color(componentsInChildren[i].color.r, componentsInChildren[i].color.g, componentsInChildren[i].color.b, 0.3f);
+			sprites[i].color = new Color(sprites[i].color.r, sprites[i].color.g, sprites[i].color.b, 0.3f);
 		}
-		for (int j = 0; j < componentsInChildren2.Length; j++)
+		for (int j = 0; j < textures.Length; j++)
 		{
-			componentsInChildren2[j].color = new Color(0.3f, 0.3f, 0.3f, 1f);
+			textures[j].color = new Color(0.3f, 0.3f, 0.3f, 1f);
 		}
 		m_labExchangeNum.color = new Color(m_labExchangeNum.color.r, m_labExchangeNum.color.g, m_labExchangeNum.color.b, 0.3f);
 		m_sprSubtractBtn.color = new Color(m_sprSubtractBtn.color.r, m_sprSubtractBtn.color.g, m_sprSubtractBtn.color.b, 0.3f);
