@@ -90,7 +90,7 @@ public static class DatabaseController
 			expired = (force || !Singleton<SkinDataBase>.Instance.IsLoaded),
 			updateFunc = Singleton<SkinDataBase>.Instance.Refresh
 		});
-		int num = 0;
+		int startedCount = 0;
 		using (Dictionary<string, DatabaseEntry>.Enumerator enumerator = updateMap.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
@@ -98,7 +98,7 @@ public static class DatabaseController
 				KeyValuePair<string, DatabaseEntry> current = enumerator.Current;
 				if (current.Value.expired)
 				{
-					num++;
+					startedCount++;
 					DebugLog.Log("Start updating " + current.Key + " Database...");
 					// current is declared inside the loop, so each closure captures its own table
 					// name.
@@ -110,7 +110,7 @@ public static class DatabaseController
 			}
 		}
 		// If no table needed fetching, the caller gets true at once.
-		if (num == 0)
+		if (startedCount == 0)
 		{
 			Updating = false;
 			callback = null;
@@ -126,29 +126,29 @@ public static class DatabaseController
 			DebugLog.LogError("Static table %v not exists");
 			return;
 		}
-		DatabaseEntry value = updateMap[name];
+		DatabaseEntry entry = updateMap[name];
 		// DatabaseEntry is a struct, so the changed copy has to be written back to the map.
-		value.finished = true;
-		value.success = ret.Success;
-		updateMap[name] = value;
-		bool flag = true;
-		bool flag2 = true;
+		entry.finished = true;
+		entry.success = ret.Success;
+		updateMap[name] = entry;
+		bool allFinished = true;
+		bool allSucceeded = true;
 		foreach (KeyValuePair<string, DatabaseEntry> item in updateMap)
 		{
 			if (item.Value.expired)
 			{
-				flag &= item.Value.finished;
-				flag2 &= item.Value.success;
+				allFinished &= item.Value.finished;
+				allSucceeded &= item.Value.success;
 			}
 		}
 		// The overall result is true only if every expired table succeeded. The callback is
 		// cleared before it is invoked, so it can start a new UpdateAll.
-		if (flag)
+		if (allFinished)
 		{
 			Updating = false;
-			Action<bool> action = callback;
+			Action<bool> finishedCallback = callback;
 			callback = null;
-			action(flag2);
+			finishedCallback(allSucceeded);
 		}
 	}
 }
