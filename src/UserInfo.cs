@@ -893,36 +893,36 @@ public class UserInfo
 	public void ConsectiveDay(DateTime nowTime)
 	{
 		DateTime now = DateTime.Now;
-		int[] array = new int[3];
-		int num = 0;
+		int[] lastDate = new int[3];
+		int streak = 0;
 		string key = "LastLoginTime" + UserPassportData.Uid;
 		if (PlayerPrefs.HasKey(key))
 		{
-			string[] array2 = PlayerPrefs.GetString(key).Split('_');
+			string[] parts = PlayerPrefs.GetString(key).Split('_');
 			// A malformed entry is ignored, so the stored date and count both start from zero.
-			if (array2.Length == 4)
+			if (parts.Length == 4)
 			{
-				array[0] = int.Parse(array2[0]);
-				array[1] = int.Parse(array2[1]);
-				array[2] = int.Parse(array2[2]);
-				num = int.Parse(array2[3]);
+				lastDate[0] = int.Parse(parts[0]);
+				lastDate[1] = int.Parse(parts[1]);
+				lastDate[2] = int.Parse(parts[2]);
+				streak = int.Parse(parts[3]);
 			}
 		}
-		DateTime t = now.AddDays(-1.0);
+		DateTime yesterday = now.AddDays(-1.0);
 		// A second call on the same day rewrites the same value. A gap of more than a day resets
 		// the count to zero.
-		if (now.Year != array[0] || now.Month != array[1] || now.Day != array[2])
+		if (now.Year != lastDate[0] || now.Month != lastDate[1] || now.Day != lastDate[2])
 		{
-			if (t.Year == array[0] && t.Month == array[1] && t.Day == array[2])
+			if (yesterday.Year == lastDate[0] && yesterday.Month == lastDate[1] && yesterday.Day == lastDate[2])
 			{
-				num++;
+				streak++;
 			}
 			else
 			{
-				num = 0;
+				streak = 0;
 			}
 		}
-		string value = now.Year + "_" + now.Month + "_" + now.Day + "_" + num;
+		string value = now.Year + "_" + now.Month + "_" + now.Day + "_" + streak;
 		PlayerPrefs.SetString(key, value);
 		PlayerPrefs.Save();
 	}
@@ -937,9 +937,9 @@ public class UserInfo
 	public static int CardSlotThatLevel(int level)
 	{
 		// For a two-column table, Length / Rank equals the row count, e.g. 20 / 2 = 10.
-		int num = m_zn32LevelCardSlotNum.Length / m_zn32LevelCardSlotNum.Rank;
+		int rowCount = m_zn32LevelCardSlotNum.Length / m_zn32LevelCardSlotNum.Rank;
 		int result = 0;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < rowCount; i++)
 		{
 			if (level < m_zn32LevelCardSlotNum[i, 0])
 			{
@@ -956,17 +956,17 @@ public class UserInfo
 	/// </summary>
 	public static int CardNextSlotLevel(int level)
 	{
-		int num = m_zn32LevelCardSlotNum.Length / m_zn32LevelCardSlotNum.Rank;
+		int rowCount = m_zn32LevelCardSlotNum.Length / m_zn32LevelCardSlotNum.Rank;
 		int result = int.MaxValue;
-		if (level >= m_zn32LevelCardSlotNum[num - 1, 0])
+		if (level >= m_zn32LevelCardSlotNum[rowCount - 1, 0])
 		{
 			return result;
 		}
-		for (int num2 = num - 2; num2 >= 0; num2--)
+		for (int row = rowCount - 2; row >= 0; row--)
 		{
-			if (level >= m_zn32LevelCardSlotNum[num2, 0])
+			if (level >= m_zn32LevelCardSlotNum[row, 0])
 			{
-				result = m_zn32LevelCardSlotNum[num2 + 1, 0];
+				result = m_zn32LevelCardSlotNum[row + 1, 0];
 				break;
 			}
 		}
@@ -983,9 +983,9 @@ public class UserInfo
 
 	public static int RuneSlotThatLevel(int level)
 	{
-		int num = m_zn32LevelruneSlotNum.Length / m_zn32LevelruneSlotNum.Rank;
+		int rowCount = m_zn32LevelruneSlotNum.Length / m_zn32LevelruneSlotNum.Rank;
 		int result = 0;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < rowCount; i++)
 		{
 			if (level < m_zn32LevelruneSlotNum[i, 0])
 			{
@@ -1002,17 +1002,17 @@ public class UserInfo
 	/// </summary>
 	public static int RuneNextSlotLevel(int level)
 	{
-		int num = m_zn32LevelruneSlotNum.Length / m_zn32LevelruneSlotNum.Rank;
+		int rowCount = m_zn32LevelruneSlotNum.Length / m_zn32LevelruneSlotNum.Rank;
 		int result = m_zn32LevelruneSlotNum[0, 0];
-		if (level >= m_zn32LevelruneSlotNum[num - 1, 0])
+		if (level >= m_zn32LevelruneSlotNum[rowCount - 1, 0])
 		{
 			return result;
 		}
-		for (int num2 = num - 2; num2 >= 0; num2--)
+		for (int row = rowCount - 2; row >= 0; row--)
 		{
-			if (level >= m_zn32LevelruneSlotNum[num2, 0])
+			if (level >= m_zn32LevelruneSlotNum[row, 0])
 			{
-				result = m_zn32LevelruneSlotNum[num2 + 1, 0];
+				result = m_zn32LevelruneSlotNum[row + 1, 0];
 				break;
 			}
 		}
@@ -1030,25 +1030,25 @@ public class UserInfo
 	/// </summary>
 	public static int CardGroupNumThatLevel(int level)
 	{
-		int num = m_zn32LevelCardGroupNum.Length / m_zn32LevelCardGroupNum.Rank;
-		int num2 = 0;
-		for (int i = 0; i < num; i++)
+		int rowCount = m_zn32LevelCardGroupNum.Length / m_zn32LevelCardGroupNum.Rank;
+		int deckCount = 0;
+		for (int i = 0; i < rowCount; i++)
 		{
 			if (level < m_zn32LevelCardGroupNum[i, 0])
 			{
 				break;
 			}
-			num2 = m_zn32LevelCardGroupNum[i, 1];
+			deckCount = m_zn32LevelCardGroupNum[i, 1];
 		}
-		if (GameClient.Instance.m_strLanguage == "en" && num2 > 12)
+		if (GameClient.Instance.m_strLanguage == "en" && deckCount > 12)
 		{
-			num2 = 12;
+			deckCount = 12;
 		}
-		if (GameClient.Instance.ConsoleMode && num2 > 10)
+		if (GameClient.Instance.ConsoleMode && deckCount > 10)
 		{
-			num2 = 10;
+			deckCount = 10;
 		}
-		return num2;
+		return deckCount;
 	}
 
 	public static int LevelOfDeckUnlock(int index)
