@@ -50,35 +50,35 @@ public class MapInstance : MonoBehaviour
 					Object.Destroy(m_szButtons[i].gameObject);
 					m_szButtons[i] = null;
 				}
-				MapDataBase.StageData data = mapData.Get(i);
-				bool flag = ((!m_pobjMap.CurrentIsNightmare) ? UserData.Instance.Stages.IsStageActive(data.ID) : UserData.Instance.HardStages.IsStageActive(data.ID));
+				MapDataBase.StageData stageData = mapData.Get(i);
+				bool showButton = ((!m_pobjMap.CurrentIsNightmare) ? UserData.Instance.Stages.IsStageActive(stageData.ID) : UserData.Instance.HardStages.IsStageActive(stageData.ID));
 				// On nightmare maps, maze stages and stages whose Prev is "0" always show,
 				// whatever their active state.
 				if (m_pobjMap.CurrentIsNightmare)
 				{
-					if (data.isMaze)
+					if (stageData.isMaze)
 					{
-						flag = true;
+						showButton = true;
 					}
-					if (data.Prev == "0")
+					if (stageData.Prev == "0")
 					{
-						flag = true;
+						showButton = true;
 					}
 				}
-				if (!flag)
+				if (!showButton)
 				{
 					continue;
 				}
-				UserStage stage = UserData.UserMapStageManager.GetStage(data.ID);
+				UserStage stage = UserData.UserMapStageManager.GetStage(stageData.ID);
 				int star = ((stage == null) ? 0 : stage.Star);
-				GameObject gameObject = Object.Instantiate(m_pobjButtonPrefab);
-				gameObject.transform.parent = m_pobjContent;
-				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.localPosition = Vector3.zero;
-				gameObject.name = data.ID;
-				m_szButtons[i] = gameObject.GetComponent<ButtonStage>();
+				GameObject buttonObject = Object.Instantiate(m_pobjButtonPrefab);
+				buttonObject.transform.parent = m_pobjContent;
+				buttonObject.transform.localScale = Vector3.one;
+				buttonObject.transform.localPosition = Vector3.zero;
+				buttonObject.name = stageData.ID;
+				m_szButtons[i] = buttonObject.GetComponent<ButtonStage>();
 				m_szButtons[i].Init(m_pobjMap);
-				m_szButtons[i].SetUnlock(data, star);
+				m_szButtons[i].SetUnlock(stageData, star);
 			}
 		}
 		else
@@ -95,21 +95,21 @@ public class MapInstance : MonoBehaviour
 					Object.Destroy(m_szButtons[j].gameObject);
 					m_szButtons[j] = null;
 				}
-				MapDataBase.StageData data2 = seasonMapData.Get(j);
-				if (!Singleton<SeasonData>.Instance.IsStageActive(data2.ID))
+				MapDataBase.StageData stageData = seasonMapData.Get(j);
+				if (!Singleton<SeasonData>.Instance.IsStageActive(stageData.ID))
 				{
 					continue;
 				}
-				UserStage userStage = Singleton<SeasonData>.Instance.GetUserStage(data2.ID);
-				int star2 = ((userStage == null) ? 0 : userStage.Star);
-				GameObject gameObject2 = Object.Instantiate(m_pobjButtonPrefab);
-				gameObject2.transform.parent = m_pobjContent;
-				gameObject2.transform.localScale = Vector3.one;
-				gameObject2.transform.localPosition = Vector3.zero;
-				gameObject2.name = data2.ID;
-				m_szButtons[j] = gameObject2.GetComponent<ButtonStage>();
+				UserStage userStage = Singleton<SeasonData>.Instance.GetUserStage(stageData.ID);
+				int star = ((userStage == null) ? 0 : userStage.Star);
+				GameObject buttonObject = Object.Instantiate(m_pobjButtonPrefab);
+				buttonObject.transform.parent = m_pobjContent;
+				buttonObject.transform.localScale = Vector3.one;
+				buttonObject.transform.localPosition = Vector3.zero;
+				buttonObject.name = stageData.ID;
+				m_szButtons[j] = buttonObject.GetComponent<ButtonStage>();
 				m_szButtons[j].Init(m_seasonMap);
-				m_szButtons[j].SetUnlock(data2, star2);
+				m_szButtons[j].SetUnlock(stageData, star);
 			}
 		}
 	}
