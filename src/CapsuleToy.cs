@@ -101,13 +101,13 @@ public class CapsuleToy : UIWindow
 	public void RefreshAward()
 	{
 		JsonData randomAward = this.GetRandomAward();
-		int num = 0;
+		int awardIndex = 0;
 		// Tiles are filled in the dictionary's order; more entries than m_awardList holds would
 		// index past the array.
 		foreach (DictionaryEntry item in (IDictionary)randomAward)
 		{
-			this.m_awardList[num].Init((JsonData)item.Value, item.Key.ToString());
-			num++;
+			this.m_awardList[awardIndex].Init((JsonData)item.Value, item.Key.ToString());
+			awardIndex++;
 		}
 	}
 
@@ -128,22 +128,22 @@ public class CapsuleToy : UIWindow
 		}
 		this.m_bestAwardSelectBtn.SetActive(false);
 		JsonData choiceFinalAwardIndex = this.GetChoiceFinalAwardIndex();
-		string text = choiceFinalAwardIndex["AwardType"].ToString();
-		string text2 = choiceFinalAwardIndex["AwardValue"].ToString();
+		string awardType = choiceFinalAwardIndex["AwardType"].ToString();
+		string awardValue = choiceFinalAwardIndex["AwardValue"].ToString();
 		// Only award types "4" (card) and "10" (item) get a display; any other type leaves both
 		// hidden.
 		this.finalAwardID = int.Parse(this.capsuleToyData["UserCurRoundInfo"]["selectFinalAward"].ToString());
-		if (text == "4")
+		if (awardType == "4")
 		{
-			CardData cardForID = Singleton<CardDataBase>.Instance.GetCardForID(text2);
+			CardData cardForID = Singleton<CardDataBase>.Instance.GetCardForID(awardValue);
 			this.m_bestAwardCard.Init(cardForID);
 			this.m_bestAwardCard.gameObject.SetActive(true);
 			this.m_cardReceived.SetActive(this.CheckFinalAwardState());
 		}
-		else if (text == "10")
+		else if (awardType == "10")
 		{
 			this.m_bestAwardItem.Init(choiceFinalAwardIndex, true);
-			this.m_bestAwardName.text = Common.GetAwardNameByAwardType(text, text2);
+			this.m_bestAwardName.text = Common.GetAwardNameByAwardType(awardType, awardValue);
 			this.m_bestAwardItem.gameObject.SetActive(true);
 			this.m_bestAwardName.gameObject.SetActive(true);
 			this.m_itemReceived.SetActive(this.CheckFinalAwardState());
@@ -189,18 +189,18 @@ public class CapsuleToy : UIWindow
 		{
 			string _message = LanguageSystem.Instance.IDTable.GetUIString("CapsuleToy_CapsuleToy");
 			PropConsumeBox consumeBox = layer.GetComponent<PropConsumeBox>();
-			string text;
+			string consumeTip;
 			// Once the grand prize is won the reset is shown as costing "0"; otherwise the
 			// server's ResetConsume.
 			if (this.CheckFinalAwardState())
 			{
-				text = Common.FillString(_message, "0");
+				consumeTip = Common.FillString(_message, "0");
 			}
 			else
 			{
-				text = Common.FillString(_message, this.capsuleToyData["ResetConsume"].ToString());
+				consumeTip = Common.FillString(_message, this.capsuleToyData["ResetConsume"].ToString());
 			}
-			consumeBox.Init(text, "00", true, "", "", delegate(int ret)
+			consumeBox.Init(consumeTip, "00", true, "", "", delegate(int ret)
 			{
 				// Only result 2 from the consume box sends the reset.
 				if (ret == 2)
@@ -243,30 +243,30 @@ public class CapsuleToy : UIWindow
 
 	private void ShowResult(JsonData result)
 	{
-		string text = result["AwardId"].ToString();
-		bool flag = result["CurRoundOver"].ToString() == "1";
-		JsonData jsonData = this.SetAwardState(text);
-		string text2 = jsonData["AwardType"].ToString();
-		string text3 = jsonData["AwardValue"].ToString();
+		string awardId = result["AwardId"].ToString();
+		bool roundOver = result["CurRoundOver"].ToString() == "1";
+		JsonData award = this.SetAwardState(awardId);
+		string awardType = award["AwardType"].ToString();
+		string awardValue = award["AwardValue"].ToString();
 		// Local totals are patched from the draw result instead of refetching: the stone cost is
 		// taken off before the next costs overwrite it, so this order matters.
 		this.SetInoriStone(-int.Parse(this.GetStoneConsume()));
 		this.SetNextConsume(result["UserNextPropConsume"].ToString(), result["UserNextStoneConsume"].ToString());
 		// Type "88" pays stones back; item 529 adds to the shown currency.
-		if (text2 == "88")
+		if (awardType == "88")
 		{
-			this.SetInoriStone(int.Parse(text3));
+			this.SetInoriStone(int.Parse(awardValue));
 		}
-		else if (text2 == "10" && text3 == "529")
+		else if (awardType == "10" && awardValue == "529")
 		{
-			this.SetCurrency(int.Parse(jsonData["AwardNum"].ToString()));
+			this.SetCurrency(int.Parse(award["AwardNum"].ToString()));
 		}
 		this.m_inoriStone.text = this.GetInoriStone();
 		this.m_currency.text = this.GetCurrency();
 		this.m_consume.text = this.GetPropConsume();
-		if (text == "Final")
+		if (awardId == "Final")
 		{
-			if (text2 == "10")
+			if (awardType == "10")
 			{
 				this.m_itemReceived.SetActive(true);
 			}
@@ -277,22 +277,22 @@ public class CapsuleToy : UIWindow
 		}
 		else
 		{
-			// AwardId is 1-based here, hence num - 1.
-			int num = int.Parse(text);
-			if (num <= this.m_awardList.Length)
+			// AwardId is 1-based here, hence awardNumber - 1.
+			int awardNumber = int.Parse(awardId);
+			if (awardNumber <= this.m_awardList.Length)
 			{
-				this.m_awardList[num - 1].SetState(state: true);
+				this.m_awardList[awardNumber - 1].SetState(state: true);
 			}
 		}
 		UISystem.Instance.CreateMessageBox("GUI/CompettionSeason/SeasonReceiveAward", delegate(UIMessageBox box)
 		{
 			box.GetComponent<SeasonReceiveAward>().Init(new JsonData
 			{
-				jsonData
+				award
 			});
 		});
 		// When the round ends, the whole page reloads from the server.
-		if (flag)
+		if (roundOver)
 		{
 			this.RefreshPage();
 		}
@@ -306,24 +306,24 @@ public class CapsuleToy : UIWindow
 	/// </summary>
 	private int CalculateNext(int previousIndex)
 	{
-		int num = UnityEngine.Random.Range(0, this.checkboxList.Length);
-		if (num == previousIndex)
+		int nextIndex = UnityEngine.Random.Range(0, this.checkboxList.Length);
+		if (nextIndex == previousIndex)
 		{
 			return this.CalculateNext(previousIndex);
 		}
-		if (num == 8)
+		if (nextIndex == 8)
 		{
 			if (this.CheckFinalAwardState())
 			{
 				return this.CalculateNext(previousIndex);
 			}
-			return num;
+			return nextIndex;
 		}
-		if (this.GetRandomAward()[num]["Get"].ToString() == "1")
+		if (this.GetRandomAward()[nextIndex]["Get"].ToString() == "1")
 		{
 			return this.CalculateNext(previousIndex);
 		}
-		return num;
+		return nextIndex;
 	}
 
 	private IEnumerator StarAnimation(JsonData data)
@@ -392,29 +392,29 @@ public class CapsuleToy : UIWindow
 		{
 			return;
 		}
-		WWWForm wWWForm = new WWWForm();
+		WWWForm form = new WWWForm();
 		// Server ids are 1-based; selectIndex is 0-based.
-		wWWForm.AddField("FinalId", (this.selectIndex + 1).ToString());
-		GameServer.Instance.Request("gachapon.php?do=SelectFinalAward", wWWForm, delegate(GameServer.Response ret)
+		form.AddField("FinalId", (this.selectIndex + 1).ToString());
+		GameServer.Instance.Request("gachapon.php?do=SelectFinalAward", form, delegate(GameServer.Response ret)
 		{
 			this.finalAwardID = int.Parse(ret.Data["AwardId"].ToString());
 			this.m_selectAwardPage.SetActive(false);
 			this.m_checkList[this.selectIndex].SetActive(false);
 			this.m_bestAwardSelectBtn.SetActive(false);
 			// finalAwardID from the server is 1-based, so FinalAward is indexed with - 1.
-			JsonData jsonData = this.GetFinalAward()[this.finalAwardID - 1];
-			string text = jsonData["AwardType"].ToString();
-			string text2 = jsonData["AwardValue"].ToString();
-			if (text == "4")
+			JsonData chosenAward = this.GetFinalAward()[this.finalAwardID - 1];
+			string awardType = chosenAward["AwardType"].ToString();
+			string awardValue = chosenAward["AwardValue"].ToString();
+			if (awardType == "4")
 			{
-				CardData cardForID = Singleton<CardDataBase>.Instance.GetCardForID(text2);
+				CardData cardForID = Singleton<CardDataBase>.Instance.GetCardForID(awardValue);
 				this.m_bestAwardCard.Init(cardForID);
 				this.m_bestAwardCard.gameObject.SetActive(true);
 			}
-			else if (text == "10")
+			else if (awardType == "10")
 			{
-				this.m_bestAwardItem.Init(jsonData, true);
-				this.m_bestAwardName.text = global::Common.GetAwardNameByAwardType(text, text2);
+				this.m_bestAwardItem.Init(chosenAward, true);
+				this.m_bestAwardName.text = global::Common.GetAwardNameByAwardType(awardType, awardValue);
 				this.m_bestAwardItem.gameObject.SetActive(true);
 				this.m_bestAwardName.gameObject.SetActive(true);
 			}
@@ -423,15 +423,15 @@ public class CapsuleToy : UIWindow
 
 	public void SelectAward(GameObject obj)
 	{
-		int num = int.Parse(obj.name);
+		int awardIndex = int.Parse(obj.name);
 		// Already-won grand prizes cannot be selected; obj.name must be a 0-based index.
-		if (!(this.GetFinalAward()[num]["Get"].ToString() == "1"))
+		if (!(this.GetFinalAward()[awardIndex]["Get"].ToString() == "1"))
 		{
 			if (this.selectIndex != -1)
 			{
 				this.m_checkList[this.selectIndex].SetActive(false);
 			}
-			this.selectIndex = num;
+			this.selectIndex = awardIndex;
 			this.m_checkList[this.selectIndex].SetActive(true);
 		}
 	}
@@ -439,28 +439,28 @@ public class CapsuleToy : UIWindow
 	public void RefreshSelectAwardPage()
 	{
 		JsonData finalAward = this.GetFinalAward();
-		int num = 0;
+		int awardIndex = 0;
 		foreach (DictionaryEntry item in (IDictionary)finalAward)
 		{
-			JsonData jsonData = item.Value as JsonData;
-			string text = jsonData["AwardType"].ToString();
-			string awardValue = jsonData["AwardValue"].ToString();
-			if (text == "4")
+			JsonData award = item.Value as JsonData;
+			string awardType = award["AwardType"].ToString();
+			string awardValue = award["AwardValue"].ToString();
+			if (awardType == "4")
 			{
-				Transform transform = this.m_selectAwardList[num].transform.Find("CardBig");
-				transform.gameObject.SetActive(true);
+				Transform cardBig = this.m_selectAwardList[awardIndex].transform.Find("CardBig");
+				cardBig.gameObject.SetActive(true);
 				CardData cardForID = Singleton<CardDataBase>.Instance.GetCardForID(awardValue);
-				transform.GetComponent<CardObject>().Init(cardForID);
+				cardBig.GetComponent<CardObject>().Init(cardForID);
 			}
-			else if (text == "10")
+			else if (awardType == "10")
 			{
-				Transform transform2 = this.m_selectAwardList[num].transform.Find("item");
-				transform2.gameObject.SetActive(true);
-				transform2.Find("AwardItem").GetComponent<CommonReward>().Init(jsonData, true);
-				transform2.Find("label").GetComponent<UILabel>().text = Common.GetAwardNameByAwardType(text, awardValue);
+				Transform itemNode = this.m_selectAwardList[awardIndex].transform.Find("item");
+				itemNode.gameObject.SetActive(true);
+				itemNode.Find("AwardItem").GetComponent<CommonReward>().Init(award, true);
+				itemNode.Find("label").GetComponent<UILabel>().text = Common.GetAwardNameByAwardType(awardType, awardValue);
 			}
-			this.m_selectAwardList[num].transform.Find("received").gameObject.SetActive(jsonData["Get"].ToString() == "1");
-			num++;
+			this.m_selectAwardList[awardIndex].transform.Find("received").gameObject.SetActive(award["Get"].ToString() == "1");
+			awardIndex++;
 		}
 	}
 
@@ -553,22 +553,22 @@ public class CapsuleToy : UIWindow
 
 	private bool IsLastAward()
 	{
-		int num = 0;
+		int wonCount = 0;
 		JsonData randomAward = this.GetRandomAward();
 		for (int i = 0; i < randomAward.Count; i++)
 		{
 			if (randomAward[i]["Get"].ToString() == "1")
 			{
-				num++;
+				wonCount++;
 			}
 		}
 		if (this.CheckFinalAwardState())
 		{
-			num++;
+			wonCount++;
 		}
 		// Eight won prizes including the grand prize; this count ties to the grid size the
 		// animation assumes.
-		return num == 8;
+		return wonCount == 8;
 	}
 
 	private void SetNextConsume(string nextPropConsume, string nextStoneConsume)
@@ -593,17 +593,17 @@ public class CapsuleToy : UIWindow
 		if (index == "Final")
 		{
 			this.capsuleToyData["UserCurRoundInfo"]["GetFinalAward"] = "1";
-			JsonData jsonData = this.capsuleToyData["AcTivityInfo"]["FinalAward"][this.finalAwardID - 1];
+			JsonData chosenAward = this.capsuleToyData["AcTivityInfo"]["FinalAward"][this.finalAwardID - 1];
 			// Grand prize 3 is never marked as got, so it can be chosen again in later rounds.
 			if (this.finalAwardID != 3)
 			{
-				jsonData["Get"] = "1";
+				chosenAward["Get"] = "1";
 			}
-			return jsonData;
+			return chosenAward;
 		}
 		// Marks the tile locally so CalculateNext and IsLastAward see it without a refetch.
-		JsonData jsonData2 = this.capsuleToyData["AcTivityInfo"]["RandomAward"][int.Parse(index) - 1];
-		jsonData2["Get"] = "1";
-		return jsonData2;
+		JsonData award = this.capsuleToyData["AcTivityInfo"]["RandomAward"][int.Parse(index) - 1];
+		award["Get"] = "1";
+		return award;
 	}
 }
