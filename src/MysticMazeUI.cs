@@ -16,7 +16,7 @@ public class MysticMazeUI : UIWindow
     public GameObject m_MyMaze;
     public UITexture m_bk;
 
-    private int m_n32M;
+    private int m_n32BuyLeft;
     private string m_strCash;
     private float m_fSTime;
     private int m_n32Time;
@@ -98,11 +98,11 @@ public class MysticMazeUI : UIWindow
             effect.transform.localPosition = new Vector3(0, 0, -5);
             effect.SetCallback(()=> { 
                 m_pobjEffect = null;
-                TweenColor a = m_bk.gameObject.AddComponent<TweenColor>();
-                a.from = new Color(0.5f,0.5f,0.5f);
-                a.to = new Color(1,1,1);
+                TweenColor tween = m_bk.gameObject.AddComponent<TweenColor>();
+                tween.from = new Color(0.5f,0.5f,0.5f);
+                tween.to = new Color(1,1,1);
                 // CCalled removes the tween so the next Open adds a fresh one.
-                a.callWhenFinished = "CCalled";
+                tween.callWhenFinished = "CCalled";
             });
         });
     }
@@ -174,7 +174,7 @@ public class MysticMazeUI : UIWindow
                 m_objs[0].GetComponent<mazeItem>().Init(true,this.gameObject);
         }
 
-        m_n32M = int.Parse(res.Data["restTime"].ToString());
+        m_n32BuyLeft = int.Parse(res.Data["restTime"].ToString());
         m_strCash = res.Data["cash"].ToString();
         // Stored for mazeItem, which reads it through GetLayer when the tower is opened.
         m_n32Layer = int.Parse(res.Data["layer"].ToString());
@@ -209,41 +209,41 @@ public class MysticMazeUI : UIWindow
     string ShowTime(int t)
     {
         string time = null;
-        //str1为小时数（1小时=3600秒），str2为分钟数，str3为秒数
-        string str1 = (t / 3600).ToString();
-        string str2 = ((t % 3600) / 60).ToString();
-        string str3 = ((t % 3600) % 60).ToString();
+        //hours为小时数（1小时=3600秒），minutes为分钟数，seconds为秒数
+        string hours = (t / 3600).ToString();
+        string minutes = ((t % 3600) / 60).ToString();
+        string seconds = ((t % 3600) % 60).ToString();
 
-        if (str1.Length >= 2)
+        if (hours.Length >= 2)
         {
-            time += str1 + ":";
+            time += hours + ":";
         }
 
-        else if (str1 != "0" && str1.Length == 1)
+        else if (hours != "0" && hours.Length == 1)
         {
-            time += "0" + str1 + ":";
+            time += "0" + hours + ":";
         }
 
         //分钟 60=1分钟
-        if (str2.Length == 2)
+        if (minutes.Length == 2)
         {
-            time += str2 + ":";
+            time += minutes + ":";
         }
 
         else
         {
-            time += "0" + str2 + ":";
+            time += "0" + minutes + ":";
         }
 
         //秒为单位
-        if (str3.Length == 2)
+        if (seconds.Length == 2)
         {
-            time += str3;
+            time += seconds;
         }
 
         else
         {
-            time += "0" + str3;
+            time += "0" + seconds;
         }
 
         return time;
@@ -313,7 +313,7 @@ public class MysticMazeUI : UIWindow
                 m_objs[0].GetComponent<mazeItem>().Init(true, this.gameObject);
         }
 
-        m_n32M = int.Parse(res.Data["restTime"].ToString());
+        m_n32BuyLeft = int.Parse(res.Data["restTime"].ToString());
         m_strCash = res.Data["cash"].ToString();
         m_n32Layer = int.Parse(res.Data["layer"].ToString());
         m_n32lastAddTime = int.Parse(res.Data["addTime"].ToString());
@@ -329,8 +329,8 @@ public class MysticMazeUI : UIWindow
 
     void OnClickAdd()
     {
-        // m_n32M holds the purchases left; at zero only a notice is shown.
-        if (m_n32M <= 0)
+        // m_n32BuyLeft holds the purchases left; at zero only a notice is shown.
+        if (m_n32BuyLeft <= 0)
         {
             //次数用完
             UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab",
@@ -375,7 +375,7 @@ public class MysticMazeUI : UIWindow
         // Extends from the current remaining time by the amount shown before purchase, then takes
         // the next price and amount from the reply.
         SetT(m_n32Time + m_n32lastAddTime);
-        m_n32M = int.Parse(res.Data["restTime"].ToString());
+        m_n32BuyLeft = int.Parse(res.Data["restTime"].ToString());
         m_strCash = res.Data["cash"].ToString();
         m_n32lastAddTime = int.Parse(res.Data["addTime"].ToString());
         UserData.Instance.RequestUserInfo();
