@@ -51,20 +51,20 @@ public class NewbieTaskRewardsItem : MonoBehaviour
 		// Each award adds one reward widget, all placed at the same local position of 240,0,0.
 		for (int i = 0; i < listDate["TaskAward"].Count; i++)
 		{
-			JsonData data = listDate["TaskAward"][i];
-			GameObject gameObject = CommonReward.CreatReward(mRewardParent);
-			reward = gameObject.GetComponent<CommonReward>();
+			JsonData award = listDate["TaskAward"][i];
+			GameObject rewardObject = CommonReward.CreatReward(mRewardParent);
+			reward = rewardObject.GetComponent<CommonReward>();
 			reward.transform.localPosition = new Vector3(240f, 0f, 0f);
-			reward.Init(data, true);
+			reward.Init(award, true);
 			// Only types "1" and "2" are remembered for the local balance update; if several
 			// awards share a type, the last one wins.
-			if (data["AwardType"].ToString() == "1")
+			if (award["AwardType"].ToString() == "1")
 			{
-				coin = int.Parse(data["AwardValue"].ToString());
+				coin = int.Parse(award["AwardValue"].ToString());
 			}
-			else if (data["AwardType"].ToString() == "2")
+			else if (award["AwardType"].ToString() == "2")
 			{
-				cash = int.Parse(data["AwardValue"].ToString());
+				cash = int.Parse(award["AwardValue"].ToString());
 			}
 		}
 	}
@@ -98,13 +98,13 @@ public class NewbieTaskRewardsItem : MonoBehaviour
 			});
 			// Balances are raised locally by the remembered amounts so the change shows before any
 			// refresh from the server.
-			bool flag = this.cash != 0;
-			if (flag)
+			bool hasCash = this.cash != 0;
+			if (hasCash)
 			{
 				UserData.Instance.Info.Cash += this.cash;
 			}
-			bool flag2 = this.coin != 0;
-			if (flag2)
+			bool hasCoin = this.coin != 0;
+			if (hasCoin)
 			{
 				UserData.Instance.Info.Coins += this.coin;
 			}
@@ -163,8 +163,8 @@ public class NewbieTaskRewardsItem : MonoBehaviour
 			break;
 		case NewbieTaskRewardsItem.Type.StrengCard:
 		{
-			bool flag = UserData.Instance.Info.Level < 7;
-			if (flag)
+			bool levelTooLow = UserData.Instance.Info.Level < 7;
+			if (levelTooLow)
 			{
 				GeneralMessageBoxController.Pop("openGrowthByLevel", (string)null, GeneralMessageBoxController.Style.Agree, null);
 			}
@@ -176,8 +176,8 @@ public class NewbieTaskRewardsItem : MonoBehaviour
 		}
 		case NewbieTaskRewardsItem.Type.EvolutionCard:
 		{
-			bool flag2 = UserData.Instance.Info.Level < 7;
-			if (flag2)
+			bool levelTooLow = UserData.Instance.Info.Level < 7;
+			if (levelTooLow)
 			{
 				GeneralMessageBoxController.Pop("openGrowthByLevel", (string)null, GeneralMessageBoxController.Style.Agree, null);
 			}
@@ -198,8 +198,8 @@ public class NewbieTaskRewardsItem : MonoBehaviour
 			break;
 		case NewbieTaskRewardsItem.Type.ClearCard:
 		{
-			bool flag3 = UserData.Instance.Info.Level < 7;
-			if (flag3)
+			bool levelTooLow = UserData.Instance.Info.Level < 7;
+			if (levelTooLow)
 			{
 				GeneralMessageBoxController.Pop("openGrowthByLevel", (string)null, GeneralMessageBoxController.Style.Agree, null);
 			}
@@ -211,8 +211,8 @@ public class NewbieTaskRewardsItem : MonoBehaviour
 		}
 		case NewbieTaskRewardsItem.Type.Meditation:
 		{
-			bool flag4 = UserData.Instance.Info.Level < 21;
-			if (flag4)
+			bool levelTooLow = UserData.Instance.Info.Level < 21;
+			if (levelTooLow)
 			{
 				GeneralMessageBoxController.Pop("openTempleByLevel", (string)null, GeneralMessageBoxController.Style.Agree, null);
 			}
@@ -247,18 +247,18 @@ public class NewbieTaskRewardsItem : MonoBehaviour
 		// anything without '_' does nothing.
 		default:
 		{
-			string text = this.Data["TargetAddress"].ToString();
-			bool flag5 = text.Contains('_');
-			if (flag5)
+			string targetAddress = this.Data["TargetAddress"].ToString();
+			bool hasStage = targetAddress.Contains('_');
+			if (hasStage)
 			{
-				string[] mazeid = text.Split(new char[]
+				string[] mazeid = targetAddress.Split(new char[]
 				{
 					'_'
 				});
 				// The maze may be opened when the current stage is at least one below it: with
 				// stage 51 the target 52 opens, 53 shows the locked tip.
-				bool flag6 = int.Parse(UserData.Instance.Stages.stageID) < int.Parse(mazeid[1].ToString()) - 1;
-				if (flag6)
+				bool mazeLocked = int.Parse(UserData.Instance.Stages.stageID) < int.Parse(mazeid[1].ToString()) - 1;
+				if (mazeLocked)
 				{
 					MapDataBase.StageData stageData = Singleton<MapDataBase>.Instance.GetStageData(mazeid[1].ToString());
 					string uistring = LanguageSystem.Instance.IDTable.GetUIString("NewbieTask_MazeGoToNotUnlock");
