@@ -59,273 +59,273 @@ public class BonusShow
 			string bonus = m_queueBonus.Dequeue();
 			UISystem.Instance.CreateMessageBox("GUI/CommonWindows/BonusShowBox/BonusShowBox", Zorder, delegate(UIMessageBox layer)
 			{
-				Slider_MsgBox component = layer.GetComponent<Slider_MsgBox>();
-				m_queueMsg.Enqueue(component);
-				// Fields are positional: array[0] picks the layout and array[1..] are values, so a
+				Slider_MsgBox msgBox = layer.GetComponent<Slider_MsgBox>();
+				m_queueMsg.Enqueue(msgBox);
+				// Fields are positional: fields[0] picks the layout and fields[1..] are values, so a
 				// string with too few fields throws in the case that reads them.
-				string[] array = bonus.Split('_');
-				switch (array[0])
+				string[] fields = bonus.Split('_');
+				switch (fields[0])
 				{
 				case "CoinsExp":
-					component.Init("Coin_Exp_Brief");
-					component.Set("SetTitle", "congratulations5");
-					component.Set("SetCoins", array[1]);
-					component.Set("SetExp", array[2]);
+					msgBox.Init("Coin_Exp_Brief");
+					msgBox.Set("SetTitle", "congratulations5");
+					msgBox.Set("SetCoins", fields[1]);
+					msgBox.Set("SetExp", fields[2]);
 					break;
 				case "MazeCoinsExp":
-					component.Init("Coin_Exp_Brief");
-					component.Set("SetTitle", "congratulations6");
-					component.Set("SetCoins", array[1]);
-					component.Set("SetExp", array[2]);
+					msgBox.Init("Coin_Exp_Brief");
+					msgBox.Set("SetTitle", "congratulations6");
+					msgBox.Set("SetCoins", fields[1]);
+					msgBox.Set("SetExp", fields[2]);
 					break;
 				case "Coins":
-					component.Init("Coin_Brief");
-					component.Set("SetTitle", "恭喜你获得游戏币");
-					component.Set("SetSprite", "icon_coin_1");
-					component.Set("SetDiscp", array[1]);
+					msgBox.Init("Coin_Brief");
+					msgBox.Set("SetTitle", "恭喜你获得游戏币");
+					msgBox.Set("SetSprite", "icon_coin_1");
+					msgBox.Set("SetDiscp", fields[1]);
 					break;
 				case "Lvup":
 				{
-					component.Init("Title_Brief");
-					component.Set("SetTitle", "恭喜您升到了$0级");
+					msgBox.Init("Title_Brief");
+					msgBox.Set("SetTitle", "恭喜您升到了$0级");
 					// One array serves both title and description formatting; element 0 is
 					// overwritten before each FillString call.
 					string[] paramList = new string[1]
 					{
 						UserData.Instance.Info.Level.ToString()
 					};
-					component.Set("FillTitle", paramList);
-					component.Set("SetTexture", Common.GetCardHeadPath(UserData.Instance.Info.Avatar, UserData.Instance.Info.Sex.ToString()));
+					msgBox.Set("FillTitle", paramList);
+					msgBox.Set("SetTexture", Common.GetCardHeadPath(UserData.Instance.Info.Avatar, UserData.Instance.Info.Sex.ToString()));
 					// "Lvup_3_50" gives "COST+3, " plus the HP text with 50 filled in; a fourth
 					// field adds the friend-limit text.
-					string text = "COST+" + array[1] + ", ";
-					text += LanguageSystem.Instance.IDTable.GetUIString("英雄血量+$0");
-					paramList[0] = array[2];
-					text = Common.FillString(text, paramList);
-					if (array.Length >= 4)
+					string description = "COST+" + fields[1] + ", ";
+					description += LanguageSystem.Instance.IDTable.GetUIString("英雄血量+$0");
+					paramList[0] = fields[2];
+					description = Common.FillString(description, paramList);
+					if (fields.Length >= 4)
 					{
-						text = text + ", " + LanguageSystem.Instance.IDTable.GetUIString("好友数量上限+$0");
-						paramList[0] = array[3];
-						text = Common.FillString(text, paramList);
+						description = description + ", " + LanguageSystem.Instance.IDTable.GetUIString("好友数量上限+$0");
+						paramList[0] = fields[3];
+						description = Common.FillString(description, paramList);
 					}
-					component.Set("SetDiscp", text);
+					msgBox.Set("SetDiscp", description);
 					break;
 				}
 				case "Cards":
 				{
-					component.Init("Icon_Brief");
-					component.Set("SetTitle", "congratulations1");
+					msgBox.Init("Icon_Brief");
+					msgBox.Set("SetTitle", "congratulations1");
 					// An unknown card id still shows the box, with empty icon and name and one
 					// star.
-					CardData cardForID4 = Singleton<CardDataBase>.Instance.GetCardForID(array[1]);
-					if (cardForID4 != null)
+					CardData card = Singleton<CardDataBase>.Instance.GetCardForID(fields[1]);
+					if (card != null)
 					{
-						component.Set("SetTexture", Common.GetCardHeadPath(cardForID4.CardId));
-						component.Set("SetDiscp", cardForID4.CardName);
-						component.Set("SetStar", cardForID4.Star);
+						msgBox.Set("SetTexture", Common.GetCardHeadPath(card.CardId));
+						msgBox.Set("SetDiscp", card.CardName);
+						msgBox.Set("SetStar", card.Star);
 					}
 					else
 					{
-						component.Set("SetTexture", "");
-						component.Set("SetDiscp", "");
-						component.Set("SetStar", 1);
+						msgBox.Set("SetTexture", "");
+						msgBox.Set("SetDiscp", "");
+						msgBox.Set("SetStar", 1);
 					}
-					component.Set("SetIconCount", array[2]);
+					msgBox.Set("SetIconCount", fields[2]);
 					break;
 				}
 				case "Card":
 				{
-					component.Init("Icon_Brief");
-					component.Set("SetTitle", "congratulations1");
-					CardData cardForID3 = Singleton<CardDataBase>.Instance.GetCardForID(array[1]);
-					if (cardForID3 != null)
+					msgBox.Init("Icon_Brief");
+					msgBox.Set("SetTitle", "congratulations1");
+					CardData card = Singleton<CardDataBase>.Instance.GetCardForID(fields[1]);
+					if (card != null)
 					{
-						component.Set("SetTexture", Common.GetCardHeadPath(cardForID3.CardId));
-						component.Set("SetDiscp", cardForID3.CardName);
-						component.Set("SetStar", cardForID3.Star);
+						msgBox.Set("SetTexture", Common.GetCardHeadPath(card.CardId));
+						msgBox.Set("SetDiscp", card.CardName);
+						msgBox.Set("SetStar", card.Star);
 					}
 					else
 					{
-						component.Set("SetTexture", "");
-						component.Set("SetDiscp", "");
-						component.Set("SetStar", 1);
+						msgBox.Set("SetTexture", "");
+						msgBox.Set("SetDiscp", "");
+						msgBox.Set("SetStar", 1);
 					}
 					break;
 				}
 				case "MazeCard":
 				{
-					component.Init("Icon_Brief");
-					component.Set("SetTitle", "congratulations2");
-					CardData cardForID2 = Singleton<CardDataBase>.Instance.GetCardForID(array[1]);
-					if (cardForID2 != null)
+					msgBox.Init("Icon_Brief");
+					msgBox.Set("SetTitle", "congratulations2");
+					CardData card = Singleton<CardDataBase>.Instance.GetCardForID(fields[1]);
+					if (card != null)
 					{
-						component.Set("SetTexture", Common.GetCardHeadPath(cardForID2.CardId));
-						component.Set("SetDiscp", cardForID2.CardName);
-						component.Set("SetStar", cardForID2.Star);
+						msgBox.Set("SetTexture", Common.GetCardHeadPath(card.CardId));
+						msgBox.Set("SetDiscp", card.CardName);
+						msgBox.Set("SetStar", card.Star);
 					}
 					else
 					{
-						component.Set("SetTexture", "");
-						component.Set("SetDiscp", "");
-						component.Set("SetStar", 1);
+						msgBox.Set("SetTexture", "");
+						msgBox.Set("SetDiscp", "");
+						msgBox.Set("SetStar", 1);
 					}
 					break;
 				}
 				case "Contract":
 				{
-					component.Init("Icon_Brief");
-					component.Set("SetTitle", "congratulations5");
+					msgBox.Init("Icon_Brief");
+					msgBox.Set("SetTitle", "congratulations5");
 					// The field after "Contract_" is split on '&': element 0 is the card id,
 					// element 1 the contract level, element 3 the skill id read at level 15.
-					string[] array2 = array[1].Split('&');
-					CardData cardForID = Singleton<CardDataBase>.Instance.GetCardForID(array2[0]);
-					if (cardForID != null)
+					string[] contractFields = fields[1].Split('&');
+					CardData card = Singleton<CardDataBase>.Instance.GetCardForID(contractFields[0]);
+					if (card != null)
 					{
-						component.Set("SetTexture", Common.GetCardHeadPath(cardForID.CardId));
-						component.Set("SetDiscp", cardForID.CardName);
-						component.Set("SetContractLev", array2[1]);
-						if (array2[1] == "15")
+						msgBox.Set("SetTexture", Common.GetCardHeadPath(card.CardId));
+						msgBox.Set("SetDiscp", card.CardName);
+						msgBox.Set("SetContractLev", contractFields[1]);
+						if (contractFields[1] == "15")
 						{
-							SkillData skillData = Singleton<SkillDataBase>.Instance.GetSkillData(array2[3]);
-							component.Set("SetContractSkillName", skillData.Name);
+							SkillData skillData = Singleton<SkillDataBase>.Instance.GetSkillData(contractFields[3]);
+							msgBox.Set("SetContractSkillName", skillData.Name);
 						}
 						else
 						{
-							component.Set("SetContractSkillName", "");
+							msgBox.Set("SetContractSkillName", "");
 						}
 					}
 					else
 					{
-						component.Set("SetTexture", "");
-						component.Set("SetDiscp", "");
+						msgBox.Set("SetTexture", "");
+						msgBox.Set("SetDiscp", "");
 					}
 					break;
 				}
 				case "Rune":
 				{
-					component.Init("Icon_Brief");
-					component.Set("SetTitle", "congratulations3");
-					RuneData runeForID = Singleton<RuneDataBase>.Instance.GetRuneForID(array[1]);
-					if (runeForID != null)
+					msgBox.Init("Icon_Brief");
+					msgBox.Set("SetTitle", "congratulations3");
+					RuneData rune = Singleton<RuneDataBase>.Instance.GetRuneForID(fields[1]);
+					if (rune != null)
 					{
-						component.Set("SetTexture", Common.GetRuneImgPath(runeForID.RuneId));
-						component.Set("SetDiscp", runeForID.RuneName);
-						component.Set("SetStar", runeForID.Star);
+						msgBox.Set("SetTexture", Common.GetRuneImgPath(rune.RuneId));
+						msgBox.Set("SetDiscp", rune.RuneName);
+						msgBox.Set("SetStar", rune.Star);
 					}
 					else
 					{
-						component.Set("SetTexture", "");
-						component.Set("SetDiscp", "");
-						component.Set("SetStar", 1);
+						msgBox.Set("SetTexture", "");
+						msgBox.Set("SetDiscp", "");
+						msgBox.Set("SetStar", 1);
 					}
 					break;
 				}
 				case "MazeRune":
 				{
-					component.Init("Icon_Brief");
-					component.Set("SetTitle", "congratulations4");
-					RuneData runeForID2 = Singleton<RuneDataBase>.Instance.GetRuneForID(array[1]);
-					if (runeForID2 != null)
+					msgBox.Init("Icon_Brief");
+					msgBox.Set("SetTitle", "congratulations4");
+					RuneData rune = Singleton<RuneDataBase>.Instance.GetRuneForID(fields[1]);
+					if (rune != null)
 					{
-						component.Set("SetTexture", Common.GetRuneImgPath(runeForID2.RuneId));
-						component.Set("SetDiscp", runeForID2.RuneName);
-						component.Set("SetStar", runeForID2.Star);
+						msgBox.Set("SetTexture", Common.GetRuneImgPath(rune.RuneId));
+						msgBox.Set("SetDiscp", rune.RuneName);
+						msgBox.Set("SetStar", rune.Star);
 					}
 					else
 					{
-						component.Set("SetTexture", "");
-						component.Set("SetDiscp", "");
-						component.Set("SetStar", 1);
+						msgBox.Set("SetTexture", "");
+						msgBox.Set("SetDiscp", "");
+						msgBox.Set("SetStar", 1);
 					}
 					break;
 				}
 				case "DragonGlass":
-					component.Init("Icon_Brief");
-					component.Set("SetTitle", "congratulations5");
-					component.Set("SetTexture", ExplorersController.Instance.DragonIconURL);
-					component.Set("SetDiscp", LanguageSystem.Instance.IDTable.GetUIString("ui_devilTrials_award_13") + "X" + array[1]);
+					msgBox.Init("Icon_Brief");
+					msgBox.Set("SetTitle", "congratulations5");
+					msgBox.Set("SetTexture", ExplorersController.Instance.DragonIconURL);
+					msgBox.Set("SetDiscp", LanguageSystem.Instance.IDTable.GetUIString("ui_devilTrials_award_13") + "X" + fields[1]);
 					break;
 				case "Cash":
-					component.Init("Icon_Brief");
-					component.Set("SetTitle", "congratulations5");
-					component.Set("SetDiscp", LanguageSystem.Instance.IDTable.GetUIString("Award_2") + array[1]);
-					component.Set("SetSprite", "icon_dimond_2");
+					msgBox.Init("Icon_Brief");
+					msgBox.Set("SetTitle", "congratulations5");
+					msgBox.Set("SetDiscp", LanguageSystem.Instance.IDTable.GetUIString("Award_2") + fields[1]);
+					msgBox.Set("SetSprite", "icon_dimond_2");
 					break;
 				case "InoriStone":
-					component.Init("Icon_Brief");
-					component.Set("SetTitle", "congratulations5");
-					component.Set("SetPropImg", "00");
-					component.Set("SetDiscp", LanguageSystem.Instance.IDTable.GetUIString("Award_88"));
-					component.Set("SetInoriStone", array[1]);
+					msgBox.Init("Icon_Brief");
+					msgBox.Set("SetTitle", "congratulations5");
+					msgBox.Set("SetPropImg", "00");
+					msgBox.Set("SetDiscp", LanguageSystem.Instance.IDTable.GetUIString("Award_88"));
+					msgBox.Set("SetInoriStone", fields[1]);
 					break;
 				case "Ticket":
-					component.Init("Icon_Brief");
-					component.Set("SetTitle", "congratulations5");
-					component.Set("SetDiscp", LanguageSystem.Instance.IDTable.GetUIString("Award_3") + array[1]);
-					component.Set("SetSprite", "icon_piece_1");
+					msgBox.Init("Icon_Brief");
+					msgBox.Set("SetTitle", "congratulations5");
+					msgBox.Set("SetDiscp", LanguageSystem.Instance.IDTable.GetUIString("Award_3") + fields[1]);
+					msgBox.Set("SetSprite", "icon_piece_1");
 					break;
 				case "Chip":
-					component.Init("Icon_Brief");
-					component.Set("SetTitle", "congratulations5");
-					component.Set("SetDiscp", LanguageSystem.Instance.IDTable.GetUIString("magicChip") + array[1]);
-					component.Set("SetSprite", "icon_piece_large.jpg");
+					msgBox.Init("Icon_Brief");
+					msgBox.Set("SetTitle", "congratulations5");
+					msgBox.Set("SetDiscp", LanguageSystem.Instance.IDTable.GetUIString("magicChip") + fields[1]);
+					msgBox.Set("SetSprite", "icon_piece_large.jpg");
 					break;
 				case "JourneyPoint":
-					component.Init("Point_Title");
-					component.Set("SetTitle", "congratulations5");
-					component.Set("SetCoins", array[1]);
+					msgBox.Init("Point_Title");
+					msgBox.Set("SetTitle", "congratulations5");
+					msgBox.Set("SetCoins", fields[1]);
 					break;
 				case "CrossServerStone":
-					component.Init("CrossServer_Stone");
-					component.Set("SetTitle", "congratulations5");
-					component.Set("SetCoins", array[1]);
+					msgBox.Init("CrossServer_Stone");
+					msgBox.Set("SetTitle", "congratulations5");
+					msgBox.Set("SetCoins", fields[1]);
 					break;
 				case "TrialStone":
-					component.Init("Trial_Stone");
-					component.Set("SetTitle", "congratulations5");
-					component.Set("SetTrialStones", array[1]);
+					msgBox.Init("Trial_Stone");
+					msgBox.Set("SetTitle", "congratulations5");
+					msgBox.Set("SetTrialStones", fields[1]);
 					break;
 				case "Prop":
 				{
-					component.Init("Prop_Brief");
-					component.Set("SetTitle", "congratulations5");
+					msgBox.Init("Prop_Brief");
+					msgBox.Set("SetTitle", "congratulations5");
 					// The field after "Prop_" is split on '&' into prop id and amount, e.g.
 					// "Prop_12&3" shows the name of prop 12 with " X 3".
-					string[] array3 = array[1].Split('&');
-					PropData propDataForID = Singleton<PropDataBase>.Instance.GetPropDataForID(array3[0]);
-					component.Set("SetPropImg", array3[0]);
-					component.Set("SetPropInfo", propDataForID.Name + " X " + array3[1]);
+					string[] propFields = fields[1].Split('&');
+					PropData prop = Singleton<PropDataBase>.Instance.GetPropDataForID(propFields[0]);
+					msgBox.Set("SetPropImg", propFields[0]);
+					msgBox.Set("SetPropInfo", prop.Name + " X " + propFields[1]);
 					break;
 				}
 				case "ConTicket":
-					component.Init("ConTicket_Brief");
-					component.Set("SetTitle", "congratulations5");
-					component.Set("SetPropInfo", "契约券 X " + array[1]);
+					msgBox.Init("ConTicket_Brief");
+					msgBox.Set("SetTitle", "congratulations5");
+					msgBox.Set("SetPropInfo", "契约券 X " + fields[1]);
 					break;
 				case "JourneyPointLevel":
-					component.Init("Point_Level");
-					component.Set("SetPointTitle", "firewar_goal");
-					component.Set("SetPointContent", "firewar_goalprice");
-					component.Set("SetPoints", array[1]);
+					msgBox.Init("Point_Level");
+					msgBox.Set("SetPointTitle", "firewar_goal");
+					msgBox.Set("SetPointContent", "firewar_goalprice");
+					msgBox.Set("SetPoints", fields[1]);
 					break;
 				case "CardChip":
 				{
-					component.Init("Chip_Brief");
-					component.Set("SetTitle", "congratulations7");
-					CardData cardForID5 = Singleton<CardDataBase>.Instance.GetCardForID(array[1]);
-					if (cardForID5 != null)
+					msgBox.Init("Chip_Brief");
+					msgBox.Set("SetTitle", "congratulations7");
+					CardData card = Singleton<CardDataBase>.Instance.GetCardForID(fields[1]);
+					if (card != null)
 					{
-						component.Set("SetTexture", Common.GetCardHeadPath(cardForID5.CardId));
-						component.Set("SetDiscp", cardForID5.CardName);
-						component.Set("SetStar", cardForID5.Star);
+						msgBox.Set("SetTexture", Common.GetCardHeadPath(card.CardId));
+						msgBox.Set("SetDiscp", card.CardName);
+						msgBox.Set("SetStar", card.Star);
 					}
 					else
 					{
-						component.Set("SetTexture", "");
-						component.Set("SetDiscp", "");
-						component.Set("SetStar", 1);
+						msgBox.Set("SetTexture", "");
+						msgBox.Set("SetDiscp", "");
+						msgBox.Set("SetStar", 1);
 					}
-					component.Set("SetIconCount", array[2]);
+					msgBox.Set("SetIconCount", fields[2]);
 					break;
 				}
 				}
@@ -333,7 +333,7 @@ public class BonusShow
 				// the batch-level callback fires when that box slides out.
 				if (m_queueBonus.Count == 0)
 				{
-					Slider_MsgBox slider_MsgBox = component;
+					Slider_MsgBox lastBox = msgBox;
 					if (finishedCallback == null)
 					{
 						finishedCallback = delegate(int click)
@@ -350,7 +350,7 @@ public class BonusShow
 							}
 						};
 					}
-					slider_MsgBox.SetCallback(finishedCallback);
+					lastBox.SetCallback(finishedCallback);
 				}
 			});
 		}
