@@ -96,7 +96,7 @@ public abstract class BattleAction
 			}
 			catch (System.Exception)
 			{
-				return 1001;
+				return (int)OpCode.Op_CardLibrary2Hand;
 			}
 		}
 	}
@@ -267,18 +267,18 @@ public abstract class BattleAction
 		{
 			return;
 		}
-		JsonData jsonData = m_pobjActionData["Target"];
-		if (jsonData != null && jsonData.IsObject)
+		JsonData target = m_pobjActionData["Target"];
+		if (target != null && target.IsObject)
 		{
 			// The side is chosen by UUID prefix: "atk_" goes to the attacker, and everything else
 			// goes to the defender.
-			if (jsonData["UUID"].ToString().StartsWith("atk_"))
+			if (target["UUID"].ToString().StartsWith("atk_"))
 			{
-				battleGround.Attacker.AddCard(jsonData);
+				battleGround.Attacker.AddCard(target);
 			}
 			else
 			{
-				battleGround.Defender.AddCard(jsonData);
+				battleGround.Defender.AddCard(target);
 			}
 		}
 	}
@@ -338,17 +338,17 @@ public abstract class BattleAction
 	public void Play()
 	{
 		Counter++;
-		string text = ToString();
+		string logLine = ToString();
 		if (GetExtraBool("deprecated"))
 		{
-			UnityEngine.Debug.LogWarning("废弃操作: " + text);
+			UnityEngine.Debug.LogWarning("废弃操作: " + logLine);
 			OnFinish();
 		}
 		else
 		{
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(logLine))
 			{
-				UnityEngine.Debug.Log(text);
+				UnityEngine.Debug.Log(logLine);
 			}
 			if (GameClient.Instance.TextBattle)
 			{
@@ -465,38 +465,38 @@ public abstract class BattleAction
 		stringBuilder.AppendFormat("[{0}({1})]({2}) ", recordPlayer.currRound, Index, Counter);
 		if (GetExtra("spell_id") != null)
 		{
-			int num = (int)GetExtra("spell_id");
-			int num2 = ((GetExtra("spell_effect") != null) ? ((int)GetExtra("spell_effect")) : 0);
-			SkillData skillData = ((num == 0) ? null : Singleton<SkillDataBase>.Instance.GetSkillData(num.ToString()));
+			int spellId = (int)GetExtra("spell_id");
+			int spellEffect = ((GetExtra("spell_effect") != null) ? ((int)GetExtra("spell_effect")) : 0);
+			SkillData skillData = ((spellId == 0) ? null : Singleton<SkillDataBase>.Instance.GetSkillData(spellId.ToString()));
 			// A spell_effect of 10000 with no matching skill is logged as a normal attack.
-			bool num3 = num2 == 10000;
+			bool isNormalAttack = spellEffect == 10000;
 			if (skillData != null)
 			{
-				stringBuilder.AppendFormat("{0} 技能:{1}[{2}({3})]", UUID, skillData.Name, num, num2);
+				stringBuilder.AppendFormat("{0} 技能:{1}[{2}({3})]", UUID, skillData.Name, spellId, spellEffect);
 			}
-			else if (num3)
+			else if (isNormalAttack)
 			{
 				stringBuilder.AppendFormat("{0} 普通攻击", UUID);
 			}
 			else
 			{
-				stringBuilder.AppendFormat("{0} 技能:未知[{1}({2})]", UUID, num, num2);
+				stringBuilder.AppendFormat("{0} 技能:未知[{1}({2})]", UUID, spellId, spellEffect);
 			}
 			if (GetExtraBool("deprecated_spell_log"))
 			{
 				stringBuilder.Append(" --废弃的技能战报");
 				return stringBuilder.ToString();
 			}
-			bool extraBool = GetExtraBool("finish");
+			bool castFinished = GetExtraBool("finish");
 			if (OP == OpCode.OP_SpellCast)
 			{
-				stringBuilder.AppendFormat(string.Format(" 发动{0} 特效:{1}", extraBool ? "完成" : "开始", GetExtraInt("vfx")));
-				JsonData extra = GetExtra("cast_counters");
-				if (extra != null)
+				stringBuilder.AppendFormat(string.Format(" 发动{0} 特效:{1}", castFinished ? "完成" : "开始", GetExtraInt("vfx")));
+				JsonData castCounters = GetExtra("cast_counters");
+				if (castCounters != null)
 				{
 					FighterBase attacker = battleGround.Attacker;
 					FighterBase defender = battleGround.Defender;
-					stringBuilder.AppendFormat(" atk:[{0}/{1}] def:[{2}/{3}] share:[{4}/{5}]", (int)extra["atk"], attacker.MaxSpecCasts, (int)extra["def"], defender.MaxSpecCasts, (int)extra["share"], battleGround.MaxShareCasts);
+					stringBuilder.AppendFormat(" atk:[{0}/{1}] def:[{2}/{3}] share:[{4}/{5}]", (int)castCounters["atk"], attacker.MaxSpecCasts, (int)castCounters["def"], defender.MaxSpecCasts, (int)castCounters["share"], battleGround.MaxShareCasts);
 				}
 			}
 			else
@@ -531,8 +531,8 @@ public abstract class BattleAction
 			stringBuilder.AppendFormat("双方整理卡牌");
 			return stringBuilder.ToString();
 		}
-		string arg = (m_pobjActionData.Contains("Extra") ? m_pobjActionData["Extra"].ToJson() : "");
-		stringBuilder.AppendFormat("{0} 操作:{1} 目标:{2} 数值:{3} Extra:{4}", UUID, OP, targetToString(), Value, arg);
+		string extraJson = (m_pobjActionData.Contains("Extra") ? m_pobjActionData["Extra"].ToJson() : "");
+		stringBuilder.AppendFormat("{0} 操作:{1} 目标:{2} 数值:{3} Extra:{4}", UUID, OP, targetToString(), Value, extraJson);
 		return stringBuilder.ToString();
 	}
 
