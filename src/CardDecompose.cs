@@ -47,7 +47,7 @@ public class CardDecompose : UIWindow
 
     public void DynamisAddCards()
     {
-        JsonData jData = JsonMapper.ToObject("[]");
+        JsonData selectedIds = JsonMapper.ToObject("[]");
         string[] strPreys = null;
 
         strPreys = m_CardData.m_strIDs.ToArray();
@@ -61,14 +61,14 @@ public class CardDecompose : UIWindow
         {
             for (int i = 0; i < strPreys.Length; ++i)
             {
-                jData.Add(strPreys[i]);
+                selectedIds.Add(strPreys[i]);
             }
         }
 
 
 
-        m_DynamisObj_Card.Init(jData);
-        setSelectNum(jData.Count);
+        m_DynamisObj_Card.Init(selectedIds);
+        setSelectNum(selectedIds.Count);
     }
 
     public void setSelectNum(int num)
@@ -92,52 +92,52 @@ public class CardDecompose : UIWindow
         IDictionary myDictionary = Award;
         // The award object is assumed to hold exactly three tier thresholds as keys; more than
         // three overflows this array and fewer leaves zeros that sort to the front.
-        int[] nums = new int[3];
+        int[] thresholds = new int[3];
         int j = 0;
         foreach (DictionaryEntry item in myDictionary)
         {
-            nums[j] = int.Parse(item.Key.ToString());
+            thresholds[j] = int.Parse(item.Key.ToString());
             j++;
 
         }
         // Keys come out of the dictionary in no guaranteed numeric order, so they are sorted
         // ascending; tier i then lines up with Items[i], check[i] and checkreach[i].
-        Array.Sort(nums);
-        int cnum = int.Parse(DecInfo["info"]["decNum"].ToString());
+        Array.Sort(thresholds);
+        int decNum = int.Parse(DecInfo["info"]["decNum"].ToString());
 
-        // Bar width scales decNum against the highest tier, which sits in nums[2] after the sort;
+        // Bar width scales decNum against the highest tier, which sits in thresholds[2] after the sort;
         // 645 is the full width. Example: decNum 30 with top tier 60 gives 322. Integer division
         // truncates, and a decNum above the top tier makes the bar wider than 645.
-        int barsize = (645 * cnum )/ nums[2];
+        int barsize = (645 * decNum )/ thresholds[2];
 
         m_bar.transform.localScale = new Vector3(barsize, 16, 0);
 
         for (int i = 0; i < 3; i++)
         {
-            JsonData DeInfo = Award[nums[i].ToString()];
+            JsonData tierAwards = Award[thresholds[i].ToString()];
             UIPanel mask = Items[i].transform.Find("Mask").GetComponent<UIPanel>();
             UILabel titleNum = Items[i].transform.Find("num").GetComponent<UILabel>();
-            UILabel sNum = Items[i].transform.Find("SuipianNum").GetComponent<UILabel>();
-            UILabel gNum = Items[i].transform.Find("gemNUm").GetComponent<UILabel>();
-            titleNum.text = nums[i].ToString();
-            for (int j1 = 0; j1 < DeInfo.Count; j1++)
+            UILabel fragmentNum = Items[i].transform.Find("SuipianNum").GetComponent<UILabel>();
+            UILabel gemNum = Items[i].transform.Find("gemNUm").GetComponent<UILabel>();
+            titleNum.text = thresholds[i].ToString();
+            for (int j1 = 0; j1 < tierAwards.Count; j1++)
             {
                 // AwardType "2" fills the gem label from AwardValue, while type "7" fills the
                 // fragment label from AwardNum; other types are not shown.
-                if (DeInfo[j1]["AwardType"].ToString() == "2")
+                if (tierAwards[j1]["AwardType"].ToString() == "2")
                 {
-                    gNum.text = DeInfo[j1]["AwardValue"].ToString();
+                    gemNum.text = tierAwards[j1]["AwardValue"].ToString();
                 }
-                if (DeInfo[j1]["AwardType"].ToString() == "7")
+                if (tierAwards[j1]["AwardType"].ToString() == "7")
                 {
-                    sNum.text = DeInfo[j1]["AwardNum"].ToString();
+                    fragmentNum.text = tierAwards[j1]["AwardNum"].ToString();
                 }
             }
 
             // A tier counts as reached once today's decomposed total equals or passes its
             // threshold; reached tiers show the reach mark and the mask instead of the plain
             // check.
-            if (cnum >= nums[i])
+            if (decNum >= thresholds[i])
             {
 
                 check[i].gameObject.SetActive(false);
@@ -209,21 +209,21 @@ public class CardDecompose : UIWindow
     {
         // The selected ids are joined with "_" into a single field, e.g. "12_34_56"; an empty
         // selection never gets here because OnDecompose returns first.
-        string str1 = "";
+        string userCardIds = "";
         for (int i = 0; i < m_CardData.m_strIDs.Count; i++)
         {
             if (i == 0)
             {
-                str1 = m_CardData.m_strIDs[i];
+                userCardIds = m_CardData.m_strIDs[i];
             }
             else
             {
-                str1 = str1 + "_" + m_CardData.m_strIDs[i];
+                userCardIds = userCardIds + "_" + m_CardData.m_strIDs[i];
             }
         }
         UISystem.Instance.StartLoading(this.gameObject);
         WWWForm wwwform = new WWWForm();
-        wwwform.AddField("UserCardIds", str1);
+        wwwform.AddField("UserCardIds", userCardIds);
         GameServer.Instance.Request("cardchip.php?do=DecCards", wwwform, NetDecCardsRes);
     }
 
@@ -234,7 +234,7 @@ public class CardDecompose : UIWindow
         UserData.Instance.RequestUserInfo();
         if (ret.Success)
         {
-            JsonData rData = ret.Body;
+            JsonData result = ret.Body;
 
 
             // The selection is cleared before the list is rebuilt, so the refreshed view and the
@@ -243,7 +243,7 @@ public class CardDecompose : UIWindow
             DynamisAddCards();
             UISystem.Instance.CreateWindow("GUI/StrengthenRoom/FragResult", delegate (UIWindow layer)
             {
-                layer.GetComponent<FragResult>().Init(rData);
+                layer.GetComponent<FragResult>().Init(result);
             });
             WWWForm wwwform = new WWWForm();
             // Requesting GetDecInfo again refreshes the counts, the bar and the tier marks after a
@@ -269,9 +269,9 @@ public class CardDecompose : UIWindow
                     if (ret == 1)
                     {
                         UISystem.Instance.StartLoading(this.gameObject);
-                        WWWForm wwwform1 = new WWWForm();
-                        wwwform1.AddField("UserCardId", id);
-                        GameServer.Instance.Request("cardchip.php?do=Decompose", wwwform1, NetRDecompose);
+                        WWWForm wwwform = new WWWForm();
+                        wwwform.AddField("UserCardId", id);
+                        GameServer.Instance.Request("cardchip.php?do=Decompose", wwwform, NetRDecompose);
                     }
                 });
             });
@@ -299,14 +299,14 @@ public class CardDecompose : UIWindow
         {
             // The lookup result is used without a null check, so every selected id must still
             // exist in the user's card list.
-            UserCardInfo mUserCardInfo = UserData.Instance.Cards.GetUserCardInfo(m_CardData.m_strIDs[i]);
+            UserCardInfo cardInfo = UserData.Instance.Cards.GetUserCardInfo(m_CardData.m_strIDs[i]);
             // A card of five stars or more, or at level five or above, triggers the confirmation
             // box before anything is destroyed.
-            if (Singleton<CardDataBase>.Instance.GetCardForID(mUserCardInfo.CardId).Star >= 5)
+            if (Singleton<CardDataBase>.Instance.GetCardForID(cardInfo.CardId).Star >= 5)
             {
                 return true;
             }
-            if (mUserCardInfo.Level >= 5)
+            if (cardInfo.Level >= 5)
             {
                 return true;
             }
@@ -328,9 +328,9 @@ public class CardDecompose : UIWindow
     {
         // DecInfo is only set by the GetDecInfo response, so this reads it as null if the player
         // taps before that reply arrives.
-        int id = int.Parse(DecInfo["info"]["DayDec"].ToString());
+        int dayDecLeft = int.Parse(DecInfo["info"]["DayDec"].ToString());
         // DayDec is the remaining daily allowance; at zero or below, the picker is never opened.
-        if (id <= 0)
+        if (dayDecLeft <= 0)
         {
             UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab", delegate (UIMessageBox layer)
             {
@@ -342,9 +342,9 @@ public class CardDecompose : UIWindow
         string tips = "UI_FragDecompose_kxzdsx";
         // When the remaining daily allowance is ten or less, it becomes the selection limit and
         // the tip switches to the allowance-based text. Example: DayDec 4 gives maxCard 4.
-        if (maxCard >= id)
+        if (maxCard >= dayDecLeft)
         {
-            maxCard = id;
+            maxCard = dayDecLeft;
             tips = "UI_FragDecompose_kxzdsxcgkfj";
         }
         UISystem.Instance.CreateWindow("GUI/StrengthenRoom/SelectBase", delegate (UIWindow layer)
@@ -376,13 +376,13 @@ public class CardDecompose : UIWindow
     private bool OnCanShow(string userID, bool bCheckbox)
     {
         UserCardInfo cardInfo = UserData.Instance.Cards.GetUserCardInfo(userID);
-        CardData data = cardInfo == null ? null : Singleton<CardDataBase>.Instance.GetCardForID(cardInfo.CardId);
-        if (cardInfo == null || data == null)
+        CardData card = cardInfo == null ? null : Singleton<CardDataBase>.Instance.GetCardForID(cardInfo.CardId);
+        if (cardInfo == null || card == null)
         {
             return false;
         }
 
-        if (!data.CanDecompose)
+        if (!card.CanDecompose)
         {
             return false;
         }
@@ -392,7 +392,7 @@ public class CardDecompose : UIWindow
             return false;
         }
 
-        if (data.isContract)
+        if (card.isContract)
         {
             return false;
         }
@@ -407,15 +407,15 @@ public class CardDecompose : UIWindow
 
     private bool OnCanSelect(string userID, bool bCheckbox)
     {
-        int id = m_CardData.m_strIDs.ToArray().Length;
-        int maxid = int.Parse(DecInfo["info"]["DayDec"].ToString());
+        int selectedCount = m_CardData.m_strIDs.ToArray().Length;
+        int dayDecLeft = int.Parse(DecInfo["info"]["DayDec"].ToString());
         // Ten is the hard per-batch limit, matching the maxCard cap in OnClickSelectCard; the
         // second check also stops selection once the day's remaining allowance is used up.
-        if (id == 10)
+        if (selectedCount == 10)
         {
             return false;
         }
-        if (id >= maxid)
+        if (selectedCount >= dayDecLeft)
         {
             return false;
         }
@@ -423,15 +423,15 @@ public class CardDecompose : UIWindow
 
 
         UserCardInfo cardInfo = UserData.Instance.Cards.GetUserCardInfo(userID);
-        CardData data = cardInfo == null ? null : Singleton<CardDataBase>.Instance.GetCardForID(cardInfo.CardId);
-        if (cardInfo == null || data == null)
+        CardData card = cardInfo == null ? null : Singleton<CardDataBase>.Instance.GetCardForID(cardInfo.CardId);
+        if (cardInfo == null || card == null)
         {
             return false;
         }
 
         // Only cards of four stars or more may be picked, even though OnCanShow lists every
         // decomposable card.
-        if (data.Star < 4)
+        if (card.Star < 4)
         {
             return false;
         }
