@@ -133,32 +133,32 @@ public class DailytaskItem : MonoBehaviour
     /// </summary>
     private void SetActivePoint(int point)
     {
-        int activePonitPos = 0;
-        int[] value = new int[3];
-        // Values of 100 or more leave activePonitPos at 0, so every digit group is hidden;
+        int digitCount = 0;
+        int[] digits = new int[3];
+        // Values of 100 or more leave digitCount at 0, so every digit group is hidden;
         // negative values take the one-digit branch.
         if (point < 10)
         {
-            activePonitPos = 1;
-            value[0] = point;
+            digitCount = 1;
+            digits[0] = point;
         }
         else if (point >= 10 && point <= 99)
         {
-            activePonitPos = 2;
-            // Example: 25 gives value[0]=5 and value[1]=2 with group index 1 shown.
-            value[0] = point % 10;
-            value[1] = point / 10;
+            digitCount = 2;
+            // Example: 25 gives digits[0]=5 and digits[1]=2 with group index 1 shown.
+            digits[0] = point % 10;
+            digits[1] = point / 10;
         }
         for (int i = 0; i < mActivePoint.Length; i++)
         {
-            if (i == (activePonitPos - 1))
+            if (i == (digitCount - 1))
             {
                 mActivePoint[i].gameObject.SetActive(true);
-                for (int j = 0; j < activePonitPos; j++)
+                for (int j = 0; j < digitCount; j++)
                 {
                     // Each digit loads the texture named by that digit, so textures 0 to 9 must
                     // exist under this path.
-                    mActivePoint[i].transform.Find("num" + j).GetComponent<UITexture>().mainTexture = ResourceSystem.Load("UIAtlas/Dailytasks/num/" + value[j]) as Texture;
+                    mActivePoint[i].transform.Find("num" + j).GetComponent<UITexture>().mainTexture = ResourceSystem.Load("UIAtlas/Dailytasks/num/" + digits[j]) as Texture;
                 }
             }
             else
