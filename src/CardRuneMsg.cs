@@ -161,13 +161,13 @@ public class CardRuneMsg : MonoBehaviour
 				else
 				{
 					m_objCardSeeDetails.SetActive(true);
-					GameObject obj = GameObject.Instantiate(m_objCardElement);
-					m_pobjLeftElement = obj;
-					obj.transform.parent = m_Cardparent;
-					obj.transform.localPosition = new Vector3(0, 0, -1);
-					obj.transform.localScale = new Vector3(1f, 1f, 1f);
-					obj.name = "CardElement_" + m_SelectData.m_strIDs[0];
-					UICardElement card = obj.GetComponent<UICardElement>();
+					GameObject cardObject = GameObject.Instantiate(m_objCardElement);
+					m_pobjLeftElement = cardObject;
+					cardObject.transform.parent = m_Cardparent;
+					cardObject.transform.localPosition = new Vector3(0, 0, -1);
+					cardObject.transform.localScale = new Vector3(1f, 1f, 1f);
+					cardObject.name = "CardElement_" + m_SelectData.m_strIDs[0];
+					UICardElement card = cardObject.GetComponent<UICardElement>();
 
 					card.setCard(userCardInfo.UserCardId, userCardInfo.Level);
 					card.GetComponent<BoxCollider>().enabled = false;
@@ -434,9 +434,9 @@ public class CardRuneMsg : MonoBehaviour
 		if (haveEliteStarCard())
 		{
 			UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelBoxPrefab", (layer) => {
-				AgreeCancelBox randomgiftCancelBox = layer.GetComponent<AgreeCancelBox>();
-				randomgiftCancelBox.Init("强化材料包含4星卡牌提示");
-				randomgiftCancelBox.SetCallback(SendStrengthCard);
+				AgreeCancelBox confirmBox = layer.GetComponent<AgreeCancelBox>();
+				confirmBox.Init("强化材料包含4星卡牌提示");
+				confirmBox.SetCallback(SendStrengthCard);
 			});
 		}
 		else
@@ -490,9 +490,9 @@ public class CardRuneMsg : MonoBehaviour
 		if (haveEliteStarRune())
 		{
 			UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AgreeCancelBoxPrefab", (layer) => {
-				AgreeCancelBox randomgiftCancelBox = layer.GetComponent<AgreeCancelBox>();
-				randomgiftCancelBox.Init("材料包含4星或以上符文提示");
-				randomgiftCancelBox.SetCallback(SendStrengthRune);
+				AgreeCancelBox confirmBox = layer.GetComponent<AgreeCancelBox>();
+				confirmBox.Init("材料包含4星或以上符文提示");
+				confirmBox.SetCallback(SendStrengthRune);
 			});
 		}
 		else
@@ -683,32 +683,32 @@ public class CardRuneMsg : MonoBehaviour
 
 	private string getPreyCards()
 	{
-		string str = "";
+		string materialIds = "";
 		// Material ids are joined with '_' and no trailing separator. Example: ["a","b"] gives
 		// "a_b". An empty list gives "".
 		for (int i = 0; i < m_MaterialData.m_strIDs.Count; i++)
 		{
 			if (i != 0)
 			{
-				str += "_";
+				materialIds += "_";
             }
-			str += m_MaterialData.m_strIDs[i];
+			materialIds += m_MaterialData.m_strIDs[i];
 		}
-		return str;
+		return materialIds;
 	}
 
 	private string getPreyRunes()
 	{
-		string str = "";
+		string materialIds = "";
 		for (int i = 0; i < m_MaterialData.m_strIDs.Count; i++)
 		{
 			if (i != 0)
 			{
-				str += "_";
+				materialIds += "_";
             }
-			str += m_MaterialData.m_strIDs[i];
+			materialIds += m_MaterialData.m_strIDs[i];
 		}
-		return str;
+		return materialIds;
 	}
 
 	private string calculateCardPrice()
@@ -764,7 +764,7 @@ public class CardRuneMsg : MonoBehaviour
 	//显示列表
 	private void DynamisAddCards()
 	{
-		JsonData jsonData = JsonMapper.ToObject("[]");
+		JsonData rows = JsonMapper.ToObject("[]");
 		string[] childrenIDs = null;
 		if (m_bIsCard)
 		{
@@ -781,25 +781,25 @@ public class CardRuneMsg : MonoBehaviour
 			// give rows (0,1) and (2,"").
 			for (int j = 0; j < childrenIDs.Length; j++)
 			{
-				JsonData jr = new JsonData();
+				JsonData row = new JsonData();
 				if (j % 2 == 0)
 				{
-					jr["One"] = childrenIDs[j];
+					row["One"] = childrenIDs[j];
 					if (j == childrenIDs.Length - 1)
 					{
-						jr["Two"] = "";
+						row["Two"] = "";
 					}
 					else
 					{
-						jr["Two"] = childrenIDs[j + 1];
+						row["Two"] = childrenIDs[j + 1];
 					}
-					jsonData.Add(jr);
+					rows.Add(row);
 				}
 			}
 		}
 
 		//生成列表
-		m_DynamisObj.Init(jsonData);
+		m_DynamisObj.Init(rows);
 	}
 
 	private void AddObjCallBack(GameObject obj, JsonData data)
@@ -1125,7 +1125,7 @@ public class CardRuneMsg : MonoBehaviour
         }
 
         MaterialInfo info = new MaterialInfo();
-        int num2 = cardIDs.Length;
+        int index = cardIDs.Length;
         int strengExpAdd = UserData.Instance.Legion.StrengExpAdd;
         // The legion bonus is raised to at least 1 percent for ranking only, so it only changes
         // the ordering and is never sent.
@@ -1134,9 +1134,9 @@ public class CardRuneMsg : MonoBehaviour
             strengExpAdd = 1;
         }
 
-        while (--num2 > -1)
+        while (--index > -1)
         {
-            string userID = cardIDs[num2];
+            string userID = cardIDs[index];
 
             // Passing true applies the checkbox rule, so only level-0 cards that are outside the
             // card group, unlocked, under 5 stars and not contract cards get this far.
@@ -1207,7 +1207,7 @@ public class CardRuneMsg : MonoBehaviour
         m_MaterialData.m_strIDs.Clear();
         // Remaining exp is measured up to the level cap (the evolved cap for evolved cards), not
         // just to the next level, so auto-select aims to max the target out in one go.
-        float exceptExp = cardDataTarget.ExpArray[userCardInfoTarget.Evolution ? CardData.MaxLevelAfterEvolution : CardData.MaxLevel] - userCardInfoTarget.Exp;
+        float neededExp = cardDataTarget.ExpArray[userCardInfoTarget.Evolution ? CardData.MaxLevelAfterEvolution : CardData.MaxLevel] - userCardInfoTarget.Exp;
         //从大到小添加材料
         for (int i = 0; i < expCount; i++)
         {
@@ -1220,11 +1220,11 @@ public class CardRuneMsg : MonoBehaviour
             // Greedy fill from the highest-exp material down: a material is taken unless it would
             // overshoot the remaining need by 10 or more. Example: need 100, materials 120, 95, 8
             // gives skip 120 (100-120=-20), take 95 (need 5), take 8 (need -3, stop).
-            if (exceptExp - expList[i].exp > -10.0f)
+            if (neededExp - expList[i].exp > -10.0f)
             {
-                exceptExp -= expList[i].exp;
+                neededExp -= expList[i].exp;
                 m_MaterialData.m_strIDs.Add(expList[i].userID);
-                if (exceptExp <= 0.0f)
+                if (neededExp <= 0.0f)
                 {
                     break;
                 }
@@ -1236,7 +1236,7 @@ public class CardRuneMsg : MonoBehaviour
         // If the greedy pass left exp still needed, the lowest-exp material (last in the sorted
         // list) is appended once more, unless it is already the last one added, so the target
         // still gains something.
-        if (exceptExp > 0.0f)
+        if (neededExp > 0.0f)
         {
             // realSize < 1 guards the index when the greedy pass added nothing.
             if (realSize < 1 || m_MaterialData.m_strIDs[realSize - 1] != expList[expCount - 1].userID)
@@ -1263,16 +1263,16 @@ public class CardRuneMsg : MonoBehaviour
         }
 
         MaterialInfo info = new MaterialInfo();
-        int num2 = runeIDs.Length;
+        int index = runeIDs.Length;
         int strengExpAdd = UserData.Instance.Legion.StrengExpAdd;
         if (strengExpAdd < 1)
         {
             strengExpAdd = 1;
         }
 
-        while (--num2 > -1)
+        while (--index > -1)
         {
-            string userID = runeIDs[num2];
+            string userID = runeIDs[index];
 
             // The same rules as manual rune material choice, with the level-0 requirement added.
             if (!OnCanSelect_RuneMaterial(userID, true))
@@ -1338,16 +1338,16 @@ public class CardRuneMsg : MonoBehaviour
 
         m_MaterialData.m_strIDs.Clear();
         // Runes use the single RuneData.MaxLevel cap; there is no evolution branch here.
-        float exceptExp = runeDataTarget.ExpArray[RuneData.MaxLevel] - runeInfoTarget.Exp;
+        float neededExp = runeDataTarget.ExpArray[RuneData.MaxLevel] - runeInfoTarget.Exp;
 
         //从大到小添加材料
         for (int i = 0; i < expCount; i++)
         {
-            if (exceptExp - expList[i].exp > -10.0f)
+            if (neededExp - expList[i].exp > -10.0f)
             {
-                exceptExp -= expList[i].exp;
+                neededExp -= expList[i].exp;
                 m_MaterialData.m_strIDs.Add(expList[i].userID);
-                if (exceptExp <= 0.0f)
+                if (neededExp <= 0.0f)
                 {
                     break;
                 }
@@ -1356,7 +1356,7 @@ public class CardRuneMsg : MonoBehaviour
 
         //判断是否需要添加升级卡
         int realSize = m_MaterialData.m_strIDs.Count;
-        if (exceptExp > 0.0f)
+        if (neededExp > 0.0f)
         {
             if (realSize < 1 || m_MaterialData.m_strIDs[realSize - 1] != expList[expCount - 1].userID)
             {
