@@ -602,7 +602,7 @@ public class CardRuneDetailsWindow : UIWindow
         {
             if (!string.IsNullOrEmpty(userCard?.AwakingLevel))
             {
-                var b = int.TryParse(userCard.AwakingLevel, out cardAwakenLevel);
+                var parsed = int.TryParse(userCard.AwakingLevel, out cardAwakenLevel);
             }
             else
             {
@@ -835,17 +835,17 @@ public class CardRuneDetailsWindow : UIWindow
 
         // The last fixed common slot is the template for extra slots once all fixed slots are
         // used.
-        var slot1 = obj_commonSkills[obj_commonSkills.Length - 1];
+        var slotTemplate = obj_commonSkills[obj_commonSkills.Length - 1];
 
         // One slot string may hold several skill ids joined with '_', for example "12_34", and
         // each gets its own row. Empty and "0" ids are skipped.
-        var idxes = spellBaseSlot.Split('_');
-        foreach (var id in idxes)
+        var skillIds = spellBaseSlot.Split('_');
+        foreach (var id in skillIds)
         {
             if (string.IsNullOrEmpty(id) || id == "0")
                 continue;
 
-            var last = slot1;
+            var last = slotTemplate;
             if (objExtraCommonSkills.Count > 0)
                 last = objExtraCommonSkills[objExtraCommonSkills.Count - 1];
 
@@ -858,7 +858,7 @@ public class CardRuneDetailsWindow : UIWindow
             }
             else
             {
-                createSlot = UnityEngine.Object.Instantiate(slot1).GetComponent<DetailSkillItem>();
+                createSlot = UnityEngine.Object.Instantiate(slotTemplate).GetComponent<DetailSkillItem>();
                 createSlot.transform.parent = obj_commonSkillRoot.transform;
                 createSlot.transform.localScale = Vector3.one;
                 createSlot.transform.localPosition = last.transform.localPosition;
@@ -880,12 +880,12 @@ public class CardRuneDetailsWindow : UIWindow
         if (string.IsNullOrEmpty(spellUltima) || spellUltima == "0")
             return;
 
-        int sp = 0;
+        int washTime = 0;
         int superWash = 0;
         int superHighWash = 0;
         if (userCard != null)
         {
-            sp = userCard.WashTime;
+            washTime = userCard.WashTime;
             superWash = userCard.SuperWashTime;
             superHighWash = userCard.SuperHighWashTime;
         }
@@ -902,10 +902,10 @@ public class CardRuneDetailsWindow : UIWindow
         }
 
         obj_ultimaSkillRoot.SetActive(true);
-        var slot1 = obj_commonSkills[obj_commonSkills.Length - 1];
+        var slotTemplate = obj_commonSkills[obj_commonSkills.Length - 1];
 
-        var idxes = spellUltima.Split('_');
-        foreach (var id in idxes)
+        var skillIds = spellUltima.Split('_');
+        foreach (var id in skillIds)
         {
             if (string.IsNullOrEmpty(id) || id == "0")
                 continue;
@@ -926,11 +926,11 @@ public class CardRuneDetailsWindow : UIWindow
                     createSlot.SetConstractWash(superWash, superHighWash);
                 }
                 else
-                    createSlot.SetWash(sp, superWash, superHighWash);
+                    createSlot.SetWash(washTime, superWash, superHighWash);
             }
             else
             {
-                createSlot = UnityEngine.Object.Instantiate(slot1).GetComponent<DetailSkillItem>();
+                createSlot = UnityEngine.Object.Instantiate(slotTemplate).GetComponent<DetailSkillItem>();
                 createSlot.transform.parent = obj_ultimaSkillRoot.transform;
                 createSlot.transform.localScale = Vector3.one;
                 createSlot.transform.localPosition = last.transform.localPosition;
@@ -996,10 +996,10 @@ public class CardRuneDetailsWindow : UIWindow
         obj_runeSkill.SetCondition(baseRune.Condition(level));
         GameClient.Instance.NextTick(delegate
         {
-            var runeSkill = NGUITools.AddWidgetCollider(obj_runeSkillRoot.gameObject);
-            var center = runeSkill.center;
+            var runeCollider = NGUITools.AddWidgetCollider(obj_runeSkillRoot.gameObject);
+            var center = runeCollider.center;
             center.z = 0;
-            runeSkill.center = center;
+            runeCollider.center = center;
         });
 
         panel_skills.ResetPosition();
@@ -1040,8 +1040,8 @@ public class CardRuneDetailsWindow : UIWindow
         {
             // Every button except index 0 (None) goes back to the grid's parent and is hidden, so
             // only the buttons chosen below end up in the grid.
-            var trans = obj_buttonGrid.transform;
-            obj_buttons[i].transform.parent = trans.parent;
+            var gridTransform = obj_buttonGrid.transform;
+            obj_buttons[i].transform.parent = gridTransform.parent;
             obj_buttons[i].gameObject.SetActive(false);
         }
         obj_buttonGrid.transform.DetachChildren();
@@ -1053,16 +1053,16 @@ public class CardRuneDetailsWindow : UIWindow
         bool sameUserCard = false;
         if (userCard != null)
         {
-            UserCardInfo find = null;
+            UserCardInfo foundCard = null;
             if (UserData.Instance.CardGroup != null)
-                find = UserData.Instance.CardGroup.GetUserCardInfo(userCard.UserCardId);
-            if (find == null && UserData.Instance.Cards != null)
-                find = UserData.Instance.Cards.GetUserCardInfo(userCard.UserCardId);
+                foundCard = UserData.Instance.CardGroup.GetUserCardInfo(userCard.UserCardId);
+            if (foundCard == null && UserData.Instance.Cards != null)
+                foundCard = UserData.Instance.Cards.GetUserCardInfo(userCard.UserCardId);
 
             // Lock and unlock are offered only when userCard is the same instance the player's
             // collections return, so the server request and the local Lock toggle target a live
             // card.
-            sameUserCard = find == userCard;
+            sameUserCard = foundCard == userCard;
         }
 
         if (sameUserCard)
