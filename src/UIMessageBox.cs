@@ -66,7 +66,7 @@ public class UIMessageBox : UILayer
             TweenAlpha.Begin(mask.gameObject, FadeInOutTime, 0f);
         // Shrinks to 0.1 on each axis over 0.1 seconds, then destroys the object and calls
         // onFinished, which must not be null.
-        TweenScale.Begin(scaleRoot, FadeInOutTime, new Vector3(FadeInOutTime, FadeInOutTime, FadeInOutTime)).onFinished = delegate (UITweener tweener) {
+        TweenScale.Begin(scaleRoot, FadeInOutTime, new Vector3(0.1f, 0.1f, 0.1f)).onFinished = delegate (UITweener tweener) {
             Destroy(this.gameObject);
             onFinished();
             };
