@@ -90,7 +90,7 @@ public class ProtocolBase
 
         public Message()
         {
-            buff = new byte[65532];
+            buff = new byte[MAX_MESSAGE_SIZE];
             m_objMessage = new MemoryStream(buff);
             m_objMessage.Seek(0, SeekOrigin.Begin);
         }
