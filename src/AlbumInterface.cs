@@ -2,7 +2,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 
 /// <summary>
-/// Album window with four tabs: cards, runes, relics and storage; m_bCurIsCards holds the selected
+/// Album window with four tabs: cards, runes, relics and storage; m_nCurTab holds the selected
 /// tab index 0 to 3 used by UpdateBtnState.
 /// </summary>
 public class AlbumInterface : UIWindow
@@ -25,7 +25,7 @@ public class AlbumInterface : UIWindow
 
     private int m_nWidthRecord = 0;
 
-    private int m_bCurIsCards = 1;
+    private int m_nCurTab = 1;
 
     private bool initData = false;
     /// <summary>
@@ -34,7 +34,7 @@ public class AlbumInterface : UIWindow
     protected override async void OnLoad(UISystem.Navigation op)
     {
         op.startLoading = true;
-        m_bCurIsCards = 1;
+        m_nCurTab = 1;
         if (!initData)
         {
             var tc = new TaskCompletionSource<bool>();
@@ -73,7 +73,7 @@ public class AlbumInterface : UIWindow
 
     private void OnClickCards()
     {
-        m_bCurIsCards = 0;
+        m_nCurTab = 0;
         UpdateBtnState();
         m_cardsInterface.Show(true);
         m_runesInterface.Show(false);
@@ -84,8 +84,8 @@ public class AlbumInterface : UIWindow
     }
     private void OnClickRunes()
     {
-        m_bCurIsCards = 1;
-        if(m_bCurIsCards != 1)
+        m_nCurTab = 1;
+        if(m_nCurTab != 1)
         { return; }
         UpdateBtnState();
         m_runesInterface.Show(true);
@@ -129,8 +129,8 @@ public class AlbumInterface : UIWindow
             });
             await tc.Task;
         }
-        m_bCurIsCards = 2;
-        if(m_bCurIsCards != 2)
+        m_nCurTab = 2;
+        if(m_nCurTab != 2)
         { return; }
         UpdateBtnState();
         m_runesInterface.Show(false);
@@ -142,8 +142,8 @@ public class AlbumInterface : UIWindow
 
     private void OnClickShengwu()
     {
-        m_bCurIsCards = 3;
-        if(m_bCurIsCards != 3)
+        m_nCurTab = 3;
+        if(m_nCurTab != 3)
         { return; }
         UpdateBtnState();
         m_shengwuInterface.Show(true);
@@ -159,7 +159,7 @@ public class AlbumInterface : UIWindow
         // the rest are hidden.
         for (var i = 0; i < m_sprBtnBgs.Length; i++)
         {
-            if (m_bCurIsCards == i)
+            if (m_nCurTab == i)
             {
                 m_sprBtnBgs[i].alpha = 1f;
                 m_sprBtnBgs[i].depth = 2;
@@ -173,7 +173,7 @@ public class AlbumInterface : UIWindow
 
         for (var i = 0; i < m_sprXians.Length; i++)
         {
-            if (m_bCurIsCards == i)
+            if (m_nCurTab == i)
             {
                 m_sprXians[i].alpha = 1f;
             }
@@ -184,7 +184,7 @@ public class AlbumInterface : UIWindow
         }
         for (var i = 0; i < m_labSelect.Length; i++)
         {
-            if (m_bCurIsCards == i)
+            if (m_nCurTab == i)
             {
                 m_labSelect[i].gameObject.SetActive(true);
             }
@@ -195,7 +195,7 @@ public class AlbumInterface : UIWindow
         }
         for (var i = 0; i < m_labUnSelect.Length; i++)
         {
-            if (m_bCurIsCards == i)
+            if (m_nCurTab == i)
             {
                 m_labUnSelect[i].gameObject.SetActive(false);
             }

@@ -28,7 +28,7 @@ public class FirstPayController : MonoBehaviour
 	public TimeCountdown m_Timelimit;
 	public UILabel m_Timelimittxt;
 
-	float m_bBoxCoverMoveTime = 0.6f;
+	float m_fBoxCoverMoveTime = 0.6f;
 	Vector3 m_vecBoxCoverClose = new Vector3(0, 0, -18f);
 	float m_fStarShiningDeley = 2f;
 
@@ -74,10 +74,10 @@ public class FirstPayController : MonoBehaviour
 	{
 		m_bBoxShaking = false;
 
-		TweenRotation tr = TweenRotation.Begin(m_objBoxCover, m_bBoxCoverMoveTime, Quaternion.identity);
+		TweenRotation tr = TweenRotation.Begin(m_objBoxCover, m_fBoxCoverMoveTime, Quaternion.identity);
 		tr.delay = 0.1f;
 		tr.method = UITweener.Method.EaseInOut;
-		TweenAlpha ta = TweenAlpha.Begin(m_objLight, m_bBoxCoverMoveTime, 1f);
+		TweenAlpha ta = TweenAlpha.Begin(m_objLight, m_fBoxCoverMoveTime, 1f);
 		ta.delay = 0.1f;
 		ta.method = UITweener.Method.EaseInOut;
 
@@ -109,12 +109,12 @@ public class FirstPayController : MonoBehaviour
 		if (!this)
 			return;
 		
-		TweenRotation tr = TweenRotation.Begin(m_objBoxCover, m_bBoxCoverMoveTime, Quaternion.Euler(m_vecBoxCoverClose));
+		TweenRotation tr = TweenRotation.Begin(m_objBoxCover, m_fBoxCoverMoveTime, Quaternion.Euler(m_vecBoxCoverClose));
 		tr.method = UITweener.Method.EaseInOut;
-		TweenAlpha ta = TweenAlpha.Begin(m_objLight, m_bBoxCoverMoveTime, 0f);
+		TweenAlpha ta = TweenAlpha.Begin(m_objLight, m_fBoxCoverMoveTime, 0f);
 		ta.method = UITweener.Method.EaseInOut;
 
-		GameClient.Instance.NextTick(BoxShake, Random.Range(m_bBoxCoverMoveTime * 3, 2.6f));
+		GameClient.Instance.NextTick(BoxShake, Random.Range(m_fBoxCoverMoveTime * 3, 2.6f));
 	}
 
 	private void Update()

@@ -61,7 +61,7 @@ public class Menu_Cards : MonoBehaviour
 		public string id;
 		public bool show;
 	}
-	List<CardShowSimple> m_strCards = new List<CardShowSimple>();
+	List<CardShowSimple> m_listCards = new List<CardShowSimple>();
 	private JsonData m_JsData;
 
 
@@ -187,16 +187,16 @@ public class Menu_Cards : MonoBehaviour
 		UpdateCards();
 		// Example: 13 cards with 4 per row gives CeilToInt(3.25) = 4 rows, and the last row holds
 		// 1 card.
-		m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
+		m_Cycle.Init(Mathf.CeilToInt(m_listCards.Count / (float)m_nCountInLine), Callback);
 	}
 
 	/// <summary>
-	/// Fills row "index" with its slice of m_strCards. A row past the end gets 0 cards and is left
+	/// Fills row "index" with its slice of m_listCards. A row past the end gets 0 cards and is left
 	/// untouched.
 	/// </summary>
 	private void Callback(int index, GameObject obj)
 	{
-		int canShowCardNum = Mathf.Clamp(m_strCards.Count - index * m_nCountInLine, 0, m_nCountInLine);
+		int canShowCardNum = Mathf.Clamp(m_listCards.Count - index * m_nCountInLine, 0, m_nCountInLine);
 		if (canShowCardNum < 1)
 		{
 			return;
@@ -204,13 +204,13 @@ public class Menu_Cards : MonoBehaviour
 		CardShowSimple[] tmpCards = new CardShowSimple[canShowCardNum];
 		for (int counter = 0; counter < canShowCardNum; ++counter)
 		{
-			tmpCards[counter] = m_strCards[index * m_nCountInLine + counter];
+			tmpCards[counter] = m_listCards[index * m_nCountInLine + counter];
 		}
 		obj.GetComponent<CardElementSet>().Init(tmpCards);
 	}
 
 	/// <summary>
-	/// Appends the season-matching cards of one race/star bucket to m_strCards and returns how many
+	/// Appends the season-matching cards of one race/star bucket to m_listCards and returns how many
 	/// of them are owned. totalCounter is worked out but not returned.
 	/// </summary>
 	private int abstractCards(int race, int star)
@@ -236,7 +236,7 @@ public class Menu_Cards : MonoBehaviour
 				{
 					collectCounter += 1;
 				}
-				m_strCards.Add(tmp);
+				m_listCards.Add(tmp);
 			}
 		}
 		return collectCounter;
@@ -264,12 +264,12 @@ public class Menu_Cards : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Rebuilds m_strCards from the current filters. The label shows owned/listed, and the owned
+	/// Rebuilds m_listCards from the current filters. The label shows owned/listed, and the owned
 	/// count goes to the handbook achievement check.
 	/// </summary>
 	private void UpdateCards()
 	{
-		m_strCards.Clear();
+		m_listCards.Clear();
 
 		int num = 0;
 
@@ -310,7 +310,7 @@ public class Menu_Cards : MonoBehaviour
 			}
 		}
 		// Example: 40 owned out of 120 listed shows "40/120".
-		m_labelCount.text = num.ToString() + "/" + m_strCards.Count.ToString();
+		m_labelCount.text = num.ToString() + "/" + m_listCards.Count.ToString();
 		SteamStatsAndAchievements.Instance.CheckUnLockAchievementForAchievementsHandBook(num);
 	}
 
@@ -322,33 +322,33 @@ public class Menu_Cards : MonoBehaviour
 	private void OnClickHell()
 	{
 		m_Cycle.Clear();
-		m_strCards.Clear();
+		m_listCards.Clear();
 		UpdateCards();
-		m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
+		m_Cycle.Init(Mathf.CeilToInt(m_listCards.Count / (float)m_nCountInLine), Callback);
 	}
 
 	private void OnClickKingdomOnClickRaceClass()
 	{
 		m_Cycle.Clear();
-		m_strCards.Clear();
+		m_listCards.Clear();
 		UpdateCards();
-		m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
+		m_Cycle.Init(Mathf.CeilToInt(m_listCards.Count / (float)m_nCountInLine), Callback);
 	}
 
 	private void OnClickSavage()
 	{
 		m_Cycle.Clear();
-		m_strCards.Clear();
+		m_listCards.Clear();
 		UpdateCards();
-		m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
+		m_Cycle.Init(Mathf.CeilToInt(m_listCards.Count / (float)m_nCountInLine), Callback);
 	}
 
 	private void OnClickForest()
 	{
 		m_Cycle.Clear();
-		m_strCards.Clear();
+		m_listCards.Clear();
 		UpdateCards();
-		m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
+		m_Cycle.Init(Mathf.CeilToInt(m_listCards.Count / (float)m_nCountInLine), Callback);
 	}
 
 	private void OnClickRaceClass()
@@ -420,45 +420,45 @@ public class Menu_Cards : MonoBehaviour
 		{
 			case 6:
 				m_Cycle.Clear();
-				m_strCards.Clear();
+				m_listCards.Clear();
 				UpdateCards();
-				m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
+				m_Cycle.Init(Mathf.CeilToInt(m_listCards.Count / (float)m_nCountInLine), Callback);
 				return;
 			case 5:
 				m_Cycle.Clear();
-				m_strCards.Clear();
+				m_listCards.Clear();
 				UpdateCards();
-				m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
+				m_Cycle.Init(Mathf.CeilToInt(m_listCards.Count / (float)m_nCountInLine), Callback);
 				return;
 			case 4:
 				m_Cycle.Clear();
-				m_strCards.Clear();
+				m_listCards.Clear();
 				UpdateCards();
-				m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
+				m_Cycle.Init(Mathf.CeilToInt(m_listCards.Count / (float)m_nCountInLine), Callback);
 				return;
 			case 3:
 				m_Cycle.Clear();
-				m_strCards.Clear();
+				m_listCards.Clear();
 				UpdateCards();
-				m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
+				m_Cycle.Init(Mathf.CeilToInt(m_listCards.Count / (float)m_nCountInLine), Callback);
 				return;
 			case 2:
 				m_Cycle.Clear();
-				m_strCards.Clear();
+				m_listCards.Clear();
 				UpdateCards();
-				m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
+				m_Cycle.Init(Mathf.CeilToInt(m_listCards.Count / (float)m_nCountInLine), Callback);
 				return;
 			case 1:
 				m_Cycle.Clear();
-				m_strCards.Clear();
+				m_listCards.Clear();
 				UpdateCards();
-				m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
+				m_Cycle.Init(Mathf.CeilToInt(m_listCards.Count / (float)m_nCountInLine), Callback);
 				return;
 			case 0:
 				m_Cycle.Clear();
-				m_strCards.Clear();
+				m_listCards.Clear();
 				UpdateCards();
-				m_Cycle.Init(Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine), Callback);
+				m_Cycle.Init(Mathf.CeilToInt(m_listCards.Count / (float)m_nCountInLine), Callback);
 				return;
 		}
 	}

@@ -33,7 +33,7 @@ public class UIArenakingGetCard : UIWindow
 	/// Count of extra card draws still available; decremented after each successful ExtraCard
 	/// request.
 	/// </summary>
-	int m_strExtraCount;
+	int m_nExtraCount;
 	bool m_bIsHall;
 
 	/// <summary>
@@ -79,8 +79,8 @@ public class UIArenakingGetCard : UIWindow
 	{
 		if (ret.Success)
 		{
-			m_strExtraCount = int.Parse(ret.Data["ExtraCount"].ToString());
-			m_GetCardNum.Format(m_strExtraCount.ToString());
+			m_nExtraCount = int.Parse(ret.Data["ExtraCount"].ToString());
+			m_GetCardNum.Format(m_nExtraCount.ToString());
 
 			// A non-string SelectedCardIds means nothing drafted yet, so the grid starts empty.
 			if (!ret.Data["SelectedCardIds"].IsString)
@@ -256,7 +256,7 @@ public class UIArenakingGetCard : UIWindow
 		addImageHead(id);
 		// Total shown is at least 10 plus extra draws left plus any pending pick, e.g. 10 heads, 2
 		// extras and an open offer give "10/13".
-		m_CardGroup.Format((m_grid.transform.childCount + m_nPendingHeads).ToString(), (Mathf.Max(m_grid.transform.childCount + m_nPendingHeads, 10) + m_strExtraCount + m_nOptionalCard).ToString());
+		m_CardGroup.Format((m_grid.transform.childCount + m_nPendingHeads).ToString(), (Mathf.Max(m_grid.transform.childCount + m_nPendingHeads, 10) + m_nExtraCount + m_nOptionalCard).ToString());
 		m_grid.repositionNow = true;
 		// The next offer is shown only after the chosen card's move animation has ended.
 		OptionalCardIds(m_nextCards);
@@ -266,7 +266,7 @@ public class UIArenakingGetCard : UIWindow
 	{
 		if (string.IsNullOrEmpty(ids))
 		{
-			m_CardGroup.Format("0", (Mathf.Max(m_grid.transform.childCount, 10) + m_strExtraCount + m_nOptionalCard).ToString());
+			m_CardGroup.Format("0", (Mathf.Max(m_grid.transform.childCount, 10) + m_nExtraCount + m_nOptionalCard).ToString());
 		}
 		else
 		{
@@ -282,7 +282,7 @@ public class UIArenakingGetCard : UIWindow
 			addImageHead(UserData.Instance.ArenaKingCards.GetUserCardInfo(cardid).CardId);
 		}
 
-		m_CardGroup.Format(ids.Length.ToString(), (Mathf.Max(m_grid.transform.childCount, 10) + m_strExtraCount + m_nOptionalCard).ToString());
+		m_CardGroup.Format(ids.Length.ToString(), (Mathf.Max(m_grid.transform.childCount, 10) + m_nExtraCount + m_nOptionalCard).ToString());
 		m_grid.repositionNow = true;
 	}
 
@@ -293,7 +293,7 @@ public class UIArenakingGetCard : UIWindow
             addImageHead(cardid);
         }
 
-	    m_CardGroup.Format(ids.Length.ToString(), (Mathf.Max(m_grid.transform.childCount, 10) + m_strExtraCount + m_nOptionalCard).ToString());
+	    m_CardGroup.Format(ids.Length.ToString(), (Mathf.Max(m_grid.transform.childCount, 10) + m_nExtraCount + m_nOptionalCard).ToString());
 		m_grid.repositionNow = true;
     }
     
@@ -345,9 +345,9 @@ public class UIArenakingGetCard : UIWindow
         UISystem.Instance.OnLoadOK(gameObject);
 		if (ret.Success)
 		{
-			m_strExtraCount--;
+			m_nExtraCount--;
 			m_nOptionalCard = 1;
-			m_GetCardNum.Format(m_strExtraCount.ToString());
+			m_GetCardNum.Format(m_nExtraCount.ToString());
 			OptionalCardIds(ret.Data.ToString());
 			m_animationCards[0].transform.parent.gameObject.SetActive(true);
 		}
