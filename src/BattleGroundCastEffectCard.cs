@@ -14,8 +14,8 @@ public class BattleGroundCastEffectCard : BattleGroundCastEffect
 	{
 		// Scale and alpha are reset first so that replaying the banner always starts from the same
 		// state.
-		Transform transform = base.transform.Find("trans-root");
-		transform.localScale = Vector3.one;
+		Transform root = base.transform.Find("trans-root");
+		root.localScale = Vector3.one;
 		spriteBackground.alpha = 0f;
 		DOGetter<float> getter = () => (spriteBackground.alpha);
 		DOSetter<float> setter = delegate(float value)
@@ -34,7 +34,7 @@ public class BattleGroundCastEffectCard : BattleGroundCastEffect
 		sequence.Insert(0.2f, DOTween.To(getter2, setter2, 1f, 0.2f));
 		sequence.Insert(0.2f, labelSpellName.transform.DOScale(24f, 0.2f));
 		sequence.Insert(0.4f, labelSpellName.transform.DOPunchScale(Vector3.one * 2f, 0.65f, 3));
-		sequence.Insert(1.1f, transform.DOScale(0f, 0.3f));
+		sequence.Insert(1.1f, root.DOScale(0f, 0.3f));
 		sequence.Insert(1.1f, DOTween.To(getter, setter, 0f, 0.2f));
 		sequence.Insert(1.1f, DOTween.To(getter2, setter2, 0f, 0.2f));
 		// AppendCallback places finish after the longest tween, the 0.3 s shrink that ends at 1.4

@@ -193,24 +193,24 @@ public class CardBornEffect : MonoBehaviour
 		effect_deplate.Stop();
 		panel_backface.gameObject.SetActive(false);
 		Effect effect_Emphasize = effect_emphasizeWeak;
-		Transform transform = locator_emphasize_cardWeak;
+		Transform locator_Emphasize = locator_emphasize_cardWeak;
 		// Below 4 stars weak emphasis, 4 medium, 5 or more strong.
 		if (card.Star >= 4)
 		{
 			effect_Emphasize = effect_emphasizeMedium;
-			transform = locator_emphasize_cardMedium;
+			locator_Emphasize = locator_emphasize_cardMedium;
 		}
 		if (card.Star >= 5)
 		{
 			effect_Emphasize = effect_emphasizeStrong;
-			transform = locator_emphasize_cardStrong;
+			locator_Emphasize = locator_emphasize_cardStrong;
 		}
 		effect_Emphasize.Play();
 		if (cardObject == null)
 		{
 			CreateGatchaCard();
 		}
-		cardObject.transform.parent = transform;
+		cardObject.transform.parent = locator_Emphasize;
 		// Toggling the panel off and on makes it pick up its new parent.
 		cardObject.GetComponent<UIPanel>().enabled = false;
 		cardObject.GetComponent<UIPanel>().enabled = true;

@@ -138,15 +138,15 @@ public class CrystalAbyssAdventureChart : UIWindow
             }
             return;
         }
-        var transform = m_gridList.transform;
+        var gridTransform = m_gridList.transform;
         for (int i = 0; i < data.Count; i++)
         {
             GameObject go = null;
             // Existing children are reused by index and new rows are instantiated only when the
             // list outgrows the pool; for example, 5 children and 8 rows means 3 new rows.
-            if (i < transform.childCount)
+            if (i < gridTransform.childCount)
             {
-                go = transform.GetChild(i).gameObject;
+                go = gridTransform.GetChild(i).gameObject;
             }
             else
             {
@@ -161,12 +161,12 @@ public class CrystalAbyssAdventureChart : UIWindow
         }
         // Leftover pooled rows past the data count are hidden; for example, 8 children and 5 rows
         // hides rows 5 to 7.
-        if (data.Count < transform.childCount)
+        if (data.Count < gridTransform.childCount)
         {
-            for (int i = data.Count; i < transform.childCount; i++)
+            for (int i = data.Count; i < gridTransform.childCount; i++)
             {
                 //隐藏
-                transform.GetChild(i).gameObject.SetActive(false);
+                gridTransform.GetChild(i).gameObject.SetActive(false);
             }
         }
         m_gridList.Reposition();

@@ -49,27 +49,27 @@ public class DynamisObj : MonoBehaviour
 
         for (int i = 0; i < 10; i++)
         {
-            GameObject gameObject = UnityEngine.Object.Instantiate(m_objTarget);
-            gameObject.name = i.ToString("000");
+            GameObject row = UnityEngine.Object.Instantiate(m_objTarget);
+            row.name = i.ToString("000");
 
-            gameObject.transform.parent = m_objGrids.transform;
-            gameObject.transform.localScale = Vector3.one;
-            gameObject.transform.localPosition = Vector3.zero;
+            row.transform.parent = m_objGrids.transform;
+            row.transform.localScale = Vector3.one;
+            row.transform.localPosition = Vector3.zero;
 
             // Rows past the data's end, or built with no callback or non-array data, start hidden
             // but stay in the pool.
             if (m_JsData != null && m_JsData.IsArray && i < m_JsData.Count && m_CreateObjCallback != null)
             {
-                m_CreateObjCallback(gameObject, m_JsData[i]);
+                m_CreateObjCallback(row, m_JsData[i]);
             }
             else
             {
-                gameObject.SetActive(false);
+                row.SetActive(false);
             }
 
             Item item = new Item();
             item.m_n32Index = i;
-            item.m_pobjGameObject = gameObject;
+            item.m_pobjGameObject = row;
 
             m_objRecords.Add(item);
         }

@@ -24,10 +24,10 @@ public class LevelKeywordInfo : MonoBehaviour
 		ID = _id;
 		// The keyword prefab is created under the parent with reset position and scale, so the
 		// layout controls where it sits.
-		GameObject gameObject = UnityEngine.Object.Instantiate(LvKwPre, mKeywordParent);
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		mKeyword = gameObject.GetComponent<Keyword3>();
+		GameObject keywordObject = UnityEngine.Object.Instantiate(LvKwPre, mKeywordParent);
+		keywordObject.transform.localPosition = Vector3.zero;
+		keywordObject.transform.localScale = Vector3.one;
+		mKeyword = keywordObject.GetComponent<Keyword3>();
 		// Type 0 makes the inner keyword ignore clicks. Init must run before SetStatus, because
 		// SetStatus reads the description from it.
 		mKeyword.Init(0, ID, _status);

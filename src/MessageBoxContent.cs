@@ -53,10 +53,10 @@ public class MessageBoxContent : MonoBehaviour
 		{
 			for (int i = 0; i < count; i++)
 			{
-				GameObject gameObject = Object.Instantiate(prefab) as GameObject;
-				gameObject.transform.parent = m_pobjGrid.transform;
-				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.localPosition = Vector3.zero;
+				GameObject star = Object.Instantiate(prefab) as GameObject;
+				star.transform.parent = m_pobjGrid.transform;
+				star.transform.localScale = Vector3.one;
+				star.transform.localPosition = Vector3.zero;
 			}
 			m_pobjGrid.RefreshPosition();
 		});

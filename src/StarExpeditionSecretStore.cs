@@ -45,15 +45,15 @@ public class StarExpeditionSecretStore : UIWindow
         }
         for (int j = 0; j < res.Data.Count; j++)
         {
-            GameObject gameObject = UnityEngine.Object.Instantiate(m_shopitemPrefab, m_shopList);
-            gameObject.GetComponent<UIDragPanelContents>().draggablePanel = m_panel;
-            gameObject.transform.localScale = Vector3.one;
+            GameObject shopItem = UnityEngine.Object.Instantiate(m_shopitemPrefab, m_shopList);
+            shopItem.GetComponent<UIDragPanelContents>().draggablePanel = m_panel;
+            shopItem.transform.localScale = Vector3.one;
             // Items are placed 255 units apart in a horizontal row; item j sits at x = 255*j, so
             // the fourth item is at 765.
-            gameObject.transform.localPosition = new Vector3(255 * j, 0f, -1f);
-            gameObject.transform.localRotation = Quaternion.identity;
+            shopItem.transform.localPosition = new Vector3(255 * j, 0f, -1f);
+            shopItem.transform.localRotation = Quaternion.identity;
             // The prefab must carry an IShopItem component, or this call throws.
-            gameObject.GetComponent<IShopItem>().Init(res.Data[j], base.gameObject);
+            shopItem.GetComponent<IShopItem>().Init(res.Data[j], base.gameObject);
         }
         m_diamonds.text = UserData.Instance.Info.Cash.ToString();
         UserData.Instance.RequestUserCards();
