@@ -124,9 +124,9 @@ public class ConstractConditionSet : MonoBehaviour
     /// The all and none buttons are shown in turn, so the one visible is the action a click will
     /// take.
     /// </summary>
-    void SelectAllBtn(bool o)
+    void SelectAllBtn(bool selectAll)
     {
-        isSelectAll = o;
+        isSelectAll = selectAll;
         if (isSelectAll)
         {
             m_allBtn.SetActive(false);

@@ -831,74 +831,74 @@ public class PlayerInfo : UIWindow
     /// Queues every reward type for BonusShow and adds currency amounts to local user data so the
     /// UI updates without a refetch.
     /// </summary>
-    private void showGSRewards(JsonData _d)
+    private void showGSRewards(JsonData rewards)
     {
-        if (_d.Contains("Cards"))
+        if (rewards.Contains("Cards"))
         {
-            for (int i = 0; i < _d["Cards"].Count; i++)
+            for (int i = 0; i < rewards["Cards"].Count; i++)
             {
-                int nCardCount = int.Parse(_d["Cards"][i]["Amount"].ToString());
+                int nCardCount = int.Parse(rewards["Cards"][i]["Amount"].ToString());
                 // Each card is queued once per unit, so Amount 3 adds three entries.
                 for (int n = 0; n < nCardCount; n++)
                 {
-                    BonusShow.AddBonus("Card_" + _d["Cards"][i]["CardId"].ToString());
+                    BonusShow.AddBonus("Card_" + rewards["Cards"][i]["CardId"].ToString());
                 }
             }
         }
-        if (_d.Contains("Prop"))
+        if (rewards.Contains("Prop"))
         {
-            for (int i = 0; i < _d["Prop"].Count; i++)
+            for (int i = 0; i < rewards["Prop"].Count; i++)
             {
-                BonusShow.AddBonus("Prop_" + _d["Prop"][i]["PropId"]?.ToString() + "&" + _d["Prop"][i]["Num"]?.ToString());
+                BonusShow.AddBonus("Prop_" + rewards["Prop"][i]["PropId"]?.ToString() + "&" + rewards["Prop"][i]["Num"]?.ToString());
             }
         }
-        if (_d.Contains("CardChip"))
+        if (rewards.Contains("CardChip"))
         {
-            for (int i = 0; i < _d["CardChip"].Count; i++)
+            for (int i = 0; i < rewards["CardChip"].Count; i++)
             {
-                BonusShow.AddBonus("CardChip_" + _d["CardChip"][i]["ChipId"]?.ToString() + "_" + _d["CardChip"][i]["Num"]?.ToString());
+                BonusShow.AddBonus("CardChip_" + rewards["CardChip"][i]["ChipId"]?.ToString() + "_" + rewards["CardChip"][i]["Num"]?.ToString());
             }
         }
-        if (_d.Contains("Runes"))
+        if (rewards.Contains("Runes"))
         {
-            for (int i = 0; i < _d["Runes"].Count; i++)
+            for (int i = 0; i < rewards["Runes"].Count; i++)
             {
-                BonusShow.AddBonus("Rune_" + _d["Runes"][i]["RuneId"]?.ToString() + "_" + _d["Runes"][i]["Amount"]?.ToString());
+                BonusShow.AddBonus("Rune_" + rewards["Runes"][i]["RuneId"]?.ToString() + "_" + rewards["Runes"][i]["Amount"]?.ToString());
             }
         }
 
         // Zero or missing currencies are skipped, so no empty bonus entries appear.
-        if (_d.Contains("Cash") && _d["Cash"].ToString() != "0")
+        if (rewards.Contains("Cash") && rewards["Cash"].ToString() != "0")
         {
-            BonusShow.AddBonus("Cash_" + _d["Cash"].ToString());
-            UserData.Instance.Info.Cash += int.Parse(_d["Cash"].ToString());
+            BonusShow.AddBonus("Cash_" + rewards["Cash"].ToString());
+            UserData.Instance.Info.Cash += int.Parse(rewards["Cash"].ToString());
         }
-        if (_d.Contains("InoriStone") && _d["InoriStone"].ToString() != "0")
+        if (rewards.Contains("InoriStone") && rewards["InoriStone"].ToString() != "0")
         {
-            BonusShow.AddBonus("InoriStone_" + _d["InoriStone"].ToString());
-            UserData.Instance.Info.InoriStone += int.Parse(_d["InoriStone"].ToString());
+            BonusShow.AddBonus("InoriStone_" + rewards["InoriStone"].ToString());
+            UserData.Instance.Info.InoriStone += int.Parse(rewards["InoriStone"].ToString());
         }
-        if (_d.Contains("DragonGlass") && _d["DragonGlass"].ToString() != "0")
+        if (rewards.Contains("DragonGlass") && rewards["DragonGlass"].ToString() != "0")
         {
-            BonusShow.AddBonus("DragonGlass_" + _d["DragonGlass"].ToString());
-            UserData.Instance.Info.DragonGlass += long.Parse(_d["DragonGlass"].ToString());
-        }
-
-        if (_d.Contains("Coins") && _d["Coins"].ToString() != "0")
-        {
-            BonusShow.AddBonus("Coins_" + _d["Coins"].ToString());
-            UserData.Instance.Info.Coins += int.Parse(_d["Coins"].ToString());
+            BonusShow.AddBonus("DragonGlass_" + rewards["DragonGlass"].ToString());
+            UserData.Instance.Info.DragonGlass += long.Parse(rewards["DragonGlass"].ToString());
         }
 
-        if (_d.Contains("Ticket") && _d["Ticket"].ToString() != "0")
+        if (rewards.Contains("Coins") && rewards["Coins"].ToString() != "0")
         {
-            BonusShow.AddBonus("Ticket_" + _d["Ticket"].ToString());
-            UserData.Instance.Info.Ticket += int.Parse(_d["Ticket"].ToString());
+            BonusShow.AddBonus("Coins_" + rewards["Coins"].ToString());
+            UserData.Instance.Info.Coins += int.Parse(rewards["Coins"].ToString());
         }
 
-        if (_d.Contains("Energy") && _d["Energy"].ToString() != "0")
+        if (rewards.Contains("Ticket") && rewards["Ticket"].ToString() != "0")
         {
-            UserData.Instance.Info.Energy += int.Parse(_d["Energy"].ToString());
+            BonusShow.AddBonus("Ticket_" + rewards["Ticket"].ToString());
+            UserData.Instance.Info.Ticket += int.Parse(rewards["Ticket"].ToString());
+        }
+
+        if (rewards.Contains("Energy") && rewards["Energy"].ToString() != "0")
+        {
+            UserData.Instance.Info.Energy += int.Parse(rewards["Energy"].ToString());
         }
         UISystem.Instance.OnLoadOK(gameObject);
         BonusShow.Show(null);
