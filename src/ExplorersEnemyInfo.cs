@@ -17,9 +17,9 @@ public class ExplorersEnemyInfo : MonoBehaviour {
 	public Transform enemySwpan;
 	public Transform enemyCondition;
 	public Transform themeGrid;
-	private UserCardInfo[] us;
-	private UserRuneInfo[] ur;
-	private UserCardInfo[] uc;
+	private UserCardInfo[] cardInfos;
+	private UserRuneInfo[] runeInfos;
+	private UserCardInfo[] contractInfos;
 	private GameObject[] themes;
 
 
@@ -58,9 +58,9 @@ public class ExplorersEnemyInfo : MonoBehaviour {
 		if (config != null)
 		{
 			Clear();
-			us = config.cards;
-			ur = config.runes;
-			uc = config.contracts;
+			cardInfos = config.cards;
+			runeInfos = config.runes;
+			contractInfos = config.contracts;
 			int length = ExplorersController.Instance.MissionTheme.Length;
 			// Themes with no skill data leave a null entry in this array and no grid item.
 			themes = new GameObject[length];
@@ -85,19 +85,19 @@ public class ExplorersEnemyInfo : MonoBehaviour {
 			// shown.
 			for (int i = 0; i < m_int32MaxCard; i++)
 			{
-				if (i < us.Length)
+				if (i < cardInfos.Length)
 				{
 					GameObject obj = GameObject.Instantiate(enemy, enemySwpan);
 					obj.GetComponent<UIButtonMessage>().target = this.gameObject;
 					obj.transform.localPosition = Vector3.zero;
 					obj.GetComponent<UIDragPanelContents>().draggablePanel = enemySwpan.parent.GetComponent<UIDraggablePanel>();
 					ExplorersEnemyCard card = obj.GetComponentInChildren<ExplorersEnemyCard>();
-					CardData data = Singleton<CardDataBase>.Instance.GetCardForID(us[i].CardId);
-					obj.GetComponent<EnemyObjectID>().ID = us[i].UserCardId;
-					card.Init(data,us[i]);
+					CardData data = Singleton<CardDataBase>.Instance.GetCardForID(cardInfos[i].CardId);
+					obj.GetComponent<EnemyObjectID>().ID = cardInfos[i].UserCardId;
+					card.Init(data,cardInfos[i]);
 					// Init must run before Active because Init clears the ID that Active sets.
 					card.Active(data);
-					SkillData skillData = Singleton<SkillDataBase>.Instance.GetSkillData(us[i].SkillNew);
+					SkillData skillData = Singleton<SkillDataBase>.Instance.GetSkillData(cardInfos[i].SkillNew);
 					SetEnemy(obj.transform,ref data,ref skillData);
 				}
 				else
@@ -113,33 +113,33 @@ public class ExplorersEnemyInfo : MonoBehaviour {
 
 				// Runes use the fixed scene objects instead of spawning; a server list longer than
 				// 4 is cut off.
-				if (i > ur.Length - 1)
+				if (i > runeInfos.Length - 1)
 				{
 					runes[i].gameObject.SetActive(false);
 				}
 				else
 				{
 					runes[i].gameObject.SetActive(true);
-					RuneData data = Singleton<RuneDataBase>.Instance.GetRuneForID(ur[i].RuneId);
-					runes[i].GetComponent<RuneObject>().Init(data,ur[i].Level);
-					// The rune id is stored so OnRuneClick can look the rune up again in ur.
-					runes[i].GetComponent<EnemyObjectID>().ID = ur[i].RuneId;
+					RuneData data = Singleton<RuneDataBase>.Instance.GetRuneForID(runeInfos[i].RuneId);
+					runes[i].GetComponent<RuneObject>().Init(data,runeInfos[i].Level);
+					// The rune id is stored so OnRuneClick can look the rune up again in runeInfos.
+					runes[i].GetComponent<EnemyObjectID>().ID = runeInfos[i].RuneId;
 				}
 			}
 			for (int i = 0; i < m_int32MaxContract; i++)
 			{
-				if (i < uc.Length)
+				if (i < contractInfos.Length)
 				{
 					GameObject obj = GameObject.Instantiate(enemy, enemyCondition);
 					obj.GetComponent<UIButtonMessage>().target = this.gameObject;
 					obj.transform.localPosition = Vector3.zero;
 					obj.GetComponent<UIDragPanelContents>().draggablePanel = enemyCondition.parent.GetComponent<UIDraggablePanel>();
 					ExplorersEnemyCard card = obj.GetComponentInChildren<ExplorersEnemyCard>();
-					CardData data = Singleton<CardDataBase>.Instance.GetCardForID(uc[i].CardId);
-					obj.GetComponent<EnemyObjectID>().ID = uc[i].UserCardId;
-					card.Init(data,uc[i]);
+					CardData data = Singleton<CardDataBase>.Instance.GetCardForID(contractInfos[i].CardId);
+					obj.GetComponent<EnemyObjectID>().ID = contractInfos[i].UserCardId;
+					card.Init(data,contractInfos[i]);
 					card.Active(data);
-					SkillData skillData = Singleton<SkillDataBase>.Instance.GetSkillData(uc[i].SkillNew);
+					SkillData skillData = Singleton<SkillDataBase>.Instance.GetSkillData(contractInfos[i].SkillNew);
 					SetEnemy(obj.transform,ref data,ref skillData);
 				}
 				else
@@ -207,7 +207,7 @@ public class ExplorersEnemyInfo : MonoBehaviour {
 	{
 		// SingleOrDefault throws if two runes share the same RuneId, and passes null when none
 		// matches.
-		CardRuneDetailsWindow.ShowUserRune(ur.SingleOrDefault(a=>a.RuneId == ob.GetComponent<EnemyObjectID>().ID),CardRuneDetailsWindow.ButtonType.None,CardRuneDetailsWindow.ButtonType.None);
+		CardRuneDetailsWindow.ShowUserRune(runeInfos.SingleOrDefault(a=>a.RuneId == ob.GetComponent<EnemyObjectID>().ID),CardRuneDetailsWindow.ButtonType.None,CardRuneDetailsWindow.ButtonType.None);
 	}
 
 	void OnCancelButton()

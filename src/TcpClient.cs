@@ -70,7 +70,7 @@ public class TcpClient
     public int port { get; protected set; }
 
     public byte[] sendBuff = new byte[65536];
-    private MemoryStream m;
+    private MemoryStream sendStream;
 
     public delegate bool MsgHandler(byte[] buffer);
 
@@ -83,8 +83,8 @@ public class TcpClient
 
     public TcpClient()
     {
-        m = new MemoryStream(sendBuff);
-        m.SetLength(0);
+        sendStream = new MemoryStream(sendBuff);
+        sendStream.SetLength(0);
     }
 
     public void Connect(string ipString, int port, Action<bool> callback)

@@ -15,7 +15,7 @@ public class TimeCountdown : MonoBehaviour {
     int m_n32Time;
     public int NowTime { get { return m_n32Time; } }
     protected TimeCallback m_pfunCallback;
-    bool flag=false;
+    bool counting=false;
     bool limittime=false;
     /// <summary>
     /// A new time replaces any countdown already running. A negative time shows as 0.
@@ -23,7 +23,7 @@ public class TimeCountdown : MonoBehaviour {
     public void setTime( int time )
     {
         //防止在简短时间内被设置N次导致倒记时错误，屏蔽掉之前的倒记时
-        flag = true;
+        counting = true;
         if (IsInvoking("UpdateTime"))
         {
             CancelInvoke("UpdateTime");
@@ -52,7 +52,7 @@ public class TimeCountdown : MonoBehaviour {
             limittime = false;
         }
         //防止在简短时间内被设置N次导致倒记时错误，屏蔽掉之前的倒记时
-        flag = true;
+        counting = true;
         if (IsInvoking("UpdateTime"))
         {
             CancelInvoke("UpdateTime");
@@ -91,7 +91,7 @@ public class TimeCountdown : MonoBehaviour {
 
     void Update()
     {
-        if (flag)
+        if (counting)
         {
             UpdateTime();
         }
@@ -106,10 +106,10 @@ public class TimeCountdown : MonoBehaviour {
     {
         m_n32Time = m_n32Total - (int)(Time.realtimeSinceStartup - m_fSTime);
 
-        // Clearing flag stops further updates, so the callback runs only once per setTime call.
+        // Clearing counting stops further updates, so the callback runs only once per setTime call.
         if (m_n32Time < 0)
         {
-            flag = false;
+            counting = false;
             m_n32Time = 0;
             if (m_labelTimeTxt != null)
             {
