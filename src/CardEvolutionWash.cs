@@ -71,7 +71,7 @@ public class CardEvolutionWash : MonoBehaviour
 
     private string pendingShowCardId = "";
     private string skillOld;
-    private int num;
+    private int washTime;
 
     bool isEnchantOver = false;
 
@@ -727,7 +727,7 @@ public class CardEvolutionWash : MonoBehaviour
         // The old skill and wash count are captured before UpdateCard changes the card, so the
         // result window can show before and after.
         skillOld = userCard.SkillNew;
-        num = userCard.WashTime;
+        washTime = userCard.WashTime;
         pendingShowCardId = userCard.UserCardId;
 
         UISystem.Instance.CreateWindow("GUI/CommonWindows/CardRuneBorn/CardRuneBornWindowPrefab", delegate (UIWindow layer)
@@ -760,7 +760,7 @@ public class CardEvolutionWash : MonoBehaviour
             // The previous skill and wash count must be read before UpdateCard below, or the
             // result window would show the new values as the old ones.
             skillOld = userCard.SkillNew;
-            num = userCard.WashTime;
+            washTime = userCard.WashTime;
             // The result window is shown later, after the enchant animation ends. It reads these
             // fields, not the live card.
             pendingShowCardId = userCard.UserCardId;
@@ -794,11 +794,11 @@ public class CardEvolutionWash : MonoBehaviour
             StrengthenResult strengthenResult = layer.GetComponent<StrengthenResult>();
             if (m_bIsEvolution)//Evolution
             {
-                strengthenResult.InitEvolutionCard(pendingShowCardId, m_strSkillNew, m_strSkillLevel, skillOld, num, false);
+                strengthenResult.InitEvolutionCard(pendingShowCardId, m_strSkillNew, m_strSkillLevel, skillOld, washTime, false);
             }
             else//Wash
             {
-                strengthenResult.InitWashCard(pendingShowCardId, m_strSkillNew, m_strSkillLevel, skillOld, num, false);
+                strengthenResult.InitWashCard(pendingShowCardId, m_strSkillNew, m_strSkillLevel, skillOld, washTime, false);
             }
         });
     }
@@ -818,7 +818,7 @@ public class CardEvolutionWash : MonoBehaviour
             m_strCoins = ret.Data["Coins"].ToString();
             m_strSkillLevel = ret.Data["SkillLevel"].ToString();
             skillOld = userCard.SkillNew;
-            num = userCard.WashTime;
+            washTime = userCard.WashTime;
             pendingShowCardId = userCard.UserCardId;
 
             UISystem.Instance.CreateWindow("GUI/CommonWindows/CardRuneBorn/CardRuneBornWindowPrefab", delegate (UIWindow layer)
