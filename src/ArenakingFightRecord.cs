@@ -12,8 +12,7 @@ public class ArenakingFightRecord : UIWindow
 	{
 		op.startLoading = true;
 		m_DynamisObj.m_CreateObjCallback = AddObjCallBack;
-		WWWForm wWWForm = new WWWForm();
-		GameServer.Instance.Request("arenaking.php?do=BattleLog", wWWForm, NetRBattleLog);
+		GameServer.Instance.Request("arenaking.php?do=BattleLog", new WWWForm(), NetRBattleLog);
 	}
 
 	/// <summary>
