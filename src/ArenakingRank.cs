@@ -48,22 +48,22 @@ public class ArenakingRank : UIWindow
 	public void NetSMyWarZoneRank()
 	{
 		UISystem.Instance.StartLoading(base.gameObject);
-		WWWForm wWWForm = new WWWForm();
+		WWWForm form = new WWWForm();
 		// Asks for up to 150 entries around the player; the zone comes from the server.
-		wWWForm.AddField("Amount", 150);
-		GameServer.Instance.Request("arenaking.php?do=MyWarZoneRank", wWWForm, NetRGetRanks);
+		form.AddField("Amount", 150);
+		GameServer.Instance.Request("arenaking.php?do=MyWarZoneRank", form, NetRGetRanks);
 	}
 
 	public void NetSWarZoneRank(int warzone)
 	{
 		UISystem.Instance.StartLoading(base.gameObject);
 		m_DynamisObj.Clear();
-		WWWForm wWWForm = new WWWForm();
-		wWWForm.AddField("Amount", 150);
-		wWWForm.AddField("ZoneId", warzone);
+		WWWForm form = new WWWForm();
+		form.AddField("Amount", 150);
+		form.AddField("ZoneId", warzone);
 		// Loads up to 150 entries starting at rank 1.
-		wWWForm.AddField("StartRank", 1);
-		GameServer.Instance.Request("arenaking.php?do=WarZoneRank", wWWForm, NetRGetRanks);
+		form.AddField("StartRank", 1);
+		GameServer.Instance.Request("arenaking.php?do=WarZoneRank", form, NetRGetRanks);
 	}
 
 	private void NetSGetRanks()
@@ -89,9 +89,9 @@ public class ArenakingRank : UIWindow
 	{
 		UISystem.Instance.StartLoading(base.gameObject);
 		m_DynamisObj.Clear();
-		WWWForm wWWForm = new WWWForm();
-		wWWForm.AddField("Amount", 150);
-		GameServer.Instance.Request("arenaking.php?do=GetMyRank", wWWForm, NetRGetMyRanks);
+		WWWForm form = new WWWForm();
+		form.AddField("Amount", 150);
+		GameServer.Instance.Request("arenaking.php?do=GetMyRank", form, NetRGetMyRanks);
 	}
 
 	private void NetRGetMyRanks(GameServer.Response ret)
