@@ -637,13 +637,13 @@ public class ContractSet : UIWindow
             SelectGroup sg = layer.GetComponent<SelectGroup>();
             if (this.m_bIsEditCards)
             {
-                sg.AddElement("cardArrange_1", 0);
-                sg.AddElement("cardArrange_6", 1);
-                sg.AddElement("cardArrange_7", 2);
-                sg.AddElement("cardArrange_8", 3);
-                sg.AddElement("cardArrange_8_5", 4);
-                sg.AddElement("cardArrange_14", 9);
-                sg.AddElement("cardArrange_15", 10);
+                sg.AddElement("cardArrange_1", (int)Common.UICardSortType.OrderByGetTime);
+                sg.AddElement("cardArrange_6", (int)Common.UICardSortType.OrderByAttackUp);
+                sg.AddElement("cardArrange_7", (int)Common.UICardSortType.OrderByAttackDown);
+                sg.AddElement("cardArrange_8", (int)Common.UICardSortType.OrderByHpUp);
+                sg.AddElement("cardArrange_8_5", (int)Common.UICardSortType.OrderByHpDown);
+                sg.AddElement("cardArrange_14", (int)Common.UICardSortType.OrderByIdUp);
+                sg.AddElement("cardArrange_15", (int)Common.UICardSortType.OrderByIdDown);
                 // The ids passed to AddElement are cast straight to UICardSortType in
                 // OnClickCardSoftElement, so they must match that enum's values.
                 sg.setSelectElement((int)m_eUICardSortType);
@@ -667,8 +667,8 @@ public class ContractSet : UIWindow
         UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", delegate (UIMessageBox layer)
         {
             SelectGroup sg = layer.GetComponent<SelectGroup>();
-            sg.AddElement("contractArrange_1", 0);
-            sg.AddElement("contractArrange_2", 1);
+            sg.AddElement("contractArrange_1", (int)Common.UIContranctSortType.OrderByContranctCard);
+            sg.AddElement("contractArrange_2", (int)Common.UIContranctSortType.OrderByContranctCondition);
             sg.setSelectElement((int)m_eUIContranctSortType);
             sg.ShowGroup(OnClickConstranctElement);
         });

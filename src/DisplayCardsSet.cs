@@ -280,15 +280,15 @@ public class DisplayCardsSet : UIWindow
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", (layer) =>
 		{
 			SelectGroup select = layer.GetComponent<SelectGroup>();
-			select.AddElement("cardArrange_1", 0);
-			select.AddElement("cardArrange_6", 1);
-			select.AddElement("cardArrange_7", 2);
-			select.AddElement("cardArrange_8", 3);
-			select.AddElement("cardArrange_8_5", 4);
-			select.AddElement("cardArrange_9", 5);
-			select.AddElement("cardArrange_10", 6);
-			select.AddElement("cardArrange_2", 7);
-			select.AddElement("cardArrange_3", 8);
+			select.AddElement("cardArrange_1", (int)Common.UICardSortType.OrderByGetTime);
+			select.AddElement("cardArrange_6", (int)Common.UICardSortType.OrderByAttackUp);
+			select.AddElement("cardArrange_7", (int)Common.UICardSortType.OrderByAttackDown);
+			select.AddElement("cardArrange_8", (int)Common.UICardSortType.OrderByHpUp);
+			select.AddElement("cardArrange_8_5", (int)Common.UICardSortType.OrderByHpDown);
+			select.AddElement("cardArrange_9", (int)Common.UICardSortType.OrderByCostUp);
+			select.AddElement("cardArrange_10", (int)Common.UICardSortType.OrderByCostDown);
+			select.AddElement("cardArrange_2", (int)Common.UICardSortType.OrderByLevelUp);
+			select.AddElement("cardArrange_3", (int)Common.UICardSortType.OrderByLevelDown);
 			// Item ids are the numeric values of UICardSortType, so they are not in the same order
 			// as the labels.
 			select.setSelectElement((int)m_eUICardSortType);
@@ -331,12 +331,12 @@ public class DisplayCardsSet : UIWindow
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", (layer) =>
 		{
 			SelectGroup select = layer.GetComponent<SelectGroup>();
-			select.AddElement("allStartLv", 0);
-			select.AddElement("startLv_1", 1);
-			select.AddElement("startLv_2", 2);
-			select.AddElement("startLv_3", 3);
-			select.AddElement("startLv_4", 4);
-			select.AddElement("startLv_5", 5);
+			select.AddElement("allStartLv", (int)Common.UIStar.All);
+			select.AddElement("startLv_1", (int)Common.UIStar.One);
+			select.AddElement("startLv_2", (int)Common.UIStar.Two);
+			select.AddElement("startLv_3", (int)Common.UIStar.Three);
+			select.AddElement("startLv_4", (int)Common.UIStar.Four);
+			select.AddElement("startLv_5", (int)Common.UIStar.Five);
 			select.setSelectElement((int)m_eCardUIStar);
 			select.ShowGroup(OnClickStarElement);
 		});
@@ -351,16 +351,16 @@ public class DisplayCardsSet : UIWindow
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", (layer) =>
 		{
 			SelectGroup select = layer.GetComponent<SelectGroup>();
-			select.AddElement("all_races", 0);
-			select.AddElement("kindom", 1);
-			select.AddElement("senlin", 2);
+			select.AddElement("all_races", (int)Common.UICardRace.All);
+			select.AddElement("kindom", (int)Common.UICardRace.Kingdom);
+			select.AddElement("senlin", (int)Common.UICardRace.Senlin);
 			// The ids for "hell" and "manghuan" are swapped compared with the list order on
 			// purpose; each id must equal its UICardRace value, which isSelectRace compares with
 			// the parsed race code.
-			select.AddElement("hell", 4);
-			select.AddElement("manghuan", 3);
-			select.AddElement("mozu", 5);
-			select.AddElement("shenzu", 6);
+			select.AddElement("hell", (int)Common.UICardRace.Hell);
+			select.AddElement("manghuan", (int)Common.UICardRace.Manghuan);
+			select.AddElement("mozu", (int)Common.UICardRace.Mozu);
+			select.AddElement("shenzu", (int)Common.UICardRace.protoss);
 			select.setSelectElement((int)m_eUICardRace);
 			select.ShowGroup(OnClickCardRaceElement);
 		});

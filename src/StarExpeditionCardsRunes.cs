@@ -526,12 +526,12 @@ public class StarExpeditionCardsRunes : UIWindow
                 SelectGroup msgData = layer.GetComponent<SelectGroup>();
                 // The values must match UICardRace. hell is 4 and is listed before manghuan, which
                 // is 3.
-                msgData.AddElement("all_races", 0);
-                msgData.AddElement("kindom", 1);
-                msgData.AddElement("senlin", 2);
-                msgData.AddElement("hell", 4);
-                msgData.AddElement("manghuan", 3);
-                msgData.AddElement("mozu", 5);
+                msgData.AddElement("all_races", (int)Common.UICardRace.All);
+                msgData.AddElement("kindom", (int)Common.UICardRace.Kingdom);
+                msgData.AddElement("senlin", (int)Common.UICardRace.Senlin);
+                msgData.AddElement("hell", (int)Common.UICardRace.Hell);
+                msgData.AddElement("manghuan", (int)Common.UICardRace.Manghuan);
+                msgData.AddElement("mozu", (int)Common.UICardRace.Mozu);
                 msgData.setSelectElement((int)m_eUICardRace);
                 msgData.ShowGroup(OnClickCardRaceElement);
             });

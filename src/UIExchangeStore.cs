@@ -294,28 +294,28 @@ public class UIExchangeStore : UIWindow
         UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", (layer) =>
         {
             var select = layer.GetComponent<SelectGroup>();
-            select.AddElement("ExchangeStore_upOrder", 0);
-            select.AddElement("ExchangeStore_upReverse", 1);
-            select.AddElement("ExchangeStore_downOrder", 2);
-            select.AddElement("ExchangeStore_downReverse", 3);
+            select.AddElement("ExchangeStore_upOrder", (int)SortType.upOrder);
+            select.AddElement("ExchangeStore_upReverse", (int)SortType.upReverse);
+            select.AddElement("ExchangeStore_downOrder", (int)SortType.downOrder);
+            select.AddElement("ExchangeStore_downReverse", (int)SortType.downReverse);
             select.setSelectElement((int)curSortType);
             select.ShowGroup(index =>
             {
                 if ((int)curSortType == index) return;
                 curSortType = (SortType)index;
-                if (index == 0)
+                if (index == (int)SortType.upOrder)
                 {
                     mLabSort.text = LanguageSystem.Instance.IDTable.GetUIString("ExchangeStore_upOrder");
                 }
-                else if (index == 1)
+                else if (index == (int)SortType.upReverse)
                 {
                     mLabSort.text = LanguageSystem.Instance.IDTable.GetUIString("ExchangeStore_upReverse");
                 }
-                else if (index == 2)
+                else if (index == (int)SortType.downOrder)
                 {
                     mLabSort.text = LanguageSystem.Instance.IDTable.GetUIString("ExchangeStore_downOrder");
                 }
-                else if (index == 3)
+                else if (index == (int)SortType.downReverse)
                 {
                     mLabSort.text = LanguageSystem.Instance.IDTable.GetUIString("ExchangeStore_downReverse");
                 }
