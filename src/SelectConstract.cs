@@ -329,13 +329,13 @@ public class SelectConstract : UIWindow
 
             if (this.m_bIsEditCards)
             {
-                btn.AddElement("cardArrange_1", 0);
-                btn.AddElement("cardArrange_6", 1);
-                btn.AddElement("cardArrange_7", 2);
-                btn.AddElement("cardArrange_8", 3);
-                btn.AddElement("cardArrange_8_5", 4);
-                btn.AddElement("cardArrange_14", 9);
-                btn.AddElement("cardArrange_15", 10);
+                btn.AddElement("cardArrange_1", (int)Common.UICardSortType.OrderByGetTime);
+                btn.AddElement("cardArrange_6", (int)Common.UICardSortType.OrderByAttackUp);
+                btn.AddElement("cardArrange_7", (int)Common.UICardSortType.OrderByAttackDown);
+                btn.AddElement("cardArrange_8", (int)Common.UICardSortType.OrderByHpUp);
+                btn.AddElement("cardArrange_8_5", (int)Common.UICardSortType.OrderByHpDown);
+                btn.AddElement("cardArrange_14", (int)Common.UICardSortType.OrderByIdUp);
+                btn.AddElement("cardArrange_15", (int)Common.UICardSortType.OrderByIdDown);
 
 
                 btn.setSelectElement((int)m_SelectElementData.m_eCardSortType);
@@ -360,8 +360,8 @@ public class SelectConstract : UIWindow
         {
             SelectGroup btn = layer.GetComponent<SelectGroup>();
 
-            btn.AddElement("contractArrange_1", 0);
-            btn.AddElement("contractArrange_2", 1);
+            btn.AddElement("contractArrange_1", (int)Common.UIContranctSortType.OrderByContranctCard);
+            btn.AddElement("contractArrange_2", (int)Common.UIContranctSortType.OrderByContranctCondition);
 
             btn.setSelectElement((int)m_eUIContranctSortType);
             btn.ShowGroup(OnClickConstranctElement);
@@ -578,12 +578,12 @@ public class SelectConstract : UIWindow
         UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", delegate(UIMessageBox layer)
         {
             SelectGroup btn = layer.GetComponent<SelectGroup>();
-            btn.AddElement("allStartLv", 0);
-            btn.AddElement("startLv_1", 1);
-            btn.AddElement("startLv_2", 2);
-            btn.AddElement("startLv_3", 3);
-            btn.AddElement("startLv_4", 4);
-            btn.AddElement("startLv_5", 5);
+            btn.AddElement("allStartLv", (int)Common.UIStar.All);
+            btn.AddElement("startLv_1", (int)Common.UIStar.One);
+            btn.AddElement("startLv_2", (int)Common.UIStar.Two);
+            btn.AddElement("startLv_3", (int)Common.UIStar.Three);
+            btn.AddElement("startLv_4", (int)Common.UIStar.Four);
+            btn.AddElement("startLv_5", (int)Common.UIStar.Five);
 
             if (m_bIsEditCards)
             {
@@ -621,22 +621,22 @@ public class SelectConstract : UIWindow
             SelectGroup btn = layer.GetComponent<SelectGroup>();
             if (this.m_bIsEditCards)
             {
-                btn.AddElement("all_races", 0);
-                btn.AddElement("kindom", 1);
-                btn.AddElement("senlin", 2);
-                btn.AddElement("hell", 4);
-                btn.AddElement("manghuan", 3);
-                btn.AddElement("mozu", 5);
+                btn.AddElement("all_races", (int)Common.UICardRace.All);
+                btn.AddElement("kindom", (int)Common.UICardRace.Kingdom);
+                btn.AddElement("senlin", (int)Common.UICardRace.Senlin);
+                btn.AddElement("hell", (int)Common.UICardRace.Hell);
+                btn.AddElement("manghuan", (int)Common.UICardRace.Manghuan);
+                btn.AddElement("mozu", (int)Common.UICardRace.Mozu);
                 btn.setSelectElement((int)m_SelectElementData.m_eCardRace);
                 btn.ShowGroup(OnClickCardRaceElement);
             }
             else
             {
-                btn.AddElement("all_qua", 0);
-                btn.AddElement("g_qua", 1);
-                btn.AddElement("w_qua", 2);
-                btn.AddElement("wi_qua", 3);
-                btn.AddElement("f_qua", 4);
+                btn.AddElement("all_qua", (int)Common.UIRuneProperty.All);
+                btn.AddElement("g_qua", (int)Common.UIRuneProperty.SoilProperty);
+                btn.AddElement("w_qua", (int)Common.UIRuneProperty.WaterProperty);
+                btn.AddElement("wi_qua", (int)Common.UIRuneProperty.WindProperty);
+                btn.AddElement("f_qua", (int)Common.UIRuneProperty.FireProperty);
 
                 btn.setSelectElement((int)m_SelectElementData.m_eRuneProperty);
                 btn.ShowGroup(OnClickRunePropertyElement);

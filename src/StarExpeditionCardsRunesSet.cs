@@ -526,15 +526,15 @@ public class StarExpeditionCardsRunesSet : UIWindow
 		    SelectGroup info = layer.GetComponent<SelectGroup>();
 			if( m_bIsShowCards )
 			{
-				info.AddElement("cardArrange_1",0);
-				info.AddElement("cardArrange_6",1);
-				info.AddElement("cardArrange_7",2);
-				info.AddElement("cardArrange_8",3);
-                info.AddElement("cardArrange_8_5", 4);
-                info.AddElement("cardArrange_9",5);
-				info.AddElement("cardArrange_10",6);
-                info.AddElement("cardArrange_2", 7);
-				info.AddElement("cardArrange_3",8);
+				info.AddElement("cardArrange_1",(int)Common.UICardSortType.OrderByGetTime);
+				info.AddElement("cardArrange_6",(int)Common.UICardSortType.OrderByAttackUp);
+				info.AddElement("cardArrange_7",(int)Common.UICardSortType.OrderByAttackDown);
+				info.AddElement("cardArrange_8",(int)Common.UICardSortType.OrderByHpUp);
+                info.AddElement("cardArrange_8_5", (int)Common.UICardSortType.OrderByHpDown);
+                info.AddElement("cardArrange_9",(int)Common.UICardSortType.OrderByCostUp);
+				info.AddElement("cardArrange_10",(int)Common.UICardSortType.OrderByCostDown);
+                info.AddElement("cardArrange_2", (int)Common.UICardSortType.OrderByLevelUp);
+				info.AddElement("cardArrange_3",(int)Common.UICardSortType.OrderByLevelDown);
 
                 info.setSelectElement( (int)m_eUICardSortType);
 				info.ShowGroup( OnClickCardSoftElement );
@@ -542,11 +542,11 @@ public class StarExpeditionCardsRunesSet : UIWindow
 			}
 			else
 			{
-				info.AddElement("cardArrange_1",0);
-				info.AddElement("cardArrange_11",1);
-				info.AddElement("cardArrange_12",2);
-				info.AddElement("cardArrange_4",3);
-				info.AddElement("cardArrange_5",4);
+				info.AddElement("cardArrange_1",(int)Common.UIRuneSortType.OrderByGetTime);
+				info.AddElement("cardArrange_11",(int)Common.UIRuneSortType.OrderByLevelUp);
+				info.AddElement("cardArrange_12",(int)Common.UIRuneSortType.OrderByLevelDown);
+				info.AddElement("cardArrange_4",(int)Common.UIRuneSortType.OrderByStarUp);
+				info.AddElement("cardArrange_5",(int)Common.UIRuneSortType.OrderByStarDown);
 
 				info.setSelectElement((int)m_eUIRuneSortType);
 				info.ShowGroup( OnClickRuneSoftElement );
@@ -679,12 +679,12 @@ public class StarExpeditionCardsRunesSet : UIWindow
 		UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab", delegate(UIMessageBox layer)
 		{
 		    SelectGroup info = layer.GetComponent<SelectGroup>();
-			info.AddElement("allStartLv",0);
-			info.AddElement("startLv_1",1);
-			info.AddElement("startLv_2",2);
-			info.AddElement("startLv_3",3);
-			info.AddElement("startLv_4",4);
-			info.AddElement("startLv_5",5);
+			info.AddElement("allStartLv",(int)Common.UIStar.All);
+			info.AddElement("startLv_1",(int)Common.UIStar.One);
+			info.AddElement("startLv_2",(int)Common.UIStar.Two);
+			info.AddElement("startLv_3",(int)Common.UIStar.Three);
+			info.AddElement("startLv_4",(int)Common.UIStar.Four);
+			info.AddElement("startLv_5",(int)Common.UIStar.Five);
 			if( m_bIsShowCards )
 			{
 				info.setSelectElement( (int)m_eCardUIStar );
@@ -717,14 +717,14 @@ public class StarExpeditionCardsRunesSet : UIWindow
             SelectGroup info = layer.GetComponent<SelectGroup>();
             if (m_bIsShowCards)
             {
-                info.AddElement("all_races", 0);
-                info.AddElement("kindom", 1);
-                info.AddElement("senlin", 2);
+                info.AddElement("all_races", (int)Common.UICardRace.All);
+                info.AddElement("kindom", (int)Common.UICardRace.Kingdom);
+                info.AddElement("senlin", (int)Common.UICardRace.Senlin);
                 // Options are listed in menu order, with the id values being the race enum values,
                 // so "hell" (4) comes before "manghuan" (3).
-                info.AddElement("hell", 4);
-                info.AddElement("manghuan", 3);
-                info.AddElement("mozu",5);
+                info.AddElement("hell", (int)Common.UICardRace.Hell);
+                info.AddElement("manghuan", (int)Common.UICardRace.Manghuan);
+                info.AddElement("mozu",(int)Common.UICardRace.Mozu);
 
                 info.setSelectElement((int)m_eUICardRace);
                 info.ShowGroup(OnClickCardRaceElement);
@@ -732,11 +732,11 @@ public class StarExpeditionCardsRunesSet : UIWindow
             }
             else
             {
-                info.AddElement("all_qua", 0);
-                info.AddElement("g_qua", 1);
-                info.AddElement("w_qua", 2);
-                info.AddElement("wi_qua", 3);
-                info.AddElement("f_qua", 4);
+                info.AddElement("all_qua", (int)Common.UIRuneProperty.All);
+                info.AddElement("g_qua", (int)Common.UIRuneProperty.SoilProperty);
+                info.AddElement("w_qua", (int)Common.UIRuneProperty.WaterProperty);
+                info.AddElement("wi_qua", (int)Common.UIRuneProperty.WindProperty);
+                info.AddElement("f_qua", (int)Common.UIRuneProperty.FireProperty);
 
                 info.setSelectElement((int)m_eUIRuneProperty);
                 info.ShowGroup(OnClickRunePropertyElement);

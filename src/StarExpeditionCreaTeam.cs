@@ -629,15 +629,15 @@ public class StarExpeditionCreaTeam : UIWindow
         {
             var group = layer.GetComponent<SelectGroup>();
 
-            group.AddElement("cardArrange_1", 0);
-            group.AddElement("cardArrange_6", 1);
-            group.AddElement("cardArrange_7", 2);
-            group.AddElement("cardArrange_8", 3);
-            group.AddElement("cardArrange_8_5", 4);
-            group.AddElement("cardArrange_9", 5);
-            group.AddElement("cardArrange_10", 6);
-            group.AddElement("cardArrange_2", 7);
-            group.AddElement("cardArrange_3", 8);
+            group.AddElement("cardArrange_1", (int)Common.UICardSortType.OrderByGetTime);
+            group.AddElement("cardArrange_6", (int)Common.UICardSortType.OrderByAttackUp);
+            group.AddElement("cardArrange_7", (int)Common.UICardSortType.OrderByAttackDown);
+            group.AddElement("cardArrange_8", (int)Common.UICardSortType.OrderByHpUp);
+            group.AddElement("cardArrange_8_5", (int)Common.UICardSortType.OrderByHpDown);
+            group.AddElement("cardArrange_9", (int)Common.UICardSortType.OrderByCostUp);
+            group.AddElement("cardArrange_10", (int)Common.UICardSortType.OrderByCostDown);
+            group.AddElement("cardArrange_2", (int)Common.UICardSortType.OrderByLevelUp);
+            group.AddElement("cardArrange_3", (int)Common.UICardSortType.OrderByLevelDown);
 
             group.setSelectElement((int)m_eUICardSortType);
 
@@ -651,12 +651,12 @@ public class StarExpeditionCreaTeam : UIWindow
         {
             var group = layer.GetComponent<SelectGroup>();
 
-            group.AddElement("allStartLv", 0);
-            group.AddElement("startLv_1", 1);
-            group.AddElement("startLv_2", 2);
-            group.AddElement("startLv_3", 3);
-            group.AddElement("startLv_4", 4);
-            group.AddElement("startLv_5", 5);
+            group.AddElement("allStartLv", (int)Common.UIStar.All);
+            group.AddElement("startLv_1", (int)Common.UIStar.One);
+            group.AddElement("startLv_2", (int)Common.UIStar.Two);
+            group.AddElement("startLv_3", (int)Common.UIStar.Three);
+            group.AddElement("startLv_4", (int)Common.UIStar.Four);
+            group.AddElement("startLv_5", (int)Common.UIStar.Five);
 
 
             group.setSelectElement((int)m_eCardUIStar);
@@ -671,16 +671,16 @@ public class StarExpeditionCreaTeam : UIWindow
         {
             var group = layer.GetComponent<SelectGroup>();
 
-            group.AddElement("all_races", 0);
-            group.AddElement("kindom", 1);
-            group.AddElement("senlin", 2);
+            group.AddElement("all_races", (int)Common.UICardRace.All);
+            group.AddElement("kindom", (int)Common.UICardRace.Kingdom);
+            group.AddElement("senlin", (int)Common.UICardRace.Senlin);
             // The race list shows hell before manghuan, but the ids map to the enum values, not to
             // the display order.
-            group.AddElement("hell", 4);
-            group.AddElement("manghuan", 3);
+            group.AddElement("hell", (int)Common.UICardRace.Hell);
+            group.AddElement("manghuan", (int)Common.UICardRace.Manghuan);
 
-            group.AddElement("mozu", 5);
-            group.AddElement("shenzu", 6);
+            group.AddElement("mozu", (int)Common.UICardRace.Mozu);
+            group.AddElement("shenzu", (int)Common.UICardRace.protoss);
 
             group.setSelectElement((int)m_eUICardRace);
 

@@ -726,15 +726,15 @@ public class UICardsRunesSet : UIWindow {
             if (m_bIsEditCards)
             {
           
-                    selectGroup.AddElement("cardArrange_1",0);
-                selectGroup.AddElement("cardArrange_6", 1);
-                selectGroup.AddElement("cardArrange_7", 2);
-                selectGroup.AddElement("cardArrange_8", 3);
-                selectGroup.AddElement("cardArrange_8_5", 4);
-                selectGroup.AddElement("cardArrange_9", 5);
-                selectGroup.AddElement("cardArrange_10", 6);
-                selectGroup.AddElement("cardArrange_2", 7);
-                selectGroup.AddElement("cardArrange_3", 8);
+                    selectGroup.AddElement("cardArrange_1",(int)Common.UICardSortType.OrderByGetTime);
+                selectGroup.AddElement("cardArrange_6", (int)Common.UICardSortType.OrderByAttackUp);
+                selectGroup.AddElement("cardArrange_7", (int)Common.UICardSortType.OrderByAttackDown);
+                selectGroup.AddElement("cardArrange_8", (int)Common.UICardSortType.OrderByHpUp);
+                selectGroup.AddElement("cardArrange_8_5", (int)Common.UICardSortType.OrderByHpDown);
+                selectGroup.AddElement("cardArrange_9", (int)Common.UICardSortType.OrderByCostUp);
+                selectGroup.AddElement("cardArrange_10", (int)Common.UICardSortType.OrderByCostDown);
+                selectGroup.AddElement("cardArrange_2", (int)Common.UICardSortType.OrderByLevelUp);
+                selectGroup.AddElement("cardArrange_3", (int)Common.UICardSortType.OrderByLevelDown);
 
                 // The sort enum value is used directly as the list index, so the order of
                 // AddElement ids must match Common.UICardSortType.
@@ -745,11 +745,11 @@ public class UICardsRunesSet : UIWindow {
             else
             {
          
-                selectGroup.AddElement("cardArrange_1", 0);
-                selectGroup.AddElement("cardArrange_11", 1);
-                selectGroup.AddElement("cardArrange_12", 2);
-                selectGroup.AddElement("cardArrange_4", 3);
-                selectGroup.AddElement("cardArrange_5", 4);
+                selectGroup.AddElement("cardArrange_1", (int)Common.UIRuneSortType.OrderByGetTime);
+                selectGroup.AddElement("cardArrange_11", (int)Common.UIRuneSortType.OrderByLevelUp);
+                selectGroup.AddElement("cardArrange_12", (int)Common.UIRuneSortType.OrderByLevelDown);
+                selectGroup.AddElement("cardArrange_4", (int)Common.UIRuneSortType.OrderByStarUp);
+                selectGroup.AddElement("cardArrange_5", (int)Common.UIRuneSortType.OrderByStarDown);
 
                 selectGroup.setSelectElement((int)m_eUIRuneSortType);
 
@@ -911,12 +911,12 @@ public class UICardsRunesSet : UIWindow {
         UISystem.Instance.CreateMessageBox("GUI/CommonWindows/SelectGroupBox/SelectGroupBoxPrefab",(layer)=>
             {
             SelectGroup selectGroup = layer.GetComponent<SelectGroup>();
-            selectGroup.AddElement("allStartLv",0);
-            selectGroup.AddElement("startLv_1", 1);
-            selectGroup.AddElement("startLv_2", 2);
-            selectGroup.AddElement("startLv_3", 3);
-            selectGroup.AddElement("startLv_4", 4);
-            selectGroup.AddElement("startLv_5", 5);
+            selectGroup.AddElement("allStartLv",(int)Common.UIStar.All);
+            selectGroup.AddElement("startLv_1", (int)Common.UIStar.One);
+            selectGroup.AddElement("startLv_2", (int)Common.UIStar.Two);
+            selectGroup.AddElement("startLv_3", (int)Common.UIStar.Three);
+            selectGroup.AddElement("startLv_4", (int)Common.UIStar.Four);
+            selectGroup.AddElement("startLv_5", (int)Common.UIStar.Five);
 
 
 
@@ -977,25 +977,25 @@ public class UICardsRunesSet : UIWindow {
             SelectGroup selectGroup = layer.GetComponent<SelectGroup>();
             if(m_bIsEditCards)
             {
-                selectGroup.AddElement("all_races",0);
-                selectGroup.AddElement("kindom",1);
-                selectGroup.AddElement("senlin",2);
+                selectGroup.AddElement("all_races",(int)Common.UICardRace.All);
+                selectGroup.AddElement("kindom",(int)Common.UICardRace.Kingdom);
+                selectGroup.AddElement("senlin",(int)Common.UICardRace.Senlin);
                 // Hell and the next race are listed out of id order, so the ids here must follow
                 // Common.UICardRace, not the screen order.
-                selectGroup.AddElement("hell",4);
-                selectGroup.AddElement("manghuan",3);
-                selectGroup.AddElement("mozu",5);
-                selectGroup.AddElement("shenzu",6);
+                selectGroup.AddElement("hell",(int)Common.UICardRace.Hell);
+                selectGroup.AddElement("manghuan",(int)Common.UICardRace.Manghuan);
+                selectGroup.AddElement("mozu",(int)Common.UICardRace.Mozu);
+                selectGroup.AddElement("shenzu",(int)Common.UICardRace.protoss);
                 selectGroup.setSelectElement((int)m_eUICardRace);
                 selectGroup.ShowGroup(OnClickCardRaceElement);
             }
             else
             {
-                selectGroup.AddElement("all_qua",0);
-                selectGroup.AddElement("g_qua",1);
-                selectGroup.AddElement("w_qua",2);
-                selectGroup.AddElement("wi_qua",3);
-                selectGroup.AddElement("f_qua",4);
+                selectGroup.AddElement("all_qua",(int)Common.UIRuneProperty.All);
+                selectGroup.AddElement("g_qua",(int)Common.UIRuneProperty.SoilProperty);
+                selectGroup.AddElement("w_qua",(int)Common.UIRuneProperty.WaterProperty);
+                selectGroup.AddElement("wi_qua",(int)Common.UIRuneProperty.WindProperty);
+                selectGroup.AddElement("f_qua",(int)Common.UIRuneProperty.FireProperty);
                 selectGroup.setSelectElement((int)m_eUIRuneProperty);
                 selectGroup.ShowGroup(OnClickRunePropertyElement);
             }
