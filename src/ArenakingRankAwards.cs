@@ -23,9 +23,9 @@ public class ArenakingRankAwards : UIWindow
 	private void NetSGetRankAwards()
 	{
 		UISystem.Instance.StartLoading(base.gameObject);
-		WWWForm wWWForm = new WWWForm();
-		wWWForm.AddField("Amount", 10);
-		GameServer.Instance.Request("arenaking.php?do=WarZoneReward", wWWForm, NetRWarZoneReward);
+		WWWForm form = new WWWForm();
+		form.AddField("Amount", 10);
+		GameServer.Instance.Request("arenaking.php?do=WarZoneReward", form, NetRWarZoneReward);
 	}
 
 	private void NetRGetRankAwards(GameServer.Response ret)
@@ -41,47 +41,47 @@ public class ArenakingRankAwards : UIWindow
 			// Old rows are detached from the grid but not destroyed.
 			m_Rankparent.transform.DetachChildren();
 			m_Rankparent.gameObject.transform.DetachChildren();
-			int num = 0;
+			int rowNumber = 0;
 			if (ret.Data.Contains("RankReward") && ret.Data["RankReward"].IsArray)
 			{
 				for (int i = 0; i < ret.Data["RankReward"].Count; i++)
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(m_objAwardElement);
+					GameObject rankRow = UnityEngine.Object.Instantiate(m_objAwardElement);
 					// Names are zero-padded ("000", "001") so the grid's name-sorted layout keeps
 					// the order in which rows were added.
-					gameObject.name = num.ToString("000");
-					num++;
-					gameObject.transform.parent = m_Rankparent.transform;
-					gameObject.transform.localScale = Vector3.one;
-					gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
-					ArenakingRankAwardsItem component = gameObject.GetComponent<ArenakingRankAwardsItem>();
+					rankRow.name = rowNumber.ToString("000");
+					rowNumber++;
+					rankRow.transform.parent = m_Rankparent.transform;
+					rankRow.transform.localScale = Vector3.one;
+					rankRow.transform.localPosition = new Vector3(0f, 0f, 0f);
+					ArenakingRankAwardsItem rankItem = rankRow.GetComponent<ArenakingRankAwardsItem>();
 					// Rank-range rows show "min~max" and pass zone 6, but the row hides the zone
 					// art because the text is not empty.
 					string numTxt = ret.Data["RankReward"][i]["min"].ToString() + "~" + ret.Data["RankReward"][i]["max"].ToString();
-					component.Init(6, numTxt, ret.Data["RankReward"][i]["award"]);
+					rankItem.Init(6, numTxt, ret.Data["RankReward"][i]["award"]);
 				}
 			}
 			if (ret.Data.Contains("WarZoneReward") && ret.Data["WarZoneReward"].IsArray)
 			{
 				// WarZoneReward holds zones 1 to Count, zone n at array index n-1, and is walked from
 				// the highest down.
-				for (int num2 = ret.Data["WarZoneReward"].Count; num2 > 0; num2--)
+				for (int zone = ret.Data["WarZoneReward"].Count; zone > 0; zone--)
 				{
-					for (int j = 0; j < ret.Data["WarZoneReward"][num2 - 1].Count; j++)
+					for (int j = 0; j < ret.Data["WarZoneReward"][zone - 1].Count; j++)
 					{
-						GameObject gameObject2 = UnityEngine.Object.Instantiate(m_objAwardElement);
-						gameObject2.name = num.ToString("000");
-						num++;
-						gameObject2.transform.parent = m_Rankparent.transform;
-						gameObject2.transform.localScale = Vector3.one;
-						gameObject2.transform.localPosition = new Vector3(0f, 0f, 0f);
-						ArenakingRankAwardsItem component2 = gameObject2.GetComponent<ArenakingRankAwardsItem>();
+						GameObject zoneRow = UnityEngine.Object.Instantiate(m_objAwardElement);
+						zoneRow.name = rowNumber.ToString("000");
+						rowNumber++;
+						zoneRow.transform.parent = m_Rankparent.transform;
+						zoneRow.transform.localScale = Vector3.one;
+						zoneRow.transform.localPosition = new Vector3(0f, 0f, 0f);
+						ArenakingRankAwardsItem zoneItem = zoneRow.GetComponent<ArenakingRankAwardsItem>();
 						// The counter skips from 17 to 18, so the name after "016" is "018".
-						if (num == 17)
+						if (rowNumber == 17)
 						{
-							num = 18;
+							rowNumber = 18;
 						}
-						component2.Init(num2, "", ret.Data["WarZoneReward"][num2 - 1][j]);
+						zoneItem.Init(zone, "", ret.Data["WarZoneReward"][zone - 1][j]);
 					}
 				}
 			}
