@@ -75,13 +75,13 @@ public class AutoBossResult : MonoBehaviour
                 this.Invoke("CheckStatus", 3f);
                 return;
             }
-            int num = int.Parse(ret.Data["Status"].ToString());
-            if (num == 1)
+            int status = int.Parse(ret.Data["Status"].ToString());
+            if (status == 1)
             {
                 this.Invoke("CheckStatus", 3f);
                 return;
             }
-            if (num != 2)
+            if (status != 2)
             {
                 return;
             }
@@ -120,13 +120,13 @@ public class AutoBossResult : MonoBehaviour
         m_pobjCounting.text = "";
 
         // Only a Win value of 1 counts as a win; any other value shows the loss texture.
-        int num = int.Parse(ret.Data["Win"].ToString());
+        int win = int.Parse(ret.Data["Win"].ToString());
         m_pobjFinish.SetActive(true);
         m_pobjInBattle.SetActive(false);
         m_pobjExp.text = "0";
         m_pobjCoins.text = "0";
         m_pobjHonor.text = "";
-        if (num == 1)
+        if (win == 1)
         {
             m_pobjTexWin.gameObject.SetActive(true);
             m_pobjTexLoose.gameObject.SetActive(false);
@@ -141,11 +141,11 @@ public class AutoBossResult : MonoBehaviour
         {
             if (extData["Award"].Contains("Coins"))
             {
-                int num2 = int.Parse(extData["Award"]["Coins"].ToString());
-                m_pobjCoins.text = num2.ToString();
+                int coins = int.Parse(extData["Award"]["Coins"].ToString());
+                m_pobjCoins.text = coins.ToString();
                 // Adds the coin reward to the locally cached total. Exp and Honor are only
                 // displayed here; the user's experience values come from the User block below.
-                UserData.Instance.Info.Coins += num2;
+                UserData.Instance.Info.Coins += coins;
             }
             if (extData["Award"].Contains("Exp"))
             {
@@ -160,10 +160,10 @@ public class AutoBossResult : MonoBehaviour
         {
             UserData.Instance.Info.Exp = long.Parse(extData["User"]["Exp"].ToString());
             UserData.Instance.Info.PrevExp = long.Parse(extData["User"]["PrevExp"].ToString());
-            long num3 = 0L;
+            long nextExp = 0L;
             // TryParse leaves NextExp at 0 when the server value is not a number.
-            long.TryParse(extData["User"]["NextExp"].ToString(), out num3);
-            UserData.Instance.Info.NextExp = num3;
+            long.TryParse(extData["User"]["NextExp"].ToString(), out nextExp);
+            UserData.Instance.Info.NextExp = nextExp;
             // A level change triggers a full user-info refresh instead of setting the level
             // locally.
             if (UserData.Instance.Info.Level != long.Parse(extData["User"]["Level"].ToString()))
@@ -185,9 +185,9 @@ public class AutoBossResult : MonoBehaviour
     {
         if (!m_bCounting)
             return;
-        float num = Time.realtimeSinceStartup - m_fCountStart;
+        float elapsed = Time.realtimeSinceStartup - m_fCountStart;
         // Elapsed real time as mm:ss; for example, 125.7 s shows as "02:05". Minutes are not
         // capped, so 6000 s shows as "100:00".
-        m_pobjCounting.text = ((int)(num / 60f)).ToString("00") + ":" + ((int)num % 60).ToString("00");
+        m_pobjCounting.text = ((int)(elapsed / 60f)).ToString("00") + ":" + ((int)elapsed % 60).ToString("00");
     }
 }
