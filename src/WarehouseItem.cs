@@ -33,13 +33,13 @@ public class WarehouseItem : MonoBehaviour
 		{
 			// ToJson plus quote stripping accepts MaxNum sent as either a number or a string.
 			// int.Parse throws if the value is not an integer.
-			int num = int.Parse(data["MaxNum"].ToJson().Replace("\"", ""));
-			int num2 = int.Parse(userdata["Cnt"].ToString());
+			int maxNum = int.Parse(data["MaxNum"].ToJson().Replace("\"", ""));
+			int count = int.Parse(userdata["Cnt"].ToString());
 			m_labCount.text = userdata["Cnt"].ToString();
 			stock = userdata["Cnt"].ToString();
 			m_labCountMax.text = "/" + data["MaxNum"].ToJson().Replace("\"", "");
 			// Red means the count has reached or passed the max; cyan means it is below the max.
-			if (num2 >= num)
+			if (count >= maxNum)
 			{
 				m_labCount.color = UnityEngine.Color.red;
 			}
@@ -67,12 +67,12 @@ public class WarehouseItem : MonoBehaviour
 		{
 			UISystem.Instance.CreateMessageBox("GUI/CommonWindows/PropInfoBox/PropConsumeBoxPrefab", delegate(UIMessageBox layer)
 			{
-				string text2 = item["Description"].ToString();
-				string uIString = LanguageSystem.Instance.IDTable.GetUIString("agree");
-				string uIString2 = LanguageSystem.Instance.IDTable.GetUIString("Use");
-				PropConsumeBox component = layer.GetComponent<PropConsumeBox>();
-				component.m_labContent.gameObject.transform.localPosition = new UnityEngine.Vector3(-230f, 38f, component.m_texPropIcon.transform.localPosition.z);
-				component.Init(text2, "", false, uIString, uIString2, delegate(int ret)
+				string description = item["Description"].ToString();
+				string agreeText = LanguageSystem.Instance.IDTable.GetUIString("agree");
+				string useText = LanguageSystem.Instance.IDTable.GetUIString("Use");
+				PropConsumeBox consumeBox = layer.GetComponent<PropConsumeBox>();
+				consumeBox.m_labContent.gameObject.transform.localPosition = new UnityEngine.Vector3(-230f, 38f, consumeBox.m_texPropIcon.transform.localPosition.z);
+				consumeBox.Init(description, "", false, agreeText, useText, delegate(int ret)
 				{
 					if (ret == 2)
 					{
@@ -100,16 +100,16 @@ public class WarehouseItem : MonoBehaviour
 		{
 			UISystem.Instance.CreateMessageBox("GUI/CommonWindows/PropInfoBox/PropConsumeBoxPrefab", delegate(UIMessageBox layer)
 			{
-				string text = item["Description"].ToString();
-				string uIString = LanguageSystem.Instance.IDTable.GetUIString("agree");
-				string uIString2 = LanguageSystem.Instance.IDTable.GetUIString("Use");
-				PropConsumeBox component = layer.GetComponent<PropConsumeBox>();
+				string description = item["Description"].ToString();
+				string agreeText = LanguageSystem.Instance.IDTable.GetUIString("agree");
+				string useText = LanguageSystem.Instance.IDTable.GetUIString("Use");
+				PropConsumeBox consumeBox = layer.GetComponent<PropConsumeBox>();
 				// Only English gets a narrower line width for the description label.
 				if (GameClient.Instance.m_strLanguage == "en")
 				{
-					component.m_labContent.GetComponent<UILabel>().lineWidth = 350;
+					consumeBox.m_labContent.GetComponent<UILabel>().lineWidth = 350;
 				}
-				component.Init(text, "", false, uIString, uIString2, async delegate(int ret)
+				consumeBox.Init(description, "", false, agreeText, useText, async delegate(int ret)
 				{
 					if (ret == 2)
 					{
@@ -124,8 +124,8 @@ public class WarehouseItem : MonoBehaviour
 						{
 							// This awaits inside an async void delegate, so any exception from
 							// Create is not seen by the caller.
-							PropGiftBagBox obj = await PropGiftBagBox.Create();
-							obj.Init(item, 1, refresh);
+							PropGiftBagBox giftBagBox = await PropGiftBagBox.Create();
+							giftBagBox.Init(item, 1, refresh);
 						}
 					}
 				});
