@@ -33,61 +33,61 @@ public class WarehouseInterface : MonoBehaviour
 	/// </summary>
 	public void InitPanelData()
 	{
-		Dictionary<int, List<string>> dictionary = Singleton<AlbumData>.Instance.FindAddType();
-		if (dictionary.Count == 0)
+		Dictionary<int, List<string>> propIdsByType = Singleton<AlbumData>.Instance.FindAddType();
+		if (propIdsByType.Count == 0)
 		{
 			return;
 		}
-		if (dictionary.ContainsKey(200))
+		if (propIdsByType.ContainsKey(200))
 		{
-			List<string> list = dictionary[200];
-			if (list.Count > 0)
+			List<string> giftBagIds = propIdsByType[200];
+			if (giftBagIds.Count > 0)
 			{
 				// The key is added only when the list has ids. A non-empty id list whose props all
 				// fail to resolve still leaves an empty tab.
 				propsDic.Add(200, new List<JsonData>());
 			}
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < giftBagIds.Count; i++)
 			{
-				JsonData jsonData = Singleton<AlbumData>.Instance.FindPropDataByIdInAll(list[i]);
-				if (jsonData != null)
+				JsonData prop = Singleton<AlbumData>.Instance.FindPropDataByIdInAll(giftBagIds[i]);
+				if (prop != null)
 				{
-					propsDic[200].Add(jsonData);
+					propsDic[200].Add(prop);
 				}
 			}
 		}
-		if (dictionary.ContainsKey(100))
+		if (propIdsByType.ContainsKey(100))
 		{
-			List<string> list2 = dictionary[100];
-			if (list2.Count > 0)
+			List<string> consumableIds = propIdsByType[100];
+			if (consumableIds.Count > 0)
 			{
 				propsDic.Add(100, new List<JsonData>());
 			}
-			for (int j = 0; j < list2.Count; j++)
+			for (int j = 0; j < consumableIds.Count; j++)
 			{
-				JsonData jsonData2 = Singleton<AlbumData>.Instance.FindPropDataByIdInAll(list2[j]);
-				if (jsonData2 != null)
+				JsonData prop = Singleton<AlbumData>.Instance.FindPropDataByIdInAll(consumableIds[j]);
+				if (prop != null)
 				{
-					propsDic[100].Add(jsonData2);
+					propsDic[100].Add(prop);
 				}
 			}
 		}
-		foreach (KeyValuePair<int, List<string>> item in dictionary)
+		foreach (KeyValuePair<int, List<string>> item in propIdsByType)
 		{
 			// Skips 200 and 100 because they were already added above; adding them again would
 			// throw a duplicate-key exception.
 			if (item.Key > 4 && item.Key != 12 && item.Key != 99 && item.Key != 200 && item.Key != 100)
 			{
-				List<string> value = item.Value;
-				if (value.Count != 0)
+				List<string> propIds = item.Value;
+				if (propIds.Count != 0)
 				{
 					propsDic.Add(item.Key, new List<JsonData>());
-					for (int k = 0; k < value.Count; k++)
+					for (int k = 0; k < propIds.Count; k++)
 					{
-						JsonData jsonData3 = Singleton<AlbumData>.Instance.FindPropDataByIdInAll(value[k]);
-						if (jsonData3 != null)
+						JsonData prop = Singleton<AlbumData>.Instance.FindPropDataByIdInAll(propIds[k]);
+						if (prop != null)
 						{
-							propsDic[item.Key].Add(jsonData3);
+							propsDic[item.Key].Add(prop);
 						}
 					}
 				}
@@ -108,15 +108,15 @@ public class WarehouseInterface : MonoBehaviour
 		foreach (KeyValuePair<int, List<JsonData>> item in propsDic)
 		{
 			int key = item.Key;
-			GameObject gameObject = UnityEngine.Object.Instantiate(m_prefabTab);
-			gameObject.transform.parent = m_gridTabs.transform;
-			gameObject.transform.localScale = UnityEngine.Vector3.one;
-			gameObject.transform.localPosition = new UnityEngine.Vector3(0f, 0f, 0f);
-			gameObject.name = key.ToString();
-			gameObject.GetComponent<WarehouseTab>().Init(key, base.gameObject);
+			GameObject tabObject = UnityEngine.Object.Instantiate(m_prefabTab);
+			tabObject.transform.parent = m_gridTabs.transform;
+			tabObject.transform.localScale = UnityEngine.Vector3.one;
+			tabObject.transform.localPosition = new UnityEngine.Vector3(0f, 0f, 0f);
+			tabObject.name = key.ToString();
+			tabObject.GetComponent<WarehouseTab>().Init(key, base.gameObject);
 			if (!isInitItem)
 			{
-				gameObject.GetComponent<WarehouseTab>().OnClickTab();
+				tabObject.GetComponent<WarehouseTab>().OnClickTab();
 			}
 		}
 	}
@@ -145,38 +145,38 @@ public class WarehouseInterface : MonoBehaviour
 		// visible while being reused.
 		TweenAlpha.Begin(m_drgpanelItems.gameObject, 0.1f, 0f).onFinished = delegate
 		{
-			Transform transform = m_gridItem.transform;
-			List<JsonData> list = propsDic[m_curTab.ID];
-			int count = list.Count;
+			Transform gridTransform = m_gridItem.transform;
+			List<JsonData> props = propsDic[m_curTab.ID];
+			int count = props.Count;
 			// Item rows are pooled. For example, 3 children and 5 props add 2 rows, and 7 children
 			// and 5 props hide the last 2.
-			if (count > transform.childCount)
+			if (count > gridTransform.childCount)
 			{
-				int num = count - transform.childCount;
-				for (int j = 0; j < num; j++)
+				int rowsToAdd = count - gridTransform.childCount;
+				for (int j = 0; j < rowsToAdd; j++)
 				{
 					NewItem();
 				}
 			}
-			if (count < transform.childCount)
+			if (count < gridTransform.childCount)
 			{
-				int num2 = transform.childCount - count;
-				for (int k = 0; k < num2; k++)
+				int rowsToHide = gridTransform.childCount - count;
+				for (int k = 0; k < rowsToHide; k++)
 				{
-					transform.GetChild(transform.childCount - k - 1).gameObject.SetActive(false);
+					gridTransform.GetChild(gridTransform.childCount - k - 1).gameObject.SetActive(false);
 				}
 			}
 			for (int l = 0; l < count; l++)
 			{
 				// A gift-bag (type 200) row is hidden when the user owns none of it. Other types
 				// still show with a count of 0.
-				if (list[l]["Type"].ToString() == "200" && Singleton<AlbumData>.Instance.FindPropDataByIdInUser(list[l]["PropId"].ToString()) == null)
+				if (props[l]["Type"].ToString() == "200" && Singleton<AlbumData>.Instance.FindPropDataByIdInUser(props[l]["PropId"].ToString()) == null)
 				{
-					transform.GetChild(l).gameObject.SetActive(false);
+					gridTransform.GetChild(l).gameObject.SetActive(false);
 					continue;
 				}
-				transform.GetChild(l).gameObject.SetActive(true);
-				transform.GetChild(l).GetComponent<WarehouseItem>().Init(list[l], Singleton<AlbumData>.Instance.FindPropDataByIdInUser(list[l]["PropId"].ToString()), Refresh);
+				gridTransform.GetChild(l).gameObject.SetActive(true);
+				gridTransform.GetChild(l).GetComponent<WarehouseItem>().Init(props[l], Singleton<AlbumData>.Instance.FindPropDataByIdInUser(props[l]["PropId"].ToString()), Refresh);
 			}
 			m_gridItem.Reposition();
 			m_drgpanelItems.ResetPosition();
@@ -186,14 +186,14 @@ public class WarehouseInterface : MonoBehaviour
 
 	private WarehouseItem NewItem()
 	{
-		Transform transform = UnityEngine.Object.Instantiate(m_prefabItem, m_gridItem.transform).transform;
+		Transform itemTransform = UnityEngine.Object.Instantiate(m_prefabItem, m_gridItem.transform).transform;
 		// The name is the child count after instantiation, zero-padded, for example "004". This
 		// keeps children ordered by name.
-		transform.name = m_gridItem.transform.childCount.ToString("000");
-		transform.localScale = UnityEngine.Vector3.one;
-		transform.localPosition = UnityEngine.Vector3.zero;
-		transform.localRotation = UnityEngine.Quaternion.identity;
-		return transform.GetComponent<WarehouseItem>();
+		itemTransform.name = m_gridItem.transform.childCount.ToString("000");
+		itemTransform.localScale = UnityEngine.Vector3.one;
+		itemTransform.localPosition = UnityEngine.Vector3.zero;
+		itemTransform.localRotation = UnityEngine.Quaternion.identity;
+		return itemTransform.GetComponent<WarehouseItem>();
 	}
 
 	/// <summary>
