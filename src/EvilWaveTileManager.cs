@@ -105,12 +105,12 @@ public class EvilWaveTileManager : MonoBehaviour
 		tileGrid.Clear();
 		for (int i = 0; i < mapData.Count; i++)
 		{
-			var evilWaveMapTile = generateTile(mapData[i]);
-			evilWaveMapTile.OnClickTile += delegate(Vector2Int pos)
+			var tile = generateTile(mapData[i]);
+			tile.OnClickTile += delegate(Vector2Int pos)
 			{
 				OnClickTile?.Invoke(pos);
 			};
-			tileGrid.SetTile(evilWaveMapTile);
+			tileGrid.SetTile(tile);
 		}
 		// Roads are set up only after every data tile is in the grid, presumably so each tile can
 		// look up its neighbours; t can be null for empty cells.
@@ -125,28 +125,28 @@ public class EvilWaveTileManager : MonoBehaviour
 		// tile already there.
 		for (int k = 1; k <= 3; k++)
 		{
-			Vector2Int pos2 = new Vector2Int(k, 0);
-			if (tileGrid.GetTile(pos2) == null)
+			Vector2Int armPos = new Vector2Int(k, 0);
+			if (tileGrid.GetTile(armPos) == null)
 			{
-				tileGrid.SetTile(generateDefaultTile(pos2));
+				tileGrid.SetTile(generateDefaultTile(armPos));
 			}
-			pos2 = new Vector2Int(-k, 0);
-			if (tileGrid.GetTile(pos2) == null)
+			armPos = new Vector2Int(-k, 0);
+			if (tileGrid.GetTile(armPos) == null)
 			{
-				tileGrid.SetTile(generateDefaultTile(pos2));
+				tileGrid.SetTile(generateDefaultTile(armPos));
 			}
 		}
 		for (int j = 1; j <= 2; j++)
 		{
-			Vector2Int pos2 = new Vector2Int(0, j);
-			if (tileGrid.GetTile(pos2) == null)
+			Vector2Int armPos = new Vector2Int(0, j);
+			if (tileGrid.GetTile(armPos) == null)
 			{
-				tileGrid.SetTile(generateDefaultTile(pos2));
+				tileGrid.SetTile(generateDefaultTile(armPos));
 			}
-			pos2 = new Vector2Int(0, -j);
-			if (tileGrid.GetTile(pos2) == null)
+			armPos = new Vector2Int(0, -j);
+			if (tileGrid.GetTile(armPos) == null)
 			{
-				tileGrid.SetTile(generateDefaultTile(pos2));
+				tileGrid.SetTile(generateDefaultTile(armPos));
 			}
 		}
 		int xMin = tileGrid.rect.xMin;
@@ -207,22 +207,22 @@ public class EvilWaveTileManager : MonoBehaviour
 		LinesParent.SetActive(false);
 		for (int i = tileGrid.rect.yMin; i < tileGrid.rect.yMax; i++)
 		{
-			GameObject obj = new GameObject($"Line_horizontal_{i}", typeof(UITexture));
-			obj.transform.parent = LinesParent.transform;
-			obj.transform.localPosition = new Vector3(tileGrid.rect.center.x * 180f, i * 180f + 90f, -0.1f);
-			obj.transform.localScale = new Vector3(background.transform.localScale.x, 3f, 1f);
-			obj.GetComponent<UITexture>().mainTexture = lineTexture;
+			GameObject horizontalLine = new GameObject($"Line_horizontal_{i}", typeof(UITexture));
+			horizontalLine.transform.parent = LinesParent.transform;
+			horizontalLine.transform.localPosition = new Vector3(tileGrid.rect.center.x * 180f, i * 180f + 90f, -0.1f);
+			horizontalLine.transform.localScale = new Vector3(background.transform.localScale.x, 3f, 1f);
+			horizontalLine.GetComponent<UITexture>().mainTexture = lineTexture;
 		}
 		for (int j = tileGrid.rect.xMin; j < tileGrid.rect.xMax; j++)
 		{
-			GameObject obj2 = new GameObject($"Line_vertical_{j}", typeof(UITexture));
-			obj2.transform.parent = LinesParent.transform;
-			obj2.transform.localPosition = new Vector3(j * 180f + 90f, tileGrid.rect.center.y * 180f, -0.1f);
+			GameObject verticalLine = new GameObject($"Line_vertical_{j}", typeof(UITexture));
+			verticalLine.transform.parent = LinesParent.transform;
+			verticalLine.transform.localPosition = new Vector3(j * 180f + 90f, tileGrid.rect.center.y * 180f, -0.1f);
 			// The vertical line uses the height of the background as its length because it is
 			// rotated 90 degrees.
-			obj2.transform.localScale = new Vector3(background.transform.localScale.y, 3f, 1f);
-			obj2.transform.localEulerAngles = new Vector3(0f, 0f, 90f);
-			obj2.GetComponent<UITexture>().mainTexture = lineTexture;
+			verticalLine.transform.localScale = new Vector3(background.transform.localScale.y, 3f, 1f);
+			verticalLine.transform.localEulerAngles = new Vector3(0f, 0f, 90f);
+			verticalLine.GetComponent<UITexture>().mainTexture = lineTexture;
 		}
 	}
 
@@ -242,26 +242,26 @@ public class EvilWaveTileManager : MonoBehaviour
 
 	private EvilWaveMapTile generateTile(JsonData tileData)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(tilePrefab);
-		gameObject.transform.SetParent(tileRoot);
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localEulerAngles = Vector3.zero;
-		gameObject.SetActive(value: true);
-		EvilWaveMapTile component = gameObject.GetComponent<EvilWaveMapTile>();
-		component.SetData(tileData, this);
-		return component;
+		GameObject tileObject = UnityEngine.Object.Instantiate(tilePrefab);
+		tileObject.transform.SetParent(tileRoot);
+		tileObject.transform.localScale = Vector3.one;
+		tileObject.transform.localEulerAngles = Vector3.zero;
+		tileObject.SetActive(value: true);
+		EvilWaveMapTile tile = tileObject.GetComponent<EvilWaveMapTile>();
+		tile.SetData(tileData, this);
+		return tile;
 	}
 
 	private EvilWaveMapTile generateDefaultTile(Vector2Int pos)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(tilePrefab);
-		gameObject.transform.SetParent(tileRoot);
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localEulerAngles = Vector3.zero;
-		gameObject.SetActive(value: true);
-		EvilWaveMapTile component = gameObject.GetComponent<EvilWaveMapTile>();
-		component.SetDefault(pos);
-		return component;
+		GameObject tileObject = UnityEngine.Object.Instantiate(tilePrefab);
+		tileObject.transform.SetParent(tileRoot);
+		tileObject.transform.localScale = Vector3.one;
+		tileObject.transform.localEulerAngles = Vector3.zero;
+		tileObject.SetActive(value: true);
+		EvilWaveMapTile tile = tileObject.GetComponent<EvilWaveMapTile>();
+		tile.SetDefault(pos);
+		return tile;
 	}
 
 	private void Start()
