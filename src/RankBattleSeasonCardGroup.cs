@@ -139,24 +139,24 @@ public class RankBattleSeasonCardGroup : UIWindow
 	/// </summary>
 	private void JudgeIsATKAndSetCheck()
 	{
-		bool flag = selectedCardType == 0;
-		m_IsOnAtk.gameObject.SetActive(flag);
+		bool isAttack = selectedCardType == 0;
+		m_IsOnAtk.gameObject.SetActive(isAttack);
 		m_IsOnAtk.isChecked = m_DefaultAtk == selectedTeamIndex.ToString();
-		m_IsOnDefOrder.gameObject.SetActive(!flag);
+		m_IsOnDefOrder.gameObject.SetActive(!isAttack);
 		m_IsOnDefOrder.isChecked = m_DefaultDefOrder == "1";
 	}
 
-	private void SelectTeam(int num)
+	private void SelectTeam(int teamIndex)
 	{
 		// Greys out the old tab only on a real change, so calling with the current team just
 		// refreshes it.
-		if (selectedTeamIndex != num)
+		if (selectedTeamIndex != teamIndex)
 		{
 			teams[selectedTeamIndex - 1].color = Color.gray;
 			teams[selectedTeamIndex - 1].transform.parent.Find("Active").gameObject.SetActive(false);
 			teams[selectedTeamIndex - 1].transform.parent.Find("Deactive").gameObject.SetActive(true);
 		}
-		selectedTeamIndex = num;
+		selectedTeamIndex = teamIndex;
 		teams[selectedTeamIndex - 1].color = Color.white;
 		teams[selectedTeamIndex - 1].transform.parent.Find("Active").gameObject.SetActive(true);
 		teams[selectedTeamIndex - 1].transform.parent.Find("Deactive").gameObject.SetActive(false);
@@ -170,22 +170,22 @@ public class RankBattleSeasonCardGroup : UIWindow
 	/// </summary>
 	private void ShowCurrentCardGroup()
 	{
-		string text = "";
-		string text2 = "";
+		string cardIds = "";
+		string runeIds = "";
 		// For example, defence team 2 gives "1" + "2" = "12".
 		string key = selectedCardType.ToString() + selectedTeamIndex.ToString();
 		if (m_AllCardGroups.ContainsKey(key))
 		{
-			text = ((!string.IsNullOrEmpty(m_AllCardGroups[key])) ? m_AllCardGroups[key] : "");
+			cardIds = ((!string.IsNullOrEmpty(m_AllCardGroups[key])) ? m_AllCardGroups[key] : "");
 		}
 		if (m_AllRuneGroups.ContainsKey(key))
 		{
-			text2 = ((!string.IsNullOrEmpty(m_AllRuneGroups[key])) ? m_AllRuneGroups[key] : "");
+			runeIds = ((!string.IsNullOrEmpty(m_AllRuneGroups[key])) ? m_AllRuneGroups[key] : "");
 		}
 		// An empty string splits into one empty element, so an empty group still makes one
 		// EquipCard call.
-		string[] userCardIDs = UserData.Instance.CardGroup.GetUserCardGroup(UserData.Instance.Info.DefaultGroup).GetUserCardIDs(text.Split('_'), false);
-		string[] userRuneIDs = text2.Split('_');
+		string[] userCardIDs = UserData.Instance.CardGroup.GetUserCardGroup(UserData.Instance.Info.DefaultGroup).GetUserCardIDs(cardIds.Split('_'), false);
+		string[] userRuneIDs = runeIds.Split('_');
 		m_UICardGroupMain.cleanEquipCards();
 		// Ten card slots and four rune slots are opened again after every clean.
 		m_UICardGroupMain.setMaxEquipNum(10, 0);
@@ -231,7 +231,7 @@ public class RankBattleSeasonCardGroup : UIWindow
 	/// </summary>
 	private string SetMutexCardIds(string select_key)
 	{
-		string text = "";
+		string mutexCardIds = "";
 		if (selectedCardType == 1)
 		{
 			foreach (KeyValuePair<string, string> allCardGroup in m_AllCardGroups)
@@ -239,19 +239,19 @@ public class RankBattleSeasonCardGroup : UIWindow
 				// The first key character is the card type, so "1" picks out defence groups.
 				if (allCardGroup.Key != select_key && allCardGroup.Key.Substring(0, 1) == "1")
 				{
-					if (text == "")
+					if (mutexCardIds == "")
 					{
-						text += allCardGroup.Value;
+						mutexCardIds += allCardGroup.Value;
 					}
 					else
 					{
-						text += "_";
-						text += allCardGroup.Value;
+						mutexCardIds += "_";
+						mutexCardIds += allCardGroup.Value;
 					}
 				}
 			}
 		}
-		return text;
+		return mutexCardIds;
 	}
 
 	private void OnBtnEditRune()
@@ -264,12 +264,12 @@ public class RankBattleSeasonCardGroup : UIWindow
 		string Mutex_Card_Ids = SetMutexCardIds(key);
 		UISystem.Instance.CreateWindow("GUI/CardGroup/CardsRunesSet", delegate(UIWindow window)
 		{
-			UICardsRunesSet component = window.GetComponent<UICardsRunesSet>();
-			component.IsCreateNewGroud = false;
+			UICardsRunesSet cardsRunesSet = window.GetComponent<UICardsRunesSet>();
+			cardsRunesSet.IsCreateNewGroud = false;
 			// A missing key gives "" and not an exception.
 			card_ids = ((!m_AllCardGroups.ContainsKey(key)) ? "" : m_AllCardGroups[key]);
 			rune_ids = ((!m_AllRuneGroups.ContainsKey(key)) ? "" : m_AllRuneGroups[key]);
-			component.Init(false, "RankBattleSeasion", selectedCardType, card_ids, Mutex_Card_Ids, rune_ids, EditorCardGroupAndRefresh);
+			cardsRunesSet.Init(false, "RankBattleSeasion", selectedCardType, card_ids, Mutex_Card_Ids, rune_ids, EditorCardGroupAndRefresh);
 		}, default(Color));
 	}
 
@@ -289,11 +289,11 @@ public class RankBattleSeasonCardGroup : UIWindow
 		string Mutex_Card_Ids = SetMutexCardIds(key);
 		UISystem.Instance.CreateWindow("GUI/CardGroup/ContractInterface", delegate(UIWindow window)
 		{
-			ContractInterface component = window.GetComponent<ContractInterface>();
-			component.IsCreateNewGroud = false;
+			ContractInterface contractInterface = window.GetComponent<ContractInterface>();
+			contractInterface.IsCreateNewGroud = false;
 			card_ids = ((!m_AllCardGroups.ContainsKey(key)) ? "" : m_AllCardGroups[key]);
 			rune_ids = ((!m_AllRuneGroups.ContainsKey(key)) ? "" : m_AllRuneGroups[key]);
-			component.Init(true, "RankBattleSeasion", selectedCardType, card_ids, Mutex_Card_Ids, rune_ids, EditorCardGroupAndRefresh);
+			contractInterface.Init(true, "RankBattleSeasion", selectedCardType, card_ids, Mutex_Card_Ids, rune_ids, EditorCardGroupAndRefresh);
 		}, default(Color));
 	}
 
@@ -305,11 +305,11 @@ public class RankBattleSeasonCardGroup : UIWindow
 		string Mutex_Card_Ids = SetMutexCardIds(key);
 		UISystem.Instance.CreateWindow("GUI/CardGroup/CardsRunesSet", delegate(UIWindow window)
 		{
-			UICardsRunesSet component = window.GetComponent<UICardsRunesSet>();
-			component.IsCreateNewGroud = false;
+			UICardsRunesSet cardsRunesSet = window.GetComponent<UICardsRunesSet>();
+			cardsRunesSet.IsCreateNewGroud = false;
 			card_ids = ((!m_AllCardGroups.ContainsKey(key)) ? "" : m_AllCardGroups[key]);
 			rune_ids = ((!m_AllRuneGroups.ContainsKey(key)) ? "" : m_AllRuneGroups[key]);
-			component.Init(true, "RankBattleSeasion", selectedCardType, card_ids, Mutex_Card_Ids, rune_ids, EditorCardGroupAndRefresh);
+			cardsRunesSet.Init(true, "RankBattleSeasion", selectedCardType, card_ids, Mutex_Card_Ids, rune_ids, EditorCardGroupAndRefresh);
 		}, default(Color));
 	}
 
@@ -320,15 +320,15 @@ public class RankBattleSeasonCardGroup : UIWindow
 	/// </summary>
 	public void EditorCardGroupAndRefresh(string card_ids, string rune_ids, Action callback)
 	{
-		WWWForm wWWForm = new WWWForm();
-		wWWForm.AddField("GroupId", selectedTeamIndex.ToString());
+		WWWForm form = new WWWForm();
+		form.AddField("GroupId", selectedTeamIndex.ToString());
 		// The server tells the group type apart by this name as well as by the endpoint.
-		wWWForm.AddField("GroupName", (selectedCardType == 0) ? "ATKUserCardIds" : "DEFUserCardIds");
-		wWWForm.AddField("Cards", card_ids);
-		wWWForm.AddField("Runes", rune_ids);
+		form.AddField("GroupName", (selectedCardType == 0) ? "ATKUserCardIds" : "DEFUserCardIds");
+		form.AddField("Cards", card_ids);
+		form.AddField("Runes", rune_ids);
 		if (selectedCardType == 0)
 		{
-			GameServer.Instance.Request("seasonArena.php?do=EditUserAtkGroup", wWWForm, delegate(GameServer.Response res)
+			GameServer.Instance.Request("seasonArena.php?do=EditUserAtkGroup", form, delegate(GameServer.Response res)
 			{
 				if (res.Success)
 				{
@@ -345,7 +345,7 @@ public class RankBattleSeasonCardGroup : UIWindow
 		}
 		else if (selectedCardType == 1)
 		{
-			GameServer.Instance.Request("seasonArena.php?do=EditUserDefGroup", wWWForm, delegate(GameServer.Response res)
+			GameServer.Instance.Request("seasonArena.php?do=EditUserDefGroup", form, delegate(GameServer.Response res)
 			{
 				if (res.Success)
 				{
@@ -423,9 +423,9 @@ public class RankBattleSeasonCardGroup : UIWindow
 			m_IsOnAtk.isChecked = m_DefaultAtk == selectedTeamIndex.ToString();
 			return;
 		}
-		WWWForm wWWForm = new WWWForm();
-		wWWForm.AddField("DefaultAtk", selectedTeamIndex);
-		GameServer.Instance.Request("seasonArena.php?do=SetUserGroup", wWWForm, delegate(GameServer.Response res)
+		WWWForm form = new WWWForm();
+		form.AddField("DefaultAtk", selectedTeamIndex);
+		GameServer.Instance.Request("seasonArena.php?do=SetUserGroup", form, delegate(GameServer.Response res)
 		{
 			if (res.Success)
 			{
@@ -443,11 +443,11 @@ public class RankBattleSeasonCardGroup : UIWindow
 		{
 			return;
 		}
-		WWWForm wWWForm = new WWWForm();
+		WWWForm form = new WWWForm();
 		// Sends the opposite of the current setting; the local value flips only after the server
 		// accepts it.
-		wWWForm.AddField("DefaultDefOrder", (!(m_DefaultDefOrder == "0")) ? "0" : "1");
-		GameServer.Instance.Request("seasonArena.php?do=SetUserGroup", wWWForm, delegate(GameServer.Response res)
+		form.AddField("DefaultDefOrder", (!(m_DefaultDefOrder == "0")) ? "0" : "1");
+		GameServer.Instance.Request("seasonArena.php?do=SetUserGroup", form, delegate(GameServer.Response res)
 		{
 			if (res.Success)
 			{
