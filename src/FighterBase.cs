@@ -458,16 +458,16 @@ public abstract class FighterBase : MonoBehaviour
 
 		public List<BuffData> FindBuffByEffect(int effect)
 		{
-			List<BuffData> list = new List<BuffData>();
-			foreach (KeyValuePair<int, BuffData> dictBuff in dictBuffs)
+			List<BuffData> buffs = new List<BuffData>();
+			foreach (KeyValuePair<int, BuffData> buffEntry in dictBuffs)
 			{
-				BuffData value = dictBuff.Value;
-				if (value.effect == effect)
+				BuffData buff = buffEntry.Value;
+				if (buff.effect == effect)
 				{
-					list.Add(value);
+					buffs.Add(buff);
 				}
 			}
-			return list;
+			return buffs;
 		}
 
 		/// <summary>
@@ -489,21 +489,21 @@ public abstract class FighterBase : MonoBehaviour
 		/// </summary>
 		public BuffData ChangeBuffStack(int buffId, int change)
 		{
-			if (!dictBuffs.TryGetValue(buffId, out BuffData value))
+			if (!dictBuffs.TryGetValue(buffId, out BuffData buff))
 			{
 				return null;
 			}
-			value.stack += change;
+			buff.stack += change;
 			if (FightCard != null)
 			{
-				FightCard.SetBuff(value);
+				FightCard.SetBuff(buff);
 			}
-			return value;
+			return buff;
 		}
 
 		public BuffData RemoveBuff(int buffId)
 		{
-			if (!dictBuffs.TryGetValue(buffId, out BuffData value))
+			if (!dictBuffs.TryGetValue(buffId, out BuffData buff))
 			{
 				return null;
 			}
@@ -512,7 +512,7 @@ public abstract class FighterBase : MonoBehaviour
 			{
 				FightCard.RemoveBuff(buffId);
 			}
-			return value;
+			return buff;
 		}
 
 		/// <summary>
@@ -755,9 +755,9 @@ public abstract class FighterBase : MonoBehaviour
 	{
 		get
 		{
-			foreach (CardData listWaitingCard in m_listWaitingCards)
+			foreach (CardData waitingCard in m_listWaitingCards)
 			{
-				if (listWaitingCard.IsActive)
+				if (waitingCard.IsActive)
 				{
 					return true;
 				}
@@ -819,12 +819,12 @@ public abstract class FighterBase : MonoBehaviour
 	{
 		get
 		{
-			string text = "";
-			foreach (CardData pendingSimulateCard in PendingSimulateCards)
+			string cardUuids = "";
+			foreach (CardData pendingCard in PendingSimulateCards)
 			{
-				text = text + pendingSimulateCard.UUID + ",";
+				cardUuids = cardUuids + pendingCard.UUID + ",";
 			}
-			return text;
+			return cardUuids;
 		}
 	}
 
@@ -856,14 +856,14 @@ public abstract class FighterBase : MonoBehaviour
 		}
 		for (int i = 0; i < data["Cards"].Count; i++)
 		{
-			JsonData jsonData = data["Cards"][i];
+			JsonData cardJson = data["Cards"][i];
 			// Cards lacking a UUID are logged and skipped, so they can't be found by GetCard
 			// later.
-			if (jsonData.Contains("UUID") && jsonData["UUID"] != null)
+			if (cardJson.Contains("UUID") && cardJson["UUID"] != null)
 			{
-				string key = jsonData["UUID"].ToString();
-				CardData value = new CardData(jsonData, this);
-				m_dictobjCards[key] = value;
+				string uuid = cardJson["UUID"].ToString();
+				CardData card = new CardData(cardJson, this);
+				m_dictobjCards[uuid] = card;
 			}
 			else
 			{
@@ -872,10 +872,10 @@ public abstract class FighterBase : MonoBehaviour
 		}
 		for (int j = 0; j < data["Runes"].Count; j++)
 		{
-			JsonData data2 = data["Runes"][j];
-			string key2 = data2["UUID"].ToString();
-			RuneData value2 = new RuneData(data2, this);
-			m_dictobjRunes[key2] = value2;
+			JsonData runeJson = data["Runes"][j];
+			string runeUuid = runeJson["UUID"].ToString();
+			RuneData rune = new RuneData(runeJson, this);
+			m_dictobjRunes[runeUuid] = rune;
 		}
 		// HPMax is the default; HeroHP takes over only in realtime battles, and surplusHP only in
 		// PVE and PVERecord, which runs after it and so wins.
@@ -899,14 +899,14 @@ public abstract class FighterBase : MonoBehaviour
 		{
 			for (int k = 0; k < data["PrepareCards"].Count; k++)
 			{
-				JsonData jsonData2 = data["PrepareCards"][k];
+				JsonData cardState = data["PrepareCards"][k];
 				// These UUIDs are expected to be in Cards; GetCard returns null otherwise and the
 				// next line throws.
-				CardData card = GetCard(jsonData2["UUID"].ToString());
+				CardData card = GetCard(cardState["UUID"].ToString());
 				card.m_eStatus = CardData.Status.Waiting;
-				card.currHP = int.Parse(jsonData2["HP"].ToString());
-				card.currWait = int.Parse(jsonData2["Wait"].ToString());
-				card.currATK = int.Parse(jsonData2["Attack"].ToString());
+				card.currHP = int.Parse(cardState["HP"].ToString());
+				card.currWait = int.Parse(cardState["Wait"].ToString());
+				card.currATK = int.Parse(cardState["Attack"].ToString());
 				MoveCard(card, CardData.Status.Waiting, false, null);
 			}
 		}
@@ -914,15 +914,15 @@ public abstract class FighterBase : MonoBehaviour
 		{
 			for (int l = 0; l < data["StageCards"].Count; l++)
 			{
-				JsonData jsonData3 = data["StageCards"][l];
-				CardData pobjCard = GetCard(jsonData3["UUID"].ToString());
+				JsonData cardState = data["StageCards"][l];
+				CardData pobjCard = GetCard(cardState["UUID"].ToString());
 				pobjCard.m_eStatus = CardData.Status.Fighting;
-				pobjCard.currHP = int.Parse(jsonData3["HP"].ToString());
-				pobjCard.currWait = int.Parse(jsonData3["Wait"].ToString());
-				pobjCard.currATK = int.Parse(jsonData3["Attack"].ToString());
+				pobjCard.currHP = int.Parse(cardState["HP"].ToString());
+				pobjCard.currWait = int.Parse(cardState["Wait"].ToString());
+				pobjCard.currATK = int.Parse(cardState["Attack"].ToString());
 				// Buff visuals are kept until the move to the field completes, then dropped in its
 				// callback.
-				pobjCard.buffVFXsCache = jsonData3["buff"];
+				pobjCard.buffVFXsCache = cardState["buff"];
 				MoveCard(pobjCard, CardData.Status.Fighting, false, delegate
 				{
 					pobjCard.buffVFXsCache = null;
@@ -933,25 +933,25 @@ public abstract class FighterBase : MonoBehaviour
 		{
 			for (int m = 0; m < data["CemeteryCards"].Count; m++)
 			{
-				JsonData jsonData4 = data["CemeteryCards"][m];
-				CardData card2 = GetCard(jsonData4["UUID"].ToString());
-				card2.m_eStatus = CardData.Status.Cemetery;
-				card2.currHP = int.Parse(jsonData4["HP"].ToString());
-				card2.currWait = int.Parse(jsonData4["Wait"].ToString());
-				card2.currATK = int.Parse(jsonData4["Attack"].ToString());
-				MoveCard(card2, CardData.Status.Cemetery, false, null);
+				JsonData cardState = data["CemeteryCards"][m];
+				CardData card = GetCard(cardState["UUID"].ToString());
+				card.m_eStatus = CardData.Status.Cemetery;
+				card.currHP = int.Parse(cardState["HP"].ToString());
+				card.currWait = int.Parse(cardState["Wait"].ToString());
+				card.currATK = int.Parse(cardState["Attack"].ToString());
+				MoveCard(card, CardData.Status.Cemetery, false, null);
 			}
 		}
 		status = Status.Normal;
 		objBuffStatistics = GetComponentInChildren<BuffStatistics>(true);
 		if (data.Contains("season_buffs"))
 		{
-			int[] array = new int[data["season_buffs"].Count];
+			int[] seasonBuffs = new int[data["season_buffs"].Count];
 			for (int n = 0; n < data["season_buffs"].Count; n++)
 			{
-				array[n] = (int)data["season_buffs"][n];
+				seasonBuffs[n] = (int)data["season_buffs"][n];
 			}
-			objBuffStatistics.Init(array);
+			objBuffStatistics.Init(seasonBuffs);
 		}
 		else
 		{
@@ -965,9 +965,9 @@ public abstract class FighterBase : MonoBehaviour
 		{
 			return null;
 		}
-		if (m_dictobjCards.TryGetValue(UUID, out CardData value))
+		if (m_dictobjCards.TryGetValue(UUID, out CardData card))
 		{
-			return value;
+			return card;
 		}
 		return null;
 	}
@@ -978,14 +978,14 @@ public abstract class FighterBase : MonoBehaviour
 	/// </summary>
 	public void AddCard(JsonData card)
 	{
-		string key = card["UUID"].ToString();
-		if (m_dictobjCards.TryGetValue(key, out CardData value))
+		string uuid = card["UUID"].ToString();
+		if (m_dictobjCards.TryGetValue(uuid, out CardData cardData))
 		{
-			value.SetData(card);
+			cardData.SetData(card);
 			return;
 		}
-		value = new CardData(card, this);
-		m_dictobjCards[key] = value;
+		cardData = new CardData(card, this);
+		m_dictobjCards[uuid] = cardData;
 	}
 
 	public RuneData GetRune(string UUID)
@@ -994,9 +994,9 @@ public abstract class FighterBase : MonoBehaviour
 		{
 			return null;
 		}
-		if (m_dictobjRunes.TryGetValue(UUID, out RuneData value))
+		if (m_dictobjRunes.TryGetValue(UUID, out RuneData rune))
 		{
-			return value;
+			return rune;
 		}
 		return null;
 	}
@@ -1018,11 +1018,11 @@ public abstract class FighterBase : MonoBehaviour
 
 	public void ChangeWaitForAll(int count)
 	{
-		foreach (CardData listWaitingCard in m_listWaitingCards)
+		foreach (CardData waitingCard in m_listWaitingCards)
 		{
-			if (listWaitingCard != null)
+			if (waitingCard != null)
 			{
-				listWaitingCard.ChangeWait(count, false);
+				waitingCard.ChangeWait(count, false);
 			}
 		}
 	}
@@ -1061,13 +1061,13 @@ public abstract class FighterBase : MonoBehaviour
 		{
 			return;
 		}
-		foreach (CardData pendingSimulateCard in PendingSimulateCards)
+		foreach (CardData pendingCard in PendingSimulateCards)
 		{
-			if (pendingSimulateCard.SimulateCard != null)
+			if (pendingCard.SimulateCard != null)
 			{
-				UnityEngine.Object.Destroy(pendingSimulateCard.SimulateCard.gameObject);
+				UnityEngine.Object.Destroy(pendingCard.SimulateCard.gameObject);
 			}
-			pendingSimulateCard.SimulateCard = null;
+			pendingCard.SimulateCard = null;
 		}
 		PendingSimulateCards.Clear();
 	}
@@ -1141,15 +1141,15 @@ public abstract class FighterBase : MonoBehaviour
 	{
 		if (objBuffStatistics.Has(effect))
 		{
-			int num = 0;
-			foreach (KeyValuePair<string, CardData> dictobjCard in m_dictobjCards)
+			int totalStack = 0;
+			foreach (KeyValuePair<string, CardData> cardEntry in m_dictobjCards)
 			{
-                foreach (BuffData item in dictobjCard.Value.FindBuffByEffect(effect))
+                foreach (BuffData item in cardEntry.Value.FindBuffByEffect(effect))
                 {
-                    num += item.stack;
+                    totalStack += item.stack;
                 }
 			}
-			objBuffStatistics.Set(effect, num);
+			objBuffStatistics.Set(effect, totalStack);
 		}
 	}
 }
