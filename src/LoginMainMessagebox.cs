@@ -362,8 +362,8 @@ public class LoginMainMessagebox : UIWindow
 
 	protected override void OnLoad(UISystem.Navigation op)
 	{
-		string text = "ver: " + GameClient.Instance.m_strGameVersion + " Build: " + GameClient.Instance.m_strBuildTime;
-		label_version.text = text;
+		string versionText = "ver: " + GameClient.Instance.m_strGameVersion + " Build: " + GameClient.Instance.m_strBuildTime;
+		label_version.text = versionText;
 		for(int i = 0; i < logo.Length; i++)
 		{
 			logo[i].SetActive(value: false);
@@ -408,19 +408,19 @@ public class LoginMainMessagebox : UIWindow
 		}
 		if (GameClient.Instance.m_eAuthPlatforms == GameClient.AuthPlatform.ANDROID_QUICK || GameClient.Instance.m_eAuthPlatforms == GameClient.AuthPlatform.ANDROID_QUICK_Mi)
 		{
-			JsonData jsonData;
+			JsonData pluginInfo;
 			if (PluginConnect.Instance.isNativeTest)
 			{
-				jsonData = JsonMapper.ToObject<JsonData>("{\"uid\":\"QUICK_TEST_UID\",\"userToken\":\"QUICK_TEST_USER_TOKEN\",\"channel\":\"0\"}");
+				pluginInfo = JsonMapper.ToObject<JsonData>("{\"uid\":\"QUICK_TEST_UID\",\"userToken\":\"QUICK_TEST_USER_TOKEN\",\"channel\":\"0\"}");
 			}
 			else
 			{
-				jsonData = JsonMapper.ToObject<JsonData>(InfoPlugin);
+				pluginInfo = JsonMapper.ToObject<JsonData>(InfoPlugin);
 			}
 			// Builds the passport id as "dashi_" + channel + "@" + uid, with any quotes removed
 			// from the uid. For example, channel 0 and uid 42 give "dashi_0@42". InfoPlugin must
 			// be JSON with channel and uid keys.
-			PP.PassportServer.UDID_FOR_PP = "dashi_" + jsonData["channel"].ToString() + "@" + jsonData["uid"].ToString().Replace("\"", "");
+			PP.PassportServer.UDID_FOR_PP = "dashi_" + pluginInfo["channel"].ToString() + "@" + pluginInfo["uid"].ToString().Replace("\"", "");
 		}
 		init();
 	}
@@ -487,7 +487,7 @@ public class LoginMainMessagebox : UIWindow
 		m_pobjAgreementSure.SetActive(value: false);
 		// Any non-None channel (None is 0) hides the direct phone and password entry. Server
 		// selection then comes from GetServerList.
-		if (GameClient.Instance.m_eAuthPlatforms != 0)
+		if (GameClient.Instance.m_eAuthPlatforms != GameClient.AuthPlatform.None)
 		{
 			m_pobjSelectSeverPanel.SetActive(value: false);
 			m_pobjPhonePanel.gameObject.SetActive(value: false);
@@ -757,9 +757,9 @@ public class LoginMainMessagebox : UIWindow
 			// Both times are truncated before subtracting, so the shown seconds step down once per
 			// whole second. For example, 70.9 − 12.2 gives 70 − 12 = 58. Both countdowns share
 			// messageTime, so sending either code restarts both.
-			int value = (int)messageTime - (int)Time.time;
-			m_pobjCountDownLabel.Format(value.ToString());
-			BindPhone_m_pobjCountDownLabel.Format(value.ToString());
+			int secondsLeft = (int)messageTime - (int)Time.time;
+			m_pobjCountDownLabel.Format(secondsLeft.ToString());
+			BindPhone_m_pobjCountDownLabel.Format(secondsLeft.ToString());
 		}
 		else
 		{
@@ -813,15 +813,14 @@ public class LoginMainMessagebox : UIWindow
 	private bool checkPhone()
 	{
 		bool result = true;
-		string text = m_objPhone.text;
-		if (string.IsNullOrEmpty(text))
+		string phone = m_objPhone.text;
+		if (string.IsNullOrEmpty(phone))
 		{
 			PP.PassportServer.ShowPassportError("ui_login_PhoneNull");
 			result = false;
 			return result;
 		}
-		string text2 = text;
-		foreach (char c in text2)
+		foreach (char c in phone)
 		{
 			if (!char.IsNumber(c))
 			{
@@ -831,7 +830,7 @@ public class LoginMainMessagebox : UIWindow
 			}
 		}
 		// Only exactly 11 digits pass. char.IsNumber also accepts non-ASCII digits.
-		if (text.Length != 11)
+		if (phone.Length != 11)
 		{
 			PP.PassportServer.ShowPassportError("ui_login_PhoneIsNumber");
 			result = false;
@@ -853,8 +852,8 @@ public class LoginMainMessagebox : UIWindow
 			PP.PassportServer.ShowPassportError("ui_login_PhoneNull");
 			return;
 		}
-		string text = m_objMessage.text;
-		if (string.IsNullOrEmpty(text))
+		string smsCode = m_objMessage.text;
+		if (string.IsNullOrEmpty(smsCode))
 		{
 			PP.PassportServer.ShowPassportError("ui_login_MessageNull");
 			return;
@@ -873,8 +872,8 @@ public class LoginMainMessagebox : UIWindow
 			CheckId = base.name;
 		}
 		UISystem.Instance.StartLoading(base.gameObject);
-		string text2 = m_DefaultServer.gsId;
-		PP.PassportAccount.PhoneMessageLogin(m_objPhone.text, text, text2, delegate (PP.CallbackData callback)
+		string serverId = m_DefaultServer.gsId;
+		PP.PassportAccount.PhoneMessageLogin(m_objPhone.text, smsCode, serverId, delegate (PP.CallbackData callback)
 		{
 			// The abnormal-ID flag is set before the success check, so it sticks even when the
 			// request otherwise fails.
@@ -967,12 +966,12 @@ public class LoginMainMessagebox : UIWindow
 				{
 					// 1 marks a typed-number login and 2 a one-tap login. SaveLoginData stores the
 					// typed number only for 1.
-					int num = _isAutoLogin ? 2 : 1;
+					int loginType = _isAutoLogin ? 2 : 1;
 					if (_isAutoLogin)
 					{
 						isAutoLogin = true;
 					}
-					SaveLoginData(num, cb.data);
+					SaveLoginData(loginType, cb.data);
 					showSelectSever();
 				}
 				else
@@ -1297,11 +1296,11 @@ public class LoginMainMessagebox : UIWindow
 	{
 		if (info == "native")
 		{
-			JsonData jsonData = new JsonData();
-			jsonData["UserId"] = "FACEBOOK_TEST_USER_ID";
-			jsonData["Token"] = "FACEBOOK_TEST_TOKEN";
-			jsonData["nickName"] = "默认账号";
-			InfoPlugin = jsonData.ToJson();
+			JsonData facebookInfo = new JsonData();
+			facebookInfo["UserId"] = "FACEBOOK_TEST_USER_ID";
+			facebookInfo["Token"] = "FACEBOOK_TEST_TOKEN";
+			facebookInfo["nickName"] = "默认账号";
+			InfoPlugin = facebookInfo.ToJson();
 		}
 		else
 		{
@@ -1414,12 +1413,12 @@ public class LoginMainMessagebox : UIWindow
 	{
 		UISystem.Instance.CreateMessageBox("GUI/LoginRegister/AccountLogin_ServerList", UILayer.ZOrder.Layer_MessageBox_Medium, delegate (UIMessageBox layer)
 		{
-			AccountLogin_ServerList component = layer.GetComponent<AccountLogin_ServerList>();
+			AccountLogin_ServerList serverListBox = layer.GetComponent<AccountLogin_ServerList>();
 			if (m_DefaultServer != null)
 			{
-				component.SetSelect(m_DefaultServer.gsId);
+				serverListBox.SetSelect(m_DefaultServer.gsId);
 			}
-			component.Init(m_ServerList, m_UsedServerList, SetSelect);
+			serverListBox.Init(m_ServerList, m_UsedServerList, SetSelect);
 		});
 	}
 
@@ -1467,7 +1466,7 @@ public class LoginMainMessagebox : UIWindow
 				GeneralMessageBoxController.Pop("Read_terms_of_agreement");
 				return;
 			}
-			if (GameClient.Instance.m_eAuthPlatforms != 0 && !CheeckAgreement(PP.PassportServer.UDID_FOR_PP))
+			if (GameClient.Instance.m_eAuthPlatforms != GameClient.AuthPlatform.None && !CheeckAgreement(PP.PassportServer.UDID_FOR_PP))
 			{
 				return;
 			}
@@ -1498,7 +1497,7 @@ public class LoginMainMessagebox : UIWindow
 		PluginConnect.Instance.m_currentServer = m_DefaultServer;
 		GameClient.Instance.m_strHost = m_DefaultServer.gsIp;
 		UISystem.Instance.StartLoading(base.gameObject);
-		JsonData jsonData;
+		JsonData pluginInfo;
 		// Each case below logs in through its own account service for the chosen server and, on
 		// success, continues with GameServer.Instance.Login(OnLogin). On failure it clears the
 		// cached server id, closes this window and invokes the completion callback from
@@ -1508,12 +1507,12 @@ public class LoginMainMessagebox : UIWindow
 		case GameClient.AuthPlatform.ANDROID_QUICK:
 			if (PluginConnect.Instance.isNativeTest)
 			{
-				jsonData = JsonMapper.ToObject<JsonData>("{\"uid\":\"QUICK_TEST_UID\",\"userToken\":\"QUICK_TEST_USER_TOKEN\",\"channel\":\"0\"}");
-				Debug.Log("quick sdk infjson" + jsonData);
+				pluginInfo = JsonMapper.ToObject<JsonData>("{\"uid\":\"QUICK_TEST_UID\",\"userToken\":\"QUICK_TEST_USER_TOKEN\",\"channel\":\"0\"}");
+				Debug.Log("quick sdk infjson" + pluginInfo);
 			}
 			else
 			{
-				jsonData = JsonMapper.ToObject<JsonData>(InfoPlugin);
+				pluginInfo = JsonMapper.ToObject<JsonData>(InfoPlugin);
 			}
 			UISystem.Instance.StartLoading(base.gameObject);
 			PP.PassportAccount.LoginByQuick(delegate (PP.CallbackData callback)
@@ -1529,17 +1528,17 @@ public class LoginMainMessagebox : UIWindow
 				{
 					GameServer.Instance.Login(OnLogin);
 				}
-			}, m_DefaultServer.gsId, jsonData["userToken"].ToString(), jsonData["uid"].ToString(), jsonData["channel"].ToString());
+			}, m_DefaultServer.gsId, pluginInfo["userToken"].ToString(), pluginInfo["uid"].ToString(), pluginInfo["channel"].ToString());
 			break;
 		case GameClient.AuthPlatform.ANDROID_QUICK_Mi:
 			if (PluginConnect.Instance.isNativeTest)
 			{
-				jsonData = JsonMapper.ToObject<JsonData>("{\"uid\":\"QUICK_TEST_UID\",\"userToken\":\"QUICK_TEST_USER_TOKEN\",\"channel\":\"0\"}");
-				Debug.Log("quick sdk infjson" + jsonData);
+				pluginInfo = JsonMapper.ToObject<JsonData>("{\"uid\":\"QUICK_TEST_UID\",\"userToken\":\"QUICK_TEST_USER_TOKEN\",\"channel\":\"0\"}");
+				Debug.Log("quick sdk infjson" + pluginInfo);
 			}
 			else
 			{
-				jsonData = JsonMapper.ToObject<JsonData>(InfoPlugin);
+				pluginInfo = JsonMapper.ToObject<JsonData>(InfoPlugin);
 			}
 			UISystem.Instance.StartLoading(base.gameObject);
 			PP.PassportAccount.LoginByQuick(delegate (PP.CallbackData callback)
@@ -1555,7 +1554,7 @@ public class LoginMainMessagebox : UIWindow
 				{
 					GameServer.Instance.Login(OnLogin);
 				}
-			}, m_DefaultServer.gsId, jsonData["userToken"].ToString(), jsonData["uid"].ToString(), jsonData["channel"].ToString());
+			}, m_DefaultServer.gsId, pluginInfo["userToken"].ToString(), pluginInfo["uid"].ToString(), pluginInfo["channel"].ToString());
 			break;
 		case GameClient.AuthPlatform.UCGame:
 			if (PluginConnect.Instance.isNativeTest)
@@ -1579,7 +1578,7 @@ public class LoginMainMessagebox : UIWindow
 			}, m_DefaultServer.gsId, InfoPlugin, true);
 			break;
 		case GameClient.AuthPlatform.Facebook:
-			jsonData = JsonMapper.ToObject<JsonData>(InfoPlugin);
+			pluginInfo = JsonMapper.ToObject<JsonData>(InfoPlugin);
 			UISystem.Instance.StartLoading(base.gameObject);
 			PP.PassportAccount.LoginByFaceBook(delegate (PP.CallbackData callback)
 			{
@@ -1595,7 +1594,7 @@ public class LoginMainMessagebox : UIWindow
 					UISystem.Instance.StartLoading(base.gameObject);
 					GameServer.Instance.Login(OnLogin);
 				}
-			}, m_DefaultServer.gsId, "facebook_" + jsonData["UserId"].ToString());
+			}, m_DefaultServer.gsId, "facebook_" + pluginInfo["UserId"].ToString());
 			break;
 		case GameClient.AuthPlatform.AppleID:
 			UISystem.Instance.StartLoading(base.gameObject);
@@ -1803,28 +1802,28 @@ public class LoginMainMessagebox : UIWindow
 				// relies on m_ServerList having been filled from GAME_SERVER above.
 				if (callback.data["returnObjs"].Contains("RECOMMENT_SERVER_ID"))
 				{
-					bool flag = false;
+					bool cachedServerFound = false;
 					string gsid = UserSettings.CachedAccounts.GSID();
 					for (int i = 0; i < m_ServerList.Count; i++)
 					{
 						if (m_ServerList[i]["gsId"].ToString().Equals(callback.data["returnObjs"]["RECOMMENT_SERVER_ID"].ToString()))
 						{
-							GameServerItem server = new GameServerItem(m_ServerList[i]);
-							SetSelect(server);
+							GameServerItem recommendedServer = new GameServerItem(m_ServerList[i]);
+							SetSelect(recommendedServer);
 						}
 						if (gsid != "" && m_ServerList[i]["gsId"].ToString().Equals(gsid))
 						{
-							GameServerItem server2 = new GameServerItem(m_ServerList[i]);
-							SetSelect(server2);
-							flag = true;
+							GameServerItem cachedServer = new GameServerItem(m_ServerList[i]);
+							SetSelect(cachedServer);
+							cachedServerFound = true;
 							break;
 						}
 					}
 					// Channel logins in Chinese skip the account panels and go straight to server
 					// selection once the list has arrived.
-					if (GameClient.Instance.m_eAuthPlatforms != 0 && GameClient.Instance.m_strLanguage == "chs")
+					if (GameClient.Instance.m_eAuthPlatforms != GameClient.AuthPlatform.None && GameClient.Instance.m_strLanguage == "chs")
 					{
-						if (flag && !hasAutoSelectSever)
+						if (cachedServerFound && !hasAutoSelectSever)
 						{
 							Debug.Log("OnSureSever");
                             hasAutoSelectSever = true;
@@ -1910,11 +1909,11 @@ public class LoginMainMessagebox : UIWindow
 		// list.
 		for (int i = 0; i < m_UsedServerList.Count; i++)
 		{
-			JsonData jsonData = m_UsedServerList[i];
-			if (m_DefaultServer.gsId == jsonData["gsId"].ToString())
+			JsonData usedServer = m_UsedServerList[i];
+			if (m_DefaultServer.gsId == usedServer["gsId"].ToString())
 			{
 				m_iconNickName.gameObject.SetActive(true);
-				m_labelNickName.text = jsonData["roleInfo"].ToString();
+				m_labelNickName.text = usedServer["roleInfo"].ToString();
 				break;
 			}
 		}
@@ -2031,43 +2030,42 @@ public class LoginMainMessagebox : UIWindow
 		m_pobjAgreementSure.SetActive(!m_pobjAgreementSure.activeInHierarchy);
 		if (m_pobjPhonePanel.activeInHierarchy)
 		{
-			bool flag = true;
-			string text = m_objPhone.text;
-			if (string.IsNullOrEmpty(text))
+			bool isValidPhone = true;
+			string phone = m_objPhone.text;
+			if (string.IsNullOrEmpty(phone))
 			{
-				flag = false;
+				isValidPhone = false;
 			}
-			string text2 = text;
-			foreach (char c in text2)
+			foreach (char c in phone)
 			{
 				if (!char.IsNumber(c))
 				{
-					flag = false;
+					isValidPhone = false;
 				}
 			}
-			if (text.Length != 11)
+			if (phone.Length != 11)
 			{
-				flag = false;
+				isValidPhone = false;
 			}
-			if (flag)
+			if (isValidPhone)
 			{
 				setAgreementCheckListById(m_pobjAgreementSure.activeInHierarchy, m_objPhone.text);
 			}
 		}
 		else if (m_pobjPwdPanel.activeInHierarchy)
 		{
-			string text3 = m_pobjPwdPanel.GetComponent<PwdLogin_Login>().m_objAccount.text;
-			if (!string.IsNullOrEmpty(text3))
+			string account = m_pobjPwdPanel.GetComponent<PwdLogin_Login>().m_objAccount.text;
+			if (!string.IsNullOrEmpty(account))
 			{
-				setAgreementCheckListById(m_pobjAgreementSure.activeInHierarchy, text3);
+				setAgreementCheckListById(m_pobjAgreementSure.activeInHierarchy, account);
 			}
 		}
-		else if (GameClient.Instance.m_eAuthPlatforms != 0)
+		else if (GameClient.Instance.m_eAuthPlatforms != GameClient.AuthPlatform.None)
 		{
-			string uDID_FOR_PP = PP.PassportServer.UDID_FOR_PP;
-			if (!string.IsNullOrEmpty(uDID_FOR_PP))
+			string passportId = PP.PassportServer.UDID_FOR_PP;
+			if (!string.IsNullOrEmpty(passportId))
 			{
-				setAgreementCheckListById(m_pobjAgreementSure.activeInHierarchy, uDID_FOR_PP);
+				setAgreementCheckListById(m_pobjAgreementSure.activeInHierarchy, passportId);
 			}
 		}
 		else if (!string.IsNullOrEmpty(checkId))
@@ -2076,10 +2074,10 @@ public class LoginMainMessagebox : UIWindow
 		}
 		else
 		{
-			string uDID = GameClient.Instance.UDID;
-			if (!string.IsNullOrEmpty(uDID))
+			string udid = GameClient.Instance.UDID;
+			if (!string.IsNullOrEmpty(udid))
 			{
-				setAgreementCheckListById(m_pobjAgreementSure.activeInHierarchy, uDID);
+				setAgreementCheckListById(m_pobjAgreementSure.activeInHierarchy, udid);
 			}
 		}
 	}
@@ -2127,21 +2125,21 @@ public class LoginMainMessagebox : UIWindow
 		if (m_pobjPwdPanel.activeInHierarchy)
 		{
 			m_pobjAgreementSure.SetActive(value: false);
-			string text = m_pobjPwdPanel.GetComponent<PwdLogin_Login>().m_objAccount.text;
-			if (string.IsNullOrEmpty(text))
+			string account = m_pobjPwdPanel.GetComponent<PwdLogin_Login>().m_objAccount.text;
+			if (string.IsNullOrEmpty(account))
 			{
 				return;
 			}
-			if (UserSettings.Agreement(text))
+			if (UserSettings.Agreement(account))
 			{
 				m_pobjAgreementSure.SetActive(value: true);
 			}
 		}
-		if (GameClient.Instance.m_eAuthPlatforms != 0)
+		if (GameClient.Instance.m_eAuthPlatforms != GameClient.AuthPlatform.None)
 		{
 			m_pobjAgreementSure.SetActive(value: false);
-			string uDID_FOR_PP = PP.PassportServer.UDID_FOR_PP;
-			if (!string.IsNullOrEmpty(uDID_FOR_PP) && UserSettings.Agreement(uDID_FOR_PP))
+			string passportId = PP.PassportServer.UDID_FOR_PP;
+			if (!string.IsNullOrEmpty(passportId) && UserSettings.Agreement(passportId))
 			{
 				m_pobjAgreementSure.SetActive(value: true);
 			}
@@ -2155,15 +2153,14 @@ public class LoginMainMessagebox : UIWindow
 	private bool BindPhone_checkPhone()
 	{
 		bool result = true;
-		string text = BindPhone_m_objPhone.text;
-		if (string.IsNullOrEmpty(text))
+		string phone = BindPhone_m_objPhone.text;
+		if (string.IsNullOrEmpty(phone))
 		{
 			PP.PassportServer.ShowPassportError("ui_login_PhoneNull");
 			result = false;
 			return result;
 		}
-		string text2 = text;
-		foreach (char c in text2)
+		foreach (char c in phone)
 		{
 			if (!char.IsNumber(c))
 			{
@@ -2172,7 +2169,7 @@ public class LoginMainMessagebox : UIWindow
 				return result;
 			}
 		}
-		if (text.Length != 11)
+		if (phone.Length != 11)
 		{
 			PP.PassportServer.ShowPassportError("ui_login_PhoneIsNumber");
 			result = false;
@@ -2195,14 +2192,14 @@ public class LoginMainMessagebox : UIWindow
 	{
 		if (BindPhone_checkPhone())
 		{
-			string text = BindPhone_m_objPhone.text;
-			if (string.IsNullOrEmpty(text))
+			string phone = BindPhone_m_objPhone.text;
+			if (string.IsNullOrEmpty(phone))
 			{
 				PP.PassportServer.ShowPassportError("ui_login_PhoneNull");
 				return;
 			}
-			string text2 = BindPhone_m_objMessage.text;
-			if (string.IsNullOrEmpty(text2))
+			string smsCode = BindPhone_m_objMessage.text;
+			if (string.IsNullOrEmpty(smsCode))
 			{
 				PP.PassportServer.ShowPassportError("ui_login_MessageNull");
 				return;
@@ -2214,7 +2211,7 @@ public class LoginMainMessagebox : UIWindow
 			if (bind_type == 1)
 			{
 				sms = "";
-				PP.PassportAccount.GuestBindingPhone(text, text2, sms, delegate (PP.CallbackData callback)
+				PP.PassportAccount.GuestBindingPhone(phone, smsCode, sms, delegate (PP.CallbackData callback)
 				{
 					if (callback.Success)
 					{
@@ -2238,7 +2235,7 @@ public class LoginMainMessagebox : UIWindow
 			}
 			else
 			{
-				PP.PassportAccount.BindingPhone(text, text2, sms, delegate (PP.CallbackData callback)
+				PP.PassportAccount.BindingPhone(phone, smsCode, sms, delegate (PP.CallbackData callback)
 				{
 					if (callback.Success)
 					{
