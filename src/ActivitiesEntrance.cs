@@ -121,14 +121,14 @@ public class ActivitiesEntrance : MonoBehaviour
 	/// </summary>
 	public void updateLayout()
 	{
-        int num = getActiveEntraceNum();
-	    Activity = num;
+        int openActivityCount = getActiveEntraceNum();
+	    Activity = openActivityCount;
            //更新活动入口是否开启
-        this.updateEntranceBtn(num > 0);
+        this.updateEntranceBtn(openActivityCount > 0);
 
-	    HaveAnyActivity = num > 0;
+	    HaveAnyActivity = openActivityCount > 0;
         MainInterface.Instace.ActivityOpen(Activity);
-        if (num <= 0)
+        if (openActivityCount <= 0)
         {
             gameObject.SetActive(false);
         }
@@ -136,7 +136,7 @@ public class ActivitiesEntrance : MonoBehaviour
         {
             // With fewer than 4 open activities the buttons sit one per line at
             // m_nGridPosX_oneRow. With 4 or more they sit two per line at m_nGridPosX_twoRow.
-            bool bLine = num < 4;
+            bool bLine = openActivityCount < 4;
             //根据活动行数进行相应的缩进处理
             m_btnGrid.maxPerLine = bLine ? 1 :  2 ;
             var pos =m_btnGrid.transform.localPosition;

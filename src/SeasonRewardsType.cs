@@ -230,10 +230,10 @@ public class SeasonRewardsType: MonoBehaviour {
 					// The count label is shown only when AwardNum is above 1. A single fragment
 					// shows no number.
 					if (data.Contains("AwardNum")) {
-						int num = int.Parse( data[ "AwardNum" ].ToString( ) );
+						int awardNum = int.Parse( data[ "AwardNum" ].ToString( ) );
 
-						if (num > 1) {
-							mLabNum.text = num + "";
+						if (awardNum > 1) {
+							mLabNum.text = awardNum + "";
 							mLabNum.gameObject.SetActive( true );
 						}
 					}
@@ -270,10 +270,10 @@ public class SeasonRewardsType: MonoBehaviour {
 
 				if (data.Contains("AwardNum"))
 				{
-					int num = int.Parse( data[ "AwardNum" ].ToString( ) );
+					int awardNum = int.Parse( data[ "AwardNum" ].ToString( ) );
 
-					if (num > 1) {
-						mLabNum.text = "" + num;
+					if (awardNum > 1) {
+						mLabNum.text = "" + awardNum;
 						mLabNum.gameObject.SetActive( true );
 					}
 				}
