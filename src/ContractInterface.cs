@@ -748,7 +748,7 @@ public class ContractInterface : UIWindow
 				window.AddElement( group.Name, int.Parse( ids[i] ),false );
 			}
 			
-			int num = UserInfo.CardGroupNumThatLevel(UserData.Instance.Info.Level);
+			int groupCount = UserInfo.CardGroupNumThatLevel(UserData.Instance.Info.Level);
 			
 			
 			window.setSelectElement( int.Parse ( UserData.Instance.Info.DefaultGroup ));
