@@ -249,9 +249,9 @@ public class CardLoop : MonoBehaviour {
 
 		// The number of views is the smaller of the pool size and the data count. For example, 4
 		// items with a pool of 11 gives 4 views.
-		int num = m_n32loopNum<=m_dictCardElementList.Count?m_n32loopNum: m_dictCardElementList.Count;
+		int viewCount = m_n32loopNum<=m_dictCardElementList.Count?m_n32loopNum: m_dictCardElementList.Count;
 
-		for(int i = 0;i < num;++i)
+		for(int i = 0;i < viewCount;++i)
 		{
 			CardElementStruct data = m_dictCardElementList[i];
 			if(m_bIsCard)
@@ -311,7 +311,7 @@ public class CardLoop : MonoBehaviour {
 		}
 		
 		m_n32LeftIndex = 0;
-		m_n32RightIndex = num-1;
+		m_n32RightIndex = viewCount-1;
 		MoveToPanel(0);
 	}
 
