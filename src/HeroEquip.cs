@@ -770,15 +770,15 @@ public class HeroEquip : UIWindow
 	private void DynamisAddCards()
 	{
 		LitJson.JsonData	cards = LitJson.JsonMapper.ToObject("[]");
-		int num = 0;
+		int terminateTotal = 0;
 		for(int i = 0; i < selectEquips.Count; i ++)
 		{
 			cards.Add(selectEquips[i].UserCardId);
 			// Each selected equip's Terminate value is summed to show the total the smelt will
 			// yield before it is confirmed.
-			num += selectEquips[i].Terminate;
+			terminateTotal += selectEquips[i].Terminate;
 		}
-		m_label_longjinNum.text = num.ToString();
+		m_label_longjinNum.text = terminateTotal.ToString();
 		m_DynamisObj_Card.Init(cards);
 	}
 

@@ -115,7 +115,7 @@ public static class UserAbyssData
             }
         }
 
-        int num = 0;
+        int resourceCardsInDeck = 0;
         // Requires abyssData and its destiny_card_config to be loaded; otherwise this throws
         // before any bonus is computed.
         for (int i = 0; i < abyssData.destiny_card_config.resource_cards.Count; ++i)
@@ -124,13 +124,13 @@ public static class UserAbyssData
             // the deck, because Contains only tests presence.
             if (cardIdsList.Contains(abyssData.destiny_card_config.resource_cards[i].ToString()))
             {
-                ++num;
+                ++resourceCardsInDeck;
             }
         }
 
         // Linear bonus: with 3 configured resource cards present in the deck and resource_rate 5,
         // the result is 15. No deck match gives 0.
-        return num * abyssData.destiny_card_config.resource_rate;
+        return resourceCardsInDeck * abyssData.destiny_card_config.resource_rate;
     }
 
     /// <summary>
