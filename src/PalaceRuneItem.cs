@@ -20,7 +20,7 @@ public class PalaceRuneItem : MonoBehaviour
         {
             return;
         }
-        int num = int.Parse(data[1]);
+        int runeLevel = int.Parse(data[1]);
         this.mRuneData = Singleton<RuneDataBase>.Instance.GetRuneForID(this.runeID);
         if (this.mRuneData == null)
         {
@@ -30,7 +30,7 @@ public class PalaceRuneItem : MonoBehaviour
         // Removing the UIPanel makes the rune draw inside the parent's panel instead of its own.
         UnityEngine.Object.Destroy(runeObject.GetComponent<UIPanel>());
         runeObject.gameObject.SetActive(true);
-        runeObject.Init(this.mRuneData, num);
+        runeObject.Init(this.mRuneData, runeLevel);
     }
 
     public void OnClickedRune()

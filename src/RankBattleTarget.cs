@@ -53,7 +53,7 @@ public class RankBattleTarget : MonoBehaviour
 		m_labelName.text = data["NickName"].ToString();
 		m_labelLevel.text = data["Level"].ToString();
 		// The total games played, shown in m_labelCnt.
-		int num = int.Parse(data["Win"].ToString()) + int.Parse(data["Lose"].ToString());
+		int gamesPlayed = int.Parse(data["Win"].ToString()) + int.Parse(data["Lose"].ToString());
 		// With no games played, "--" is shown so there is no division by zero.
 		if (int.Parse(data["Win"].ToString()) == 0 && int.Parse(data["Lose"].ToString()) == 0)
 		{
@@ -62,7 +62,7 @@ public class RankBattleTarget : MonoBehaviour
 		else
 		{
 			// Integer division rounds down: 7 wins out of 9 games shows "77%".
-			m_labelRate.text = (int.Parse(data["Win"].ToString()) * 100 / num).ToString() + "%";
+			m_labelRate.text = (int.Parse(data["Win"].ToString()) * 100 / gamesPlayed).ToString() + "%";
 		}
 		// When a score is present it takes the place of the win rate, and the label caption is
 		// switched to match.
@@ -78,7 +78,7 @@ public class RankBattleTarget : MonoBehaviour
 				rate.stringID = "RankBattleStarExpeditionTargetRate1";
 			}
 		}
-		m_labelCnt.text = num.ToString();
+		m_labelCnt.text = gamesPlayed.ToString();
 		m_labelRank.text = data["Rank"].ToString();
 		// Ranks 1 to 3 get their own badge sprite; every other rank shares "icon_rank_4".
 		switch (m_labelRank.text = data["Rank"].ToString())
