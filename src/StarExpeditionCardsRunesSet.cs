@@ -879,8 +879,8 @@ public class StarExpeditionCardsRunesSet : UIWindow
                     if (carddata.MaxInDeck == 1 || carddata.MaxInDeck == 2)
                     {
                         m_lavelEquipNum.transform.parent.gameObject.SetActive(true);
-                        int num = m_UICardPlaceMain.getSameCardNum(carddata.CardId);
-                        m_lavelEquipNum.text = num.ToString() + "/" + carddata.MaxInDeck.ToString();
+                        int sameCardCount = m_UICardPlaceMain.getSameCardNum(carddata.CardId);
+                        m_lavelEquipNum.text = sameCardCount.ToString() + "/" + carddata.MaxInDeck.ToString();
                     }
                 }
             }
@@ -933,8 +933,8 @@ public class StarExpeditionCardsRunesSet : UIWindow
             {
                 if (carddata.MaxInDeck == 1 || carddata.MaxInDeck == 2)
                 {
-                    int num = m_UICardPlaceMain.getSameCardNum(carddata.CardId);
-                    m_lavelEquipNum.text = num.ToString() + "/" + carddata.MaxInDeck.ToString();
+                    int sameCardCount = m_UICardPlaceMain.getSameCardNum(carddata.CardId);
+                    m_lavelEquipNum.text = sameCardCount.ToString() + "/" + carddata.MaxInDeck.ToString();
                 }
             }
         }

@@ -918,8 +918,8 @@ public class UIArenakingConfigureCard : UIWindow
             {
                 if (cardData.MaxInDeck == 1 || cardData.MaxInDeck == 2)
                 {
-                    int num = m_UICardPlaceMain.getSameCardNum(cardData.CardId);
-                    m_lavelEquipNum.text = num.ToString() + "/" + cardData.MaxInDeck.ToString();
+                    int sameCardCount = m_UICardPlaceMain.getSameCardNum(cardData.CardId);
+                    m_lavelEquipNum.text = sameCardCount.ToString() + "/" + cardData.MaxInDeck.ToString();
                 }
             }
         }
