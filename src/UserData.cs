@@ -897,8 +897,8 @@ public class UserData : MonoBehaviour
             // first entry is already higher.
             for (int i = 1; i <= ConCardLimit.Count; i++)
             {
-                int num = int.Parse(ConCardLimit[i.ToString()].ToString());
-                if (CurLevel < num)
+                int unlockLevel = int.Parse(ConCardLimit[i.ToString()].ToString());
+                if (CurLevel < unlockLevel)
                 {
                     break;
                 }
@@ -922,15 +922,15 @@ public class UserData : MonoBehaviour
             int CurLevel = Instance.Info.Level;
             for (int i = 1; i <= ConCardLimit.Count; i++)
             {
-                int num = int.Parse(ConCardLimit[i.ToString()].ToString());
-                if (num == CurLevel && i < ConCardLimit.Count)
+                int unlockLevel = int.Parse(ConCardLimit[i.ToString()].ToString());
+                if (unlockLevel == CurLevel && i < ConCardLimit.Count)
                 {
                     index = int.Parse(ConCardLimit[(i + 1).ToString()].ToString());
                     break;
                 }
-                else if (num > CurLevel)
+                else if (unlockLevel > CurLevel)
                 {
-                    index = num;
+                    index = unlockLevel;
                     break;
                 }
             }
