@@ -127,11 +127,11 @@ public class CommonReward : MonoBehaviour
                 cndSkill = null;
                 if (data.Contains("CardNum")){
                     if (data["CardNum"] != null){
-                        int num = int.Parse(data["CardNum"].ToString());
+                        int cardNum = int.Parse(data["CardNum"].ToString());
                         // A count of 1 is shown for cards, unlike types 7 and 10 which only show
                         // counts above 1.
-                        if (num >= 1){
-                            mLabNum.text = num.ToString();
+                        if (cardNum >= 1){
+                            mLabNum.text = cardNum.ToString();
                             mLabNum.gameObject.SetActive(true);
                         }
                     }
@@ -240,11 +240,11 @@ public class CommonReward : MonoBehaviour
                 m_uiHeaderSprite.gameObject.SetActive(true);
                 if (data.Contains("AwardNum")){
                     if (data["AwardNum"] != null){
-                        int num = int.Parse(data["AwardNum"].ToString());
+                        int awardNum = int.Parse(data["AwardNum"].ToString());
                         // Fragment counts are shown only above 1, so a single fragment shows no
                         // number.
-                        if (num > 1){
-                            mLabNum.text = num.ToString();
+                        if (awardNum > 1){
+                            mLabNum.text = awardNum.ToString();
                             mLabNum.gameObject.SetActive(true);
                         }
                     }
@@ -277,9 +277,9 @@ public class CommonReward : MonoBehaviour
                 m_sprImg.gameObject.SetActive(false);
                 if (data.Contains("AwardNum")){
                     if (data["AwardNum"] != null){
-                        int num = int.Parse(data["AwardNum"].ToString());
-                        if (num > 1){
-                            mLabNum.text = num.ToString();
+                        int awardNum = int.Parse(data["AwardNum"].ToString());
+                        if (awardNum > 1){
+                            mLabNum.text = awardNum.ToString();
                             mLabNum.gameObject.SetActive(true);
                         }
                     }

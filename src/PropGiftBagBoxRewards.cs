@@ -288,10 +288,10 @@ public class PropGiftBagBoxRewards : MonoBehaviour
                     // shows no number; case 10 does the same.
                     if (data.Contains("AwardNum"))
                     {
-                        int num = int.Parse(data["AwardNum"].ToString());
-                        if (num > 1)
+                        int awardNum = int.Parse(data["AwardNum"].ToString());
+                        if (awardNum > 1)
                         {
-                            mLabNum.text = num.ToString();
+                            mLabNum.text = awardNum.ToString();
                             mLabNum.gameObject.SetActive(true);
                         }
                     }
@@ -324,10 +324,10 @@ public class PropGiftBagBoxRewards : MonoBehaviour
                 m_sprImg.gameObject.SetActive(false);
                 if (data.Contains("AwardNum"))
                 {
-                    int num = int.Parse(data["AwardNum"].ToString());
-                    if (num > 1)
+                    int awardNum = int.Parse(data["AwardNum"].ToString());
+                    if (awardNum > 1)
                     {
-                        mLabNum.text = num.ToString();
+                        mLabNum.text = awardNum.ToString();
                         mLabNum.gameObject.SetActive(true);
                     }
                 }
