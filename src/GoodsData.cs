@@ -57,22 +57,22 @@ public class GoodsData
         {
             // Defaults to tab 1 when clazz is absent or not recognised. "2" maps to 0, "1" to 3
             // and "zl" to 4.
-            int num = 1;
+            int tab = 1;
             // ios和android /header服务器获取的数据
             if (data.Contains("clazz"))
             {
                 if (data["clazz"].ToString() == "2")
                 {
-                    num = 0;
+                    tab = 0;
                 }else if(data["clazz"].ToString() == "1")
                 {
-                    num = 3;
+                    tab = 3;
                 }else if(data["clazz"].ToString() == "zl")
                 {
-                    num = 4;
+                    tab = 4;
                 }
             }
-            return num;
+            return tab;
         }
     }
 

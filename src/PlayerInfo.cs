@@ -352,10 +352,10 @@ public class PlayerInfo : UIWindow
         // entries beyond m_cards are ignored.
         int i = 0;
         int length = m_cards.Length;
-        int num = m_jsCardsData.Count;
+        int boxCount = m_jsCardsData.Count;
         for (; i < length; ++i)
         {
-            if (i >= num)
+            if (i >= boxCount)
             {
                 m_cards[i].Init(null, true);
             }
