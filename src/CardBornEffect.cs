@@ -264,8 +264,8 @@ public class CardBornEffect : MonoBehaviour
 	{
 		if (effect_deplate.gameObject.activeInHierarchy)
 		{
-			float num = (effect_deplate.transform.localPosition.y - effect_down) / (effect_up - effect_down);
-			float w = panel_down + (panel_up - panel_down) * num;
+			float progress = (effect_deplate.transform.localPosition.y - effect_down) / (effect_up - effect_down);
+			float w = panel_down + (panel_up - panel_down) * progress;
 			Vector4 clipRange = panel_backface.clipRange;
 			clipRange.w = w;
 			panel_backface.clipRange = clipRange;

@@ -50,14 +50,14 @@ public class CrystalAbyssResult : UIWindow
         if (result == null) return;
 
 
-        int num = 0;
+        int crystalGained = 0;
         for (int i = 0; i < result.awards.Length; i++)
         {
             if (result.awards[i].AwardType == (int)ItemTypeDefine.ItemType.AbysCrystal)
             {
                 // Assignment, not a sum: if several crystal entries are present, only the last one
                 // counts.
-                num = result.awards[i].AwardValue;
+                crystalGained = result.awards[i].AwardValue;
             }
             else if (result.awards[i].AwardType == (int)ItemTypeDefine.ItemType.AbyssStrength)
             {
@@ -69,8 +69,8 @@ public class CrystalAbyssResult : UIWindow
         // uses the server's new limit.
         UserAbyssData.abyssData.abcrystal_week_limit = result.abcrystal_week_limit;
 
-        UserAbyssData.abyssData.abcrystal += num;
-        UserAbyssData.abyssData.abcrystal_week += num;
+        UserAbyssData.abyssData.abcrystal += crystalGained;
+        UserAbyssData.abyssData.abcrystal_week += crystalGained;
 
         string aa = UserAbyssData.abyssData.abcrystal_week + "/" + UserAbyssData.abyssData.abcrystal_week_limit;
         m_up_limit.text = Common.FillString(LanguageSystem.Instance.IDTable.GetUIString("CrystalAbyss_ResultUpLimit"), new string[] { aa });
@@ -89,7 +89,7 @@ public class CrystalAbyssResult : UIWindow
             m_retreatLoss.text = result.loss_abcrystal.ToString();
         }
 
-        m_obtain.text = num.ToString();
+        m_obtain.text = crystalGained.ToString();
 
         if (result.story != null)
         {

@@ -291,7 +291,7 @@ public class UserCardGroup
     /// </summary>
     public int GetSkillNum()
     {
-        int num = 0;
+        int skillCount = 0;
         foreach (UserCardInfo info in Cards())
         {
             CardData card = info.BaseCard;
@@ -299,12 +299,12 @@ public class UserCardGroup
             {
                 continue;
             }
-            if (HasSkill(card.Skill)) num++;
-            if (HasSkill(card.LockSkill1)) num++;
-            if (HasSkill(card.LockSkill2)) num++;
-            if (HasSkill(info.SkillNew)) num++;
+            if (HasSkill(card.Skill)) skillCount++;
+            if (HasSkill(card.LockSkill1)) skillCount++;
+            if (HasSkill(card.LockSkill2)) skillCount++;
+            if (HasSkill(info.SkillNew)) skillCount++;
         }
-        return num;
+        return skillCount;
     }
 
     public void UpdateCard(string id, int level, int exp)
