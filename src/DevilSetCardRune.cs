@@ -302,20 +302,20 @@ public class DevilSetCardRune : UIWindow {
 	}
 
 	/// <summary>
-	/// Slot counts come from the player level. The i&gt;num test allows index num, so up to num+1
+	/// Slot counts come from the player level. The i&gt;slotCount test allows index slotCount, so up to slotCount+1
 	/// saved items are sent to EquipCard/EquipRune; any limit beyond that rests with the place
 	/// panels.
 	/// </summary>
 	void setEquipCardsRunes()
 	{
-		int num = UserInfo.CardSlotThatLevel(UserData.Instance.Info.Level);
+		int slotCount = UserInfo.CardSlotThatLevel(UserData.Instance.Info.Level);
 		int upLv = UserInfo.CardNextSlotLevel (UserData.Instance.Info.Level);
-		m_UICardPlaceMain.setMaxEquipNum (num, upLv);
+		m_UICardPlaceMain.setMaxEquipNum (slotCount, upLv);
 		
 		if (!m_bIsCreateNewGroud) {
 			for (int i = 0; i < m_peakCard [m_NowGroupId].Count; i++)
 			{
-				if(i>num)
+				if(i>slotCount)
 				{
 					break;
 				}
@@ -323,13 +323,13 @@ public class DevilSetCardRune : UIWindow {
 			}
 		}
 
-		num = UserInfo.RuneSlotThatLevel (UserData.Instance.Info.Level);
-		m_UIRunePlaceMain.setMaxEquipNum (num);
+		slotCount = UserInfo.RuneSlotThatLevel (UserData.Instance.Info.Level);
+		m_UIRunePlaceMain.setMaxEquipNum (slotCount);
 		
 		if (!m_bIsCreateNewGroud) {
 			for (int i = 0; i < m_peakRune [m_NowGroupId].Count; i++)
 			{
-				if(i>num)
+				if(i>slotCount)
 				{
 					break;
 				}

@@ -46,10 +46,10 @@ public class PrayHistory : UIMessageBox
       private void IndexPage(int index)
       {
           int i = 6;
-          int num = i * index + 6;
-          if (num > historyData.Count)
+          int pageEnd = i * index + 6;
+          if (pageEnd > historyData.Count)
 	      {
-              num = historyData.Count;
+              pageEnd = historyData.Count;
 	      }
           Transform Grid = m_grid.transform;
           while (Grid.transform.childCount > 0)
@@ -59,7 +59,7 @@ public class PrayHistory : UIMessageBox
               GameObject.Destroy(Itwm.gameObject);
           }
            i = i * index;
-          for (; i < num ; i++)
+          for (; i < pageEnd ; i++)
           {
               GameObject itemObj = Instantiate(itemPrefeb);
               itemObj.transform.parent = m_grid.transform;
