@@ -90,7 +90,7 @@ public class CompettionSeason : UIWindow
 
 	private void OnEnchantOver()
 	{
-		int num = this.idx;
+		int tab = this.idx;
 	}
 
 	/// <summary>

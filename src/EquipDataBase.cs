@@ -14,8 +14,8 @@ public class EquipDataBase : Singleton<EquipDataBase>
 			return null;
 		}
 		// Equip id "15" becomes card id "20015". A non-numeric id throws.
-		int num = int.Parse(EquipId) + 20000;
-		return GetEquipForCardId(num.ToString());
+		int cardId = int.Parse(EquipId) + 20000;
+		return GetEquipForCardId(cardId.ToString());
 	}
 
 	public EquipData GetEquipForCardId(string CardId)

@@ -29,8 +29,8 @@ public class Menu_HelpInterface : UIWindow
         // The asset is unloaded as soon as its text has been parsed, because only the JSON is
         // kept.
         Resources.UnloadAsset(_text);
-        int num = data["name"].Count;
-        for (int i = 0; i < num; ++i)
+        int entryCount = data["name"].Count;
+        for (int i = 0; i < entryCount; ++i)
         {
             GameObject obj = Instantiate(m_objHelpRecordPrefab);
             obj.transform.parent = m_objListGrids.transform;
@@ -42,7 +42,7 @@ public class Menu_HelpInterface : UIWindow
         m_objListGrids.Reposition();
         // The first entry is selected automatically so the detail pane is not empty, unless the
         // help list is empty.
-        if (num > 0)
+        if (entryCount > 0)
         {
              m_objListGrids.transform.GetChild(0).GetComponent<HelpRecord>().OnClickRecord();
         }

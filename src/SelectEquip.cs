@@ -431,7 +431,7 @@ public class SelectEquip : UIWindow
         for (int i = 0; i < prop.Count; i++)
         {
             string propId = prop[i]["SynValue"].ToString();
-            int num = int.Parse(prop[i]["SynNum"].ToString());
+            int requiredNum = int.Parse(prop[i]["SynNum"].ToString());
 
             int userNum = 0;
 
@@ -443,7 +443,7 @@ public class SelectEquip : UIWindow
                 userNum = int.Parse(m_user_dictProp[propId]["Cnt"].ToString());
             }
 
-            if (userNum < num)
+            if (userNum < requiredNum)
             {
                 enough = 3;
                 return 3;
