@@ -24,9 +24,9 @@ public class ButtonStageRecord : MonoBehaviour
 		{
 			starCount = m_pobjStars.Length;
 		}
-		for (int num = m_pobjStars.Length - 1; num >= starCount; num--)
+		for (int starIndex = m_pobjStars.Length - 1; starIndex >= starCount; starIndex--)
 		{
-			Object.Destroy(m_pobjStars[num]);
+			Object.Destroy(m_pobjStars[starIndex]);
 		}
 	}
 

@@ -271,19 +271,19 @@ public class Menu_Cards : MonoBehaviour
 	{
 		m_listCards.Clear();
 
-		int num = 0;
+		int ownedCount = 0;
 
 		if (m_SelectRaceID != 0)		//种族类型筛选
 		{
 			if (m_SelectStarID != 0)	//星级筛选
 			{
-				num += abstractCards(m_SelectRaceID, m_SelectStarID);
+				ownedCount += abstractCards(m_SelectRaceID, m_SelectStarID);
 			}
 			else
 			{
 				for (int i = 0; i < 6; i++)
 				{
-					num += abstractCards(m_SelectRaceID, i + 1);
+					ownedCount += abstractCards(m_SelectRaceID, i + 1);
 				}
 			}
 		}
@@ -293,7 +293,7 @@ public class Menu_Cards : MonoBehaviour
 			{
 				for (int i = 0; i < 6; i++)
 				{
-					num += abstractCards(i + 1, m_SelectStarID);
+					ownedCount += abstractCards(i + 1, m_SelectStarID);
 				}
 			}
 			else
@@ -304,14 +304,14 @@ public class Menu_Cards : MonoBehaviour
 					// bucket is part of both counts.
 					for (int i = 0; i < 6; i++)
 					{
-						num += abstractCards(j + 1, i + 1);
+						ownedCount += abstractCards(j + 1, i + 1);
 					}
 				}
 			}
 		}
 		// Example: 40 owned out of 120 listed shows "40/120".
-		m_labelCount.text = num.ToString() + "/" + m_listCards.Count.ToString();
-		SteamStatsAndAchievements.Instance.CheckUnLockAchievementForAchievementsHandBook(num);
+		m_labelCount.text = ownedCount.ToString() + "/" + m_listCards.Count.ToString();
+		SteamStatsAndAchievements.Instance.CheckUnLockAchievementForAchievementsHandBook(ownedCount);
 	}
 
 	private void OnBackButton()

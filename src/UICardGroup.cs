@@ -148,10 +148,10 @@ public class UICardGroup : UIWindow
 				var user_card_group = UserData.Instance.CardGroup.GetUserCardGroup (ids[i]);
 				selGroupBox.AddElement (user_card_group.Name, int.Parse(ids[i]), false);
 			}
-			int num = UserInfo.CardGroupNumThatLevel (UserData.Instance.Info.Level);
+			int groupCount = UserInfo.CardGroupNumThatLevel (UserData.Instance.Info.Level);
 			// A "create new" entry is offered only while the user owns fewer groups than the level
 			// allows.
-			if (ids.Length < num)
+			if (ids.Length < groupCount)
 				selGroupBox.AddElement ("createNewCardGroup", 0 , true, new Color(1f,0.6666667f,0.1764706f,1.0f));
 			int nSelectId;
 			int.TryParse(UserData.Instance.Info.DefaultGroup, out nSelectId);
