@@ -240,13 +240,13 @@ public class SelectBase : UIWindow
 			{
                 // The ids are cast straight to Common.UICardSortType. They must match that enum's
                 // values, which is why 5 to 8 are skipped here.
-                selectGroup.AddElement("cardArrange_1", 0);
-                selectGroup.AddElement("cardArrange_6", 1);
-                selectGroup.AddElement("cardArrange_7", 2);
-                selectGroup.AddElement("cardArrange_8", 3);
-                selectGroup.AddElement("cardArrange_8_5", 4);
-                selectGroup.AddElement("cardArrange_14", 9);
-                selectGroup.AddElement("cardArrange_15", 10);
+                selectGroup.AddElement("cardArrange_1", (int)Common.UICardSortType.OrderByGetTime);
+                selectGroup.AddElement("cardArrange_6", (int)Common.UICardSortType.OrderByAttackUp);
+                selectGroup.AddElement("cardArrange_7", (int)Common.UICardSortType.OrderByAttackDown);
+                selectGroup.AddElement("cardArrange_8", (int)Common.UICardSortType.OrderByHpUp);
+                selectGroup.AddElement("cardArrange_8_5", (int)Common.UICardSortType.OrderByHpDown);
+                selectGroup.AddElement("cardArrange_14", (int)Common.UICardSortType.OrderByIdUp);
+                selectGroup.AddElement("cardArrange_15", (int)Common.UICardSortType.OrderByIdDown);
                 selectGroup.setSelectElement((int)this.m_SelectElementData.m_eCardSortType);
 				selectGroup.ShowGroup(new SelectGroup.OnClickElement(this.OnClickCardSoftConstract));
 			}
@@ -262,26 +262,26 @@ public class SelectBase : UIWindow
 			{
 				// Each id becomes a Common.UICardSortType in OnClickCardSoftElement. The label
 				// order and the id order differ on purpose, so keep each pair together.
-				selectGroup.AddElement("cardArrange_1", 0);
-				selectGroup.AddElement("cardArrange_6", 1);
-				selectGroup.AddElement("cardArrange_7", 2);
-				selectGroup.AddElement("cardArrange_8", 3);
-				selectGroup.AddElement("cardArrange_8_5", 4);
-				selectGroup.AddElement("cardArrange_9", 5);
-				selectGroup.AddElement("cardArrange_10", 6);
-				selectGroup.AddElement("cardArrange_2", 7);
-				selectGroup.AddElement("cardArrange_3", 8);
+				selectGroup.AddElement("cardArrange_1", (int)Common.UICardSortType.OrderByGetTime);
+				selectGroup.AddElement("cardArrange_6", (int)Common.UICardSortType.OrderByAttackUp);
+				selectGroup.AddElement("cardArrange_7", (int)Common.UICardSortType.OrderByAttackDown);
+				selectGroup.AddElement("cardArrange_8", (int)Common.UICardSortType.OrderByHpUp);
+				selectGroup.AddElement("cardArrange_8_5", (int)Common.UICardSortType.OrderByHpDown);
+				selectGroup.AddElement("cardArrange_9", (int)Common.UICardSortType.OrderByCostUp);
+				selectGroup.AddElement("cardArrange_10", (int)Common.UICardSortType.OrderByCostDown);
+				selectGroup.AddElement("cardArrange_2", (int)Common.UICardSortType.OrderByLevelUp);
+				selectGroup.AddElement("cardArrange_3", (int)Common.UICardSortType.OrderByLevelDown);
 				selectGroup.setSelectElement((int)this.m_SelectElementData.m_eCardSortType);
 				selectGroup.ShowGroup(new SelectGroup.OnClickElement(this.OnClickCardSoftElement));
 			}
 			else
 			{
 				// Rune ids are cast to Common.UIRuneSortType, so they must match that enum.
-				selectGroup.AddElement("cardArrange_1", 0);
-				selectGroup.AddElement("cardArrange_11", 1);
-				selectGroup.AddElement("cardArrange_12", 2);
-				selectGroup.AddElement("cardArrange_4", 3);
-				selectGroup.AddElement("cardArrange_5", 4);
+				selectGroup.AddElement("cardArrange_1", (int)Common.UIRuneSortType.OrderByGetTime);
+				selectGroup.AddElement("cardArrange_11", (int)Common.UIRuneSortType.OrderByLevelUp);
+				selectGroup.AddElement("cardArrange_12", (int)Common.UIRuneSortType.OrderByLevelDown);
+				selectGroup.AddElement("cardArrange_4", (int)Common.UIRuneSortType.OrderByStarUp);
+				selectGroup.AddElement("cardArrange_5", (int)Common.UIRuneSortType.OrderByStarDown);
 				selectGroup.setSelectElement((int)this.m_SelectElementData.m_eRuneSortType);
 				selectGroup.ShowGroup(new SelectGroup.OnClickElement(this.OnClickRuneSoftElement));
 			}
@@ -393,12 +393,12 @@ public class SelectBase : UIWindow
 			SelectGroup selectGroup = layer.GetComponent<SelectGroup>();
 			// Id 0 is taken as "all", and ids 1 to 5 are compared directly with CardData.Star and
 			// RuneData.Star.
-			selectGroup.AddElement("allStartLv", 0);
-			selectGroup.AddElement("startLv_1", 1);
-			selectGroup.AddElement("startLv_2", 2);
-			selectGroup.AddElement("startLv_3", 3);
-			selectGroup.AddElement("startLv_4", 4);
-			selectGroup.AddElement("startLv_5", 5);
+			selectGroup.AddElement("allStartLv", (int)Common.UIStar.All);
+			selectGroup.AddElement("startLv_1", (int)Common.UIStar.One);
+			selectGroup.AddElement("startLv_2", (int)Common.UIStar.Two);
+			selectGroup.AddElement("startLv_3", (int)Common.UIStar.Three);
+			selectGroup.AddElement("startLv_4", (int)Common.UIStar.Four);
+			selectGroup.AddElement("startLv_5", (int)Common.UIStar.Five);
 			if (this.m_bIsEditCards)
 			{
 				selectGroup.setSelectElement((int)this.m_SelectElementData.m_eCardStar);
@@ -465,13 +465,13 @@ public class SelectBase : UIWindow
 			{
 				// The display order differs from the id order: id 4 comes before id 3. The ids are
 				// cast to Common.UICardRace and compared with the parsed CardData.Race.
-				selectGroup.AddElement("all_races", 0);
-				selectGroup.AddElement("kindom", 1);
-				selectGroup.AddElement("senlin", 2);
-				selectGroup.AddElement("hell", 4);
-				selectGroup.AddElement("manghuan", 3);
-				selectGroup.AddElement("mozu", 5);
-				selectGroup.AddElement("shenzu", 6);
+				selectGroup.AddElement("all_races", (int)Common.UICardRace.All);
+				selectGroup.AddElement("kindom", (int)Common.UICardRace.Kingdom);
+				selectGroup.AddElement("senlin", (int)Common.UICardRace.Senlin);
+				selectGroup.AddElement("hell", (int)Common.UICardRace.Hell);
+				selectGroup.AddElement("manghuan", (int)Common.UICardRace.Manghuan);
+				selectGroup.AddElement("mozu", (int)Common.UICardRace.Mozu);
+				selectGroup.AddElement("shenzu", (int)Common.UICardRace.protoss);
 				selectGroup.setSelectElement((int)this.m_SelectElementData.m_eCardRace);
 				selectGroup.ShowGroup(new SelectGroup.OnClickElement(this.OnClickCardRaceElement));
 			}
@@ -479,11 +479,11 @@ public class SelectBase : UIWindow
 			{
 				// The ids are cast to Common.UIRuneProperty and compared with the parsed
 				// RuneData.Property, with 0 meaning all.
-				selectGroup.AddElement("all_qua", 0);
-				selectGroup.AddElement("g_qua", 1);
-				selectGroup.AddElement("w_qua", 2);
-				selectGroup.AddElement("wi_qua", 3);
-				selectGroup.AddElement("f_qua", 4);
+				selectGroup.AddElement("all_qua", (int)Common.UIRuneProperty.All);
+				selectGroup.AddElement("g_qua", (int)Common.UIRuneProperty.SoilProperty);
+				selectGroup.AddElement("w_qua", (int)Common.UIRuneProperty.WaterProperty);
+				selectGroup.AddElement("wi_qua", (int)Common.UIRuneProperty.WindProperty);
+				selectGroup.AddElement("f_qua", (int)Common.UIRuneProperty.FireProperty);
 				selectGroup.setSelectElement((int)this.m_SelectElementData.m_eRuneProperty);
 				selectGroup.ShowGroup(new SelectGroup.OnClickElement(this.OnClickRunePropertyElement));
 			}
