@@ -141,7 +141,7 @@ public class SelectCards : UIMessageBox
 
 	private int m_SelectLevelID;
 
-	private List<CardShowSimple> m_strCards = new List<CardShowSimple>();
+	private List<CardShowSimple> m_listCards = new List<CardShowSimple>();
 
 	private List<CardShowSimple> m_sumCards;
 
@@ -423,13 +423,13 @@ public class SelectCards : UIMessageBox
 		m_strOrder[7] = "按COST从高到低";
 		// One list per star, 1..6, for each race. Array order matches Race - 1: kingdom, forest,
 		// savage, hell, mozu, shenzu.
-		m_objKingdom = new List<CardItem>[6];
-		m_objForest = new List<CardItem>[6];
-		m_objSavage = new List<CardItem>[6];
-		m_objHell = new List<CardItem>[6];
-		m_objMozu = new List<CardItem>[6];
-		m_objShenzu = new List<CardItem>[6];
-		for (int i = 0; i < 6; i++)
+		m_objKingdom = new List<CardItem>[MAX_STARS];
+		m_objForest = new List<CardItem>[MAX_STARS];
+		m_objSavage = new List<CardItem>[MAX_STARS];
+		m_objHell = new List<CardItem>[MAX_STARS];
+		m_objMozu = new List<CardItem>[MAX_STARS];
+		m_objShenzu = new List<CardItem>[MAX_STARS];
+		for (int i = 0; i < MAX_STARS; i++)
 		{
 			m_objKingdom[i] = new List<CardItem>();
 			m_objForest[i] = new List<CardItem>();
@@ -477,7 +477,7 @@ public class SelectCards : UIMessageBox
 	{
 		// Cards that belong to this row, clamped to 0..m_nCountInLine. With 13 cards, 5 per line
 		// and index 2, this is 13 - 10 = 3. Any row past the end gets 0 and is skipped.
-		int cardsInLine = Mathf.Clamp(m_strCards.Count - index * m_nCountInLine, 0, m_nCountInLine);
+		int cardsInLine = Mathf.Clamp(m_listCards.Count - index * m_nCountInLine, 0, m_nCountInLine);
 		if (cardsInLine < 1)
 		{
 			return;
@@ -485,7 +485,7 @@ public class SelectCards : UIMessageBox
 		CardShowSimple[] lineCards = new CardShowSimple[cardsInLine];
 		for (int i = 0; i < cardsInLine; i++)
 		{
-			lineCards[i] = m_strCards[index * m_nCountInLine + i];
+			lineCards[i] = m_listCards[index * m_nCountInLine + i];
 		}
 		CardLine cardLine = lineObject.GetComponent<CardLine>();
 		m_cardLines[index] = cardLine;
@@ -575,7 +575,7 @@ public class SelectCards : UIMessageBox
 				totalCount += m_objCards[i][j].Count;
 			}
 		}
-		// Adds the matching bucket to m_strCards and returns how many of those were enabled. The
+		// Adds the matching bucket to m_listCards and returns how many of those were enabled. The
 		// total counted into totalCount above is not part of the result. With showDisable false
 		// (FightSelect), disabled cards are left out of the list entirely.
 		for (int k = 0; k < m_objCards[race - 1][star - 1].Count; k++)
@@ -595,7 +595,7 @@ public class SelectCards : UIMessageBox
 				{
 					result++;
 				}
-				m_strCards.Add(cardShowSimple);
+				m_listCards.Add(cardShowSimple);
 			}
 		}
 		return result;
@@ -604,7 +604,7 @@ public class SelectCards : UIMessageBox
 	private void UpdateCards()
 	{
 		m_cardLines.Clear();
-		m_strCards.Clear();
+		m_listCards.Clear();
 		int enabledCount = 0;
 		if (m_SelectRaceID != 0)
 		{
@@ -616,7 +616,7 @@ public class SelectCards : UIMessageBox
 			{
 				// The race-only branch covers stars 1..6, like the loops below cover races and
 				// stars 1..6.
-				for (int i = 0; i < 6; i++)
+				for (int i = 0; i < MAX_STARS; i++)
 				{
 					enabledCount += abstractCards(m_SelectRaceID, i + 1);
 				}
@@ -635,7 +635,7 @@ public class SelectCards : UIMessageBox
 			// The unfiltered branch takes races 1..6 with stars 1..6.
 			for (int k = 0; k < 6; k++)
 			{
-				for (int l = 0; l < 6; l++)
+				for (int l = 0; l < MAX_STARS; l++)
 				{
 					enabledCount += abstractCards(k + 1, l + 1);
 				}
@@ -654,7 +654,7 @@ public class SelectCards : UIMessageBox
 		}
 		// Each rebuild resets the list to level order, and m_SelectLevelID and the order label
 		// follow it.
-		m_strCards.Sort(m_levelComparer);
+		m_listCards.Sort(m_levelComparer);
 		if (m_SelectLevelID != 0)
 		{
 			m_SelectLevelID = 0;
@@ -662,7 +662,7 @@ public class SelectCards : UIMessageBox
 		}
 		// Number of grid rows rounds up. With 13 cards and 5 per line this gives 3 rows, the last
 		// holding 3.
-		m_lineCount = Mathf.CeilToInt(m_strCards.Count / (float)m_nCountInLine);
+		m_lineCount = Mathf.CeilToInt(m_listCards.Count / (float)m_nCountInLine);
 	}
 
 	private void OnBackButton()
@@ -672,28 +672,28 @@ public class SelectCards : UIMessageBox
 
 	private void OnClickHell()
 	{
-		m_strCards.Clear();
+		m_listCards.Clear();
 		UpdateCards();
 		listCycle.Init(m_lineCount, callback);
 	}
 
 	private void OnClickKingdomOnClickRaceClass()
 	{
-		m_strCards.Clear();
+		m_listCards.Clear();
 		UpdateCards();
 		listCycle.Init(m_lineCount, callback);
 	}
 
 	private void OnClickSavage()
 	{
-		m_strCards.Clear();
+		m_listCards.Clear();
 		UpdateCards();
 		listCycle.Init(m_lineCount, callback);
 	}
 
 	private void OnClickForest()
 	{
-		m_strCards.Clear();
+		m_listCards.Clear();
 		UpdateCards();
 		listCycle.Init(m_lineCount, callback);
 	}
@@ -746,7 +746,7 @@ public class SelectCards : UIMessageBox
 		// The uint cast also turns away negative ids, so only 0..6 cause a rebuild.
 		if ((uint)id <= 6u)
 		{
-			m_strCards.Clear();
+			m_listCards.Clear();
 			UpdateCards();
 			listCycle.Init(m_lineCount, callback);
 		}
@@ -832,50 +832,50 @@ public class SelectCards : UIMessageBox
 		}
 		// Keeps the previous order so a descending sort can skip re-sorting when the list is
 		// already ascending by the same key, e.g. going from 2 to 3 only reverses. This relies on
-		// m_strCards not having been re-sorted since that order was chosen.
+		// m_listCards not having been re-sorted since that order was chosen.
 		int previousOrderID = m_SelectLevelID;
 		m_SelectLevelID = id;
 		switch (id)
 		{
 		case 0:
-			m_strCards.Sort(m_levelComparer);
+			m_listCards.Sort(m_levelComparer);
 			break;
 		case 1:
 			if (previousOrderID != 0)
 			{
-				m_strCards.Sort(m_levelComparer);
+				m_listCards.Sort(m_levelComparer);
 			}
-			m_strCards.Reverse();
+			m_listCards.Reverse();
 			break;
 		case 2:
-			m_strCards.Sort(m_atkComparer);
+			m_listCards.Sort(m_atkComparer);
 			break;
 		case 3:
 			if (previousOrderID != 2)
 			{
-				m_strCards.Sort(m_atkComparer);
+				m_listCards.Sort(m_atkComparer);
 			}
-			m_strCards.Reverse();
+			m_listCards.Reverse();
 			break;
 		case 4:
-			m_strCards.Sort(m_staminaCompare);
+			m_listCards.Sort(m_staminaCompare);
 			break;
 		case 5:
 			if (previousOrderID != 4)
 			{
-				m_strCards.Sort(m_staminaCompare);
+				m_listCards.Sort(m_staminaCompare);
 			}
-			m_strCards.Reverse();
+			m_listCards.Reverse();
 			break;
 		case 6:
-			m_strCards.Sort(m_costComparer);
+			m_listCards.Sort(m_costComparer);
 			break;
 		case 7:
 			if (previousOrderID != 6)
 			{
-				m_strCards.Sort(m_costComparer);
+				m_listCards.Sort(m_costComparer);
 			}
-			m_strCards.Reverse();
+			m_listCards.Reverse();
 			break;
 		default:
 			return;
