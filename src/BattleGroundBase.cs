@@ -653,20 +653,20 @@ public abstract class BattleGroundBase : UIWindow
         battleType = BattleType.CrystalAbyssBattle;
         InitBattle(callback);
         CurrentAbyssMissionID = id.ToString();
-        JsonData jsonData = new JsonData();
-        jsonData.SetJsonType(JsonType.Object);
+        JsonData responseData = new JsonData();
+        responseData.SetJsonType(JsonType.Object);
         UISystem.Instance.StartLoading(gameObject);
         var request = await AbyssServiceController.StartBattle(id);
         // The abyss service reply is repacked into the regular server response shape: status 0
         // from the service becomes status 1 here, so OnBattleResult can process it like other
         // modes.
-        jsonData["status"] = request.status == 0 ? 1 : 0;
-        jsonData["message"] = request.error;
+        responseData["status"] = request.status == 0 ? 1 : 0;
+        responseData["message"] = request.error;
         if (request.success)
         {
             var body = LitJson.JsonMapper.ToObject(request.body.data.Value<string>());
-            jsonData["data"] = body["battle"];
-            var myCards = jsonData["data"]["AttackPlayer"]["Cards"];
+            responseData["data"] = body["battle"];
+            var myCards = responseData["data"]["AttackPlayer"]["Cards"];
             for (int j = 0; j < body["skin_data"].Count; j++)
             {
                 for (int i = 0; i < myCards.Count; i++)
@@ -686,32 +686,32 @@ public abstract class BattleGroundBase : UIWindow
             }
 
             if(body["deck"].Contains("addHP")&&body["deck"]["addHP"]!=null)
-                jsonData["data"]["AttackPlayer"]["addHP"] = body["deck"]["addHP"];
+                responseData["data"]["AttackPlayer"]["addHP"] = body["deck"]["addHP"];
             if (body["deck"].Contains("OriginalEquips") && body["deck"]["OriginalEquips"] != null)
             {
-                jsonData["data"]["AttackPlayer"]["OriginalEquips"] = body["deck"]["OriginalEquips"];
+                responseData["data"]["AttackPlayer"]["OriginalEquips"] = body["deck"]["OriginalEquips"];
                 // Original equips are also appended to the attacker's card list, so they are
                 // handled as cards during playback.
                 for (int j = 0; j < body["deck"]["OriginalEquips"].Count; j++)
                 {
-                    jsonData["data"]["AttackPlayer"]["Cards"].Add(body["deck"]["OriginalEquips"][j]);
+                    responseData["data"]["AttackPlayer"]["Cards"].Add(body["deck"]["OriginalEquips"][j]);
                 }
             }
             
             if (body["deck"].Contains("surplusHP")&&body["deck"]["surplusHP"]!=null)
             {
-                jsonData["data"]["AttackPlayer"]["surplusHP"] = body["deck"]["surplusHP"];
+                responseData["data"]["AttackPlayer"]["surplusHP"] = body["deck"]["surplusHP"];
             }
             
             if (body["deck"].Contains("avatarSkin")) {
-                jsonData["data"]["AttackPlayer"]["Avatar"]=body["deck"]["avatarSkin"];
+                responseData["data"]["AttackPlayer"]["Avatar"]=body["deck"]["avatarSkin"];
             }
 
             //处理
             JsonData ExtData;
-            if (jsonData["data"].Contains("ExtData"))
+            if (responseData["data"].Contains("ExtData"))
             {
-                ExtData = jsonData["data"]["ExtData"];
+                ExtData = responseData["data"]["ExtData"];
             }
             else
             {
@@ -724,7 +724,7 @@ public abstract class BattleGroundBase : UIWindow
                 ExtData["result"]=body["result"];
             }
 
-            jsonData["data"]["ExtData"] = ExtData;
+            responseData["data"]["ExtData"] = ExtData;
         }
         else
         {
@@ -738,7 +738,7 @@ public abstract class BattleGroundBase : UIWindow
         }
 
         var response = new GameServer.Response();
-        response.Init(jsonData);
+        response.Init(responseData);
         OnBattleResult(response);
     }
 
@@ -777,13 +777,13 @@ public abstract class BattleGroundBase : UIWindow
 			ids.Add (i);
 		}
 
-		var obj = new JsonData();
-		obj["BattleId"] = BattleID;
-		obj["PlayCards"] = ids;
-		obj["Auto"] = auto;
-		obj["timeout"] = localBattleTimeout;
+		var requestBody = new JsonData();
+		requestBody["BattleId"] = BattleID;
+		requestBody["PlayCards"] = ids;
+		requestBody["Auto"] = auto;
+		requestBody["timeout"] = localBattleTimeout;
 
-		byte[] data = System.Text.Encoding.UTF8.GetBytes (obj.ToJson ());
+		byte[] data = System.Text.Encoding.UTF8.GetBytes (requestBody.ToJson ());
 
         UISystem.Instance.StartLoading(gameObject);
 		GameServer.Instance.RequestRaw (localBattleServiceURL + "/continue", data, OnBattleResult);
@@ -1161,21 +1161,21 @@ public abstract class BattleGroundBase : UIWindow
             
             
             var request = await AbyssServiceController.ContinueBattle(ManualControl,BattleID,ids );
-            JsonData jsonData = new JsonData();
-            jsonData.SetJsonType(JsonType.Object);
-            jsonData["status"] = request.status == 0 ? 1 : 0;
-            jsonData["message"] = request.error;
+            JsonData responseData = new JsonData();
+            responseData.SetJsonType(JsonType.Object);
+            responseData["status"] = request.status == 0 ? 1 : 0;
+            responseData["message"] = request.error;
             // The overlay is cleared here, before parsing. ExtData is attached only when the reply
             // contains a result.
             UISystem.Instance.OnLoadOK(this.gameObject);
             if (request.success)
             {
                 var body = LitJson.JsonMapper.ToObject(request.body.data.Value<string>());
-                jsonData["data"] = body["battle"];
+                responseData["data"] = body["battle"];
                 JsonData ExtData;
-                if (jsonData["data"].Contains("ExtData"))
+                if (responseData["data"].Contains("ExtData"))
                 {
-                    ExtData = jsonData["data"]["ExtData"];
+                    ExtData = responseData["data"]["ExtData"];
                 }
                 else
                 {
@@ -1186,11 +1186,11 @@ public abstract class BattleGroundBase : UIWindow
                 if (body.Contains("result"))
                 {
                     ExtData["result"] = body["result"];
-                    jsonData["data"]["ExtData"] = ExtData;
+                    responseData["data"]["ExtData"] = ExtData;
                 }
             }
             var response = new GameServer.Response();
-            response.Init(jsonData);
+            response.Init(responseData);
             OnBattleResult(response);
         }
 
@@ -1571,18 +1571,18 @@ public abstract class BattleGroundBase : UIWindow
 
     public void OnBattleGuide() {
      
-        JsonData list = UserData.Instance.BattleGUideDate;
-        if (list == null)
+        JsonData guides = UserData.Instance.BattleGUideDate;
+        if (guides == null)
             return;
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < guides.Count; i++)
         {           
-            SkillName = list[i]["title"].ToString();
-            ImageUrl = list[i]["image"].ToString();
-            SkillDescription = list[i]["description"].ToString();
-            types = int.Parse(list[i]["type"].ToString());
+            SkillName = guides[i]["title"].ToString();
+            ImageUrl = guides[i]["image"].ToString();
+            SkillDescription = guides[i]["description"].ToString();
+            types = int.Parse(guides[i]["type"].ToString());
 
-            stageid = list[i]["stage"].ToString();
-            string cont = list[i]["id"].ToString();
+            stageid = guides[i]["stage"].ToString();
+            string cont = guides[i]["id"].ToString();
 
             bool isNight;
             // An id containing "_" is checked for nightmare using the part after the first
