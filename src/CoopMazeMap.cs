@@ -227,13 +227,13 @@ public partial class CoopMazeMap : MonoBehaviour
         }
         for (int i = 0; i < data["UserData"].Count; ++i)
         {
-            GameObject obj = Instantiate(itemPrefab);
-            obj.transform.parent = mapRoot;
-            obj.transform.localPosition = Vector3.zero;
-            obj.transform.localScale = Vector3.one;
-            obj.SetActive(true);
+            GameObject heroObject = Instantiate(itemPrefab);
+            heroObject.transform.parent = mapRoot;
+            heroObject.transform.localPosition = Vector3.zero;
+            heroObject.transform.localScale = Vector3.one;
+            heroObject.SetActive(true);
 
-            Hero hero = obj.AddComponent<Hero>();
+            Hero hero = heroObject.AddComponent<Hero>();
             hero.Init(data["UserData"][i]);
             heroList.Add(hero.uid, hero);
         }
@@ -328,12 +328,12 @@ public partial class CoopMazeMap : MonoBehaviour
             string uid = result["Events"]["uid"].ToString();
             Hero hero = heroList[uid];
             Grid.Type boxType = (Grid.Type)(int)result["Events"]["type"];
-            int num = 0;
+            int amount = 0;
             // num is either a single int or an array of per-user entries. In the array case only
-            // the entry matching the event's uid counts, and num stays 0 if none matches.
+            // the entry matching the event's uid counts, and amount stays 0 if none matches.
             if (result["Events"]["num"].IsInt)
             {
-                num = (int)result["Events"]["num"];
+                amount = (int)result["Events"]["num"];
             }
             else if (result["Events"]["num"].IsArray)
             {
@@ -341,7 +341,7 @@ public partial class CoopMazeMap : MonoBehaviour
                 {
                     if (uid == result["Events"]["num"][i]["uid"].ToString())
                     {
-                        num = (int)result["Events"]["num"][i]["num"];
+                        amount = (int)result["Events"]["num"][i]["num"];
                     }
                 }
             }
@@ -361,11 +361,11 @@ public partial class CoopMazeMap : MonoBehaviour
                 {
                     if(monsterType == 1)
                     {
-                        _T(LanguageSystem.Instance.IDTable.GetUIString("恭喜你获得了晶钻") + " [eeeeee]x" + num.ToString() + "[-]");
+                        _T(LanguageSystem.Instance.IDTable.GetUIString("恭喜你获得了晶钻") + " [eeeeee]x" + amount.ToString() + "[-]");
                     }
                     else
                     {
-                        _T(LanguageSystem.Instance.IDTable.GetUIString("恭喜你获得了金币") + " [ffff00]x" + num.ToString() + "[-]");
+                        _T(LanguageSystem.Instance.IDTable.GetUIString("恭喜你获得了金币") + " [ffff00]x" + amount.ToString() + "[-]");
 
                     }
                     
@@ -374,11 +374,11 @@ public partial class CoopMazeMap : MonoBehaviour
                 {
                     if (monsterType == 1)
                     {
-                        _T(hero.labelName.text + LanguageSystem.Instance.IDTable.GetUIString("gain") + LanguageSystem.Instance.IDTable.GetUIString("晶钻") + " [eeeeee]x" + num.ToString() + "[-]");
+                        _T(hero.labelName.text + LanguageSystem.Instance.IDTable.GetUIString("gain") + LanguageSystem.Instance.IDTable.GetUIString("晶钻") + " [eeeeee]x" + amount.ToString() + "[-]");
                     }
                     else
                     {
-                        _T(hero.labelName.text + LanguageSystem.Instance.IDTable.GetUIString("gain") + LanguageSystem.Instance.IDTable.GetUIString("dungeonAward1") + " [ffff00]x" + num.ToString() + "[-]");
+                        _T(hero.labelName.text + LanguageSystem.Instance.IDTable.GetUIString("gain") + LanguageSystem.Instance.IDTable.GetUIString("dungeonAward1") + " [ffff00]x" + amount.ToString() + "[-]");
                     }
                 }
             }
@@ -386,20 +386,20 @@ public partial class CoopMazeMap : MonoBehaviour
             {
                 if (uid == me.uid)
                 {
-                    parent.OnGainStanima(num);
-                    _T(LanguageSystem.Instance.IDTable.GetUIString("恭喜你,获得:") + LanguageSystem.Instance.IDTable.GetUIString("Award_6") + " x" + num.ToString());
+                    parent.OnGainStanima(amount);
+                    _T(LanguageSystem.Instance.IDTable.GetUIString("恭喜你,获得:") + LanguageSystem.Instance.IDTable.GetUIString("Award_6") + " x" + amount.ToString());
                 }
                 else
                 {
-                    _T(hero.labelName.text + LanguageSystem.Instance.IDTable.GetUIString("gain") + LanguageSystem.Instance.IDTable.GetUIString("Award_6") + " x" + num.ToString());
+                    _T(hero.labelName.text + LanguageSystem.Instance.IDTable.GetUIString("gain") + LanguageSystem.Instance.IDTable.GetUIString("Award_6") + " x" + amount.ToString());
                 }
             }
             else
             {
                 // Other event types always add stamina to the local player, whoever triggered the
                 // event.
-                parent.OnGainStanima(num);
-                _T(LanguageSystem.Instance.IDTable.GetUIString("gain") + LanguageSystem.Instance.IDTable.GetUIString("Award_6") + " x" + num.ToString());
+                parent.OnGainStanima(amount);
+                _T(LanguageSystem.Instance.IDTable.GetUIString("gain") + LanguageSystem.Instance.IDTable.GetUIString("Award_6") + " x" + amount.ToString());
             }
         }
     }
