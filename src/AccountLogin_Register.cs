@@ -80,7 +80,7 @@ public class AccountLogin_Register : MonoBehaviour
                 }
 
 
-                if (callback.data["returnObjs"].Contains("RECOMMENT_SERVER_ID"))
+                if (callback.data["returnObjs"].Contains("RECOMMENT_SERVER_ID") && m_ServerList != null)
                 {
                     string lastServer = UserSettings.CachedAccounts.GSID();
                     for (int i = 0; i < m_ServerList.Count; i++)
@@ -182,7 +182,7 @@ public class AccountLogin_Register : MonoBehaviour
             return;
         }
 
-        string ServerList = m_DefaultServer.gsId;
+        string ServerList = m_DefaultServer != null ? m_DefaultServer.gsId : "";
         RegistUserName(Account, PWD1, ServerList, m_strCaptchaChallange, "");
     }
 

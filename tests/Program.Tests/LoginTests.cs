@@ -77,12 +77,25 @@ namespace Program.Tests
             {
                 session.Open();
                 session.Send(Script(Consent, Register, SetNick, Logout));
+                // A passport whose server reply names a recommended server but lists none: the register box still registers.
+                string data = Path.Combine(session.Folder, "server-data");
+                foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*.json", SearchOption.AllDirectories))
+                {
+                    string copy = Path.Combine(data, Path.GetRelativePath(session.Server.DataRoot, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy);
+                }
+                File.WriteAllText(Path.Combine(data, "passport", "getLoginGameServers.json"), "{\"returnCode\": \"0\", \"returnObjs\": {\"RECOMMENT_SERVER_ID\": \"1\", \"NEED_CAPTCHA\": \"N\"}}");
+                string root = session.Server.DataRoot;
+                session.Server.DataRoot = data;
                 string output = session.Send("click LoginMainMessagebox/m_pobjPwdPanel/btn_register", "wait 1",
                     "type AccountManageMessagebox/m_pobjRegisterPanel/m_objAccount alice",
                     "type AccountManageMessagebox/m_pobjRegisterPanel/m_objPassword1 other1",
                     "type AccountManageMessagebox/m_pobjRegisterPanel/m_objPassword2 other1",
                     "click AccountManageMessagebox/m_pobjRegisterPanel/btn_register", "wait 2", "show");
                 Assert.Equal("This account name is already registered.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain(session.Errors, e => e.Contains("NullReferenceException"));
+                session.Server.DataRoot = root;
 
                 output = session.Send(Script(new[] { "click AlphaBoxPrefab", "click AccountManageMessagebox/btn_close", "wait 2" }, PasswordLogin("wrong1"), new[] { "show" }));
                 Assert.Contains("LoginMainMessagebox/m_pobjForgotPassword: [button]", output);
