@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using DG.Tweening;
 using LitJson;
@@ -1668,9 +1669,9 @@ public class MainInterface : UIWindow
 
     /// <summary>
     /// Marks the notice as read before any await, so a second OnAtop during the request cannot open
-    /// it twice. The stored key is UID plus the date with no separators. When the key exists but
-    /// does not match today's value the notice is skipped. When it matches, the key is deleted and
-    /// the notice shown.
+    /// it twice. The stored key is UID plus the date with no separators. While the key holds one of
+    /// the next 7 days the notice is skipped. When it holds today, an earlier day or another UID, the
+    /// key is deleted and the notice shown.
     /// </summary>
     public async void OpenCrystalAbyssNotice()
     {
@@ -1684,7 +1685,7 @@ public class MainInterface : UIWindow
         {
             string UID_Date = UserData.Instance.Info.UID + DateTime.Now.Year + DateTime.Now.Month + DateTime.Now.Day;
             string AbyssNotice = PlayerPrefs.GetString("AbyssNotice");
-            if (UID_Date != AbyssNotice)
+            if (UID_Date != AbyssNotice && Enumerable.Range(1, 7).Any(i => AbyssNotice == UserData.Instance.Info.UID + DateTime.Now.AddDays(i).Year + DateTime.Now.AddDays(i).Month + DateTime.Now.AddDays(i).Day))
             {
                 return;
             }

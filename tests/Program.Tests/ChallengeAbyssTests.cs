@@ -158,6 +158,10 @@ namespace Program.Tests
             {
                 // Above level 60 the main interface shows the abyss's notice (getBanner); it leads into the abyss.
                 session.Server.SetLevel("alice", 61);
+                // A "not for 7 days" tick whose day was yesterday: the notice shows again.
+                System.DateTime day = System.DateTime.Now.AddDays(-1);
+                Directory.CreateDirectory(Path.Combine(session.Folder, "persistent"));
+                File.WriteAllText(Path.Combine(session.Folder, "persistent", "PlayerPrefs.json"), "{\"Strings\": {\"AbyssNotice\": \"10002" + day.Year + day.Month + day.Day + "\"}}");
                 session.Open();
                 string output = session.Send(LoginTests.Script(LoginTests.Consent, LoginTests.Register, LoginTests.SetNick, new[] { "show" }));
                 Assert.Equal("CrystalAbyssNotice", Session.TopWindow(output));
