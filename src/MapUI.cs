@@ -767,15 +767,15 @@ public class MapUI : UIWindow
 				}
 
 				// When a map is cleared and the next map is active, the window closes and the
-				// selector plays that map's unlock animation. This relies on the out-city or the
-				// world-map selector having been found in OnLoad.
+				// selector found in OnLoad (out-city or world map), if any, plays that map's unlock
+				// animation.
 				UserMap map = UserData.UserMapStageManager.GetMap(mapData.Next);
 				if (bMapClear && map != null && map.isActive)
 				{
 					UISystem.Instance.Backward(gameObject);
 					if (mapSelectorUI != null)
 						mapSelectorUI.playUnlockAnimationByMapId(map.ID);
-					else
+					else if (worldMapUI != null)
 						worldMapUI.playUnlockAnimationByMapId(map.ID);
 				}
 			});

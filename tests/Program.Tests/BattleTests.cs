@@ -396,6 +396,34 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ABossStageWonOnTheMapTheDeckGuideOpenedEndsWithoutAThrow()
+        {
+            // The same player without the deck guide (2) done: the guide opens the map from the main interface, no map selector below it.
+            using (Session session = Start(data =>
+            {
+                File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"), "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 3).Select(i =>
+                    "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"1\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}");
+                string info = Path.Combine(data, "user", "GetUserinfo.json");
+                File.WriteAllText(info, File.ReadAllText(info).Replace("\"Level\": \"1\", \"Exp\"", "\"Level\": \"5\", \"Exp\"").Replace("\"2\": \"17\", ", ""));
+            }))
+            {
+                string output = session.Send(Enumerable.Repeat(new[] { "click White_Dialog", "wait 0.5" }, 9).SelectMany(c => c)
+                    .Concat(new[] { "click BonusShowBox", "wait 1", "click BonusShowBox", "wait 1", "show" }).ToArray());
+                Assert.Equal("MapUI", Session.TopWindow(output));
+                Assert.DoesNotContain("MapSelectorUI", output);
+
+                // The guide's deck steps, then the boss stage in place of the stage the guide points at.
+                string cards = "CardsRunesSet/loopPanel/m_parentCardLoop/";
+                output = session.Send("click MainInterface/btn_cardgroup", "wait 2", "click CardGroup/btn_set_cards", "wait 2", "click " + cards + "CardElement_4", "wait 1",
+                    "click " + cards + "CardElement_0", "wait 1", "click CardsRunesSet/btn_save", "wait 2", "click CardGroup/btn_back", "wait 2",
+                    "click MapUI/Map_1/m_pobjContent/4", "wait 2", "click StageUI/m_pobjButtonBattle", "wait 12", "click BattleResultBoxPrefab/btn_sure", "wait 2",
+                    "click BonusShowBox", "wait 3", "show");
+                Assert.Contains("AwardClear", session.Ops);
+                Assert.DoesNotContain(session.Errors, e => e.Contains("NullReferenceException"));
+            }
+        }
+
+        [Fact]
         public void TheOpenMysticTowerSellsTimeForGemsUntilTooFewAndItsStairsGuardLeadsUpAFloor()
         {
             // A player who has cleared every sub-maze ("0" to "1"): the tower is open for 10 more minutes.
