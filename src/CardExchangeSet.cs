@@ -368,16 +368,16 @@ public class CardExchangeSet : MonoBehaviour {
 			if (selectItem.m_n32ID != _cardId)
 			{
 				selectItem.UpdataState(false);
+			}
+			else
+			{
+				selectItem.UpdataState(true);
 				for(int j=0;j<conditionData.Count;j++){
 					if(conditionData[j]["CardId"].ToString()==m_cardId){
 						m_Status = conditionData[j]["status"].ToString() == "1" ? true : false;
 						Common.setGrayColor(m_receiveButton, !m_Status);
 					}
 				}
-			}
-			else
-			{
-				selectItem.UpdataState(true);
 			}
 		}
 	}
