@@ -57,10 +57,10 @@ public class CollectionCardPrefab : MonoBehaviour {
 				if (m_userCardInfo[i]["ActivityId"].ToString().Equals (m_activityId))
 				{
 					int washTime = int.Parse(m_userCardInfo[i]["WashTime"].ToString());
-					// isWash is never set, so maxCount takes the value of the last matching card
-					// and not the largest one.
-					if(!isWash || maxCount < washTime){
+					// maxCount is the largest count among the user's cards of the needed card id.
+					if(data[0]["CardId"].ToString() == m_userCardInfo[i]["CardId"].ToString() && (!isWash || maxCount < washTime)){
 						maxCount = washTime;
+						isWash = true;
 					}
 					string uId = m_userCardInfo[i]["UserCardId"].ToString();
 					// Every user card in this event is collected, whatever its CardId, and passed

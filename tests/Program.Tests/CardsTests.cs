@@ -507,6 +507,12 @@ namespace Program.Tests
                 output = session.Send("click CardEvolutionWash/m_btnJinHua", "wait 1", "show");
                 Assert.Equal("Coins to evolve", Session.Label(output, Panel + "lb_needCoin"));
                 Assert.Equal("Materials needed", Session.Label(output, Panel + "lb_number"));
+                // The activities' skill exchange for Iron Knights counts the washes of the washed one, the most among the player's Iron Knights
+                // (not those of the unwashed one given last).
+                session.Server.GiveCard("alice", "1", 0);
+                output = session.Send("click CardEvolutionWash/btn_close", "wait 1", "click StrengthenMainInterface/btn_back", "wait 1", "click MainInterface/m_pobjActivityButton", "wait 2",
+                    "click ActiveInterface/Button_ExchangeReward", "wait 2", "click ActiveInterface/CenterContent/m_grid/000#1", "wait 1", "show");
+                Assert.Equal("卡牌洗练[7ef068]1[ffffff] / 0次", Session.Label(output, "ActiveInterface/CenterContent/SkillReward/m_grid/m_exchangeCardPrefab(Clone)/m_label"));
                 session.Close();
             }
         }
