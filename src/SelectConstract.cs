@@ -382,11 +382,11 @@ public class SelectConstract : UIWindow
     {
         if (cards == null)
         {
-            cards = UserData.Instance.Cards.GetUserContractCardIDs(true);
+            cards = UserData.Instance.Runes.GetUserRuneIDs();
         }
-        setCardSoft();
+        setRuneSoft();
         setConstractSort();
-        string[] strArray = UserData.Instance.Cards.GetUserContractCardIDs(true);
+        string[] strArray = UserData.Instance.Runes.GetUserRuneIDs();
         string[] sArray = new string[cards.Length];
         int num = 0;//传入的排序的数组的长度 与传入的要排序的数组相同
 
