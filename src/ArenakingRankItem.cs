@@ -137,11 +137,11 @@ public class ArenakingRankItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Reads lowercase "rank", a different key from the "Rank" used in Init.
+    /// Reads the same "Rank" key as Init.
     /// </summary>
     public string GetRank()
     {
-        return m_JsData["rank"].ToString();
+        return m_JsData["Rank"].ToString();
     }
 
     /// <summary>
