@@ -77,9 +77,10 @@ public class SelectCampName : MonoBehaviour
 	//点击
 	void OnBtnClick()
 	{
-		// Only index 1 is set: "2" means the cell was just unselected and "1" means it was just
-		// selected. Index 0 stays null.
+		// Index 0 is the camp id; index 1 is "2" when the cell was just unselected and "1" when it
+		// was just selected.
 		string[] _value = new string[2];
+		_value[0] = appdata.Id;
 		if(Select)
 		{
 			UnSelectCamp();

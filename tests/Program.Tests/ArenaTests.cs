@@ -404,6 +404,11 @@ namespace Program.Tests
                 Assert.Contains("CardGrowth/m_btn_Arr5\n", output.Replace("\r", ""));
                 Assert.Equal("Choose the card or rune to strengthen first.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.Equal("Lightning", Session.Label(output, "FightCooperationPower/m_grid/1/m_labSkillName"));
+
+                // A camp cell of the deck's camp filter, unchosen and chosen again, tells its camp (None, id 0) with the click.
+                session.Send("click FightCooperationPower/btn_cancel", "click CardRuneDetailsWindowPrefab/btn_cancel", "wait 1", "click CardGroup/btn_set_cards", "wait 2",
+                    "click CardsRunesSet/m_CempBtn", "wait 1", "click CardsRunesSet/m_CampScreening/m_parentCampGold/001", "click CardsRunesSet/m_CampScreening/m_parentCampGold/001", "wait 1");
+                Assert.Contains(session.Errors, e => e.Contains("Click...") && e.EndsWith("id===0"));
                 session.Close();
             }
         }
