@@ -196,7 +196,7 @@ public class UIExchangeStore : UIWindow
     void UpdateItems()
     {
         //按照筛选排序后的货架数据
-        List<ExchangeStoreItemData> itemList = StoreData.GoodsCategory[m_exchangeStoreCurrencyItem[m_curCurrencyItemIndex].m_propId];
+        List<ExchangeStoreItemData> itemList = StoreData.getItemList(curSortType, state, cost).FindAll(StoreData.GoodsCategory[m_exchangeStoreCurrencyItem[m_curCurrencyItemIndex].m_propId].Contains);
         // Rounds up to whole rows of three. Example: 7 items give 3 rows, and the last row shows
         // one item with two hidden.
         int Rows = itemList.Count % 3 == 0 ? itemList.Count / 3 : itemList.Count / 3 + 1;//货品集合Row数量

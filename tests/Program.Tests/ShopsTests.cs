@@ -171,6 +171,9 @@ namespace Program.Tests
 
                 output = session.Send("click SeasonReceiveAward/btn_ok", "click ExchangeStore/btn_screen", "wait 1", "show");
                 Assert.Contains("Keyword/btn_sure: [button]", output);
+                // Both shelves of the currency are on sale: with the on-sale state filtered out, none is left on the shelf.
+                output = session.Send("click Keyword/stateConditions2", "click Keyword/btn_sure", "wait 1", "show");
+                Assert.DoesNotContain("ExchangeStore/cycle/m_objGrids/000/item0", output);
 
                 // Each player's own packs count its buys of each: the gold pack's box reads 1, then 2, the gem pack's 0; another player's gold pack 0.
                 using (Session second = new Session(session))
@@ -186,7 +189,7 @@ namespace Program.Tests
                     Assert.Equal("One card from the gem pack.今天已经购买了0个", Session.Label(output, "Store_MsgBox/m_lableTxt"));
                     second.Close();
                 }
-                output = session.Send("click Keyword/btn_sure", "click ExchangeStore/btn_close", "wait 1", "click MainInterface/btn_store", "wait 3", "click UIStoreNew/m_gridItem/001/btn_buy", "wait 1", "show");
+                output = session.Send("click ExchangeStore/btn_close", "wait 1", "click MainInterface/btn_store", "wait 3", "click UIStoreNew/m_gridItem/001/btn_buy", "wait 1", "show");
                 Assert.Equal("One card from the gold pack.今天已经购买了0个", Session.Label(output, "Store_MsgBox/m_lableTxt"));
                 session.Close();
             }
