@@ -440,9 +440,11 @@ public class UIStoreNew : UIWindow
 				m_dic_Btm_Channel.Add(i,shopLabels[i]);
 			}
 		}
-		// This always selects the first channel button after a rebuild. It throws if no channel
-		// has products, because m_dic_Btm_Channel[0] would not exist.
-		OnClickbtn1();
+		// This selects the first channel button after a rebuild, when some channel has products.
+		if (m_dic_Btm_Channel.Count > 0)
+		{
+			OnClickbtn1();
+		}
 	}
     
 	protected override void OnRefresh (Navigation op)

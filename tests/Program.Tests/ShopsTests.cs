@@ -191,6 +191,21 @@ namespace Program.Tests
                 }
                 output = session.Send("click ExchangeStore/btn_close", "wait 1", "click MainInterface/btn_store", "wait 3", "click UIStoreNew/m_gridItem/001/btn_buy", "wait 1", "show");
                 Assert.Equal("One card from the gold pack.今天已经购买了0个", Session.Label(output, "Store_MsgBox/m_lableTxt"));
+
+                // No pay channel has products to sell: the gem tab still opens, with its own welcome.
+                string data = Path.Combine(session.Folder, "server-data");
+                foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*", SearchOption.AllDirectories))
+                {
+                    string copy = Path.Combine(data, Path.GetRelativePath(session.Server.DataRoot, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy);
+                }
+                File.WriteAllText(Path.Combine(data, "paycenter", "getPayChannelProduct.json"), "{\"returnCode\": \"0\", \"returnObjs\": {\"PRODUCTS\": []}}");
+                File.WriteAllText(Path.Combine(data, "paycenter", "getPayChannelGift.json"), "{\"returnCode\": \"0\", \"returnObjs\": {\"GIFTS\": []}}");
+                session.Server.DataRoot = data;
+                output = session.Send("click Store_MsgBox/btn_cancel", "wait 1", "click UIStoreNew/btn_close", "wait 1", "click MainInterface/btn_store", "wait 3", "click UIStoreNew/shopTypeBtn1", "wait 1", "show");
+                Assert.Equal("Gems for every adventure.", Session.Label(output, "UIStoreNew/shopTips/label"));
+                Assert.DoesNotContain(session.Errors, e => e.Contains("KeyNotFoundException"));
                 session.Close();
             }
         }
