@@ -225,18 +225,17 @@ public class CrystalAbyssBattleDetail : UIWindow
     public void OnGetUserEquips()
     {
         UISystem.Instance.StartLoading(gameObject);
-        // The loading indicator is cleared only on success, so a failed request leaves it showing.
         GameServer.Instance.Request("equip.php?do=UserEquip", null, this.OnAckUserEquip);
     }
 
     /// 装备信息请求返回
     private void OnAckUserEquip(GameServer.Response ret)
     {
+        UISystem.Instance.OnLoadOK(gameObject);
         if (ret.Success)
         {
             UserData.Instance.Equips = new UserEquips(ret.Body["info"]);
 
-            UISystem.Instance.OnLoadOK(gameObject);
             UISystem.Instance.CreateWindow("GUI/StrengthenRoom/HeroEquip");
         }
     }

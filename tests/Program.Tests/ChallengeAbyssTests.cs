@@ -13,11 +13,17 @@ namespace Program.Tests
             {
                 string path = Path.Combine(data, "abyss", "api", "getAbyss.json");
                 File.WriteAllText(path, File.ReadAllText(path).Replace("\"settle\": null", "\"settle\": {\"season_challange_end\": false, \"need_settle\": false}"));
+                File.WriteAllText(Path.Combine(data, "equip", "UserEquip.json"), "{\"status\": 0, \"message\": \"The armoury is closed.\"}");
             }))
             {
                 string output = session.Send("click MainInterface/btn_crystal_abyss", "wait 2", "show");
                 Assert.Equal("Stone Skin I", Session.Label(output, "CrystalAbyssAbnormalEntry/m_title"));
                 Assert.Contains("getDynamicInfo", session.Ops);
+                // A stage's equipment, refused by the server: its message, and the loading overlay goes with the answer.
+                output = session.Send("click CrystalAbyssAbnormalEntry/btn_close", "wait 1", "click CrystalAbyssMain/m_LayerTempGrid/Level2", "click CrystalAbyssMain/btn_EnterAbyssConsume", "wait 2",
+                    "click CrystalAbyssMapUI/stages0", "wait 1", "click CrystalAbyssBattleDetail/btn_equip", "wait 2", "show");
+                Assert.Equal("The armoury is closed.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("LoadingUIPrefab", output);
                 session.Close();
             }
         }
