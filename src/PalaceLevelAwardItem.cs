@@ -16,8 +16,7 @@ public class PalaceLevelAwardItem : MonoBehaviour
     public UILabel m_labCount;
 
     /// <summary>
-    /// Never assigned in this class, so OnClickItem opens the box with whatever was set from
-    /// outside.
+    /// The prop record of a prop entry (type 10), set by Init; the other entries have none.
     /// </summary>
     public JsonData item;
 
@@ -134,6 +133,7 @@ public class PalaceLevelAwardItem : MonoBehaviour
                 m_StarNumManager.gameObject.SetActive(false);
 
                 PropData _propdata = Singleton<PropDataBase>.Instance.GetPropDataForID(data["AwardValue"].ToString());
+                item = Singleton<PropDataBase>.Instance.GetPropForID(data["AwardValue"].ToString());
                 m_labName.text = _propdata.Name;
                 m_labCount.text = "x" + data["AwardAmount"].ToString();
             }
@@ -218,10 +218,12 @@ public class PalaceLevelAwardItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Opens the detail box with the item field, not the data passed to Init.
+    /// Opens the detail box with the prop record of a prop entry; other entries open none.
     /// </summary>
     void OnClickItem()
     {
+        if (item == null)
+            return;
         UISystem.Instance.CreateMessageBox("GUI/CommonWindows/PropInfoBox/PropDetailBoxPrefab", box => {
             box.GetComponent<PropDetailBox>().init(item);
         });
