@@ -1128,11 +1128,14 @@ public class StarExpeditionCardsRunesSet : UIWindow
             // the record and not the element.
             cards.FindLast((card a) => { return a.id == element.cardId; }).isalive = true;
             OnDragFinished();
+            // The cost taken off is the one stored before RefFUHUO reads the next one, so it is the
+            // price of the revive just done.
+            UserData.Instance.Info.Cash -= in_reliveConst;
         }
 
         transform.parent.BroadcastMessage("RequestStarExpeditionData");
-        // The lineup is fetched again to get the next revive cost; the cost is taken off Cash
-        // locally in RefFUHUO, not read back from the server.
+        // The lineup is fetched again to get the next revive cost; the cost of a done revive is
+        // taken off Cash locally above, not read back from the server.
         GameServer.Instance.Request("pve.php?do=GetUserCardGroup", null, RefFUHUO);
     }
 
@@ -1144,10 +1147,6 @@ public class StarExpeditionCardsRunesSet : UIWindow
             UISystem.Instance.Backward(gameObject, null);
             return;
         }
-        // The cost taken off is the one stored before the new value is read below, so it is the
-        // price of the revive just done.
-        UserData.Instance.Info.Cash -= in_reliveConst;
-
         if (ret.Body.Contains("reviviExpand") && ret.Body["reviviExpand"].ToString() != null)
         {
             this.reliveConst.GetComponent<UILabel>().text = ret.Body["reviviExpand"].ToString();
