@@ -639,7 +639,7 @@ public class PosterGirlController : MonoBehaviour {
         }
         else if (!Show)
         {
-            if(CurrentID == "9" && CurrentID == "10")
+            if(CurrentID == "9" || CurrentID == "10")
             {
                 MainInterface.Instace.m_objKanbanObj.SetActive(true);
             }
