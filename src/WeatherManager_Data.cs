@@ -274,8 +274,7 @@ public class WeatherNight : WeatherObject
 }
 
 /// <summary>
-/// Seabed state uses the controller's m_night flag as its own, so the night and seabed fades share
-/// one flag.
+/// Seabed state uses the controller's m_seabed flag as its own.
 /// </summary>
 public class WeatherSeabed : WeatherObject
 {
@@ -300,13 +299,13 @@ public class WeatherSeabed : WeatherObject
 
 	public override void EnterState()
 	{
-		_weatherController.m_night = true;
+		_weatherController.m_seabed = true;
 		m_texSeabed.gameObject.SetActive(value: true);
 	}
 
 	public override void ExitState()
 	{
-		_weatherController.m_night = false;
+		_weatherController.m_seabed = false;
 		if (_seabedExit != null)
 		{
 			_seabedExit();
@@ -315,7 +314,7 @@ public class WeatherSeabed : WeatherObject
 
 	public override void UpdateState()
 	{
-		if (_weatherController.m_night)
+		if (_weatherController.m_seabed)
 		{
 			_ = m_texSeabed.alpha;
 			m_texSeabed.alpha = Mathf.SmoothDamp(m_texSeabed.alpha, 1f, ref velocity, _speed * Time.deltaTime);
