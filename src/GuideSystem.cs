@@ -1717,8 +1717,8 @@ public class GuideSystem: Singleton<GuideSystem>
             m_bActive = false;
             m_bPrepared = false;
             m_n32CurrStep = 0;
-            // The control queue is set to null, not emptied. The UI then goes back to the root.
-            m_queUIControllList = null;
+            // The control queue is emptied. The UI then goes back to the root.
+            m_queUIControllList.Clear();
             Singleton<GuideSystem>.Instance.OnGuideError();
         }
 
