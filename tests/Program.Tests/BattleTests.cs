@@ -24,13 +24,7 @@ namespace Program.Tests
             Session session = new Session();
             if (editData != null)
             {
-                string data = Path.Combine(session.Folder, "server-data");
-                foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*", SearchOption.AllDirectories))
-                {
-                    string copy = Path.Combine(data, Path.GetRelativePath(session.Server.DataRoot, file));
-                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                    File.Copy(file, copy);
-                }
+                string data = session.CopyData();
                 editData(data);
                 session.Server.DataRoot = data;
             }

@@ -78,13 +78,7 @@ namespace Program.Tests
                 session.Open();
                 session.Send(Script(Consent, Register, SetNick, Logout));
                 // A passport whose server reply names a recommended server but lists none: the register box still registers.
-                string data = Path.Combine(session.Folder, "server-data");
-                foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*.json", SearchOption.AllDirectories))
-                {
-                    string copy = Path.Combine(data, Path.GetRelativePath(session.Server.DataRoot, file));
-                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                    File.Copy(file, copy);
-                }
+                string data = session.CopyData();
                 File.WriteAllText(Path.Combine(data, "passport", "getLoginGameServers.json"), "{\"returnCode\": \"0\", \"returnObjs\": {\"RECOMMENT_SERVER_ID\": \"1\", \"NEED_CAPTCHA\": \"N\"}}");
                 string root = session.Server.DataRoot;
                 session.Server.DataRoot = data;

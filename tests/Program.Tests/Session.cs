@@ -45,6 +45,19 @@ namespace Program.Tests
             m_strUrl = other.m_strUrl;
         }
 
+        /// <summary>Copies the server stand-in's data into this session's folder and returns the copy's folder, for a test to change.</summary>
+        public string CopyData()
+        {
+            string data = Path.Combine(Folder, "server-data");
+            foreach (string file in Directory.GetFiles(Server.DataRoot, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(data, Path.GetRelativePath(Server.DataRoot, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            return data;
+        }
+
         /// <summary>Writes the config.cfg that GameClient reads at start.</summary>
         public void Config(string json)
         {

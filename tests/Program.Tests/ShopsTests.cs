@@ -193,13 +193,7 @@ namespace Program.Tests
                 Assert.Equal("One card from the gold pack.今天已经购买了0个", Session.Label(output, "Store_MsgBox/m_lableTxt"));
 
                 // No pay channel has products to sell: the gem tab still opens, with its own welcome.
-                string data = Path.Combine(session.Folder, "server-data");
-                foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*", SearchOption.AllDirectories))
-                {
-                    string copy = Path.Combine(data, Path.GetRelativePath(session.Server.DataRoot, file));
-                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                    File.Copy(file, copy);
-                }
+                string data = session.CopyData();
                 File.WriteAllText(Path.Combine(data, "paycenter", "getPayChannelProduct.json"), "{\"returnCode\": \"0\", \"returnObjs\": {\"PRODUCTS\": []}}");
                 File.WriteAllText(Path.Combine(data, "paycenter", "getPayChannelGift.json"), "{\"returnCode\": \"0\", \"returnObjs\": {\"GIFTS\": []}}");
                 session.Server.DataRoot = data;

@@ -349,13 +349,7 @@ namespace Program.Tests
         static Session NewPlayer()
         {
             Session session = new Session();
-            string data = Path.Combine(session.Folder, "server-data");
-            foreach (string file in Directory.GetFiles(session.Server.DataRoot, "*.json", SearchOption.AllDirectories))
-            {
-                string copy = Path.Combine(data, Path.GetRelativePath(session.Server.DataRoot, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
+            string data = session.CopyData();
             string info = Path.Combine(data, "user", "GetUserinfo.json");
             File.WriteAllText(info, Regex.Replace(File.ReadAllText(info), "\"FreshStep\": \\{[^}]*\\}", "\"FreshStep\": {}"));
             session.Server.DataRoot = data;
