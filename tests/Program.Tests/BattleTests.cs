@@ -366,17 +366,20 @@ namespace Program.Tests
             }
         }
 
+        // A level 5 player who has cleared stages 1 to 3: map 1's boss stage 4 is open.
+        static void Level5ClearedToStage3(string data)
+        {
+            File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"), "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 3).Select(i =>
+                "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"1\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}");
+            string info = Path.Combine(data, "user", "GetUserinfo.json");
+            File.WriteAllText(info, File.ReadAllText(info).Replace("\"Level\": \"1\", \"Exp\"", "\"Level\": \"5\", \"Exp\""));
+        }
+
         [Fact]
         public void WinningAMapsBossStageUnlocksTheNextMapOnTheWorldMap()
         {
             // A level 5 player who has cleared stages 1 to 3 fights map 1's boss stage 4.
-            using (Session session = Start(data =>
-            {
-                File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"), "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 3).Select(i =>
-                    "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"1\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}");
-                string info = Path.Combine(data, "user", "GetUserinfo.json");
-                File.WriteAllText(info, File.ReadAllText(info).Replace("\"Level\": \"1\", \"Exp\"", "\"Level\": \"5\", \"Exp\""));
-            }))
+            using (Session session = Start(Level5ClearedToStage3))
             {
                 string output = session.Send("click MainInterface/btn_map", "wait 2", "show");
                 Assert.Contains("MapSelectorUI/world_map_1(Clone)/map2/content/icon_lock", output);
@@ -395,10 +398,9 @@ namespace Program.Tests
             // The same player without the deck guide (2) done: the guide opens the map from the main interface, no map selector below it.
             using (Session session = Start(data =>
             {
-                File.WriteAllText(Path.Combine(data, "mapstage", "GetUserMapStages.json"), "{\"status\": 1, \"data\": [" + string.Join(", ", Enumerable.Range(1, 3).Select(i =>
-                    "{\"MapStageDetailId\": \"" + i + "\", \"MapStageId\": \"1\", \"FinishedStage\": \"3\", \"CounterAttackTime\": \"0\"}")) + "]}");
+                Level5ClearedToStage3(data);
                 string info = Path.Combine(data, "user", "GetUserinfo.json");
-                File.WriteAllText(info, File.ReadAllText(info).Replace("\"Level\": \"1\", \"Exp\"", "\"Level\": \"5\", \"Exp\"").Replace("\"2\": \"17\", ", ""));
+                File.WriteAllText(info, File.ReadAllText(info).Replace("\"2\": \"17\", ", ""));
             }))
             {
                 string output = session.Send(Enumerable.Repeat(new[] { "click White_Dialog", "wait 0.5" }, 9).SelectMany(c => c)
