@@ -58,7 +58,7 @@ public class CollectionCardPrefab : MonoBehaviour {
 				{
 					int washTime = int.Parse(m_userCardInfo[i]["WashTime"].ToString());
 					// maxCount is the largest count among the user's cards of the needed card id.
-					if(data[0]["CardId"].ToString() == m_userCardInfo[i]["CardId"].ToString() && (!isWash || maxCount < washTime)){
+					if(cardId == m_userCardInfo[i]["CardId"].ToString() && (!isWash || maxCount < washTime)){
 						maxCount = washTime;
 						isWash = true;
 					}
