@@ -1685,7 +1685,7 @@ public class MainInterface : UIWindow
         {
             string UID_Date = UserData.Instance.Info.UID + DateTime.Now.Year + DateTime.Now.Month + DateTime.Now.Day;
             string AbyssNotice = PlayerPrefs.GetString("AbyssNotice");
-            if (UID_Date != AbyssNotice && Enumerable.Range(1, 7).Any(i => AbyssNotice == UserData.Instance.Info.UID + DateTime.Now.AddDays(i).Year + DateTime.Now.AddDays(i).Month + DateTime.Now.AddDays(i).Day))
+            if (UID_Date != AbyssNotice && Enumerable.Range(1, 7).Select(i => DateTime.Now.AddDays(i)).Any(day => AbyssNotice == UserData.Instance.Info.UID + day.Year + day.Month + day.Day))
             {
                 return;
             }
