@@ -569,9 +569,9 @@ public class UserAntindulgence : MonoBehaviour
                 AgreeCancelBox AM = layer.GetComponent<AgreeCancelBox>();
                 AM.gameObject.transform.localPosition = new Vector3(AM.gameObject.transform.localPosition.x, AM.gameObject.transform.localPosition.y, -1000);
                 AM.Init("BindIdWarning");
-                // Expects lastDate as eight digits, e.g. "20240131" becomes "2024/01/31"; a
-                // shorter or empty value makes Insert throw.
-                AM.Format(new string[] { _finalDay.Insert(4, "/").Insert(7, "/") + " 0点" });
+                // Expects lastDate as eight digits, e.g. "20240131" becomes "2024/01/31"; a reply
+                // without lastDate leaves the date out.
+                AM.Format(new string[] { _finalDay == "" ? "" : _finalDay.Insert(4, "/").Insert(7, "/") + " 0点" });
                 AM.SetCallback(delegate (int ret)
                 {
                     if (ret == 1)

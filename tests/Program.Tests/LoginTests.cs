@@ -423,6 +423,18 @@ namespace Program.Tests
                 Assert.Equal("You have 5 minutes of play time left today.", Session.Label(output, "AlphaBoxPrefab/info"));
                 Assert.Equal("13800000004", session.Form("gameTime")["userName"]);
 
+                // A bind check whose reply has no lastDate: the warning leaves the date out, and its button still opens what follows.
+                string data = session.CopyData();
+                string unbound = Path.Combine(data, "passport", "isBindIDCard_unbound.json");
+                File.WriteAllText(unbound, File.ReadAllText(unbound).Replace(", \"lastDate\": \"20991231\"", ""));
+                session.Server.DataRoot = data;
+                session.Server.SetPlayTime("13800000004", 3600);
+                session.Send(Script(new[] { "click AlphaBoxPrefab", "click AgreeCancelBoxPrefab/btn_cancel", "wait 1" }, Logout.Take(8).ToArray()));
+                output = session.Send(Script(PhoneLogin(session, "13800000004"), Enter.Skip(1).Take(2).ToArray(), new[] { "wait 1", "show" }));
+                Assert.Equal("Please complete real-name verification before .", Session.Label(output, "AgreeCancelBoxPrefab/info"));
+                output = session.Send("click AgreeCancelBoxPrefab/btn_sure", "wait 1", "show");
+                Assert.Equal("Real-name verification opens at player level 3.", Session.Label(output, "AlphaBoxPrefab/info"));
+
                 session.Close();
             }
         }
