@@ -73,10 +73,10 @@ public class AccountLogin_Register : MonoBehaviour
                     {
                         m_objServer.gameObject.SetActive(false);
                     }
-                }
-                else
-                {
-                    m_objServer.gameObject.SetActive(true);
+                    else
+                    {
+                        m_objServer.gameObject.SetActive(true);
+                    }
                 }
 
 

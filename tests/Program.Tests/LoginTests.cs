@@ -77,17 +77,21 @@ namespace Program.Tests
             {
                 session.Open();
                 session.Send(Script(Consent, Register, SetNick, Logout));
-                // A passport whose server reply names a recommended server but lists none: the register box still registers.
+                // The register box shows its server choice when the passport lists servers.
+                string output = session.Send("click LoginMainMessagebox/m_pobjPwdPanel/btn_register", "wait 1", "show", "click AccountManageMessagebox/btn_close", "wait 1");
+                Assert.Contains("AccountManageMessagebox/m_pobjRegisterPanel/m_objServer\n", output.Replace("\r", ""));
+                // A passport whose server reply names a recommended server but lists none: the register box still registers, with no server choice.
                 string data = session.CopyData();
                 File.WriteAllText(Path.Combine(data, "passport", "getLoginGameServers.json"), "{\"returnCode\": \"0\", \"returnObjs\": {\"RECOMMENT_SERVER_ID\": \"1\", \"NEED_CAPTCHA\": \"N\"}}");
                 string root = session.Server.DataRoot;
                 session.Server.DataRoot = data;
-                string output = session.Send("click LoginMainMessagebox/m_pobjPwdPanel/btn_register", "wait 1",
+                output = session.Send("click LoginMainMessagebox/m_pobjPwdPanel/btn_register", "wait 1",
                     "type AccountManageMessagebox/m_pobjRegisterPanel/m_objAccount alice",
                     "type AccountManageMessagebox/m_pobjRegisterPanel/m_objPassword1 other1",
                     "type AccountManageMessagebox/m_pobjRegisterPanel/m_objPassword2 other1",
                     "click AccountManageMessagebox/m_pobjRegisterPanel/btn_register", "wait 2", "show");
                 Assert.Equal("This account name is already registered.", Session.Label(output, "AlphaBoxPrefab/info"));
+                Assert.DoesNotContain("AccountManageMessagebox/m_pobjRegisterPanel/m_objServer", output);
                 Assert.DoesNotContain(session.Errors, e => e.Contains("NullReferenceException"));
                 session.Server.DataRoot = root;
 
