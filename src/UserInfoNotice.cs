@@ -394,11 +394,9 @@ public class UserInfoNotice : MonoBehaviour
         {
             bool bIsOpen = info.m_pobjData["actStatus"]["PveSeasonOpen"].ToString() == "1";
             int countDownNum = 0;
-            // The key tested here is the same "PveSeasonOpen" flag read above, so when open the
-            // count-down comes from that flag's own text, which parses to 1.
-            if (bIsOpen && info.m_pobjData["actStatus"].Contains("PveSeasonOpen"))
+            if (bIsOpen && info.m_pobjData["actStatus"].Contains("PveSeasonOpenCountDown"))
             {
-                countDownNum = int.Parse(info.m_pobjData["actStatus"]["PveSeasonOpen"].ToString());
+                countDownNum = int.Parse(info.m_pobjData["actStatus"]["PveSeasonOpenCountDown"].ToString());
             }
             m_activityPanel.setBtnSeasonExpedition(bIsOpen,countDownNum);
             MainInterface.Instace.OpenSaijiYuanZheng = bIsOpen;
@@ -411,11 +409,9 @@ public class UserInfoNotice : MonoBehaviour
         {
             bool bIsOpen = info.m_pobjData["actStatus"]["SeaonArenaIsOpen"].ToString() == "1";
             int countDownNum = 0;
-            // As with the season expedition, the count-down is parsed from the "SeaonArenaIsOpen"
-            // flag itself, so an open arena passes 1 as its count-down.
-            if (bIsOpen && info.m_pobjData["actStatus"].Contains("SeaonArenaIsOpen"))
+            if (bIsOpen && info.m_pobjData["actStatus"].Contains("SeaonArenaIsOpenCountDown"))
             {
-                countDownNum = int.Parse(info.m_pobjData["actStatus"]["SeaonArenaIsOpen"].ToString());
+                countDownNum = int.Parse(info.m_pobjData["actStatus"]["SeaonArenaIsOpenCountDown"].ToString());
             }
             m_activityPanel.setBtnSeasonRank(bIsOpen,countDownNum);
         }

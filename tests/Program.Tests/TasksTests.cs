@@ -609,12 +609,14 @@ namespace Program.Tests
         [Fact]
         public void TheActivityPanelsChopShopButtonOpensTheChopShop()
         {
-            using (Session session = new Session())
+            // The season expedition and the season arena are open: their buttons count down their own times, 2 hours and more than a day.
+            using (Session session = BattleTests.Start(data => File.WriteAllText(Path.Combine(data, "user", "GetUserinfo.json"), File.ReadAllText(Path.Combine(data, "user", "GetUserinfo.json")).Replace("\"actStatus\": {",
+                "\"actStatus\": {\"PveSeasonOpen\": \"1\", \"PveSeasonOpenCountDown\": \"7200\", \"SeaonArenaIsOpen\": \"1\", \"SeaonArenaIsOpenCountDown\": \"90000\", "))))
             {
-                session.Open();
-                session.Send(Login);
                 string output = session.Send("click MainInterface/btn_open_activity", "wait 1", "show").Replace("\r", "");
                 Assert.Contains("MainInterface/activityPanel/activityBtns8: [button]\n", output);
+                Assert.StartsWith("Time left: 01:59:", Session.Label(output, "MainInterface/activityPanel/activityBtns20/Panel/m_labelTimeTxt"));
+                Assert.Equal("1 days", Session.Label(output, "MainInterface/activityPanel/activityBtns21/Panel/time"));
                 output = session.Send("click MainInterface/activityPanel/activityBtns8", "wait 3", "show");
                 Assert.Equal("ChopShop", Session.TopWindow(output));
                 Assert.Equal("80 Point", Session.Label(output, "ChopShop/m_strlabelPointCnt"));
