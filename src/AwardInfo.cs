@@ -152,12 +152,14 @@ public class AwardInfo : MonoBehaviour
 		}
 		else if( tType == "88" )
 		{
-			// Type 88 fills the arguments but sets no string ID, so the award label keeps its
-			// earlier text.
+			// Type 88 is shown as a prop: its name and amount.
 			Common.LoadPropImg( "00", m_texItem );
 			m_texItem.gameObject.SetActive( true );
 			tContain[ 0 ] = LanguageSystem.Instance.IDTable.GetUIString( "Award_88" );
 			tContain[ 1 ] = data[ "AwardAmount" ].ToString();
+			
+			m_strAward.stringID = "activity10";
+			m_strAward.Format( tContain );
 		}
 		
 		// "LoginTimes" is read for every type, so each entry must carry it.

@@ -202,6 +202,7 @@ namespace Program.Tests
                 Assert.Equal("UserSignAwardBoxPrefab", Session.TopMessageBox(output));
                 Assert.DoesNotContain("UserSignAwardBoxPrefab/m_objCommonAwardPrefab", output);
                 Assert.Contains("ActiveInterface/Announcement/m_signAward/m_objGrid/002/m_objSpriteHeader: sprite icon_dimond_2", output);
+                Assert.Equal("Pray stones x150", Session.Label(output, "ActiveInterface/Announcement/m_signAward/m_objGrid/003/m_strAward"));
                 Assert.DoesNotContain("ActiveInterface/Announcement/m_activity", output);
                 Assert.DoesNotContain("ActiveInterface/Announcement/m_signAward/m_objAwardInfoPrefab", output);
                 // The fourth day's card: its details.
