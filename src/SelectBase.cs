@@ -298,15 +298,12 @@ public class SelectBase : UIWindow
 		}
 	}
 
-	/// <summary>
-	/// Unlike OnClickCardSoftElement, this does not call setCardSoft. The data-side sort type stays
-	/// as it was, and only the direction flag changes.
-	/// </summary>
 	private void OnClickCardSoftConstract(int id)
 	{
 		if (this.m_bIsEditCards)
 		{
 			this.m_SelectElementData.m_eCardSortType = (Common.UICardSortType)id;
+			this.setCardSoft();
 			this.ReShowCardsRunes();
 		}
 	}
