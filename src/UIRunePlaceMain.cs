@@ -50,11 +50,11 @@ public class UIRunePlaceMain : MonoBehaviour {
 		{
 			if( !m_UIRunePlaceElements [i].IsLock && m_UIRunePlaceElements [i].IsEquipRune) 
 			{
-				// Both lookups use Runes only; the id being equipped is looked up again on every
-				// filled slot.
-				UserRuneInfo curEquipRuneInfo = UserData.Instance.Runes.GetUserRuneInfo( m_UIRunePlaceElements [i].RuneID );
-				UserRuneInfo newRuneInfo = UserData.Instance.Runes.GetUserRuneInfo( id );
-				if( curEquipRuneInfo.RuneId == newRuneInfo.RuneId )
+				// Both lookups try CardGroup first, then Runes, as the slot does; the id being
+				// equipped is looked up again on every filled slot.
+				UserRuneInfo curEquipRuneInfo = UserData.Instance.CardGroup?.GetUserRuneInfo( m_UIRunePlaceElements [i].RuneID ) ?? UserData.Instance.Runes?.GetUserRuneInfo( m_UIRunePlaceElements [i].RuneID );
+				UserRuneInfo newRuneInfo = UserData.Instance.CardGroup?.GetUserRuneInfo( id ) ?? UserData.Instance.Runes?.GetUserRuneInfo( id );
+				if( curEquipRuneInfo != null && newRuneInfo != null && curEquipRuneInfo.RuneId == newRuneInfo.RuneId )
 				{
 					UISystem.Instance.CreateMessageBox("GUI/CommonWindows/GeneralBox/AlphaBoxPrefab", 
 						(layer)=>{
