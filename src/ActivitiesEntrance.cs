@@ -24,6 +24,7 @@ public class ActivitiesEntrance : MonoBehaviour
 	{
 		"HD_daozeiruqin",
 		"HD_moshenruqin_BIG",
+		"ui_activity_collectCards",
 		"activity_peakOfTheWar",
 		"ui_activity_peakArena",
 		"ui_activity_develTrials",
@@ -38,8 +39,8 @@ public class ActivitiesEntrance : MonoBehaviour
 		"ui_activity_newdevelTrials",
 		"ui_activity_InfinitePalace",
 		"ui_activity_CardAwakening",
-        "ui_activity_EvilWave",
         "ui_activity_Exchange",
+        "ui_activity_EvilWave",
 	};
 
 	/// <summary>
