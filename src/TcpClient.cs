@@ -203,6 +203,7 @@ public class TcpClient
     {
         Loom.QueueOnMainThread(() =>
         {
+            bool bReceived = false;
             try
             {
                 // Close may run before the callback is marshalled, so a late completion is
@@ -221,6 +222,7 @@ public class TcpClient
                     return;
                 }
                 f.wptr += received;
+                bReceived = true;
 
                 Process(f);
 
@@ -245,6 +247,13 @@ public class TcpClient
             catch (Exception e)
             {
 				Debug.LogException(e);
+                // A bad frame or a failing handler leaves no receive posted, so the link is closed
+                // as on a graceful close and its owner sees it is no longer connected. A late
+                // completion of a socket already closed fails in EndReceive and closes nothing.
+                if (bReceived)
+                {
+                    Close();
+                }
             }
         });
     }
