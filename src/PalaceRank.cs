@@ -49,8 +49,7 @@ public class PalaceRank : UIWindow
                 return;
             }
 
-            // An empty or non-array Ranks leaves the previous ListCycle contents in place, even
-            // though DataDic is now empty.
+            // An empty or non-array Ranks shows an empty list.
             selItem = null;
             JsonData data = res.Data["Ranks"];
             if (data.IsArray && data.Count != 0)
@@ -59,8 +58,8 @@ public class PalaceRank : UIWindow
                 {
                     DataDic.Add(i, data[i]);
                 }
-                LC.Init(DataDic.Count, responseGetRanks);
             }
+            LC.Init(DataDic.Count, responseGetRanks);
         });
     }
 

@@ -72,6 +72,13 @@ namespace Program.Tests
                 output = session.Send("click UIEndlessPalace/btn_rank", "wait 1", "click PalaceRank/mList/m_objGrids/001/m_objHeaderTex", "wait 2", "show");
                 Assert.Equal("Mira", Session.Label(output, "PalaceRank/mList/m_objGrids/000/m_labelName"));
                 Assert.Equal("Lv.12 Milla", Session.Label(output, "PlayerInfo/m_labPlayerName"));
+                // The player's own part of the board, which is empty: the rows shown before are gone.
+                string data = session.CopyData();
+                File.WriteAllText(Path.Combine(data, "palace", "Rank.json"), "{\"status\": 1, \"data\": {\"Ranks\": []}}");
+                session.Server.DataRoot = data;
+                output = session.Send("click PlayerInfo/btn_close", "wait 1", "click PalaceRank/btn_my_rank", "wait 2", "show");
+                Assert.Equal("1", session.Form("Rank")["StartRank"]);
+                Assert.DoesNotContain("PalaceRank/mList/m_objGrids/000", output);
                 session.Close();
             }
         }
