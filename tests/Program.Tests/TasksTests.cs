@@ -611,8 +611,12 @@ namespace Program.Tests
         public void TheActivityPanelsChopShopButtonOpensTheChopShop()
         {
             // The season expedition and the season arena are open: their buttons count down their own times, 2 hours and more than a day.
-            using (Session session = BattleTests.Start(data => File.WriteAllText(Path.Combine(data, "user", "GetUserinfo.json"), File.ReadAllText(Path.Combine(data, "user", "GetUserinfo.json")).Replace("\"actStatus\": {",
-                "\"actStatus\": {\"PveSeasonOpen\": \"1\", \"PveSeasonOpenCountDown\": \"7200\", \"SeaonArenaIsOpen\": \"1\", \"SeaonArenaIsOpenCountDown\": \"90000\", "))))
+            using (Session session = BattleTests.Start(data =>
+            {
+                string info = Path.Combine(data, "user", "GetUserinfo.json");
+                File.WriteAllText(info, File.ReadAllText(info).Replace("\"actStatus\": {",
+                    "\"actStatus\": {\"PveSeasonOpen\": \"1\", \"PveSeasonOpenCountDown\": \"7200\", \"SeaonArenaIsOpen\": \"1\", \"SeaonArenaIsOpenCountDown\": \"90000\", "));
+            }))
             {
                 string output = session.Send("click MainInterface/btn_open_activity", "wait 1", "show").Replace("\r", "");
                 Assert.Contains("MainInterface/activityPanel/activityBtns8: [button]\n", output);
